@@ -1,0 +1,14 @@
+using LanvaVan.Renteria.MDTD;
+using LanvaVan.Shared;
+using LanvaVan.Utils.Sequencer;
+
+namespace LanvaVan.Renteria.Sdk
+{
+    public interface IDAC
+    {
+        /// <summary>
+        /// Sets one DAC channel to the given voltage.
+        /// </summary>
+        void SetDac(int channel, double voltage);
+    }
+}

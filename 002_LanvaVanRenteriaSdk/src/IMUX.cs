@@ -1,0 +1,16 @@
+using LanvaVan.Renteria.MDTD;
+using LanvaVan.Shared;
+using LanvaVan.Utils.Sequencer;
+
+namespace LanvaVan.Renteria.Sdk
+{
+    public interface IMUX
+    {
+        /// <summary>
+        /// Highest valid channel number for MuxChannel.
+        /// </summary>
+        int MuxMaxChannel { get; }
+        int MuxChannel { get; set; }
+    }
+
+}

@@ -1,0 +1,60 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Simulation;
+using LanvaVan.Components.Shared.Editors.AutolabControlEditor;
+using LanvaVan.NotificationService;
+using LanvaVan.Shared.Validation;
+using LanvaVan.Utils;
+using LanvaVan.Utils.Sequencer;
+using LanvaVan.Utils.Sequencer.Simulation;
+using LanvaVan.Views.Templates;
+using System.Windows.Interop;
+
+namespace LanvaVan.Shared.Editors.AutolabControlEditor
+{
+    internal class AutolabControlUITypeEditor : UITypeEditor
+    {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            var getSetCommand = value as FHGetSetValues;
+            if (getSetCommand != null)
+            {
+                // Work on a clone so simulating up to this step leaves the default instance's
+                // simulator state untouched.
+                InstrumentSimulator simulator = Autolab.TheAutolab.DefaultInstance.Simulator.Clone();
+
+                var simData = new SimulatedData();
+                simData.Add("Instrument", simulator);
+
+                var simulator1 = new ProcedureSimulator(CommandModel.FindRootOfCommandModel(getSetCommand));
+                simulator1.SimulateUntil(getSetCommand, simData);
+
+                // The view model gets the simulator after simulation, so the dialog shows
+                // instrument state as it would be at this step.
+                var vm = new AutolabControlViewModel(simulator, getSetCommand.GetSetValues);
+                var autolabControlEditor = new LanvaVan.Components.Shared.Editors.AutolabControlEditor.AutolabControlEditor { DataContext = vm };
+                
+                var wih = new WindowInteropHelper(autolabControlEditor);
+                // Owning the WPF window by the property form's handle keeps the dialog modal over
+                // that form; this cast assumes the context is a Control.
+                wih.Owner = ((Control)context).FindForm().Handle;
+
+                bool? temp = autolabControlEditor.ShowDialog();
+                if (temp == true)
+                {
+                    vm.Apply();
+                }
+            }
+            // The same object is always returned; edits are applied in place by Apply.
+            return value;
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.PX1000;
+using System;
+
+namespace LanvaVan.Shared.Editors.AutolabControlEditor
+{
+    /// <summary>
+    /// pH module settings. Each is held as an enum and shown as a pair of radio-button booleans.
+    /// </summary>
+    internal class PXViewModel : AutolabControlSubViewModel
+    {
+        public PXViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+            : base(module, parent)
+        {
+        }
+
+        #region Mode
+
+        /// <summary>
+        /// Private: ModePh and ModePx are its only writers.
+        /// </summary>
+        private ModepX1000 Mode
+        {
+            get
+            {
+                return GetValue<ModepX1000>("Mode");
+            }
+            set
+            {
+                SetValue("Mode", value);
+            }
+        }
+
+        public Boolean ModePh
+        {
+            get
+            {
+                return Mode == ModepX1000.Ph;
+            }
+            // Only a true write changes Mode, so unchecking the other radio button leaves the
+            // value alone.
+            set
+            {
+                if (value)
+                {
+                    Mode = ModepX1000.Ph;
+                }
+            }
+        }
+
+        public Boolean ModePx
+        {
+            get
+            {
+                return Mode == ModepX1000.Px;
+            }
+            set
+            {
+                if (value)
+                {
+                    Mode = ModepX1000.Px;
+                }
+            }
+        }
+
+        public Boolean ModeChanged
+        {
+            get
+            {
+                return IsChanged("Mode");
+            }
+        }
+        #endregion
+
+        #region CellSetup
+
+        /// <summary>
+        /// Same pattern as Mode: SeparateCellSetup and SameCellSetup each set one enum value on
+        /// true and ignore false.
+        /// </summary>
+        private ReferenceModepX1000 CellSetup
+        {
+            get
+            {
+                return GetValue<ReferenceModepX1000>("CellSetup");
+            }
+            set
+            {
+                SetValue("CellSetup", value);
+            }
+        }
+
+        public Boolean SeparateCellSetup
+        {
+            get
+            {
+                return CellSetup == ReferenceModepX1000.Separate;
+            }
+            set
+            {
+                if (value)
+                {
+                    CellSetup = ReferenceModepX1000.Separate;
+                }
+            }
+        }
+
+        public Boolean SameCellSetup
+        {
+            get
+            {
+                return CellSetup == ReferenceModepX1000.Same;
+            }
+            set
+            {
+                if (value)
+                {
+                    CellSetup = ReferenceModepX1000.Same;
+                }
+            }
+        }
+
+        public Boolean CellSetupChanged
+        {
+            get
+            {
+                return IsChanged("CellSetup");
+            }
+        }
+
+        #endregion
+    }
+}

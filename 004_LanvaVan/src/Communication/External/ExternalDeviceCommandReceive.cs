@@ -1,0 +1,43 @@
+using System;
+using LanvaVan.Utils.General;
+using LanvaVan.Utils.Sequencer;
+using LanvaVan.Renteria.FunctionHandlers;
+
+namespace LanvaVan.Communication.External
+{
+    [Serializable]
+    public class ExternalDeviceCommandReceive : ExternalDeviceCommand
+    {
+        #region Constructor
+
+        public ExternalDeviceCommandReceive()
+            : base()
+        {
+            Name = "ExternalDeviceCommandReceive";
+            LocalizedText = "ExternalDeviceCommandReceive";
+        }
+
+        #endregion
+
+        protected override IParameterDirection Direction
+        {
+            get { return IParameterDirection.Out; }
+        }
+
+        /// <summary>
+        /// Scanf pulls values out of the reply using Command as a pattern, matched to placeholders
+        /// by position; the loop uses Scanf's count, so a short reply leaves the later parameters
+        /// unchanged.
+        /// </summary>
+        protected override void Action(IExternalDevice device)
+        {           
+            var s = device.Receive();
+            var v = StringParser.Formatters(Command);
+            var l = StringParser.Scanf(s, Command);
+            for (int n = 0; n < l.Count; n++)
+            {
+                CommandParameters13[v[n]].Value = l[n];
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace LanvaVan.Graphics
+{
+    /// <summary>
+    /// Value 3 is the cross and the tag shown together.
+    /// </summary>
+    public enum RealTimeMarkerType
+    {
+        Plus = 0,
+        PositioningCross = 1,
+        PositioningTag = 2,
+        PositioningCrossAndTag = 3
+    }
+}

@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+namespace LanvaVan.Maths.Commands.Generators
+{
+    /// <summary>
+    /// Dot is 0 and is the default.
+    /// </summary>
+    [TypeConverter(typeof (DecimalSeparatorTypeConverter))]
+    public enum DecimalSeparator { Dot, Comma }
+}

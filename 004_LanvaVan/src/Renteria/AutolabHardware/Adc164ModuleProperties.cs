@@ -1,0 +1,39 @@
+using System.Xml.Serialization;
+using LanvaVan.Utils;
+
+namespace LanvaVan.Renteria.AutolabHardware
+{
+    public class Adc164ModuleProperties : AutolabModuleProperties
+    {
+        /// <summary>
+        /// Defaults to 40 until a value is merged in or set.
+        /// </summary>
+        IntSpecValue _gainSettlingTime = new IntSpecValue(40);
+
+        public Adc164ModuleProperties()
+        {
+            this.AutolabModule = LanvaVan.Renteria.AutolabModule.ADC164;
+            ItemRoleAsModuleRole = ModuleRole.Adc;
+        }
+
+        public IntSpecValue GainSettlingTime
+        {
+            get { return _gainSettlingTime; }
+            set { _gainSettlingTime = value; }
+        }
+
+
+        /// <summary>
+        /// The base merge runs first. Gain settling time is merged only when the source is also an
+        /// ADC164.
+        /// </summary>
+        public override void Merge(AutolabModuleProperties source)
+        {
+            base.Merge(source);
+            if (source is Adc164ModuleProperties)
+            {
+               this.GainSettlingTime.Merge(((Adc164ModuleProperties)source).GainSettlingTime);
+            }
+        }
+    }
+}

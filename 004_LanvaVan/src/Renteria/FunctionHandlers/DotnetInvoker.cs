@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using LanvaVan.Utils.Sequencer;
+
+namespace LanvaVan.Renteria.FunctionHandlers
+{
+    [Serializable]
+    public class DotnetCast : DotnetClass
+    {
+        public DotnetCast()
+        {
+            Name = ViewDataID = LocalizedText = "DotnetCast";
+
+            CommandParameters.Add(new CommandParameter("Instance", "Instance", new ParameterObject(null), IParameterDirection.In, ParameterType.None));
+            CommandParameters.Add(new CommandParameter("ReturnValue", "ReturnValue", new ParameterObject(null), IParameterDirection.Out, ParameterType.None));
+            CommandParameters.SetParent(this);
+        }
+
+        internal object Instance
+        {
+            get { return CommandParameters["Instance"].Value; }
+            set { CommandParameters["Instance"].Value = value; }
+        }
+
+        internal Object ReturnValue
+        {
+            get { return CommandParameters["ReturnValue"].Value; }
+            set { CommandParameters["ReturnValue"].Value = value; }
+        }
+
+        /// <summary>
+        /// Passes the input through as the output unchanged; no conversion happens here.
+        /// </summary>
+        public override void ActOnCommandInHold2()
+        {
+            ReturnValue = Instance;
+            base.ActOnCommandInHold2();
+            Done();
+        }
+    }
+
+    [Serializable]
+    public class DotnetInvoker : DotnetInvokerStatic
+    {
+        public DotnetInvoker()
+        {
+            Name = ViewDataID = LocalizedText = "DotnetInvoker";
+            CommandParameters.SetParent(this);
+            BindingFlags = BindingFlags.Instance | BindingFlags.Public;
+            // Instance is linked automatically to an upstream "Instance" output.
+            CommandParameters["Instance"].AutoLinkNeeded = true;
+            CommandParameters["Instance"].AutoLink.Add("Instance");
+        }
+
+        internal override Assembly GetAssembly()
+        {
+            Type type = GetTypeOfClass();
+            if (type == null) return null;
+            return type.Assembly;
+        }
+
+        /// <summary>
+        /// The type is resolved without running anything: first from the last upstream non-output
+        /// provider, then from that provider's value. With no provider, the local Instance is used.
+        /// Null means the type is unknown.
+        /// </summary>
+        internal override Type GetTypeOfClass()
+        {
+            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["Instance"]);
+            if (parameters.Count == 0)
+            {
+                if (Instance != null)
+                {
+                    return Instance.GetType();
+                }
+            }
+            else
+            {
+                try
+                {
+                    ICommandParameter parameter = parameters.LastOrDefault(p => p.Direction != IParameterDirection.Out);
+                    if (parameter == null) return null;
+                    if (parameter.Parent != null)
+                    {
+                        if (parameter.Parent is DotnetClass)
+                        {
+                            // A DotnetClass provider reports its type statically, so this works
+                            // even before that command has produced a value.
+                            return (parameter.Parent as DotnetClass).GetTypeOfClass(parameter);
+                        }
+                    }
+                    if (parameter.Value != null)
+                    {
+                        return parameter.Value.GetType();
+                    }
+                }
+                catch (System.InvalidOperationException)
+                {
+                    // Ignore
+                }
+            }
+            return null;
+        }
+    }
+
+    [Serializable]
+    public class DotnetCreator : DotnetInvokerStatic
+    {
+        public DotnetCreator()
+        {
+            Name = ViewDataID = LocalizedText = "DotnetCreator";
+            CommandParameters.SetParent(this);
+            // Instance becomes an output here because the creator produces the object instead of
+            // consuming it.
+            CommandParameters["Instance"].Direction = IParameterDirection.Out;
+            BindingFlags = BindingFlags.Instance | BindingFlags.Public;
+        }
+
+        public override List<MemberInfo> GetMethods()
+        {
+            List<MemberInfo> memberinfo = new List<MemberInfo>();
+            Type act = GetTypeOfClass();
+            // Only constructors are offered as invokable members, filtered by the public instance
+            // flags.
+            if (act != null)
+                memberinfo.AddRange(act.GetConstructors(BindingFlags));
+            return memberinfo;
+        }
+
+        protected override void InvokeMethod(object instance)
+        {
+            // The second argument true allows a non-public parameterless constructor. The new
+            // object is assigned before the base call, so the base invoke runs on it.
+            Instance = Activator.CreateInstance(GetTypeOfClass(), true);
+            base.InvokeMethod(Instance);
+        }
+    }
+
+    [Serializable]
+    public class DotnetInvokerStatic : DotnetInvokable
+    {
+        public DotnetInvokerStatic()
+        {
+            Name = ViewDataID = LocalizedText = "DotnetInvokerStatic";
+            CommandParameters.SetParent(this);
+            BindingFlags = BindingFlags.Static | BindingFlags.Public;
+        }
+
+        public override void ActOnCommandInHold2()
+        {
+            InvokeMethod(Instance);
+            base.ActOnCommandInHold2();
+            Done();
+        }
+    }
+}

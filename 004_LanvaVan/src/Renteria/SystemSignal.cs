@@ -1,0 +1,48 @@
+using System.ComponentModel;
+
+namespace LanvaVan.Renteria
+{
+    /// <summary>
+    /// Values are implicit by position, so a member added before None shifts None's value.
+    /// </summary>
+    [TypeConverter(typeof(SystemSignalTypeConverter))]
+    public enum SystemSignal
+    {
+        Current,
+        Potential,
+        PotentialDivX,
+        ACCurrent,
+        DCCurrent,
+        ACPotential,
+        DCPotential,
+        OffsetSetpoint,
+        FastSetpoint,
+        ACSetpoint,
+        DsgSetpoint,
+        EextSetpoint,
+        EScangenSetpoint,
+        SetpointApplied,
+        MeasuredCharge,
+        CalculatedCharge,
+        PotentialEBuf,
+        Time,
+        Index,
+        External1,
+        External2,
+        FraDCOffset1,
+        FraDCOffset2,
+        FraDsgOut,
+        ScanNumber,
+        Temperature,
+        pX,
+        pH,
+        CurrentEcd,
+        CurrentFI20,
+        Integrator,
+        CurrentPowerPStat,
+        /// <summary>
+        /// None marks no signal; it is not the default, because Current is 0.
+        /// </summary>
+        None
+    }
+}

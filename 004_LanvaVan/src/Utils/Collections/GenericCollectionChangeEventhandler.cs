@@ -1,0 +1,9 @@
+namespace LanvaVan.Utils.Collections
+{
+	///<summary>
+	/// Defines the event handler for collection change events.
+	///<param name="sender">The control that raised the event.</param>
+	///<param name="e">The <see cref="GenericCollectionEventArgs"/> instance containing the event data.</param>
+	///</summary>
+	public delegate void GenericCollectionChangeEventhandler<T>(GenericCollectionWithEvents<T> sender, GenericCollectionEventArgs<T> e);
+}

@@ -1,0 +1,10 @@
+namespace LanvaVan.Utils.ComponentModel
+{
+  public interface IContextInfo
+  {
+    /// <summary>
+    /// Returns the object that describes the current context.
+    /// </summary>
+    object GetContextInfoObject();
+  }
+}

@@ -1,0 +1,243 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Design;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows;
+using System.Windows.Forms;
+using System.Windows.Interop;
+using LanvaVan.Utils.Controls;
+using Application = System.Windows.Application;
+using IWin32Window = System.Windows.Forms.IWin32Window;
+
+namespace LanvaVan.Utils.Sequencer
+{
+    /// <summary>
+    /// Sequencer step that shows a message and blocks until the operator closes it or its time
+    /// limit runs out.
+    /// </summary>
+    [Serializable]
+    public class ExecCommandMessageBox : ExecCommandBase
+    {
+        [NonSerialized]
+        private MessageWindow _messageWindow;
+
+        public ExecCommandMessageBox()
+            : this("Message")
+        {
+        }
+
+        /// <summary>
+        /// Message and Title start out as their own parameter names, and Message is then replaced
+        /// with the given text.
+        /// </summary>
+        public ExecCommandMessageBox(string message)
+        {
+            LocalizedText = Name = "ExecCommandMessageBox";
+
+            CommandParameters.Add(new CommandParameter(ParameterNames.param_Message, "Message",
+                new ParameterObject(ParameterNames.param_Message)));
+            CommandParameters.Add(new CommandParameter(ParameterNames.param_Title, "Title",
+                new ParameterObject(ParameterNames.param_Title)));
+            CommandParameters.Add(new CommandParameter(ParameterNames.param_TimeLimit, "TimeLimit",
+                new ParameterObject(30)));
+            CommandParameters.Add(new CommandParameter(ParameterNames.param_UseTimeLimit, "UseTimeLimit",
+                new ParameterObject(false)));
+
+            Title = ParameterNames.param_Title;
+            Message = message;
+
+            CommandParameters.SetParent(this);
+        }
+
+        /// <summary>
+        /// Shared by every instance; when set, the host shows all messages instead of the built-in
+        /// window.
+        /// </summary>
+        public static IMessageBoxProvider MessageBoxProvider { get; set; }
+
+        [Editor(typeof (MessageTypeEditor), typeof (UITypeEditor))]
+        public string Message
+        {
+            get { return CommandParameters[ParameterNames.param_Message].ValueAsString; }
+            set { CommandParameters[ParameterNames.param_Message].Value = value; }
+        }
+
+        public string Title
+        {
+            get { return CommandParameters[ParameterNames.param_Title].ValueAsString; }
+            set { CommandParameters[ParameterNames.param_Title].Value = value; }
+        }
+
+        public int TimeLimit
+        {
+            get { return CommandParameters[ParameterNames.param_TimeLimit].ValueAsInt; }
+            set { CommandParameters[ParameterNames.param_TimeLimit].Value = value; }
+        }
+
+        [TypeConverter(typeof (BooleanTypeConverter))]
+        public bool UseTimeLimit
+        {
+            get { return CommandParameters[ParameterNames.param_UseTimeLimit].ValueAsBoolean; }
+            set { CommandParameters[ParameterNames.param_UseTimeLimit].Value = value; }
+        }
+
+        private void ShowMessageWindow(Icon icon, EventWaitHandle waitHandle, IWin32Window owner)
+        {
+            _messageWindow 
+                = new MessageWindow
+                {
+                    Text = String.IsNullOrEmpty(Title) ? "-" : Title,
+                    MessageText = EcoConvert.InterpretEscapeCharacters(Message),
+                    Icon = icon
+                };
+            // Without UseTimeLimit, TimeLimit is ignored and the window stays open until it is
+            // closed.
+            if (UseTimeLimit)
+            {
+                _messageWindow.TimeOut = TimeLimit;
+            }
+            // Uses FormClosed, not FormClosing, because no result needs to be read before the
+            // window goes away.
+            _messageWindow.FormClosed += (a, b) =>
+            {
+                waitHandle.Set();
+            };
+            _messageWindow.Show(owner);
+        }
+
+        protected override void OnStart(object[] args)
+        {
+            base.OnStart(args);
+            
+            // With a provider, the step blocks on the host's task and uses no wait handle.
+            if (MessageBoxProvider != null)
+            {
+                MessageBoxProvider.Show(this, 
+                    String.IsNullOrEmpty(Title) ? "-" : Title, 
+                    EcoConvert.InterpretEscapeCharacters(Message), 
+                    UseTimeLimit,
+                    TimeLimit).Wait();
+                return;
+            }
+            else
+            {
+                // Created before showing the window, so a close that happens before WaitOne still
+                // releases the wait.
+                var waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+
+                var mainForm = EcoEnvironment.MainForm;
+                if (mainForm != null)
+                {
+                    // The window is built on the main form's thread; the sequencer thread only
+                    // waits.
+                    mainForm.CallMethod(() => ShowMessageWindow(mainForm.Icon, waitHandle, mainForm));
+                }
+                else
+                {
+                    // With no WinForms main form, the WPF main window is the owner, reached
+                    // through its handle.
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        var mainWindow = Application.Current.MainWindow;
+                        ShowMessageWindow(null, waitHandle, new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
+                    }));
+                }
+
+                waitHandle.WaitOne();
+                waitHandle.Close();
+            }
+            // Cleared in both paths so Stop or Abort after the wait does not touch a closed
+            // window.
+            _messageWindow = null;
+        }
+
+        /// <summary>
+        /// Closing the window fires FormClosed, which releases the wait in OnStart.
+        /// </summary>
+        protected override void OnStop()
+        {
+            if (MessageBoxProvider != null)
+            {
+                MessageBoxProvider.Close(this);
+            }
+            else
+            {
+                if (_messageWindow != null)
+                {
+                    _messageWindow.CallMethod(_messageWindow.Close);
+                }
+            }
+            base.OnStop();
+        }
+
+        protected override void OnAbortTotal()
+        {
+            if (MessageBoxProvider != null)
+            {
+                MessageBoxProvider.Close(this);
+            }
+            else
+            {
+                if (_messageWindow != null)
+                {
+                    _messageWindow.CallMethod(_messageWindow.Close);
+                }
+            }
+            base.OnAbortTotal();
+        }
+
+        public override EnumCommandType Type
+        {
+            get { return EnumCommandType.Other; }
+        }
+
+        #region IProgress Member
+
+        /// <summary>
+        /// Fixed estimate for progress, because how long the operator takes cannot be known.
+        /// </summary>
+        public override double GetEstimatedDuration()
+        {
+            return 5;
+        }
+
+        #endregion
+
+        #region HACK Fixup for versions greater than 1.7 less 2.0
+
+        /// <summary>
+        /// Adds time-limit parameters missing from older saved data, with the constructor's
+        /// defaults.
+        /// </summary>
+        [Obsolete("Fixup between different versions of 1.7. Remove for version 1.8")]
+        [OnDeserialized]
+        private void Fixup(StreamingContext context)
+        {
+            const string paramName = ParameterNames.param_TimeLimit;
+            if (!CommandParameters.Contains(paramName))
+            {
+                CommandParameters.Add(new CommandParameter(paramName, "TimeLimit", new ParameterObject(30)));
+                CommandParameters[paramName].Parent = this;
+            }
+
+            const string paramName2 = ParameterNames.param_UseTimeLimit;
+            if (!CommandParameters.Contains(paramName2))
+            {
+                CommandParameters.Add(new CommandParameter(paramName2, "UseTimeLimit", new ParameterObject(false)));
+                CommandParameters[paramName2].Parent = this;
+            }
+        }
+
+        #endregion
+
+        public class ParameterNames
+        {
+            public const string param_Message = "Message";
+            public const string param_Title = "Title";
+            public const string param_TimeLimit = "TimeLimit";
+            public const string param_UseTimeLimit = "UseTimeLimit";
+        }
+    }
+}
