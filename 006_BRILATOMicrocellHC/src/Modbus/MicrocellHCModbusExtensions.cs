@@ -14,7 +14,7 @@ namespace BRILATO.MicrocellHC.Modbus
             int address = 32768 + (registerIndex * 2); // this type of register is always at 32768 + registerIndex * sizeof(ushort[2])  ~ signed int
             var retval = protocol.ReadRegisters((ushort)address, 2);
             // Any Modbus exception code becomes a MicrocellHCException.
-            if (retval.Result != ModbusExceptionCode.NoError) throw new MicrocellHCException($"Failed to read: {retval.Result}");
+            if (retval.Result != ModbusResult.OK) throw new MicrocellHCException($"Failed to read: {retval.Result}");
 
             // The first register holds the high word. Its bytes are reassembled little-endian for
             // BitConverter, which assumes a little-endian host.
@@ -34,14 +34,14 @@ namespace BRILATO.MicrocellHC.Modbus
             var low = (ushort)((bytes[1] << 8) | bytes[0]);
 
             var retval = protocol.WriteRegisters((ushort)address, high, low);
-            if (retval.Result != ModbusExceptionCode.NoError) throw new MicrocellHCException($"Failed to write: {retval.Result}");
+            if (retval.Result != ModbusResult.OK) throw new MicrocellHCException($"Failed to write: {retval.Result}");
         }
 
         public static ushort ReadUshort(this ModbusRTUProtocol protocol, ushort registerIndex)
         {
             // Plain 16-bit values use the index directly as the register address.
             var retval = protocol.ReadRegisters(registerIndex, 1);
-            if (retval.Result != ModbusExceptionCode.NoError) throw new MicrocellHCException($"Failed to read: {retval.Result}");
+            if (retval.Result != ModbusResult.OK) throw new MicrocellHCException($"Failed to read: {retval.Result}");
 
             return retval.ReceivedData[0];
         }
@@ -49,7 +49,7 @@ namespace BRILATO.MicrocellHC.Modbus
         public static void WriteUshort(this ModbusRTUProtocol protocol, ushort registerIndex, ushort value)
         {
             var retval = protocol.WriteRegisters(registerIndex, value);
-            if (retval.Result != ModbusExceptionCode.NoError) throw new MicrocellHCException($"Failed to write: {retval.Result}");
+            if (retval.Result != ModbusResult.OK) throw new MicrocellHCException($"Failed to write: {retval.Result}");
         }
     }
 }
