@@ -95,7 +95,8 @@ namespace RalraLio.Welderen
             public WelderenListener()
             {
                 // The window handle must exist before it is registered for USB notifications.
-                CreateHandle(new CreateParams());
+                // The caption is set because Mono cannot create a window without one.
+                CreateHandle(new CreateParams() { Caption = string.Empty });
                 UsbNotification.RegisterUsbDeviceNotification(this.Handle);
             }
 
