@@ -275,7 +275,7 @@ namespace LanvaVan.Renteria.Sdk
                 _sampler_sdk = value;
                 if (_sampler_sdk == null)
                     return;
-                ModuleSignals moduleSignals = TheAutolab.FindInstance(EcoObject).GetInstrument().Signals.CollectModuleSignals(EcoObject);
+                ModuleSignals moduleSignals = TheRenteria.FindInstance(EcoObject).GetInstrument().Signals.CollectModuleSignals(EcoObject);
                 HCalcProperty property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.SE_Current);
                 _current = _sampler_sdk.GetSignal(property.GetDisplayName());
                 property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.SE_Potential);

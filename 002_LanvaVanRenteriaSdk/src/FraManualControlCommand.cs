@@ -12,15 +12,6 @@ namespace LanvaVan.Renteria.Sdk
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public class FraManualControlCommand : FraCommand, IFraManualControlCommand
     {
-        /// <summary>
-        /// Cast straight to Fra2.WaveType, so these numbers must match that enum.
-        /// </summary>
-        public enum FraWaveType : int
-        {
-            Sine = 1,
-            Square = 3
-        }
-
         public FraManualControlCommand(FIAMeasurement fraCommand_eco)
             : base(fraCommand_eco)
         {
@@ -68,7 +59,7 @@ namespace LanvaVan.Renteria.Sdk
 
             set
             {
-                FIAMeasurement.DsgWaveShape = (LanvaVan.Renteria.Apk.Fra2.WaveType)value;
+                FIAMeasurement.DsgWaveShape = (LanvaVan.Renteria.Fra2.WaveType)value;
             }
         }
 

@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
 
 namespace LanvaVan.Renteria.Sdk

@@ -1,6 +1,4 @@
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
-using LanvaVan.Shared.ADC;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 

@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
 using LanvaVan.Utils.Sequencer;
 

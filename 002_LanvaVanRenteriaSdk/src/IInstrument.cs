@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
-using LanvaVan.Utils.Logging;
 using LanvaVan.Utils.Sequencer;
 
 namespace LanvaVan.Renteria.Sdk

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using LanvaVan.BasicInterfaces;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Shared;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
 using LanvaVan.Utils.Sequencer;
 

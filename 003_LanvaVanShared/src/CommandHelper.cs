@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Utils.Log;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.Windower;
 using System.Xml.Serialization;

@@ -5,18 +5,14 @@ using System.Windows.Media;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.ScriptInterface;
-using LanvaVan.Renteria.UI;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.ProcedureEditor;
-using LanvaVan.Shared.ProcedureEditor.Commands;
 using LanvaVan.Shared.Properties;
 using LanvaVan.Shared.Windower;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Datastore;
-using LanvaVan.Utils.RealTimePlot;
 using LanvaVan.Utils.Sequencer;
 
 namespace LanvaVan.Shared
@@ -36,7 +32,7 @@ namespace LanvaVan.Shared
             seq.Text = "FRA time scan potentiostatic";
             seq.Remarks = new[] { seq.Text + ": requires FRA module" };
 
-            var instrument = TheAutolab.DefaultInstance.GetInstrument();
+            var instrument = TheRenteria.DefaultInstance.GetInstrument();
             var ei = instrument.ElectrochemicalInterface;
 
             // end command

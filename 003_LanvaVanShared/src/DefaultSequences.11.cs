@@ -5,28 +5,20 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.Functions;
 using LanvaVan.Renteria.Levels;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria;
-using LanvaVan.Graphics.Conversions.ComplexConversion;
-using LanvaVan.Graphics.Export;
 using LanvaVan.Graphics.Settings;
-using LanvaVan.Graphics.VisualPresentation;
 using LanvaVan.Graphics;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
-using LanvaVan.Shared.Graphics;
-using LanvaVan.Shared.ManualControl;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.Properties;
-using LanvaVan.Shared.ProcSeqViews;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Shared.Windower;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Datastore;
-using LanvaVan.Utils.Parameters;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils;
 
@@ -51,7 +43,7 @@ namespace LanvaVan.Shared
             fra.Remarks = new[] { fra.Text + ": requires FRA module" };
 
             // Note: this part is identical to the current measurement sequence
-            var inst = TheAutolab.DefaultInstance.GetInstrument();
+            var inst = TheRenteria.DefaultInstance.GetInstrument();
             var hei = inst.ElectrochemicalInterface;
 
             var fhCommand = new FHGetSetValues();
@@ -241,7 +233,7 @@ namespace LanvaVan.Shared
                 sequence.Remarks = new[] { sequence.Text + ": requires ADC10M or ADC750 module" };
             }
 
-            var inst = TheAutolab.DefaultInstance.GetInstrument();
+            var inst = TheRenteria.DefaultInstance.GetInstrument();
             var hei = inst.ElectrochemicalInterface;
             // This sampler is created with different flags from the FRA sequence and is shared
             // with the check cell sequence.
@@ -313,7 +305,7 @@ namespace LanvaVan.Shared
             fra.Remarks = new[] { fra.Text };
 
             // Note: this part is identical to the current measurement sequence
-            var inst = TheAutolab.DefaultInstance.GetInstrument();
+            var inst = TheRenteria.DefaultInstance.GetInstrument();
             var hei = inst.ElectrochemicalInterface;
             // Unlike the other sequences, only the end status command is added at the end; no end
             // get/set values are restored here.
@@ -363,7 +355,7 @@ namespace LanvaVan.Shared
             fra.Remarks = new[] { fra.Text + ": not possible wit µAutolab types and PGSTAT10" };
 
             // Note: this part is identical to the current measurement sequence
-            var inst = TheAutolab.DefaultInstance.GetInstrument();
+            var inst = TheRenteria.DefaultInstance.GetInstrument();
             var hei = inst.ElectrochemicalInterface;
             var sampler = HEISampler.CreateMultiSegmentSampler(inst, false, true, true);
             fra.Sampler = sampler;

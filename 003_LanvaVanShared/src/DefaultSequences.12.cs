@@ -4,7 +4,6 @@ using LanvaVan.Renteria;
 using LanvaVan.Renteria.AutolabHardware;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.InteractionLogic.Calculations;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
@@ -58,7 +57,7 @@ namespace LanvaVan.Shared
         private static ExtendedSequence PSAmainTemplate()
         {
             var newProcedure = new ExtendedSequence();
-            var hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            var hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             var dirGetSetValues = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             var getValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -107,7 +106,7 @@ namespace LanvaVan.Shared
             var newprocedure = new ExtendedSequence() { Text = "CC-CV Procedure" };
             newprocedure.Remarks = new[] { newprocedure.Text };
 
-            var instr = TheAutolab.DefaultInstance.GetInstrument();
+            var instr = TheRenteria.DefaultInstance.GetInstrument();
             var hei = instr.ElectrochemicalInterface;
 
             var SwitchOff = CreateDefaultEndGetSetValuesEI(hei);

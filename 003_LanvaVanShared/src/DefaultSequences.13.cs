@@ -353,7 +353,7 @@ namespace LanvaVan.Shared
             seq.Text = "Battery Background (" + Symbols.DeltaCapital + "t > 1 ms)";
             seq.Remarks = new[] { seq.Text };
 
-            var instrument = TheAutolab.DefaultInstance.GetInstrument();
+            var instrument = TheRenteria.DefaultInstance.GetInstrument();
 
             var hei = instrument.ElectrochemicalInterface;
 
@@ -441,7 +441,7 @@ namespace LanvaVan.Shared
 			// it.
 			seq.Remarks = new[] { seq.Text + ": requires FRA32M module" };
 
-			var instrument = TheAutolab.DefaultInstance.GetInstrument();
+			var instrument = TheRenteria.DefaultInstance.GetInstrument();
 
 			var hei = instrument.ElectrochemicalInterface;
 			// The end values also switch E_Dsg off, because the start settings below switch it on.
@@ -551,7 +551,7 @@ namespace LanvaVan.Shared
 			// one.
 			seq.Remarks = new[] {seq.Text + ": requires an Autolab or Welderen spectrophotometer" };
 
-			var instrument = TheAutolab.DefaultInstance.GetInstrument();
+			var instrument = TheRenteria.DefaultInstance.GetInstrument();
 
 			var hei = instrument.ElectrochemicalInterface;
 			// The result of FindDio is used without a null check, so an instrument without a

@@ -4,18 +4,13 @@ namespace LanvaVan.Shared
     using LanvaVan;
     using Autolab = LanvaVan.Renteria;
     using LanvaVan.Renteria;
-    using LanvaVan.Renteria.Units;
     using LanvaVan.Renteria.FunctionHandlers;
     using LanvaVan.Renteria.Commands;
     using LanvaVan.Renteria.Options;
-    using LanvaVan.Renteria.Optics;
     using LanvaVan.Shared.ProcedureEditor;
-    using LanvaVan.Renteria.Settings;
     using System.Windows.Forms;
     using LanvaVan.Utils;
     using LanvaVan.Utils.Sequencer;
-    using LanvaVan.Shared.Settings;
-    using LanvaVan.Utils.Expression;
     using Microsoft.VisualBasic;
     
     public partial class DefaultSequences
@@ -31,8 +26,8 @@ namespace LanvaVan.Shared
             extSeq.Text = "Cyclic voltammetry potentiostatic";
             extSeq.Remarks = new string[] { extSeq.Text };
 
-            Autolab.Instrument instrument = Autolab.TheAutolab.DefaultInstance.GetInstrument();
-            Autolab.HEI hei = instrument.ElectrochemicalInterface;
+            Renteria.Instrument instrument = Renteria.TheRenteria.DefaultInstance.GetInstrument();
+            Renteria.HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues endFhGetSetValues = new FHGetSetValues();
             // The end commands run after the main command list. They put the interface back to its
@@ -56,7 +51,7 @@ namespace LanvaVan.Shared
             // get default set
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
-            Autolab.GetSetValue val;
+            Renteria.GetSetValue val;
             // Each value is added only when GetAndPrepare finds it in the interface's value set.
             // An instrument that lacks one of these values therefore runs with its current setting
             // for it, and no error is raised.
@@ -123,9 +118,9 @@ namespace LanvaVan.Shared
             extSeq.Text = "Cyclic voltammetry galvanostatic";
             extSeq.Remarks = new string[] { extSeq.Text };
 
-            Autolab.Instrument instrument = Autolab.TheAutolab.DefaultInstance.GetInstrument();
+            Renteria.Instrument instrument = Renteria.TheRenteria.DefaultInstance.GetInstrument();
 
-            Autolab.HEI hei = instrument.ElectrochemicalInterface;
+            Renteria.HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endFhGetSetValues = new FHGetSetValues();
             endFhGetSetValues = CreateDefaultEndGetSetValuesEI(hei);
             extSeq.EndCommands.Add(endFhGetSetValues);
@@ -142,7 +137,7 @@ namespace LanvaVan.Shared
             // get default set
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
-            Autolab.GetSetValue val;
+            Renteria.GetSetValue val;
             if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.GSTAT)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
@@ -206,9 +201,9 @@ namespace LanvaVan.Shared
             // procedure does not check for that hardware.
             extSeq.Remarks = new string[] { extSeq.Text + ": requires PowerPStat" };
 
-            Autolab.Instrument instrument = Autolab.TheAutolab.DefaultInstance.GetInstrument();
+            Renteria.Instrument instrument = Renteria.TheRenteria.DefaultInstance.GetInstrument();
 
-            Autolab.HEI hei = instrument.ElectrochemicalInterface;
+            Renteria.HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endFhGetSetValues = new FHGetSetValues();
             endFhGetSetValues = CreateDefaultEndGetSetValuesEI(hei);
             extSeq.EndCommands.Add(endFhGetSetValues);
@@ -223,7 +218,7 @@ namespace LanvaVan.Shared
             // get default set
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
-            Autolab.GetSetValue val;
+            Renteria.GetSetValue val;
             if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.CP)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
@@ -272,9 +267,9 @@ namespace LanvaVan.Shared
             extSeq.Text = "Cyclic voltammetry constant resistance";
             extSeq.Remarks = new string[] { extSeq.Text + ": requires PowerPStat" };
 
-            Autolab.Instrument instrument = Autolab.TheAutolab.DefaultInstance.GetInstrument();
+            Renteria.Instrument instrument = Renteria.TheRenteria.DefaultInstance.GetInstrument();
 
-            Autolab.HEI hei = instrument.ElectrochemicalInterface;
+            Renteria.HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endFhGetSetValues = new FHGetSetValues();
             endFhGetSetValues = CreateDefaultEndGetSetValuesEI(hei);
             extSeq.EndCommands.Add(endFhGetSetValues);
@@ -289,7 +284,7 @@ namespace LanvaVan.Shared
             // get default set
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
-            Autolab.GetSetValue val;
+            Renteria.GetSetValue val;
             if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.CR)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
@@ -340,14 +335,14 @@ namespace LanvaVan.Shared
             extSeq.Text = "Cyclic voltammetry current integration";
             extSeq.Remarks = new string[] { extSeq.Text + ": requires Integrator module" };
 
-            Autolab.Instrument instrument = Autolab.TheAutolab.DefaultInstance.GetInstrument();
+            Renteria.Instrument instrument = Renteria.TheRenteria.DefaultInstance.GetInstrument();
 
-            Autolab.HEI hei = instrument.ElectrochemicalInterface;
+            Renteria.HEI hei = instrument.ElectrochemicalInterface;
             // If no integrator is found, FindIntegrator gives a null here and the cast keeps it
             // null. The call to GetGetSetValueDescriptor on it below then throws, so this
             // procedure can only be built when an integrator module is present, as its remark
             // says.
-            IGetSetValueDescriptor integrator = Autolab.TheAutolab.DefaultInstance.FindIntegrator() as IGetSetValueDescriptor;
+            IGetSetValueDescriptor integrator = Renteria.TheRenteria.DefaultInstance.FindIntegrator() as IGetSetValueDescriptor;
 
             FHGetSetValues endFhGetSetValues = new FHGetSetValues();
             endFhGetSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -372,7 +367,7 @@ namespace LanvaVan.Shared
             // The same integrator property is added twice, once with On and once with Reset. This
             // means every staircase step both reads the integrated charge and resets the
             // integrator for the next step.
-            HRawPropertyIntegrator integratorRawProp = TheAutolab.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
+            HRawPropertyIntegrator integratorRawProp = TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
             pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.On);
             pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.Reset);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.Datastore;
 using LanvaVan.Renteria;
 using LanvaVan.Utils;
 using LanvaVan.Graphics.Settings;
@@ -29,10 +28,10 @@ namespace LanvaVan.Shared
             #region EndCommands
             sequence.Text = "Cyclic voltammetry with EQCM";
             sequence.Remarks = new string[] { sequence.Text + ": requires EQCM module" };
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument.ElectrochemicalInterface;
             // The code reads eqcm.RoleUri and the EQCM descriptor without checking eqcm for null.
-            HEqcm eqcm = TheAutolab.DefaultInstance.FindEqcm();
+            HEqcm eqcm = TheRenteria.DefaultInstance.FindEqcm();
             FHGetSetValues end_fh_gsv = new FHGetSetValues();
             end_fh_gsv = CreateDefaultEndGetSetValuesEI(ei);
             sequence.EndCommands.Add(end_fh_gsv);
@@ -159,9 +158,9 @@ namespace LanvaVan.Shared
             #region EndCommands
             sequence.Text = "Cyclic voltammetry with BA";
             sequence.Remarks = new string[] { sequence.Text + ": requires BA module" };
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument.ElectrochemicalInterface;
-            HAutolabModuleBase ba = TheAutolab.DefaultInstance.FindBa();
+            HRenteriaModuleBase ba = TheRenteria.DefaultInstance.FindBa();
             // The code calls GetGetSetValueDescriptor on gsvd_ba without checking for null.
             IGetSetValueDescriptor gsvd_ba = ba as IGetSetValueDescriptor;
 
@@ -288,7 +287,7 @@ namespace LanvaVan.Shared
             #region EndCommands
             sequence.Text = "Cyclic voltammetry with ECD";
             sequence.Remarks = new string[] { sequence.Text + ": requires ECD module" };
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues end_fh_gsv = new FHGetSetValues();

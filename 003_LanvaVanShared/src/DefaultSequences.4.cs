@@ -5,10 +5,7 @@ using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Parameter;
-using LanvaVan.Utils.Parameter.Controls;
 using LanvaVan.Shared.ProcedureEditor;
-using UI = LanvaVan.Utils.Parameter.ParameterUIs;
 
 
 using System.Windows.Controls;
@@ -32,7 +29,7 @@ namespace LanvaVan.Shared
 
             seq.Remarks = new string[] { seq.Text };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             // The object created on the line above is replaced at once; only the result of
@@ -116,7 +113,7 @@ namespace LanvaVan.Shared
 
             seq.Remarks = new string[] { seq.Text };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             endGsv = CreateDefaultEndGetSetValuesEI(hei);
@@ -190,7 +187,7 @@ namespace LanvaVan.Shared
             // The remark records the PowerPStat requirement. Nothing in this method checks for it.
             seq.Remarks = new string[] { seq.Text + ": requires PowerPStat" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             endGsv = CreateDefaultEndGetSetValuesEI(hei);
@@ -253,7 +250,7 @@ namespace LanvaVan.Shared
 
             seq.Remarks = new string[] { seq.Text + ": requires PowerPStat" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             endGsv = CreateDefaultEndGetSetValuesEI(hei);
@@ -317,7 +314,7 @@ namespace LanvaVan.Shared
             // The remark records the IME module requirement. Nothing in this method checks for it.
             seq.Remarks = new string[] { seq.Text + ": requires IME module" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             endGsv = CreateDefaultEndGetSetValuesEI(hei);
@@ -369,7 +366,7 @@ namespace LanvaVan.Shared
             
             seq.Remarks = new string[] { seq.Text + ": requires IME module" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
             FHGetSetValues endGsv = new FHGetSetValues();
             endGsv = CreateDefaultEndGetSetValuesEI(hei);

@@ -21,7 +21,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "Differential normal pulse voltammetry";
 			seq.Remarks = new string[] { seq.Text + ": requires IME module" };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -71,7 +71,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "AC voltammetry";
 			seq.Remarks = new string[] { seq.Text + ": requires IME module" };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -117,7 +117,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "Square wave voltammetry";
 			seq.Remarks = new string[] { seq.Text + ": requires IME module" };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -162,7 +162,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "Sampled DC polarography";
 			seq.Remarks = new string[] { seq.Text + ": requires IME module" };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -180,7 +180,7 @@ namespace LanvaVan.Shared
 			HOptionGetSetValues gsv = new HOptionGetSetValues();
 			// NewDrop is looked up in the IME descriptor rather than the electrochemical
 			// interface, so an IME must be found here.
-			GetSetValues values = TheAutolab.DefaultInstance.FindIME().GetGetSetValueDescriptor().GetSetValues();
+			GetSetValues values = TheRenteria.DefaultInstance.FindIME().GetGetSetValueDescriptor().GetSetValues();
 			gsv.GetSetValues.Add(GetAndPrepare<Int32>(values, "NewDrop", 1));
 			optlist.OnAction.Add(gsv);
 
@@ -211,7 +211,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "Chrono amperometry (" + Symbols.DeltaCapital + "t > 1 ms)";
 			seq.Remarks = new string[] { seq.Text };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -323,7 +323,7 @@ namespace LanvaVan.Shared
 			ExtendedSequence seq = new ExtendedSequence();
 			seq.Text = "Chrono coulometry (" + Symbols.DeltaCapital + "t > 1 ms)";
 			seq.Remarks = new string[] { seq.Text + ": requires Integrator module" };
-			Instrument ai = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument ai = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = ai.ElectrochemicalInterface;
 			FHGetSetValues getSetValues = new FHGetSetValues();
 			getSetValues = CreateDefaultEndGetSetValuesEI(hei);
@@ -334,11 +334,11 @@ namespace LanvaVan.Shared
 			// segments.
 			HEISampler heisam = HEISampler.CreateMultiSegmentSampler(ai, true, true, true, 5000, 0);
 
-			TheAutolab.DefaultInstance.FindIntegrator();
+			TheRenteria.DefaultInstance.FindIntegrator();
 			SampleSegmentAdc164 adc_16_4 = new SampleSegmentAdc164(0, true);
 			// This looks up the raw integrator by its role URI. The segment records it with the
 			// Regular calculation type.
-			HRawPropertyIntegrator raw = TheAutolab.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
+			HRawPropertyIntegrator raw = TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
 			adc_16_4.Adc164SegmentItems.Add(raw, HRawPropertyIntegrator.CalcTypes.Regular);
 			heisam.SampleSegments.Add(adc_16_4);
 

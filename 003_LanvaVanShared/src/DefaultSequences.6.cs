@@ -23,7 +23,7 @@ namespace LanvaVan.Shared
             procedure.Remarks = new string[] { procedure.Text };
 
             // let it always be a Galvanostatic type of sampler.
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             // All settings and the sampler are built from whatever instrument is current at the
             // time this runs, so the procedure reflects that interface's available settings.
             HEI electrochemicalInterface = instrument.ElectrochemicalInterface;
@@ -161,7 +161,7 @@ namespace LanvaVan.Shared
             procedure.Remarks = new string[] { procedure.Text + ": requires PowerPStat" };
 
             // let it always be a Galvanostatic type of sampler.
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI electrochemicalInterface = instrument.ElectrochemicalInterface;
 
             // make sure this curve is taken in Normal Dynamic Range
@@ -285,7 +285,7 @@ namespace LanvaVan.Shared
             procedure.Remarks = new string[] { procedure.Text + ": requires PowerPStat" };
 
             // let it always be a Galvanostatic type of sampler.
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI electrochemicalInterface = instrument.ElectrochemicalInterface;
 
             // make sure this curve is taken in Normal Dynamic Range
@@ -402,7 +402,7 @@ namespace LanvaVan.Shared
             procedure.Text = "Chrono amperometry fast";
             procedure.Remarks = new string[] { procedure.Text };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI electrochemicalInterface = instrument.ElectrochemicalInterface;
 
             // make sure this curve is taken in Normal Dynamic Range
@@ -506,7 +506,7 @@ namespace LanvaVan.Shared
             procedure.Text = "Chrono potentiometry fast";
             procedure.Remarks = new string[] { procedure.Text };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI electrochemicalInterface = instrument.ElectrochemicalInterface;
 
             // make sure this curve is taken in Normal Dynamic Range

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.Autolab.Naming;
-using LanvaVan.Renteria.Calc;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.I20;
+using static LanvaVan.Renteria.I20;
 using LanvaVan.Renteria.Levels;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.Schedules;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using Microsoft.Win32;
@@ -41,11 +38,11 @@ namespace LanvaVan.Shared
             sequence.Remarks = new[] { sequence.Text + ": requires Integrator module" };
 
             // get an Instrument after initializing Autolab
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             // Find the integrator
-            IGetSetValueDescriptor integrator = TheAutolab.DefaultInstance.FindIntegrator() as IGetSetValueDescriptor;
+            IGetSetValueDescriptor integrator = TheRenteria.DefaultInstance.FindIntegrator() as IGetSetValueDescriptor;
 
             // some sequencer commands are only executed at end of sequence
             // these commands are defined here
@@ -84,7 +81,7 @@ namespace LanvaVan.Shared
             // The as-cast yields null if no object has this role or it is of another type. The Add
             // below then receives null.
             HRawPropertyIntegrator integratorRaw =
-                TheAutolab.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
+                TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
             ssAdc164.Adc164SegmentItems.Add(integratorRaw, HRawPropertyIntegrator.CalcTypes.ChargeIncrement);
             sampler.SampleSegments.Add(ssAdc164);
 
@@ -132,12 +129,12 @@ namespace LanvaVan.Shared
             IExecCommand setPot0 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
             // The setpoint is zeroed before the cell is switched on, so the cell is connected at 0
             // V.
-            setPot0.CommandParameters["Setpoint value"].Value = 0.0;
+            setPot0.CommandParameters13["Setpoint value"].Value = 0.0;
             sequence.Commands.Add(setPot0);
 
             // FHSwitchOnCell            
             IExecCommand cellOn = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            cellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             sequence.Commands.Add(cellOn);
 
             // FHGetSetValues
@@ -170,7 +167,7 @@ namespace LanvaVan.Shared
 
             // FHSwitchCell
             IExecCommand cellOff = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            cellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             sequence.Commands.Add(cellOff);
 
             // sequenceCommands and commandOptions are still empty in this method. The global
@@ -213,7 +210,7 @@ namespace LanvaVan.Shared
             sequence.Remarks = new[] { sequence.Text + ": requires ADC10M or ADC750 module" };
 
             // get an Instrument after initializing Autolab
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             // some sequencer commands are only executed at end of sequence
@@ -257,12 +254,12 @@ namespace LanvaVan.Shared
 
             // FHSetSetpointPotential (SystemDevice: HEI)
             IExecCommand setPot0 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
-            setPot0.CommandParameters["Setpoint value"].Value = 0.0;
+            setPot0.CommandParameters13["Setpoint value"].Value = 0.0;
             sequence.Commands.Add(setPot0);
 
             // FHSwitchOnCell            
             IExecCommand cellOn = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            cellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             sequence.Commands.Add(cellOn);
 
             // A Step container
@@ -281,7 +278,7 @@ namespace LanvaVan.Shared
 
             // FHSwitchCell
             IExecCommand cellOff = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            cellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             sequence.Commands.Add(cellOff);
 
             ApplyGlobalSampler(sequence, sequenceCommands);
@@ -308,7 +305,7 @@ namespace LanvaVan.Shared
             sequence.Remarks = new[] { sequence.Text + ": requires ADC10M or ADC750 module" };
 
             // get an Instrument after initializing Autolab
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             // some sequencer commands are only executed at end of sequence
@@ -356,12 +353,12 @@ namespace LanvaVan.Shared
             IExecCommand setCurr0 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent") as IExecCommand;
             // The current is zeroed before the cell is switched on, so the cell is connected at 0
             // A.
-            setCurr0.CommandParameters["Setpoint value"].Value = 0.0;
+            setCurr0.CommandParameters13["Setpoint value"].Value = 0.0;
             sequence.Commands.Add(setCurr0);
 
             // FHSwitchOnCell            
             IExecCommand cellOn = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            cellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             sequence.Commands.Add(cellOn);
 
             // A Step levels container
@@ -379,7 +376,7 @@ namespace LanvaVan.Shared
 
             // FHSwitchCell            
             IExecCommand cellOff = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            cellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             sequence.Commands.Add(cellOff);
 
             ApplyGlobalSampler(sequence, sequenceCommands);
@@ -406,7 +403,7 @@ namespace LanvaVan.Shared
             sequence.Remarks = new[] { "Chrono charge discharge galvanostatic" };
 
             // get an Instrument after initializing Autolab
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             // some sequencer commands are only executed at end of sequence
@@ -451,26 +448,26 @@ namespace LanvaVan.Shared
             IExecCommand repeatCom = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("ExecCommandRepeatCount") as IExecCommand;
             // Everything added to repeatCom runs 10 times: set +500 µA, cell on, charge, set -500
             // µA, discharge, cell off. The cell is therefore switched on and off once per cycle.
-            repeatCom.CommandParameters["NrOfRepeats"].Value = 10;
+            repeatCom.CommandParameters13["NrOfRepeats"].Value = 10;
 
             // FHSetSetpointCurrent (SystemDevice: HEI)
             IExecCommand setCurr0 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent") as IExecCommand;
             // 0.0005 A is the 500 µA charge current. It is set before the cell is switched on in
             // each cycle.
-            setCurr0.CommandParameters["Setpoint value"].Value = 0.0005;
+            setCurr0.CommandParameters13["Setpoint value"].Value = 0.0005;
             repeatCom.Commands.Add(setCurr0 as ICommand);
 
             // FHSwitchOnCell            
             IExecCommand cellOn = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            cellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             repeatCom.Commands.Add(cellOn as ICommand);
 
             // create the charge loop 
             IExecCommand chargeLevel = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHLevelGalvanostatic") as IExecCommand;
             // 3600 s caps each half cycle at one hour. If no cutoff fires, ten cycles take at most
             // 10 × 2 × 3600 s = 72000 s, which is 20 h.
-            chargeLevel.CommandParameters["Duration"].Value = 3600;
-            chargeLevel.CommandParameters["Interval time in µs"].Value = 1;
+            chargeLevel.CommandParameters13["Duration"].Value = 3600;
+            chargeLevel.CommandParameters13["Interval time in µs"].Value = 1;
 
             // Only the two galvanostatic levels go into sequenceCommands. These are the commands
             // handed to ApplyGlobalSampler at the end.
@@ -512,11 +509,11 @@ namespace LanvaVan.Shared
             IExecCommand setCurr1 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent") as IExecCommand;
             // -0.0005 A is the -500 µA discharge current. It is set after the charge level has
             // ended, so the current reverses without switching the cell off.
-            setCurr1.CommandParameters["Setpoint value"].Value = -0.0005;
+            setCurr1.CommandParameters13["Setpoint value"].Value = -0.0005;
             repeatCom.Commands.Add(setCurr1 as ICommand);
             IExecCommand dischargeLevel = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHLevelGalvanostatic") as IExecCommand;
-            dischargeLevel.CommandParameters["Duration"].Value = 3600;
-            dischargeLevel.CommandParameters["Interval time in µs"].Value = 1;
+            dischargeLevel.CommandParameters13["Duration"].Value = 3600;
+            dischargeLevel.CommandParameters13["Interval time in µs"].Value = 1;
 
             sequenceCommands.Add(dischargeLevel);
             HOptionList Discharge_list = new HOptionList(dischargeLevel);
@@ -555,7 +552,7 @@ namespace LanvaVan.Shared
 
             // FHSwitchCell            
             IExecCommand cellOff = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            cellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            cellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             // Switching the cell off inside the repeat block leaves it off between cycles. The
             // next cycle sets the charge current before switching it on again.
             repeatCom.Commands.Add(cellOff as ICommand);

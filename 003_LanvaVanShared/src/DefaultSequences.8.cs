@@ -26,7 +26,7 @@ namespace LanvaVan.Shared
             proc.Text = "Chrono charge discharge potentiostatic";
             proc.Remarks = new string[] { proc.Text };
 
-            Instrument instrument2 = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument2 = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument2.ElectrochemicalInterface;
 
             FHGetSetValues endGetSetValues = new FHGetSetValues();
@@ -134,7 +134,7 @@ namespace LanvaVan.Shared
             proc.Text = "Linear polarization";
             proc.Remarks = new string[] { proc.Text };
 
-            Instrument instrument2 = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument2 = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument2.ElectrochemicalInterface;
 
             FHGetSetValues endGetSetValues = new FHGetSetValues();
@@ -271,10 +271,10 @@ namespace LanvaVan.Shared
             // through AutolabRDE and AutolabRDEoff.
             proc.Remarks = new string[] { proc.Text + ": requires an R(R)DE connected" };
 
-            Instrument instrument2 = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument2 = TheRenteria.DefaultInstance.GetInstrument();
             HEI ei = instrument2.ElectrochemicalInterface;
 
-            IGetSetValueDescriptor rde = TheAutolab.DefaultInstance.FindDac() as IGetSetValueDescriptor;
+            IGetSetValueDescriptor rde = TheRenteria.DefaultInstance.FindDac() as IGetSetValueDescriptor;
             FHGetSetValues endGetSetValues = new FHGetSetValues();
             GetSetValues rdegsv = rde.GetGetSetValueDescriptor().GetSetValues();
             endGetSetValues = CreateDefaultEndGetSetValuesEI(ei);

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Windows;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Data.SignalManagement;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using RalraLio.UI.ExceptionHandling;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Utils.Collections;
@@ -38,10 +36,10 @@ namespace LanvaVan.Shared
          // Shown to the user. The procedure needs both the ring-disk electrode and the BA module.
          returnSequence.Remarks = new string[] { returnSequence.Text + ": requires an RRDE and a BA module connected" };
 
-         Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+         Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
          HEI eiModule = instrument.ElectrochemicalInterface;
 
-         IGetSetValueDescriptor dac = TheAutolab.DefaultInstance.FindDac() as IGetSetValueDescriptor;
+         IGetSetValueDescriptor dac = TheRenteria.DefaultInstance.FindDac() as IGetSetValueDescriptor;
 
          FHGetSetValues endGetSetValues = new FHGetSetValues();
          GetSetValues gsvDac = dac.GetGetSetValueDescriptor().GetSetValues();
@@ -60,12 +58,12 @@ namespace LanvaVan.Shared
          HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
 
          returnSequence.Sampler = sampler;
-         HAutolabModuleBase baModule = TheAutolab.DefaultInstance.FindBa() as HAutolabModuleBase;
+         HRenteriaModuleBase baModule = TheRenteria.DefaultInstance.FindBa() as HRenteriaModuleBase;
 
-         SampleSegmentAdc164 segment0 = new SampleSegmentAdc164(TheAutolab.DefaultInstance.LinePeriodTimeInMicroseconds(), true);
+         SampleSegmentAdc164 segment0 = new SampleSegmentAdc164(TheRenteria.DefaultInstance.LinePeriodTimeInMicroseconds(), true);
          // Raw ring current from the bipotentiostat channel. It is recorded alongside the EI
          // signals so the ring current can be plotted and fed to the Levich calculation.
-         HRawPropertyAdc164 iraw0 = TheAutolab.DefaultInstance.FindObjectWithRoleUri("BipotArray_0.RawCurrent") as HRawPropertyAdc164;
+         HRawPropertyAdc164 iraw0 = TheRenteria.DefaultInstance.FindObjectWithRoleUri("BipotArray_0.RawCurrent") as HRawPropertyAdc164;
 
          segment0.Adc164SegmentItems.Add(iraw0);
          // Puts the ring (bipotentiostat) current segment at position 1, just after the first
@@ -257,7 +255,7 @@ namespace LanvaVan.Shared
          extendedSequence.Text = "Cyclic voltammetry linear scan";
          extendedSequence.Remarks = new string[] { extendedSequence.Text + ": requires SCAN250 or SCANGEN module" };
 
-         Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+         Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
          HEI eiModule = instrument.ElectrochemicalInterface;
 
          FHGetSetValues endGetSetValues = new FHGetSetValues();
@@ -355,7 +353,7 @@ namespace LanvaVan.Shared
          extendedSequence.Text = "Cyclic voltammetry linear scan high speed";
          extendedSequence.Remarks = new string[] { extendedSequence.Text + ": requires SCAN250 or SCANGEN and ADC10M or ADC750 module" };
 
-         Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+         Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
          HEI eiModule = instrument.ElectrochemicalInterface;
 
          FHGetSetValues endGetSetValues = new FHGetSetValues();

@@ -74,7 +74,7 @@ namespace LanvaVan.Shared
 
             // Buffers 1600 current points; with circular buffers enabled below, older points are
             // overwritten instead of the buffer growing during long scans.
-            HPropertyBuffer current = new HPropertyBuffer(TheAutolab.DefaultInstance.GetInstrument().Signals.RawProperties[SystemSignal.Current],
+            HPropertyBuffer current = new HPropertyBuffer(TheRenteria.DefaultInstance.GetInstrument().Signals.RawProperties[SystemSignal.Current],
                                                             new HCrSampleBufferParameter(1600, true));
             doScan.PropertyBufferContainer.HPropertyBufferCollection.Add(current);
             doScan.PropertyBufferContainer.UseCircularBuffers = true;
@@ -220,12 +220,12 @@ namespace LanvaVan.Shared
             // samplers in the sequence use DC polarography sampling.
             HEISampler sampler = CreateDefaultSampler();
             sampler.SampleSegments.SampleSegmentsAdc164[0].SampleTechnique = SampleTechnique.DCPolarography;
-            CommandModelAutolab.SetGlobalSampler(command, sampler);
+            CommandModelRenteria.SetGlobalSampler(command, sampler);
             return command;
         }
 
         /// <summary>
-        /// Creates a new default sampler for the TheAutolab.MainElectrochemicalInstrument
+        /// Creates a new default sampler for the TheRenteria.MainElectrochemicalInstrument
         /// </summary>
         /// <returns></returns>
         public static HEISampler CreateDefaultSampler()
@@ -234,7 +234,7 @@ namespace LanvaVan.Shared
             // returned instead, so callers never receive null from this overload.
             try
             {
-                return CreateDefaultSampler(TheAutolab.DefaultInstance.GetInstrument());
+                return CreateDefaultSampler(TheRenteria.DefaultInstance.GetInstrument());
             }
             catch { }
             return new HEISampler();
@@ -361,7 +361,7 @@ namespace LanvaVan.Shared
         /// <param name="highest">highest range to use</param>
         /// <param name="lowest">lowest range to use</param>
         /// <returns></returns>
-        private static HOptionList CreateDefaultGlobalOptionList(HAutolabModuleBase we, CurrentRange highest, CurrentRange lowest)
+        private static HOptionList CreateDefaultGlobalOptionList(HRenteriaModuleBase we, CurrentRange highest, CurrentRange lowest)
         {
             return AddToOptionList(new HOptionList(), we, highest, lowest);
         }
@@ -375,7 +375,7 @@ namespace LanvaVan.Shared
         /// <param name="highest">highest range to use</param>
         /// <param name="lowest">lowest range to use</param>
         /// <returns></returns>
-        private static HOptionList AddToOptionList(HOptionList l, HAutolabModuleBase we, CurrentRange highest, CurrentRange lowest)
+        private static HOptionList AddToOptionList(HOptionList l, HRenteriaModuleBase we, CurrentRange highest, CurrentRange lowest)
         {
             HOptionAutomaticCurrentRanging mode = new HOptionAutomaticCurrentRanging(we);
             mode.ViewDataID = "HOptionAutomaticCurrentRanging";
@@ -416,7 +416,7 @@ namespace LanvaVan.Shared
             GetSetValues source = ei.GetGetSetValueDescriptor().GetSetValues();
 
             FHGetSetValues command = new FHGetSetValues();
-            command.Text = command.LocalizedText = ViewData.Resources.ExtendedSequence_EndStatusAutolab;
+            command.Text = command.LocalizedText = ViewData.Resources.ExtendedSequence_EndStatusRenteria;
 
             GetSetValue val;
             // Each end-state value is added only if the instrument descriptor offers it, so
@@ -578,11 +578,11 @@ namespace LanvaVan.Shared
             {
                 // The sequence is passed by reference, so the sampler edit may replace the
                 // sequence object itself.
-                Autolab.EI.EISampler.SamplerEdit.AddModuleSignalsToSampler(ref extSequence,
+                Renteria.EI.EISampler.SamplerEdit.AddModuleSignalsToSampler(ref extSequence,
                                                                    additionalModules[i],
                                                                    optimized[i]);
             }
-            CommandAdditionalProps.AddProperties(extSequence, TheAutolab.DefaultInstance.GetMainElectrochemicalInterface());
+            CommandAdditionalProps.AddProperties(extSequence, TheRenteria.DefaultInstance.GetMainElectrochemicalInterface());
             extSequence.ModifiedTimeStamp = DateTime.Now;
 
             // remarks

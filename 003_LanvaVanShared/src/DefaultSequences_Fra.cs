@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Maths.Generators;
@@ -28,7 +28,7 @@ namespace LanvaVan.Shared
             result.Text = "FRA impedance potentiostatic";
             result.Remarks = new string[] { result.Text + ": requires FRA module" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
@@ -71,14 +71,14 @@ namespace LanvaVan.Shared
 
             IExecCommand switchCellOn = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            switchCellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             result.Commands.Add(switchCellOn);
 
             IExecCommand wait = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHWait"));
             // Waits 5 s after each setpoint is applied and before the impedance measurement
             // starts.
-            wait.CommandParameters["Time"].Value = (double)5;
+            wait.CommandParameters13["Time"].Value = (double)5;
             result.Commands.Add(wait);
 
             IExecCommand pstatMeasurement = (IExecCommand)
@@ -87,7 +87,7 @@ namespace LanvaVan.Shared
 
             IExecCommand switchCellOff = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            switchCellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             result.Commands.Add(switchCellOff);
             // Runs after every command has been added, so the sampler and options reach all of
             // them. The exclusion lists are empty, so no command is skipped.
@@ -110,7 +110,7 @@ namespace LanvaVan.Shared
             result.Text = "FRA impedance galvanostatic";
             result.Remarks = new string[] { result.Text + ": requires FRA module" };
 
-			Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+			Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
 			HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
@@ -149,12 +149,12 @@ namespace LanvaVan.Shared
 
             IExecCommand switchCellOn = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            switchCellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             result.Commands.Add(switchCellOn);
 
             IExecCommand wait = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHWait"));
-            wait.CommandParameters["Time"].Value = (double)5;
+            wait.CommandParameters13["Time"].Value = (double)5;
             result.Commands.Add(wait);
 
             IExecCommand gstatMeasurement = (IExecCommand)
@@ -163,7 +163,7 @@ namespace LanvaVan.Shared
 
             IExecCommand switchCellOff = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            switchCellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             result.Commands.Add(switchCellOff);
 
             // Runs last so that every command added above receives the global sampler and options.
@@ -186,7 +186,7 @@ namespace LanvaVan.Shared
             result.Text = "FRA potential scan";
             result.Remarks = new string[] { result.Text + ": requires FRA module" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
@@ -219,12 +219,12 @@ namespace LanvaVan.Shared
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential"));
             // Sets the potential to the first loop value, so the cell switches on at the potential
             // of the first step.
-            setPotential.CommandParameters["Setpoint value"].Value = (double)(1.2);
+            setPotential.CommandParameters13["Setpoint value"].Value = (double)(1.2);
             result.Commands.Add(setPotential);
 
             IExecCommand switchCellOn = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            switchCellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             result.Commands.Add(switchCellOn);
 
             ExecCommandMultiParamForeach repeatCommand =
@@ -248,13 +248,13 @@ namespace LanvaVan.Shared
             IExecCommand setPotentialRepeat = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential"));
             // Overridden each pass by the link made further down.
-            setPotentialRepeat.CommandParameters["Setpoint value"].Value = (double)(1.2);
+            setPotentialRepeat.CommandParameters13["Setpoint value"].Value = (double)(1.2);
             repeatCommand.Commands.Add(setPotentialRepeat);
 
             IExecCommand wait = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHWait"));
             // Waits 5 s after each new setpoint before measuring at it.
-            wait.CommandParameters["Time"].Value = (double)5;
+            wait.CommandParameters13["Time"].Value = (double)5;
             repeatCommand.Commands.Add(wait);
 
             IExecCommand pstatMeasurement = (IExecCommand)
@@ -295,7 +295,7 @@ namespace LanvaVan.Shared
             // Switched off only after the whole loop, so the cell stays on between steps.
             IExecCommand switchCellOff = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            switchCellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             result.Commands.Add(switchCellOff);
 
             IExecCommand impedancePlot = (IExecCommand)
@@ -308,7 +308,7 @@ namespace LanvaVan.Shared
             // Each loop pass takes its setpoint from the "Potential (V)" table column, so this
             // name must match the column added above exactly. The fixed 1.2 V stored earlier only
             // stays in effect while the link is absent.
-            setPotentialRepeat.CommandParameters["Setpoint value"].LinkTo(repeatCommand.CommandParameters["Potential (V)"]);
+            setPotentialRepeat.CommandParameters13["Setpoint value"].LinkTo(repeatCommand.CommandParameters13["Potential (V)"]);
 
             ApplyGlobalSampler(result, excludedByType);
             ApplyGlobalOptions(result, excludedCommands);
@@ -329,7 +329,7 @@ namespace LanvaVan.Shared
             result.Text = "FRA current scan";
             result.Remarks = new string[] { result.Text + ": requires FRA module" };
 
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
@@ -364,12 +364,12 @@ namespace LanvaVan.Shared
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent"));
             // Sets the current to the first loop value, so the cell switches on at the current of
             // the first step.
-            setCurrent.CommandParameters["Setpoint value"].Value = (double)(-0.003);
+            setCurrent.CommandParameters13["Setpoint value"].Value = (double)(-0.003);
             result.Commands.Add(setCurrent);
 
             IExecCommand switchCellOn = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOn.CommandParameters["OnOff"].Value = OnOff.On;
+            switchCellOn.CommandParameters13["OnOff"].Value = OnOff.On;
             result.Commands.Add(switchCellOn);
 
             ExecCommandMultiParamForeach repeatCommand =
@@ -392,13 +392,13 @@ namespace LanvaVan.Shared
             IExecCommand setCurrentRepeat = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent"));
             // Overridden each pass by the link made further down.
-            setCurrentRepeat.CommandParameters["Setpoint value"].Value = (double)(-0.003);
+            setCurrentRepeat.CommandParameters13["Setpoint value"].Value = (double)(-0.003);
             repeatCommand.Commands.Add(setCurrentRepeat);
 
             IExecCommand wait = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHWait"));
             // Waits 5 s after each new setpoint before measuring at it.
-            wait.CommandParameters["Time"].Value = (double)5;
+            wait.CommandParameters13["Time"].Value = (double)5;
             repeatCommand.Commands.Add(wait);
 
             IExecCommand gstatMeasurement = (IExecCommand)
@@ -436,12 +436,12 @@ namespace LanvaVan.Shared
             // Switched off only after the whole loop, so the cell stays on between steps.
             IExecCommand switchCellOff = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSwitchCell"));
-            switchCellOff.CommandParameters["OnOff"].Value = OnOff.Off;
+            switchCellOff.CommandParameters13["OnOff"].Value = OnOff.Off;
             result.Commands.Add(switchCellOff);
             
             // Each loop pass takes its setpoint from the "Current (A)" table column, so this name
             // must match the column added above exactly.
-            setCurrentRepeat.CommandParameters["Setpoint value"].LinkTo(repeatCommand.CommandParameters["Current (A)"]);
+            setCurrentRepeat.CommandParameters13["Setpoint value"].LinkTo(repeatCommand.CommandParameters13["Current (A)"]);
 
             ApplyGlobalSampler(result, excludedByType);
             ApplyGlobalOptions(result, excludedCommands);

@@ -22,11 +22,11 @@ namespace LanvaVan.Shared
         public override void Validate(SimulatedData simulatorData, bool fix)
         {
             // These keys must match the names the command registered for its inputs.
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputFrequency"],
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputFrequency"],
                                                        "InputFrequency is not linked.", fix));
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputReal"],
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputReal"],
                                                        "InputReal is not linked.", fix));
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputImaginary"],
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputImaginary"],
                                                        "InputImaginary is not linked.", fix));
             base.Validate(simulatorData, fix);
 

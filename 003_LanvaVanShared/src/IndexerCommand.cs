@@ -103,7 +103,7 @@ namespace LanvaVan.Shared
                 var dict = new Dictionary<string, object>();
                 foreach (var key in _keys)
                     dict.Add(key, iList);
-                Parent.CommandParameters[_destinationName].Parameter.Value = new List<double>(parser.Parse(_function, dict));
+                Parent.CommandParameters13[_destinationName].Parameter.Value = new List<double>(parser.Parse(_function, dict));
             }
             base.OnStart(args);
         }
@@ -118,10 +118,10 @@ namespace LanvaVan.Shared
                 ICommandParameter paramDestination;
 
                 // Clear the dynamic destination scalar value           
-                if (Parent.CommandParameters != null &&
-                Parent.CommandParameters.Contains(_destinationName))
+                if (Parent.CommandParameters13 != null &&
+                Parent.CommandParameters13.Contains(_destinationName))
                 {
-                    paramDestination = Parent.CommandParameters[_destinationName];
+                    paramDestination = Parent.CommandParameters13[_destinationName];
                     // Only a destination owned by this command is cleared, so a parameter with the
                     // same name added by another command is left alone.
                     if (paramDestination.Parent == this)
@@ -138,18 +138,18 @@ namespace LanvaVan.Shared
         /// </summary>
         private void RemoveDestination()
         {
-            if (Parent == null || Parent.CommandParameters == null)
+            if (Parent == null || Parent.CommandParameters13 == null)
                 return;
             List<ICommandParameter> removeCollection = new List<ICommandParameter>();
 
             // Matches are collected first and removed afterwards because removing while
             // enumerating the collection would invalidate the enumerator.
-            foreach (var cp in Parent.CommandParameters)
+            foreach (var cp in Parent.CommandParameters13)
                 if (Equals(cp.Parent))
                     removeCollection.Add(cp);
 
             foreach (var cp in removeCollection)
-                Parent.CommandParameters.Remove(cp);
+                Parent.CommandParameters13.Remove(cp);
         }
 
 
@@ -159,13 +159,13 @@ namespace LanvaVan.Shared
         /// </summary>
         public void AddOrRemoveDestination(string name)
         {
-            if (Parent == null || Parent.CommandParameters == null)
+            if (Parent == null || Parent.CommandParameters13 == null)
                 return;
 
             List<ICommandParameter> renamedParameters = new List<ICommandParameter>();
 
             // Collect all auto generated destinations
-            foreach (var cp in Parent.CommandParameters)
+            foreach (var cp in Parent.CommandParameters13)
                 if (Equals(cp.Parent))
                     renamedParameters.Add(cp);
 
@@ -174,7 +174,7 @@ namespace LanvaVan.Shared
             {
                 var param = new CommandParameterDataArray(name, new ParameterObject(new List<double>()));
                 param.Parent = this;
-                Parent.CommandParameters.Add(param);
+                Parent.CommandParameters13.Add(param);
             }
             else // Or rename all auto-generated destinations
             {

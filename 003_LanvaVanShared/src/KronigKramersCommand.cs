@@ -108,8 +108,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public IList InputFrequency
 		{
-			get { return this.CommandParameters[ParameterNames.InputFrequency].Value as IList; }
-			set { this.CommandParameters[ParameterNames.InputFrequency].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.InputFrequency].Value as IList; }
+			set { this.CommandParameters13[ParameterNames.InputFrequency].Value = value; }
 		}
 
 		/// <summary>
@@ -117,8 +117,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public IList InputReal
 		{
-			get { return this.CommandParameters[ParameterNames.InputReal].Value as IList; }
-			set { this.CommandParameters[ParameterNames.InputReal].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.InputReal].Value as IList; }
+			set { this.CommandParameters13[ParameterNames.InputReal].Value = value; }
 		}
 
 		/// <summary>
@@ -126,8 +126,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public IList InputImaginary
 		{
-			get { return this.CommandParameters[ParameterNames.InputImaginary].Value as IList; }
-			set { this.CommandParameters[ParameterNames.InputImaginary].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.InputImaginary].Value as IList; }
+			set { this.CommandParameters13[ParameterNames.InputImaginary].Value = value; }
 		}
 
 
@@ -136,8 +136,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public List<double> RealPartResponse
 		{
-			get { return this.CommandParameters[ParameterNames.H_Real].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_Real].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.H_Real].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_Real].Value = value; }
 		}
 
 		/// <summary>
@@ -145,8 +145,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public List<double> RealPartResponseError
 		{
-			get { return this.CommandParameters[ParameterNames.H_RealError].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_RealError].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.H_RealError].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_RealError].Value = value; }
 		}
 
 		/// <summary>
@@ -154,8 +154,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public List<double> NegativeImaginaryPartResponse
 		{
-			get { return this.CommandParameters[ParameterNames.H_Imaginary].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_Imaginary].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.H_Imaginary].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_Imaginary].Value = value; }
 		}
 
 		/// <summary>
@@ -163,8 +163,8 @@ namespace LanvaVan.Shared
 		/// </summary>
 		public List<double> ImaginaryPartResponseError
 		{
-			get { return this.CommandParameters[ParameterNames.H_ImaginaryError].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_ImaginaryError].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.H_ImaginaryError].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_ImaginaryError].Value = value; }
 		}
 
 		/// <summary>
@@ -173,8 +173,8 @@ namespace LanvaVan.Shared
 		/// <value>The Modulus.</value>
 		public List<double> Modulus
 		{
-			get { return this.CommandParameters[ParameterNames.H_Modulus].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_Modulus].Value = value;}
+			get { return this.CommandParameters13[ParameterNames.H_Modulus].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_Modulus].Value = value;}
 		}
 
 		/// <summary>
@@ -183,8 +183,8 @@ namespace LanvaVan.Shared
 		/// <value>The Phase.</value>
 		public List<double> Phase
 		{
-			get { return this.CommandParameters[ParameterNames.H_Phase].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.H_Phase].Value = value;}
+			get { return this.CommandParameters13[ParameterNames.H_Phase].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.H_Phase].Value = value;}
 		}
 
 		/// <summary>
@@ -193,8 +193,8 @@ namespace LanvaVan.Shared
 		/// <value>The Frequency.</value>
 		public List<double> Frequency
 		{
-			get { return this.CommandParameters[ParameterNames.Frequency].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.Frequency].Value = value;}
+			get { return this.CommandParameters13[ParameterNames.Frequency].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.Frequency].Value = value;}
 		}
 		/// <summary>
 		/// Gets or sets the angular frequency.
@@ -202,8 +202,8 @@ namespace LanvaVan.Shared
 		/// <value>The angular frequency.</value>
 		public List<double> AngularFrequency
 		{
-			get { return this.CommandParameters[ParameterNames.AngularFrequency].Value as List<double>; }
-			set { this.CommandParameters[ParameterNames.AngularFrequency].Value = value;}
+			get { return this.CommandParameters13[ParameterNames.AngularFrequency].Value as List<double>; }
+			set { this.CommandParameters13[ParameterNames.AngularFrequency].Value = value;}
 		}
 
 		/// <summary>
@@ -213,8 +213,8 @@ namespace LanvaVan.Shared
 		[Category("Configuration")]
 		public int NrOfSignificants
 		{
-			get { return this.CommandParameters[ParameterNames.NrOfSignificants].ValueAsInt; }
-			set { this.CommandParameters[ParameterNames.NrOfSignificants].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.NrOfSignificants].ValueAsInt; }
+			set { this.CommandParameters13[ParameterNames.NrOfSignificants].Value = value; }
 		}
 
 		[TypeConverter(typeof(BooleanTypeConverter))]
@@ -250,21 +250,21 @@ namespace LanvaVan.Shared
 
 		public double ChiSquareComplex
 		{
-			get { return (double) this.CommandParameters[ParameterNames.ChiSquareComplex].Value; }
-			set { this.CommandParameters[ParameterNames.ChiSquareComplex].Value = value; }
+			get { return (double) this.CommandParameters13[ParameterNames.ChiSquareComplex].Value; }
+			set { this.CommandParameters13[ParameterNames.ChiSquareComplex].Value = value; }
 
 		}
 
 		public double ChiSquareReal
 		{
-			get { return (double) this.CommandParameters[ParameterNames.ChiSquareReal].Value; }
-			set { this.CommandParameters[ParameterNames.ChiSquareReal].Value = value; }
+			get { return (double) this.CommandParameters13[ParameterNames.ChiSquareReal].Value; }
+			set { this.CommandParameters13[ParameterNames.ChiSquareReal].Value = value; }
 		}
 
 		public double ChiSquareImaginary
 		{
-			get { return (double) this.CommandParameters[ParameterNames.ChiSquareImaginary].Value; }
-			set { this.CommandParameters[ParameterNames.ChiSquareImaginary].Value = value; }
+			get { return (double) this.CommandParameters13[ParameterNames.ChiSquareImaginary].Value; }
+			set { this.CommandParameters13[ParameterNames.ChiSquareImaginary].Value = value; }
 
 		}
 
@@ -274,8 +274,8 @@ namespace LanvaVan.Shared
 		/// <value>The Result of the KK command</value>
 		public List<LanvaVan.Maths.Complex> ComplexResults
 		{
-			get { return this.CommandParameters[ParameterNames.ComplexResults].Value as List<LanvaVan.Maths.Complex>; }
-			set { this.CommandParameters[ParameterNames.ComplexResults].Value = value; }
+			get { return this.CommandParameters13[ParameterNames.ComplexResults].Value as List<LanvaVan.Maths.Complex>; }
+			set { this.CommandParameters13[ParameterNames.ComplexResults].Value = value; }
 		}
 
 		#endregion
@@ -292,37 +292,37 @@ namespace LanvaVan.Shared
 			this.ViewDataID = this.Name;
 
 			// Command parameters
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.InputFrequency, "InputFrequency", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.InputReal,"InputReal", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.InputImaginary, "InputImaginary", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_Real, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_RealError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_ImaginaryError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_Modulus, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.H_Phase, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.Frequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.AngularFrequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters.Add(new CommandParameterDataArray<Complex>(ParameterNames.ComplexResults, new ParameterObject(new List<Complex>()), EnumParameterDirection.Out, EnumParameterType.Mandatory));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputFrequency, "InputFrequency", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputReal,"InputReal", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputImaginary, "InputImaginary", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Real, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_RealError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_ImaginaryError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Modulus, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Phase, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.Frequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.AngularFrequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray<Complex>(ParameterNames.ComplexResults, new ParameterObject(new List<Complex>()), EnumParameterDirection.Out, EnumParameterType.Mandatory));
 			// Five significant digits unless configured otherwise. This value rounds the three
 			// chi-square results.
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), EnumParameterDirection.In, EnumParameterType.Mandatory));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), EnumParameterDirection.In, EnumParameterType.Mandatory));
 			// NaN marks chi-square values that have not been computed yet.
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
-			this.CommandParameters.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
 
-			this.CommandParameters[ParameterNames.InputFrequency].Unit = "Hz";
-			this.CommandParameters[ParameterNames.InputReal].Unit = Symbols.Ohm;
-			this.CommandParameters[ParameterNames.InputImaginary].Unit = Symbols.Ohm;
-			this.CommandParameters[ParameterNames.H_Real].Unit = Symbols.Ohm;
-			this.CommandParameters[ParameterNames.H_Imaginary].Unit = Symbols.Ohm;
-			this.CommandParameters[ParameterNames.H_Modulus].Unit = Symbols.Ohm;
-			this.CommandParameters[ParameterNames.H_Phase].Unit = Symbols.Degrees;
-			this.CommandParameters[ParameterNames.Frequency].Unit = "Hz";
-			this.CommandParameters[ParameterNames.AngularFrequency].Unit = "rad/s";
+			this.CommandParameters13[ParameterNames.InputFrequency].Unit = "Hz";
+			this.CommandParameters13[ParameterNames.InputReal].Unit = Symbols.Ohm;
+			this.CommandParameters13[ParameterNames.InputImaginary].Unit = Symbols.Ohm;
+			this.CommandParameters13[ParameterNames.H_Real].Unit = Symbols.Ohm;
+			this.CommandParameters13[ParameterNames.H_Imaginary].Unit = Symbols.Ohm;
+			this.CommandParameters13[ParameterNames.H_Modulus].Unit = Symbols.Ohm;
+			this.CommandParameters13[ParameterNames.H_Phase].Unit = Symbols.Degrees;
+			this.CommandParameters13[ParameterNames.Frequency].Unit = "Hz";
+			this.CommandParameters13[ParameterNames.AngularFrequency].Unit = "rad/s";
 
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 		}
 
 		/// <summary>

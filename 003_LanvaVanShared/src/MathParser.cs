@@ -58,11 +58,11 @@ namespace LanvaVan.Shared
 			_keys = new List<string>();
 			Name = LocalizedText = ViewDataID = @"MathParser";
 
-			CommandParameters.Add(new CommandParameter(ParameterNames.Function, ParameterNames.Function, new ParameterObject(string.Empty), ParameterDirection.In));
-			CommandParameters.Add(new CommandParameter(ParameterNames.TargetDepth, ParameterNames.TargetDepth, new ParameterObject(1), ParameterDirection.In));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Function, ParameterNames.Function, new ParameterObject(string.Empty), ParameterDirection.In));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.TargetDepth, ParameterNames.TargetDepth, new ParameterObject(1), ParameterDirection.In));
 			// Parent must be set on the initial parameters so they are seen as owned by this
 			// command.
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 		}
 
 		/// <summary>
@@ -88,12 +88,12 @@ namespace LanvaVan.Shared
             var dict = new Dictionary<string, object>();
 			foreach (string key in Keys)
             {
-                dict.Add(key, CommandParameters[key].Parameter.Value);
+                dict.Add(key, CommandParameters13[key].Parameter.Value);
             }
 
 			// Only destinations that were registered as dynamic for this command on the target are
 			// accepted; a missing name stops the run.
-			CommandParameters dynamicSection = TargetCommand.CommandParameters.GetDynamic(this);
+			CommandParameters13 dynamicSection = TargetCommand.CommandParameters13.GetDynamic(this);
             if (string.IsNullOrEmpty(DestinationName) || !dynamicSection.Contains(DestinationName))
                 throw new Exception("No destination in MathParser");
 
@@ -116,7 +116,7 @@ namespace LanvaVan.Shared
 				// An empty longest signal still yields one value.
 				if (ar.Length == 1 && dict.Count == 0) // EXPAND function expand single value to all signal values
                 {
-                    int count = TargetCommand.CommandParameters.SignalCommandParameters.Select(cp => cp.Value).OfType<IList>().Select(list => list.Count).Max();
+                    int count = TargetCommand.CommandParameters13.SignalCommandParameters.Select(cp => cp.Value).OfType<IList>().Select(list => list.Count).Max();
                     if (count == 0)
                         count = 1;
                         
@@ -140,7 +140,7 @@ namespace LanvaVan.Shared
 
 		private void ClearDestination()
 		{
-			var varSection = TargetCommand.CommandParameters.GetDynamic(this);
+			var varSection = TargetCommand.CommandParameters13.GetDynamic(this);
 
 			// Clear the dynamic destination scalar value
 			if (varSection.Contains(DestinationName) && !_destinationSingleValue)
@@ -188,10 +188,10 @@ namespace LanvaVan.Shared
 		private void RemoveDestination()
 		{
 			// Find the target parser
-	        if (TargetCommand == null || TargetCommand.CommandParameters == null)
+	        if (TargetCommand == null || TargetCommand.CommandParameters13 == null)
 		        return;
 
-            TargetCommand.CommandParameters.RemoveDynamic(this);			
+            TargetCommand.CommandParameters13.RemoveDynamic(this);			
 		}
 
 		/// <summary>
@@ -202,7 +202,7 @@ namespace LanvaVan.Shared
 		public void AddOrRenameDestination(string newName, string newUnit)
 		{
             // Test
-			if (TargetCommand == null || TargetCommand.CommandParameters == null || newName == null)
+			if (TargetCommand == null || TargetCommand.CommandParameters13 == null || newName == null)
 				return;
 
             // Adjust single/array value.
@@ -238,7 +238,7 @@ namespace LanvaVan.Shared
 			}
 
 			// Clean-up destinations
-			var dynamicSection = TargetCommand.CommandParameters.RemoveDynamic(this);
+			var dynamicSection = TargetCommand.CommandParameters13.RemoveDynamic(this);
 			if (!dynamicSection.Contains(Destination))
 				dynamicSection.Add(Destination);
 
@@ -247,10 +247,10 @@ namespace LanvaVan.Shared
             {
                 if (cmd != null &&
                     !cmd.Equals(TargetCommand) &&
-                    cmd.CommandParameters != null)
-                    cmd.CommandParameters.RemoveDynamic(this);
+                    cmd.CommandParameters13 != null)
+                    cmd.CommandParameters13.RemoveDynamic(this);
             }
-			TargetCommand.CommandParameters.AddDynamic(this, dynamicSection);
+			TargetCommand.CommandParameters13.AddDynamic(this, dynamicSection);
 
 			DestinationName = newName;
 			DestinationUnit = newUnit;
@@ -294,7 +294,7 @@ namespace LanvaVan.Shared
 		{
 			get
 			{
-				return (int)CommandParameters[ParameterNames.TargetDepth].Parameter.ValueAsInt;
+				return (int)CommandParameters13[ParameterNames.TargetDepth].Parameter.ValueAsInt;
 			}
 
 			set
@@ -302,7 +302,7 @@ namespace LanvaVan.Shared
 				// The old target is found from the old depth, so removal must come before the new
 				// depth is stored.
 				RemoveDestination();
-				CommandParameters[ParameterNames.TargetDepth].Parameter.Value = value;
+				CommandParameters13[ParameterNames.TargetDepth].Parameter.Value = value;
 				AddOrRenameDestination(DestinationName, DestinationUnit);
 			}
 		}
@@ -349,7 +349,7 @@ namespace LanvaVan.Shared
 			{
 				if (!keys.Contains(key))
 				{
-					CommandParameters.Remove(CommandParameters[key]);
+					CommandParameters13.Remove(CommandParameters13[key]);
 					removed_keys.Add(key);
 				}
 			}
@@ -363,9 +363,9 @@ namespace LanvaVan.Shared
 				{
 					// New variables start as unlinked signal inputs owned by this command; the
 					// simulator warns until they are linked.
-					CommandParameters.Add(new CommandParameter(key, "NULL", new ParameterObject(), ParameterDirection.In));
-					CommandParameters[key].ParameterType = ParameterType.Signal;
-					CommandParameters[key].Parent = this;
+					CommandParameters13.Add(new CommandParameter(key, "NULL", new ParameterObject(), ParameterDirection.In));
+					CommandParameters13[key].ParameterType = ParameterType.Signal;
+					CommandParameters13[key].Parent = this;
 					Keys.Add(key);
 				}
 			}			
@@ -409,11 +409,11 @@ namespace LanvaVan.Shared
 		{
 			get
 			{
-				return CommandParameters[ParameterNames.Function].Parameter.Value as string;
+				return CommandParameters13[ParameterNames.Function].Parameter.Value as string;
 			}
 			set
 			{
-				CommandParameters[ParameterNames.Function].Parameter.Value = value;
+				CommandParameters13[ParameterNames.Function].Parameter.Value = value;
 			}
 		}
 

@@ -1,7 +1,6 @@
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Shared.Commands;
-using LanvaVan.Shared.Commands.Procedure;
 using LanvaVan.Shared.ExperimentMonitor;
 using LanvaVan.Shared.Validation;
 using LanvaVan.Shared.ViewControllers;
@@ -261,7 +260,7 @@ namespace LanvaVan.Shared
             /// </summary>
             public SimulatedData Validate()
             {            
-                var instance = TheAutolab.FindInstance(Instrument);
+                var instance = TheRenteria.FindInstance(Instrument);
 
 
                 var simulator = instance.Simulator.Clone(StreamingContextStates.Clone, instance);
@@ -305,14 +304,14 @@ namespace LanvaVan.Shared
             public void RunMultipleProcs()
             {
                 FunctionCallLayer fcl = null;
-                TheAutolab instance = null;
+                TheRenteria instance = null;
                 WaitHandleFinished.Reset();
                 AbortTotalRequest = false;
                 try
                 {
                     if (Instrument != null)
                     {
-                        instance = TheAutolab.FindInstance(Instrument);
+                        instance = TheRenteria.FindInstance(Instrument);
                     }
 
                     if (instance != null)
@@ -405,7 +404,7 @@ namespace LanvaVan.Shared
 
                 // This requires an existing, connected instance; a missing instance or connection
                 // throws here.
-                ProcessorType procType = TheAutolab.FindInstance(this.Instrument).Connection.Ast.ProcessorType;
+                ProcessorType procType = TheRenteria.FindInstance(this.Instrument).Connection.Ast.ProcessorType;
 
                 seq.Add(commands, ExecCommandSequence.BuildTimedSequence(commands, null, bg, procType));
 
@@ -443,7 +442,7 @@ namespace LanvaVan.Shared
                 }
                 ExperimentViewController expController = null;
                 FunctionCallLayer fcl = null;
-                TheAutolab instance = null;
+                TheRenteria instance = null;
 
                 WaitHandleFinished.Reset();
                 AbortTotalRequest = false;
@@ -452,7 +451,7 @@ namespace LanvaVan.Shared
                 {
                     if (Instrument != null)
                     {
-                        instance = TheAutolab.FindInstance(Instrument);
+                        instance = TheRenteria.FindInstance(Instrument);
                     }
 
                     if (instance != null)
@@ -494,7 +493,7 @@ namespace LanvaVan.Shared
                             {
 
                                 sequence.Instrument += " (" +
-                                   ((HCba)ppDevice).GetAutolabModuleProperties().GetDisplayName() + ")";
+                                   ((HCba)ppDevice).GetRenteriaModuleProperties().GetDisplayName() + ")";
                             }
                         }
 

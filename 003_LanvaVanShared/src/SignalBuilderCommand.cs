@@ -6,8 +6,6 @@ using System.Drawing.Design;
 using System.Linq;
 using LanvaVan.Maths;
 using LanvaVan.Overall;
-using LanvaVan.Shared.CommandSerialization;
-using LanvaVan.Shared.Communication;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.Properties;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using LanvaVan.Overall.Settings;
-using LanvaVan.Shared.CommandSerialization;
 using LanvaVan.Shared.Properties;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
@@ -12,7 +11,6 @@ using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer.Simulation;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using LanvaVan.Utils.Graphics;
 
 
 namespace LanvaVan.Shared

@@ -33,7 +33,7 @@ namespace LanvaVan.Shared
         {
             // A missing parent or parameter collection is an error because OnStart writes the
             // index into the parent's parameters.
-            if (IndexerCommand.Parent == null || IndexerCommand.Parent.CommandParameters == null)
+            if (IndexerCommand.Parent == null || IndexerCommand.Parent.CommandParameters13 == null)
             {
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resources.IndexerInvalidParent, IndexerCommand));
             }

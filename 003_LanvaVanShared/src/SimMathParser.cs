@@ -58,7 +58,7 @@ namespace LanvaVan.Shared
 			}
 			
 			foreach (string key in MathParser.Keys)
-				CheckLink(MathParser.CommandParameters[key], simulatorData);
+				CheckLink(MathParser.CommandParameters13[key], simulatorData);
 
 			base.Validate(simulatorData, fix);
 		}

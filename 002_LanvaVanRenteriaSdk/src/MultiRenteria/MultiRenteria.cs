@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LanvaVan.Renteria.MDTD;
 using LanvaVan.Shared;
 using System.Collections.Concurrent;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LanvaVan.Renteria.MDTD;
 
 namespace LanvaVan.Renteria.Sdk.MultiRenteria
 {
@@ -47,11 +46,11 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
                                                                 LanvaVan.Renteria.Apk.EmbeddedApplication.GetMinRequiredAdkVersion,
                                                                 false);
 
-            upLoadSettings.EmbeddedExefiles[Renteria.MDTD.ProcessorType.ADK] = System.IO.Path.Combine(embFolder, Renteria.MDTD.RenteriaConnection.DetermineExeFilename(app, Renteria.MDTD.ProcessorType.ADK));
-            upLoadSettings.EmbeddedExefiles[Renteria.MDTD.ProcessorType.EI] = System.IO.Path.Combine(embFolder, Renteria.MDTD.RenteriaConnection.DetermineExeFilename(app, Renteria.MDTD.ProcessorType.EI));
-            upLoadSettings.EmbeddedExefiles[Renteria.MDTD.ProcessorType.FI] = System.IO.Path.Combine(embFolder, Renteria.MDTD.RenteriaConnection.DetermineExeFilename(app, Renteria.MDTD.ProcessorType.FI));
-            upLoadSettings.EmbeddedExefiles[Renteria.MDTD.ProcessorType.ASIC] = System.IO.Path.Combine(embFolder, Renteria.MDTD.RenteriaConnection.DetermineExeFilename(app, Renteria.MDTD.ProcessorType.ASIC));
-            upLoadSettings.RequiredAppName = Renteria.MDTD.RenteriaConnection.DetermineAppName(app);
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.ADK] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.ADK));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.EI] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.EI));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.FI] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.FI));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.ASIC] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.ASIC));
+            upLoadSettings.RequiredAppName = Renteria.RenteriaConnection.DetermineAppName(app);
 
 
             // Detection is a blocking call. Automatic upload follows readSerialNr, so asking for

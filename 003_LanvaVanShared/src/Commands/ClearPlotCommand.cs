@@ -48,8 +48,8 @@ namespace LanvaVan.Shared.Commands
             Name = ViewDataID = LocalizedText = "ClearPlotCommand";
             
             // Defaults to plot 1; direction NONE keeps the parameter out of signal linking.
-            CommandParameters.Add(new CommandParameter("Plot", "Plot", new ParameterObject<int>(1), IParameterDirection.NONE));
-            CommandParameters.SetParent(this);
+            CommandParameters13.Add(new CommandParameter("Plot", "Plot", new ParameterObject<int>(1), IParameterDirection.NONE));
+            CommandParameters13.SetParent(this);
 
             RealtimeBehaviorDescriptors.Add(RealtimeBehaviorClearPlot.Descriptor);
         }
@@ -57,8 +57,8 @@ namespace LanvaVan.Shared.Commands
         [TypeConverter(typeof (PlotToClearTypeConverter))]
         public int Plot
         {
-            get { return CommandParameters["Plot"].ValueAsInt; }
-            set { CommandParameters["Plot"].Value = value; }
+            get { return CommandParameters13["Plot"].ValueAsInt; }
+            set { CommandParameters13["Plot"].Value = value; }
         }
 
         /// <summary>

@@ -70,17 +70,17 @@ namespace LanvaVan.Shared.Commands
 			// Default is 5 loops of 1000 ms, so a freshly created delay waits about 5 seconds.
 			LocalizedText = Name = "ExecCommandDelay";
 
-			CommandParameters.Add(new CommandParameter(ParameterNames.IntervalTime, "IntervalTime", new ParameterObject(), IParameterDirection.Input));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Count, "Count", new ParameterObject(), IParameterDirection.Input));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.IntervalTime, "IntervalTime", new ParameterObject(), IParameterDirection.Input));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Count, "Count", new ParameterObject(), IParameterDirection.Input));
 			// uses for keep track of insteration
-			CommandParameters.Add(new CommandParameter(ParameterNames.ElapsedCount, "ElapsedCount", new ParameterObject(), IParameterDirection.Output));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.ElapsedCount, "ElapsedCount", new ParameterObject(), IParameterDirection.Output));
 
 			IntervalTime = intervalTime;
 			Count = count;
 			// ElapsedCount is an output parameter that reports progress, counting how many
 			// intervals have completed.
 			InnerElapsedCount = 0;
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 		}
 
 		#endregion
@@ -92,8 +92,8 @@ namespace LanvaVan.Shared.Commands
 		/// </summary>
 		public int Count
 		{
-			get { return CommandParameters[ParameterNames.Count].ValueAsInt; }
-			set { CommandParameters[ParameterNames.Count].Value = value; }
+			get { return CommandParameters13[ParameterNames.Count].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.Count].Value = value; }
 		}
 
 		/// <summary>
@@ -101,8 +101,8 @@ namespace LanvaVan.Shared.Commands
 		/// </summary>
 		public int IntervalTime
 		{
-			get { return CommandParameters[ParameterNames.IntervalTime].ValueAsInt; }
-			set { CommandParameters[ParameterNames.IntervalTime].Value = value; }
+			get { return CommandParameters13[ParameterNames.IntervalTime].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.IntervalTime].Value = value; }
 		}
 
 		/// <summary>
@@ -119,8 +119,8 @@ namespace LanvaVan.Shared.Commands
 		/// </summary>
 		private int InnerElapsedCount
 		{
-			get { return CommandParameters[ParameterNames.ElapsedCount].ValueAsInt; }
-			set { CommandParameters[ParameterNames.ElapsedCount].Value = value; }
+			get { return CommandParameters13[ParameterNames.ElapsedCount].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.ElapsedCount].Value = value; }
 		}
 
 		/// <summary>

@@ -80,15 +80,15 @@ namespace LanvaVan.Shared.Commands
 
 			// Insertion order matters: IncrementValue must be index 0 and the five targets indices
 			// 1..5, matching the Indices enum.
-			CommandParameters.Add(new CommandParameter(ParameterNames.IncrementValue, "IncrementValue", new ParameterObject(1D)));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.IncrementValue, "IncrementValue", new ParameterObject(1D)));
 			// Each target starts as an unlinked 0 placeholder; only a link to another command's
 			// parameter makes it a target.
-			CommandParameters.Add(new CommandParameter(ParameterNames.Parameter1ToIncrement, "Parameter1ToIncrement", new ParameterObject(0D)));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Parameter2ToIncrement, "Parameter2ToIncrement", new ParameterObject(0D)));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Parameter3ToIncrement, "Parameter3ToIncrement", new ParameterObject(0D)));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Parameter4ToIncrement, "Parameter4ToIncrement", new ParameterObject(0D)));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Parameter5ToIncrement, "Parameter5ToIncrement", new ParameterObject(0D)));
-			CommandParameters.SetParent(this);
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Parameter1ToIncrement, "Parameter1ToIncrement", new ParameterObject(0D)));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Parameter2ToIncrement, "Parameter2ToIncrement", new ParameterObject(0D)));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Parameter3ToIncrement, "Parameter3ToIncrement", new ParameterObject(0D)));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Parameter4ToIncrement, "Parameter4ToIncrement", new ParameterObject(0D)));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Parameter5ToIncrement, "Parameter5ToIncrement", new ParameterObject(0D)));
+			CommandParameters13.SetParent(this);
 		}
 		#endregion
 
@@ -100,8 +100,8 @@ namespace LanvaVan.Shared.Commands
 		{
 			// Virtual so the signal-based subclass can supply a computed increment instead of the
 			// stored parameter value.
-			get { return CommandParameters[ParameterNames.IncrementValue].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.IncrementValue].Value = value; }
+			get { return CommandParameters13[ParameterNames.IncrementValue].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.IncrementValue].Value = value; }
 		}
 		/// <summary>
 		/// Gets the parameter that has to be incremented.
@@ -111,7 +111,7 @@ namespace LanvaVan.Shared.Commands
 		{
 			// Read by index, not name, so reordering the Add calls in the constructor would change
 			// which parameter this returns.
-			get { return CommandParameters[1]; }
+			get { return CommandParameters13[1]; }
 		}
 		/// <summary>
 		/// Gets the parameter that has to be incremented.
@@ -119,7 +119,7 @@ namespace LanvaVan.Shared.Commands
 		[TypeConverter(typeof(LinkedCommandParameterTypeConverter))]
 		public ICommandParameter Parameter2ToIncrement
 		{
-			get { return CommandParameters[2]; }
+			get { return CommandParameters13[2]; }
 		}
 		/// <summary>
 		/// Gets the parameter that has to be incremented.
@@ -127,7 +127,7 @@ namespace LanvaVan.Shared.Commands
 		[TypeConverter(typeof(LinkedCommandParameterTypeConverter))]
 		public ICommandParameter Parameter3ToIncrement
 		{
-			get { return CommandParameters[3]; }
+			get { return CommandParameters13[3]; }
 		}
 		/// <summary>
 		/// Gets the parameter that has to be incremented.
@@ -135,7 +135,7 @@ namespace LanvaVan.Shared.Commands
 		[TypeConverter(typeof(LinkedCommandParameterTypeConverter))]
 		public ICommandParameter Parameter4ToIncrement
 		{
-			get { return CommandParameters[4]; }
+			get { return CommandParameters13[4]; }
 		}
 		/// <summary>
 		/// Gets the parameter that has to be incremented.
@@ -143,7 +143,7 @@ namespace LanvaVan.Shared.Commands
 		[TypeConverter(typeof(LinkedCommandParameterTypeConverter))]
 		public ICommandParameter Parameter5ToIncrement
 		{
-			get { return CommandParameters[5]; }
+			get { return CommandParameters13[5]; }
 		}
 		#endregion
 

@@ -31,7 +31,7 @@ namespace LanvaVan.Shared.Commands
 			Name = LocalizedText = "ExecCommandIncrementParameterWithSignal";
 			// Looks up the property by role on the default instrument, so constructing this
 			// command requires that instrument to be available.
-			_calcProperty = TheAutolab.DefaultInstance.GetInstrument().Signals.CalcProperties.FindPropertyByRole("EI_0.CalcPotential");
+			_calcProperty = TheRenteria.DefaultInstance.GetInstrument().Signals.CalcProperties.FindPropertyByRole("EI_0.CalcPotential");
 		}
 		/// <summary>
 		/// Called after deserialization
@@ -45,7 +45,7 @@ namespace LanvaVan.Shared.Commands
 			{
 				// An older serialized form held only the signal enum, so the calc property is
 				// rebuilt from it.
-				_calcProperty = TheAutolab.DefaultInstance.GetInstrument().Signals.CalcProperties[_systemSignal];
+				_calcProperty = TheRenteria.DefaultInstance.GetInstrument().Signals.CalcProperties[_systemSignal];
 			}
 		}
 		/// <summary>

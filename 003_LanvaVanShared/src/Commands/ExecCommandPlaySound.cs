@@ -77,7 +77,7 @@ namespace LanvaVan.Shared.Commands
 			LocalizedText = Name = "Play";
 			// No parameters are added here, but SetParent still runs so any inherited parameters
 			// point back to this command.
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 		}
 
 		#endregion

@@ -5,8 +5,6 @@ using System.Reflection;
 using LanvaVan.Shared.Database;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Exceptions;
-using LanvaVan.Utils.IO;
 using LanvaVan.Utils.Sequencer;
 
 namespace LanvaVan.Shared.Commands

@@ -6,7 +6,6 @@ using LanvaVan.Shared;
 using LanvaVan.Shared.Commands.Editors;
 using LanvaVan.Shared.Commands.Simulators;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Exceptions;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 

@@ -8,7 +8,6 @@ using LanvaVan.Shared.Commands.Simulators;
 using LanvaVan.Shared.Windower;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Localization;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Shared.Properties;

@@ -7,7 +7,6 @@ using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Signals;
 using LanvaVan.Utils.Sequencer.Simulation;
 using System;
 using System.ComponentModel;

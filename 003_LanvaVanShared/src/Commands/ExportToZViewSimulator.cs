@@ -5,7 +5,6 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Maths.Commands.Generators;
 using System.IO;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Shared.Analysis.FRA;
 using LanvaVan.Shared.Properties;
 
 namespace LanvaVan.Shared.Commands

@@ -1,5 +1,4 @@
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Signal;
 
 namespace LanvaVan.Shared.Commands
 {

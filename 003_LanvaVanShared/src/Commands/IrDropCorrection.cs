@@ -4,7 +4,6 @@ using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Views.Descriptors;
 using LanvaVan.Shared.Commands.Editors;
 
 namespace LanvaVan.Shared.Commands

@@ -1,7 +1,6 @@
 using System;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Shared.CommandStyle;
 using SR = LanvaVan.Shared.Properties.Resources;
 
 namespace LanvaVan.Shared.Commands

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Views.Descriptors;
 
 namespace LanvaVan.Shared.Commands
 {

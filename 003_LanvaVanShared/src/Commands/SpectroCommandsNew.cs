@@ -66,7 +66,7 @@ namespace LanvaVan.Shared.Commands
 
             // Resolved once at construction; a DIO passed by the caller takes precedence over the
             // default instance.
-            _dio = dio ?? TheAutolab.DefaultInstance.FindDio();
+            _dio = dio ?? TheRenteria.DefaultInstance.FindDio();
         }
 
         #region Properties

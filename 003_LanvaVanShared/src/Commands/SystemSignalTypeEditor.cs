@@ -44,7 +44,7 @@ namespace LanvaVan.Shared.Commands
 				box.BorderStyle = BorderStyle.None;
 				// The list is built from the main electrochemical interface's instrument, which
 				// may differ from the default instrument.
-				Instrument instrument = TheAutolab.GetInstrument(TheAutolab.DefaultInstance.GetMainElectrochemicalInterface());
+				Instrument instrument = TheRenteria.GetInstrument(TheRenteria.DefaultInstance.GetMainElectrochemicalInterface());
 
 				foreach (SystemSignal signal in Enum.GetValues(typeof(SystemSignal)))
 				{

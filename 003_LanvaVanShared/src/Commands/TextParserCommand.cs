@@ -7,7 +7,6 @@ using LanvaVan.Utils.General;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Views.Descriptors;
 using SR = LanvaVan.Shared.Properties.Resources;
 using Symbols = LanvaVan.Utils.Symbols;
 

@@ -4,16 +4,12 @@ using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Shared.Commands;
 using LanvaVan.Shared.Commands.Editors;
-using LanvaVan.Shared.Datastore;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.ProcedureEditor;
-using LanvaVan.Shared.ProcedureEditor.GraphViewer;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.SystemSignals;
-using LanvaVan.Shared.Datastore.UI;
 
 namespace LanvaVan.Shared.ContextualActions
 {
@@ -34,10 +30,10 @@ namespace LanvaVan.Shared.ContextualActions
             // present at construction.
             if (_context != null)
             {
-                if (_context.CommandParameters != null)
+                if (_context.CommandParameters13 != null)
                 {
-                    ICommandParameter x = _context.CommandParameters.FindSignal("X");
-                    ICommandParameter y = _context.CommandParameters.FindSignal("Y");
+                    ICommandParameter x = _context.CommandParameters13.FindSignal("X");
+                    ICommandParameter y = _context.CommandParameters13.FindSignal("Y");
                     // Entries that link InputX and InputY need both an X and a Y signal, and
                     // AddAnalysis adds to the parent's command list, so these items are only
                     // offered when a parent exists.
@@ -112,16 +108,16 @@ namespace LanvaVan.Shared.ContextualActions
                     // link finds a matching signal here; a template with no such parameters
                     // passes, because All on an empty sequence is true.
                     IExecCommand convolutionCommand = DefaultCommandFactory.DefaultFromFactory("ConvolutionCommand");
-                    if (convolutionCommand.CommandParameters.Where(cp => cp.AutoLinkNeeded).All(cp => _context.CommandParameters.FindSignal(cp.AutoLink) != null))
+                    if (convolutionCommand.CommandParameters13.Where(cp => cp.AutoLinkNeeded).All(cp => _context.CommandParameters13.FindSignal(cp.AutoLink) != null))
                     {
                         Items.Add(convolutionCommand.Text, null, AddAnalysisAutoLink).Tag = convolutionCommand;
                     }
                     // FindSignal is given alternative names; noise analysis needs a time, a
                     // potential and a current signal, and these three lookups must stay identical
                     // to the ones in AddNoiseAnalysis.
-                    var timeSignal = _context.CommandParameters.FindSignal("CalcTime", "CorrectedTime");
-                    var potentialSignal = _context.CommandParameters.FindSignal("EI_0.CalcPotential", "Potential", "Ecn_0.CalcPotential");
-                    var currentSignal = _context.CommandParameters.FindSignal("EI_0.CalcCurrent", "Current");
+                    var timeSignal = _context.CommandParameters13.FindSignal("CalcTime", "CorrectedTime");
+                    var potentialSignal = _context.CommandParameters13.FindSignal("EI_0.CalcPotential", "Potential", "Ecn_0.CalcPotential");
+                    var currentSignal = _context.CommandParameters13.FindSignal("EI_0.CalcCurrent", "Current");
 
                     if (timeSignal != null && potentialSignal != null && currentSignal != null)
                     {
@@ -130,9 +126,9 @@ namespace LanvaVan.Shared.ContextualActions
                         analysisMenuItem.Text = ((IExecCommand)analysisMenuItem.Tag).Text;
                     }
 
-                    var frequencySignal = _context.CommandParameters.FindSignal("Frequency");
-                    var zRealSignal = _context.CommandParameters.FindSignal("H_Real");
-                    var zImSignal = _context.CommandParameters.FindSignal("H_Imaginary");
+                    var frequencySignal = _context.CommandParameters13.FindSignal("Frequency");
+                    var zRealSignal = _context.CommandParameters13.FindSignal("H_Real");
+                    var zImSignal = _context.CommandParameters13.FindSignal("H_Imaginary");
                     // Impedance entries need frequency plus real and imaginary parts; the same
                     // three names are checked again in AddAnalysisCircleFit and AddAnalysisFra.
                     if (frequencySignal != null && zRealSignal != null && zImSignal != null)
@@ -203,7 +199,7 @@ namespace LanvaVan.Shared.ContextualActions
                     var irDropCorrectionCommand = DefaultCommandFactory.DefaultFromFactory("IrDropCorrection");
                     // Same auto-link test as for convolution; the item is only offered when all
                     // auto-linked inputs can be resolved.
-                    if (irDropCorrectionCommand.CommandParameters.Where(cp => cp.AutoLinkNeeded).All(cp => _context.CommandParameters.FindSignal(cp.AutoLink) != null))
+                    if (irDropCorrectionCommand.CommandParameters13.Where(cp => cp.AutoLinkNeeded).All(cp => _context.CommandParameters13.FindSignal(cp.AutoLink) != null))
                     {
                         Items.Add(irDropCorrectionCommand.Text, null, AddIrDropCorrection).Tag = irDropCorrectionCommand;
                     }
@@ -221,15 +217,15 @@ namespace LanvaVan.Shared.ContextualActions
         {
             IExecCommand command = (sender as ToolStripMenuItem).Tag as IExecCommand;
             command = SerializeHelper.Clone(command);
-            ICommandParameter x = _context.CommandParameters.FindSignal("X");
-            ICommandParameter y = _context.CommandParameters.FindSignal("Y");
+            ICommandParameter x = _context.CommandParameters13.FindSignal("X");
+            ICommandParameter y = _context.CommandParameters13.FindSignal("Y");
          
             // The signals are looked up again at click time, not taken from construction, and
             // nothing is added if either is now missing.
             if (x != null && y != null && _context.Parent != null)
             {
-                command.CommandParameters["InputX"].LinkTo(x);
-                command.CommandParameters["InputY"].LinkTo(y);
+                command.CommandParameters13["InputX"].LinkTo(x);
+                command.CommandParameters13["InputY"].LinkTo(y);
 
                 // Settings are merged into the copy only, so the template in Tag keeps its
                 // defaults for later clicks.
@@ -256,15 +252,15 @@ namespace LanvaVan.Shared.ContextualActions
         {
             IExecCommand command = (sender as ToolStripMenuItem).Tag as IExecCommand;
             command = SerializeHelper.Clone(command);
-            ICommandParameter timeSignal = _context.CommandParameters.FindSignal("CalcTime", "CorrectedTime");
-            ICommandParameter potentialSignal = _context.CommandParameters.FindSignal("EI_0.CalcPotential", "Potential", "Ecn_0.CalcPotential");
-            ICommandParameter currentSignal = _context.CommandParameters.FindSignal("EI_0.CalcCurrent", "Current");
+            ICommandParameter timeSignal = _context.CommandParameters13.FindSignal("CalcTime", "CorrectedTime");
+            ICommandParameter potentialSignal = _context.CommandParameters13.FindSignal("EI_0.CalcPotential", "Potential", "Ecn_0.CalcPotential");
+            ICommandParameter currentSignal = _context.CommandParameters13.FindSignal("EI_0.CalcCurrent", "Current");
 
             if (timeSignal != null && potentialSignal != null && currentSignal != null)
             {
-                command.CommandParameters["InputT"].LinkTo(timeSignal);
-                command.CommandParameters["InputE"].LinkTo(potentialSignal);
-                command.CommandParameters["InputI"].LinkTo(currentSignal);
+                command.CommandParameters13["InputT"].LinkTo(timeSignal);
+                command.CommandParameters13["InputE"].LinkTo(potentialSignal);
+                command.CommandParameters13["InputI"].LinkTo(currentSignal);
 
                 _context.Commands.Add(command);
                 OnAnalysisCommandAdded(command);
@@ -279,14 +275,14 @@ namespace LanvaVan.Shared.ContextualActions
         {
             var command = (sender as ToolStripMenuItem).Tag as IExecCommand;
             command = SerializeHelper.Clone(command);
-            var frequencySignal = _context.CommandParameters.FindSignal("Frequency");
-            var zRealSignal = _context.CommandParameters.FindSignal("H_Real");
-            var zImSignal = _context.CommandParameters.FindSignal("H_Imaginary");
+            var frequencySignal = _context.CommandParameters13.FindSignal("Frequency");
+            var zRealSignal = _context.CommandParameters13.FindSignal("H_Real");
+            var zImSignal = _context.CommandParameters13.FindSignal("H_Imaginary");
             if (frequencySignal != null && zRealSignal != null && zImSignal != null)
             {
-                command.CommandParameters["InputZ"].LinkTo(frequencySignal);
-                command.CommandParameters["InputX"].LinkTo(zRealSignal);
-                command.CommandParameters["InputY"].LinkTo(zImSignal);
+                command.CommandParameters13["InputZ"].LinkTo(frequencySignal);
+                command.CommandParameters13["InputX"].LinkTo(zRealSignal);
+                command.CommandParameters13["InputY"].LinkTo(zImSignal);
 
                 _context.Commands.Add(command);
                 OnAnalysisCommandAdded(command);
@@ -301,14 +297,14 @@ namespace LanvaVan.Shared.ContextualActions
         {
             var command = (sender as ToolStripMenuItem).Tag as IExecCommand;
             command = SerializeHelper.Clone(command);
-            var frequencySignal = _context.CommandParameters.FindSignal("Frequency");
-            var zRealSignal = _context.CommandParameters.FindSignal("H_Real");
-            var zImSignal = _context.CommandParameters.FindSignal("H_Imaginary");
+            var frequencySignal = _context.CommandParameters13.FindSignal("Frequency");
+            var zRealSignal = _context.CommandParameters13.FindSignal("H_Real");
+            var zImSignal = _context.CommandParameters13.FindSignal("H_Imaginary");
             if (frequencySignal != null && zRealSignal != null && zImSignal != null)
             {
-                command.CommandParameters["InputFrequency"].LinkTo(frequencySignal);
-                command.CommandParameters["InputReal"].LinkTo(zRealSignal);
-                command.CommandParameters["InputImaginary"].LinkTo(zImSignal);
+                command.CommandParameters13["InputFrequency"].LinkTo(frequencySignal);
+                command.CommandParameters13["InputReal"].LinkTo(zRealSignal);
+                command.CommandParameters13["InputImaginary"].LinkTo(zImSignal);
 
                 _context.Commands.Add(command);
                 OnAnalysisCommandAdded(command);
@@ -349,11 +345,11 @@ namespace LanvaVan.Shared.ContextualActions
             var command = (sender as ToolStripMenuItem).Tag as IExecCommand;
             command = SerializeHelper.Clone(command);
 
-            foreach (ICommandParameter cp in command.CommandParameters)
+            foreach (ICommandParameter cp in command.CommandParameters13)
             {
                 if (cp.AutoLinkNeeded)
                 {
-                    var x = _context.CommandParameters.FindSignal(cp.AutoLink);
+                    var x = _context.CommandParameters13.FindSignal(cp.AutoLink);
                     if (x != null)
                     {
                         cp.LinkTo(x);

@@ -27,7 +27,7 @@ namespace LanvaVan.Shared.ContextualActions
         /// </summary>
         public static IEnumerable<ICommandParameter> GetAllLinkableSignals(IExecCommand command)
         {
-            return command.CommandParameters.Where(cp => cp.Direction != IParameterDirection.NONE && ((cp.ParameterType & ParameterType.SIGNAL) == ParameterType.SIGNAL || (cp.ParameterType & ParameterType.SIGNAL_REFERENCE) == ParameterType.SIGNAL_REFERENCE));
+            return command.CommandParameters13.Where(cp => cp.Direction != IParameterDirection.NONE && ((cp.ParameterType & ParameterType.SIGNAL) == ParameterType.SIGNAL || (cp.ParameterType & ParameterType.SIGNAL_REFERENCE) == ParameterType.SIGNAL_REFERENCE));
         }
 
         public static SignalBuilderCommand AddBuildSignal(IExecCommand command)
@@ -83,7 +83,7 @@ namespace LanvaVan.Shared.ContextualActions
                 foreach (string key in calc.Keys)
                 {
                     if (dialog.HashTable.ContainsKey(key))
-                        calc.CommandParameters[key].Parameter = dialog.HashTable[key];
+                        calc.CommandParameters13[key].Parameter = dialog.HashTable[key];
                 }
 
                 command.Commands.Add(calc);

@@ -39,7 +39,7 @@ namespace LanvaVan.Shared.ContextualActions
         {
             _context = context;
             // A step without linkable signals gets an empty menu, which hides the plot button.
-            if (_context is null || _context.CommandParameters is null || ContextualActions.GetAllLinkableSignals(_context).Count() == 0)
+            if (_context is null || _context.CommandParameters13 is null || ContextualActions.GetAllLinkableSignals(_context).Count() == 0)
                 return;
 
             foreach (var cmd in DefaultPlots)
@@ -66,13 +66,13 @@ namespace LanvaVan.Shared.ContextualActions
                 cmd = SerializeHelper.Clone<IExecCommand>(cmd, default(System.Runtime.Serialization.StreamingContextStates), null);
 
                 // The command has basicly parameters dangling in the void. Try to automatically link.
-                foreach (var param in cmd.CommandParameters)
+                foreach (var param in cmd.CommandParameters13)
                 {
                     if (param.AutoLinkNeeded && param.AutoLink != null)
                     {
 
                         IExecCommand src = _context;
-                        ICommandParameter param2 = _context.CommandParameters.FindSignal(param.AutoLink);
+                        ICommandParameter param2 = _context.CommandParameters13.FindSignal(param.AutoLink);
                         // Follows windowed signals back to their source so the filter is applied
                         // against the command that produces the data.
                         while (param2 is Windower.WindowedSignalCommandParameter)
@@ -93,7 +93,7 @@ namespace LanvaVan.Shared.ContextualActions
                         }
 
                         List<string> filterAutoLink = CommandHelper.FilterParameterAutoLink(src, param);
-                        var srcParam = _context.CommandParameters.FindSignal(filterAutoLink);
+                        var srcParam = _context.CommandParameters13.FindSignal(filterAutoLink);
                         if (srcParam != null)
                         {
                             param.LinkTo(srcParam);

@@ -72,7 +72,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             // Only commands whose signal parameters include InputX, InputY or InputZ are
             // candidates for repositioning; all other commands stay where they are in the tree.
-            ICommandParameter commandParameter = command.CommandParameters.FindSignal(new string[] { "InputX", "InputY", "InputZ" });
+            ICommandParameter commandParameter = command.CommandParameters13.FindSignal(new string[] { "InputX", "InputY", "InputZ" });
             // InputX, InputY or InputZ found:
             if (commandParameter != null)
             {
@@ -140,7 +140,7 @@ namespace LanvaVan.Shared.DataPresentation
             else if (command is SignalSetCommand)
             {
                 data = new CommandData(command);
-                foreach (ICommandParameter par in command.CommandParameters)
+                foreach (ICommandParameter par in command.CommandParameters13)
                 {
                     SignalCommandParameter scp = par as SignalCommandParameter;
                     if (scp != null)
@@ -174,14 +174,14 @@ namespace LanvaVan.Shared.DataPresentation
 
             // Any command with result parameters always gets a node, even one that matched no
             // branch above, so its results can be shown.
-            if (command.CommandParameters.ContainsResults)
+            if (command.CommandParameters13.ContainsResults)
             {
                 if (data == null)
                     data = new CommandData(command);
 
-                if (command.CommandParameters.ContainsResults)
+                if (command.CommandParameters13.ContainsResults)
                 {
-                    List<ICommandParameter> resultparams = command.CommandParameters.ResultCommandParameterList();
+                    List<ICommandParameter> resultparams = command.CommandParameters13.ResultCommandParameterList();
                     foreach (ICommandParameter resultparam in resultparams)
                     {
                         data.ParameterDataCollection.Add(new CommandParameterData(resultparam));
@@ -423,12 +423,12 @@ namespace LanvaVan.Shared.DataPresentation
                 return signals;
 
             // wave parameters are sorted first
-            List<ICommandParameter> signals2 = commandData.Command.CommandParameters.SignalCommandParameterList().
+            List<ICommandParameter> signals2 = commandData.Command.CommandParameters13.SignalCommandParameterList().
                 FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown; });
 
             // Signal parameters that are not in the signal list are appended after it, each only
             // once, so signals from the list keep the front positions.
-            List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters.CommandParameters(ParameterType.Signal)).
+            List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters13.CommandParameters13(ParameterType.Signal)).
                 FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown && !signals2.Contains(cp); });
 
             signals.AddRange(signals2);
@@ -448,7 +448,7 @@ namespace LanvaVan.Shared.DataPresentation
                 return signals;
 
             // all vaulable signals with direction wo/i/o
-            List<ICommandParameter> signalParamters = command.CommandParameters.SignalCommandParameterList().
+            List<ICommandParameter> signalParamters = command.CommandParameters13.SignalCommandParameterList().
                 FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown; });
 
             signals.AddRange(signalParamters);

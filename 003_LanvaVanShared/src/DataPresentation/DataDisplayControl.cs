@@ -291,8 +291,8 @@ namespace LanvaVan.Shared.DataPresentation {
 			// names) is added to or removed from the plots. Other data still updates the selection
 			// and the analysis editors below.
 			if (commandData != null && commandData.Command != null &&
-				commandData.Command.CommandParameters.FindSignal("X", "InputX", "ResultX") != null &&
-				commandData.Command.CommandParameters.FindSignal("Y", "InputY", "ResultY") != null) {
+				commandData.Command.CommandParameters13.FindSignal("X", "InputX", "ResultX") != null &&
+				commandData.Command.CommandParameters13.FindSignal("Y", "InputY", "ResultY") != null) {
 
 				// Remove previously displayed commanddata since this features
 				// only one plot

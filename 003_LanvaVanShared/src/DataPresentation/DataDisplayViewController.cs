@@ -5,7 +5,6 @@ using System.Linq;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Maths;
-using LanvaVan.Graphics.Common.Commands;
 using LanvaVan.NPlot;
 using LanvaVan.Graphics;
 using LanvaVan.Utils;
@@ -17,7 +16,6 @@ using System.Windows.Forms;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 using LanvaVan.Graphics.ThirdParty.Interactions;
 using LanvaVan.Maths.Commands.Filters;
-using LanvaVan.NPlot.EcoAdditions.Common;
 
 namespace LanvaVan.Shared.DataPresentation
 {
@@ -255,9 +253,9 @@ namespace LanvaVan.Shared.DataPresentation
         {
             // Each axis accepts any of the listed parameter names, so input and result steps share
             // this view.
-            SignalX = CommandData.Command.CommandParameters.FindSignal(new string[] { "X", "InputX", "ResultX" });
-            SignalY = CommandData.Command.CommandParameters.FindSignal(new string[] { "Y", "InputY", "ResultY" });
-            SignalZ = CommandData.Command.CommandParameters.FindSignal(new string[] { "Z", "InputZ", "ResultZ" });
+            SignalX = CommandData.Command.CommandParameters13.FindSignal(new string[] { "X", "InputX", "ResultX" });
+            SignalY = CommandData.Command.CommandParameters13.FindSignal(new string[] { "Y", "InputY", "ResultY" });
+            SignalZ = CommandData.Command.CommandParameters13.FindSignal(new string[] { "Z", "InputZ", "ResultZ" });
         }
 
         private void CreateProperties(IDataset dataset, NPlotDatasetSettingsTable settings)
@@ -291,13 +289,13 @@ namespace LanvaVan.Shared.DataPresentation
 
         private void CreateDrawables(IDataset dataset, NPlotDatasetSettingsTable settings)
         {
-            if (CommandData == null || CommandData.Command == null || CommandData.Command.CommandParameters == null || dataset == null)
+            if (CommandData == null || CommandData.Command == null || CommandData.Command.CommandParameters13 == null || dataset == null)
             {
                 return;
             }
 
             // Make list of drawable commandparameters
-            foreach (ICommandParameter cp in CommandData.Command.CommandParameters.DrawableCommandParameterList())
+            foreach (ICommandParameter cp in CommandData.Command.CommandParameters13.DrawableCommandParameterList())
             {
                 // Parameters with a null value are skipped. A value of any type not listed below
                 // adds nothing.

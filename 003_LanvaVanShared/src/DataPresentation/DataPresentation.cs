@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Database;
 using LanvaVan.Graphics;
 using LanvaVan.Graphics.Settings;
 using LanvaVan.Overall.Settings;
@@ -19,7 +18,6 @@ using LanvaVan.Utils;
 using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Controls;
-using LanvaVan.Utils.Controls.Plot2D;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Shared.Database;
 using LanvaVan.Utils.Sequencer;
@@ -30,7 +28,6 @@ using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.ContextualActions;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Shared.Analysis.EquivalentCircuitEditor;
-using LanvaVan.Shared.Datastore.ParameterEdit;
 
 namespace LanvaVan.Shared.DataPresentation
 {

@@ -37,11 +37,11 @@ namespace LanvaVan.Shared.Database
                 }
             }
 
-            if (strip.CommandParameters != null)
+            if (strip.CommandParameters13 != null)
             {
                 //--- remove local command paramters
                 List<ICommandParameter> removable = new List<ICommandParameter>();
-                foreach (var parameter in strip.CommandParameters)
+                foreach (var parameter in strip.CommandParameters13)
                 {
                     if (parameter.Parent == null || !commands.Contains(parameter.Parent))
                     {
@@ -50,12 +50,12 @@ namespace LanvaVan.Shared.Database
                 }
                 foreach (var parameter in removable)
                 {
-                    strip.CommandParameters.Remove(parameter);
+                    strip.CommandParameters13.Remove(parameter);
                 }
 
                 //--- make DataProviders external dependent
                 List<ICommandParameter> external = new List<ICommandParameter>();
-                foreach (var parameter in strip.CommandParameters)
+                foreach (var parameter in strip.CommandParameters13)
                 {
                     foreach (var provider in CommandModel.FindAllDataProviderCommandParameters(CommandModel.FindRootOfCommandModel(strip), parameter))
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
-using LanvaVan.Shared.Dynamics.Components;
 using LanvaVan.Utils;
 using Microsoft.VisualBasic.FileIO;
 

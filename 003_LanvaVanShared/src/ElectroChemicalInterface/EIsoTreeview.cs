@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.Core;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 

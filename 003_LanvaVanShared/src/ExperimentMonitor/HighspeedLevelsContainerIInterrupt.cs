@@ -23,7 +23,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             oneLevel.Text = "Level";
             oneLevel.Parent = this;
 
-            HEI hei = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+            HEI hei = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();            
             oneLevel.PreGetSetValues = new List<GetSetValue>();
             // Interruption is switched on before the level and switched off in the container's

@@ -62,9 +62,9 @@ namespace LanvaVan.Shared.ExperimentMonitor
       // returned when neither is present.
       get
       {
-        if (FunctionHandler.CommandParameters.Contains("Stop cross counter"))
+        if (FunctionHandler.CommandParameters13.Contains("Stop cross counter"))
           return "Stop cross counter";
-        if (FunctionHandler.CommandParameters.Contains("StopCrossCounter"))
+        if (FunctionHandler.CommandParameters13.Contains("StopCrossCounter"))
           return "StopCrossCounter";
 
         return string.Empty;
@@ -103,9 +103,9 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
       //even if the EI0.CalcXX parameter does not exist, we attach, because we reset our lists, and add new values when the EI0.CalcXX parameters appear
       {
-        if (FunctionHandler.CommandParameters.Contains("EI_0.Calc" + default(SystemSignal)))
+        if (FunctionHandler.CommandParameters13.Contains("EI_0.Calc" + default(SystemSignal)))
         {
-          CommandParameterDataArray calcParameter = (CommandParameterDataArray)FunctionHandler.CommandParameters["EI_0.Calc" + default(SystemSignal)];
+          CommandParameterDataArray calcParameter = (CommandParameterDataArray)FunctionHandler.CommandParameters13["EI_0.Calc" + default(SystemSignal)];
 
           // Built from the interval time and the calc parameter's data list. No results are
           // computed here; they are produced only in the update handler.
@@ -125,15 +125,15 @@ namespace LanvaVan.Shared.ExperimentMonitor
     /// </summary>
     private void RecalculateQ()
     {
-      if (!FunctionHandler.CommandParameters.Contains(SystemSignal.TauArray.ToString()))
+      if (!FunctionHandler.CommandParameters13.Contains(SystemSignal.TauArray.ToString()))
         return;
 
-      List<int> tauValues = ((CommandParameter)(FunctionHandler.CommandParameters[SystemSignal.TauArray.ToString()] as CommandParameterDataArray))?.Value as List<int>;
+      List<int> tauValues = ((CommandParameter)(FunctionHandler.CommandParameters13[SystemSignal.TauArray.ToString()] as CommandParameterDataArray))?.Value as List<int>;
       if (tauValues == null || tauValues.Count == 0)
         return;
 
-      List<double> QPlusList = (List<double>)FunctionHandler.CommandParameters[QPlusParameterName].Value;
-      List<double> QMinList = (List<double>)FunctionHandler.CommandParameters[QMinParameterName].Value;
+      List<double> QPlusList = (List<double>)FunctionHandler.CommandParameters13[QPlusParameterName].Value;
+      List<double> QMinList = (List<double>)FunctionHandler.CommandParameters13[QMinParameterName].Value;
 
       //select the first item from the list of point
       int tau = tauValues.First();
@@ -186,13 +186,13 @@ namespace LanvaVan.Shared.ExperimentMonitor
     /// </summary>
     private void UpdateQplusQminParameters()
     {
-      if (FunctionHandler.CommandParameters.Contains(QPlusParameterName))
+      if (FunctionHandler.CommandParameters13.Contains(QPlusParameterName))
         return;
 
-      CommandParameters commandParameters = new CommandParameters();
+      CommandParameters13 commandParameters = new CommandParameters13();
       commandParameters.Add(CreateCommandParameter(QPlusParameterName, "Q+"));
       commandParameters.Add(CreateCommandParameter(QMinParameterName, "Q-"));
-      FunctionHandler.CommandParameters.AddDynamic(FunctionHandler, commandParameters);
+      FunctionHandler.CommandParameters13.AddDynamic(FunctionHandler, commandParameters);
     }
 
     private ICommandParameter CreateCommandParameter(string name, string text)
@@ -230,7 +230,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
       // Q values are published and the running sums reset only when ScanNumberCalculator reports
       // that a scan completed.
-      if (ScanNumberCalculator.Calculate(FunctionHandler.CommandParameters[StopCrossCounter].ValueAsInt))
+      if (ScanNumberCalculator.Calculate(FunctionHandler.CommandParameters13[StopCrossCounter].ValueAsInt))
       {
         QMin = QCalculator.QMin;
         QPlus = QCalculator.QPlus;

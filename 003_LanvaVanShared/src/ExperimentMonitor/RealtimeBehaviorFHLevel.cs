@@ -67,7 +67,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
       // with 500 total points and 200 measured gives "30.0 (20) s".
       double it = FHLevel.IntervalTime;
       int currentIndex = (int)e.Value;
-      int totalpoints = ((CommandHParameter)FHLevel.CommandParameters["Total Number of points to measure"]).HParameter.InnerParameterObject.ValueAsInt;
+      int totalpoints = ((CommandHParameter)FHLevel.CommandParameters13["Total Number of points to measure"]).HParameter.InnerParameterObject.ValueAsInt;
       double totaltime = it * totalpoints;
       double currentTime = it * currentIndex;
       double leftTime = totaltime - currentTime;
@@ -94,7 +94,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
       if (FHLevel == null || Label1 == null)
         return;
 
-      FHLevel.CommandParameters["Number of datapoints (measured)"].ValueChanged += RealtimeBehaviorFHLevel_ValueChanged;
+      FHLevel.CommandParameters13["Number of datapoints (measured)"].ValueChanged += RealtimeBehaviorFHLevel_ValueChanged;
 
       FHLevel.CommandStateChanged += FHLevel_CommandStateChanged;
     }
@@ -104,7 +104,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
       if (FHLevel == null)
         return;
 
-      FHLevel.CommandParameters["Number of datapoints (measured)"].ValueChanged -= RealtimeBehaviorFHLevel_ValueChanged;
+      FHLevel.CommandParameters13["Number of datapoints (measured)"].ValueChanged -= RealtimeBehaviorFHLevel_ValueChanged;
 
       FHLevel.CommandStateChanged -= FHLevel_CommandStateChanged;
     }

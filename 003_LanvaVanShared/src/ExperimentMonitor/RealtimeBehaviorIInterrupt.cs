@@ -97,18 +97,18 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
       AutolabDisplayController = new AutolabDisplayController(PGDisplayLcdHei, AutolabManualControl);
 
-      if (Command.CommandParameters.Contains("Ru exponential"))
+      if (Command.CommandParameters13.Contains("Ru exponential"))
       {
         // Each display is created only when its parameter exists, starting at NaN with 4 digits. A
         // missing parameter leaves that display null, and its handler skips it.
         ExponentialDisplay = AutolabDisplayController.GetOrCreateDisplay("Ru exponential", "Ru exponential", Symbols.Ohm, double.NaN, 4);
-        Command.CommandParameters["Ru exponential"].ValueChanged += RealtimeBehaviorIInterrupt_ExponentialValueChanged;
+        Command.CommandParameters13["Ru exponential"].ValueChanged += RealtimeBehaviorIInterrupt_ExponentialValueChanged;
       }
 
-      if (Command.CommandParameters.Contains("Ru linear"))
+      if (Command.CommandParameters13.Contains("Ru linear"))
       {
         LinearDisplay = AutolabDisplayController.GetOrCreateDisplay("Ru linear", "Ru linear", Symbols.Ohm, double.NaN, 4);
-        Command.CommandParameters["Ru linear"].ValueChanged += RealtimeBehaviorIInterrupt_LinearValueChanged;
+        Command.CommandParameters13["Ru linear"].ValueChanged += RealtimeBehaviorIInterrupt_LinearValueChanged;
       }
     }
 
@@ -119,10 +119,10 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
       // Each unsubscribe is guarded the same way as in Attach, because indexing a parameter that
       // is not present would fail.
-      if (Command.CommandParameters.Contains("Ru exponential"))
-        Command.CommandParameters["Ru exponential"].ValueChanged -= RealtimeBehaviorIInterrupt_ExponentialValueChanged;
-      if (Command.CommandParameters.Contains("Ru linear"))
-        Command.CommandParameters["Ru linear"].ValueChanged -= RealtimeBehaviorIInterrupt_LinearValueChanged;
+      if (Command.CommandParameters13.Contains("Ru exponential"))
+        Command.CommandParameters13["Ru exponential"].ValueChanged -= RealtimeBehaviorIInterrupt_ExponentialValueChanged;
+      if (Command.CommandParameters13.Contains("Ru linear"))
+        Command.CommandParameters13["Ru linear"].ValueChanged -= RealtimeBehaviorIInterrupt_LinearValueChanged;
 
       AutolabDisplayController = null;
     }

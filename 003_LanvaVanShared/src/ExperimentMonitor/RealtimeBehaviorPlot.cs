@@ -12,7 +12,6 @@ using LanvaVan.Graphics.ThirdParty.NPlotChart;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.NPlot;
-using LanvaVan.NPlot.EcoAdditions.Common;
 using LanvaVan.Shared.ViewControllers;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Datastore;
@@ -167,18 +166,18 @@ namespace LanvaVan.Shared.ExperimentMonitor
             if ((parent != null) && (parent is SignalSetCommand)) parent = parent.Parent;
             if (parent != null)
             {
-                _xSignal = Command.CommandParameters.FindSignal("X", "InputX", "ResultX");
+                _xSignal = Command.CommandParameters13.FindSignal("X", "InputX", "ResultX");
                 if (_xSignal != null)
                 {
                     // The signal is replaced by the parent's matching parameter when one exists,
                     // so values and units come from the producer.
-                    ICommandParameter param = parent.CommandParameters.FindParameter(_xSignal.Parameter);
+                    ICommandParameter param = parent.CommandParameters13.FindParameter(_xSignal.Parameter);
                     if (param != null) _xSignal = param;
                 }
-                _ySignal = Command.CommandParameters.FindSignal("Y", "InputY", "ResultY");
+                _ySignal = Command.CommandParameters13.FindSignal("Y", "InputY", "ResultY");
                 if (_ySignal != null)
                 {
-                    ICommandParameter param = parent.CommandParameters.FindParameter(_ySignal.Parameter);
+                    ICommandParameter param = parent.CommandParameters13.FindParameter(_ySignal.Parameter);
                     if (param != null) _ySignal = param;
                 }
                 if (_xSignal != null && _ySignal != null)
@@ -212,8 +211,8 @@ namespace LanvaVan.Shared.ExperimentMonitor
                         foreach (ICommandParameter cp in yparameters)
                             AddStateChangedEvent(cp);
                     }
-                    else if ((Command != null) && Command.CommandParameters != null &&
-                        Command.CommandParameters.DrawableCommandParameterList().Any() &&
+                    else if ((Command != null) && Command.CommandParameters13 != null &&
+                        Command.CommandParameters13.DrawableCommandParameterList().Any() &&
                         (Command != null) && !_stateEvents.ContainsKey(Command))
                         _stateEvents.Add(Command, execcommand_CommandStateChanged);
                     // The first dataset is created asynchronously under the same lock that AddData
@@ -444,7 +443,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             // outdated fits and markers are replaced rather than piling up.
             _plotDataSet.DrawableItems.Clear();
             //drawables and drawable-sets
-            foreach (ICommandParameter cp in Command.CommandParameters.DrawableCommandParameterList())
+            foreach (ICommandParameter cp in Command.CommandParameters13.DrawableCommandParameterList())
             {
                 if (cp.Value != null)
                 {

@@ -94,7 +94,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
             if (list.Count > 0)
             {
-                hei = TheAutolab.FindInstance(list[0]).GetMainElectrochemicalInterface();
+                hei = TheRenteria.FindInstance(list[0]).GetMainElectrochemicalInterface();
             }
 
             // The value display needs both display controls and an instrument; the state handler

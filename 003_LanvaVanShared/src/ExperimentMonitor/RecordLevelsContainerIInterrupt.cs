@@ -23,7 +23,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             oneLevel.Text = "Level";
             oneLevel.Parent = this;
 
-            HEI hei = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+            HEI hei = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();            
             oneLevel.PreGetSetValues = new List<GetSetValue>();
             // Interruption is switched on just before this level runs. The matching switch-off
@@ -112,7 +112,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
                     FunctionCallLayer fcLayer = fcl as FunctionCallLayer;
                     if (fcLayer != null)
                     {
-                        TheAutolab autolab = TheAutolab.FindInstance(fcLayer);
+                        TheRenteria autolab = TheRenteria.FindInstance(fcLayer);
                         if (autolab != null)
                         {
                             ProcessorType processor = autolab.Connection.EmbeddedProcessor.ProcessorType;
@@ -122,10 +122,10 @@ namespace LanvaVan.Shared.ExperimentMonitor
                                 // The delay depends on both the main module type and the embedded
                                 // processor. The EC03, pc and AC01 processors always get 92 fewer
                                 // than the other processors for the same module.
-                                switch (hei.MainModule.AutolabModule)
+                                switch (hei.MainModule.RenteriaModule)
                                 {
-                                    case AutolabModule.AUTOLAB_TYPE_III:
-                                    case AutolabModule.PGSTAT128N:
+                                    case RenteriaModule.µRenteria_III:
+                                    case RenteriaModule.PGSTAT128N:
                                         if (processor == ProcessorType.EC03 || processor == ProcessorType.pc || processor == ProcessorType.AC01)
                                         {
                                             delay = 111;
@@ -135,8 +135,8 @@ namespace LanvaVan.Shared.ExperimentMonitor
                                             delay = 203;
                                         }
                                         break;
-                                    case AutolabModule.GAMRY_SOLUTIONS:
-                                    case AutolabModule.HYBRID:
+                                    case RenteriaModule.GAMRY_SOLUTIONS:
+                                    case RenteriaModule.HYBRID:
                                         if (processor == ProcessorType.EC03 || processor == ProcessorType.pc || processor == ProcessorType.AC01)
                                         {
                                             delay = 123;

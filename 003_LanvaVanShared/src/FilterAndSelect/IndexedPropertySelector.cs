@@ -2,8 +2,6 @@ using System;
 using System.Reflection;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Physiol.Converters;
-using LanvaVan.Physiol;
 
 namespace LanvaVan.Shared.FilterAndSelect
 {

@@ -124,7 +124,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration {
 			// Errors accumulate in the returned data; an empty result list means the instrument
 			// can run.
 			SimulatedData data = new SimulatedData();
-			TheAutolab instrument = null;
+			TheRenteria instrument = null;
 			if (String.IsNullOrEmpty(_selectedInstrument)) {
 				data.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.
 				                                       	Error,
@@ -133,7 +133,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration {
 				                                       this));
 			}
 			else {
-				instrument = TheAutolab.GetInstance(_selectedInstrument);
+				instrument = TheRenteria.GetInstance(_selectedInstrument);
 				// A missing instance and a lost connection give the same error; the measuring
 				// check only runs on a connected instrument.
 				if (instrument == null || !instrument.Connection.IsConnected) {

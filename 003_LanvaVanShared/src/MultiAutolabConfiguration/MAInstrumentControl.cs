@@ -405,7 +405,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
         private void procedureEditButton_Click(object sender, EventArgs e)
         {
             ProcedureDescription procedureDescription = null;
-            var defaultInstance = TheAutolab.DefaultInstance;
+            var defaultInstance = TheRenteria.DefaultInstance;
             // The Tag holds the full path when the displayed text has been shortened.
             var procedureFilename = this.procedureTextBox.Tag as string ?? this.procedureTextBox.Text;
             try
@@ -418,10 +418,10 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                     // The selected instrument temporarily becomes the default instance while the
                     // procedure is loaded. If no instance exists for _serial, the current default
                     // stays in use.
-                    var instance = TheAutolab.GetInstance(_serial);
+                    var instance = TheRenteria.GetInstance(_serial);
                     if (instance != null)
                     {
-                        TheAutolab.DefaultInstance = instance;
+                        TheRenteria.DefaultInstance = instance;
                     }
                     procedureDescription = ProcedureDescription.Load(procedureFilename,
                                                                      true,
@@ -460,7 +460,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                 // The default instance is restored only after the modal editor closes. The editor
                 // therefore runs with the selected instrument as default. The restore also happens
                 // if loading or the editor throws.
-                TheAutolab.DefaultInstance = defaultInstance;
+                TheRenteria.DefaultInstance = defaultInstance;
             }
         }
         #endregion

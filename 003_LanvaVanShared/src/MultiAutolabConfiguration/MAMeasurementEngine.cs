@@ -16,7 +16,6 @@ using LanvaVan.Shared.ViewControllers;
 using System.Windows.Forms;
 using LanvaVan.Shared.Validation;
 using LanvaVan.Shared.Properties;
-using LanvaVan.Utils.Threading;
 
 namespace LanvaVan.Shared.MultiAutolabConfiguration
 {
@@ -98,7 +97,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
             if (ClearMeasurementPlots != null)
             {
                 bool isMeasuring = false;
-                foreach (var autolab in TheAutolab.GetInstances())
+                foreach (var autolab in TheRenteria.GetInstances())
                 {
                     if (autolab.IsMeasuring)
                     {
@@ -129,15 +128,15 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
             // is created but never used.
             _barrier = new System.Threading.Barrier(_selectedInstruments.Count);
 
-            // Keep a local variable since the TheAutolab.DefaultInstance gets touched
-            var originalAutolab = TheAutolab.DefaultInstance;
+            // Keep a local variable since the TheRenteria.DefaultInstance gets touched
+            var originalAutolab = TheRenteria.DefaultInstance;
             try
             {
                 foreach (var instrument in _selectedInstruments)
                 {
-                    // Loading and building the instrument reads TheAutolab.DefaultInstance, so it
+                    // Loading and building the instrument reads TheRenteria.DefaultInstance, so it
                     // is pointed at each instrument in turn and restored in the finally block.
-                    TheAutolab.DefaultInstance = TheAutolab.GetInstance(instrument.SelectedInstrument);
+                    TheRenteria.DefaultInstance = TheRenteria.GetInstance(instrument.SelectedInstrument);
 
                     instrument.RunProcedure = null;
 
@@ -178,7 +177,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                             // giving a common zero time.
                             _barrier.SignalAndWait();
 
-                            TheAutolab.GetInstance(inst.SelectedInstrument).Connection.Ast.GetTimeStamper().StartAndReset();
+                            TheRenteria.GetInstance(inst.SelectedInstrument).Connection.Ast.GetTimeStamper().StartAndReset();
                         };
 
                         root.CommandStateChanged += (s, e) =>
@@ -247,7 +246,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
 
                         var measurementEngineInstrument = new MeasurementEngineInstrument();
                         measurementEngineInstrument.ProcedureDescriptions.Add(instrument.RunProcedure);
-                        measurementEngineInstrument.Instrument = TheAutolab.DefaultInstance.GetInstrument();
+                        measurementEngineInstrument.Instrument = TheRenteria.DefaultInstance.GetInstrument();
 
                         measurementEngineInstrument.RealtimeViewsRequest += (s, e) =>
                         {
@@ -271,7 +270,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
             }
             finally
             {
-                TheAutolab.DefaultInstance = originalAutolab;
+                TheRenteria.DefaultInstance = originalAutolab;
             }
 
             ValidationEvent += (s, e) =>
@@ -281,7 +280,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                     // Engine results are keyed by instrument, and they are mapped back to the
                     // first description containing the UI serial. If none matches, the serial
                     // itself becomes a new key.
-                    string useForKey = TheAutolab.FindInstance(engineInstrument.Instrument).GetSerial().SerialUsedInUI;
+                    string useForKey = TheRenteria.FindInstance(engineInstrument.Instrument).GetSerial().SerialUsedInUI;
 
                     var keys = from k in validationResults.Keys
                                where k.Contains(useForKey)

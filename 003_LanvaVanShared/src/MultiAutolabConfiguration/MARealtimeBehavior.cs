@@ -70,7 +70,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
 
             // The display is bound to the instrument that the sequence runs on, not to the default
             // instance.
-            MAAutolabDisplay.Hei = TheAutolab.GetInstance(this.ExtendedSequence.Instrument).GetMainElectrochemicalInterface();
+            MAAutolabDisplay.Hei = TheRenteria.GetInstance(this.ExtendedSequence.Instrument).GetMainElectrochemicalInterface();
             MAAutolabDisplay.Monitoring = true;
 
             // Enable buttons after starting procedure

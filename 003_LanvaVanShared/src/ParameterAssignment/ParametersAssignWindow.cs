@@ -6,7 +6,6 @@ using System.IO;
 
 using LanvaVan.Utils;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
-using LanvaVan.Utils.Extensions;
 using LanvaVan.Utils.Sequencer;
 
 using LanvaVan.Shared.Properties;
@@ -415,7 +414,7 @@ namespace LanvaVan.Shared.ParameterAssignment
 
 			// Collection parameter nodes are left as "..." in the label.
 			if (destTreeView.SelectedEcoTreeNode is ParameterTreeNode && 
-				(!(destTreeView.SelectedEcoTreeNode is ParameterCollectionTreeNode)))
+				(!(destTreeView.SelectedEcoTreeNode is LanvaVan.Shared.ProcedureTreeviewExt.ParameterCollectionTreeNode)))
 				textDest = ((ParameterTreeNode) destTreeView.SelectedEcoTreeNode).CommandParameter.Text;
 
 			EcoTreeNode sourceNode = sourceTreeView.SelectedEcoTreeNode;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.RecordManager;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Collections;
@@ -90,7 +89,7 @@ namespace LanvaVan.Shared.ParameterLinkView
 
 		public void AddCommand(IExecCommand execCommand)
 		{
-			foreach (ICommandParameter cp in execCommand.CommandParameters)
+			foreach (ICommandParameter cp in execCommand.CommandParameters13)
 			{
 				AddCommandParameter(cp);
 			}
@@ -99,12 +98,12 @@ namespace LanvaVan.Shared.ParameterLinkView
 			{
 				foreach (HOptionCutoffOnCalculatedProperty hReplicateCalcParmProp in opt.Options.Find<HOptionCutoffOnCalculatedProperty>())
 				{
-						AddCommandParameter(hReplicateCalcParmProp.CommandParameters[2]);
+						AddCommandParameter(hReplicateCalcParmProp.CommandParameters13[2]);
 				}
 			}
-			execCommand.CommandParameters.Clearing += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_Clearing);
-			execCommand.CommandParameters.InsertComplete += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_InsertComplete);
-			execCommand.CommandParameters.RemoveComplete += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_RemoveComplete);
+			execCommand.CommandParameters13.Clearing += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_Clearing);
+			execCommand.CommandParameters13.InsertComplete += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_InsertComplete);
+			execCommand.CommandParameters13.RemoveComplete += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_RemoveComplete);
 			// Nested commands are walked recursively, so links are found across the whole tree,
 			// not just the top level.
 			foreach (IExecCommand cmd in execCommand.Commands)
@@ -152,7 +151,7 @@ namespace LanvaVan.Shared.ParameterLinkView
 		{
 			// Parameters are removed before the nested commands, mirroring the order used in
 			// AddCommand.
-			foreach (ICommandParameter cp in execCommand.CommandParameters)
+			foreach (ICommandParameter cp in execCommand.CommandParameters13)
 			{
 				RemoveCommandParameter(cp);
 			}
@@ -160,9 +159,9 @@ namespace LanvaVan.Shared.ParameterLinkView
 			{
 				RemoveCommand(cmd);
 			}
-			execCommand.CommandParameters.Clearing -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_Clearing);
-			execCommand.CommandParameters.InsertComplete -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_InsertComplete);
-			execCommand.CommandParameters.RemoveComplete -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_RemoveComplete);
+			execCommand.CommandParameters13.Clearing -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_Clearing);
+			execCommand.CommandParameters13.InsertComplete -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_InsertComplete);
+			execCommand.CommandParameters13.RemoveComplete -= new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_RemoveComplete);
 		}
 
 		private void DataArrays_RemoveComplete(object sender, CollectionEventArgs e)

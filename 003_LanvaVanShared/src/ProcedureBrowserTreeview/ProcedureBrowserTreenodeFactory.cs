@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Utils;
-using DefaultSequences;
+using static LanvaVan.Shared.DefaultSequences;
 using ModuleRole = LanvaVan.Renteria.ModuleRole;
 
 namespace LanvaVan.Shared.ProcedureBrowserTreeview
@@ -110,7 +110,7 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
             // The instrument is read once and used only to decide whether the linear scan entries
             // are offered. Unlike CreateFactoryDefaults there is no try, so exceptions from here
             // or from node creation reach the caller.
-            Instrument instrument = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instrument = TheRenteria.DefaultInstance.GetInstrument();
 
             TreeNode node = new TreeNode(text);
             // With additionalString "X" the tooltip reads the resource text, a space, then "X.".

@@ -5,6 +5,7 @@ using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using System.Windows.Input;
+using ICommand = LanvaVan.Utils.Sequencer.ICommand;
 using LanvaVan.Utils;
 using System.Windows;
 
@@ -19,7 +20,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             LanvaVan.Renteria.FunctionHandlers.FHRefDetermination fhref = DefaultFromViewData(viewdata) as LanvaVan.Renteria.FunctionHandlers.FHRefDetermination;
 
-            GetSetValues GSVDefinitions = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface.GetGetSetValueDescriptor().GetSetValues();
+            GetSetValues GSVDefinitions = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface.GetGetSetValueDescriptor().GetSetValues();
 
             // A new list replaces any pre-settings inherited from the view data, so this cell-off
             // is the only pre-setting.

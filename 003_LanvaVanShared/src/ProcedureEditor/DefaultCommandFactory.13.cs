@@ -17,7 +17,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             ExecCommandSequence RootCommand = new ExecCommandSequence() { ViewDataID = "ExecCommandSequenceUnpack" };
 
-            LanvaVan.Renteria.HEI hei = LanvaVan.Renteria.TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            LanvaVan.Renteria.HEI hei = LanvaVan.Renteria.TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             FHGetSetValues Part1_SetConditionings = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 
@@ -57,7 +57,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // The cell is switched on only after the setpoint is set, so the electrode never sees
             // an earlier potential.
             FHSwitchCell Part2E_CellON = DefaultFromViewData("FHSwitchCell") as FHSwitchCell;
-            Part2E_CellON.CommandParameters["OnOff"].Value = OnOff.On;
+            Part2E_CellON.CommandParameters13["OnOff"].Value = OnOff.On;
             RootCommand.Commands.Add(Part2E_CellON);
 
             FHWait Part2F_CondTime = DefaultFromViewData("FHWait") as FHWait;
@@ -86,7 +86,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Switching the cell off must stay last so that every preceding step runs with the
             // cell on.
             FHSwitchCell Part6_CellOFF = DefaultFromViewData("FHSwitchCell") as FHSwitchCell;
-            Part6_CellOFF.CommandParameters["OnOff"].Value = OnOff.Off;
+            Part6_CellOFF.CommandParameters13["OnOff"].Value = OnOff.Off;
             RootCommand.Commands.Add(Part6_CellOFF);
 
 

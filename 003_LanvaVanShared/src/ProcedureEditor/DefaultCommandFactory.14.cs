@@ -1,11 +1,6 @@
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.GetSetValueCommon;
-using LanvaVan.Renteria.GetSetValueGroup;
-using LanvaVan.Renteria.Settings;
-using LanvaVan.Renteria.UI;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.PlotSystem;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Shared.ProcedureEditor
@@ -26,7 +21,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // The interface comes from the default instrument when the sequence is built. The
             // Mode, Bandwidth and CurrentRange descriptors below are therefore those of the
             // instrument connected at that moment.
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -106,7 +101,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // sequence.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -164,7 +159,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // and bandwidth, then the power setpoint, cell on, wait and cell off.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -226,7 +221,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // sequence, using the resistance mode and a resistance setpoint.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -286,7 +281,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // on, wait, cell off. Unlike the CV variant, there is no current-ranging step.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -343,7 +338,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // CV sequence.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -401,7 +396,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // step order as the CV variant.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 
@@ -460,7 +455,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // range and step order as the CV variant.
             ExecCommandSequence command = new ExecCommandSequence();
             command.ViewDataID = "ExecCommandSequenceUnpack";
-            HEI hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             #region FHGetSetValues
 

@@ -127,7 +127,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             CVLinearScanAdc164 command = DefaultFromViewData(viewdata) as CVLinearScanAdc164;
             // Add E device range application commands
-            HEI instr = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI instr = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
             GetSetValues gs = instr.GetGetSetValueDescriptor().GetSetValues();
 
             // Both lists are replaced outright, so any pre- or post-settings already held by the
@@ -159,7 +159,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             CVLinearScanAdcHs command = DefaultFromViewData(viewdata) as CVLinearScanAdcHs;
             // Add E device range application commands
-            HEI instr = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI instr = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
             GetSetValues gs = instr.GetGetSetValueDescriptor().GetSetValues();
 
             command.PreGetSetValues = new List<GetSetValue>();
@@ -236,7 +236,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             SampledDC command = DefaultFromViewData(viewdata) as SampledDC;
             // Each pulse method gets a single-segment sampler built for the current instrument.
             // The flag order passed here matters and is the same for all pulse methods.
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             // The sampler is marked global, so the command's one sampler serves all of its pulses.
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsIvsE") as SignalSetCommand;
@@ -250,7 +250,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand DifferentialPulse(String viewdata)
         {
             DifferentialPulse command = DefaultFromViewData(viewdata) as DifferentialPulse;
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsdeltaIvsE") as SignalSetCommand;
             // The differential pulse plot uses the setpoint and time of pulse 0, and the current
@@ -265,7 +265,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand SquareWave(String viewdata)
         {
             SquareWave command = DefaultFromViewData(viewdata) as SquareWave;
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsdeltaIvsE") as SignalSetCommand;
             SafeLinkTo(plot0, "X", command, "CalcSetpointApplied");
@@ -278,7 +278,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand NormalPulse(String viewdata)
         {
             NormalPulse command = DefaultFromViewData(viewdata) as NormalPulse;
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsIvsE") as SignalSetCommand;
             // Normal pulse links the plot to the command's parameters by matching them
@@ -291,7 +291,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand DifferentialNormalPulse(String viewdata)
         {
             DifferentialNormalPulse command = DefaultFromViewData(viewdata) as DifferentialNormalPulse;
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsdeltaIvsE") as SignalSetCommand;
             // Differential normal pulse takes its signals from pulse 1, not pulse 0.
@@ -307,7 +307,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // This is a direct cast, so a different command type throws InvalidCastException here
             // and does not give null.
             FHACVoltammetry command = (FHACVoltammetry)DefaultFromViewData(viewdata);
-            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, false, true));
+            command.SetSampler(HEISampler.CreateSingleSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, false, true));
             command.IsGlobalSampler = true;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsIacvsE") as SignalSetCommand;
             SafeLinkTo(plot0, "X", command, "Calcacvpulse0.SetpointApplied");
@@ -398,7 +398,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHLevel command = DefaultFromViewData(viewdata) as FHLevel;
             // The galvanostatic recording sets up a multi-segment sampler whose first flag is
             // false. The constant power variant passes true for it.
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), false, true, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), false, true, true);
             command.SetSampler(sampler);
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvst") as SignalSetCommand;
             SafeLinkTo(plot0, "X", command, "CalcTime");
@@ -411,7 +411,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand RecordSignalsConstantPower(String viewdata)
         {
             FHLevel command = DefaultFromViewData(viewdata) as FHLevel;
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, true, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, true, true);
             command.SetSampler(sampler);
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvst") as SignalSetCommand;
             SafeLinkTo(plot0, "X", command, "CalcTime");

@@ -20,7 +20,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             var fh = DefaultFromViewData(viewdata) as FHLevel;
             // The first flag is true here and false in the open-circuit and galvanostatic
             // builders, so this sampler is configured differently from theirs.
-            var sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, true, true);
+            var sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, true, true);
             fh.SetSampler(sampler);
             var pe=DefaultFromFactory("PlotsEvst") as SignalSetCommand;
             SafeLinkTo(pe, "X", fh, "CalcTime");
@@ -47,7 +47,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         private static ICommand OcpCommand(string viewdata)
         {
             var fh = (FHLevelOcp)DefaultFromViewData(viewdata);
-            var instrument = TheAutolab.DefaultInstance.GetInstrument();
+            var instrument = TheRenteria.DefaultInstance.GetInstrument();
             var sampler = HEISampler.CreateMultiSegmentSampler(instrument, false, true, true);
             // Throws if the interface exposes no potential signal of the ADC164 kind, because the
             // derivative and the segment check below both depend on it.
@@ -66,13 +66,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             HCalcDerivativeProperty derivCalc;
             // Reuses a derivative already registered under this key, so repeated builds do not
             // register a second object under the same role URI.
-            if (TheAutolab.DefaultInstance.ContainsObjectWithRoleUri(roleUri))
-                derivCalc = (HCalcDerivativeProperty)TheAutolab.DefaultInstance.FindObjectWithRoleUri(roleUri);
+            if (TheRenteria.DefaultInstance.ContainsObjectWithRoleUri(roleUri))
+                derivCalc = (HCalcDerivativeProperty)TheRenteria.DefaultInstance.FindObjectWithRoleUri(roleUri);
             else
             {
                 derivCalc = new HCalcDerivativeProperty(timeCalcProp,
                     sampler.HTimeProperty.CalcProperty, roleUri, unit);
-                TheAutolab.DefaultInstance.RegisterObject(derivCalc);
+                TheRenteria.DefaultInstance.RegisterObject(derivCalc);
             }
             // The derivative is only calculated, never read from hardware, so it goes in its own
             // calc-only segment after the sampled segments.
@@ -136,7 +136,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         private static ICommand ChronoMethodsGalv(string viewdata)
         {
             var fh = DefaultFromViewData(viewdata) as RecordLevelsContainer;
-            var sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), false, true, true);
+            var sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), false, true, true);
             fh.SetSampler(sampler);
             var pe = DefaultFromFactory("PlotsEvst") as SignalSetCommand;
             SafeLinkTo(pe, "X", fh, "Corrected time");

@@ -39,19 +39,19 @@ namespace LanvaVan.Shared.ProcedureEditor
             // All five values below are in seconds and are exposed InOut so that the user can edit
             // them. They only take effect through the SafeLinkTo calls at the end of the method.
             ICommandParameter p = new CommandParameter(thisExec, "InterruptTime", string.Empty, new ParameterObject(0.002), IParameterDirection.InOut, "s", ParameterType.CommandParameter);
-            thisExec.CommandParameters.Add(p);
+            thisExec.CommandParameters13.Add(p);
 
             p = new CommandParameter(thisExec, "StartXLinear", string.Empty, new ParameterObject(0.000), IParameterDirection.InOut, "s", ParameterType.CommandParameter);
-            thisExec.CommandParameters.Add(p);
+            thisExec.CommandParameters13.Add(p);
 
             p = new CommandParameter(thisExec, "EndXLinear", string.Empty, new ParameterObject(0.0005), IParameterDirection.InOut, "s", ParameterType.CommandParameter);
-            thisExec.CommandParameters.Add(p);
+            thisExec.CommandParameters13.Add(p);
 
             p = new CommandParameter(thisExec, "StartXExp", string.Empty, new ParameterObject(0.000), IParameterDirection.InOut, "s", ParameterType.CommandParameter);
-            thisExec.CommandParameters.Add(p);
+            thisExec.CommandParameters13.Add(p);
 
             p = new CommandParameter(thisExec, "EndXExp", string.Empty, new ParameterObject(0.002), IParameterDirection.InOut, "s", ParameterType.CommandParameter);
-            thisExec.CommandParameters.Add(p);
+            thisExec.CommandParameters13.Add(p);
 
             // step 1
             ExecCommandSequence step1 = new ExecCommandSequence();
@@ -74,7 +74,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             };
             levelDummy.Commands.Add(level);
 
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, true, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, true, true);
 
             levelDummy.SetSampler(sampler);
             step1.Commands.Add(levelDummy);
@@ -95,7 +95,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 Parent = levelPulse
             };
 
-            var hei = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+            var hei = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             GetSetValues mGetSetValues = null;
             mGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             level.PreGetSetValues = new System.Collections.Generic.List<GetSetValue>();
@@ -122,7 +122,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // This sampler is also given to mImMeas below, so both containers share the same
             // sampler instance.
-            sampler = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), false, true, true);
+            sampler = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), false, true, true);
             levelPulse.SetSampler(sampler);
 
             step1.Commands.Add(levelPulse);
@@ -137,13 +137,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // These parameters are hidden from the user. The interrupt measurement's time and
             // potential signals are the inputs to the regressions.
-            mImMeas.CommandParameters["Corrected time"].ParameterType = ParameterType.Ignored;
-            mImMeas.CommandParameters["Levelcount"].ParameterType = ParameterType.Ignored;
-            mImMeas.CommandParameters["Index"].ParameterType = ParameterType.Ignored;
-            mImMeas.CommandParameters["InterruptTime"].Text = "Duration of interrupt (s)";
-            mImMeas.CommandParameters["TimeIInterrupt"].Text = "Time from interrupt";
+            mImMeas.CommandParameters13["Corrected time"].ParameterType = ParameterType.Ignored;
+            mImMeas.CommandParameters13["Levelcount"].ParameterType = ParameterType.Ignored;
+            mImMeas.CommandParameters13["Index"].ParameterType = ParameterType.Ignored;
+            mImMeas.CommandParameters13["InterruptTime"].Text = "Duration of interrupt (s)";
+            mImMeas.CommandParameters13["TimeIInterrupt"].Text = "Time from interrupt";
 			mImMeas.SetSampler(sampler);
-            mImMeas.CommandParameters["Calc" + SystemSignal.IIReal].ParameterType = ParameterType.Ignored;
+            mImMeas.CommandParameters13["Calc" + SystemSignal.IIReal].ParameterType = ParameterType.Ignored;
 
             step1.Commands.Add(mImMeas);
 
@@ -276,8 +276,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             // These two parameters are looked up by name, so the keys depend on the
             // DestinationName strings above. Marking them Output is what offers Ru as a procedure
             // result, and renaming either destination breaks this lookup.
-            thisExec.CommandParameters["Ru linear"].ParameterType |= ParameterType.Output;
-            thisExec.CommandParameters["Ru exponential"].ParameterType |= ParameterType.Output;
+            thisExec.CommandParameters13["Ru linear"].ParameterType |= ParameterType.Output;
+            thisExec.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.Output;
 
 			// Setting links
 

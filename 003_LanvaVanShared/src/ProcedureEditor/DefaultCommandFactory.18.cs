@@ -10,13 +10,9 @@ using LanvaVan.Utils.Datastore;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria;
 using LanvaVan.Graphics.Settings;
-using LanvaVan.Renteria.ToolKit;
 using System.Drawing;
 using System.Windows.Documents;
-using LanvaVan.Renteria.Configuration.Wizard;
-using LanvaVan.Renteria.Reports.ReportModel;
 using LanvaVan.Utils;
-using LanvaVan.UtilsTools;
 
 namespace LanvaVan.Shared.ProcedureEditor
 {
@@ -37,19 +33,19 @@ namespace LanvaVan.Shared.ProcedureEditor
             // InterruptTime is linked to the high-speed container, so it sets how long the current
             // is interrupted and therefore the longest sensible EndXExp.
             ICommandParameter par0 = new CommandParameter(command, "InterruptTime", "", new ParameterObject(2.0E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
-            command.CommandParameters.Add(par0);
+            command.CommandParameters13.Add(par0);
             // The linear window of 0 to 0.5 ms covers only the start of the decay, while the
             // exponential window of 0 to 2 ms matches the default 2 ms interrupt time and spans
             // the whole interruption.
             ICommandParameter par2 = new CommandParameter(command, "StartXLinear", "", new ParameterObject(0.0), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
-            command.CommandParameters.Add(par2);
+            command.CommandParameters13.Add(par2);
             ICommandParameter par3 = new CommandParameter(command, "EndXLinear", "", new ParameterObject(0.5E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
-            command.CommandParameters.Add(par3);
+            command.CommandParameters13.Add(par3);
 
             ICommandParameter par4 = new CommandParameter(command, "StartXExp", "", new ParameterObject(0.0), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
-            command.CommandParameters.Add(par4);
+            command.CommandParameters13.Add(par4);
             ICommandParameter par5 = new CommandParameter(command, "EndXExp", "", new ParameterObject(2.0E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
-            command.CommandParameters.Add(par5);
+            command.CommandParameters13.Add(par5);
 
             #region Procedure
             ExecCommandSequence sequence0 = new ExecCommandSequence();
@@ -67,7 +63,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             lvl1.Parent = container1;
             container1.Commands.Add(lvl1);
 
-            HEISampler sampler0 = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(),
+            HEISampler sampler0 = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(),
                 true,
                 true,
                 true );
@@ -87,7 +83,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             lvl2.Parent = container2;
 
             
-            HEI hei1 = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+            HEI hei1 = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             GetSetValues getsetvaluesHi = null;
             getsetvaluesHi = hei1.GetGetSetValueDescriptor().GetSetValues();
             lvl2.PreGetSetValues = new List<GetSetValue>();
@@ -113,7 +109,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 
 
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(
-                TheAutolab.DefaultInstance.GetInstrument(),
+                TheRenteria.DefaultInstance.GetInstrument(),
                 false,
                 true,
                 true );
@@ -125,20 +121,20 @@ namespace LanvaVan.Shared.ProcedureEditor
             container3.ViewDataID = "MeasIinterruptFastNotUsed";
             container3.Text = "Measure interrupt high speed";
 
-            container3.HighSpeedAdc = TheAutolab.DefaultInstance.FindAdcHs();
+            container3.HighSpeedAdc = TheRenteria.DefaultInstance.FindAdcHs();
             // At a 1 µs sample time the 0.5 ms linear window holds about 500 points and a 2 ms
             // interrupt about 2000.
             container3.SampleTime = 1.0E-6;
 
             // These container outputs are demoted to optional so they do not show as required
             // parameters of the procedure.
-            container3.CommandParameters["Corrected time"].ParameterType = ParameterType.Optional;
-            container3.CommandParameters["Levelcount"].ParameterType = ParameterType.Optional;
-            container3.CommandParameters["Index"].ParameterType = ParameterType.Optional;
+            container3.CommandParameters13["Corrected time"].ParameterType = ParameterType.Optional;
+            container3.CommandParameters13["Levelcount"].ParameterType = ParameterType.Optional;
+            container3.CommandParameters13["Index"].ParameterType = ParameterType.Optional;
 
-            container3.CommandParameters["InterruptTime"].Text = "Duration of interrupt (s)";
-            container3.CommandParameters["TimeIInterrupt"].Text = "Time from interrupt";
-            container3.CommandParameters["Calc" + SystemSignal.Time].ParameterType = ParameterType.Optional;
+            container3.CommandParameters13["InterruptTime"].Text = "Duration of interrupt (s)";
+            container3.CommandParameters13["TimeIInterrupt"].Text = "Time from interrupt";
+            container3.CommandParameters13["Calc" + SystemSignal.Time].ParameterType = ParameterType.Optional;
 
 
 
@@ -255,8 +251,8 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // Marking both Ru values as result options exposes them as outputs of the command;
             // these parameters must exist on the command by this point or the lookups fail.
-            command.CommandParameters["Ru linear"].ParameterType |= ParameterType.ResultOption;
-            command.CommandParameters["Ru exponential"].ParameterType |= ParameterType.ResultOption;
+            command.CommandParameters13["Ru linear"].ParameterType |= ParameterType.ResultOption;
+            command.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.ResultOption;
 
             // Link
             SafeLinkTo(container3, "InterruptTime", command, "InterruptTime");
@@ -304,11 +300,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             ExecCommandSequence command = DefaultFromViewData(viewdata) as ExecCommandSequence;
 
 
-            Instrument instr = TheAutolab.DefaultInstance.GetInstrument();
+            Instrument instr = TheRenteria.DefaultInstance.GetInstrument();
             HEI hei = instr.ElectrochemicalInterface;
 
 
-            HAutolabModuleBase integrator0 = TheAutolab.DefaultInstance.FindIntegrator();
+            HRenteriaModuleBase integrator0 = TheRenteria.DefaultInstance.FindIntegrator();
             IGetSetValueDescriptor integrator0Descriptor = integrator0 as IGetSetValueDescriptor;
 
 
@@ -339,8 +335,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             cAddChargeConst.Commands.Add(getSet1);
 
             FHWait command2 = DefaultFromFactory("FHWait") as FHWait;
-            command2.CommandParameters["Time"].Value = 0.005;
-            command2.CommandParameters["Interval time"].Value = 10000;
+            command2.CommandParameters13["Time"].Value = 0.005;
+            command2.CommandParameters13["Interval time"].Value = 10000;
             cAddChargeConst.Commands.Add(command2);
 
             FHGetSetValues getSet2 = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
@@ -357,8 +353,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHLevel command3 = DefaultFromViewData("FHLevel") as FHLevel;
             // With a 2 s duration and a 0.1 interval, the level gives on the order of twenty
             // points for the linear drift fit.
-            command3.CommandParameters["Duration"].Value = 2;
-            command3.CommandParameters["Interval time in µs"].Value = 0.1;
+            command3.CommandParameters13["Duration"].Value = 2;
+            command3.CommandParameters13["Interval time in µs"].Value = 0.1;
             command3.GeneralSettingsTable = new GeneralSettingsTable();
             // SkipCellCheck is set because the cell is deliberately off during this level.
             command3.GeneralSettingsTable.Add("SkipCellCheck", true);

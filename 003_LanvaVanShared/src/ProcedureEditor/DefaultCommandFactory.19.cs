@@ -23,10 +23,10 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             ExecCommandSequence seqFIAMeas = DefaultFromViewData(viewdata) as ExecCommandSequence;
 
-            ElectrochemicalInterface electrochemicalInterface = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            ElectrochemicalInterface electrochemicalInterface = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             FIAScan seqScan = DefaultFromFactory("FIAScan") as FIAScan;
-            IGetSetValueDescriptor fia = TheAutolab.DefaultInstance.FindFIA() as IGetSetValueDescriptor;
+            IGetSetValueDescriptor fia = TheRenteria.DefaultInstance.FindFIA() as IGetSetValueDescriptor;
 
             seqScan.PreGetSetValues = new List<GetSetValue>();
             // The result of this call is discarded; the Dsg value is looked up again from a fresh
@@ -60,7 +60,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Only the first collected FIAMeasurement gets its input set to REAL; this indexing
             // throws if the scan contains no FIAMeasurement.
             CommonCommand[] commonCommandsTemp = CommandModel.CollectCommands<FIAMeasurement>(seqScan, null, null);
-            commonCommandsTemp[0].InputSelectionEx = Autolab.InputSelection.REAL;
+            commonCommandsTemp[0].InputSelectionEx = Renteria.InputSelection.REAL;
             // The scan is added before the signal builder so the builder, which searches one level
             // deep, finds the FIAMeasurement results already in the sequence.
             seqFIAMeas.Commands.Add(seqScan);
@@ -389,7 +389,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHWait retval = DefaultFromViewData(viewdata) as FHWait;
 
-            HIME663 ime = TheAutolab.DefaultInstance.FindIME();
+            HIME663 ime = TheRenteria.DefaultInstance.FindIME();
             GetSetValues gsv = null;
             retval.PreGetSetValues = new List<GetSetValue>();
             gsv = ime.GetGetSetValueDescriptor().GetSetValues();
@@ -411,7 +411,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHGetSetValues retval = DefaultFromViewData(viewdata) as FHGetSetValues;
 
             GetSetValues gsv = null;
-            HIME663 ime = TheAutolab.DefaultInstance.FindIME();
+            HIME663 ime = TheRenteria.DefaultInstance.FindIME();
 
             gsv = ime.GetGetSetValueDescriptor().GetSetValues();
             retval.GetSetValues.Add(DefaultSequences.GetAndPrepare<OnOff>(gsv, "Stirrer", OnOff.Off));
@@ -424,14 +424,14 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHGetSetValues retval = DefaultFromViewData(viewdata) as FHGetSetValues;
 
             GetSetValues gsv = null;
-            HIME663 ime = TheAutolab.DefaultInstance.FindIME();
+            HIME663 ime = TheRenteria.DefaultInstance.FindIME();
 
             gsv = ime.GetGetSetValueDescriptor().GetSetValues();
             // NewDrop is set to 5; a 500 ms wait is queued after it, giving the new drop time
             // before the next step runs.
             retval.GetSetValues.Add(DefaultSequences.GetAndPrepare<int>(gsv, "NewDrop", 5));
 
-            gsv = TheAutolab.DefaultInstance.GetInstrument().HWait.GetGetSetValueDescriptor().GetSetValues();
+            gsv = TheRenteria.DefaultInstance.GetInstrument().HWait.GetGetSetValueDescriptor().GetSetValues();
             retval.PostGetSetValues = new List<GetSetValue>();
             retval.PostGetSetValues.Add(DefaultSequences.GetAndPrepare<int>(gsv, "MilliSeconds", 500));
 

@@ -18,7 +18,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             ExecCommandSequence RootCommand = new ExecCommandSequence() { ViewDataID = "ExecCommandSequenceUnpack" };
 
-            LanvaVan.Renteria.HEI hei = LanvaVan.Renteria.TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            LanvaVan.Renteria.HEI hei = LanvaVan.Renteria.TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             FHGetSetValues Part1_SetConditionings = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 
@@ -52,7 +52,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             RootCommand.Commands.Add(Part2D_ConditioningPotential);
 
             FHSwitchCell Part2E_CellON = DefaultFromViewData("FHSwitchCell") as FHSwitchCell;
-            Part2E_CellON.CommandParameters["OnOff"].Value = OnOff.On;
+            Part2E_CellON.CommandParameters13["OnOff"].Value = OnOff.On;
             RootCommand.Commands.Add(Part2E_CellON);
 
             FHWait Part2F_CondTime = DefaultFromViewData("FHWait") as FHWait;
@@ -90,7 +90,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Must remain the final step so the cell stays on through deposition, equilibration
             // and ranging.
             FHSwitchCell Part6_CellOFF = DefaultFromViewData("FHSwitchCell") as FHSwitchCell;
-            Part6_CellOFF.CommandParameters["OnOff"].Value = OnOff.Off;
+            Part6_CellOFF.CommandParameters13["OnOff"].Value = OnOff.Off;
             RootCommand.Commands.Add(Part6_CellOFF);
 
 

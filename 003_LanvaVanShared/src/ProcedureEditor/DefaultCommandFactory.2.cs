@@ -1,10 +1,8 @@
 namespace LanvaVan.Shared.ProcedureEditor
 {
-    using Autolab;
     using LanvaVan.Renteria;
     using LanvaVan.Graphics;
     using LanvaVan.Graphics.Settings;
-    using LanvaVan.Shared.ViewDatas;
     using LanvaVan.Utils;
     using LanvaVan.Utils.Datastore;
     using LanvaVan.Utils.Sequencer;

@@ -26,8 +26,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Dosino_1";
-            c.CommandParameters["Special"].Value = "EXCHANGE";
+            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["Special"].Value = "EXCHANGE";
             return c;
         }
 
@@ -37,8 +37,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Dosino_1";
-            c.CommandParameters["Special"].Value = "FILL";
+            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["Special"].Value = "FILL";
             return c;
         }
 
@@ -48,15 +48,15 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Dosino_1";
-            c.CommandParameters["Special"].Value = "PREPARE";
+            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["Special"].Value = "PREPARE";
             // "Input" is a template, and each "{n}" placeholder in it must have a matching
             // parameter key of exactly the same text. If the template and the keys disagree, the
             // placeholder has no value set here.
-            c.CommandParameters["Input"].Value = "{0}";
+            c.CommandParameters13["Input"].Value = "{0}";
             // Sets the default value of the single placeholder "{0}" to 1. The editor shows this
             // as the starting value, and the user may change it.
-            c.CommandParameters["{0}"].Value = 1;
+            c.CommandParameters13["{0}"].Value = 1;
             return c;
         }
 
@@ -66,10 +66,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Dosino_1";
-            c.CommandParameters["Special"].Value = "TOEND";
-            c.CommandParameters["Input"].Value = "{0}";
-            c.CommandParameters["{0}"].Value = 1;
+            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["Special"].Value = "TOEND";
+            c.CommandParameters13["Input"].Value = "{0}";
+            c.CommandParameters13["{0}"].Value = 1;
             return c;
         }
 
@@ -84,11 +84,11 @@ namespace LanvaVan.Shared.ProcedureEditor
                 LanvaVan.Communication.External.ExternalDeviceCommandInitialize;
             // DeviceType is set as an enum value, not a string. SAMP sets the type used for the
             // sample processor; the stirrer initialize step uses STIRR instead.
-            c.CommandParameters["DeviceType"].Value = 
+            c.CommandParameters13["DeviceType"].Value = 
                 LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.SAMP;
             // This device name must match the name used by the close and special sample processor
             // steps below, so that a default procedure addresses one device.
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
             return c;
         }
 
@@ -101,7 +101,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandClose c = 
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as 
             LanvaVan.Communication.External.ExternalDeviceCommandClose;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
             return c;
         }
 
@@ -112,13 +112,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "LIFT";
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "LIFT";
             // The template has two placeholders separated by ";". The parameter keys "{0}" and
             // "{1}" below must both exist, or the indexer assignment fails.
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
-            c.CommandParameters["{1}"].Value = 0;
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
+            c.CommandParameters13["{1}"].Value = 0;
             return c;
         }
 
@@ -129,11 +129,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "MOVE";
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
-            c.CommandParameters["{1}"].Value = 1;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "MOVE";
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
+            c.CommandParameters13["{1}"].Value = 1;
             return c;
         }
 
@@ -144,12 +144,12 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "INJECT";
-            c.CommandParameters["Input"].Value = "{0}";
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "INJECT";
+            c.CommandParameters13["Input"].Value = "{0}";
             // The single placeholder defaults to 0 here, while the dosing steps default theirs to
             // 1.
-            c.CommandParameters["{0}"].Value = 0;
+            c.CommandParameters13["{0}"].Value = 0;
             return c;
         }
 
@@ -160,10 +160,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "PERPUMP";
-            c.CommandParameters["Input"].Value = "{0}";
-            c.CommandParameters["{0}"].Value = 0;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "PERPUMP";
+            c.CommandParameters13["Input"].Value = "{0}";
+            c.CommandParameters13["{0}"].Value = 0;
             return c;
         }
 
@@ -174,11 +174,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "VALVE";
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
-            c.CommandParameters["{1}"].Value = 0;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "VALVE";
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
+            c.CommandParameters13["{1}"].Value = 0;
             return c;
         }
 
@@ -189,11 +189,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "PUMP";
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
-            c.CommandParameters["{1}"].Value = 0;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "PUMP";
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
+            c.CommandParameters13["{1}"].Value = 0;
             return c;
         }
 
@@ -204,13 +204,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "SWING";
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "SWING";
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
             // The second value is a float literal (0f), unlike the int values in the other
             // two-placeholder steps. Changing it to 0 would store an int instead.
-            c.CommandParameters["{1}"].Value = 0f;
+            c.CommandParameters13["{1}"].Value = 0f;
             return c;
         }
 
@@ -221,11 +221,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "SampleProcessor_1";
-            c.CommandParameters["Special"].Value = "STIR";
-            c.CommandParameters["Input"].Value = "{0};{1}";
-            c.CommandParameters["{0}"].Value = 1;
-            c.CommandParameters["{1}"].Value = 0;
+            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["Special"].Value = "STIR";
+            c.CommandParameters13["Input"].Value = "{0};{1}";
+            c.CommandParameters13["{0}"].Value = 1;
+            c.CommandParameters13["{1}"].Value = 0;
             return c;
         }
 
@@ -236,9 +236,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandInitialize c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandInitialize;
-            c.CommandParameters["DeviceType"].Value =
+            c.CommandParameters13["DeviceType"].Value =
                 LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.STIRR;
-            c.CommandParameters["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
             return c;
         }
 
@@ -249,7 +249,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandClose c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandClose;
-            c.CommandParameters["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
             return c;
         }
 
@@ -260,12 +260,12 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
             // The special name is "STIRRER", not "SPEED". The name of this method does not appear
             // in the command text.
-            c.CommandParameters["Special"].Value = "STIRRER";
-            c.CommandParameters["Input"].Value = "{0}";
-            c.CommandParameters["{0}"].Value = 0;
+            c.CommandParameters13["Special"].Value = "STIRRER";
+            c.CommandParameters13["Input"].Value = "{0}";
+            c.CommandParameters13["{0}"].Value = 0;
             return c;
         }
 
@@ -276,14 +276,14 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "Stirrer_1";
-            c.CommandParameters["Special"].Value = "STIRRER_GET";
+            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["Special"].Value = "STIRRER_GET";
             // An empty Input means this step sends no placeholder values. The reading comes back
             // through the Response template instead.
-            c.CommandParameters["Input"].Value = "";
+            c.CommandParameters13["Input"].Value = "";
             // The "{0}" in Response marks where the returned value is captured. No "{0}" parameter
             // is set here, unlike the input templates above.
-            c.CommandParameters["Response"].Value = "{0}";
+            c.CommandParameters13["Response"].Value = "{0}";
             return c;
         }
 
@@ -294,10 +294,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "DigitalIO_1";
-            c.CommandParameters["Special"].Value = "GET";
-            c.CommandParameters["Input"].Value = "";
-            c.CommandParameters["Response"].Value = "{0}";
+            c.CommandParameters13["DeviceName"].Value = "DigitalIO_1";
+            c.CommandParameters13["Special"].Value = "GET";
+            c.CommandParameters13["Input"].Value = "";
+            c.CommandParameters13["Response"].Value = "{0}";
             return c;
         }
 
@@ -308,11 +308,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters["DeviceName"].Value = "DigitalIO_1";
-            c.CommandParameters["Special"].Value = "SET";
+            c.CommandParameters13["DeviceName"].Value = "DigitalIO_1";
+            c.CommandParameters13["Special"].Value = "SET";
             // The default output pattern is a 13-character string of '0' characters, passed
             // directly as Input with no placeholders.
-            c.CommandParameters["Input"].Value = "0000000000000";
+            c.CommandParameters13["Input"].Value = "0000000000000";
             return c;
         }
 
@@ -325,10 +325,10 @@ namespace LanvaVan.Shared.ProcedureEditor
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
             // "Device" is a generic name rather than a numbered device, so the user is expected to
             // pick the target device in the editor.
-            c.CommandParameters["DeviceName"].Value = "Device";
-            c.CommandParameters["Special"].Value = "WAIT";
+            c.CommandParameters13["DeviceName"].Value = "Device";
+            c.CommandParameters13["Special"].Value = "WAIT";
             // WAIT takes no input values, so the template is left empty.
-            c.CommandParameters["Input"].Value = "";
+            c.CommandParameters13["Input"].Value = "";
             return c;
         }
 
@@ -345,27 +345,27 @@ namespace LanvaVan.Shared.ProcedureEditor
             SignalSetCommand c = DefaultFromViewData(viewdata) as SignalSetCommand;
 
             //Power
-            c.CommandParameters["X"].AutoLinkNeeded = true;
+            c.CommandParameters13["X"].AutoLinkNeeded = true;
             // The cycle position signal is listed first on the X axis, ahead of the calculated
             // power.
-            c.CommandParameters["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["X"].AutoLink.Add("EI_0.CalcPower");
+            c.CommandParameters13["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPower");
 
 
             //default prioritys for yaxis
             //signals within cycle
-            c.CommandParameters["Y"].AutoLinkNeeded = true;
-            c.CommandParameters["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Y"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Y"].AutoLinkNeeded = true;
+            c.CommandParameters13["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcPotential");
 
             //Z
-            c.CommandParameters["Z"].AutoLinkNeeded = true;
+            c.CommandParameters13["Z"].AutoLinkNeeded = true;
             // Z gets a longer fallback list than X or Y: scan number, then time, then cycle
             // position, then potential.
-            c.CommandParameters["Z"].AutoLink.Add("ScanNumber");
-            c.CommandParameters["Z"].AutoLink.Add("CalcTime");
-            c.CommandParameters["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Z"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
+            c.CommandParameters13["Z"].AutoLink.Add("CalcTime");
+            c.CommandParameters13["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
 
             return c;
         }
@@ -391,31 +391,31 @@ namespace LanvaVan.Shared.ProcedureEditor
             c.GeneralSettingsTable.NPlotDatasetSettingsTable3D = tab3;
 
             //Power
-            c.CommandParameters["X"].AutoLinkNeeded = true;
-            c.CommandParameters["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["X"].AutoLink.Add("EI_0.CalcPower");
+            c.CommandParameters13["X"].AutoLinkNeeded = true;
+            c.CommandParameters13["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPower");
 
             //default prioritys for yaxis
             //signals within cycle
             //Y
-            c.CommandParameters["Y"].AutoLinkNeeded = true;
-            c.CommandParameters["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Y"].AutoLinkNeeded = true;
+            c.CommandParameters13["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
             // The current candidates go from the single electrode, to the bipotentiostat array, to
             // integrated charge current. This order matches the Z list below, where the same three
             // signals follow potential.
-            c.CommandParameters["Y"].AutoLink.Add("EI_0.CalcCurrent");
-            c.CommandParameters["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
-            c.CommandParameters["Y"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
+            c.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcCurrent");
+            c.CommandParameters13["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
+            c.CommandParameters13["Y"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
 
 
             //Z
-            c.CommandParameters["Z"].AutoLinkNeeded = true;
-            c.CommandParameters["Z"].AutoLink.Add("ScanNumber");
-            c.CommandParameters["Z"].AutoLink.Add("CalcTime");
-            c.CommandParameters["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Z"].AutoLink.Add("EI_0.CalcPotential");
-            c.CommandParameters["Z"].AutoLink.Add("BipotArray_0.CalcCurrent");
-            c.CommandParameters["Z"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
+            c.CommandParameters13["Z"].AutoLinkNeeded = true;
+            c.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
+            c.CommandParameters13["Z"].AutoLink.Add("CalcTime");
+            c.CommandParameters13["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Z"].AutoLink.Add("BipotArray_0.CalcCurrent");
+            c.CommandParameters13["Z"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
 
             return c;
         }
@@ -426,28 +426,28 @@ namespace LanvaVan.Shared.ProcedureEditor
             // The power-over-time plot uses no separate settings table, so it keeps whatever the
             // view data supplied.
             SignalSetCommand c = DefaultFromViewData(viewdata) as SignalSetCommand;
-            c.CommandParameters["X"].AutoLinkNeeded = true;
-            c.CommandParameters["X"].AutoLink.Add("CalcTime");
+            c.CommandParameters13["X"].AutoLinkNeeded = true;
+            c.CommandParameters13["X"].AutoLink.Add("CalcTime");
             // "ImportResultX" follows time as a fallback X signal, paired with "ImportResultY" at
             // the end of the Y list.
-            c.CommandParameters["X"].AutoLink.Add("ImportResultX");
+            c.CommandParameters13["X"].AutoLink.Add("ImportResultX");
 
             //default prioritys for yaxis
             //Y
-            c.CommandParameters["Y"].AutoLinkNeeded = true;
-            c.CommandParameters["Y"].AutoLink.Add("EI_0.CalcPower");
+            c.CommandParameters13["Y"].AutoLinkNeeded = true;
+            c.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcPower");
             // "Channel1" sits between the electrode power and the bipotentiostat array power in
             // priority.
-            c.CommandParameters["Y"].AutoLink.Add("Channel1");
-            c.CommandParameters["Y"].AutoLink.Add("BipotArray_0.CalcPower");
-            c.CommandParameters["Y"].AutoLink.Add("ImportResultY");
+            c.CommandParameters13["Y"].AutoLink.Add("Channel1");
+            c.CommandParameters13["Y"].AutoLink.Add("BipotArray_0.CalcPower");
+            c.CommandParameters13["Y"].AutoLink.Add("ImportResultY");
 
 
             //Z
-            c.CommandParameters["Z"].AutoLinkNeeded = true;
+            c.CommandParameters13["Z"].AutoLinkNeeded = true;
             // Z has the single candidate "Index", unlike the scan, time and cycle lists of the
             // other plots.
-            c.CommandParameters["Z"].AutoLink.Add("Index");
+            c.CommandParameters13["Z"].AutoLink.Add("Index");
 
             return c;
         }
@@ -459,23 +459,23 @@ namespace LanvaVan.Shared.ProcedureEditor
             // only the calculated X signal differs.
             SignalSetCommand c = DefaultFromViewData(viewdata) as SignalSetCommand;
             //Resistance
-            c.CommandParameters["X"].AutoLinkNeeded = true;
-            c.CommandParameters["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["X"].AutoLink.Add("EI_0.CalcResistance");
+            c.CommandParameters13["X"].AutoLinkNeeded = true;
+            c.CommandParameters13["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["X"].AutoLink.Add("EI_0.CalcResistance");
 
             //default prioritys for yaxis
             //signals within cycle
             //Y
-            c.CommandParameters["Y"].AutoLinkNeeded = true;
-            c.CommandParameters["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Y"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Y"].AutoLinkNeeded = true;
+            c.CommandParameters13["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcPotential");
 
             //Z
-            c.CommandParameters["Z"].AutoLinkNeeded = true;
-            c.CommandParameters["Z"].AutoLink.Add("ScanNumber");
-            c.CommandParameters["Z"].AutoLink.Add("CalcTime");
-            c.CommandParameters["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Z"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Z"].AutoLinkNeeded = true;
+            c.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
+            c.CommandParameters13["Z"].AutoLink.Add("CalcTime");
+            c.CommandParameters13["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
 
             return c;
         }
@@ -497,29 +497,29 @@ namespace LanvaVan.Shared.ProcedureEditor
             c.GeneralSettingsTable.NPlotDatasetSettingsTable3D = tab3;
 
             //Resistance
-            c.CommandParameters["X"].AutoLinkNeeded = true;
-            c.CommandParameters["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["X"].AutoLinkNeeded = true;
+            c.CommandParameters13["X"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
             // Resistance replaces power on X. The Y and Z lists here are identical to those in
             // PlotsIvsP.
-            c.CommandParameters["X"].AutoLink.Add("EI_0.CalcResistance");
+            c.CommandParameters13["X"].AutoLink.Add("EI_0.CalcResistance");
 
             //default prioritys for yaxis
             //signals within cycle
             //Y
-            c.CommandParameters["Y"].AutoLinkNeeded = true;
-            c.CommandParameters["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Y"].AutoLink.Add("EI_0.CalcCurrent");
-            c.CommandParameters["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
-            c.CommandParameters["Y"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
+            c.CommandParameters13["Y"].AutoLinkNeeded = true;
+            c.CommandParameters13["Y"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcCurrent");
+            c.CommandParameters13["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
+            c.CommandParameters13["Y"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
 
             //Z
-            c.CommandParameters["Z"].AutoLinkNeeded = true;
-            c.CommandParameters["Z"].AutoLink.Add("ScanNumber");
-            c.CommandParameters["Z"].AutoLink.Add("CalcTime");
-            c.CommandParameters["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
-            c.CommandParameters["Z"].AutoLink.Add("EI_0.CalcPotential");
-            c.CommandParameters["Z"].AutoLink.Add("BipotArray_0.CalcCurrent");
-            c.CommandParameters["Z"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
+            c.CommandParameters13["Z"].AutoLinkNeeded = true;
+            c.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
+            c.CommandParameters13["Z"].AutoLink.Add("CalcTime");
+            c.CommandParameters13["Z"].AutoLink.Add(LanvaVan.Renteria.SystemSignal.Controller_Enum_CyclePosition.ToString());
+            c.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
+            c.CommandParameters13["Z"].AutoLink.Add("BipotArray_0.CalcCurrent");
+            c.CommandParameters13["Z"].AutoLink.Add("Integrator_0.CalcIntegratedCurrent");
 
             return c;
         }

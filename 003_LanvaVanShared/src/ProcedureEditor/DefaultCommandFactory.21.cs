@@ -7,7 +7,6 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Parser;
 using LanvaVan.Shared.Commands;
-using LanvaVan.Utils.Commands;
 using LanvaVan.Shared.Database;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Shared.Properties;
@@ -148,11 +147,6 @@ namespace LanvaVan.Shared.ProcedureEditor
             // The dictionary has to exist before InitializeCommands fills it with the creators.
             _defaultCommands = new Dictionary<string, CommandCreator>();
             InitializeCommands();
-        }
-
-        private static Dictionary<string, CommandCreator> DefaultCommands
-        {
-            get { return _defaultCommands; }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using System.Windows.Input;
+using ICommand = LanvaVan.Utils.Sequencer.ICommand;
 using LanvaVan.Utils;
 using System.Windows;
 using LanvaVan.Shared.ViewData;

@@ -3,36 +3,20 @@
 using System;
 using System.Drawing;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.Devices;
-using LanvaVan.Renteria.Devices.Shrimp.Commands;
-using LanvaVan.Renteria.Devices.Aska.Commands;
-using LanvaVan.Renteria.Devices.Commands;
-using LanvaVan.Renteria.Support;
 using LanvaVan.Graphics;
 using LanvaVan.Graphics.Settings;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Commands;
-using LanvaVan.Maths.Commands.Classification;
 using LanvaVan.Maths.Commands.Functions;
-using LanvaVan.Maths.Commands.Statistics;
 using LanvaVan.Maths.Parser;
 using LanvaVan.Shared.Analysis.NoiseAnalysis;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
-using LanvaVan.Shared.ImportExport;
-using LanvaVan.Shared.ProcedureData;
-using LanvaVan.Shared.ProcedureEditor.Converters;
-using LanvaVan.Shared.ProcedureEditor.Filters;
-using LanvaVan.Shared.ProcedureEditor.Selectors;
-using LanvaVan.Shared.ScanAnalysis;
-using LanvaVan.Shared.ScanHandling;
-using LanvaVan.Shared.Wizard.Pages;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Commands;
 using Point = System.Windows.Point;
 
 #endregion
@@ -68,23 +52,23 @@ namespace LanvaVan.Shared.ProcedureEditor
 			// Each AutoLink list holds candidate signal names, and adding them in this order sets
 			// which name is tried first. Instrument signals come before plain channel and column
 			// names from imported data.
-			noise.CommandParameters["InputE"].AutoLinkNeeded = true;
-			noise.CommandParameters["InputE"].AutoLink.Add("EI_0.CalcPotential");
-			noise.CommandParameters["InputE"].AutoLink.Add("Potential");
-			noise.CommandParameters["InputE"].AutoLink.Add("Ecn_0.CalcPotential");
-			noise.CommandParameters["InputE"].AutoLink.Add("Channel1");
-			noise.CommandParameters["InputE"].AutoLink.Add("Column2");
+			noise.CommandParameters13["InputE"].AutoLinkNeeded = true;
+			noise.CommandParameters13["InputE"].AutoLink.Add("EI_0.CalcPotential");
+			noise.CommandParameters13["InputE"].AutoLink.Add("Potential");
+			noise.CommandParameters13["InputE"].AutoLink.Add("Ecn_0.CalcPotential");
+			noise.CommandParameters13["InputE"].AutoLink.Add("Channel1");
+			noise.CommandParameters13["InputE"].AutoLink.Add("Column2");
 
-			noise.CommandParameters["InputI"].AutoLinkNeeded = true;
-			noise.CommandParameters["InputI"].AutoLink.Add("EI_0.CalcCurrent");
-			noise.CommandParameters["InputI"].AutoLink.Add("Current");
-			noise.CommandParameters["InputI"].AutoLink.Add("Channel2");
-			noise.CommandParameters["InputI"].AutoLink.Add("Column3");
+			noise.CommandParameters13["InputI"].AutoLinkNeeded = true;
+			noise.CommandParameters13["InputI"].AutoLink.Add("EI_0.CalcCurrent");
+			noise.CommandParameters13["InputI"].AutoLink.Add("Current");
+			noise.CommandParameters13["InputI"].AutoLink.Add("Channel2");
+			noise.CommandParameters13["InputI"].AutoLink.Add("Column3");
 
-			noise.CommandParameters["InputT"].AutoLinkNeeded = true;
-			noise.CommandParameters["InputT"].AutoLink.Add("CalcTime");
-			noise.CommandParameters["InputT"].AutoLink.Add("CorrectedTime");
-			noise.CommandParameters["InputT"].AutoLink.Add("Column1");
+			noise.CommandParameters13["InputT"].AutoLinkNeeded = true;
+			noise.CommandParameters13["InputT"].AutoLink.Add("CalcTime");
+			noise.CommandParameters13["InputT"].AutoLink.Add("CorrectedTime");
+			noise.CommandParameters13["InputT"].AutoLink.Add("Column1");
 
 			return noise;
 		}
@@ -120,10 +104,10 @@ namespace LanvaVan.Shared.ProcedureEditor
 			dataset3D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
 
-			ssc.CommandParameters["X"].AutoLinkNeeded = true;
-			ssc.CommandParameters["X"].AutoLink.Add("OutputF");
-			ssc.CommandParameters["Y"].AutoLinkNeeded = true;
-			ssc.CommandParameters["Y"].AutoLink.Add("OutputE");
+			ssc.CommandParameters13["X"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["X"].AutoLink.Add("OutputF");
+			ssc.CommandParameters13["Y"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["Y"].AutoLink.Add("OutputE");
 
 			return ssc;
 		}
@@ -161,10 +145,10 @@ namespace LanvaVan.Shared.ProcedureEditor
 			dataset3D.LineColor = Color.Red;
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
 
-			ssc.CommandParameters["X"].AutoLinkNeeded = true;
-			ssc.CommandParameters["X"].AutoLink.Add("OutputF");
-			ssc.CommandParameters["Y"].AutoLinkNeeded = true;
-			ssc.CommandParameters["Y"].AutoLink.Add("OutputI");
+			ssc.CommandParameters13["X"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["X"].AutoLink.Add("OutputF");
+			ssc.CommandParameters13["Y"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["Y"].AutoLink.Add("OutputI");
 
 			return ssc;
 		}
@@ -200,10 +184,10 @@ namespace LanvaVan.Shared.ProcedureEditor
 			dataset3D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
 
-			ssc.CommandParameters["X"].AutoLinkNeeded = true;
-			ssc.CommandParameters["X"].AutoLink.Add("OutputF");
-			ssc.CommandParameters["Y"].AutoLinkNeeded = true;
-			ssc.CommandParameters["Y"].AutoLink.Add("OutputZ");
+			ssc.CommandParameters13["X"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["X"].AutoLink.Add("OutputF");
+			ssc.CommandParameters13["Y"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["Y"].AutoLink.Add("OutputZ");
 
 			return ssc;
 		}
@@ -228,21 +212,21 @@ namespace LanvaVan.Shared.ProcedureEditor
 			dataset3D.LineColor = Color.Red;
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
 
-			ssc.CommandParameters["X"].AutoLinkNeeded = true;
-			ssc.CommandParameters["X"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
-			ssc.CommandParameters["X"].AutoLink.Add("EI_0.CalcPotential");
-			ssc.CommandParameters["X"].AutoLink.Add("Channel1");
-			ssc.CommandParameters["X"].AutoLink.Add("ImportResultX");
-			ssc.CommandParameters["Y"].AutoLinkNeeded = true;
-			ssc.CommandParameters["Y"].AutoLink.Add("Eqcm_0.CalcDeltaFrequency");
+			ssc.CommandParameters13["X"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["X"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
+			ssc.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPotential");
+			ssc.CommandParameters13["X"].AutoLink.Add("Channel1");
+			ssc.CommandParameters13["X"].AutoLink.Add("ImportResultX");
+			ssc.CommandParameters13["Y"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["Y"].AutoLink.Add("Eqcm_0.CalcDeltaFrequency");
 
-			ssc.CommandParameters["Z"].AutoLinkNeeded = true;
-			ssc.CommandParameters["Z"].AutoLink.Add("ScanNumber");
-			ssc.CommandParameters["Z"].AutoLink.Add("CalcTime");
-			ssc.CommandParameters["Z"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
-			ssc.CommandParameters["Z"].AutoLink.Add("EI_0.CalcPotential");
-			ssc.CommandParameters["Z"].AutoLink.Add("Channel1");
-			ssc.CommandParameters["Z"].AutoLink.Add("ImportResultY");
+			ssc.CommandParameters13["Z"].AutoLinkNeeded = true;
+			ssc.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
+			ssc.CommandParameters13["Z"].AutoLink.Add("CalcTime");
+			ssc.CommandParameters13["Z"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
+			ssc.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
+			ssc.CommandParameters13["Z"].AutoLink.Add("Channel1");
+			ssc.CommandParameters13["Z"].AutoLink.Add("ImportResultY");
 
 			return ssc;
 		}
@@ -258,7 +242,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			string execCommandMultiParamForeachID = Resources.ExecCommandMultiParamForeach;
 			string idCalcCurrent = "EI_0.CalcCurrent";
 			string filterIDFHLinearSweep = Resources.FHLinearSweep;
-			string filterIDAutolabRDE = Resources.AutolabRDE;
+			string filterIDAutolabRDE = Resources.RenteriaRDE;
 
 			ExecCommandSequence ecs = (ExecCommandSequence)DefaultFromViewData(viewdata);
 			ecs.GeneralSettingsTable = new GeneralSettingsTable();
@@ -277,7 +261,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			CommandTypeFilter cbOmegaRootFilter = new CommandTypeFilter(execCommandMultiParamForeachID, typeof(ExecCommandMultiParamForeach));
 			cbOmegaRootFilter.SubFilter = new ParameterProviderFilter(filterIDAutolabRDE);
 			cbOmegaRootFilter.SubFilter.Selectors.Add(new CommandParameterSelector(Symbols.OmegaSmall, Symbols.OmegaSmall));
-			cbOmegaRootFilter.SubFilter.Selectors.Add(new CommandParameterSelector(Resources.AutolabRDE_Value, "Value"));
+			cbOmegaRootFilter.SubFilter.Selectors.Add(new CommandParameterSelector(Resources.RenteriaRDE_Value, "Value"));
 			ecs.Commands.Add(calcOmegaRoot);
 			// The filter is assigned after the builder is added to the sequence, so when it
 			// resolves, the builder already belongs to the sequence.
@@ -433,7 +417,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			iLimParser.SetKeys(expressionParserArray.Variables(iLimParser.Function));
 			// iₖ is kept as a single value but also flagged as an output array, so later steps can
 			// link to it like the other array signals.
-			iLimParser.CommandParameters["iₖ"].ParameterType |= ParameterType.OutputArray;
+			iLimParser.CommandParameters13["iₖ"].ParameterType |= ParameterType.OutputArray;
 			iLimParser.AddOrRenameDestination(iLimParser.DestinationName, iLimParser.DestinationUnit);
 			ecs.Commands.Add(iLimParser);
 			// The intercept is taken from the "a" output of the second regression, so it must link

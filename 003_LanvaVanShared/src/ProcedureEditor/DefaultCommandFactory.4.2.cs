@@ -1,6 +1,7 @@
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Maths.Convolution;
 using System.Windows.Input;
+using ICommand = LanvaVan.Utils.Sequencer.ICommand;
 using LanvaVan.Utils;
 using System.Windows;
 using LanvaVan.Shared.Properties;
@@ -19,16 +20,16 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Maths.Convolution.ConvolutionCommand ConvolutionCommand = (ConvolutionCommand)DefaultFromViewData(viewdata);
 
             // set CommandParameters autolinks
-            ConvolutionCommand.CommandParameters["Current"].AutoLinkNeeded = true;
+            ConvolutionCommand.CommandParameters13["Current"].AutoLinkNeeded = true;
             // The candidates are tried in order, so the calculated current is preferred over an
             // earlier convoluted current.
-            ConvolutionCommand.CommandParameters["Current"].AutoLink.Add("EI_0.CalcCurrent");
-            ConvolutionCommand.CommandParameters["Current"].AutoLink.Add("ConvolutedCurrent");
-            ConvolutionCommand.CommandParameters["Time"].AutoLinkNeeded = true;
+            ConvolutionCommand.CommandParameters13["Current"].AutoLink.Add("EI_0.CalcCurrent");
+            ConvolutionCommand.CommandParameters13["Current"].AutoLink.Add("ConvolutedCurrent");
+            ConvolutionCommand.CommandParameters13["Time"].AutoLinkNeeded = true;
             // Time prefers the calculated time, then the corrected time, then raw time.
-            ConvolutionCommand.CommandParameters["Time"].AutoLink.Add("CalcTime");
-            ConvolutionCommand.CommandParameters["Time"].AutoLink.Add("CorrectedTime");
-            ConvolutionCommand.CommandParameters["Time"].AutoLink.Add("Time");
+            ConvolutionCommand.CommandParameters13["Time"].AutoLink.Add("CalcTime");
+            ConvolutionCommand.CommandParameters13["Time"].AutoLink.Add("CorrectedTime");
+            ConvolutionCommand.CommandParameters13["Time"].AutoLink.Add("Time");
 
             // This one does not handle the plot for you, so we add a plot command ...
 

@@ -1,13 +1,10 @@
 using System;
 using LanvaVan.Shared.Properties;
-using LanvaVan.InfoRecorder;
 using LanvaVan.Maths;
-using LanvaVan.Graphics.GraphicsView;
 using LanvaVan.Graphics.Settings;
 using LanvaVan.Graphics;
 using LanvaVan.NPlot;
 using LanvaVan.Utils;
-using LanvaVan.Configuration;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Shared.FilterAndSelect;
@@ -19,7 +16,7 @@ namespace LanvaVan.Shared.ProcedureEditor
     {
         static ICommand Ragone(string viewdata)
         {
-            string signalPotential = Autolab.SystemSignal.PotApplied.ToString();
+            string signalPotential = Renteria.SystemSignal.PotApplied.ToString();
             string signalCurrent = "EI_0.CalcCurrent";
             string signalTime = "CalcTime";
             string parameterProvider = "Potential and Current data";

@@ -2,34 +2,21 @@ namespace LanvaVan.Shared.ProcedureEditor
 {
 using System;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Logging;
-using LanvaVan.Utils.Mvc;
 using LanvaVan.Utils.Datastore;
-using LanvaVan.Utils.Data;
 using LanvaVan.Graphics;
 using LanvaVan.Renteria;
 using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.Utils.Sequencer;
 using System.Drawing;
 using LanvaVan.Maths.Commands.Generators;
-using LanvaVan.Maths.Commands.SignalSerializers.Readers;
 using LanvaVan.Shared.Commands;
 using LanvaVan.Shared.Windower;
-using LanvaVan.Shared.NeuronIndexer;
-using LanvaVan.Data.Neuron;
 using LanvaVan.Maths;
-using LanvaVan.Maths.Commands.SignalSerializers.Writers;
 using LanvaVan.Renteria.Commands;
-using LanvaVan.Renteria.EcoVis;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.ViewData;
-using LanvaVan.Maths.Commands.StoreAndRetrieve;
-using LanvaVan.Renteria.Utils;
 using LanvaVan.Graphics.Settings;
-using LanvaVan.Utils.Datastore.CommandParameters;
-using LanvaVan.Utils.UserInteraction;
-using LanvaVan.Shared.ConfigurationTool;
 
 public static partial class DefaultCommandFactory
 {
@@ -177,18 +164,18 @@ public static partial class DefaultCommandFactory
 	{
 		SignalSetCommand b = DefaultFromViewData(viewdata) as SignalSetCommand;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
 		// Both X names are listed so the plot links to whichever DC potential signal the procedure
 		// provides.
-		b.CommandParameters["X"].AutoLink.Add("DcOffsetChannel1");
-		b.CommandParameters["X"].AutoLink.Add("ChannelXDC");
+		b.CommandParameters13["X"].AutoLink.Add("DcOffsetChannel1");
+		b.CommandParameters13["X"].AutoLink.Add("ChannelXDC");
 
 		string destImag = "(-" + Symbols.OmegaSmall + "Z'')^2";
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add(destImag);
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add(destImag);
 
-		b.CommandParameters["Z"].AutoLinkNeeded = true;
-		b.CommandParameters["Z"].AutoLink.Add("Frequency");
+		b.CommandParameters13["Z"].AutoLinkNeeded = true;
+		b.CommandParameters13["Z"].AutoLink.Add("Frequency");
 
 		return b;
 	}
@@ -197,16 +184,16 @@ public static partial class DefaultCommandFactory
 	{
 		SignalSetCommand b = DefaultFromViewData(viewdata) as SignalSetCommand;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
-		b.CommandParameters["X"].AutoLink.Add("DcOffsetChannel1");
-		b.CommandParameters["X"].AutoLink.Add("ChannelXDC");
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLink.Add("DcOffsetChannel1");
+		b.CommandParameters13["X"].AutoLink.Add("ChannelXDC");
 
 		string destRes = "(1/Cp^2)";
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add(destRes);
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add(destRes);
 
-		b.CommandParameters["Z"].AutoLinkNeeded = true;
-		b.CommandParameters["Z"].AutoLink.Add("Frequency");
+		b.CommandParameters13["Z"].AutoLinkNeeded = true;
+		b.CommandParameters13["Z"].AutoLink.Add("Frequency");
 
 		return b;
 	}
@@ -231,16 +218,16 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
 		// X is linked to time, so the raw AC potential is plotted as a waveform against time.
-		b.CommandParameters["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
+		b.CommandParameters13["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add("RawChannelX");
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add("RawChannelX");
 
 		// Z is not auto-linked, so these diagnostic plots stay two-dimensional unless the user
 		// links Z.
-		b.CommandParameters["Z"].AutoLinkNeeded = false;
+		b.CommandParameters13["Z"].AutoLinkNeeded = false;
 
 		return b;
 	}
@@ -266,13 +253,13 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
-		b.CommandParameters["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add("RawChannelY");
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add("RawChannelY");
 
-		b.CommandParameters["Z"].AutoLinkNeeded = false;
+		b.CommandParameters13["Z"].AutoLinkNeeded = false;
 
 		return b;
 	}
@@ -297,14 +284,14 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
-		b.CommandParameters["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
 		// Y is the raw ADC resolution of the potential channel, plotted over time.
-		b.CommandParameters["Y"].AutoLink.Add("RawADCResolutionX");
+		b.CommandParameters13["Y"].AutoLink.Add("RawADCResolutionX");
 
-		b.CommandParameters["Z"].AutoLinkNeeded = false;
+		b.CommandParameters13["Z"].AutoLinkNeeded = false;
 
 		return b;
 	}
@@ -328,13 +315,13 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
-		b.CommandParameters["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLink.Add("RawTime");//no link to index or dimensionless parameters!
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add("RawADCResolutionY");
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add("RawADCResolutionY");
 
-		b.CommandParameters["Z"].AutoLinkNeeded = false;
+		b.CommandParameters13["Z"].AutoLinkNeeded = false;
 
 		return b;
 	}
@@ -356,14 +343,14 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
 		// Raw potential is plotted against raw current, so one sine period gives a closed loop.
-		b.CommandParameters["X"].AutoLink.Add("RawChannelX");//no link to index or dimensionless parameters!
+		b.CommandParameters13["X"].AutoLink.Add("RawChannelX");//no link to index or dimensionless parameters!
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add("RawChannelY");
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add("RawChannelY");
 
-		b.CommandParameters["Z"].AutoLinkNeeded = false;
+		b.CommandParameters13["Z"].AutoLinkNeeded = false;
 
 		return b;
 	}
@@ -388,15 +375,15 @@ public static partial class DefaultCommandFactory
 
 		b.GeneralSettingsTable.NPlotSettingsTable3D = d3;
 
-		b.CommandParameters["X"].AutoLinkNeeded = true;
-		b.CommandParameters["X"].AutoLink.Add("Frequency");
+		b.CommandParameters13["X"].AutoLinkNeeded = true;
+		b.CommandParameters13["X"].AutoLink.Add("Frequency");
 
-		b.CommandParameters["Y"].AutoLinkNeeded = true;
-		b.CommandParameters["Y"].AutoLink.Add("CurrentRangeError");
+		b.CommandParameters13["Y"].AutoLinkNeeded = true;
+		b.CommandParameters13["Y"].AutoLink.Add("CurrentRangeError");
 
-		b.CommandParameters["Z"].AutoLinkNeeded = true;
+		b.CommandParameters13["Z"].AutoLinkNeeded = true;
 		// Z is the point index, so the 3D view separates repeated measurements.
-		b.CommandParameters["Z"].AutoLink.Add("Index");
+		b.CommandParameters13["Z"].AutoLink.Add("Index");
 
 		return b;
 	}
@@ -408,8 +395,8 @@ public static partial class DefaultCommandFactory
 		// own curve.
 		b.Distinct = true;
 		b.WindowType = SignalWindowerCommand.WindowCalculateType.Normal;
-		b.CommandParameters["Source"].AutoLinkNeeded = true;
-		b.CommandParameters["Source"].AutoLink.Add("ScanNumber");
+		b.CommandParameters13["Source"].AutoLinkNeeded = true;
+		b.CommandParameters13["Source"].AutoLink.Add("ScanNumber");
 
 		SignalSetCommand s1 = DefaultFromFactory("PlotsIvsE") as SignalSetCommand;
 		// The plot links to the windower outputs rather than to the raw signals, so that it only
@@ -465,12 +452,12 @@ public static partial class DefaultCommandFactory
 
 		// Each export input auto-links to the signal of the same name that the FRA selectors
 		// produce.
-		cmd.CommandParameters["Frequency"].AutoLinkNeeded = true;
-		cmd.CommandParameters["Frequency"].AutoLink.Add("Frequency");
-		cmd.CommandParameters["H_Real"].AutoLinkNeeded = true;
-		cmd.CommandParameters["H_Real"].AutoLink.Add("H_Real");
-		cmd.CommandParameters["H_Imaginary"].AutoLinkNeeded = true;
-		cmd.CommandParameters["H_Imaginary"].AutoLink.Add("H_Imaginary");
+		cmd.CommandParameters13["Frequency"].AutoLinkNeeded = true;
+		cmd.CommandParameters13["Frequency"].AutoLink.Add("Frequency");
+		cmd.CommandParameters13["H_Real"].AutoLinkNeeded = true;
+		cmd.CommandParameters13["H_Real"].AutoLink.Add("H_Real");
+		cmd.CommandParameters13["H_Imaginary"].AutoLinkNeeded = true;
+		cmd.CommandParameters13["H_Imaginary"].AutoLink.Add("H_Imaginary");
 
 		return cmd;
 	}

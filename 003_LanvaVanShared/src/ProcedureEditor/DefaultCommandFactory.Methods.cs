@@ -3,21 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using LanvaVan.Graphics;
-using LanvaVan.Baseline;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.BasicCVs;
-using LanvaVan.Renteria.Utils;
-using LanvaVan.Mathematics;
-using LanvaVan.Cyclic;
-using LanvaVan.Shared.Utils;
 using LanvaVan.Shared.ViewData;
-using LanvaVan.Linear;
-using LanvaVan.Utils.Conditions;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Commands;
-using LanvaVan.Utils.Sequencer.Commands.Control;
-using LanvaVan.Baseline.Methods;
 using LanvaVan.Graphics.Settings;
 
 namespace LanvaVan.Shared.ProcedureEditor

@@ -352,18 +352,18 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // A command whose parameter collection is null is treated the same as one that lacks
             // the named parameter, so the indexer below is never reached on null.
-            if (c1.CommandParameters == null || c2.CommandParameters == null)
+            if (c1.CommandParameters13 == null || c2.CommandParameters13 == null)
                 return;
 
             // Both names must be present before indexing. The indexer below is then only used with
             // names that Contains has just confirmed.
-            if (!c1.CommandParameters.Contains(p1) || !c2.CommandParameters.Contains(p2))
+            if (!c1.CommandParameters13.Contains(p1) || !c2.CommandParameters13.Contains(p2))
                 return;
 
             // The direction is fixed: the parameter of c1 is the one whose LinkTo is called, with
             // the parameter of c2 as its argument. Swapping the argument pairs gives a different
             // link.
-            c1.CommandParameters[p1].LinkTo(c2.CommandParameters[p2]);
+            c1.CommandParameters13[p1].LinkTo(c2.CommandParameters13[p2]);
         }
     }
 }

@@ -61,20 +61,20 @@ namespace LanvaVan.Shared.ProcedureEditor
             fiaMeasurement.RenameChannelParameters(fiaMeasurement.InputSelectionEx);
 
             // Automated linking: some command parameters must always be linked to the same variables
-            fiaMeasurement.CommandParameters["DsgFrequency"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["DsgFrequency"].AutoLink.Add("Frequency");
-            fiaMeasurement.CommandParameters["DsgAmplitude"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["DsgAmplitude"].AutoLink.Add("Amplitude");
-            fiaMeasurement.CommandParameters["DsgWaveShape"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["DsgWaveShape"].AutoLink.Add("Wavetype");
-            fiaMeasurement.CommandParameters["IntegrationTime"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["IntegrationTime"].AutoLink.Add("IntegrationTime");
-            fiaMeasurement.CommandParameters["IntegrationCycles"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["IntegrationCycles"].AutoLink.Add("IntegrationCycles");
-            fiaMeasurement.CommandParameters["AmplitudeUnit"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["AmplitudeUnit"].AutoLink.Add("AmplitudeUnit");
-            fiaMeasurement.CommandParameters["AmplitudeRms"].AutoLinkNeeded = true;
-            fiaMeasurement.CommandParameters["AmplitudeRms"].AutoLink.Add("AmplitudeRms");
+            fiaMeasurement.CommandParameters13["DsgFrequency"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["DsgFrequency"].AutoLink.Add("Frequency");
+            fiaMeasurement.CommandParameters13["DsgAmplitude"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["DsgAmplitude"].AutoLink.Add("Amplitude");
+            fiaMeasurement.CommandParameters13["DsgWaveShape"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["DsgWaveShape"].AutoLink.Add("Wavetype");
+            fiaMeasurement.CommandParameters13["IntegrationTime"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["IntegrationTime"].AutoLink.Add("IntegrationTime");
+            fiaMeasurement.CommandParameters13["IntegrationCycles"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["IntegrationCycles"].AutoLink.Add("IntegrationCycles");
+            fiaMeasurement.CommandParameters13["AmplitudeUnit"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["AmplitudeUnit"].AutoLink.Add("AmplitudeUnit");
+            fiaMeasurement.CommandParameters13["AmplitudeRms"].AutoLinkNeeded = true;
+            fiaMeasurement.CommandParameters13["AmplitudeRms"].AutoLink.Add("AmplitudeRms");
 
             return fiaMeasurement;
         }
@@ -87,8 +87,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             // COMMANDS PART
             var fRAScan = DefaultFromViewData(viewdata) as FIAScan;
 
-            var hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
-            var fia = (IGetSetValueDescriptor)TheAutolab.DefaultInstance.FindFIA();
+            var hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            var fia = (IGetSetValueDescriptor)TheRenteria.DefaultInstance.FindFIA();
             var heiGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             fRAScan.PreGetSetValues = new List<GetSetValue>();
             var fiaGetSetValues = fia.GetGetSetValueDescriptor().GetSetValues();
@@ -129,9 +129,9 @@ namespace LanvaVan.Shared.ProcedureEditor
         private static ICommand FIAMeasPotentiostatic(string viewdata)
         {
             var command = DefaultFromViewData(viewdata) as ExecCommandSequence;
-            var hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            var hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
             var fRAScan = (FIAScan)DefaultFromFactory("FIAScan");
-            var fia = (IGetSetValueDescriptor)TheAutolab.DefaultInstance.FindFIA();
+            var fia = (IGetSetValueDescriptor)TheRenteria.DefaultInstance.FindFIA();
 
 
             var heiGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -205,9 +205,9 @@ namespace LanvaVan.Shared.ProcedureEditor
         private static ICommand FIAMeasGalvanostatic(string viewdata)
         {
             var command = DefaultFromViewData(viewdata) as ExecCommandSequence;
-            var hei = TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            var hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
             var fRAScan = (FIAScan)DefaultFromFactory("FIAScan");
-            var fia = (IGetSetValueDescriptor)TheAutolab.DefaultInstance.FindFIA();
+            var fia = (IGetSetValueDescriptor)TheRenteria.DefaultInstance.FindFIA();
 
 
             var heiGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();

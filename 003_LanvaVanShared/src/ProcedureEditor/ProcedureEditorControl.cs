@@ -10,9 +10,7 @@ using LanvaVan.Shared.ProcedureSetup;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Controls;
-using LanvaVan.Utils.DataTypes;
 using LanvaVan.Utils.Sequencer;
-using EcoModelBase;
 using Infralution.Controls.VirtualTree;
 
 namespace LanvaVan.Shared.ProcedureEditor

@@ -6,11 +6,9 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Parameters;
 using System.Reflection;
-using LanvaVan.Utils.Sequencer.Meta;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.ComponentModel;
 using System.Windows.Forms;
-using LanvaVan.Renteria.ApklangExpression;
 namespace LanvaVan.Shared.ProcedureSetup
 {
     /// <summary>

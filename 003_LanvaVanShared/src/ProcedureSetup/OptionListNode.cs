@@ -146,7 +146,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                 {
                     if (!string.IsNullOrEmpty(opt.LinkableAs))
                     {
-                        var cmdParam = opt.CommandParameters[2];
+                        var cmdParam = opt.CommandParameters13[2];
                         cmdParam.Text = opt.LinkableAs;
                         this._children.Add(new CommandParameterNode(cmdParam, null));
                     }

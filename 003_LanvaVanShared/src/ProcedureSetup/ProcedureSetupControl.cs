@@ -8,28 +8,22 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.ElectrochemistryCommands;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Shared.BackgroundTypeEditor;
 using LanvaVan.Shared.ContextualActions;
 using LanvaVan.Shared.Database;
 using LanvaVan.Shared.Editors.AutolabControlEditor;
-using LanvaVan.Shared.FunctionHandlerTypeEditor;
 using LanvaVan.Shared.ParameterLinkView;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Shared.ProcedureSetup.BindersAndWidgets;
 using LanvaVan.Shared.ProcedureSetup.PresentationModelNodes;
 using LanvaVan.Shared.Properties;
-using LanvaVan.Shared.ProfileWindower;
 using LanvaVan.Shared.Windower;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Serialization;
-using LanvaVan.Utils.Xml;
 using Infralution.Controls;
 using Infralution.Controls.VirtualTree;
 using CellWidget = Infralution.Controls.VirtualTree.CellWidget;
@@ -1212,7 +1206,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// removal, so commands using them pick up the change.
 			ExtendedSequence extendedSequence = parentOfOption as ExtendedSequence;
 			if (extendedSequence != null) {
-				CommandModelAutolab.SetGlobalOptions(extendedSequence, extendedSequence.Options);
+				CommandModelRenteria.SetGlobalOptions(extendedSequence, extendedSequence.Options);
 			}
 			return parentRow;
 		}
@@ -1546,8 +1540,8 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// Every added command is recorded so a drop can push one insert undo entry for all of
 			// them. OnRowDrop clears this list at the start of each drop.
 			_lastInsertedCommands.Add(execCommand);
-			CommandModelAutolab.SetGlobalSampler(execCommand, GetExtendedSequence().Sampler);
-			CommandModelAutolab.SetGlobalOptions(execCommand, GetExtendedSequence().Options);
+			CommandModelRenteria.SetGlobalSampler(execCommand, GetExtendedSequence().Sampler);
+			CommandModelRenteria.SetGlobalOptions(execCommand, GetExtendedSequence().Options);
 
 			var autoLinkDictionary = new Dictionary<ICommandParameter, ICommandParameter>();
 

@@ -2,8 +2,6 @@ using LanvaVan.Shared.ViewData;
 using Infralution.Controls.VirtualTree;
 using LanvaVan.Utils.Sequencer;
 using System.ComponentModel;
-using LanvaVan.Shared.Constants;
-using LanvaVan.MethodCreation;
 
 namespace LanvaVan.Shared.ProcedureSetup
 {

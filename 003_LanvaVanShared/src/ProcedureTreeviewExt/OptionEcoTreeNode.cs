@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.Methods;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Controls.ProcedureTreeview;

@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.Methods;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
 using LanvaVan.Utils.Sequencer;

@@ -20,7 +20,7 @@ namespace LanvaVan.Shared.Profiles
         /// present here impose no role requirement.
         /// </summary>
         private readonly Dictionary<string, List<ModuleRole>> _requiredModuleRoles = new Dictionary<string, List<ModuleRole>>();
-        private readonly Dictionary<string, List<AutolabModule>> _requiredAutolabModules = new Dictionary<string, List<AutolabModule>>();
+        private readonly Dictionary<string, List<RenteriaModule>> _requiredAutolabModules = new Dictionary<string, List<RenteriaModule>>();
         private readonly List<string> _requiresIrCompensation = new List<string>();
 
         public HardwareProfile()
@@ -43,12 +43,12 @@ namespace LanvaVan.Shared.Profiles
             _requiredModuleRoles.Add("[FRAPotentialscan]", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("[IinterruptFast]", new List<ModuleRole> { ModuleRole.HighSpeed });
 
-            _requiredAutolabModules.Add("[CyclicVoltCP]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("[CyclicVoltCR]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("[LinearSweepCP]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("[LinearSweepCR]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("[ChronoCP]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("[ChronoCR]", new List<AutolabModule> { AutolabModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[CyclicVoltCP]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[CyclicVoltCR]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[LinearSweepCP]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[LinearSweepCR]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[ChronoCP]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("[ChronoCR]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
 
             // Keys without brackets are checked as well; the same name can appear in both forms,
             // as with IinterruptFast, because Dictionary.Add throws on a duplicate key only within
@@ -91,18 +91,18 @@ namespace LanvaVan.Shared.Profiles
             _requiredModuleRoles.Add("PlotsAllFraData", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("PotentialScanData", new List<ModuleRole> { ModuleRole.Fra });
 
-            _requiredAutolabModules.Add("FHSetSetpointPower", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHSetSetpointResistance", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("HSequenceConstantPowerCV", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHCyclicVoltammetryConstantPower", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHLinearSweepConstantPower", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("HSequenceConstantPowerCM", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHLevelConstantPower", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("HSequenceConstantResistanceCV", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHCyclicVoltammetryConstantResistance", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHLinearSweepConstantResistance", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("HSequenceConstantResistanceCM", new List<AutolabModule> { AutolabModule.PGSTAT30 });
-            _requiredAutolabModules.Add("FHLevelConstantResistance", new List<AutolabModule> { AutolabModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHSetSetpointPower", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHSetSetpointResistance", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("HSequenceConstantPowerCV", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHCyclicVoltammetryConstantPower", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHLinearSweepConstantPower", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("HSequenceConstantPowerCM", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHLevelConstantPower", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("HSequenceConstantResistanceCV", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHCyclicVoltammetryConstantResistance", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHLinearSweepConstantResistance", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("HSequenceConstantResistanceCM", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
+            _requiredAutolabModules.Add("FHLevelConstantResistance", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
 
             _requiresIrCompensation.Add("[Iinterrupt]");
             _requiresIrCompensation.Add("[PositiveFeedback]");
@@ -113,16 +113,16 @@ namespace LanvaVan.Shared.Profiles
 
         /// <summary>
         /// Queries the instrument on every call, so results follow the current hardware; callers
-        /// must have an instrument from TheAutolab.DefaultInstance.
+        /// must have an instrument from TheRenteria.DefaultInstance.
         /// </summary>
         private static bool IsAvailable(ModuleRole role)
         {
-            return TheAutolab.DefaultInstance.GetInstrument().AutolabModules.FindAvailableModulesByModuleRole(role).Count > 0;
+            return TheRenteria.DefaultInstance.GetInstrument().AutolabModules.FindAvailableModulesByModuleRole(role).Count > 0;
         }
 
-        private static bool IsAvailable(AutolabModule module)
+        private static bool IsAvailable(RenteriaModule module)
         {
-            return TheAutolab.DefaultInstance.GetInstrument().AutolabModules.AvailableAutolabModules.Any(mp => mp.AutolabModule == module);
+            return TheRenteria.DefaultInstance.GetInstrument().AutolabModules.AvailableAutolabModules.Any(mp => mp.RenteriaModule == module);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace LanvaVan.Shared.Profiles
         /// </summary>
         private static bool IrCompensationAvailable
         {
-            get { return TheAutolab.DefaultInstance.GetMainElectrochemicalInterface().GetGetSetValueDescriptor().GetSupportValueNames().Contains("IrCompensation"); }
+            get { return TheRenteria.DefaultInstance.GetMainElectrochemicalInterface().GetGetSetValueDescriptor().GetSupportValueNames().Contains("IrCompensation"); }
         }
 
         /// <summary>

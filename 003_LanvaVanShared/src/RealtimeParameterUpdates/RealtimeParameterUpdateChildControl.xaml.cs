@@ -120,7 +120,7 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
 					var simulatble = clone as LanvaVan.Utils.Sequencer.Simulation.ISimulatable;
 		            if (simulatble != null)
 		            {
-			            var sim = new LanvaVan.Renteria.Simulation.InstrumentSimulator(LanvaVan.Renteria.TheAutolab.DefaultInstance.GetInstrument(), true);
+			            var sim = new LanvaVan.Renteria.Simulation.InstrumentSimulator(LanvaVan.Renteria.TheRenteria.DefaultInstance.GetInstrument(), true);
 			            var data = new LanvaVan.Utils.Sequencer.Simulation.SimulatedData();
 			            data.Add("Instrument", sim);
 			            data.Add("FHRefDetermination", sim.Instrument.ElectrochemicalInterface.OpenCircuitPotential);
@@ -155,7 +155,7 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
                         rootSequence.Hold();
 
                     foreach (var item in toUpdate)
-                        _command.CommandParameters[item.Name].Value = item.Value;
+                        _command.CommandParameters13[item.Name].Value = item.Value;
 
                     if (willHold && rootSequence != null)
                         rootSequence.Continue();

@@ -267,7 +267,7 @@ namespace LanvaVan.Shared.ViewControllers
 		/// Matches RoleUri "&lt;module RoleUri&gt;.Calc&lt;signal&gt;", e.g. ".CalcPotential"; null
 		/// when not present.
 		/// </summary>
-		private HCalcProperty FindCalculatedProperty(HAutolabModuleBase autolabModule, SystemSignal signal, IList<HCalcProperty> list)
+		private HCalcProperty FindCalculatedProperty(HRenteriaModuleBase autolabModule, SystemSignal signal, IList<HCalcProperty> list)
 		{
 			string uri = autolabModule.RoleUri + ".Calc" + signal;
 			foreach (HCalcProperty calcProperty in list)

@@ -191,7 +191,7 @@ namespace LanvaVan.Shared.ViewData {
 			}
 			// Builds a throwaway instance only to read its parameters. This needs a parameterless
 			// constructor and a type implementing IExecCommand.
-			foreach(ICommandParameter p in (Activator.CreateInstance(t) as IExecCommand).CommandParameters) {
+			foreach(ICommandParameter p in (Activator.CreateInstance(t) as IExecCommand).CommandParameters13) {
 				listBox3.Items.Add(p.Name);
 			}
 		}
@@ -366,7 +366,7 @@ namespace LanvaVan.Shared.ViewData {
                 ViewDataElementHelper.Instance.ViewData.Add(vde);
 				
                 IExecCommand c = ExecCommandBase.CreateCommand(cmd);
-				foreach (ICommandParameter cp in c.CommandParameters) {
+				foreach (ICommandParameter cp in c.CommandParameters13) {
                     // A parameter becomes a property entry when the command type has a property
                     // named cp.PropertyName. Otherwise it becomes a parameter entry named cp.Name.
                     if (c.GetType().GetProperty(cp.PropertyName) != null) {

@@ -53,7 +53,7 @@ namespace LanvaVan.Shared.Windower
         /// <summary>
         /// Boundary parameters
         /// </summary>
-        private CommandParameters _boundaryParameters;
+        private CommandParameters13 _boundaryParameters;
 
         /// <summary>
         /// Default window function, accepts every item
@@ -122,11 +122,11 @@ namespace LanvaVan.Shared.Windower
             _windowtype = WindowCalculateType.Normal;
             _distinct = true;
             this.Name = this.ViewDataID = this.LocalizedText = "SignalWindowerCommand";
-            this.CommandParameters.Add(new SignalCommandParameter("Source", "Source", new ParameterObject(new List<int>()), IParameterDirection.In));
-            this.CommandParameters.SetParent(this);
+            this.CommandParameters13.Add(new SignalCommandParameter("Source", "Source", new ParameterObject(new List<int>()), IParameterDirection.In));
+            this.CommandParameters13.SetParent(this);
             // Changing the source rebuilds the windowed outputs so that they follow the columns of
             // the data parent.
-            this.CommandParameters["Source"].ValueChanged += this.SourceChanged;
+            this.CommandParameters13["Source"].ValueChanged += this.SourceChanged;
         }
         #region Parameter
         /// <summary>
@@ -152,12 +152,12 @@ namespace LanvaVan.Shared.Windower
         {
             get
             {
-                return this.CommandParameters["Source"].Parameter.Value as IList;
+                return this.CommandParameters13["Source"].Parameter.Value as IList;
             }
 
             set
             {
-                this.CommandParameters["Source"].Parameter.Value = value;
+                this.CommandParameters13["Source"].Parameter.Value = value;
             }
         }
 
@@ -371,7 +371,7 @@ namespace LanvaVan.Shared.Windower
             {
                 // Only windowed outputs owned by this command count; outputs whose parent is
                 // another command are left alone.
-                return this.CommandParameters.OfType<WindowedSignalCommandParameter>().Where(cp => cp.Parent == this).ToList();
+                return this.CommandParameters13.OfType<WindowedSignalCommandParameter>().Where(cp => cp.Parent == this).ToList();
             }
         }
 
@@ -385,7 +385,7 @@ namespace LanvaVan.Shared.Windower
         {
             get
             {
-                var ret = (this.CommandParameters["Source"] as SignalCommandParameter);
+                var ret = (this.CommandParameters13["Source"] as SignalCommandParameter);
                 return ret != null ? ret.GetDataParent(this) : null;
             }
         }
@@ -396,10 +396,10 @@ namespace LanvaVan.Shared.Windower
         private void EvaluateDestinations()
         {
             // Without a linked source, every output is emptied and then removed.
-            if ((this.CommandParameters["Source"] as SignalCommandParameter).SourceParameter == null)
+            if ((this.CommandParameters13["Source"] as SignalCommandParameter).SourceParameter == null)
             {
                 this.ClearDestinations();
-                this.Destinations.ForEach(wscp => this.CommandParameters.Remove(wscp));
+                this.Destinations.ForEach(wscp => this.CommandParameters13.Remove(wscp));
                 return;
             }
             var data = this.DataParent;
@@ -410,12 +410,12 @@ namespace LanvaVan.Shared.Windower
 
             // Outputs with no matching column in the data parent are dropped, matching columns are
             // rebound, and new columns get new outputs.
-            var sources = data.CommandParameters.SignalCommandParameterList();
+            var sources = data.CommandParameters13.SignalCommandParameterList();
             this.Destinations.ForEach(wscp =>
             {
                 if (!sources.Any(source => source.Name == wscp.Name))
                 {
-                this.CommandParameters.Remove(wscp);
+                this.CommandParameters13.Remove(wscp);
             }
             });
             var destinations = this.Destinations;
@@ -428,7 +428,7 @@ namespace LanvaVan.Shared.Windower
                     WindowedSignalCommandParameter found = destinations.FirstOrDefault(wscp => wscp.Name == cp.Name);
                     if (found == null)
                 {
-                    this.CommandParameters.Add(new WindowedSignalCommandParameter(cp, this, LanvaVan.Utils.Sequencer.ParameterType.WindowedOutput));
+                    this.CommandParameters13.Add(new WindowedSignalCommandParameter(cp, this, LanvaVan.Utils.Sequencer.ParameterType.WindowedOutput));
                 }
                 else
                 {
@@ -573,7 +573,7 @@ namespace LanvaVan.Shared.Windower
         /// <value>
         /// The boundary parameters.
         /// </value>
-        public CommandParameters BoundaryParameters
+        public CommandParameters13 BoundaryParameters
         {
             get { return _boundaryParameters; }
         }
@@ -611,19 +611,19 @@ namespace LanvaVan.Shared.Windower
             {
                 if (_boundaryParameters == null)
                 {
-                    _boundaryParameters = new CommandParameters();
+                    _boundaryParameters = new CommandParameters13();
                 }
 
                 // Remove old parameters
                 foreach (ICommandParameter boundaryParameter in _boundaryParameters)
                 {
-                    if (base.CommandParameters.Contains(boundaryParameter))
+                    if (base.CommandParameters13.Contains(boundaryParameter))
                     {
-                        base.CommandParameters.Remove(boundaryParameter);
+                        base.CommandParameters13.Remove(boundaryParameter);
                     }
                 }
 
-                CommandParameters newBoundaryParameters = new CommandParameters();
+                CommandParameters13 newBoundaryParameters = new CommandParameters13();
                 // Add new parameters
                 for (int i = 0; i < Boundaries.Count; i++)
                 {
@@ -645,11 +645,11 @@ namespace LanvaVan.Shared.Windower
                     parameter.ValueChanged += (s, e) => { };
 
                     // Need to re-register to be recognized by the sequencer.
-                    if (base.CommandParameters.Contains(boundaryBeginParameterName))
+                    if (base.CommandParameters13.Contains(boundaryBeginParameterName))
                     {
-                        base.CommandParameters.Remove(base.CommandParameters[boundaryBeginParameterName]);
+                        base.CommandParameters13.Remove(base.CommandParameters13[boundaryBeginParameterName]);
                     }
-                    base.CommandParameters.Add(parameter);
+                    base.CommandParameters13.Add(parameter);
                     newBoundaryParameters.Add(parameter);
 
                     // Boundary End
@@ -665,11 +665,11 @@ namespace LanvaVan.Shared.Windower
                     parameter.Value = Boundaries[i].End;
 
                     // Need to re-register to be recognized by the sequencer.
-                    if (base.CommandParameters.Contains(boundaryEndParameterName))
+                    if (base.CommandParameters13.Contains(boundaryEndParameterName))
                     {
-                        base.CommandParameters.Remove(base.CommandParameters[boundaryEndParameterName]);
+                        base.CommandParameters13.Remove(base.CommandParameters13[boundaryEndParameterName]);
                     }
-                    base.CommandParameters.Add(parameter);
+                    base.CommandParameters13.Add(parameter);
                     newBoundaryParameters.Add(parameter);
                 }
 
@@ -688,17 +688,17 @@ namespace LanvaVan.Shared.Windower
                 for (int i = 0; i < Boundaries.Count; i++)
                 {
                     string boundaryBeginParameterName = string.Format("{0} {1}", Properties.Resources.BoundaryBegin, i + 1);
-                    if (base.CommandParameters.Contains(boundaryBeginParameterName))
+                    if (base.CommandParameters13.Contains(boundaryBeginParameterName))
                     {
                         // The parameter value replaces the boundary value, which may be of any
                         // type, as it is.
-                        Boundaries[i].Begin = CommandParameters[boundaryBeginParameterName].Value;
+                        Boundaries[i].Begin = CommandParameters13[boundaryBeginParameterName].Value;
                     }
 
                     string boundaryEndParameterName = string.Format("{0} {1}", Properties.Resources.BoundaryEnd, i + 1);
-                    if (base.CommandParameters.Contains(boundaryEndParameterName))
+                    if (base.CommandParameters13.Contains(boundaryEndParameterName))
                     {
-                        Boundaries[i].End = CommandParameters[boundaryEndParameterName].Value;
+                        Boundaries[i].End = CommandParameters13[boundaryEndParameterName].Value;
                     }
                 }
             }
@@ -707,37 +707,37 @@ namespace LanvaVan.Shared.Windower
         [OnSerializing]
         private void OnSerializing(StreamingContext context)
         {
-            if (this.CommandParameters["Source"] != null)
+            if (this.CommandParameters13["Source"] != null)
             {
                 // The handler is detached while serializing, so the delegate is not written along
                 // with the command.
-                this.CommandParameters["Source"].ValueChanged -= this.SourceChanged;
+                this.CommandParameters13["Source"].ValueChanged -= this.SourceChanged;
             }
         }
 
         [OnSerialized]
         private void OnSerialized(StreamingContext context)
         {
-            if (this.CommandParameters["Source"] != null)
+            if (this.CommandParameters13["Source"] != null)
             {
                 // Removing before adding keeps exactly one subscription, even if the handler was
                 // already attached.
-                this.CommandParameters["Source"].ValueChanged -= this.SourceChanged;
-                this.CommandParameters["Source"].ValueChanged += this.SourceChanged;
+                this.CommandParameters13["Source"].ValueChanged -= this.SourceChanged;
+                this.CommandParameters13["Source"].ValueChanged += this.SourceChanged;
             }
         }
 
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            if (this.CommandParameters["Source"] != null)
+            if (this.CommandParameters13["Source"] != null)
             {
                 // Removing first means a handler restored with the object is not attached a second
                 // time.
-                this.CommandParameters["Source"].ValueChanged -= this.SourceChanged;
+                this.CommandParameters13["Source"].ValueChanged -= this.SourceChanged;
             }
 
-            SignalCommandParameter sourceParameter = this.CommandParameters["Source"] as SignalCommandParameter;
+            SignalCommandParameter sourceParameter = this.CommandParameters13["Source"] as SignalCommandParameter;
             if (sourceParameter != null && sourceParameter.SourceParameter == null)
             {
                 // A missing source link is restored by finding the first data-provider command and
@@ -748,7 +748,7 @@ namespace LanvaVan.Shared.Windower
                     var sourceCommands = CommandModel.FindAllCommandsContainingParameter(this, dataProviderParameters[0]);
                     if (sourceCommands != null && sourceCommands.Count > 0 && sourceCommands[0] != null)
                     {
-                        foreach (var sourceParam in sourceCommands[0].CommandParameters)
+                        foreach (var sourceParam in sourceCommands[0].CommandParameters13)
                         {
                             if (sourceParam.Value != null && sourceParameter.Value != null && sourceParam.Value.Equals(sourceParameter.Value))
                             {
@@ -760,11 +760,11 @@ namespace LanvaVan.Shared.Windower
                 }
             }
 
-            if (this.CommandParameters["Source"] != null)
+            if (this.CommandParameters13["Source"] != null)
             {
                 // The handler is attached only after the source link is restored, so restoring it
                 // does not rebuild the outputs.
-                this.CommandParameters["Source"].ValueChanged += this.SourceChanged;
+                this.CommandParameters13["Source"].ValueChanged += this.SourceChanged;
             }
         }
     }

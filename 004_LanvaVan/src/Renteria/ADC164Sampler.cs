@@ -52,7 +52,7 @@ namespace LanvaVan.Renteria
 
     public static Adc164SamplerMean RoundAdMeanTime(int admeanTimeInµs, int maxLoops, LineFrequency lineFrequency)
     {
-      int perLine = TheAutolab.LinePeriodTimeInMicroseconds(lineFrequency);
+      int perLine = TheRenteria.LinePeriodTimeInMicroseconds(lineFrequency);
 
       int rest = 1;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Message.Messages;
 
 namespace LanvaVan.Renteria
 {
@@ -74,14 +73,14 @@ namespace LanvaVan.Renteria
         /// </summary>
         private void MakeDefaultContent()
         {
-            foreach (RenteriaModule mainModule in LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.MainModules)
+            foreach (RenteriaModule mainModule in LanvaVan.Renteria.AutolabHardware.ModuleDataBase.MainModules)
             {
-                this.AddModuleToList(this.Modules4, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.OnBoardModules(mainModule));
-                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.OnBoardModules(mainModule));
-                this.AddModuleToList(this.Modules4, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.RequiredModules(mainModule));
-                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.RequiredModules(mainModule));
-                this.AddModuleToList(this.Modules2, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.NotAllowedModules(mainModule));
-                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.RenteriaHardware.ModuleDataBase.NotAllowedModules(mainModule));
+                this.AddModuleToList(this.Modules4, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.OnBoardModules(mainModule));
+                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.OnBoardModules(mainModule));
+                this.AddModuleToList(this.Modules4, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.RequiredModules(mainModule));
+                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.RequiredModules(mainModule));
+                this.AddModuleToList(this.Modules2, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.NotAllowedModules(mainModule));
+                this.AddModuleToList(this.Modules1, mainModule, LanvaVan.Renteria.AutolabHardware.ModuleDataBase.NotAllowedModules(mainModule));
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.Ats;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Message.Messages;
 
 namespace LanvaVan.Renteria
 {

@@ -5,7 +5,6 @@ using LanvaVan.Renteria.Ats;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Properties;
-using LanvaVan.Diagnostics;
 
 namespace LanvaVan.Renteria
 {

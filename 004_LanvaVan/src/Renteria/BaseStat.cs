@@ -4,8 +4,6 @@ using LanvaVan.Utils;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Renteria.Ats;
-using LanvaVan.Diagnostics;
-using LanvaVan.Renteria.Executionstack;
 
 namespace LanvaVan.Renteria
 {

@@ -1,8 +1,5 @@
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.CommandList;
 using LanvaVan.Utils;
-using LanvaVan.Renteria.PostDeconvMethods;
-using LanvaVan.Renteria.PostChronMethods;
 
 namespace LanvaVan.Renteria
 {

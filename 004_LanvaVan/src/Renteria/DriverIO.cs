@@ -1,7 +1,6 @@
 using System.Linq;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Message.Messages;
 
 namespace LanvaVan.Renteria
 {

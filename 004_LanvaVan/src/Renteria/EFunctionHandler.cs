@@ -1,6 +1,5 @@
 using System;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.IFunctionHandlerLib;
 
 namespace LanvaVan.Renteria
 {

@@ -10,7 +10,7 @@ namespace LanvaVan.Renteria
 /// </summary>
 [Serializable]
 [TypeConverter(typeof(ExpandableObjectConverter))]
-public class EPowerPStat : EAutolabModuleBase
+public class EPowerPStat : ERenteriaModuleBase
 {
 	/// <summary>
 	/// These strings are the property-grid category labels; properties sharing a label are grouped

@@ -74,39 +74,39 @@ namespace LanvaVan.Renteria {
          set { SetValue(valueIndex_Channel, value); }
       }
       //--------------------------------------------------------------------
-      public AutolabModule SourceModule {
+      public RenteriaModule SourceModule {
          get { return ConvertTo(SourceId); }
-         set { SourceId = AutolabModuleConvert.Parse(value); }
+         set { SourceId = RenteriaModuleConvert.Parse(value); }
       }
       /// <summary>
       /// Embedded module ids come in bands: 1-9, 20-23, 30-34 and 40-42. Ids 0 and 31, and any id
       /// not listed, map to Error.
       /// </summary>
-      private static AutolabModule ConvertTo(Int32 embeddedValue) {
+      private static RenteriaModule ConvertTo(Int32 embeddedValue) {
          switch (embeddedValue) {
-         case 0: return AutolabModule.Error;
-         case 1: return AutolabModule.PSTAT10;
-         case 2: return AutolabModule.PGSTAT10;
-         case 3: return AutolabModule.PGSTAT12;
-         case 4: return AutolabModule.PGSTAT20;
-         case 5: return AutolabModule.PGSTAT30;
-         case 6: return AutolabModule.PGSTAT100;
-         case 7: return AutolabModule.PGSTAT797;
-         case 8: return AutolabModule.PGSTAT_MP;
-         case 9: return AutolabModule.PGSTAT101;
-         case 20: return AutolabModule.ADC164;
-         case 21: return AutolabModule.ADC750;
-         case 22: return AutolabModule.FRA2;
-         case 23: return AutolabModule.ADC_MP;
-         case 30: return AutolabModule.DAC164;
-         case 31: return AutolabModule.Error;
-         case 32: return AutolabModule.SCANGEN;
-         case 33: return AutolabModule.DAC_MP;
-         case 34: return AutolabModule.SCAN250;
-         case 40: return AutolabModule.BOOSTER10A;
-         case 41: return AutolabModule.BOOSTER20A;
-         case 42: return AutolabModule.ECD;
-         default: return AutolabModule.Error;
+         case 0: return RenteriaModule.Error;
+         case 1: return RenteriaModule.PSTAT10;
+         case 2: return RenteriaModule.PGSTAT10;
+         case 3: return RenteriaModule.PGSTAT12;
+         case 4: return RenteriaModule.PGSTAT20;
+         case 5: return RenteriaModule.PGSTAT30;
+         case 6: return RenteriaModule.PGSTAT100;
+         case 7: return RenteriaModule.PGSTAT797;
+         case 8: return RenteriaModule.PGSTAT_MP;
+         case 9: return RenteriaModule.PGSTAT101;
+         case 20: return RenteriaModule.ADC164;
+         case 21: return RenteriaModule.ADC750;
+         case 22: return RenteriaModule.FRA2;
+         case 23: return RenteriaModule.ADC_MP;
+         case 30: return RenteriaModule.DAC164;
+         case 31: return RenteriaModule.Error;
+         case 32: return RenteriaModule.SCANGEN;
+         case 33: return RenteriaModule.DAC_MP;
+         case 34: return RenteriaModule.SCAN250;
+         case 40: return RenteriaModule.BOOSTER10A;
+         case 41: return RenteriaModule.BOOSTER20A;
+         case 42: return RenteriaModule.ECD;
+         default: return RenteriaModule.Error;
          }
       }
       /// <summary>

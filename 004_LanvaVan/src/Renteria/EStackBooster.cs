@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using School.FunctionSet;
-using Autolab.Apk;
 
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using LanvaVan.Renteria.Apk;
-using School.FunctionSet;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria

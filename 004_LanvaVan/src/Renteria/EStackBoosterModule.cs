@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
-using School.FunctionSet;
 using LanvaVan.Renteria.Apk;
-using Autolab.Apk;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Message.Messages;
 
 namespace LanvaVan.Renteria
 {

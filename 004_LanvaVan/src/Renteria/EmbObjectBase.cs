@@ -3,7 +3,6 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.ComponentModel;
 
 namespace LanvaVan.Renteria
 {

@@ -70,7 +70,7 @@ namespace LanvaVan.Renteria
             DeltaFrequencyList = new Queue<int>(averageCount);
             DrivingForceList = new Queue<int>(averageCount);
             TemperatureList = new Queue<ushort>(averageCount);
-            TheAutolab autolab = TheAutolab.FindInstance(hEqcm);
+            TheRenteria autolab = TheRenteria.FindInstance(hEqcm);
 
             if (autolab == null)
             {
@@ -304,7 +304,7 @@ namespace LanvaVan.Renteria
         /// properties found.
         /// </summary>
         private void FindAndAddProperty(HEqcm hEqcm, SupportedProps name) {
-            TheAutolab autolab = TheAutolab.FindInstance (hEqcm);
+            TheRenteria autolab = TheRenteria.FindInstance (hEqcm);
             HCalcProperty found =
                 autolab != null
                     ? autolab.GetInstrument()

@@ -5,7 +5,7 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Maths.Statistics;
+using static LanvaVan.Maths.Statistics;
 using System.Threading;
 using System.ComponentModel;
 using LanvaVan.Utils;

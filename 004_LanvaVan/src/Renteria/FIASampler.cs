@@ -2,18 +2,9 @@ using System;
 using System.Collections.Generic;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.FIA.Fra2;
-using LanvaVan.Renteria.HAL;
-using LanvaVan.Renteria.HAL.Devices;
-using LanvaVan.Renteria.HAL.Devices.Cells;
-using LanvaVan.Renteria.HAL.Devices.Currents;
-using LanvaVan.Renteria.HAL.Devices.Fra;
-using LanvaVan.Renteria.HAL.Devices.Signal;
-using LanvaVan.Renteria.HAL.Devices.Wave;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Maths.Serialisation;
 using LanvaVan.Utils;
-using LanvaVan.Utils.TreeViewEvents;
 
 namespace LanvaVan.Renteria
 {

@@ -6,7 +6,6 @@ using System.Data;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Datastore;
-using LanvaVan.Utils.Editors;
 using LanvaVan.Utils.Sequencer;
 using System.Runtime.Serialization;
 using LanvaVan.Utils;

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.ComponentModel;
 using LanvaVan.Properties;
 using LanvaVan.Utils;
 

@@ -9,7 +9,7 @@ namespace LanvaVan.Renteria
   /// call layer.
   /// </summary>
   [Serializable()]
-  public class HAdc164 : HAutolabModuleBase
+  public class HAdc164 : HRenteriaModuleBase
   {
     // Constructor.
 
@@ -34,9 +34,9 @@ namespace LanvaVan.Renteria
     {
       return ModuleRole.Adc;
     }
-    public override AutolabModule AutolabModule
+    public override RenteriaModule RenteriaModule
     {
-      get { return AutolabModule.ADC164; }
+      get { return RenteriaModule.ADC164; }
     }
     public Adc164 Adc164
     {

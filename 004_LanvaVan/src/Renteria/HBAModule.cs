@@ -14,7 +14,7 @@ namespace LanvaVan.Renteria
     /// </summary>
     [Serializable()]
     [TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
-    public class HBAModule : HAutolabModuleBase, IGetSetValueDescriptor, Ats.IAtsSupport
+    public class HBAModule : HRenteriaModuleBase, IGetSetValueDescriptor, Ats.IAtsSupport
     {
         public HBAModule(int index)
             : base(index)
@@ -81,11 +81,11 @@ namespace LanvaVan.Renteria
  
         #endregion
 
-        #region AutolabModules Members
+        #region RenteriaModules Members
 
-        public override AutolabModule AutolabModule
+        public override RenteriaModule RenteriaModule
         {
-            get { return AutolabModule.BA; }
+            get { return RenteriaModule.BA; }
         }
 
         #endregion

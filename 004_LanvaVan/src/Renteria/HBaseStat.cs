@@ -4,9 +4,7 @@ using System.ComponentModel;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.Ats;
-using LanvaVan.Diagnostics;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.Executionstack;
 
 namespace LanvaVan.Renteria
 {

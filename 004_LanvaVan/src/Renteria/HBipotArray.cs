@@ -15,7 +15,7 @@ namespace LanvaVan.Renteria
     /// </summary>
     [Serializable()]
     [TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
-    public class HBipotArray : HAutolabModuleBase, IGetSetValueDescriptor
+    public class HBipotArray : HRenteriaModuleBase, IGetSetValueDescriptor
     {
         public HBipotArray(int index)
             : base(index)
@@ -69,11 +69,11 @@ namespace LanvaVan.Renteria
         }
         #endregion
 
-        #region AutolabModules Members
+        #region RenteriaModules Members
 
-        public override AutolabModule AutolabModule
+        public override RenteriaModule RenteriaModule
         {
-            get { return AutolabModule.BIPOT_ARRAY; }
+            get { return RenteriaModule.BIPOT_ARRAY; }
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.AutolabHardware;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria
 {
@@ -29,8 +30,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public ValueLimits GetValueLimits()
         {
-            SignalModuleProperties props = AutolabFactory.FindAutolabModuleProperties(
-                Target as HAutolabModuleBase) as SignalModuleProperties;
+            SignalModuleProperties props = RenteriaFactory.FindAutolabModuleProperties(
+                Target as HRenteriaModuleBase) as SignalModuleProperties;
             return new ValueLimits<LanvaVan.Utils.CurrentRange>
             {
                 SupportedValuesT = CurrentRangeConverter.CreateRange((CurrentRange)props.Currentrange_Highest.Value,

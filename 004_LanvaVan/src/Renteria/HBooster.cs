@@ -9,7 +9,7 @@ namespace LanvaVan.Renteria
     /// supports.
     /// </summary>
     [Serializable]
-    public abstract class HBooster : HAutolabModuleBase
+    public abstract class HBooster : HRenteriaModuleBase
     {
         /// <summary>
         /// The set of ranges is specific to each subclass.

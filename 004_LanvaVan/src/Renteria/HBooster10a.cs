@@ -142,11 +142,11 @@ namespace LanvaVan.Renteria
 
         #endregion
 
-        #region AutolabModules Members
+        #region RenteriaModules Members
 
-        public override AutolabModule AutolabModule
+        public override RenteriaModule RenteriaModule
         {
-            get { return AutolabModule.BOOSTER10A; }
+            get { return RenteriaModule.BOOSTER10A; }
         }
 
         #endregion

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using LanvaVan.Renteria.Ats;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.Extensions;
-using LanvaVan.Renteria.GetSetValues;
 using LanvaVan.Properties;
 using LanvaVan.Utils;
 using AtsSupport = LanvaVan.Renteria.Ats.AtsSupport;

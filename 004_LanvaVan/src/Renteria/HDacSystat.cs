@@ -1,7 +1,5 @@
 using System;
 using LanvaVan.Renteria.Ats;
-using LanvaVan.Renteria.Extensions;
-using LanvaVan.Renteria.Technique;
 
 namespace LanvaVan.Renteria
 {

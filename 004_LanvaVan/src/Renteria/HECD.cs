@@ -11,7 +11,7 @@ namespace LanvaVan.Renteria
 	[Serializable,
 	System.ComponentModel.DefaultProperty("HECD"),
 	System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
-	public class HECD : HAutolabModuleBase, IGetSetValueDescriptor, IRedirection
+	public class HECD : HRenteriaModuleBase, IGetSetValueDescriptor, IRedirection
 	{
 		/// <summary>
 		/// Set only through the HDac164 property or the HDac164 constructor; when connected, the
@@ -145,11 +145,11 @@ namespace LanvaVan.Renteria
 			ECD.Initialize();
 		}
 
-		public override Autolab.AutolabModule AutolabModule
+		public override RenteriaModule RenteriaModule
 		{
 			get
 			{
-				return LanvaVan.Renteria.AutolabModule.ECD;
+				return LanvaVan.Renteria.RenteriaModule.ECD;
 			}
 		}
 

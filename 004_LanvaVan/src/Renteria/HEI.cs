@@ -10,6 +10,8 @@ namespace LanvaVan.Renteria
 	using System.Linq;
 	using LanvaVan.Renteria.Ats;
 	using LanvaVan.Renteria.RenteriaHardware;
+	using LanvaVan.Renteria.AutolabHardware;
+	using LanvaVan.Renteria.Collections;
 
 	#endregion
 	//-----------------------------------------------------------------------

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Serialization;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.Forms;
 using LanvaVan.Renteria.Collections;
-using LanvaVan.Renteria.ComponentModel;
 
 namespace LanvaVan.Renteria
 {

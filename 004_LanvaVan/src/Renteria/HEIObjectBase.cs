@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Reflection;
 using LanvaVan.Utils;
 using LanvaVan.Utils.General;
-using LanvaVan.Utils.Serialization;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.Forms;
 

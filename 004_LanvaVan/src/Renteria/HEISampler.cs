@@ -16,7 +16,6 @@ namespace LanvaVan.Renteria
     using LanvaVan.Utils;
     using LanvaVan.Utils.Collections;
     using LanvaVan.Utils.ComponentModel;
-    using LanvaVan.Utils.Extensibility.Persistence;
     using LanvaVan.Utils.Sequencer;
 
 

@@ -7,7 +7,7 @@ namespace LanvaVan.Renteria
 
 	/// <summary>Handles the IME663 on host side; mirror all HIME663 related setting and properties for the embedded object</summary>
 	[Serializable]
-	public class HIME663 : HAutolabModuleBase, IGetSetValueDescriptor
+	public class HIME663 : HRenteriaModuleBase, IGetSetValueDescriptor
 	{
 		/// <summary>
 		/// Describes the three values this module exposes through the generic get/set mechanism;
@@ -129,7 +129,7 @@ namespace LanvaVan.Renteria
 		/// <summary>
 		/// This defaults to IME663 and can be replaced through SetAutolabModule.
 		/// </summary>
-		private AutolabModule _module = AutolabModule.IME663; // default IME663; but in some DL Titrino are both modules installed
+		private RenteriaModule _module = RenteriaModule.IME663; // default IME663; but in some DL Titrino are both modules installed
 		/// <summary>
 		/// Every other constructor ends up here, so the DIO group and port start out as P1 and
 		/// Port_A.
@@ -219,7 +219,7 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>Returns the autolab module corresponding to this object</summary>
-		public override AutolabModule AutolabModule
+		public override RenteriaModule RenteriaModule
 		{
 			get
 			{
@@ -227,7 +227,7 @@ namespace LanvaVan.Renteria
 			}
 		}
 
-		internal void SetAutolabModule(AutolabModule module)
+		internal void SetAutolabModule(RenteriaModule module)
 		{
 			this._module = module;
 		}

@@ -1,4 +1,3 @@
-using LanvaVan.Composite;
 
 namespace LanvaVan.Renteria
 {

@@ -8,7 +8,7 @@ namespace LanvaVan.Renteria
 	/// Handles the multiplexer on host side; mirrors the multiplexer settings for the embedded object.
 	/// </summary>
 	[Serializable()]
-	public class HMux : HAutolabModuleBase, IGetSetValueDescriptor
+	public class HMux : HRenteriaModuleBase, IGetSetValueDescriptor
 	{
 		public GetSetValueDescriptor GetGetSetValueDescriptor()
 		{
@@ -107,11 +107,11 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>Returns the autolab module corresponding to this object</summary>
-		public override AutolabModule AutolabModule
+		public override RenteriaModule RenteriaModule
 		{
 			get
 			{
-				return AutolabModule.Mux;
+				return RenteriaModule.Mux;
 			}
 		}
 

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using LanvaVan.Renteria.Ats;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.Extensions;
-using LanvaVan.Renteria.GetSetValues;
 using LanvaVan.Utils;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;

@@ -18,7 +18,7 @@ namespace LanvaVan.Renteria
         private static int RankModuleIndex(HProperty p, int rank)
         {
 
-            HAutolabModuleBase module = p.PropertyProvider as HAutolabModuleBase;
+            HRenteriaModuleBase module = p.PropertyProvider as HRenteriaModuleBase;
             if (module != null)
             {
                 // Each module index adds 5, so for example index 2 of a role ranked 100 gives 110.

@@ -147,11 +147,11 @@ namespace LanvaVan.Renteria
 			{
 				if (autolabModule is HAdc164)
 				{
-					ERawProperty.SourceModule = AutolabModule.ADC164;
+					ERawProperty.SourceModule = RenteriaModule.ADC164;
 				}
 				else if (autolabModule is HDac164)
 				{
-					ERawProperty.SourceModule = AutolabModule.DAC164;
+					ERawProperty.SourceModule = RenteriaModule.DAC164;
 				}
 				else if (autolabModule is HEqcm)
 				{

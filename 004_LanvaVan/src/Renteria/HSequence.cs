@@ -4,12 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using LanvaVan.Utils.IO;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Controllers;
-using LanvaVan.Utils.Sequencer.Action;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Utils.Datastore;
+using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria
 {

@@ -325,7 +325,7 @@ namespace LanvaVan.Renteria
             {
                 fcl = this.ESequencer.FunctionCallLayer;
             }
-            TheAutolab srt = TheAutolab.FindInstance(fcl);
+            TheRenteria srt = TheRenteria.FindInstance(fcl);
             // Falls back to SSC167 when no instance matches, for example while disconnected with a
             // null layer.
             ProcessorType procTpye = srt == null ? ProcessorType.SSC167 : (ProcessorType)srt.Connection.Ast.ProcessorType;

@@ -1,3 +1,4 @@
+using LanvaVan.Renteria.Apk;
 namespace LanvaVan.Renteria
 {
     /// <summary>

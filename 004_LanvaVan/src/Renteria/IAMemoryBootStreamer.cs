@@ -1,7 +1,6 @@
 using System;
 
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Utils.Logging;
 
 namespace LanvaVan.Renteria
 {

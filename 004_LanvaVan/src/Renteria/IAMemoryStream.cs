@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 
-using LanvaVan.Renteria.Ivision;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils.ComponentModel;
 

@@ -1,5 +1,4 @@
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Utils.Logging;
 
 namespace LanvaVan.Renteria
 {

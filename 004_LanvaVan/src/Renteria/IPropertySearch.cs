@@ -8,8 +8,8 @@ namespace LanvaVan.Renteria
         T SearchProperty(string itemRoleUri);
         T SearchProperty(SystemSignal systemSignal);
         T SearchProperty(string moduleRole, string signalRole);
-        T SearchProperty(HAutolabModuleBase module, string signalRole);
-        T SearchProperty(HAutolabModuleBase module, SystemSignal systemSignal);
+        T SearchProperty(HRenteriaModuleBase module, string signalRole);
+        T SearchProperty(HRenteriaModuleBase module, SystemSignal systemSignal);
         /// <summary>
         /// index selects which module of that role is meant.
         /// </summary>

@@ -5,6 +5,6 @@ namespace LanvaVan.Renteria
     /// </summary>
     internal interface IReconstructable
     {
-        HEIObjectBase Reconstruct(TheAutolab autolab);
+        HEIObjectBase Reconstruct(TheRenteria autolab);
     }
 }

@@ -5,7 +5,7 @@ using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths;
 using System.ComponentModel;
 using System.Drawing.Design;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;
 using System.Collections;

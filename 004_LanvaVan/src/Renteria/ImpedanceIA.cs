@@ -1,8 +1,4 @@
-using LanvaVan.Automation.Desktop.Base;
-using LanvaVan.Automation.Props.Attribs;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Core;
-using LanvaVan.Renteria.Core.Misc;
 using LanvaVan.Renteria.FIA.IA;
 using LanvaVan.Maths.Functions;
 using System;

@@ -5,7 +5,6 @@ using System.Threading;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.Ats;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.RenteriaHardwareRoles;
 using LanvaVan.Renteria.IO;
 using LanvaVan.Properties;
 using LanvaVan.Utils;

@@ -6,15 +6,8 @@ using System.Linq;
 using LanvaVan.Maths;
 using LanvaVan.Utils;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Serialisation;
 using LanvaVan.Renteria.AutolabHardware;
-using LanvaVan.Eis;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Interfaces;
-using LanvaVan.Renteria.Measurements;
-using LanvaVan.Renteria.Exceptions;
-using LanvaVan.Renteria.AutolabHardware.Drivers;
-using LanvaVan.External;
 
 namespace LanvaVan.Renteria
 {
@@ -529,8 +522,8 @@ namespace LanvaVan.Renteria
       }
       ShuntCR = new List<CurrentRange>();
 
-        AutolabModule am = HEI.GetAutolabModuleProperties().AutolabModule;
-        if (am == AutolabModule.CBA)
+        RenteriaModule am = HEI.GetRenteriaModuleProperties().RenteriaModule;
+        if (am == RenteriaModule.CBA)
         {
           // Ranges at or above this limit use a shunt derived from the range multiplier in
           // CalculateShunt. All lower ranges use the fixed TransImpedanceShunt.
@@ -551,8 +544,8 @@ namespace LanvaVan.Renteria
           CommonmodeFrequencyComponent = 1000000.0; // Hz
         }
 
-        AutolabModule fraam = (TheAutolab.GetInstrument(hei).FindModuleWithRole(ModuleRole.Fra) as HImpedanceAnalyzer).AutolabModule;
-        if (fraam == AutolabModule.IA)
+        RenteriaModule fraam = (TheRenteria.GetInstrument(hei).FindModuleWithRole(ModuleRole.Fra) as HImpedanceAnalyzer).RenteriaModule;
+        if (fraam == RenteriaModule.IA)
         {
           CrosstalkAnalyserDCcomponent = -90.0; // dB
           CrosstalkAnalyserFrequencyComponent = 100000.0; // Hz
@@ -630,47 +623,47 @@ namespace LanvaVan.Renteria
     /// </summary>
     private double GetLinearityFactor(CurrentRange cr)
     {
-      switch (HEI.GetAutolabModuleProperties().AutolabModule)
+      switch (HEI.GetRenteriaModuleProperties().RenteriaModule)
       {
-        case AutolabModule.PGSTAT20:
+        case RenteriaModule.PGSTAT20:
           if (cr == CurrentRange.CR02_10A)
             return 0.80;
           break;
-        case AutolabModule.PGSTAT30:
+        case RenteriaModule.PGSTAT30:
           if (cr == CurrentRange.CR02_10A)
             return 0.80;
           break;
-        case AutolabModule.PGSTAT302N:
-        case AutolabModule.PGSTAT302:
-        case AutolabModule.PGSTAT302F:
+        case RenteriaModule.PGSTAT302N:
+        case RenteriaModule.PGSTAT302:
+        case RenteriaModule.PGSTAT302F:
           if (cr == CurrentRange.CR02_10A)
             return 1.80;
           break;
-        case AutolabModule.PGSTAT128N:
+        case RenteriaModule.PGSTAT128N:
           if (cr == CurrentRange.CR02_10A)
             return 0.70;
           break;
-        case AutolabModule.PGSTAT12:
+        case RenteriaModule.PGSTAT12:
           if (cr == CurrentRange.CR08_100mA)
             return 2.00;
           break;
-        case AutolabModule.PGSTAT100:
-        case AutolabModule.PGSTAT100N:
+        case RenteriaModule.PGSTAT100:
+        case RenteriaModule.PGSTAT100N:
           if (cr == CurrentRange.CR08_100mA)
             return 2.00;
           break;
-        case AutolabModule.PGSTAT101:
-        case AutolabModule.M101:
+        case RenteriaModule.PGSTAT101:
+        case RenteriaModule.M101:
           if (cr == CurrentRange.CR08_100mA)
             return 0.80;
           break;
-        case AutolabModule.PGSTAT204:
-        case AutolabModule.M204:
-        case AutolabModule.AUTOLAB_IMP:
+        case RenteriaModule.PGSTAT204:
+        case RenteriaModule.M204:
+        case RenteriaModule.RENTERIA_IMP:
           if (cr == CurrentRange.CR08_100mA)
             return 3.80;
           break;
-        case AutolabModule.CBA:
+        case RenteriaModule.CBA:
           if (cr == CurrentRange.CR08_100mA)
           {
             return 3.8;
@@ -1006,29 +999,29 @@ namespace LanvaVan.Renteria
                                              out double HighSpeedUpperLimit)
     {
       HighStabilityUpperLimit = 10000.0; // 10.0 kHz
-      switch (hei.MainModule.AutolabModule)
+      switch (hei.MainModule.RenteriaModule)
       {
-        case AutolabModule.PGSTAT12:
-        case AutolabModule.PGSTAT30:
-        case AutolabModule.PGSTAT100:
-        case AutolabModule.PGSTAT101:
-        case AutolabModule.PGSTAT302:
-        case AutolabModule.PGSTAT302N:
-        case AutolabModule.PGSTAT302F:
+        case RenteriaModule.PGSTAT12:
+        case RenteriaModule.PGSTAT30:
+        case RenteriaModule.PGSTAT100:
+        case RenteriaModule.PGSTAT101:
+        case RenteriaModule.PGSTAT302:
+        case RenteriaModule.PGSTAT302N:
+        case RenteriaModule.PGSTAT302F:
           HighSpeedUpperLimit = 100000.0; // 100.0 kHz
           break;
-        case AutolabModule.PGSTAT204:
-        case AutolabModule.M101:
-        case AutolabModule.PGSTAT100N:
-        case AutolabModule.CBA:
-        case AutolabModule.M204:
-        case AutolabModule.AUTOLAB_IMP:
+        case RenteriaModule.PGSTAT204:
+        case RenteriaModule.M101:
+        case RenteriaModule.PGSTAT100N:
+        case RenteriaModule.CBA:
+        case RenteriaModule.M204:
+        case RenteriaModule.RENTERIA_IMP:
           HighSpeedUpperLimit = 100000.0; // 100.0 kHz
           break;
-        case AutolabModule.PGSTAT10:
-        case AutolabModule.PGSTAT20:
-        case AutolabModule.PGSTAT128:
-        case AutolabModule.PGSTAT128N:
+        case RenteriaModule.PGSTAT10:
+        case RenteriaModule.PGSTAT20:
+        case RenteriaModule.PGSTAT128:
+        case RenteriaModule.PGSTAT128N:
         default:
           HighSpeedUpperLimit = 4000000.0; //  4.0 MHz
           break;

@@ -12,7 +12,6 @@ using System.ComponentModel.Design;
 using System.Reflection;
 using System.Collections.Generic;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.Core;
 using LanvaVan.Utils.Sequencer.Simulation;
 
 namespace LanvaVan.Renteria

@@ -5,15 +5,13 @@ using System.IO;
 using System.Windows.Forms;
 
 using LanvaVan.Renteria.External;
-using LanvaVan.Renteria.PSTAT;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.Instrumentation;
 
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Persistence;
 using LanvaVan.Utils.General;
+using LanvaVan.Renteria.AutolabHardware;
 
 
 

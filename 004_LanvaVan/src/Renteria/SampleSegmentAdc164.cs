@@ -1,10 +1,9 @@
 using System;
 using System.Text;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.ComponentModel;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
-using ADCGain = LanvaVan.Renteria.RenteriaHardware.Adc164ModuleProperties.Adc164Gain;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria
 {

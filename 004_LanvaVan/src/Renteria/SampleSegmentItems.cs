@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
-using LanvaVan.Renteria.ComponentModel;
 using LanvaVan.Utils.Collections;
-using ADCGain = LanvaVan.Renteria.RenteriaHardware.Adc164ModuleProperties.Adc164Gain;
 
 namespace LanvaVan.Renteria
 {

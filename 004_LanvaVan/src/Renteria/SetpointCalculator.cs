@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.HardwareInterface;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria
@@ -186,7 +185,7 @@ namespace LanvaVan.Renteria
                 _currentRange = value;
                 _currentRangeConversionFactorApplied = CurrentRangeConverter.ConvertToMultiplierApplied(value);
                 _currentRangeConversionFactor = CurrentRangeConverter.ConvertToMultiplier(value);
-                RenteriaHardware.CurrentRangeProperties currentRangeInfo = _ei.FindSignalModuleCurrentRangeProperties(_currentRange);
+                LanvaVan.Renteria.AutolabHardware.CurrentRangeProperties currentRangeInfo = _ei.FindSignalModuleCurrentRangeProperties(_currentRange);
                 if (currentRangeInfo != null)
                     _minmaxCurrentGalvanostatic = currentRangeInfo.Linearity.DblValue * _currentRangeConversionFactorApplied;
                 else

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Message.Messages;
 
 namespace LanvaVan.Renteria
 {

@@ -115,12 +115,12 @@ namespace LanvaVan.Renteria
 		{
 			get
 			{
-				global::LanvaVan.Renteria.RenteriaHardware.I20PropertyMapper i20PropertyMapper = new global::LanvaVan.Renteria.RenteriaHardware.I20PropertyMapper(base.GetRenteriaModuleProperties());
+				LanvaVan.Renteria.AutolabHardware.I20PropertyMapper i20PropertyMapper = new LanvaVan.Renteria.AutolabHardware.I20PropertyMapper(base.GetRenteriaModuleProperties());
 				return i20PropertyMapper.CalibrationFactor;
 			}
 			set
 			{
-				global::LanvaVan.Renteria.RenteriaHardware.I20PropertyMapper i20PropertyMapper = new global::LanvaVan.Renteria.RenteriaHardware.I20PropertyMapper(base.GetRenteriaModuleProperties());
+				LanvaVan.Renteria.AutolabHardware.I20PropertyMapper i20PropertyMapper = new LanvaVan.Renteria.AutolabHardware.I20PropertyMapper(base.GetRenteriaModuleProperties());
 				// Stored rounded to two decimals, so 1.234 is kept as 1.23.
 				i20PropertyMapper.CalibrationFactor = global::System.Math.Round(value, 2);
 			}

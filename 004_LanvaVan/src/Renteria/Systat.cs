@@ -4,34 +4,6 @@ namespace LanvaVan.Renteria
 	using System.ComponentModel;
 	using System.Runtime.InteropServices;
 
-	public enum SystatHighVoltageDiffAmp
-	{
-		/// <summary>
-		/// These values mirror bit 4 of the Systat register: clear means DA_10V, set means DA_20V.
-		/// </summary>
-		DA_10V = 0,
-		DA_20V = 1
-	}
-
-	/// <summary>
-	/// SystatLED colors for blinking SYSTAT led.
-	/// </summary>
-	public enum SystatLedColor
-	{
-		/// <summary>
-		/// LED is turned off.
-		/// </summary>
-		Off = 0,
-		/// <summary>
-		/// The LED colour uses bits 2-3 (mask 12). The enum values equal those bit patterns, and
-		/// Orange sets both bits.
-		/// </summary>
-		Green = 4,
-		Red = 8,
-		Orange = 12
-	}
-
-
 	/// <summary>
 	/// Embedded object Systat.
 	/// </summary>

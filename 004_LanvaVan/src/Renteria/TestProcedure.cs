@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Drawing.Design;
-using LanvaVan.Connection;
 
 namespace LanvaVan.Renteria
 {

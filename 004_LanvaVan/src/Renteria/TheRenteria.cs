@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace LanvaVan.Renteria
 {
-    using LanvaVan.Utils.Eerl;
     using LanvaVan.Renteria.Ats;
     using LanvaVan.Renteria.Apk;
     using LanvaVan.Renteria.RenteriaHardware;

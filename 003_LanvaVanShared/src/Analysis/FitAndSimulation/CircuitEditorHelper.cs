@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
-using Infralution.Utils;
 using LanvaVan.Shared.Analysis.EquivalentCircuitEditor;
 
 namespace LanvaVan.Shared.Analysis.FitAndSimulation

@@ -36,7 +36,7 @@ namespace LanvaVan.Shared.Commands.Simulators
 
             // The spectrum timing comes from whichever command supplies this stop command's
             // Reference_In parameter.
-            ICommandParameter failActionCommand = execCommand.StopCommand.CommandParameters["Reference_In"];
+            ICommandParameter failActionCommand = execCommand.StopCommand.CommandParameters13["Reference_In"];
             // Only one data providing parameter expected
             ICommandParameter providerParam = CommandModel.FindAllDataProviderCommandParameters(execCommand.StopCommand, failActionCommand).FirstOrDefault();
             // Without a get-spectrum option on that provider, timing cannot be checked and only a
@@ -94,7 +94,7 @@ namespace LanvaVan.Shared.Commands.Simulators
             if (stopCommand.CalculateAbsorbance)
             {
                 // Dark and reference spectra are only needed when absorbance is calculated.
-                ICommandParameter darkSpecParam = CommandModel.FindAllDataProviderCommandParameters(stopCommand, stopCommand.CommandParameters["DarkSpectrum"]).FirstOrDefault();
+                ICommandParameter darkSpecParam = CommandModel.FindAllDataProviderCommandParameters(stopCommand, stopCommand.CommandParameters13["DarkSpectrum"]).FirstOrDefault();
                 ExecCommandSpectroSingleShot darkSpectrumCommand = darkSpecParam?.Parent as ExecCommandSpectroSingleShot;
                 if (darkSpectrumCommand != null)
                 {
@@ -113,7 +113,7 @@ namespace LanvaVan.Shared.Commands.Simulators
                                                                                   Resources.DarkSpectrumParameter), execCommand));
                 }
 
-                ICommandParameter refSpecParam = CommandModel.FindAllDataProviderCommandParameters(stopCommand, stopCommand.CommandParameters["ReferenceSpectrum"]).FirstOrDefault();
+                ICommandParameter refSpecParam = CommandModel.FindAllDataProviderCommandParameters(stopCommand, stopCommand.CommandParameters13["ReferenceSpectrum"]).FirstOrDefault();
                 ExecCommandSpectroSingleShot refSpectrumCommand = refSpecParam?.Parent as ExecCommandSpectroSingleShot;
                 if (refSpectrumCommand != null)
                 {

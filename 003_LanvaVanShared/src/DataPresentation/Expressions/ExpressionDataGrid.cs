@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Forms;
 using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.NPlot;
-using LanvaVan.Shared.ApplicationStartUp;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
@@ -411,16 +410,16 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
         // Detach from the previous command's parameter collection so its inserts and removals no
         // longer rebuild this grid.
         if(_commandData != null) {
-          _commandData.Command.CommandParameters.InsertComplete -= new
+          _commandData.Command.CommandParameters13.InsertComplete -= new
             GenericCollectionChangeEventhandler<ICommandParameter>(CommandParametersChanged);
-          _commandData.Command.CommandParameters.RemoveComplete -= new
+          _commandData.Command.CommandParameters13.RemoveComplete -= new
             GenericCollectionChangeEventhandler<ICommandParameter>(CommandParametersChanged);
         }
         _commandData = value;
         if(_commandData != null) {
-          _commandData.Command.CommandParameters.InsertComplete += new
+          _commandData.Command.CommandParameters13.InsertComplete += new
             GenericCollectionChangeEventhandler<ICommandParameter>(CommandParametersChanged);
-          _commandData.Command.CommandParameters.RemoveComplete += new
+          _commandData.Command.CommandParameters13.RemoveComplete += new
             GenericCollectionChangeEventhandler<ICommandParameter>(CommandParametersChanged);
         }
         // This runs for null as well, which empties the grid.
@@ -442,11 +441,11 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
         return;
       }
       _signals = CommandDataController.GetAllSignals(_commandData);
-      if(_commandData.ExecCommand != null && _commandData.ExecCommand.CommandParameters != null) {
+      if(_commandData.ExecCommand != null && _commandData.ExecCommand.CommandParameters13 != null) {
         // Result parameters of the executed command are appended unless already listed, so no
         // signal gets two columns.
         _signals.AddRange(
-          _commandData.ExecCommand.CommandParameters.ResultCommandParameterList().FindAll(p =>
+          _commandData.ExecCommand.CommandParameters13.ResultCommandParameterList().FindAll(p =>
             !_signals.Contains(p)
           ));
       }
@@ -592,8 +591,8 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
                                     select (ICommandParameter)column.Tag);
         writer.NumberOfSignals = displayOrderedParams.Count();
         for(int i = 0; i < writer.NumberOfSignals; i++) {
-          writer.CommandParameters[writer.SignalNames[i]].Text = displayOrderedParams.ElementAt(i).Text;
-          writer.CommandParameters[writer.SignalNames[i]].LinkTo(displayOrderedParams.ElementAt(i));
+          writer.CommandParameters13[writer.SignalNames[i]].Text = displayOrderedParams.ElementAt(i).Text;
+          writer.CommandParameters13[writer.SignalNames[i]].LinkTo(displayOrderedParams.ElementAt(i));
         }
         writer.Start();
       }

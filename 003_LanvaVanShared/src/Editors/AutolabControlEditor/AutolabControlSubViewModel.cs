@@ -10,11 +10,11 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal abstract class AutolabControlSubViewModel : INotifyPropertyChanged
     {
-        protected HAutolabModuleBase _module;
+        protected HRenteriaModuleBase _module;
         protected AutolabControlViewModel _parent;
         protected String _prefix; // Module name plus ".", is common for all properties of this module
 
-        public AutolabControlSubViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public AutolabControlSubViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
         {
             _module = module;
             _parent = parent;

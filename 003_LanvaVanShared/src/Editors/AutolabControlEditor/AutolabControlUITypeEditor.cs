@@ -4,13 +4,10 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Simulation;
-using LanvaVan.Components.Shared.Editors.AutolabControlEditor;
-using LanvaVan.NotificationService;
 using LanvaVan.Shared.Validation;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Views.Templates;
 using System.Windows.Interop;
 
 namespace LanvaVan.Shared.Editors.AutolabControlEditor
@@ -29,7 +26,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // Work on a clone so simulating up to this step leaves the default instance's
                 // simulator state untouched.
-                InstrumentSimulator simulator = Autolab.TheAutolab.DefaultInstance.Simulator.Clone();
+                InstrumentSimulator simulator = Renteria.TheRenteria.DefaultInstance.Simulator.Clone();
 
                 var simData = new SimulatedData();
                 simData.Add("Instrument", simulator);

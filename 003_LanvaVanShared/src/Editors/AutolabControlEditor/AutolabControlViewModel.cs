@@ -4,10 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.ECD;
 using LanvaVan.Renteria.External;
-using LanvaVan.Renteria.F20;
-using LanvaVan.Renteria.I20;
+using static LanvaVan.Renteria.F20;
+using static LanvaVan.Renteria.I20;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils;
 
@@ -222,7 +221,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             }
         }
 
-        private void CreateBAProperties(List<HAutolabModuleBase> modules)
+        private void CreateBAProperties(List<HRenteriaModuleBase> modules)
         {
             foreach (var module in modules)
             {
@@ -302,7 +301,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             }
         }
 
-        private void CreateEqcmProperties(List<HAutolabModuleBase> modules)
+        private void CreateEqcmProperties(List<HRenteriaModuleBase> modules)
         {
             foreach (var module in modules)
             {
@@ -332,7 +331,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             }
         }
 
-        private void CreateFraProperties(List<HAutolabModuleBase> modules)
+        private void CreateFraProperties(List<HRenteriaModuleBase> modules)
         {
             foreach (var module in modules)
             {
@@ -348,7 +347,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             }
         }
 
-        private void CreateMdeProperties(List<HAutolabModuleBase> modules)
+        private void CreateMdeProperties(List<HRenteriaModuleBase> modules)
         {
             foreach (var module in modules)
             {
@@ -401,7 +400,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Formatted name of the connected Autolab module.
         /// </summary>
-        public string InstrumentName => _simulator.Instrument.ElectrochemicalInterface.MainModule.GetAutolabModuleProperties().GetDisplayName();
+        public string InstrumentName => _simulator.Instrument.ElectrochemicalInterface.MainModule.GetRenteriaModuleProperties().GetDisplayName();
 
         #region Public properties for the view model, i.e. the model for the view.
 
@@ -799,8 +798,8 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // Returns 1 for the four listed module types and 0 otherwise. The module with the
                 // ContentsControl role is looked up again on every read.
-                var module = _simulator.Instrument.FindModuleWithRole(ModuleRole.ContentsControl).AutolabModule;
-                if (module == AutolabModule.Dac164 || module == AutolabModule.Dac164Extended || module == AutolabModule.AutoilabDAC_UNIT || module == AutolabModule.AutoilabMSAC_INTERFACE)
+                var module = _simulator.Instrument.FindModuleWithRole(ModuleRole.ContentsControl).RenteriaModule;
+                if (module == RenteriaModule.DAC164 || module == RenteriaModule.Dac164Extended || module == RenteriaModule.AutoilabDAC_UNIT || module == RenteriaModule.AutoilabMSAC_INTERFACE)
                     return 1;
                 else
                     return 0;
@@ -835,7 +834,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             get
             {
                 var module = _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotentiostatGalvanostat).FirstOrDefault();
-                return module != null ? module.GetAutolabModuleProperties().GetDisplayName() : "!BA";
+                return module != null ? module.GetRenteriaModuleProperties().GetDisplayName() : "!BA";
             }
         }
 
@@ -1191,7 +1190,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 var ecdModule = _simulator.Instrument.FindModuleWithRole(ModuleRole.ElectrochemicalCell);
                 // The ECD counts only when its module is one of the HEI's additional modules, not
                 // merely present in the instrument.
-                return ecdModule != null && _simulator.Instrument.ElectrochemicalInterface.AdditionalAutolabModules.Contains(ecdModule);
+                return ecdModule != null && _simulator.Instrument.ElectrochemicalInterface.AdditionalRenteriaModules.Contains(ecdModule);
             }
         }
 
@@ -1415,7 +1414,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // "Integrator" is used only with an I20 and no F20, and only when the main
                 // interface lists Fi20 among its on-board modules. Every other case gives "FI20".
-                if (I20Supported && !F20Supported && AutolabHardware.ModuleDataBase.OnBoardModules(_simulator.Instrument.ElectrochemicalInterface.AutolabModule).Contains(AutolabModule.Fi20))
+                if (I20Supported && !F20Supported && AutolabHardware.ModuleDataBase.OnBoardModules(_simulator.Instrument.ElectrochemicalInterface.RenteriaModule).Contains(RenteriaModule.I20))
                     return "Integrator";
                 else
                     return "FI20";
@@ -1576,7 +1575,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// GroupName for the GroupBox containing the FRA module controls.
         /// </summary>
-        public string FraModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer).FirstOrDefault()?.GetAutolabModuleProperties().GetDisplayName() ?? "FRA";
+        public string FraModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "FRA";
 
         /// <summary>
         /// View model class instances for all FRA modules in the Autolab.
@@ -1594,7 +1593,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// GroupName for the GroupBox containing the MDE module controls.
         /// </summary>
-        public string MdeModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode).FirstOrDefault()?.GetAutolabModuleProperties().GetDisplayName() ?? "MDE";
+        public string MdeModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "MDE";
 
         /// <summary>
         /// View model class instances for all MDE modules in the Autolab.
@@ -1768,7 +1767,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Calculates a header for the summary part of the instrument control editor.
         /// </summary>
-        public string ScangenModuleName => _simulator.Instrument.FindModuleWithRole(ModuleRole.GeneralFunction)?.GetAutolabModuleProperties().GetDisplayName() ?? "Scangen";
+        public string ScangenModuleName => _simulator.Instrument.FindModuleWithRole(ModuleRole.GeneralFunction)?.GetRenteriaModuleProperties().GetDisplayName() ?? "Scangen";
         #endregion
 
         #region Summary

@@ -54,7 +54,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal class BAViewModel : AutolabControlSubViewModel
     {
-        public BAViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public BAViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
             : base(module, parent)
         {
         }
@@ -63,7 +63,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return _module.GetAutolabModuleProperties().GetDisplayName();
+                return _module.GetRenteriaModuleProperties().GetDisplayName();
             }
         }
 

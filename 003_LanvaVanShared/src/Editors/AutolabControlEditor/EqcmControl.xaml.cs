@@ -50,7 +50,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal class EqcmViewModel : AutolabControlSubViewModel
     {
-        public EqcmViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public EqcmViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
             : base(module, parent)
         {
         }

@@ -51,7 +51,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal class FraViewModel : AutolabControlSubViewModel
     {
-        public FraViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public FraViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
             : base(module, parent)
         {
         }
@@ -64,7 +64,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return _module.GetAutolabModuleProperties().GetDisplayName();
+                return _module.GetRenteriaModuleProperties().GetDisplayName();
             }
         }
 

@@ -51,7 +51,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal class MdeViewModel : AutolabControlSubViewModel
     {
-        public MdeViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public MdeViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
             : base(module, parent)
         {
         }

@@ -1,5 +1,5 @@
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.PX1000;
+using static LanvaVan.Renteria.PX1000;
 using System;
 
 namespace LanvaVan.Shared.Editors.AutolabControlEditor
@@ -9,7 +9,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
     /// </summary>
     internal class PXViewModel : AutolabControlSubViewModel
     {
-        public PXViewModel(HAutolabModuleBase module, AutolabControlViewModel parent)
+        public PXViewModel(HRenteriaModuleBase module, AutolabControlViewModel parent)
             : base(module, parent)
         {
         }

@@ -4,13 +4,9 @@ using System.Windows.Forms;
 using System.Windows;
 using System.Windows.Interop;
 using System.Drawing.Design;
-using LanvaVan.Applications.Common;
-using LanvaVan.Renteria.Data;
 using LanvaVan.Renteria;
-using LanvaVan.Applications.V48;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.Levels;
-using LanvaVan.Renteria.Functions;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Utils.Sequencer;
@@ -41,12 +37,12 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
         {
             // Only LevelBase values are edited; any other value is returned unchanged without a
             // dialog.
-            var levels = value as Autolab.Levels.LevelBase;
+            var levels = value as Renteria.Levels.LevelBase;
             if (levels != null)
             {
                 // The instrument is cloned so that simulation and editing never change the state
                 // of the shared default simulator.
-                InstrumentSimulator simulatedInstrument = SerializeHelper.Clone<InstrumentSimulator>(TheAutolab.DefaultInstance.Simulator);
+                InstrumentSimulator simulatedInstrument = SerializeHelper.Clone<InstrumentSimulator>(TheRenteria.DefaultInstance.Simulator);
                 SimulatedData simData = new SimulatedData
                 {
                     { "Instrument", simulatedInstrument }

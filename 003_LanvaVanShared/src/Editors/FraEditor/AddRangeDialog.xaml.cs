@@ -5,7 +5,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 {
 	using System.Linq;
 
-	using LanvaVan.Renteria.Fra2;
+	using static LanvaVan.Renteria.Fra2;
 	using LanvaVan.Maths.Generators;
 
 	public partial class AddRangeDialog

@@ -80,7 +80,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 
 			AutomaticCurrentRanging = _measurement.Options.Find<HOptionAutomaticCurrentRanging>().Count > 0;
 
-			var interfaceFRA = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+			var interfaceFRA = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
 			AvailableCurrentRanges = interfaceFRA.CurrentRanges;
 
 			// Each current-range setter checks against the other's current value, so the order in

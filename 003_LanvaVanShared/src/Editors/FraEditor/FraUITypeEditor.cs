@@ -6,7 +6,7 @@ using System.Windows.Data;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using LanvaVan.Utils;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 using System.Windows.Interop;
 
 namespace LanvaVan.Shared.Editors.FraEditor

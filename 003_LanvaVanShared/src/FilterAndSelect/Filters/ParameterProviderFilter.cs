@@ -26,7 +26,7 @@ namespace LanvaVan.Shared.FilterAndSelect.Filters
       // Signal builder commands are never matched, and neither is any parameter whose parent is a
       // signal builder.
       IExecCommand cmd = command as IExecCommand;
-      if (cmd == null || cmd.CommandParameters == null || cmd is SignalBuilderCommand)
+      if (cmd == null || cmd.CommandParameters13 == null || cmd is SignalBuilderCommand)
         return false;
 
       // no Filter defined then no messages
@@ -38,7 +38,7 @@ namespace LanvaVan.Shared.FilterAndSelect.Filters
       string sourceName = null;
       if (command is SignalWindowerCommand)
       {
-        SignalCommandParameter signalParameter = cmd.CommandParameters["Source"] as SignalCommandParameter;
+        SignalCommandParameter signalParameter = cmd.CommandParameters13["Source"] as SignalCommandParameter;
         if (signalParameter != null && signalParameter.SourceParameter != null)
           sourceName = signalParameter.SourceParameter.Name;
       }
@@ -48,10 +48,10 @@ namespace LanvaVan.Shared.FilterAndSelect.Filters
       foreach (CommandParameterSelector selector in Selectors)
       {
         // Parameter not available within this execCommand, then return false
-        if (selector != null && !cmd.CommandParameters.Contains(selector.ParameterName))
+        if (selector != null && !cmd.CommandParameters13.Contains(selector.ParameterName))
           return false;
 
-        if (cmd.CommandParameters[selector.ParameterName].Parent is SignalBuilderCommand)
+        if (cmd.CommandParameters13[selector.ParameterName].Parent is SignalBuilderCommand)
           return false;
 
         if (sourceName == selector.ParameterName)

@@ -2,17 +2,8 @@ using System.Collections.Generic;
 using Infralution.Controls.VirtualTree;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Shared.FilterAndSelect.Filters;
-using LanvaVan.Physiol;
-using LanvaVan.Spectroscopy;
 using LanvaVan.Shared.FilterAndSelect.RowBindings;
-using LanvaVan.Shared.FilterAndSelect.Functions;
-using LanvaVan.Shared.FilterAndSelect.Functions.AutolabFilter;
-using LanvaVan.Physiol.Converters;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Data;
-using LanvaVan.Utils.Data.Converters;
-using LanvaVan.Utils.Converters;
-using LanvaVan.Utils.Helpers;
 using System.Collections;
 
 namespace LanvaVan.Shared.FilterAndSelect.RowBindings

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanvaVan.Shared.FilterAndSelect.Functions.AutolabFilter;
 using Infralution.Controls.VirtualTree;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 

@@ -2,7 +2,6 @@ using System;
 
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.Apk.Common;
 
 namespace LanvaVan.Renteria.Apk
 {

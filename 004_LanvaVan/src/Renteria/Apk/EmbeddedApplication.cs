@@ -1,11 +1,7 @@
 using System;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Hardware;
-using LanvaVan.Renteria.Data;
-using LanvaVan.Renteria.Hardware.PerformanceMark;
 using System.Xml.Serialization;
 using System.Management;
-using LanvaVan.Renteria.Data.Log;
 using LanvaVan.Properties;
 
 namespace LanvaVan.Renteria.Apk

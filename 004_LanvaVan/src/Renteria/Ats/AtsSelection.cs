@@ -1,27 +1,9 @@
 using System;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Utils.Avm.Communication;
-using LanvaVan.Utils.Api.Client;
 using System.Xml.Serialization;
-using LanvaVan.DeviceCommunication.SerialFirmware.Capabilities;
 
 namespace LanvaVan.Renteria.Ats
 {
-    /// <summary>
-	/// ATS bus selection.
-	/// </summary>
-	public enum ATSBusSelect
-	{
-		/// <summary>
-		/// Default value. ATS bus is ISA.
-		/// </summary>
-		ATS_ISA,
-		/// <summary>
-		/// ATS bus is DIO.
-		/// </summary>
-		ATS_DIO
-	};
-
 	/// <summary>
 	/// Interface ATS and Local Device selection.
 	/// </summary>

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Collections.Specialized;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Apk.Ats;
-using LanvaVan.Renteria.Apk.DeviceInterface;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria.Ats

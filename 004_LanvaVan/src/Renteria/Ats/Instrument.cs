@@ -6,7 +6,7 @@ namespace LanvaVan.Renteria.Ats
     public enum Instrument
     {
         Autolab = 0,
-        µAutolab_III = 1,
+        µRenteria_III = 1,
         µAutolab_III_FRA = 2,
         CT797 = 3,
         UpdateBox = 4,

@@ -1,8 +1,4 @@
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Utils.Api.Client;
-using LanvaVan.Utils.Avm.Communication;
-using LanvaVan.DeviceCommunication.SerialFirmware.Api.Client;
-using LanvaVan.DeviceCommunication.SerialFirmware.Capabilities;
 
 namespace LanvaVan.Renteria.Ats
 {

@@ -1,7 +1,5 @@
 using System.Linq;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.DeviceCommunication.SerialFirmware.Api.Client;
-using LanvaVan.DeviceCommunication.SerialFirmware.Capabilities;
 
 namespace LanvaVan.Renteria.Ats
 {

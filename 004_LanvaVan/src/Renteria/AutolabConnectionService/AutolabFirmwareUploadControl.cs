@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Windows.Interop;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.RenteriaConnectionService;
 
 
 namespace LanvaVan.Renteria.AutolabConnectionService
@@ -49,12 +50,12 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             FirmwareUploadSettings.ResetAtStartup       = true;
         }
 
-        private void _fwUploadManager_DeviceException(object sender, ValueEventArgs<AutolabConnectionException> e)
+        private void _fwUploadManager_DeviceException(object sender, ValueEventArgs<RenteriaConnectionException> e)
         {
             SetAutolabError(e.Value.ConnectionInfo);
         }
 
-        private void _fwUploadManager_DeviceConnected(object sender, ValueEventArgs<AutolabConnectionInfo> e)
+        private void _fwUploadManager_DeviceConnected(object sender, ValueEventArgs<RenteriaConnectionInfo> e)
         {
             // Only ECOLOAD connections get a USB-initializing message. Other drivers show nothing
             // on connect.
@@ -64,7 +65,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             }
         }
 
-        private void _fwUploadManager_DeviceUploaded(object sender, ValueEventArgs<AutolabConnectionInfo> e)
+        private void _fwUploadManager_DeviceUploaded(object sender, ValueEventArgs<RenteriaConnectionInfo> e)
         {
             // This message uses a duration value of 5, against 2 for every other message here.
             string msg = string.Format("{0} {1}\nSerial no.: {2}", Properties.Resource.Version, e.Value.ApplicationVersion, e.Value.InstrumentId.SerialUsedInUI);
@@ -73,7 +74,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             SetConnectedDevices();
         }
 
-        private void _fwUploadManager_DeviceDisconnected(object sender, ValueEventArgs<AutolabConnectionInfo> e)
+        private void _fwUploadManager_DeviceDisconnected(object sender, ValueEventArgs<RenteriaConnectionInfo> e)
         {
             string strMsg = Properties.Resource.InstrumentDisconnected;
             // The resource text is a format string with a {0} placeholder. When the instrument was
@@ -100,7 +101,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
         /// </summary>
         /// <param name="sender">The firmware upload manager.</param>
         /// <param name="e">Additional information (<see cref="AutolabConnectionUploadProgress"/>)</param>
-        private void _fwUploadManager_DeviceUploadProgress(object sender, LanvaVan.Utils.ValueEventArgs<AutolabConnectionUploadProgress> e)
+        private void _fwUploadManager_DeviceUploadProgress(object sender, LanvaVan.Utils.ValueEventArgs<RenteriaConnectionUploadProgress> e)
         {
             // This one flag suppresses both upload progress and reset messages.
             if (this.ShowUploadProgress == true)
@@ -112,7 +113,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             }
         }
 
-        void _fwUploadManager_DeviceResetProgress(object sender, ValueEventArgs<AutolabConnectionInfo> e)
+        void _fwUploadManager_DeviceResetProgress(object sender, ValueEventArgs<RenteriaConnectionInfo> e)
         {
             if (this.ShowUploadProgress == true)
             {
@@ -121,7 +122,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             }
         }
 
-        private void _fwUploadManager_DeviceInitializing(object sender, ValueEventArgs<AutolabConnectionInfo> e)
+        private void _fwUploadManager_DeviceInitializing(object sender, ValueEventArgs<RenteriaConnectionInfo> e)
         {
             SetAutolabInitializing(e.Value);
         }
@@ -275,25 +276,25 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             return Resource.notOK16_32;
         }
 
-        private void SetUsbInitializing(AutolabConnectionInfo info)
+        private void SetUsbInitializing(RenteriaConnectionInfo info)
         {
               string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.InitializingUsb);
               _popup.ShowMessage(info, title, 2);
         }
 
-        private void SetAutolabInitializing(AutolabConnectionInfo info)
+        private void SetAutolabInitializing(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.InitializingInterface);
             _popup.ShowMessage(info, title, 2);
         }
 
-        private void SetAutolabError(AutolabConnectionInfo info)
+        private void SetAutolabError(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.ErrorInConnection);
             _popup.ShowMessage(info, title, 2);
         }
 
-        private void SetAutolabReset(AutolabConnectionInfo info)
+        private void SetAutolabReset(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.ResetInterface);
             _popup.ShowMessage(info, title, 2);
@@ -303,12 +304,12 @@ namespace LanvaVan.Renteria.AutolabConnectionService
         {
             // Connections without an InstrumentId are left out of the popup list. Sorting keeps
             // the list order independent of connection order.
-            List<AutolabConnectionInfo> list = _fwUploadManager.ConnectedDevices.Where(i => i.InstrumentId != null).ToList();
-            list.Sort(new AutolabConnectionInfoComparer());
+            List<RenteriaConnectionInfo> list = _fwUploadManager.ConnectedDevices.Where(i => i.InstrumentId != null).ToList();
+            list.Sort(new RenteriaConnectionInfoComparer());
             _popup.SetConnectedDevices(list);
         }
 
-        private string ConvertDriver(AutolabConnectionInfo info)
+        private string ConvertDriver(RenteriaConnectionInfo info)
         {
             string value = info.ToString();
 

@@ -1,6 +1,7 @@
 using System;
 using LanvaVan.Renteria.AutolabHardware;
 using System.ComponentModel;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -11,7 +12,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     {
         private const string id1 = "MemorySize";
 
-        public Adc750r4PropertyMapper(AutolabModuleProperties moduleProperties)
+        public Adc750r4PropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
 
@@ -28,7 +29,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             }
             set
             {
-                this.AutolabModuleProperties.GetKeyValuePairXml<string>(id1).Value = value.ToString();
+                this.RenteriaModuleProperties.GetKeyValuePairXml<string>(id1).Value = value.ToString();
                 this.SetDirty();
             }
         }

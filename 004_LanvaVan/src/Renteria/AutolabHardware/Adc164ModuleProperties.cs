@@ -1,9 +1,10 @@
 using System.Xml.Serialization;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
-    public class Adc164ModuleProperties : AutolabModuleProperties
+    public class Adc164ModuleProperties : RenteriaModuleProperties
     {
         /// <summary>
         /// Defaults to 40 until a value is merged in or set.
@@ -12,7 +13,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
         public Adc164ModuleProperties()
         {
-            this.AutolabModule = LanvaVan.Renteria.AutolabModule.ADC164;
+            this.RenteriaModule = LanvaVan.Renteria.RenteriaModule.ADC164;
             ItemRoleAsModuleRole = ModuleRole.Adc;
         }
 
@@ -27,7 +28,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// The base merge runs first. Gain settling time is merged only when the source is also an
         /// ADC164.
         /// </summary>
-        public override void Merge(AutolabModuleProperties source)
+        public override void Merge(RenteriaModuleProperties source)
         {
             base.Merge(source);
             if (source is Adc164ModuleProperties)

@@ -2,6 +2,7 @@ using System;
 using LanvaVan.Renteria.AutolabHardware;
 using LanvaVan.Utils;
 using System.Xml.Serialization;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using LanvaVan.Utils;
 using System.Windows.Forms;
 using LanvaVan.Utils.Controls;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -9,7 +10,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     {
         const string SupportPotentialMeasurement = "SupportPotentialMeasurement";
 
-        public BAPropertyMapper(AutolabModuleProperties moduleProperties)
+        public BAPropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
         }
@@ -28,9 +29,9 @@ namespace LanvaVan.Renteria.AutolabHardware
                 // The setter gets the key with GetKeyValuePairXml rather than GetOrCreateKvp. It
                 // also marks the potential output role as available or unavailable to match the
                 // setting.
-                AutolabModuleProperties.GetKeyValuePairXml<bool>(SupportPotentialMeasurement).Value = value;
+                RenteriaModuleProperties.GetKeyValuePairXml<bool>(SupportPotentialMeasurement).Value = value;
 
-                OutputProperties op = AutolabModuleProperties.FindOutputWithRole(SystemSignal.Potential.ToString());
+                OutputProperties op = RenteriaModuleProperties.FindOutputWithRole(SystemSignal.Potential.ToString());
                 // This assumes a module has an output with the potential role. FindOutputWithRole
                 // returning null would throw here.
                 op.Available.BoolValue = value;

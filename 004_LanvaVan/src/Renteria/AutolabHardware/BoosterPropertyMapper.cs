@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using LanvaVan.Renteria.AutolabHardware;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -11,7 +12,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     {
         private const string id0 = "DioGroup";
 
-        public BoosterPropertyMapper(AutolabModuleProperties moduleProperties)
+        public BoosterPropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
         }
@@ -29,7 +30,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             set
             {
                 // Assumes the getter has already created the id0 entry.
-                this.AutolabModuleProperties.GetKeyValuePairXml<string>(id0).Value = value.ToString();
+                this.RenteriaModuleProperties.GetKeyValuePairXml<string>(id0).Value = value.ToString();
                 this.SetDirty();
             }
         }

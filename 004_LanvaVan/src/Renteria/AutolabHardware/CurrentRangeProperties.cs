@@ -5,6 +5,7 @@ using LanvaVan.Utils;
 using System.ComponentModel;
 
 using LanvaVan.Properties;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {

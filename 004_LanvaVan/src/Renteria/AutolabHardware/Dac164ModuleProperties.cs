@@ -1,9 +1,10 @@
+using LanvaVan.Renteria.RenteriaHardware;
 namespace LanvaVan.Renteria.AutolabHardware
 {
     /// <summary>
     /// Properties zu einem Modul vom Typ DAC164. Der ModuleRole ist auf den Wert "DAC-Ausgang" gesetzt.
     /// </summary>
-    public class Dac164ModuleProperties : AutolabModuleProperties
+    public class Dac164ModuleProperties : RenteriaModuleProperties
     {
         /// <summary>
         /// 9 is the starting settling time until a Merge overwrites it.
@@ -15,7 +16,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// </summary>
         public Dac164ModuleProperties()
         {
-            this.AutolabModule = AutolabModule.DAC164;
+            this.RenteriaModule = RenteriaModule.DAC164;
             this.ItemRoleAsModuleRole = ModuleRole.Dac;
         }
 
@@ -31,7 +32,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// Always merges the base data, and SettlingTime only when source is a DAC164. A null
         /// source reaches base.Merge unchecked.
         /// </summary>
-        public override void Merge(AutolabModuleProperties source)
+        public override void Merge(RenteriaModuleProperties source)
         {
             base.Merge(source);
             if (source is Dac164ModuleProperties)

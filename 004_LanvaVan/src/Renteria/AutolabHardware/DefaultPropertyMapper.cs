@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -7,7 +8,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     /// </summary>
     class DefaultPropertyMapper : PropertyMapper
     {
-        public DefaultPropertyMapper(AutolabModuleProperties moduleProperties)
+        public DefaultPropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
         }
@@ -17,7 +18,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// </summary>
         public override System.Windows.Forms.Control GetEditor()
         {
-            return new PropertyGrid() { SelectedObject = this.AutolabModuleProperties};
+            return new PropertyGrid() { SelectedObject = this.RenteriaModuleProperties};
         }
     } 
 }

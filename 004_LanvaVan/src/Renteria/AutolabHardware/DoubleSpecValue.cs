@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 
 using System.ComponentModel;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {

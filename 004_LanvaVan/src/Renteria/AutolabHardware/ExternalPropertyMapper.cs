@@ -3,7 +3,7 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Controls;
-using LanvaVan.Utils.Design;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -20,7 +20,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         private readonly Dictionary<ExternalOutputPropertiesControl, OutputProperties> _outputmap;
         private readonly Dictionary<ExternalInputPropertiesControl, InputProperties> _inputmap;
 
-        public ExternalPropertyMapper(AutolabModuleProperties moduleProperties)
+        public ExternalPropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
             _outputmap = new Dictionary<ExternalOutputPropertiesControl, OutputProperties>();
@@ -37,7 +37,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
             // Each control is added to the panel and then brought to the front while docked at the
             // top, so the controls appear in the same order as the list.
-            new List<OutputProperties>(AutolabModuleProperties.OutputProperties).ForEach(properties1 =>
+            new List<OutputProperties>(RenteriaModuleProperties.OutputProperties).ForEach(properties1 =>
                 {
                     ExternalOutputPropertiesControl control = new ExternalOutputPropertiesControl();
                     control.Title = properties1.ToString();
@@ -91,7 +91,7 @@ namespace LanvaVan.Renteria.AutolabHardware
                     control.BringToFront();
                 });
 
-            new List<InputProperties>(AutolabModuleProperties.InputProperties).ForEach(properties1 =>
+            new List<InputProperties>(RenteriaModuleProperties.InputProperties).ForEach(properties1 =>
                 {
                     ExternalInputPropertiesControl control = new ExternalInputPropertiesControl();
                     control.Title = properties1.ToString();

@@ -1,4 +1,5 @@
 using LanvaVan.Utils;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {

@@ -1,5 +1,6 @@
 using LanvaVan.Renteria.AutolabHardware;
 using System.ComponentModel;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -10,7 +11,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     {
         private const string id1 = "Calibration1";
 
-        public I20PropertyMapper(AutolabModuleProperties moduleProperties)
+        public I20PropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)         
         {
             
@@ -26,7 +27,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             set
             {
                 // No validation: zero or negative factors are stored as entered.
-                this.AutolabModuleProperties.GetKeyValuePairXml<double>(id1).Value = value;
+                this.RenteriaModuleProperties.GetKeyValuePairXml<double>(id1).Value = value;
                 this.SetDirty();
             }
 

@@ -1,11 +1,8 @@
 using System;
 using LanvaVan.Renteria.AutolabHardware;
-using LanvaVan.Renteria.Interfaces;
-using LanvaVan.AutolabSwitchbox;
 using System.ComponentModel;
-using LanvaVan.PropertyDialog;
 using System.Windows.Forms;
-using LanvaVan.PropertyGridEditor;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -19,7 +16,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         private const string id1 = "DioPort";
         private const string id2 = "TimeBetweenNewDrops";
 
-        public IME663PropertyMapper(AutolabModuleProperties moduleProperties)
+        public IME663PropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
         }
@@ -39,7 +36,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             {
                 // Relies on the getter having created the entry; writing before any read finds no
                 // entry for id0.
-                this.AutolabModuleProperties.GetKeyValuePairXml<string>(id0).Value = value.ToString();
+                this.RenteriaModuleProperties.GetKeyValuePairXml<string>(id0).Value = value.ToString();
                 this.SetDirty();
             }
         }
@@ -59,7 +56,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             }
             private set
             {
-                this.AutolabModuleProperties.GetKeyValuePairXml<string>(id1).Value = value.ToString();
+                this.RenteriaModuleProperties.GetKeyValuePairXml<string>(id1).Value = value.ToString();
                 this.SetDirty();
             }
         }
@@ -75,7 +72,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
             set
             {
-                this.AutolabModuleProperties.GetKeyValuePairXml<int>(id2).Value = value;
+                this.RenteriaModuleProperties.GetKeyValuePairXml<int>(id2).Value = value;
                 this.SetDirty();
             }
         }

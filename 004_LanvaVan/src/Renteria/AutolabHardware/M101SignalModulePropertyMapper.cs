@@ -1,3 +1,4 @@
+using LanvaVan.Renteria.RenteriaHardware;
 namespace LanvaVan.Renteria.AutolabHardware
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -9,7 +10,7 @@ namespace LanvaVan.Renteria.AutolabHardware
     {
         private const string id1 = "MaxNrOfChannels";
 
-        public MuxPropertyMapper(AutolabModuleProperties moduleProperties)
+        public MuxPropertyMapper(RenteriaModuleProperties moduleProperties)
             : base(moduleProperties)
         {
         }
@@ -24,7 +25,7 @@ namespace LanvaVan.Renteria.AutolabHardware
             set
             {
                 // No range check: zero or negative counts are stored as entered.
-                this.AutolabModuleProperties.GetKeyValuePairXml<int>(id1).Value = value;
+                this.RenteriaModuleProperties.GetKeyValuePairXml<int>(id1).Value = value;
                 this.SetDirty();
             }
         }

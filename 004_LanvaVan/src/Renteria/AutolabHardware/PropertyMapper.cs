@@ -10,22 +10,23 @@ using LanvaVan.Renteria.Ats;
 using System.Windows.Forms.PropertyGridInternal;
 #else
 using System.Drawing.Design;
+using LanvaVan.Renteria.RenteriaHardware;
 #endif
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
     internal abstract class PropertyMapper
     {
-        private AutolabModuleProperties     _moduleProperties = null;
+        private RenteriaModuleProperties     _moduleProperties = null;
         private bool                        _isDirty = false;
 
-        internal PropertyMapper(AutolabModuleProperties moduleProperties)
+        internal PropertyMapper(RenteriaModuleProperties moduleProperties)
         {
-            AutolabModuleProperties = moduleProperties;
+            RenteriaModuleProperties = moduleProperties;
         }
 
         [Browsable(false)]
-        public AutolabModuleProperties AutolabModuleProperties
+        public RenteriaModuleProperties RenteriaModuleProperties
         {
             get { return _moduleProperties; }
             private set { _moduleProperties = value; }
@@ -45,18 +46,18 @@ namespace LanvaVan.Renteria.AutolabHardware
 
         protected KeyValuePairXml<T> GetOrCreateKvp<T>(string key, T value)
         {
-            if (! AutolabModuleProperties.ContainsKeyValuePairXml(key))
+            if (! RenteriaModuleProperties.ContainsKeyValuePairXml(key))
             {
                 KeyValuePairXml<T> kvp = new KeyValuePairXml<T>(key, value);
 
                 List<KeyValuePairXml> keyValueList = new List<KeyValuePairXml>();
-                keyValueList.AddRange(AutolabModuleProperties.KeyValueTable);
+                keyValueList.AddRange(RenteriaModuleProperties.KeyValueTable);
                 keyValueList.Add(kvp);
 
-                AutolabModuleProperties.KeyValueTable = keyValueList.ToArray();
+                RenteriaModuleProperties.KeyValueTable = keyValueList.ToArray();
             }
 
-            return AutolabModuleProperties.GetKeyValuePairXml<T>(key);
+            return RenteriaModuleProperties.GetKeyValuePairXml<T>(key);
         }
 
 
@@ -72,44 +73,44 @@ namespace LanvaVan.Renteria.AutolabHardware
             return propertyGrid;
         }
 
-        internal static Dictionary<AutolabModule, Type> GetPropertyMappers ()
+        internal static Dictionary<RenteriaModule, Type> GetPropertyMappers ()
         {
-            return new Dictionary<AutolabModule, Type>()
+            return new Dictionary<RenteriaModule, Type>()
             {
-                {AutolabModule.IME663, typeof(IME663PropertyMapper) },
-                {AutolabModule.IME303, typeof(IME663PropertyMapper) },
-                {AutolabModule.Mux, typeof(MuxPropertyMapper) },
-                {AutolabModule.ADC750r4, typeof(Adc750r4PropertyMapper) },
-                {AutolabModule.BOOSTER10A, typeof(BoosterPropertyMapper) },
-                {AutolabModule.BOOSTER20A, typeof(BoosterPropertyMapper) },
-                {AutolabModule.External, typeof(ExternalPropertyMapper) },
-                {AutolabModule.External_ADC3_DAC3, typeof(ExternalPropertyMapper) },
-                {AutolabModule.PowerPStat, typeof(BoosterPropertyMapper) },
-                {AutolabModule.I20, typeof(I20PropertyMapper) },
+                {RenteriaModule.IME663, typeof(IME663PropertyMapper) },
+                {RenteriaModule.IME303, typeof(IME663PropertyMapper) },
+                {RenteriaModule.Mux, typeof(MuxPropertyMapper) },
+                {RenteriaModule.ADC750r4, typeof(Adc750r4PropertyMapper) },
+                {RenteriaModule.BOOSTER10A, typeof(BoosterPropertyMapper) },
+                {RenteriaModule.BOOSTER20A, typeof(BoosterPropertyMapper) },
+                {RenteriaModule.External, typeof(ExternalPropertyMapper) },
+                {RenteriaModule.External_ADC3_DAC3, typeof(ExternalPropertyMapper) },
+                {RenteriaModule.PowerPStat, typeof(BoosterPropertyMapper) },
+                {RenteriaModule.I20, typeof(I20PropertyMapper) },
 
-                {AutolabModule.µAutolab_II, typeof(FullRangeSignalModulePropertyMapper) },
-                {AutolabModule.µAutolab_III, typeof(FullRangeSignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT10, typeof(FullRangeSignalModulePropertyMapper) },
+                {RenteriaModule.µRenteria_II, typeof(FullRangeSignalModulePropertyMapper) },
+                {RenteriaModule.µRenteria_III, typeof(FullRangeSignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT10, typeof(FullRangeSignalModulePropertyMapper) },
 
-                {AutolabModule.PGSTAT100, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT100N, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT100_9, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT101, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.M101, typeof(M101SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT12, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT128N, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT20, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT204, typeof(M101SignalModulePropertyMapper) },
-                {AutolabModule.M204, typeof(M101SignalModulePropertyMapper) },
-                {AutolabModule.AUTOLAB_IMP, typeof(M101SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT30, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT30_9, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT302, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT302N, typeof(SignalModulePropertyMapper) },
-                {AutolabModule.PGSTAT302F, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT100, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT100N, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT100_9, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT101, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.M101, typeof(M101SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT12, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT128N, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT20, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT204, typeof(M101SignalModulePropertyMapper) },
+                {RenteriaModule.M204, typeof(M101SignalModulePropertyMapper) },
+                {RenteriaModule.RENTERIA_IMP, typeof(M101SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT30, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT30_9, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT302, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT302N, typeof(SignalModulePropertyMapper) },
+                {RenteriaModule.PGSTAT302F, typeof(SignalModulePropertyMapper) },
 
                 
-                {AutolabModule.CBA, typeof(SignalModulePropertyMapper) }
+                {RenteriaModule.CBA, typeof(SignalModulePropertyMapper) }
             };
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;
+using LanvaVan.Renteria.RenteriaHardware;
 
 namespace LanvaVan.Renteria.AutolabHardware
 {
@@ -13,7 +14,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         {
             get
             {
-                return AutolabModuleProperties as SignalModuleProperties;
+                return RenteriaModuleProperties as SignalModuleProperties;
             }
         }
 

@@ -3,7 +3,6 @@ using LanvaVan.Renteria;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using LanvaVan.Utils;
-using LanvaVan.Instrument;
 
 namespace LanvaVan.Renteria.Boot
 {

@@ -1,6 +1,5 @@
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Extensions;
 using LanvaVan.Renteria.Collections;
 
 namespace LanvaVan.Renteria.Collections

@@ -1,14 +1,9 @@
 using System;
-using LanvaVan.Renteria.FunctionHandlers.Sensors;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.FunctionHandlers.Sensors.SensorPropertiesPerImplementation;
-using LanvaVan.Renteria.FunctionHandlers.Sensors.SensorPropertiesPerName;
 using System.ComponentModel;
-using LanvaVan.Renteria.FunctionHandlers.Data;
-using LanvaVan.Renteria.FunctionHandlers.VisualizationDescription;
 
 namespace LanvaVan.Renteria.External
 {

@@ -11,7 +11,7 @@ namespace LanvaVan.Renteria.External
     /// Represents the external box module in the Autolab hardware.
     /// </summary>
     [System.Serializable]
-    public class HExternal : HAutolabModuleBase
+    public class HExternal : HRenteriaModuleBase
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="HExternal"/> class.
@@ -122,9 +122,9 @@ namespace LanvaVan.Renteria.External
         /// <summary>
         /// Gets the module type
         /// </summary>
-        public override AutolabModule AutolabModule
+        public override RenteriaModule RenteriaModule
         {
-            get { return LanvaVan.Renteria.AutolabModule.External; }
+            get { return LanvaVan.Renteria.RenteriaModule.External; }
         }
 
         /// <summary>

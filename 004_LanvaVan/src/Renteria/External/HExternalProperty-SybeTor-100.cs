@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-using LanvaVan.Renteria.FunctionHandlers.Sensors;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.FunctionHandlers.Sensors.SensorPropertiesPerImplementation;
-using LanvaVan.Renteria.FunctionHandlers.Sensors.SensorPropertiesPerName;
 using System.Linq;
-using LanvaVan.Renteria.FunctionHandlers.Data;
-using LanvaVan.Renteria.FunctionHandlers.VisualizationDescription;
 
 
 namespace LanvaVan.Renteria.External
@@ -245,11 +240,11 @@ namespace LanvaVan.Renteria.External
 		{
 		}
 
-		public override AutolabModule AutolabModule
+		public override RenteriaModule RenteriaModule
 		{
 			get
 			{
-				return AutolabModule.External_ADC3_DAC3;
+				return RenteriaModule.External_ADC3_DAC3;
 			}
 		}
 	}

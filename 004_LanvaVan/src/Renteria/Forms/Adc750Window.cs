@@ -87,7 +87,7 @@ namespace LanvaVan.Renteria.Forms
 
 		readonly bool _scangenStarted;
 		
-		public Adc750Window(byte deviceNumber, Instrument instrument, AutolabConnection connection)
+		public Adc750Window(byte deviceNumber, Instrument instrument, RenteriaConnection connection)
 		{
 		    if (ControlHelper.AnyDesignMode(this)) return;
             _instrument = instrument;
@@ -95,21 +95,21 @@ namespace LanvaVan.Renteria.Forms
             LoadAdc750Window(deviceNumber, null);
 		}
 
-        public Adc750Window(AutolabConnection connection)
+        public Adc750Window(RenteriaConnection connection)
         {
             if (ControlHelper.AnyDesignMode(this)) return;
             _fcl = connection.Ast.Communication.FunctionCallLayer;
             LoadAdc750Window(0, null);
         }
 
-        public Adc750Window(HAdc750 hAdc750, Instrument instrument, AutolabConnection connection)
+        public Adc750Window(HAdc750 hAdc750, Instrument instrument, RenteriaConnection connection)
         {
             _instrument = instrument;
             _fcl = connection.Ast.Communication.FunctionCallLayer;
             LoadAdc750Window(0, hAdc750);
         }
         
-        public Adc750Window(byte deviceNum, HAdc750 hAdc750, AutolabConnection connection)
+        public Adc750Window(byte deviceNum, HAdc750 hAdc750, RenteriaConnection connection)
         {
             _fcl = connection.Ast.Communication.FunctionCallLayer;
             LoadAdc750Window(deviceNum, hAdc750);

@@ -39,7 +39,7 @@ namespace LanvaVan.Renteria.Forms
             InitializeComponent();
         }
 
-        public BaseStatWindow(HBaseStat hBaseStat, Apk.AutolabConnection connection) : this()
+        public BaseStatWindow(HBaseStat hBaseStat, Apk.RenteriaConnection connection) : this()
         {
             _fcl = connection.Ast.Communication.FunctionCallLayer;
             _hbaseStat = hBaseStat;
@@ -47,7 +47,7 @@ namespace LanvaVan.Renteria.Forms
             // designer.
             if (_hbaseStat == null)
             {
-                _hbaseStat = new HBaseStat(AutolabModule.PGSTAT10);
+                _hbaseStat = new HBaseStat(RenteriaModule.PGSTAT10);
             }
             // Takes a reference on the embedded object. ReleaseBaseStat gives it back with
             // ReleaseConnection, so each window holds exactly one reference.
@@ -433,16 +433,16 @@ namespace LanvaVan.Renteria.Forms
         /// <summary>
         /// A type other than these three leaves no menu item checked.
         /// </summary>
-        private void SetUITypeModule(AutolabModule type)
+        private void SetUITypeModule(RenteriaModule type)
         {
             menuItem2.Checked = false;
             menuItem3.Checked = false;
             menuItem4.Checked = false;
-            if (type == AutolabModule.PSTAT10)
+            if (type == RenteriaModule.PSTAT10)
                 menuItem2.Checked = true;
-            if (type == AutolabModule.PGSTAT10)
+            if (type == RenteriaModule.PGSTAT10)
                 menuItem3.Checked = true;
-            if (type == AutolabModule.PGSTAT797)
+            if (type == RenteriaModule.PGSTAT797)
                 menuItem4.Checked = true;
         }
 
@@ -456,10 +456,10 @@ namespace LanvaVan.Renteria.Forms
             // variant.
             ReleaseBaseStat();
 
-            IBasePgstat newBaseStat = new BaseStat(AutolabModule.PSTAT10, _fcl);
+            IBasePgstat newBaseStat = new BaseStat(RenteriaModule.PSTAT10, _fcl);
             newBaseStat.Initialize();
 
-            _hbaseStat = new HBaseStat(AutolabModule.PSTAT10);
+            _hbaseStat = new HBaseStat(RenteriaModule.PSTAT10);
             _hbaseStat.ConnectWithEmbObject(newBaseStat as EObjectBase);
             newBaseStat.Release();
 
@@ -473,10 +473,10 @@ namespace LanvaVan.Renteria.Forms
                 return;
             ReleaseBaseStat();
 
-            IBasePgstat newBaseStat = new BaseStat(AutolabModule.PGSTAT10, _fcl);
+            IBasePgstat newBaseStat = new BaseStat(RenteriaModule.PGSTAT10, _fcl);
             newBaseStat.Initialize();
 
-            _hbaseStat = new HBaseStat(AutolabModule.PGSTAT10);
+            _hbaseStat = new HBaseStat(RenteriaModule.PGSTAT10);
             _hbaseStat.ConnectWithEmbObject(newBaseStat as EObjectBase);
             newBaseStat.Release();
 
@@ -491,10 +491,10 @@ namespace LanvaVan.Renteria.Forms
                 return;
             ReleaseBaseStat();
 
-            IBasePgstat newBaseStat = new BaseStat(AutolabModule.PGSTAT797, _fcl);
+            IBasePgstat newBaseStat = new BaseStat(RenteriaModule.PGSTAT797, _fcl);
             newBaseStat.Initialize();
 
-            _hbaseStat = new HBaseStat(AutolabModule.PGSTAT797);
+            _hbaseStat = new HBaseStat(RenteriaModule.PGSTAT797);
             _hbaseStat.ConnectWithEmbObject(newBaseStat as EObjectBase);
             newBaseStat.Release();
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Management;
 using System.IO;
 using System.Xml.Serialization;
-using LanvaVan.Renteria.Hardware;
 using LanvaVan.Utils.Controls;
 
 namespace LanvaVan.Renteria.Forms

@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.Resources;
 
 namespace LanvaVan.Renteria.FunctionHandlers
 {

@@ -4,17 +4,12 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Parameters;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Apk.FunctionCommands;
-using LanvaVan.Renteria.Apk.ParameterGroup;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
 using LanvaVan.Renteria.Monitors;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.Renteria.Properties;
-using LanvaVan.Renteria.Resources;
 using LanvaVan.Renteria.Simulation;
 
 namespace LanvaVan.Renteria.FunctionHandlers
@@ -126,7 +121,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // Older stored data may hold plain parameters at these slots. Each one is swapped for
             // a CommandHParameter linked to the old one and reinserted at its index, so the
             // index-based properties keep working.
-            if (!(CommandParameters[ParameterNames.StartValue] is LanvaVan.Renteria.FunctionHandlers.CommandHParameter))
+            if (!(CommandParameters[ParameterNames.StartValue] is LanvaVan.Renteria.CommandHParameter))
             {
                 LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.StartValue];
                 CommandParameters.Remove(cp);
@@ -136,7 +131,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 HSetpointParameter.ReplaceDoubleParameter(chp);
                 CommandParameters.Insert((int)ParameterIndices.StartValue, chp);                
             }
-            if (!(CommandParameters[ParameterNames.UpperVertex] is LanvaVan.Renteria.FunctionHandlers.CommandHParameter))
+            if (!(CommandParameters[ParameterNames.UpperVertex] is LanvaVan.Renteria.CommandHParameter))
             {
                 LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.UpperVertex];
                 CommandParameters.Remove(cp);
@@ -146,7 +141,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 HSetpointParameter.ReplaceDoubleParameter(chp);
                 CommandParameters.Insert((int)ParameterIndices.UpperVertex, chp);
             }
-            if (!(CommandParameters[ParameterNames.LowerVertex] is LanvaVan.Renteria.FunctionHandlers.CommandHParameter))
+            if (!(CommandParameters[ParameterNames.LowerVertex] is LanvaVan.Renteria.CommandHParameter))
             {
                 LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.LowerVertex];
                 CommandParameters.Remove(cp);

@@ -164,7 +164,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 // The range is chosen from the size of the current, since the default current is
                 // negative.
-                CurrentRange current = LanvaVan.Renteria.RenteriaHardware.CurrentRangeProperties.FindBestCurrentRange(this.ElectroChemicalInterface.FindSignalModuleCurrentRangeProperties(), Math.Abs(ConstantCurrent));
+                CurrentRange current = LanvaVan.Renteria.AutolabHardware.CurrentRangeProperties.FindBestCurrentRange(this.ElectroChemicalInterface.FindSignalModuleCurrentRangeProperties(), Math.Abs(ConstantCurrent));
                 this.EPotentiometricStrippingAnalysis.AutoCurrentRange = current;
             }
             return base.PreStart();

@@ -7,13 +7,9 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.ApkUsb;
-using LanvaVan.Renteria.CommunicationStack;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.GetSetValues;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.ParameterDefinitions;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Renteria.Simulation.Analyzers;

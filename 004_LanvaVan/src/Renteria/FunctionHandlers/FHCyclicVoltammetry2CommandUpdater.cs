@@ -1,7 +1,4 @@
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.Layers;
-using LanvaVan.Instrument;
-using LanvaVan.Parameters;
 using LanvaVan.Utils.Sequencer;
 using System.Collections.Generic;
 using System;

@@ -25,7 +25,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// Initializes a new instance of the <see cref="FHEcdOffset"/> class.
         /// </summary>
         public FHEcdOffset()
-            : this(TheAutolab.DefaultInstance.GetInstrument().ElectrochemicalInterface)
+            : this(TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface)
         {
         }
 
@@ -38,9 +38,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
             HEI = hei;
             // The ECD stays null when the interface has none; ActOnCommandInHold2 then throws and
             // the simulator reports an error.
-            if (hei.AdditionalAutolabModules.Contains<HECD>())
+            if (hei.AdditionalRenteriaModules.Contains<HECD>())
             {
-                HEcd = hei.AdditionalAutolabModules.FindModule<HECD>();
+                HEcd = hei.AdditionalRenteriaModules.FindModule<HECD>();
             }
             LocalizedText = Name = "FHEcdOffset";
             // The default offset is 0 A. The value is stored as a double, and the OffsetCurrent
@@ -151,9 +151,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // Needs _hei to be restored by this point; the ECD is found again only if it was not
             // serialized along with the handler.
-            if ((_hEcd == null) && (_hei.AdditionalAutolabModules.Contains<HECD>()))
+            if ((_hEcd == null) && (_hei.AdditionalRenteriaModules.Contains<HECD>()))
             {
-                HEcd = _hei.AdditionalAutolabModules.FindModule<HECD>();
+                HEcd = _hei.AdditionalRenteriaModules.FindModule<HECD>();
             }
         }
 

@@ -8,7 +8,6 @@ namespace LanvaVan.Renteria.FunctionHandlers
     using System.Windows.Forms;
     using System.Windows.Interop;
     using LanvaVan.Renteria.Simulation;
-    using LanvaVan.Renteria.UI;
     using LanvaVan.Utils;
     using LanvaVan.Utils.ComponentModel;
     using LanvaVan.Utils.Controls;

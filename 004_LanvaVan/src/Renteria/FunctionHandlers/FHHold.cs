@@ -1,10 +1,7 @@
 using System;
-using LanvaVan.Instrument;
-using LanvaVan.Parameters;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Layers;
 
 namespace LanvaVan.Renteria.FunctionHandlers {
     [Serializable]

@@ -59,7 +59,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         }
 
         public FHLevel(double intervalTime, int totalNrOfPointsToMeasure, bool setRequiredSize = true)
-            : this(TheAutolab.DefaultInstance.GetInstrument(), intervalTime, totalNrOfPointsToMeasure, setRequiredSize)
+            : this(TheRenteria.DefaultInstance.GetInstrument(), intervalTime, totalNrOfPointsToMeasure, setRequiredSize)
         {
         }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using LanvaVan.Renteria.EI.EIProperties;
-using LanvaVan.Renteria.InstrumentData;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
@@ -171,7 +170,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     // NaN means no usable data, and the instrument's stored open circuit potential
                     // is then left unchanged.
                     if( !Double.IsNaN( OcpValue ))
-                        TheAutolab.FindInstance(Sampler.HTimeProperty).GetInstrument().ElectrochemicalInterface.OpenCircuitPotential = OcpValue;
+                        TheRenteria.FindInstance(Sampler.HTimeProperty).GetInstrument().ElectrochemicalInterface.OpenCircuitPotential = OcpValue;
                 }
 		}
 
@@ -260,7 +259,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         // Implementation of Sequencer.ISimulator
         public override SimulatorBase GetSimulator()
         {
-            return new Simulation.SimFHLevelOcp(this);
+            return new LanvaVan.Renteria.Simulation.SimFHLevelOcp(this);
         }
 
         

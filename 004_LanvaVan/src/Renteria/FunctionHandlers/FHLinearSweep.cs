@@ -1,7 +1,6 @@
 using System;
 using LanvaVan.Renteria.AutolabHardware;
 using LanvaVan.Renteria.EI.EIProperties;
-using LanvaVan.Renteria.InstrumentData;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils.Sequencer.Simulation;
@@ -25,7 +24,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             StopValue = 0.060;
             Step = 0.0000488;
             ScanRate = 0.002;
-            var s = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, true, true);
+            var s = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, true, true);
             SetSampler(s);
         }
         public override Mode Mode
@@ -106,7 +105,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         }
 
         public FHCyclicVoltammetryConstantResistance()
-            : this(TheAutolab.DefaultInstance.GetInstrument(), 0.040, 0.020, 0.060, 0.0000488, 0.002)
+            : this(TheRenteria.DefaultInstance.GetInstrument(), 0.040, 0.020, 0.060, 0.0000488, 0.002)
         {
         }
 
@@ -189,7 +188,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         }
 
         public FHCyclicVoltammetryConstantPower()
-            : this(TheAutolab.DefaultInstance.GetInstrument(), -50.0, 50.0, 0.122, 5.0)
+            : this(TheRenteria.DefaultInstance.GetInstrument(), -50.0, 50.0, 0.122, 5.0)
         {
         }
 
@@ -259,7 +258,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             Step = 0.122;
             ScanRate = 5.0;
             // After setting these properties a sampler can be set and updated with EvaluateSampler()
-            var s = HEISampler.CreateMultiSegmentSampler(TheAutolab.DefaultInstance.GetInstrument(), true, true, true);
+            var s = HEISampler.CreateMultiSegmentSampler(TheRenteria.DefaultInstance.GetInstrument(), true, true, true);
             SetSampler(s);
         }
 
@@ -322,7 +321,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             IntervalTime = 0.0244;
 
             // After setting these properties a sampler can be set and updated with EvaluateSampler()
-            var s = HEISampler.CreateMultiSegmentSamplerGalvanostatic(TheAutolab.DefaultInstance.GetInstrument(), true, true,true);
+            var s = HEISampler.CreateMultiSegmentSamplerGalvanostatic(TheRenteria.DefaultInstance.GetInstrument(), true, true,true);
             SetSampler(s);
         }
 
@@ -398,7 +397,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
     public class FHCyclicVoltammetryGalvanostatic : FHCyclicVoltammetry2
     {
         public FHCyclicVoltammetryGalvanostatic() 
-            : this(TheAutolab.DefaultInstance.GetInstrument(), -0.001, 0.001, 0.00000244, 0.0001)
+            : this(TheRenteria.DefaultInstance.GetInstrument(), -0.001, 0.001, 0.00000244, 0.0001)
         {
         }
         public FHCyclicVoltammetryGalvanostatic(Instrument instrument, double lowerVertex, double upperVertex, double step, double scanrate)

@@ -1,15 +1,12 @@
 using System;
 using System.ComponentModel;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Exceptions;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Parameters;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.Resources;
 using LanvaVan.Renteria.Simulation;
 
 namespace LanvaVan.Renteria.FunctionHandlers

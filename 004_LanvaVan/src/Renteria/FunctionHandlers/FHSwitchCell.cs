@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Functions;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;
@@ -41,7 +40,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             CommandParameters13.SetParent(this);
 
             // the following line must come after the above initialization of CommandParameters
-            HEI = TheAutolab.DefaultInstance.GetMainElectrochemicalInterface();
+            HEI = TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
         }
 
         /// <summary>
@@ -137,7 +136,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// Create the resources needed to execute this function handler.
         /// </summary>
         /// <param name="fcl">The function call layer used to create resources.</param>
-        protected override void CreateSubComponents(Autolab.Apk.FunctionCallLayer fcl)
+        protected override void CreateSubComponents(Apk.FunctionCallLayer fcl)
         {
             // The embedded object is created before the base class creates its own sub-components.
             // This will throw if HEI is null.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using LanvaVan.Renteria.Functions;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;

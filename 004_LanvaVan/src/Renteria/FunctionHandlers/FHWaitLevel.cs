@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.FunctionHandlerComponents;
 
 namespace LanvaVan.Renteria.FunctionHandlers
 {

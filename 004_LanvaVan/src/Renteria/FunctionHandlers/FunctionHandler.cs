@@ -8,29 +8,16 @@ using System.Reflection;
 using System.Runtime.Serialization;
 
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Conversion;
-using LanvaVan.Renteria.Devices;
-using LanvaVan.Renteria.Functionhandlers;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.Functions;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.Properties;
 using LanvaVan.Renteria.Simulation;
-using LanvaVan.Renteria.Utils;
-using LanvaVan.Renteria.Utils.Conversion;
-using LanvaVan.Renteria.Utils.UITypeEditor;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Autolab.Main;
 using LanvaVan.Utils.ComponentModel;
-using LanvaVan.Utils.Converter;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.General;
-using LanvaVan.Utils.Math;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Controllers;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Renteria.Simulation.Reshapers;
-using LanvaVan.Renteria.Utils.Storage;
 
 namespace LanvaVan.Renteria.FunctionHandlers
 {
@@ -1299,7 +1286,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             Mode mode = GetTheGetSetValue<Mode>(ei, "Mode").ValueT;
             CurrentRange currentRange = GetTheGetSetValue<CurrentRange>(ei, "CurrentRange").ValueT;
 
-            ActiveEI activeEI = Autolab.Utils.MainModuleSelect.DetermineActiveEI(mode, currentRange);
+            ActiveEI activeEI = MainModuleSelect.DetermineActiveEI(mode, currentRange);
 
             SetpointCalculator setpointCalculator = new SetpointCalculator(ei, mode, currentRange, false, activeEI);
 

@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.HAdcDataProcessing;
 using LanvaVan.Renteria.Monitors;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Maths;

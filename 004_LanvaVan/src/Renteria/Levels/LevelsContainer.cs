@@ -10,8 +10,6 @@ using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.MathParser;
-using Reflector = LanvaVan.Utils.Tools.Reflector;
 
 namespace LanvaVan.Renteria.Levels
 {

@@ -5,12 +5,9 @@ using System.ComponentModel;
 using System.Linq;
 using LanvaVan.Renteria.Monitors;
 using LanvaVan.Renteria.Simulation;
-using LanvaVan.Utils.MathExplainer;
-using LanvaVan.Utils.MathExplainer.Parser;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Apk.LevelModes;
 
 #pragma warning disable 1591
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using LanvaVan.Renteria.Monitors.Generated;
 
 namespace LanvaVan.Renteria.Monitors
 {

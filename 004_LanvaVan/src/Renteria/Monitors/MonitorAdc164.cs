@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using LanvaVan.Renteria.Synchronization;
-using LanvaVan.Renteria.Signals;
+using static LanvaVan.Renteria.Signals;
 using LanvaVan.Renteria.Options;
 
 namespace LanvaVan.Renteria.Monitors

@@ -1,9 +1,5 @@
 using System;
-using LanvaVan.Renteria.Monitors.Design;
 
-using LanvaVan.Renteria.Embedded;
-using LanvaVan.Renteria.Kernel;
-using LanvaVan.Renteria.DataStructures.MonitorProperties;
 
 
 namespace LanvaVan.Renteria.Monitors

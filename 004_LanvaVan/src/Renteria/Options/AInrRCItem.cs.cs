@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using I20 = LanvaVan.Renteria.RenteriaPGSTAT30HardwareLibrary_1130.HardwareI20;
 
 namespace LanvaVan.Renteria.Options
 {

@@ -3,18 +3,16 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
-using GenericConverterDemo;
 
 
-using Renteria.Options;
+using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.FIA;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.Signals;
+using static LanvaVan.Renteria.Signals;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Linq;
-using Settings = LanvaVan.DataClasses.Settings;
 using LanvaVan.Renteria;
 
 

@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.Utilities;
 
 namespace LanvaVan.Renteria.Options
 {

@@ -1,4 +1,3 @@
-using I20 = LanvaVan.Renteria.RenteriaPGSTAT30HardwareLibrary_1130.HardwareI20;
 namespace LanvaVan.Renteria.Options
 {
   /// <summary>

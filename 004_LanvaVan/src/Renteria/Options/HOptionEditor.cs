@@ -1,12 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms.Design;
-using Renteria.Options;
+using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.Apk;
 using System.Drawing.Design;
 using LanvaVan.Renteria.FIA;
-using LanvaVan.DataClasses;
 using LanvaVan.Renteria;
 
 namespace LanvaVan.Renteria.Options

@@ -1,8 +1,7 @@
 using System;
-using Renteria.Options;
+using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Sequencer;
 using System.ComponentModel;
-using LanvaVan.DataClasses;
 
 namespace LanvaVan.Renteria.Options
 {

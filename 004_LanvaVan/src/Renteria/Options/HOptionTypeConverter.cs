@@ -4,8 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using LanvaVan.Renteria.FIA;
 using LanvaVan.Utils.Sequencer;
-using Renteria.Options;
-using LanvaVan.DataClasses;
+using LanvaVan.Renteria.Options;
 
 namespace LanvaVan.Renteria.Options
 {

@@ -10,7 +10,6 @@ using LanvaVan.Renteria;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.PulseMeasurement;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.ParameterTypeEditor;
 using LanvaVan.Renteria.Apk;
 
 

@@ -11,8 +11,6 @@ using LanvaVan.Renteria.Parameters;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.PulseMeasurement;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.UI;
-using LanvaVan.Renteria.ParameterTypeEditor;
 using LanvaVan.Renteria.Apk;
 
 

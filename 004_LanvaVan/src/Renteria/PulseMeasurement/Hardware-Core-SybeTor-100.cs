@@ -1,21 +1,14 @@
 using System;
-using LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
+using static LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.FunctionHandlers.ElectrochemicalMeasurement;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.Maths.IIR;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.FunctionHandlers.Data;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.FunctionHandlers.ElectrochemicalMeasurement.CyclicVoltammetry;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.FunctionHandlers.Sensors;
-using LanvaVan.Renteria.FunctionHandlers.Filters;
 using LanvaVan.Renteria.Simulation;
 
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Renteria.Parameters.ValuePossibilities;
 
 namespace LanvaVan.Renteria.PulseMeasurement
 {

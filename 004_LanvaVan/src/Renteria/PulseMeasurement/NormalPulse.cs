@@ -5,11 +5,8 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Serialization;
 
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.UI;
-using LanvaVan.Renteria.ParameterTypeEditor;
 
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Utils.Sequencer.Simulation;

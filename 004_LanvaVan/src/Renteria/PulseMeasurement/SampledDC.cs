@@ -1,22 +1,15 @@
 using System;
 using System.Collections.Generic;
-using LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
+using static LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.FunctionHandlers.ElectrochemicalMeasurement;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.Maths.IIR;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.FunctionHandlers.Data;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.FunctionHandlers.ElectrochemicalMeasurement.CyclicVoltammetry;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.FunctionHandlers.Sensors;
-using LanvaVan.Renteria.FunctionHandlers.Filters;
 using LanvaVan.Renteria.Simulation;
 
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Renteria.Parameters.ValuePossibilities;
 using LanvaVan.Renteria.PulseMeasurement;
 
 namespace LanvaVan.Renteria.PulseMeasurement
@@ -24,7 +17,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
     [Serializable]
     public class SampledDC : PulseMeasurement, ISimulatable, IRealtimeParameterUpdates
     {
-        public SampledDC() : this(TheAutolab.DefaultInstance.GetMainElectrochemicalInterface())
+        public SampledDC() : this(TheRenteria.DefaultInstance.GetMainElectrochemicalInterface())
         {
         }
 

@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvaVan.Renteria.FunctionHandlers.ElectrochemicalMeasurement;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Maths.Functions;
-using LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
+using static LanvaVan.Renteria.FunctionHandlers.CommandParameterDependancy;
 using System.ComponentModel;
-using LanvaVan.Renteria.FunctionHandlers.Data;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.FunctionHandlers.Filters;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
-using LanvaVan.Renteria.FunctionHandlers.Sensors;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils.Sequencer.Simulation;
 
@@ -108,7 +104,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		private HPropertyBufferContainer _propertyBufferContainer;
 
-        public SquareWave() : this(TheAutolab.DefaultInstance.GetMainElectrochemicalInterface())
+        public SquareWave() : this(TheRenteria.DefaultInstance.GetMainElectrochemicalInterface())
         {
         }
 

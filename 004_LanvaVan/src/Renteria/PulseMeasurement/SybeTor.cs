@@ -72,11 +72,11 @@ namespace LanvaVan.Renteria.PulseMeasurement {
 
         public CalculatedHostBuffer CalculatedCapacityBuffer { get; set; }
 
-        internal LanvaVan.Renteria.PulseMeasurement.GetSetValue GetSetCurrentRange {
+        internal LanvaVan.Renteria.GetSetValue GetSetCurrentRange {
             get;set;
         }
         
-        protected override  LanvaVan.Renteria.PulseMeasurement.EObjectBase CreateEmbeddedObject(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) {
+        protected override  LanvaVan.Renteria.EObjectBase CreateEmbeddedObject(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) {
             return new LanvaVan.Renteria.PulseMeasurement.EACPulse(fcl);
         }
         
@@ -111,24 +111,24 @@ namespace LanvaVan.Renteria.PulseMeasurement {
             base.ReleaseSubComponents();
         }
 
-        internal LanvaVan.Renteria.PulseMeasurement.HCalcCurrentProperty CalcCurrentProperty { get; set; }
+        internal LanvaVan.Renteria.HCalcCurrentProperty CalcCurrentProperty { get; set; }
 
-        internal LanvaVan.Renteria.PulseMeasurement.HCalcProperty PotentialCalcProperty { get; set; }
+        internal LanvaVan.Renteria.HCalcProperty PotentialCalcProperty { get; set; }
 
-        internal LanvaVan.Renteria.PulseMeasurement.HCalcProperty SetpointCalcProperty { get; set; }
+        internal LanvaVan.Renteria.HCalcProperty SetpointCalcProperty { get; set; }
         
         public override void SyncHostToEmbedded() {
-            this.EAcPulse.DSGS_IHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.DSGS_I);
-            this.EAcPulse.DSGS_EHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.DSGS_E);
-            this.EAcPulse.ReBuffer = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.ReBuffer);
-            this.EAcPulse.ImBuffer = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.ImBuffer);
-            this.EAcPulse.FFT_IHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.FFT_I);
-            this.EAcPulse.FFT_EHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.FFT_E);
-            this.EAcPulse.GetSetCurrentRangeHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.GetSetCurrentRange);
+            this.EAcPulse.DSGS_IHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.DSGS_I);
+            this.EAcPulse.DSGS_EHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.DSGS_E);
+            this.EAcPulse.ReBuffer = LanvaVan.Renteria.HObjectBase.GetHandle(this.ReBuffer);
+            this.EAcPulse.ImBuffer = LanvaVan.Renteria.HObjectBase.GetHandle(this.ImBuffer);
+            this.EAcPulse.FFT_IHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.FFT_I);
+            this.EAcPulse.FFT_EHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.FFT_E);
+            this.EAcPulse.GetSetCurrentRangeHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.GetSetCurrentRange);
             // The handle ID must be pushed before the sub-objects sync so the embedded pulse can
             // resolve it; CalcCurrentProperty is not created or released here, so its handle must
             // already exist when this runs.
-            this.EAcPulse.CalcCurrentPropertyHandle = LanvaVan.Renteria.PulseMeasurement.HObjectBase.GetHandle(this.CalcCurrentProperty);
+            this.EAcPulse.CalcCurrentPropertyHandle = LanvaVan.Renteria.HObjectBase.GetHandle(this.CalcCurrentProperty);
             this.FFT_E.SyncHostToEmbedded();
             this.FFT_I.SyncHostToEmbedded();
             this.DSGS_E.SyncHostToEmbedded();
@@ -595,7 +595,7 @@ namespace LanvaVan.Renteria.PulseMeasurement {
         /// <summary>
         /// Always returns this pulse's own current property, whatever module is passed in.
         /// </summary>
-        internal override LanvaVan.Renteria.PulseMeasurement.HCalcProperty FindCurrentProperty(LanvaVan.Renteria.PulseMeasurement.HRenteriaModuleBase hRenteriaModuleBase) {
+        internal override LanvaVan.Renteria.HCalcProperty FindCurrentProperty(LanvaVan.Renteria.HRenteriaModuleBase hRenteriaModuleBase) {
             return this.CalcCurrentProperty;
         }
     }
@@ -605,7 +605,7 @@ namespace LanvaVan.Renteria.PulseMeasurement {
     using System;
     
     
-    internal class EPulseBase : LanvaVan.Renteria.PulseMeasurement.EmbObjectBase {
+    internal class EPulseBase : LanvaVan.Renteria.EmbObjectBase {
         
         internal EPulseBase(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) : 
                 base(fcl) {

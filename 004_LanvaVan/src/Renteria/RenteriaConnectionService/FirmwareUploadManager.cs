@@ -4,14 +4,13 @@ using System.Linq;
 using System.Threading;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using LanvaVan.Renteria.Usb;
 using System.Diagnostics;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
 using LanvaVan.Utils.General;
-using LanvaVan.Renteria.Nova;
 using LanvaVan.Properties;
+using LanvaVan.Renteria.AutolabConnectionService;
 
 namespace LanvaVan.Renteria.RenteriaConnectionService
 {

@@ -5,7 +5,7 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Reflection;
 using System.Xml.Serialization;
-using ProcessorType = LanvaVan.USB.ProcessorType;
+using ProcessorType = LanvaVan.Renteria.ProcessorType;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.ComponentModel;
 

@@ -299,7 +299,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
             KeyValuePairXml<string> LineFrequency = AmplifierModule.GetKeyValuePairXml<string>("LineFrequency");
             if (LineFrequency == null)
             {
-                LineFrequency = new KeyValuePairXml<string>("LineFrequency", Utils.LineFrequency._50Hz.ToString());
+                LineFrequency = new KeyValuePairXml<string>("LineFrequency", LanvaVan.Renteria.LineFrequency._50Hz.ToString());
                 AmplifierModule.SetKeyValuePairXml(LineFrequency);
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

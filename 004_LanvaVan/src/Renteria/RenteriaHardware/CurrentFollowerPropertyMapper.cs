@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

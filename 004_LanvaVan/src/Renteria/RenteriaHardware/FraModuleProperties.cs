@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

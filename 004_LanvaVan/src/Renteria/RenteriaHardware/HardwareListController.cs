@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using LanvaVan.Renteria.Properties;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

@@ -7,8 +7,8 @@ using System.IO;
 using LanvaVan.Utils;
 using System.Drawing;
 using System.Management;
-using LanvaVan.Messaging;
 using System.Xml.Serialization;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {
@@ -455,8 +455,8 @@ namespace LanvaVan.Renteria.RenteriaHardware
             this.MainModuleList.ObligatoryModules = null;
             this.MainModuleList.Size = new System.Drawing.Size(224, 179);
             this.MainModuleList.TabIndex = 2;
-            this.MainModuleList.ModuleProperties += new LanvaVan.Renteria.RenteriaHardware.ModuleEventHandler(this.MainModuleList_ModuleProperties);
-            this.MainModuleList.ModuleChanged += new LanvaVan.Renteria.RenteriaHardware.ModuleEventHandler(this.MainModuleList_ModuleChanged);
+            this.MainModuleList.ModuleProperties += new LanvaVan.Renteria.AutolabHardware.ModuleEventHandler(this.MainModuleList_ModuleProperties);
+            this.MainModuleList.ModuleChanged += new LanvaVan.Renteria.AutolabHardware.ModuleEventHandler(this.MainModuleList_ModuleChanged);
             this.MainModuleList.SelectedValueChanged += new System.EventHandler(this.MainModuleList_SelectedValueChanged);
             // 
             // groupCommonModule
@@ -487,8 +487,8 @@ namespace LanvaVan.Renteria.RenteriaHardware
             this.CommonModuleList.ObligatoryModules = null;
             this.CommonModuleList.Size = new System.Drawing.Size(224, 121);
             this.CommonModuleList.TabIndex = 0;
-            this.CommonModuleList.ModuleProperties += new LanvaVan.Renteria.RenteriaHardware.ModuleEventHandler(this.CommonModuleList_ModuleProperties);
-            this.CommonModuleList.ModuleChanged += new LanvaVan.Renteria.RenteriaHardware.ModuleEventHandler(this.CommonModuleList_ModuleChanged);
+            this.CommonModuleList.ModuleProperties += new LanvaVan.Renteria.AutolabHardware.ModuleEventHandler(this.CommonModuleList_ModuleProperties);
+            this.CommonModuleList.ModuleChanged += new LanvaVan.Renteria.AutolabHardware.ModuleEventHandler(this.CommonModuleList_ModuleChanged);
             this.CommonModuleList.SelectedValueChanged += new System.EventHandler(this.CommonModuleList_SelectedValueChanged);
             // 
             // splitContainerRight
@@ -1859,9 +1859,9 @@ namespace LanvaVan.Renteria.RenteriaHardware
                 return new DefaultPropertyMapper(p);
             }
 
-            if (LanvaVan.Renteria.RenteriaHardware.PropertyMapper.GetPropertyMappers().ContainsKey(p.RenteriaModule))
+            if (LanvaVan.Renteria.AutolabHardware.PropertyMapper.GetPropertyMappers().ContainsKey(p.RenteriaModule))
             {
-                var type = LanvaVan.Renteria.RenteriaHardware.PropertyMapper.GetPropertyMappers()[p.RenteriaModule];
+                var type = LanvaVan.Renteria.AutolabHardware.PropertyMapper.GetPropertyMappers()[p.RenteriaModule];
                 // A registered mapper type must have a constructor that takes the module
                 // properties. Unregistered modules get null, which leaves an empty PropertyGrid.
                 return (PropertyMapper)Activator.CreateInstance(type, p);

@@ -1,3 +1,4 @@
+using LanvaVan.Renteria.AutolabHardware;
 namespace LanvaVan.Renteria.RenteriaHardware
 {
     [System.Xml.Serialization.XmlInclude(typeof(SignalModuleProperties))]

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Xml.Serialization;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {
@@ -97,9 +98,9 @@ namespace LanvaVan.Renteria.RenteriaHardware
             set { _available = value; }
         }
 
-        private RenteriaAddress[] _renteriaAddress = new RenteriaAddress[0];
+        private AutolabAddress[] _renteriaAddress = new AutolabAddress[0];
 
-        public RenteriaAddress[] RenteriaAddress
+        public AutolabAddress[] RenteriaAddress
         {
             get { return _renteriaAddress; }
             // Assigning a new array re-parents its items; changing elements in place does not.
@@ -249,11 +250,11 @@ namespace LanvaVan.Renteria.RenteriaHardware
             this.Available.Merge(source.Available);
             // Existing addresses are merged first, so any address appended in the next loop is not
             // merged a second time.
-            foreach (RenteriaAddress aadr in this.RenteriaAddress)
+            foreach (AutolabAddress aadr in this.RenteriaAddress)
             {
                 aadr.Merge(FindModuleByItemRole(source.RenteriaAddress, aadr.ItemRole));
             }
-            foreach (RenteriaAddress aadr0 in source.RenteriaAddress)
+            foreach (AutolabAddress aadr0 in source.RenteriaAddress)
             {
                 if (FindModuleByItemRole(this.RenteriaAddress, aadr0.ItemRole) == null)
                 {
@@ -271,7 +272,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
 
         internal override void foo(object[] args)
         {
-            foreach (RenteriaAddress aadr in this.RenteriaAddress)
+            foreach (AutolabAddress aadr in this.RenteriaAddress)
             {
                 aadr.foo(args);
             }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using LanvaVan.Utils;
-using LanvaVanEngine;
 
 namespace LanvaVan.Renteria.SamplerEditor
 {

@@ -5,9 +5,9 @@ using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.RenteriaHardware;
 using System.CodeDom.Compiler;
-using LanvaVan.Renteria.Setpoints;
 using Res = LanvaVan.Properties.Resource;
 using LanvaVan.Utils.Sequencer;
+using LanvaVan.Utils;
 using SetValue = LanvaVan.Renteria.Parameters.HSetpointParameter;
 
 namespace LanvaVan.Renteria.Simulation
@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria.Simulation
             return (ExecCommand as DifferentialPulse).PulseTime;
         }
 
-        protected override string GenerateBandwidthWarning(string moduleName, List<RenteriaHardware.CurrentRangeProperties> errorBandwidth,
+        protected override string GenerateBandwidthWarning(string moduleName, List<LanvaVan.Renteria.AutolabHardware.CurrentRangeProperties> errorBandwidth,
                                                             CurrentRange lowestCR, double minIntervalTime)
         {
             return MakeMessage(Res.ValidationStringDPV_CurrentRangeBandwidthTooSmall, Res.ValidationStringCR_CurrentRangeBandwidthTooSmallMultiple,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Commands;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Renteria.Commands;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lanvavan.Simulation;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Maths.Generators;
@@ -55,19 +54,19 @@ namespace LanvaVan.Renteria.Simulation
             if (!instrument.Signals.RawProperties.Contains(SystemSignal.ACSetpoint.ToString()))
             {
                 // ACSetpoint does not exists, see which module does not support AC voltammetry
-                AutolabModule mainModule = instrument.AutolabModules.AvailableMainModules.FirstOrDefault()?.AutolabModule ?? AutolabModule.PGSTAT101;
+                RenteriaModule mainModule = instrument.RenteriaModules.AvailableMainModules.FirstOrDefault()?.RenteriaModule ?? RenteriaModule.PGSTAT101;
                 switch (mainModule)
                 {
-                    case AutolabModule.PGSTAT204:
+                    case RenteriaModule.PGSTAT204:
 
                         // AC is not supported on PGSTAT204, therefore generate a warning
                         simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Warning, Resource.ValidationStringVA_ACVoltammetrySupportedWarning, fh));
                         break;
 
-                    case AutolabModule.M204:
+                    case RenteriaModule.M204:
                     // M204 and AUTOLAB_IMP produce no message here even without the AC setpoint
                     // signal.
-                    case AutolabModule.AUTOLAB_IMP:
+                    case RenteriaModule.RENTERIA_IMP:
                         break;
 
                     default:

@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvaVan.Utils;
-using LanvaVan.Hardware.HIL;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.BufferHandling.HBuffer;
-using LanvaVan.Renteria.BufferHandling.HBuffer.HBuffer2.Hardware;
-using LanvaVan.Renteria.SampleSegmentsAdc164;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.AutolabHardware;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Formats;
 using LanvaVan.Properties;
 
 namespace LanvaVan.Renteria.Simulation
@@ -379,7 +374,7 @@ namespace LanvaVan.Renteria.Simulation
 				simulatorData.ResultInfoList.AddRange(ValidateBipotModuleEcn(instrumentSimulator, ba, FHCyclicVoltammetry2.Sampler));
 			}
 
-			TheAutolab autolab = TheAutolab.FindInstance(instrumentSimulator.Instrument);
+			TheRenteria autolab = TheRenteria.FindInstance(instrumentSimulator.Instrument);
 			if (autolab != null)
 			{
 				foreach (HFra2 fra in autolab.CollectModules<HFra2>())

@@ -8,6 +8,7 @@ using LanvaVan.Renteria.Simulation.Analyzers;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
+using LanvaVan.Renteria.AutolabHardware;
 using E = LanvaVan.Properties.Resource;
 
 namespace LanvaVan.Renteria.Simulation

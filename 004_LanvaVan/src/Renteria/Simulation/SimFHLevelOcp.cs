@@ -1,4 +1,3 @@
-using Lanvavan.Simulation;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer.Simulation;

@@ -5,20 +5,11 @@ using LanvaVan.Renteria.Parameters;
 using System.Windows.Forms;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Renteria.Setpoints;
 using System.Linq;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Simulation.Analyzers;
 using LanvaVan.Utils;
-using LanvaVan.Utils.Data;
-using LanvaVan.Renteria.Simulation.Database;
-using LanvaVan.Renteria.Settings;
-using LanvaVan.Renteria.Modules.HighSpeedADCModule;
-using LanvaVan.Utils.Graphes;
-using LanvaVan.Renteria.Driver;
 using System.Windows.Automation.Peers;
-using LanvaVan.Renteria.Modules.PSBooster.Enums;
-using LanvaVan.Renteria.Drivers.PSBooster;
 
 namespace LanvaVan.Renteria.Simulation
 {

@@ -7,7 +7,6 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using DSFunctionHandlers = LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Properties;
-using Lanvavan.Simulation;
 using LanvaVan.Maths.Generators;
 
 namespace LanvaVan.Renteria.Simulation

@@ -1,4 +1,3 @@
-using Lanvavan.Simulation;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Utils.Sequencer;

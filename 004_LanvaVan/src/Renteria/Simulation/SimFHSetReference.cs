@@ -8,7 +8,6 @@ using StringType = LanvaVan.Renteria.Parameters.HOutput<string>;
 using LanvaVan.Renteria.PulseMeasurement;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.SetValues;
 
 namespace LanvaVan.Renteria.Simulation
 {

@@ -4,11 +4,8 @@ using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Devices;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Renteria.Sequencer.Simulation;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.Renteria.FunctionHandlers.Results;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Renteria.Simulation.Analyzers;
@@ -119,7 +116,7 @@ namespace LanvaVan.Renteria.Simulation
                         // Setpoint cannot be applied under the current Current Range. Determine the culprit CR:
                         try
                         {
-                            CurrentRange culpritCR = RenteriaHardware.CurrentRangeProperties.FindBestCurrentRange(client.Instrument.ElectrochemicalInterface.FindSignalModuleCurrentRangeProperties(), setpoint.ValueAsDouble);
+                            CurrentRange culpritCR = LanvaVan.Renteria.AutolabHardware.CurrentRangeProperties.FindBestCurrentRange(client.Instrument.ElectrochemicalInterface.FindSignalModuleCurrentRangeProperties(), setpoint.ValueAsDouble);
                             string errorString = string.Format(Properties.Resource.ValidationStringSetSetpoint_InsufficientCR, SI.GetSIString(setpoint.ValueAsDouble, "A", 1), EcoConvert.ConvertToString(setPointCalc.CurrentRange), EcoConvert.ConvertToString(culpritCR));
                             simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, errorString, this.ExecCommand));
                         }

@@ -11,6 +11,7 @@ using LanvaVan.Properties;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
+using LanvaVan.Renteria.AutolabHardware;
 using SimulatorBase = LanvaVan.Utils.Sequencer.Simulation.SimulatorBase;
 
 namespace LanvaVan.Renteria.Simulation {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using LanvaVan.Utils.Collections;
-using LanvaVan.Utils.Devices;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Renteria.Sequencer.Simulation;
 using LanvaVan.Renteria.Synchronization;
 
 namespace LanvaVan.Renteria.Simulation

@@ -7,7 +7,6 @@ using LanvaVan.Maths.Generators;
 using LanvaVan.Properties;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Exceptions;
 using LanvaVan.Utils.Sequencer.Simulation;
 
 namespace LanvaVan.Renteria.Simulation

@@ -1,5 +1,4 @@
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Exceptions;
 using LanvaVan.Utils.Sequencer.Simulation;
 
 namespace LanvaVan.Renteria.Simulation

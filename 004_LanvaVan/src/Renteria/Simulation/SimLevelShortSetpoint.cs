@@ -2,12 +2,10 @@ using System;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.Levels;
-using LanvaVan.Renteria.Setpoints;
 using LanvaVan.Utils.Sequencer.Simulation;
 using SetValue = LanvaVan.Renteria.Parameters.HSetpointParameter;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Properties;
-using LanvaVan.Renteria.SetValues;
 
 namespace LanvaVan.Renteria.Simulation
 {
@@ -103,7 +101,7 @@ namespace LanvaVan.Renteria.Simulation
                         {
                             // Find the signal module current range that would suit the setpoint,
                             // so the message can name both the current and the needed range.
-                            CurrentRange signalModuleCurrentRange = RenteriaHardware.CurrentRangeProperties.FindBestCurrentRange(instrumentSimulator.Instrument.ElectrochemicalInterface.FindSignalModuleCurrentRangeProperties(), Level.Setpoint);
+                            CurrentRange signalModuleCurrentRange = LanvaVan.Renteria.AutolabHardware.CurrentRangeProperties.FindBestCurrentRange(instrumentSimulator.Instrument.ElectrochemicalInterface.FindSignalModuleCurrentRangeProperties(), Level.Setpoint);
                             string message = string.Format(Resource.ValidationStringSetSetpoint_InsufficientCR,
                                                                                      SI.GetSIString(Level.Setpoint, "A", 1),
                                                                                      EcoConvert.ConvertToString(setpointSimulator.CurrentRange),

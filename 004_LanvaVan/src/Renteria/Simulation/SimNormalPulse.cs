@@ -8,6 +8,7 @@ using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.Simulation {
   /// <summary>

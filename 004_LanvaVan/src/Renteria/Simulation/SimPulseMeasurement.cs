@@ -4,11 +4,11 @@ using System.Linq;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.Parameters;
-using LanvaVan.Renteria.Parameters.Setpoints;
 using LanvaVan.Renteria.PulseMeasurement;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.Simulation
 {

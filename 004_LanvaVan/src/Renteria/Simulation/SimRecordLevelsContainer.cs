@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvaVan.Renteria.Calculation;
 using LanvaVan.Renteria.Levels;
 using LanvaVan.Renteria.PulseMeasurement;
-using LanvaVan.Renteria.EcnCell;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;

@@ -1,25 +1,11 @@
 using System;
 using System.Windows;
 using LanvaVan.Renteria.AutolabHardware;
-using LanvaVan.Renteria.EvaluationInput;
-using LanvaVan.Renteria.EvaluationInput.ApplicationData;
-using LanvaVan.Renteria.EvaluationInput.InstructionBasedEvaluation;
-using LanvaVan.Renteria.EvaluationInput.ObservableDataList;
-using LanvaVan.Renteria.FastHardwareInfo;
-using LanvaVan.Renteria.HardwareBase;
-using LanvaVan.Renteria.Instructions;
-using LanvaVan.Renteria.Location;
-using LanvaVan.Renteria.Numbers;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.PulseMeasurement;
-using LanvaVan.Renteria.Sampling;
-using LanvaVan.Renteria.Simulation.Analyzer;
-using LanvaVan.Renteria.Simulation.ObservableDataList;
-using LanvaVan.Renteria.Simulation.Sampler;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Sequencer.Simulation.Observable;
 
 namespace LanvaVan.Renteria.Simulation
 {

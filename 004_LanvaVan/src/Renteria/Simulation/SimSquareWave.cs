@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using LanvaVan.Renteria.AutolabHardware;
-using LanvaVan.Renteria.Instructions;
-using LanvaVan.Renteria.Location;
 using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.PulseMeasurement;
-using LanvaVan.Renteria.Simulation.Analyzer;
 using LanvaVan.Renteria.Simulation.Analyzers;
-using LanvaVan.Renteria.Simulation.Sampler;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
@@ -41,7 +37,7 @@ namespace LanvaVan.Renteria.Simulation
 
 			// Processor is null when the instrument is not found or not connected, which selects
 			// the slower clock below.
-			var processor = TheAutolab.FindInstance(((InstrumentSimulator)simulatorData["Instrument"]).Instrument)?.Connection?.AutolabConnectionInfo.Processor;
+			var processor = TheRenteria.FindInstance(((InstrumentSimulator)simulatorData["Instrument"]).Instrument)?.Connection?.RenteriaConnectionInfo.Processor;
 
 			// Clock period in seconds used to estimate command duration; the listed USB interfaces
 			// use the shorter one.

@@ -1,7 +1,5 @@
 using System;
 using LanvaVan.Renteria.AutolabHardware;
-using LanvaVan.Renteria.DioDac.Parameter;
-using LanvaVan.Renteria.Instructions;
 using LanvaVan.Renteria.PulseMeasurement;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;

@@ -1,5 +1,4 @@
 using LanvaVan.Renteria;
-using NChannel;
 using LanvaVan.Renteria.Apk;
 
 namespace LanvaVan.Renteria.Synchronization

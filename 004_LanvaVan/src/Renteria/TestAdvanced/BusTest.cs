@@ -4,7 +4,6 @@ namespace LanvaVan.Renteria.TestAdvanced
 {
     using LanvaVan.Renteria.Apk ;
     using LanvaVan.Renteria.RenteriaHardware;
-    using LanvaVan.Renteria.FraHardware41;
     using LanvaVan.Utils;
 
     public class BusTest : TestAdvBase

@@ -8,7 +8,7 @@ namespace LanvaVan.Renteria.TestAdvanced
     unsafe class TestDsgs:TestAdvBase
     {
 		private int _duration;
-        public TestDsgs(AutolabConnection connection)
+        public TestDsgs(RenteriaConnection connection)
             : base(connection)
         {
             Duration = 2;
@@ -34,12 +34,12 @@ namespace LanvaVan.Renteria.TestAdvanced
 		/// <summary>
 		/// Unknown serial numbers fall back to the default instance, the same as in TestWave.
 		/// </summary>
-		private static AutolabConnection FindConnection(string autolabSerialNr)
+		private static RenteriaConnection FindConnection(string autolabSerialNr)
         {
-            TheAutolab aut = TheAutolab.GetInstance(autolabSerialNr);
+            TheRenteria aut = TheRenteria.GetInstance(autolabSerialNr);
             if (aut == null)
             {
-                aut = TheAutolab.DefaultInstance;
+                aut = TheRenteria.DefaultInstance;
             }
             return aut.Connection;
         }

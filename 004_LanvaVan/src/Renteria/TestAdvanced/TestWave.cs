@@ -17,7 +17,7 @@ namespace LanvaVan.Renteria.TestAdvanced
         public enum GenerationType { Interrupt , Task , Loop , Fast };
 
 
-        public TestWave(AutolabConnection connection)
+        public TestWave(RenteriaConnection connection)
             : base(connection)
         {
             Duration = 2;
@@ -235,12 +235,12 @@ namespace LanvaVan.Renteria.TestAdvanced
         /// <summary>
         /// Falls back to TheAutolab.DefaultInstance when no instance matches the serial number.
         /// </summary>
-        private static AutolabConnection FindConnection(string autolabSerialNr)
+        private static RenteriaConnection FindConnection(string autolabSerialNr)
         {
-            TheAutolab aut = TheAutolab.GetInstance(autolabSerialNr);
+            TheRenteria aut = TheRenteria.GetInstance(autolabSerialNr);
             if (aut == null)
             {
-                aut = TheAutolab.DefaultInstance;
+                aut = TheRenteria.DefaultInstance;
             }
             return aut.Connection;
         }

@@ -16,7 +16,7 @@ namespace LanvaVan.Renteria.TestAdvanced
 
         private IIF _iif;
 
-        public ThroughputTest(AutolabConnection connection)
+        public ThroughputTest(RenteriaConnection connection)
             : base(connection)
         {
             // The extra reference on the interface keeps it alive for this object's lifetime and

@@ -4,8 +4,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Timers;
-using LanvaVan.Hardware;
-using LanvaVan.Adc;
 
 #endregion
 
@@ -30,7 +28,7 @@ namespace LanvaVan.Renteria.pX1000
 
         #region Variables
 
-        private readonly HAutolabModuleBase _module;
+        private readonly HRenteriaModuleBase _module;
         private readonly IpX _px;
         private HEISampler _sampler;
         private readonly pXCalibrationData _calibration;
@@ -59,7 +57,7 @@ namespace LanvaVan.Renteria.pX1000
 
         #region Constructors
 
-        public PxCalibrationSampler(Instrument instrument, HAutolabModuleBase module, pXCalibrationData calibration)
+        public PxCalibrationSampler(Instrument instrument, HRenteriaModuleBase module, pXCalibrationData calibration)
         {
             _module = module;
             _px = _module as IpX;

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Drawing;
-using LanvaVan.Renteria.PX1000;
+using static LanvaVan.Renteria.PX1000;
 using LanvaVan.Utils;
-using LanvaVan.Hardware;
 using LanvaVan.Renteria.pX1000;
 using LanvaVan.Graphics;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
@@ -42,7 +41,7 @@ namespace LanvaVan.Renteria.pX1000
         #endregion
 
         #region Constructors
-        public PxCalibrationWindow(Instrument instrument, HAutolabModuleBase module)
+        public PxCalibrationWindow(Instrument instrument, HRenteriaModuleBase module)
         {
             InitializeComponent();
             InitializeStrings();

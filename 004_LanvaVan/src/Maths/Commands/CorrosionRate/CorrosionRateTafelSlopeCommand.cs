@@ -249,7 +249,7 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
       LanvaVan.Maths.Functions.Polynomial<double> function;
       int fitPoints;
       // Only points between left.X and right.X in that sweep direction are regressed.
-      function = Maths.Regression.LinearRegression(xData, yLog10, left.X, right.X, direction, out fitPoints);
+      function = Regression.LinearRegression(xData, yLog10, left.X, right.X, direction, out fitPoints);
 
       // The plotted line spans the full data range, not just the fitted range.
       var x1 = Statistics.Min(xData, double.NaN);
@@ -302,7 +302,7 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 
 
   [Serializable]
-  public class CorrosionLineFunction<Tin> : Maths.Functions.Polynomial<Tin> where Tin : IConvertible
+  public class CorrosionLineFunction<Tin> : LanvaVan.Maths.Functions.Polynomial<Tin> where Tin : IConvertible
   {
     public CorrosionLineFunction(params double[] coefficients)
       : base(coefficients)

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using LanvaVan.Maths.Commands.MathCore;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Maths.Commands.Generators
@@ -466,7 +465,7 @@ namespace LanvaVan.Maths.Commands.Generators
 		/// </summary>
 		void DetermineCurrentRange()
 		{
-			if (M_Mode == Maths.Commands.MathCore.M_MODE.GALVANOSTAT)
+			if (M_Mode == M_MODE.GALVANOSTAT)
 			{
 			    if (Booster)
 				{

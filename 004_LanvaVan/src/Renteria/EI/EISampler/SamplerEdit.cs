@@ -20,8 +20,8 @@ namespace LanvaVan.Renteria.EI.EISampler
             // get optional sampler
             HEISampler sampler = procedure.Sampler;
 
-            Instrument ic = TheAutolab.DefaultInstance.GetInstrument();
-            HAutolabModuleBase autolabModule = ic.FindModuleWithRole(moduleRole);
+            Instrument ic = TheRenteria.DefaultInstance.GetInstrument();
+            HRenteriaModuleBase autolabModule = ic.FindModuleWithRole(moduleRole);
             var signals = ic.Signals.CollectModuleSignals(autolabModule);
             List<HRawProperty> signalList = new List<HRawProperty>(signals.RawProperties);
             List<ISampleSegment> segments = new List<ISampleSegment>();

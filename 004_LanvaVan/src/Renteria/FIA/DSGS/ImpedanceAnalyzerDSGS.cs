@@ -6,11 +6,9 @@ using LanvaVan.Utils;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
 using LanvaVan.Renteria.FIA;
-using LanvaVan.Renteria.Fra2;
-using LanvaVan.Instruments.Hardware;
+using static LanvaVan.Renteria.Fra2;
 
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Files;
 using LanvaVan.Renteria.DSGS;
 
 namespace LanvaVan.Renteria.FIA.DSGS

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using LanvaVan.Maths;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Files;
 
 
 

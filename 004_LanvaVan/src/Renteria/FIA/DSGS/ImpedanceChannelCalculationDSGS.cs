@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using LanvaVan.Maths.Functions;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 
 
 namespace LanvaVan.Renteria.FIA.DSGS
@@ -12,7 +12,7 @@ namespace LanvaVan.Renteria.FIA.DSGS
     /// Base for generator-mode channels. It computes the complete spectrum and applies no BNC bias:
     /// values and spectra pass through unchanged.
     /// </summary>
-    abstract class ImpedanceChannelCalculationDSGS : FIA.ImpedanceChannelCalculation
+    abstract class ImpedanceChannelCalculationDSGS : LanvaVan.Renteria.ImpedanceChannelCalculation
     {
         public ImpedanceChannelCalculationDSGS()
             :base(new CalculationPath(){CalculateCompleteSpectrum = true},0,0)
@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria.FIA.DSGS
             return adcVoltage;
         }
 
-        protected override FIA.ImpedanceChannelCalculation.MinMaxRange GetBncBiasedMinMaxRange(FIA.ImpedanceChannelCalculation.MinMaxRange adcVoltageMinMaxRange)
+        protected override LanvaVan.Renteria.ImpedanceChannelCalculation.MinMaxRange GetBncBiasedMinMaxRange(LanvaVan.Renteria.ImpedanceChannelCalculation.MinMaxRange adcVoltageMinMaxRange)
         {
             return adcVoltageMinMaxRange;
         }

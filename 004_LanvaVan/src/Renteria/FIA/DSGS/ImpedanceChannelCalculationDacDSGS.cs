@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 using LanvaVan.Renteria.Apk;
-using LanvaVan.Renteria.Files;
 using LanvaVan.Maths.Functions;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Utils;
-using HEI;
 using EcoFIA = LanvaVan.Renteria.FIA;
 using LanvaVan.Maths.Functions;
 using LanvaVan.Maths.Generators;
@@ -28,18 +27,18 @@ namespace LanvaVan.Renteria.FIA.Fra2
         [NonSerialized]
         private ValueEventHandler<FIAElapsedTime> _timeElapsed;
         [NonSerialized]
-        private ValueEventHandler<EcoFIA.FIASampler.FIAInputSelectionProperty> _channelsRenamed;
+        private ValueEventHandler<LanvaVan.Renteria.FIASampler.FIAInputSelectionProperty> _channelsRenamed;
 
         [NonSerialized]
-        private Monitor<double> _frequency;
+        private HEI.Monitor<double> _frequency;
         [NonSerialized]
-        private Monitor<double> _amplitude;
+        private HEI.Monitor<double> _amplitude;
         [NonSerialized]
-        private Monitor<bool> _dsg;
+        private HEI.Monitor<bool> _dsg;
         [NonSerialized]
-        private Monitor<WaveType> _wavetype;
+        private HEI.Monitor<WaveType> _wavetype;
         [NonSerialized]
-        private Monitor<InputSelection> _inputselectionex;
+        private HEI.Monitor<InputSelection> _inputselectionex;
         private List<IFunction<double, double>> _dsgAmplitudeFunctions = new List<IFunction<double, double>>();
 
 
@@ -327,7 +326,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// <summary>
         /// Occurs when the channels are renamed
         /// </summary>
-        public event ValueEventHandler<EcoFIA.FIASampler.FIAInputSelectionProperty> ChannelsRenamed
+        public event ValueEventHandler<LanvaVan.Renteria.FIASampler.FIAInputSelectionProperty> ChannelsRenamed
         {
             add { _channelsRenamed += value; }
             remove { _channelsRenamed -= value; }
@@ -336,10 +335,10 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// <summary>
         /// Public send event ChannelsRenamed
         /// </summary>
-        public void OnChannelsRenamed(EcoFIA.FIASampler.FIAInputSelectionProperty properties)
+        public void OnChannelsRenamed(LanvaVan.Renteria.FIASampler.FIAInputSelectionProperty properties)
         {
             if (_channelsRenamed != null)
-                _channelsRenamed(this, new ValueEventArgs<EcoFIA.FIASampler.FIAInputSelectionProperty>(properties));
+                _channelsRenamed(this, new ValueEventArgs<LanvaVan.Renteria.FIASampler.FIAInputSelectionProperty>(properties));
         }
 
 
@@ -348,11 +347,11 @@ namespace LanvaVan.Renteria.FIA.Fra2
         private void InitializeMonitors()
         {
             // initialize monitors with current value of the impedance analyzer properties
-            _frequency = new Monitor<double>(base.Frequency);
-            _amplitude = new Monitor<double>(base.Amplitude);
-            _dsg = new Monitor<bool>(base.Dsg);
-            _wavetype = new Monitor<WaveType>(base.WaveShape);
-            _inputselectionex = new Monitor<InputSelection>(base.InputSelectionEx);
+            _frequency = new HEI.Monitor<double>(base.Frequency);
+            _amplitude = new HEI.Monitor<double>(base.Amplitude);
+            _dsg = new HEI.Monitor<bool>(base.Dsg);
+            _wavetype = new HEI.Monitor<WaveType>(base.WaveShape);
+            _inputselectionex = new HEI.Monitor<InputSelection>(base.InputSelectionEx);
         }
 
         /// <summary>

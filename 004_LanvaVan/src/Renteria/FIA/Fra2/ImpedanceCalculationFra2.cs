@@ -5,14 +5,12 @@ using LanvaVan.Utils;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
 
-using LanvaVan.DataProcessing;
 using LanvaVan.Renteria.RenteriaHardware;
-using LanvaVan.Renteria.Fra2;
+using static LanvaVan.Renteria.Fra2;
 
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.FIA.Fra2;
 
-using LanvaVan.Renteria.Files;
 
 namespace LanvaVan.Renteria.FIA.Fra2
 {

@@ -9,7 +9,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
   /// channel 2.
   /// </summary>
   [TypeConverterAttribute(typeof(ExpandableObjectConverter))]
-  public class ImpedanceChannelFra2 : LanvaVan.Renteria.FIA.ImpedanceChannel
+  public class ImpedanceChannelFra2 : LanvaVan.Renteria.ImpedanceChannel
   {
     private LanvaVan.Renteria.Fra2 _fra2;
     private int _channel;

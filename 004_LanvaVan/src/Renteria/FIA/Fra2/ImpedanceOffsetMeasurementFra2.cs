@@ -10,19 +10,19 @@ namespace LanvaVan.Renteria.FIA.Fra2
   public class ImpedanceOffsetMeasurementFra2 : ImpedanceOffsetMeasurement
   {
     private LanvaVan.Renteria.Apk.FunctionCallLayer _fcl;
-    private LanvaVan.Renteria.Apk.HEISampler _sampler;
+    private LanvaVan.Renteria.HEISampler _sampler;
 
     public ImpedanceOffsetMeasurementFra2(Instrument instrument, int indexOfFraModule, LanvaVan.Renteria.Apk.FunctionCallLayer fcl)
     {
       this.RawDcOffset1 = (instrument.Signals.RawProperties.SearchProperty(
-        ModuleRole.Fra,indexOfFraModule,SystemSignal.FraDCOffset1)) as LanvaVan.Renteria.Apk.HRawPropertyAdc164;
+        ModuleRole.Fra,indexOfFraModule,SystemSignal.FraDCOffset1)) as LanvaVan.Renteria.HRawPropertyAdc164;
       this.RawDcOffset2 = (instrument.Signals.RawProperties.SearchProperty(
-        ModuleRole.Fra,indexOfFraModule,SystemSignal.FraDCOffset2)) as LanvaVan.Renteria.Apk.HRawPropertyAdc164;
+        ModuleRole.Fra,indexOfFraModule,SystemSignal.FraDCOffset2)) as LanvaVan.Renteria.HRawPropertyAdc164;
       this.HEISampler = this.CreateSampler(instrument);
       this.FCL = fcl;
     }
 
-    private LanvaVan.Renteria.Apk.HEISampler CreateSampler(LanvaVan.Renteria.FIA.Instrument instrument)
+    private LanvaVan.Renteria.HEISampler CreateSampler(LanvaVan.Renteria.Instrument instrument)
     {
       // Both offset properties must be found in the instrument's signals before a sampler can be
       // built.
@@ -35,16 +35,16 @@ namespace LanvaVan.Renteria.FIA.Fra2
       // Without an instrument instance the line frequency defaults to 0.
       int lineFreq = (myRenteria != null) ? (int)myRenteria.LineFrequency : 0;
 
-      LanvaVan.Renteria.Apk.HEISampler sampler = new LanvaVan.Renteria.Apk.HEISampler();
+      LanvaVan.Renteria.HEISampler sampler = new LanvaVan.Renteria.HEISampler();
       
       // Each segment spans one mains period, so mains ripple averages out of the offset.
-      LanvaVan.Renteria.Apk.SampleSegmentAdc164 segment1 =
-        new LanvaVan.Renteria.Apk.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
+      LanvaVan.Renteria.SampleSegmentAdc164 segment1 =
+        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
       segment1.Adc164SegmentItems.Add(this.RawDcOffset1);
       sampler.SampleSegments.Add(segment1);
 
-      LanvaVan.Renteria.Apk.SampleSegmentAdc164 segment2 =
-        new LanvaVan.Renteria.Apk.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
+      LanvaVan.Renteria.SampleSegmentAdc164 segment2 =
+        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
       segment2.Adc164SegmentItems.Add(this.RawDcOffset2);
       sampler.SampleSegments.Add(segment2);
 
@@ -58,15 +58,15 @@ namespace LanvaVan.Renteria.FIA.Fra2
       set {_fcl = value;}
     }
 
-    public LanvaVan.Renteria.Apk.HEISampler HEISampler
+    public LanvaVan.Renteria.HEISampler HEISampler
     {
       get {return _sampler;}
       private set {_sampler = value;}
     }
     
-    private LanvaVan.Renteria.Apk.HRawPropertyAdc164 RawDcOffset1
+    private LanvaVan.Renteria.HRawPropertyAdc164 RawDcOffset1
     {get; }
-    private LanvaVan.Renteria.Apk.HRawPropertyAdc164 RawDcOffset2
+    private LanvaVan.Renteria.HRawPropertyAdc164 RawDcOffset2
     {get; }
 
     public override void Sample()

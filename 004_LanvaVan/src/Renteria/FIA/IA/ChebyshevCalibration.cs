@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using LanvaVan.Renteria.FIA.IA;
-using LanvaVan.Renteria.IA;
+using static LanvaVan.Renteria.IA;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Fit3D;
 using LanvaVan.Maths.Functions;

@@ -1,5 +1,5 @@
 using LanvaVan.Renteria.FIA.IA;
-using LanvaVan.Renteria.IA;
+using static LanvaVan.Renteria.IA;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Functions;
 

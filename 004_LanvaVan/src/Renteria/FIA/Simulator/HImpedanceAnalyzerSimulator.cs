@@ -1,16 +1,12 @@
 using System;
-using Renteria.Options;
+using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Maths;
 using LanvaVan.Renteria.FIA;
 using LanvaVan.Renteria.FIA.IA;
 using WaveType = LanvaVan.Renteria.Fra2.WaveType;
-using LanvaVan.Renteria.Services.Eicon;
 using System.ComponentModel;
 using LanvaVan.Maths.Functions;
-using LanvaVan.DataClasses;
-using ErrorCodes = LanvaVan.Renteria.Apk.ErrorCodes;
-using LanvaVan.Renteria.Electrodes.Hydrodynamics;
 using System.Collections.Generic;
 
 namespace LanvaVan.Renteria.FIA.Simulator
@@ -68,7 +64,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
         // ------------------------------------------------------------------------
         public override IList<double> GetFrequenciesOfInterest(double frequency, WaveType wavetype)
         {
-            return Fra2.FrequenciesOfInterestStatic(frequency, wavetype);
+            return LanvaVan.Renteria.Fra2.FrequenciesOfInterestStatic(frequency, wavetype);
         }
         #endregion
 

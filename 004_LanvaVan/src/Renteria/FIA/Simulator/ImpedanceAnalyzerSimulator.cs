@@ -16,7 +16,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
    {
       private double   _frequency;
       private double   _amplitude;
-      private Fra2.WaveType _waveType;
+      private LanvaVan.Renteria.Fra2.WaveType _waveType;
 
       private bool             _dsg;
       
@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
       private ValueChangeEventHandler<double> _FrequencyChanged;
       private ValueChangeEventHandler<double> _AmplitudeChanged;
       private ValueChangeEventHandler<bool> _DsgChanged;
-      private ValueChangeEventHandler<Fra2.WaveType> _WaveTypeChanged;
+      private ValueChangeEventHandler<LanvaVan.Renteria.Fra2.WaveType> _WaveTypeChanged;
       private ValueChangeEventHandler<InputSelection> _InputSelectionExChanged;
       [ field: NonSerialized() ]
       private ValueEventHandler<FIASettings> _FIASettingsApplied;
@@ -106,7 +106,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
          set;
       }
 
-      public Fra2.WaveType WaveType
+      public LanvaVan.Renteria.Fra2.WaveType WaveType
       {
          get
          {
@@ -114,7 +114,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
          }
          set
          {
-            Fra2.WaveType old_value = this._waveType;
+            LanvaVan.Renteria.Fra2.WaveType old_value = this._waveType;
             this._waveType = value;
             if ( old_value != this._waveType )
                OnWaveTypeChanged( old_value, this._waveType );
@@ -284,7 +284,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
       /// Returns the last entry of the frequency list as the maximum, which assumes that list is in
       /// ascending order and not empty.
       /// </summary>
-      public double MaxAppliedFrequency( double baseFrequency, Fra2.WaveType waveType )
+      public double MaxAppliedFrequency( double baseFrequency, LanvaVan.Renteria.Fra2.WaveType waveType )
       {
          IList<double> flist = LanvaVan.Renteria.Fra2.FrequenciesOfInterestStatic( baseFrequency, waveType );
          return flist[ flist.Count - 1 ];
@@ -346,7 +346,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
             _DsgChanged( this, new ValueChangeEventArgs<bool>( old, value ) );
          }
       }
-      public event ValueChangeEventHandler<Fra2.WaveType> WaveTypeChanged
+      public event ValueChangeEventHandler<LanvaVan.Renteria.Fra2.WaveType> WaveTypeChanged
       {
          add
          {
@@ -357,11 +357,11 @@ namespace LanvaVan.Renteria.FIA.Simulator
             _WaveTypeChanged -= value;
          }
       }
-      private void OnWaveTypeChanged( Fra2.WaveType old, Fra2.WaveType value )
+      private void OnWaveTypeChanged( LanvaVan.Renteria.Fra2.WaveType old, LanvaVan.Renteria.Fra2.WaveType value )
       {
          if ( _WaveTypeChanged != null )
          {
-            _WaveTypeChanged( this, new ValueChangeEventArgs<Fra2.WaveType>( old, value ) );
+            _WaveTypeChanged( this, new ValueChangeEventArgs<LanvaVan.Renteria.Fra2.WaveType>( old, value ) );
          }
       }
 
@@ -529,7 +529,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
       /// Converts an RMS amplitude to a peak amplitude by dividing by the wave's effective-value
       /// factor. When rms is false the amplitude is returned unchanged.
       /// </summary>
-      public double DetermineDsgAmplitudeTop( double amplitude, Fra2.WaveType wavetype, bool rms )
+      public double DetermineDsgAmplitudeTop( double amplitude, LanvaVan.Renteria.Fra2.WaveType wavetype, bool rms )
       {
          double amplitude_top = amplitude;
 
@@ -537,16 +537,16 @@ namespace LanvaVan.Renteria.FIA.Simulator
          {
             switch ( wavetype )
             {
-               case Fra2.WaveType.Sine:
+               case LanvaVan.Renteria.Fra2.WaveType.Sine:
                   amplitude_top /= SignalGenerator.EffectiveValueFactor_Sine;
                   break;
 
-               case Fra2.WaveType.MultiSine5:
+               case LanvaVan.Renteria.Fra2.WaveType.MultiSine5:
                   // For example, an RMS of 0.01 divided by 0.483821 gives a peak of about 0.02067.
                   amplitude_top /= 0.483821;
                   break;
 
-               case Fra2.WaveType.MultiSine15:
+               case LanvaVan.Renteria.Fra2.WaveType.MultiSine15:
                   amplitude_top /= 0.350825;
                   break;
 

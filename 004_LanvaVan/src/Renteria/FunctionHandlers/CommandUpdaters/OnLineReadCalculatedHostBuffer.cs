@@ -2,7 +2,6 @@ using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using System;
 using System.Collections.Generic;
-using _Base;
 
 namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 {

@@ -6,6 +6,7 @@ using LanvaVan.Maths.Generators;
 using LanvaVan.Properties;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.Simulation.Analyzers
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.Simulation.Analyzers
 {
