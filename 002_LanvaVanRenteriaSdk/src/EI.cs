@@ -93,13 +93,13 @@ namespace LanvaVan.Renteria.Sdk
         {
             get
             {
-                return (EcoObject.GetGetSetValueDescriptor().SupportsValue("E_Dsg") && EcoObject.EnableDsgInput == OnOff.e_on);
+                return (EcoObject.GetGetSetValueDescriptor().SupportsValue("E_Dsg") && EcoObject.EnableDsgInput == OnOff.On);
             }
             set
             {
                 if(EcoObject.GetGetSetValueDescriptor().SupportsValue("E_Dsg"))
                 {
-                    EcoObject.EnableDsgInput = value ? OnOff.e_on : OnOff.e_off;
+                    EcoObject.EnableDsgInput = value ? OnOff.On : OnOff.Off;
                 }
             }
         }
@@ -276,9 +276,9 @@ namespace LanvaVan.Renteria.Sdk
                 if (_sampler_sdk == null)
                     return;
                 ModuleSignals moduleSignals = TheRenteria.FindInstance(EcoObject).GetInstrument().Signals.CollectModuleSignals(EcoObject);
-                HCalcProperty property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.SE_Current);
+                HCalcProperty property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.Current);
                 _current = _sampler_sdk.GetSignal(property.GetDisplayName());
-                property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.SE_Potential);
+                property = moduleSignals.GetCalcPropertyCollection().FindPropertyByRole(EcoObject.RoleUri, SystemSignal.Potential);
                 _potential = _sampler_sdk.GetSignal(property.GetDisplayName());
                 if (_potential == null)
                 {

@@ -50,7 +50,7 @@ namespace LanvaVan.Renteria.Sdk
         public Boolean GetSetValueOnOff(String name)
         {
                 GetSetValue<OnOff> v = GetSetValues[name] as GetSetValue<OnOff>;
-                if (v.ValueT == OnOff.e_off)
+                if (v.ValueT == OnOff.Off)
                 {
                     return false;
                 }
@@ -66,11 +66,11 @@ namespace LanvaVan.Renteria.Sdk
             GetSetValue<OnOff> v = GetSetValues[name] as GetSetValue<OnOff>;
             if (value)
             {
-                v.Value = OnOff.e_on;
+                v.Value = OnOff.On;
             }
             else
             {
-                v.Value = OnOff.e_off;
+                v.Value = OnOff.Off;
             }
             v.Execute();
         }

@@ -46,14 +46,14 @@ namespace LanvaVan.Renteria.Sdk
 
 
         /// <summary>
-        /// True only while the engine is in Start or Run; false before the first measurement and
-        /// after Finish.
+        /// True only while the engine is in Validating or Busy; false before the first measurement and
+        /// after Finished.
         /// </summary>
         public bool IsMeasuring
         {
             get { return this.MeasurementEngine != null &&
-                        (this.MeasurementEngine.State == MeasurementEngine2.MeasurementEngineState.Start ||
-                         this.MeasurementEngine.State == MeasurementEngine2.MeasurementEngineState.Run);}
+                        (this.MeasurementEngine.State == MeasurementEngine2.MeasurementEngineState.Validating ||
+                         this.MeasurementEngine.State == MeasurementEngine2.MeasurementEngineState.Busy);}
         }
 
         /// <summary>
@@ -74,11 +74,11 @@ namespace LanvaVan.Renteria.Sdk
 
             RenteriaDebugExtensions.CheckProcedure(this.ProcedureDescription.ExecCommand, renteria);
 
-            // A new run is allowed only when no engine exists or the previous one is Finish or
-            // Uninitialized.
+            // A new run is allowed only when no engine exists or the previous one is Finished or
+            // Idle.
             if (this.MeasurementEngine != null &&
-                 (this.MeasurementEngine.State != MeasurementEngine2.MeasurementEngineState.Finish &&
-                  this.MeasurementEngine.State != MeasurementEngine2.MeasurementEngineState.Uninitialized))
+                 (this.MeasurementEngine.State != MeasurementEngine2.MeasurementEngineState.Finished &&
+                  this.MeasurementEngine.State != MeasurementEngine2.MeasurementEngineState.Idle))
             {
                 throw new ApplicationException("Cannot start procedure multiple times");
             }

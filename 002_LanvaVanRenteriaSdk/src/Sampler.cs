@@ -121,8 +121,8 @@ namespace LanvaVan.Renteria.Sdk
             get
             {
                 // Reads 0.0 when the sampler has no current-time signal.
-                if (Contains(SystemSignal.CurrentTime.ToString()))
-                    return this.GetSignal(SystemSignal.CurrentTime.ToString()).Value;
+                if (Contains(SystemSignal.Time.ToString()))
+                    return this.GetSignal(SystemSignal.Time.ToString()).Value;
 
                 return 0.0;
             }

@@ -90,7 +90,7 @@ namespace LanvaVan.Shared
     {
       GetSetValue<T> gsValue = gsValueDescriptor.GetSetValues()[name] as GetSetValue<T>;
 			// Write-only, so applying the condition sets the value without reading it back.
-			gsValue.ReadWriteMode = GetSetValue.EnumReadWriteMode.WriteOnly;
+			gsValue.ReadWriteMode = GetSetValue.EnumReadWriteMode.Write;
 			gsValue.ValueT = value;
 			return gsValue;
 		}

@@ -355,7 +355,7 @@ namespace LanvaVan.Shared
       if (command.WillBeExecuted())
         foreach (ICommandParameter cp in command.CommandParameters13.CommandParametersValue<System.Collections.IEnumerable>())
         {
-          if (cp.Direction != IParameterDirection.Output)
+          if (cp.Direction != IParameterDirection.Out)
           {
             memUsage = 500 * 1000;
             break;

@@ -48,7 +48,7 @@ namespace LanvaVan.Shared
             seq.Sampler = sampler;
 
             // global options
-            seq.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.Range10mA, CurrentRange.Range100nA));
+            seq.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
 
             var fhsgsv = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as
                 FHGetSetValues;
@@ -66,7 +66,7 @@ namespace LanvaVan.Shared
                 fhsgsv.GetSetValues.Add(gsvx);
             }
 
-            if ((gsvx = GetAndPrepare<CurrentRange>(gs, "CurrentRange", CurrentRange.Range1mA)) != null)
+            if ((gsvx = GetAndPrepare<CurrentRange>(gs, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 fhsgsv.GetSetValues.Add(gsvx);
             }
@@ -118,9 +118,9 @@ namespace LanvaVan.Shared
             // 100000 Hz and LastFrequency has no effect on the point.
             scan.Table.ExtendedProperties["LastFrequency"] = 1000;
             scan.Table.ExtendedProperties["NumberOfFrequencies"] = 1;
-            scan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Logarithmic;
+            scan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Log;
             scan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.010, 5);
-            scan.Table.ExtendedProperties["WaveType"] = Fra2.WaveType.Sinusoidal;
+            scan.Table.ExtendedProperties["WaveType"] = Fra2.WaveType.Sine;
             // At 100000 Hz a 0.125 s integration window holds many cycles, so MinIntegrationCycles
             // of 1 does not limit the measurement here.
             scan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
@@ -129,8 +129,8 @@ namespace LanvaVan.Shared
             // properties above, so any change to frequency, amplitude, wave type or integration
             // settings has to be made in both places or the table and its stored settings will
             // disagree.
-            FIAScan.GenerateScan(scan.Table, 100000.0, 1000.0, 1, RangeGenerator.RangeType.Logarithmic, 5,
-                0.010, Fra2.WaveType.Sinusoidal, 0.125, 1, true);
+            FIAScan.GenerateScan(scan.Table, 100000.0, 1000.0, 1, RangeGenerator.RangeType.Log, 5,
+                0.010, Fra2.WaveType.Sine, 0.125, 1, true);
             // Pushes the regenerated table into the command parameters so the editor and the run
             // see the new scan.
             scan.UpdateCommandParameters(null);

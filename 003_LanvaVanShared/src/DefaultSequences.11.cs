@@ -67,9 +67,9 @@ namespace LanvaVan.Shared
             // each setting is added only if the instrument supports it.
             if ((next = GetAndPrepare(getSetValues, "Mode", Mode.Galvanostatic)) != null)
                 fh.GetSetValues.Add(next);
-            if ((next = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.Medium)) != null)
+            if ((next = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
                 fh.GetSetValues.Add(next);
-            if ((next = GetAndPrepare(getSetValues, "CurrentRange", CurrentRange.Range1)) != null)
+            if ((next = GetAndPrepare(getSetValues, "CurrentRange", CurrentRange.CR07_1A)) != null)
                 fh.GetSetValues.Add(next);
 
             fra.Commands.Add(fh);
@@ -111,7 +111,7 @@ namespace LanvaVan.Shared
             timeScan.Table.ExtendedProperties["NumberOfFrequencies"] = 1;
             timeScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Linear;
             timeScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.0001, 5);
-            timeScan.Table.ExtendedProperties["WaveType"] = Fra2.WaveType.Sinusoidal;
+            timeScan.Table.ExtendedProperties["WaveType"] = Fra2.WaveType.Sine;
             timeScan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
             timeScan.Table.ExtendedProperties["MinIntegrationCycles"] = 1;
             // The scan is generated here with the same values just stored in ExtendedProperties
@@ -119,7 +119,7 @@ namespace LanvaVan.Shared
             // since one frequency means only the first frequency, 100 kHz, is measured each pass.
             FIAScan.GenerateScan(timeScan.Table,
                 100000, 1000, 1, RangeGenerator.RangeType.Linear, 5, 0.0001,
-                Fra2.WaveType.Sinusoidal, 0.125, 1, true);
+                Fra2.WaveType.Sine, 0.125, 1, true);
             //without generate forced to update commands, parameters wouldn't get set
             timeScan.UpdateCommandParameters(null);
 
@@ -342,7 +342,7 @@ namespace LanvaVan.Shared
         /// Small (POT/GSTAT10): [DC: 0 mV] and [Pulse: 2.5 mV] and [Time: 10 ms]
         /// Large (rest):        [DC: 0 mV] and [Pulse 10 mV] and [Time: 5 ms]
         ///</example>
-        public static ExtendedSequence PositiveFeedback(CurrentRange cr = CurrentRange.Range1, double ircValue = 0,
+        public static ExtendedSequence PositiveFeedback(CurrentRange cr = CurrentRange.CR07_1A, double ircValue = 0,
             double dc = 0, double pulse = 1.00E-1, double duration = 0.005)
         {
             var globalSequencerCommands = new List<IExecCommand>();
@@ -367,7 +367,7 @@ namespace LanvaVan.Shared
             GetSetValue next;
             if ((next = GetAndPrepare(getSetValues, "Mode", Mode.Potentiostatic)) != null)
                 fh.GetSetValues.Add(next);
-            if ((next = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.Medium)) != null)
+            if ((next = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
                 fh.GetSetValues.Add(next);
             if ((next = GetAndPrepare(getSetValues, "CurrentRange", cr)) != null)
                 fh.GetSetValues.Add(next);
@@ -400,8 +400,8 @@ namespace LanvaVan.Shared
             //graph u_O = f(t)
             var graph = levs.Commands.GetCommands<SignalSetCommand>().FirstOrDefault();
             graph.GeneralSettingsTable = new GeneralSettingsTable();
-            graph.GeneralSettingsTable.NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { PlotStyle = PlotStyle.Linear };
-            graph.GeneralSettingsTable.NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D { PlotStyle = PlotStyle.Linear };
+            graph.GeneralSettingsTable.NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { PlotStyle = PlotStyle.LinePlot };
+            graph.GeneralSettingsTable.NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D { PlotStyle = PlotStyle.LinePlot };
             graph.Text = ViewData.Resources.PlotsEvst;
             var sw1 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
             sw1.CommandParameters13["OnOff"].Value = OnOff.Off;

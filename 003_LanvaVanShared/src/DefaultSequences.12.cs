@@ -77,7 +77,7 @@ namespace LanvaVan.Shared
                 dirGetSetValues.GetSetValues.Add(tempValue);
             if ((tempValue = GetAndPrepare(getValues, "Bandwidth", Bandwidth.BW_15Hz)) != null)
                 dirGetSetValues.GetSetValues.Add(tempValue);
-            if ((tempValue = GetAndPrepare(getValues, "CurrentRange", CurrentRange.CR_1uA)) != null)
+            if ((tempValue = GetAndPrepare(getValues, "CurrentRange", CurrentRange.CR13_1uA)) != null)
                 dirGetSetValues.GetSetValues.Add(tempValue);
             newProcedure.Commands.Add(dirGetSetValues);
 
@@ -129,7 +129,7 @@ namespace LanvaVan.Shared
             {
                 SetMeasurementParameters?.GetSetValues.Add(tempvalue);
             }
-            if ((tempvalue = GetAndPrepare(getsetvalues, "CurrentRange", CurrentRange.CR_100mA)) != null)
+            if ((tempvalue = GetAndPrepare(getsetvalues, "CurrentRange", CurrentRange.CR08_100mA)) != null)
             {
                 SetMeasurementParameters?.GetSetValues.Add(tempvalue);
             }
@@ -249,7 +249,7 @@ namespace LanvaVan.Shared
             emergencyHigh.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .ABORT
+                    .Abort
             };
             emergencyHigh.OnAction.Add(emergencyCellOff);
             emergencyHigh.ReqdNrOfDetections = 1;
@@ -259,7 +259,7 @@ namespace LanvaVan.Shared
             emergencyLow.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .ABORT
+                    .Abort
             };
             emergencyLow.OnAction.Add(emergencyCellOff);
             emergencyLow.ReqdNrOfDetections = 1;
@@ -323,24 +323,24 @@ namespace LanvaVan.Shared
             var emergencyHigh = new HOptionCutoffOnCalculatedProperty { Name = "EmergencyHigh" };
             // The emergency limits are compared against the calculated current, not against the
             // cutoff signal. A hit on either one switches the cell off and aborts.
-            emergencyHigh.ActionWhen = ActionConfiguration.Above;
+            emergencyHigh.ActionWhen = ActionConfiguration.ValueGreaterThenCheckValue;
             emergencyHigh.LimitValue = emergencyHighValue;
             emergencyHigh.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .ABORT
+                    .Abort
             };
             emergencyHigh.OnAction.Add(emergencyCellOff);
             emergencyHigh.ReqdNrOfDetections = 1;
             waitOl.OnAction.Add(emergencyHigh);
 
             var emergencyLow = new HOptionCutoffOnCalculatedProperty { Name = "EmergencyLow" };
-            emergencyLow.ActionWhen = ActionConfiguration.Below;
+            emergencyLow.ActionWhen = ActionConfiguration.ValueSmallerThenCheckValue;
             emergencyLow.LimitValue = emergencyLowValue;
             emergencyLow.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .ABORT
+                    .Abort
             };
             emergencyLow.OnAction.Add(emergencyCellOff);
             emergencyLow.ReqdNrOfDetections = 1;

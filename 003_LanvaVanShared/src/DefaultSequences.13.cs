@@ -382,7 +382,7 @@ namespace LanvaVan.Shared
             {
                 fh?.GetSetValues.Add(v);
             }
-            v = GetAndPrepare(getSetValues, "CurrentRange", CurrentRange.UA_100000);
+            v = GetAndPrepare(getSetValues, "CurrentRange", CurrentRange.CR08_100mA);
             if (v != null)
             {
                 fh?.GetSetValues.Add(v);
@@ -414,7 +414,7 @@ namespace LanvaVan.Shared
 
             // The battery control command is built for potentiostat mode; the zero setpoint
             // follows it.
-            seq.Commands.Add(CreateAutoLabControlNovaBattery(hei, Mode.Potentiostat));
+            seq.Commands.Add(CreateAutoLabControlNovaBattery(hei, Mode.Potentiostatic));
 
             // The ViewDataID gives this setpoint the same identity as the factory
             // "FHSetSetpointPotential" command used in the other sequences.
@@ -462,7 +462,7 @@ namespace LanvaVan.Shared
 			// MA_10 and UA_100 are passed as the two current-range arguments of the global option
 			// list. MA_10 matches the starting current range set below.
 			var go = CreateDefaultGlobalOptionList(hei,
-				CurrentRange.MA_10, CurrentRange.UA_100);
+				CurrentRange.CR09_10mA, CurrentRange.CR11_100uA);
 			seq.SetOption(go);
 
 			// The factory result is used without a null check, so a factory that does not know
@@ -470,7 +470,7 @@ namespace LanvaVan.Shared
 			var fh = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 			// The value list is fetched again instead of reusing the one already in ge.
 			ge = hei.GetGetSetValueDescriptor().GetSetValues();
-			if ((v = GetAndPrepare(ge, "Mode", Mode.Potentiostat)) != null)
+			if ((v = GetAndPrepare(ge, "Mode", Mode.Potentiostatic)) != null)
 			{
 				fh.GetSetValues.Add(v);
 			}
@@ -478,7 +478,7 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v);
 			}
-			if ((v = GetAndPrepare(ge, "CurrentRange", CurrentRange.MA_10)) != null)
+			if ((v = GetAndPrepare(ge, "CurrentRange", CurrentRange.CR09_10mA)) != null)
 			{
 				fh.GetSetValues.Add(v);
 			}
@@ -507,7 +507,7 @@ namespace LanvaVan.Shared
 			spp.Value = 0.0;
 			// A value of 0.0 relative to OCV holds the cell at the measured open circuit
 			// potential, not at 0 V.
-			spp.RelativeTo = SetpointReference.OCV;
+			spp.RelativeTo = SetpointReference.OpenCircuitPotential;
 			seq.Commands.Add(sp as CommandBase);
 
 			// The order is fixed: the setpoint is applied before the cell is switched on, and then
@@ -595,7 +595,7 @@ namespace LanvaVan.Shared
 			seq.Sampler = heiSampler;
 
 			var go = CreateDefaultGlobalOptionList(hei,
-				CurrentRange.MA_10, CurrentRange.UA_100);
+				CurrentRange.CR09_10mA, CurrentRange.CR11_100uA);
 			seq.SetOption(go);
 
 
@@ -603,7 +603,7 @@ namespace LanvaVan.Shared
 			// ge is reassigned from the DIO value list to the interface value list; the end values
 			// above used the DIO list.
 			ge = hei.GetGetSetValueDescriptor().GetSetValues();
-			var v1 = GetAndPrepare(ge, "Mode", Mode.Potentiostat);
+			var v1 = GetAndPrepare(ge, "Mode", Mode.Potentiostatic);
 			if (v1 != null)
 			{
 				fh.GetSetValues.Add(v1);
@@ -613,7 +613,7 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v4);
 			}
-			var v5 = GetAndPrepare(ge, "CurrentRange", CurrentRange.MA_10);
+			var v5 = GetAndPrepare(ge, "CurrentRange", CurrentRange.CR09_10mA);
 			if (v5 != null)
 			{
 				fh.GetSetValues.Add(v5);

@@ -44,8 +44,8 @@ namespace LanvaVan.Shared
 
             // add option
             extSeq.SetOption(CreateDefaultGlobalOptionList(hei,
-                                                           CurrentRange.m3,
-                                                           CurrentRange.m7)); // Create Options
+                                                           CurrentRange.CR10_1mA,
+                                                           CurrentRange.CR14_100nA)); // Create Options
 
 
             // get default set
@@ -55,7 +55,7 @@ namespace LanvaVan.Shared
             // Each value is added only when GetAndPrepare finds it in the interface's value set.
             // An instrument that lacks one of these values therefore runs with its current setting
             // for it, and no error is raised.
-            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.PSTAT)) != null)
+            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.Potentiostatic)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -63,7 +63,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.m3)) != null)
+            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -138,7 +138,7 @@ namespace LanvaVan.Shared
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
             Renteria.GetSetValue val;
-            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.GSTAT)) != null)
+            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.Galvanostatic)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -146,7 +146,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.m3)) != null)
+            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -219,7 +219,7 @@ namespace LanvaVan.Shared
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
             Renteria.GetSetValue val;
-            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.CP)) != null)
+            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.Constant_Power)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -285,7 +285,7 @@ namespace LanvaVan.Shared
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
             Renteria.GetSetValue val;
-            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.CR)) != null)
+            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.Constant_Resistance)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -390,7 +390,7 @@ namespace LanvaVan.Shared
             // get and set default set
             FHGetSetValues fhGetSetValues = Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues defSet = hei.GetGetSetValueDescriptor().GetSetValues();
-            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.PSTAT)) != null)
+            if ((val = GetAndPrepare<Mode>(defSet, "Mode", Mode.Potentiostatic)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -398,7 +398,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.m6)) != null)
+            if ((val = GetAndPrepare<CurrentRange>(defSet, "CurrentRange", CurrentRange.CR13_1uA)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }

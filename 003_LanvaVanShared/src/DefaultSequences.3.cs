@@ -77,7 +77,7 @@ namespace LanvaVan.Shared
             #region Global Options
             // Sets the current-range limits for this procedure. Other procedures in this file use
             // their own pairs.
-            sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR10mA, CurrentRange.CR100nA));
+            sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
             #endregion
             #region Command
             IExecCommand com = DefaultCommandFactory.DefaultFromFactory("HSequence") as IExecCommand;
@@ -91,17 +91,17 @@ namespace LanvaVan.Shared
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.BW6)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             // The EQCM module is switched active in the same setup step as the interface mode,
             // before the cell is switched on.
-            if ((g = GetAndPrepare<OnOff>(x3, "Active", OnOff.ON)) != null)
+            if ((g = GetAndPrepare<OnOff>(x3, "Active", OnOff.On)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             com.Commands.Add(temp_set_mode);
             IExecCommand temp_set_pot = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
             com.Commands.Add(temp_set_pot);
             IExecCommand temp_cell_on = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.ON;
+            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.On;
             com.Commands.Add(temp_cell_on);
             IExecCommand temp_wait = DefaultCommandFactory.DefaultFromFactory("FHWait") as IExecCommand;
             // Waits 5 seconds with the cell on before current ranging starts.
@@ -121,7 +121,7 @@ namespace LanvaVan.Shared
             temp_cv.Commands.Add(com_plot);
             com.Commands.Add(temp_cv);
             IExecCommand temp_cell_off = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.OFF;
+            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.Off;
             com.Commands.Add(temp_cell_off);
 
             sequence.Commands.Add(com);
@@ -133,7 +133,7 @@ namespace LanvaVan.Shared
             // The scan's stop value follows the setpoint, so by default the scan ends where it
             // started.
             temp_cv.CommandParameters13["Stop value"].LinkTo(temp_set_pot.CommandParameters13["Setpoint value"]);
-            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.E.ToString()]);
+            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.Potential.ToString()]);
             // The global sampler and options are applied before the Y link below. The link depends
             // on the CV command exposing the sampled EQCM parameter name.
             ApplyGlobalSampler(sequence, localCommandList);
@@ -170,7 +170,7 @@ namespace LanvaVan.Shared
             GetSetValue g;
             // The end state switches off the WE(2) cell and sets the BA setpoint back to 0. The
             // procedure therefore leaves the second electrode off as well as the main cell.
-            if ((g = GetAndPrepare<OnOff>(x2, "Cell", OnOff.OFF)) != null)
+            if ((g = GetAndPrepare<OnOff>(x2, "Cell", OnOff.Off)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
             if ((g = GetAndPrepare<double>(x2, "BaSetpoint", 0.0)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
@@ -199,11 +199,11 @@ namespace LanvaVan.Shared
             #endregion
             #region Global Options
             LanvaVan.Renteria.Options.HOptionList global = new LanvaVan.Renteria.Options.HOptionList();
-            global = CreateDefaultGlobalOptionList(ei, CurrentRange.CR1mA, CurrentRange.CR100nA);
+            global = CreateDefaultGlobalOptionList(ei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA);
             // BA current ranging options are added only when the WE2 signal exists, using the same
             // 1 mA to 100 nA range as the interface.
             if (b == true)
-                AddToOptionList(global, ba, CurrentRange.CR1mA, CurrentRange.CR100nA);
+                AddToOptionList(global, ba, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA);
             sequence.SetOption(global);
             #endregion
             #region Command
@@ -215,9 +215,9 @@ namespace LanvaVan.Shared
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.BW6)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             // The BA setpoint during the run is 1.0, which differs from the 0.0 it is reset to at
             // the end.
@@ -229,12 +229,12 @@ namespace LanvaVan.Shared
             IExecCommand temp_set_pot = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
             com.Commands.Add(temp_set_pot);
             IExecCommand temp_cell_on = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.ON;
+            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.On;
             com.Commands.Add(temp_cell_on);
             // WE(2) is switched on in a separate step after the main cell. The end commands switch
             // it off again.
             FHGetSetValues temp_setupCell = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
-            if ((g = GetAndPrepare<OnOff>(gsvd_ba.GetGetSetValueDescriptor().GetSetValues(), "Cell", OnOff.ON)) != null)
+            if ((g = GetAndPrepare<OnOff>(gsvd_ba.GetGetSetValueDescriptor().GetSetValues(), "Cell", OnOff.On)) != null)
                 temp_setupCell.GetSetValues.Add(g);
             temp_setupCell.Text = "Set cell WE(2) ON";
             com.Commands.Add(temp_setupCell);
@@ -249,14 +249,14 @@ namespace LanvaVan.Shared
             // The Y axis is fixed at 0 to 2 µA rather than autoscaled. A larger WE(2) current will
             // fall outside the visible range.
             NPlotSettingsTable2D table = new NPlotSettingsTable2D();
-            table.Axis_Y.ScaleMode = ScaleMode.UserDefined;
+            table.Axis_Y.ScaleMode = ScaleMode.Fixed;
             table.Axis_Y.ScaleMinValue = 0;
             table.Axis_Y.ScaleMaxValue = 0.000002;
             com_plot.GeneralSettingsTable.NPlotSettingsTable2D = table;
             temp_cv.Commands.Add(com_plot);
             com.Commands.Add(temp_cv);
             IExecCommand temp_cell_off = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.OFF;
+            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.Off;
             com.Commands.Add(temp_cell_off);
 
             sequence.Commands.Add(com);
@@ -264,7 +264,7 @@ namespace LanvaVan.Shared
             #region link
             temp_set_pot.CommandParameters13["Setpoint value"].LinkTo(temp_cv.CommandParameters13["Start value"]);
             temp_cv.CommandParameters13["Stop value"].LinkTo(temp_set_pot.CommandParameters13["Setpoint value"]);
-            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.E.ToString()]);
+            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.Potential.ToString()]);
             ApplyGlobalSampler(sequence, localCommandList);
             ApplyGlobalOptions(sequence, localOptionList);
 
@@ -298,7 +298,7 @@ namespace LanvaVan.Shared
             GetSetValue g;
             if ((g = GetAndPrepare<OperationMode>(x2, "OperationMode", OperationMode.EWE)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<CurrentRange>(x2, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((g = GetAndPrepare<CurrentRange>(x2, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
 
             sequence.EndCommands.Add(end_fh_gsv);
@@ -311,7 +311,7 @@ namespace LanvaVan.Shared
             #region Global Options
             // The highest current range, 100 µA, is lower than in the other procedures, and
             // matches the CurrentRange the ECD setup step starts in.
-            sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR100uA, CurrentRange.CR100nA));
+            sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR11_100uA, CurrentRange.CR14_100nA));
             #endregion
             #region Command
             IExecCommand com = DefaultCommandFactory.DefaultFromFactory("HSequence") as IExecCommand;
@@ -321,7 +321,7 @@ namespace LanvaVan.Shared
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<Bandwidth>(x3, "Bandwidth", Bandwidth.BW6)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR100uA)) != null)
+            if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR11_100uA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             // The run switches OperationMode to ERE. The end commands restore EWE, which holds
             // even if the procedure stops partway through, as long as the end commands run.
@@ -331,7 +331,7 @@ namespace LanvaVan.Shared
             IExecCommand temp_set_pot = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
             com.Commands.Add(temp_set_pot);
             IExecCommand temp_cell_on = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.ON;
+            temp_cell_on.CommandParameters13["OnOff"].Value = OnOff.On;
             com.Commands.Add(temp_cell_on);
             IExecCommand temp_wait = DefaultCommandFactory.DefaultFromFactory("FHWait") as IExecCommand;
             temp_wait.CommandParameters13["Time"].Value = 5.0;
@@ -345,7 +345,7 @@ namespace LanvaVan.Shared
             temp_cv.CommandParameters13["Step"].Value = 0.0027466;
             com.Commands.Add(temp_cv);
             IExecCommand temp_cell_off = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
-            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.OFF;
+            temp_cell_off.CommandParameters13["OnOff"].Value = OnOff.Off;
             com.Commands.Add(temp_cell_off);
 
             sequence.Commands.Add(com);

@@ -46,7 +46,7 @@ namespace LanvaVan.Shared
             // Potentiostatic procedures get the default global option list built from the two
             // current ranges. The galvanostatic, constant power and constant resistance procedures
             // pass null instead.
-            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.I1mA, CurrentRange.I100nA)));
+            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA)));
 
 
             FHGetSetValues gsv = (DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues);
@@ -60,7 +60,7 @@ namespace LanvaVan.Shared
                 gsv.GetSetValues.Add(val);
             }
             if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
-            if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.I1mA)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null) gsv.GetSetValues.Add(val);
             // The instrument settings come first so the mode and current range are in place before
             // the setpoint is applied and the cell is switched on.
             seq.Commands.Add(gsv);
@@ -135,7 +135,7 @@ namespace LanvaVan.Shared
                 gsv.GetSetValues.Add(val);
             }
             if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
-            if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.I1mA)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null) gsv.GetSetValues.Add(val);
             seq.Commands.Add(gsv);
 
             IExecCommand sp = (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent") as IExecCommand);
@@ -203,7 +203,7 @@ namespace LanvaVan.Shared
 
             GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue val = null;
-            if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.ConstantPower)) != null) {
+            if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.Constant_Power)) != null) {
                 gsv.GetSetValues.Add(val);
             }
             if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
@@ -266,7 +266,7 @@ namespace LanvaVan.Shared
 
             GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue val = null;
-            if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.ConstantResistance)) != null) {
+            if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.Constant_Resistance)) != null) {
                 gsv.GetSetValues.Add(val);
             }
             if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
@@ -324,7 +324,7 @@ namespace LanvaVan.Shared
 
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
             seq.Sampler = sampler;
-            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.I1mA, CurrentRange.I100nA)));
+            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA)));
 
             // The "as" cast gives null if the factory returns some other type, and the Insert
             // below would then throw.
@@ -376,7 +376,7 @@ namespace LanvaVan.Shared
 
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
             seq.Sampler = sampler;
-            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.I1mA, CurrentRange.I100nA)));
+            seq.SetOption(unchecked(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA)));
             
 
             ExecCommandSequence epsv = (DefaultCommandFactory.DefaultFromFactory("HSequenceBasicPStatVA") as ExecCommandSequence);

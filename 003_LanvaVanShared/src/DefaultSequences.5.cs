@@ -35,7 +35,7 @@ namespace LanvaVan.Shared
 
 
 
-			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.Range_1mA, CurrentRange.Range_100nA));
+			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
 
 
@@ -83,7 +83,7 @@ namespace LanvaVan.Shared
 
 
 
-			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.Range_1mA, CurrentRange.Range_100nA));
+			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
 
 
@@ -129,7 +129,7 @@ namespace LanvaVan.Shared
 
 
 
-			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.Range_1mA, CurrentRange.Range_100nA));
+			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
 
 
@@ -176,7 +176,7 @@ namespace LanvaVan.Shared
 
 			// Polarography takes the default global options plus one IME value, NewDrop = 1, that
 			// the option list applies on its action.
-			HOptionList optlist = CreateDefaultGlobalOptionList(hei, CurrentRange.Range_1mA, CurrentRange.Range_100nA);
+			HOptionList optlist = CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA);
 			HOptionGetSetValues gsv = new HOptionGetSetValues();
 			// NewDrop is looked up in the IME descriptor rather than the electrochemical
 			// interface, so an IME must be found here.
@@ -221,7 +221,7 @@ namespace LanvaVan.Shared
 			HEISampler heisam = HEISampler.CreateMultiSegmentSampler(ai, true, true, true, 5000, 0);
 			seq.Sampler = heisam;
 
-			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.Range_1mA, CurrentRange.Range_1uA));
+			seq.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR10_1mA, CurrentRange.CR13_1uA));
 
 
 		
@@ -239,7 +239,7 @@ namespace LanvaVan.Shared
 			{
 				mySequence1.GetSetValues.Add(gsv);
 			}
-			if ((gsv = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.Range_1mA)) != null)
+			if ((gsv = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null)
 			{
 				mySequence1.GetSetValues.Add(gsv);
 			}
@@ -373,7 +373,7 @@ namespace LanvaVan.Shared
 			{
 				mySequence11.GetSetValues.Add(gsv);
 			}
-			if ((gsv = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.Range_1mA)) != null)
+			if ((gsv = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null)
 			{
 				mySequence11.GetSetValues.Add(gsv);
 			}

@@ -59,12 +59,12 @@ namespace LanvaVan.Shared
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.Medium)))
+            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.High_Speed)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.I_1mA)))
+            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.CR10_1mA)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
@@ -188,12 +188,12 @@ namespace LanvaVan.Shared
             // failing the whole procedure.
             GetSetValue gsv;
 
-            if (null != (gsv = GetAndPrepare<Mode>(gsvs, "Mode", Mode.ConstantPower)))
+            if (null != (gsv = GetAndPrepare<Mode>(gsvs, "Mode", Mode.Constant_Power)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.Medium)))
+            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.High_Speed)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
@@ -309,12 +309,12 @@ namespace LanvaVan.Shared
 
             GetSetValue gsv;
 
-            if (null != (gsv = GetAndPrepare<Mode>(gsvs, "Mode", Mode.ConstantResistance)))
+            if (null != (gsv = GetAndPrepare<Mode>(gsvs, "Mode", Mode.Constant_Resistance)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.Medium)))
+            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.High_Speed)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
@@ -431,12 +431,12 @@ namespace LanvaVan.Shared
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.Low)))
+            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.High_Stability)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.I_1mA)))
+            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.CR10_1mA)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
@@ -535,12 +535,12 @@ namespace LanvaVan.Shared
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.Low)))
+            if (null != (gsv = GetAndPrepare<Bandwidth>(gsvs, "Bandwidth", Bandwidth.High_Stability)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }
 
-            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.I_1mA)))
+            if (null != (gsv = GetAndPrepare<CurrentRange>(gsvs, "CurrentRange", CurrentRange.CR10_1mA)))
             {
                 setConfiguration.GetSetValues.Add(gsv);
             }

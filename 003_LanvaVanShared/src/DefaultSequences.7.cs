@@ -117,7 +117,7 @@ namespace LanvaVan.Shared
             // one of them still gets a valid init command.
             if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.PotGalv)) != null)
                 init1.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.Medium)) != null)
+            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Speed)) != null)
                 init1.GetSetValues.Add(gsint);
             // Discharge is set On in the initial command too. The integrator therefore starts
             // discharged regardless of its state from an earlier run.
@@ -147,7 +147,7 @@ namespace LanvaVan.Shared
             GetSetValue Discharge_int = GetAndPrepare<OnOff>(integratorgetsetvalues, "Discharge", OnOff.Off);
             if (Discharge_int != null)
                 getsetvaluesint.GetSetValues.Add(Discharge_int);
-            GetSetValue IntegrationTime_int = GetAndPrepare<IntegrationTimeDef>(integratorgetsetvalues, "IntegrationTime", IntegrationTimeDef.IT1s);
+            GetSetValue IntegrationTime_int = GetAndPrepare<IntegrationTimeDef>(integratorgetsetvalues, "IntegrationTime", IntegrationTimeDef.I1s);
             if (IntegrationTime_int != null)
                 getsetvaluesint.GetSetValues.Add(IntegrationTime_int);
             sequence.Commands.Add(getsetvaluesint);
@@ -246,9 +246,9 @@ namespace LanvaVan.Shared
             GetSetValue gsint = null;
             if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.PotGalv)) != null)
                 init1.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.Medium)) != null)
+            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Speed)) != null)
                 init1.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 init1.GetSetValues.Add(gsint);
             sequence.Commands.Add(init1);
 
@@ -343,9 +343,9 @@ namespace LanvaVan.Shared
             // "HighspeedLevelsContainerGalv" container used below.
             if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.Galvanostatic)) != null)
                 init1.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.Medium)) != null)
+            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Speed)) != null)
                 init1.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 init1.GetSetValues.Add(gsint);
             sequence.Commands.Add(init1);
 
@@ -440,7 +440,7 @@ namespace LanvaVan.Shared
                 init1?.GetSetValues.Add(gsint);
             if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.BW4)) != null)
                 init1?.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR1mA)) != null)
+            if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 init1?.GetSetValues.Add(gsint);
             sequence.Commands.Add(init1);
 
@@ -487,7 +487,7 @@ namespace LanvaVan.Shared
             // CalculatedProperty stays unset and the loop stops at the first match.
             foreach (HCalcProperty calcprop in sequence.Sampler.CollectProperties<HCalcProperty>())
             {
-                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.I, StringComparison.Ordinal))
+                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Current, StringComparison.Ordinal))
                 {
                     cutoff.CalculatedProperty = calcprop;
                     break;
@@ -531,7 +531,7 @@ namespace LanvaVan.Shared
             // same calculated property.
             foreach (HCalcProperty calcprop in sequence.Sampler.CollectProperties<HCalcProperty>())
             {
-                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.I, StringComparison.Ordinal))
+                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Current, StringComparison.Ordinal))
                 {
                     Discharge_cutoff.CalculatedProperty = calcprop;
                     break;

@@ -42,7 +42,7 @@ namespace LanvaVan.Shared
             // apply sampler to procedure
             proc.Sampler = s2;
             // apply default options to procedure
-            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR1mA, CurrentRange.CR1uA));
+            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR10_1mA, CurrentRange.CR13_1uA));
             
             /// EI_0 setup /////
             FHGetSetValues resetCurrents = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
@@ -53,10 +53,10 @@ namespace LanvaVan.Shared
             if (((gsv = GetAndPrepare<Mode>(getSetValue2, "Mode", Mode.Potentiostatic)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.HighStability)) != null))
+            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.High_Stability)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR1mA)) != null))
+            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR10_1mA)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
             proc.Commands.Add(resetCurrents);
@@ -149,7 +149,7 @@ namespace LanvaVan.Shared
             // apply sampler to procedure
             proc.Sampler = s2;
             // apply default options to procedure
-            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR1mA, CurrentRange.CR100nA));
+            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
             /// EI_0 setup /////
             FHGetSetValues resetCurrents = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
@@ -158,10 +158,10 @@ namespace LanvaVan.Shared
             if (((gsv = GetAndPrepare<Mode>(getSetValue2, "Mode", Mode.Potentiostatic)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.HighStability)) != null))
+            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.High_Stability)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR1mA)) != null))
+            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR10_1mA)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
             proc.Commands.Add(resetCurrents);
@@ -293,7 +293,7 @@ namespace LanvaVan.Shared
             // apply sampler to procedure
             proc.Sampler = s2;
             // apply default options to procedure
-            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR1mA, CurrentRange.CR100nA));
+            proc.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
             /// EI_0 setup /////
             FHGetSetValues resetCurrents = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
@@ -302,10 +302,10 @@ namespace LanvaVan.Shared
             if (((gsv = GetAndPrepare<Mode>(getSetValue2, "Mode", Mode.Potentiostatic)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.HighStability)) != null))
+            if (((gsv = GetAndPrepare<Bandwidth>(getSetValue2, "Bandwidth", Bandwidth.High_Stability)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
-            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR1mA)) != null))
+            if (((gsv = GetAndPrepare<CurrentRange>(getSetValue2, "CurrentRange", CurrentRange.CR10_1mA)) != null))
                 resetCurrents.GetSetValues.Add(gsv);
 
             proc.Commands.Add(resetCurrents);

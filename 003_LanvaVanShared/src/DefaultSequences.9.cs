@@ -71,7 +71,7 @@ namespace LanvaVan.Shared
          sampler.SampleSegments.Insert(1, segment0);
 
          //OptionList
-         HOptionList optionList = CreateDefaultGlobalOptionList(eiModule, CurrentRange.m2, CurrentRange.m7);
+         HOptionList optionList = CreateDefaultGlobalOptionList(eiModule, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA);
 
          // The BA current ranges are only added when a real BA module is present. A surrogate
          // stands in when none is connected.
@@ -79,8 +79,8 @@ namespace LanvaVan.Shared
          {
             AddToOptionList(optionList,
                baModule,
-               CurrentRange.m2,
-               CurrentRange.m8);
+               CurrentRange.CR09_10mA,
+               CurrentRange.CR15_10nA);
          }
 
          returnSequence.SetOption(optionList);
@@ -95,7 +95,7 @@ namespace LanvaVan.Shared
          if (gsvDepletion != null) fhGetSetValues.GetSetValues.Add(gsvDepletion);
          GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.b3);
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
-         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.m3);
+         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA);
          if (gsvCurrentRange != null) fhGetSetValues.GetSetValues.Add(gsvCurrentRange);
 
          // When the BA module has no get/set descriptor, its settings are skipped and only the EI
@@ -284,7 +284,7 @@ namespace LanvaVan.Shared
          extendedSequence.Sampler = sampler;
 
          //OptionList
-         extendedSequence.SetOption(CreateDefaultGlobalOptionList(eiModule, CurrentRange.m3, CurrentRange.m7));
+         extendedSequence.SetOption(CreateDefaultGlobalOptionList(eiModule, CurrentRange.CR10_1mA, CurrentRange.CR14_100nA));
 
          //FHGetSetValues
          FHGetSetValues fhGetSetValues = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
@@ -294,7 +294,7 @@ namespace LanvaVan.Shared
          if (gsvDepletion != null) fhGetSetValues.GetSetValues.Add(gsvDepletion);
          GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.b3);
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
-         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.m3);
+         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA);
          if (gsvCurrentRange != null) fhGetSetValues.GetSetValues.Add(gsvCurrentRange);
 
          extendedSequence.Commands.Add(fhGetSetValues);
@@ -380,7 +380,7 @@ namespace LanvaVan.Shared
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
          // Starts one current range above the standard scan (m4 instead of m3), because faster
          // scans draw larger charging currents.
-         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.m4);
+         GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR11_100uA);
          if (gsvCurrentRange != null) fhGetSetValues.GetSetValues.Add(gsvCurrentRange);
          extendedSequence.Commands.Add(fhGetSetValues);
 

@@ -406,7 +406,7 @@ namespace LanvaVan.Shared
             
             ret.ValueT = value;
             // Switching to Set mode makes the entry write the value instead of reading it.
-            ret.ReadWriteMode = GetSetValue.EnumReadWriteMode.Set;
+            ret.ReadWriteMode = GetSetValue.EnumReadWriteMode.Write;
 
             return ret;
         }
@@ -607,7 +607,7 @@ namespace LanvaVan.Shared
         {
             // The default x axis is time since start; for cyclic voltammetry the x axis becomes
             // potential, giving current-versus-potential plots.
-            string x = "Calc" + SystemSignal.TimeSinceStart;
+            string x = "Calc" + SystemSignal.Time;
             string y = "EI_0.Calc"+SystemSignal.Potential;
             string z = "EI_0.Calc"+SystemSignal.Current;
             if (command is FHCyclicVoltammetry2)

@@ -42,7 +42,7 @@ namespace LanvaVan.Shared
             result.Sampler = sampler;
             // Global option list built from the two current ranges given. ApplyGlobalOptions at
             // the end spreads it to the commands.
-            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.mA10, CurrentRange.nA100));
+            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
 
             FHGetSetValues setMode = (FHGetSetValues)(DefaultCommandFactory.DefaultFromFactory("FHGetSetValues"));
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -50,7 +50,7 @@ namespace LanvaVan.Shared
             // GetAndPrepare returns null when the interface does not offer the named setting. That
             // setting is then left out rather than failing, so the mode command may carry fewer
             // than three values.
-            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.PSTAT)) != null)
+            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.Potentiostatic)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -58,7 +58,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.mA1)) != null)
+            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -128,7 +128,7 @@ namespace LanvaVan.Shared
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue getSetValue;
             // A setting the interface does not offer returns null and is skipped.
-            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.GSTAT)) != null)
+            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.Galvanostatic)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -136,7 +136,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.mA1)) != null)
+            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -196,12 +196,12 @@ namespace LanvaVan.Shared
 
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, false, false, false);
             result.Sampler = sampler;
-            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.mA10, CurrentRange.nA100));
+            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
 
             FHGetSetValues setMode = (FHGetSetValues)(DefaultCommandFactory.DefaultFromFactory("FHGetSetValues"));
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue getSetValue;
-            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.PSTAT)) != null)
+            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.Potentiostatic)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -209,7 +209,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.mA1)) != null)
+            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -272,19 +272,19 @@ namespace LanvaVan.Shared
             pstatScan.Table.ExtendedProperties["FirstFrequency"] = (double)(100e3);
             pstatScan.Table.ExtendedProperties["LastFrequency"] = (double)(1);
             pstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = (int)(1);
-            pstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decadic;
+            pstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decade;
             pstatScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.01, 5);
-            pstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sinusoidal;
+            pstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sine;
             pstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = (double)(0.125);
             pstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = (int)(1);
             FIAScan.GenerateScan(pstatScan.Table,
                 (double)(100e3),
                 (double)(1),
                 (int)(1),
-                RangeGenerator.RangeType.Decadic,
+                RangeGenerator.RangeType.Decade,
                 5,
                 (double)(0.01),
-                WaveType.Sinusoidal,
+                WaveType.Sine,
                 (double)(0.125),
                 (int)(1),
                 true);
@@ -346,7 +346,7 @@ namespace LanvaVan.Shared
             FHGetSetValues setMode = (FHGetSetValues)(DefaultCommandFactory.DefaultFromFactory("FHGetSetValues"));
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue getSetValue;
-            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.GSTAT)) != null)
+            if ((getSetValue = GetAndPrepare<Mode>(getGetSetValues, "Mode", Mode.Galvanostatic)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -354,7 +354,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.mA1)) != null)
+            if ((getSetValue = GetAndPrepare<CurrentRange>(getGetSetValues, "CurrentRange", CurrentRange.CR10_1mA)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -413,19 +413,19 @@ namespace LanvaVan.Shared
             gstatScan.Table.ExtendedProperties["FirstFrequency"] = (double)(100e3);
             gstatScan.Table.ExtendedProperties["LastFrequency"] = (int)(1);
             gstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = (int)(1);
-            gstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decadic;
+            gstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decade;
             gstatScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.0001, 5);
-            gstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sinusoidal;
+            gstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sine;
             gstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = (double)(0.125);
             gstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = (int)(1);
             FIAScan.GenerateScan(gstatScan.Table,
                 (double)(100e3),
                 (double)(1),
                 (int)(1),
-                RangeGenerator.RangeType.Decadic,
+                RangeGenerator.RangeType.Decade,
                 5,
                 (double)(0.0001),
-                WaveType.Sinusoidal,
+                WaveType.Sine,
                 (double)(0.125),
                 (int)(1),
                 true);

@@ -65,55 +65,55 @@ namespace LanvaVan.Shared
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.InputFrequency, ParameterNames.InputFrequency,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Input, ParameterType.Input));
+                IParameterDirection.In, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.InputReal, ParameterNames.InputReal,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Input, ParameterType.Input));
+                IParameterDirection.In, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.InputImaginary, ParameterNames.InputImaginary, 
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Input, ParameterType.Input));
+                IParameterDirection.In, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.InConnection,ParameterNames.InConnection, 
                 new ParameterObject(new Connection()),
-                IParameterDirection.Input));
+                IParameterDirection.In));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.AfterFitConnection,ParameterNames.AfterFitConnection,
                 new ParameterObject(new Connection()),
-                IParameterDirection.Output));
+                IParameterDirection.Out));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Real, 
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Imaginary,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_RealError,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_ImaginaryError,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Modulus,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Phase,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.Frequency,
                 new ParameterObject(new List<double>()),
-                IParameterDirection.Output, ParameterType.Input));
+                IParameterDirection.Out, ParameterType.Input));
 
             CommandParameters13.Add(new CommandParameterDataArray<Complex>(ParameterNames.ComplexResults,
                 new ParameterObject(new List<Complex>()),
-                IParameterDirection.Output, ParameterType.Native));
+                IParameterDirection.Out, ParameterType.None));
 
             CommandParameters13[ParameterNames.InputFrequency].Unit = "Hz";
             CommandParameters13[ParameterNames.InputReal].Unit = Symbols.Ohm;
@@ -129,21 +129,21 @@ namespace LanvaVan.Shared
 
             // Default of 5 significant digits, used to round fitted values and chi-square.
             CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, ParameterNames.NrOfSignificants,
-                new ParameterObject(5), IParameterDirection.Input, ParameterType.Native));           
+                new ParameterObject(5), IParameterDirection.In, ParameterType.None));           
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.Convergence, ParameterNames.Convergence,
-                new ParameterObject(false),IParameterDirection.Output,ParameterType.OutputOfCalculation));
+                new ParameterObject(false),IParameterDirection.Out,ParameterType.Result));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.NumberOfIterations, ParameterNames.NumberOfIterations,
-                new ParameterObject(0), IParameterDirection.Output, ParameterType.OutputOfCalculation));
+                new ParameterObject(0), IParameterDirection.Out, ParameterType.Result));
 
             // NaN means no fit result. Simulation never replaces it.
             CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquare, "ChiSquare",
-                new ParameterObject(double.NaN), IParameterDirection.Output, ParameterType.OutputOfCalculation));
+                new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
 
             // Filled at the end of each run from the circuit's string form.
             CommandParameters13.Add(new CommandParameter(ParameterNames.CircuitValues, ParameterNames.CircuitValues,
-                new ParameterObject(string.Empty), IParameterDirection.Output, ParameterType.Native));
+                new ParameterObject(string.Empty), IParameterDirection.Out, ParameterType.None));
 
             // Add owner CommandParameters 
             CommandParameters13.SetParent(this);
@@ -581,7 +581,7 @@ namespace LanvaVan.Shared
                         }
                         else
                             CommandParameters13.Add(new CommandParameter<Double>(this, nameOutput, String.Empty, fitter.Value,
-                                   IParameterDirection.Output, fitter.Unit, ParameterType.Output));
+                                   IParameterDirection.Out, fitter.Unit, ParameterType.Result));
 
                     }
 
@@ -595,7 +595,7 @@ namespace LanvaVan.Shared
                         }
                         else
                             CommandParameters13.Add(new CommandParameter<Double>(this, nameInput, String.Empty, fitter.Value,
-                                   IParameterDirection.Input, fitter.Unit, ParameterType.DynamicInput));
+                                   IParameterDirection.In, fitter.Unit, ParameterType.Dynamic));
 
                     }
                 }

@@ -506,7 +506,7 @@ namespace LanvaVan.Shared
 		/// <value>The type of the command.</value>
 		public override EnumCommandType Type
 		{
-			get { return EnumCommandType.DataAnalysis; }
+			get { return EnumCommandType.Math; }
 		}
 		#endregion
 

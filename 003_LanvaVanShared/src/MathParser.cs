@@ -54,12 +54,12 @@ namespace LanvaVan.Shared
 		{
 			// A single destination object is kept for the command's lifetime and moved between
 			// targets by AddOrRenameDestination.
-			_destination = new CommandParameter("Target", "", new ParameterObject(new List<double>()), ParameterDirection.Out, ParameterType.Default);
+			_destination = new CommandParameter("Target", "", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.None);
 			_keys = new List<string>();
 			Name = LocalizedText = ViewDataID = @"MathParser";
 
-			CommandParameters13.Add(new CommandParameter(ParameterNames.Function, ParameterNames.Function, new ParameterObject(string.Empty), ParameterDirection.In));
-			CommandParameters13.Add(new CommandParameter(ParameterNames.TargetDepth, ParameterNames.TargetDepth, new ParameterObject(1), ParameterDirection.In));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Function, ParameterNames.Function, new ParameterObject(string.Empty), IParameterDirection.In));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.TargetDepth, ParameterNames.TargetDepth, new ParameterObject(1), IParameterDirection.In));
 			// Parent must be set on the initial parameters so they are seen as owned by this
 			// command.
 			CommandParameters13.SetParent(this);
@@ -363,7 +363,7 @@ namespace LanvaVan.Shared
 				{
 					// New variables start as unlinked signal inputs owned by this command; the
 					// simulator warns until they are linked.
-					CommandParameters13.Add(new CommandParameter(key, "NULL", new ParameterObject(), ParameterDirection.In));
+					CommandParameters13.Add(new CommandParameter(key, "NULL", new ParameterObject(), IParameterDirection.In));
 					CommandParameters13[key].ParameterType = ParameterType.Signal;
 					CommandParameters13[key].Parent = this;
 					Keys.Add(key);

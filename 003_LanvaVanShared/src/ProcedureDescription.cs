@@ -851,9 +851,9 @@ namespace LanvaVan.Shared
             {
                 foreach (IExecCommand c in command.Commands)
                 {
-                    if (c.CommandState == CommandState.Finished)
+                    if (c.CommandState == CommandState.Done)
                     {
-                        (command as ExecCommandBase).CommandState = CommandState.Finished;
+                        (command as ExecCommandBase).CommandState = CommandState.Done;
                         break;
                     }
                 }

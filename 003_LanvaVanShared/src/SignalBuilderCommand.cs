@@ -569,7 +569,7 @@ namespace LanvaVan.Shared
             {
                 simulatorData.ResultInfoList.Add(
                     new ResultInfo(
-                        ResultInfo.ResultLevel.ERROR, 
+                        ResultInfo.ResultLevel.Error, 
                         Resources.SignalBuilderNoFilter,
                         SignalBuilderCommand));
             }
@@ -578,7 +578,7 @@ namespace LanvaVan.Shared
             {
                 simulatorData.ResultInfoList.Add(
                     new ResultInfo(
-                        ResultInfo.ResultLevel.ERROR, 
+                        ResultInfo.ResultLevel.Error, 
                         Resources.SignalBuilderInvalidParent,
                         SignalBuilderCommand));
             }
@@ -586,7 +586,7 @@ namespace LanvaVan.Shared
             {
                 simulatorData.ResultInfoList.Add(
                     new ResultInfo(
-                        ResultInfo.ResultLevel.WARNING,
+                        ResultInfo.ResultLevel.Warning,
                         Resources.SignalBuilderResultOutsideRepeat,
                         SignalBuilderCommand));
             }
@@ -602,7 +602,7 @@ namespace LanvaVan.Shared
                     {
                         simulatorData.ResultInfoList.Add(
                             new ResultInfo(
-                                ResultInfo.ResultLevel.ERROR,
+                                ResultInfo.ResultLevel.Error,
                                 String.Format(Resources.SignalBuilderParameterExists, cpName),
                                 SignalBuilderCommand));
                     }

@@ -19,7 +19,7 @@ namespace LanvaVan.Shared
         protected static ICommandParameter DetermineSourceParameter(IEnumerable<ICommandParameter> cps)
         {
             ICommandParameter source =
-                cps.Where((cp) => cp.Direction == IParameterDirection.Bidirectional).FirstOrDefault();
+                cps.Where((cp) => cp.Direction == IParameterDirection.InOut).FirstOrDefault();
             if (source == null)
             {
                 source = cps.Where((cp) => cp.Direction == IParameterDirection.Out).FirstOrDefault();

@@ -27,12 +27,12 @@ namespace LanvaVan.Shared.Commands
             // validation.
             CommandParameters13.Add(
                 new CommandParameter(ParameterNames.DeviceName, ParameterNames.DeviceName,
-                new ParameterObject(string.Empty), ParameterDirection.Input));
+                new ParameterObject(string.Empty), IParameterDirection.In));
 
             // The 25.0 °C default is what this output holds until a reading replaces it.
             CommandParameters13.Add(
                 new CommandParameter(ParameterNames.Temperature, ParameterNames.Temperature,
-                new ParameterObject(25.0), ParameterDirection.Output, Symbols.DegreesCelcius, ParameterType.Temperature));
+                new ParameterObject(25.0), IParameterDirection.Out, Symbols.DegreesCelcius, ParameterType.Temperature));
 
             CommandParameters13.SetParent(this);
         }

@@ -18,12 +18,12 @@ namespace LanvaVan.Shared.Commands
         public BrilatoSetTemperatureCommand()
         {
             CommandParameters13.Add(new CommandParameter(ParameterNames.DeviceName, ParameterNames.DeviceName,
-                    new ParameterObject(string.Empty), ParameterDirection.Input));
+                    new ParameterObject(string.Empty), IParameterDirection.In));
 
             // The setpoint has no range limit here; the simulator checks it against the
             // controller's minimum and maximum.
             CommandParameters13.Add(new CommandParameter(ParameterNames.Temperature, ParameterNames.Temperature,
-                    new ParameterObject(25.0), ParameterDirection.Input, Symbols.DegreesCelcius));
+                    new ParameterObject(25.0), IParameterDirection.In, Symbols.DegreesCelcius));
 
             CommandParameters13.SetParent(this);
         }

@@ -70,10 +70,10 @@ namespace LanvaVan.Shared.Commands
 			// Default is 5 loops of 1000 ms, so a freshly created delay waits about 5 seconds.
 			LocalizedText = Name = "ExecCommandDelay";
 
-			CommandParameters13.Add(new CommandParameter(ParameterNames.IntervalTime, "IntervalTime", new ParameterObject(), IParameterDirection.Input));
-			CommandParameters13.Add(new CommandParameter(ParameterNames.Count, "Count", new ParameterObject(), IParameterDirection.Input));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.IntervalTime, "IntervalTime", new ParameterObject(), IParameterDirection.In));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Count, "Count", new ParameterObject(), IParameterDirection.In));
 			// uses for keep track of insteration
-			CommandParameters13.Add(new CommandParameter(ParameterNames.ElapsedCount, "ElapsedCount", new ParameterObject(), IParameterDirection.Output));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.ElapsedCount, "ElapsedCount", new ParameterObject(), IParameterDirection.Out));
 
 			IntervalTime = intervalTime;
 			Count = count;
@@ -128,7 +128,7 @@ namespace LanvaVan.Shared.Commands
 		/// </summary>
 		public override EnumCommandType Type
 		{
-			get { return EnumCommandType.Misc; }
+			get { return EnumCommandType.Other; }
 		}
 
 		#endregion

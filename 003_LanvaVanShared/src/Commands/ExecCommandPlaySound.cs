@@ -114,7 +114,7 @@ namespace LanvaVan.Shared.Commands
 		/// </summary>
 		public override EnumCommandType Type
 		{
-			get { return EnumCommandType.Misc; }
+			get { return EnumCommandType.Other; }
 		}
 
 		#endregion

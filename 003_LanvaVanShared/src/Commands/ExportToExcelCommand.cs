@@ -39,22 +39,22 @@ namespace LanvaVan.Shared.Commands
 
             CommandParameters13.Add(new CommandParameter(FilenameParameter, FilenameParameter,
                                                         new ParameterObject(string.Empty),
-                                                        IParameterDirection.Input, ParameterType.Normal));
+                                                        IParameterDirection.In, ParameterType.None));
 
             CommandParameters13.Add(new CommandParameter(FoldernameParameter, FoldernameParameter,
                                                         new ParameterObject(string.Empty),
-                                                        IParameterDirection.Input, ParameterType.Normal));
+                                                        IParameterDirection.In, ParameterType.None));
 
             CommandParameters13.Add(new CommandParameter(FileModeParameter, FileModeParameter,
                                                         new ParameterObject(AsciiFileMode.Overwrite),
-                                                        IParameterDirection.Input, ParameterType.Normal));
+                                                        IParameterDirection.In, ParameterType.None));
 
             CommandParameters13.Add(new CommandParameter(WriteColumnHeadersParameter, WriteColumnHeadersParameter,
-                                                         new ParameterObject(true), IParameterDirection.Input,
-                                                         ParameterType.Normal));
+                                                         new ParameterObject(true), IParameterDirection.In,
+                                                         ParameterType.None));
 
             CommandParameters13.Add(new CommandParameter(NumberOfSignalsParameter, NumberOfSignalsParameter,
-                                                         new ParameterObject(0), IParameterDirection.Input, ParameterType.Normal));
+                                                         new ParameterObject(0), IParameterDirection.In, ParameterType.None));
 
             CommandParameters13.SetParent(this);
 
@@ -166,7 +166,7 @@ namespace LanvaVan.Shared.Commands
                 // "Column 3" and "Column 4".
                 _signalNames.Add(string.Format("Column {0}", count + 1));
                 cmdParameters.Add(new CommandParameter(_signalNames.Last(), string.Empty,
-                    new ParameterObject(new List<double>()), IParameterDirection.Input, ParameterType.List) {CopyUnitWhenLinking = true});
+                    new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.List) {CopyUnitWhenLinking = true});
             }
             // Dynamic parameters are removed and added back as a whole so the dynamic set matches
             // newCount.
@@ -177,7 +177,7 @@ namespace LanvaVan.Shared.Commands
         {
             get
             {
-                return EnumCommandType.Normal;
+                return EnumCommandType.None;
             }
         }
 
@@ -188,7 +188,7 @@ namespace LanvaVan.Shared.Commands
             // In CreateNew mode the name is made unique so an existing file is left intact.
             var fullpath = MathSignalAsciiWriter.Filepath(Foldername, Filename);
 
-            if (FileMode == AsciiFileMode.CreateNew)
+            if (FileMode == AsciiFileMode.Unique)
                 fullpath = FilePath.CreateUniqueFileName(fullpath);
 
             // Make sure its an empty Excel file
@@ -259,7 +259,7 @@ namespace LanvaVan.Shared.Commands
 
             CommandParameters13.Add(new CommandParameter(FoldernameParameter, FoldernameParameter,
                                                          new ParameterObject(AsciiFileMode.Overwrite),
-                                                         IParameterDirection.Input, ParameterType.Normal));
+                                                         IParameterDirection.In, ParameterType.None));
 
             Foldername = "";
             // Parent is set directly because this parameter is added after construction, outside

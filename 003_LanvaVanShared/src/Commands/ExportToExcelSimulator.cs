@@ -29,12 +29,12 @@ namespace LanvaVan.Shared.Commands
             // set.
             if (string.IsNullOrEmpty(filepath) || filepath.Equals(ExportToExcelCommand.FilenameParameter))
             {
-                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Info,
+                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Information,
                     Resources.FileNotSpecified, ExecCommand));
             }
             else if (File.Exists(filepath) && ExportToExcelCommand.FileMode == AsciiFileMode.Overwrite)
             {
-                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Info,
+                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Information,
                     string.Format(Resources.FileExistsWillBeOverwritten, filepath), ExecCommand));
             }
             else if (CommandModel.FindAllReferencingCommandParameters(ExportToExcelCommand, filename).Count <= 1)

@@ -44,17 +44,17 @@ namespace LanvaVan.Shared.Commands
       LocalizedText = ViewDataID = Name = "ExportToRelaxIS";
       // Each metadata parameter's second argument must equal a property name exactly; WriteFile
       // matches parameters to properties through PropertyName.
-      CommandParameters13.Add(new CommandParameter("Temperature", "Temperature", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("DC Voltage", "DcVoltage", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("DC Current", "DcCurrent", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("AC Voltage", "AcVoltage", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Time", "Time", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Harmonic", "Harmonic", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Concentration", "Concentration", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Free Variable", "FreeVariable1", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Free Variable 2", "FreeVariable2", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Area", "Area", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter("Thickness", "Thickness", new ParameterObject(), IParameterDirection.Input, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Temperature", "Temperature", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("DC Voltage", "DcVoltage", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("DC Current", "DcCurrent", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("AC Voltage", "AcVoltage", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Time", "Time", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Harmonic", "Harmonic", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Concentration", "Concentration", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Free Variable", "FreeVariable1", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Free Variable 2", "FreeVariable2", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Area", "Area", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter("Thickness", "Thickness", new ParameterObject(), IParameterDirection.In, ParameterType.Observer));
 
       // Called after all additions so the parameters added here also get this command as parent.
       CommandParameters13.SetParent(this);

@@ -46,14 +46,14 @@ namespace LanvaVan.Shared.Commands
       _resultInfo = new List<ResultInfo>();
 
       LocalizedText = ViewDataID = Name = "ExportToZViewCommand";
-      CommandParameters13.Add(new CommandParameter(ParameterNames.Filename, ParameterNames.Filename, new ParameterObject(string.Empty), IParameterDirection.Input, ParameterType.Value));
-      CommandParameters13.Add(new CommandParameter(ParameterNames.Foldername, ParameterNames.Foldername, new ParameterObject(string.Empty), IParameterDirection.Input, ParameterType.Value));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.Filename, ParameterNames.Filename, new ParameterObject(string.Empty), IParameterDirection.In, ParameterType.Value));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.Foldername, ParameterNames.Foldername, new ParameterObject(string.Empty), IParameterDirection.In, ParameterType.Value));
       // The data inputs are observers, each starting as an empty list, and are filled from linked
       // parameters at run time.
-      CommandParameters13.Add(new CommandParameter(ParameterNames.Frequency, ParameterNames.Frequency, new ParameterObject(new List<double>()), IParameterDirection.Input, "Hz", ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter(ParameterNames.H_Real, ParameterNames.H_Real, new ParameterObject(new List<double>()), IParameterDirection.Input, Symbols.Ohm, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter(ParameterNames.H_Imaginary, ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), IParameterDirection.Input, Symbols.Ohm, ParameterType.Observer));
-      CommandParameters13.Add(new CommandParameter(ParameterNames.FileMode, ParameterNames.FileMode, new ParameterObject(AsciiFileMode.Create), IParameterDirection.Input, ParameterType.Value));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.Frequency, ParameterNames.Frequency, new ParameterObject(new List<double>()), IParameterDirection.In, "Hz", ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.H_Real, ParameterNames.H_Real, new ParameterObject(new List<double>()), IParameterDirection.In, Symbols.Ohm, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.H_Imaginary, ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), IParameterDirection.In, Symbols.Ohm, ParameterType.Observer));
+      CommandParameters13.Add(new CommandParameter(ParameterNames.FileMode, ParameterNames.FileMode, new ParameterObject(AsciiFileMode.Overwrite), IParameterDirection.In, ParameterType.Value));
       
       CommandParameters13.SetParent(this);
     }
@@ -222,11 +222,11 @@ namespace LanvaVan.Shared.Commands
         _resultInfo = new System.Collections.Generic.List<LanvaVan.Utils.Sequencer.ResultInfo>();
       // Older saved commands without FileMode get the default Create.
       if (!CommandParameters13.Contains(ParameterNames.FileMode))
-        CommandParameters13.Add(new CommandParameter(ParameterNames.FileMode, ParameterNames.FileMode, new ParameterObject(AsciiFileMode.Create), IParameterDirection.Input, ParameterType.Value));
+        CommandParameters13.Add(new CommandParameter(ParameterNames.FileMode, ParameterNames.FileMode, new ParameterObject(AsciiFileMode.Overwrite), IParameterDirection.In, ParameterType.Value));
 
       if (!CommandParameters13.Contains(ParameterNames.Foldername))
       {
-        CommandParameters13.Add(new CommandParameter(ParameterNames.Foldername, ParameterNames.Foldername, new ParameterObject(AsciiFileMode.Create), IParameterDirection.Input, ParameterType.Value));
+        CommandParameters13.Add(new CommandParameter(ParameterNames.Foldername, ParameterNames.Foldername, new ParameterObject(AsciiFileMode.Overwrite), IParameterDirection.In, ParameterType.Value));
         // A Foldername parameter added here is set to an empty string so the folder falls back to
         // whatever Filepath does with an empty folder.
         Foldername = "";

@@ -72,26 +72,26 @@ namespace LanvaVan.Shared.Commands
                     // GetFullPath resolves a relative name against the current directory before
                     // the folder is tested, so "data.txt" is checked in the working folder.
                     if(!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(ExportToZViewCommand.Filename))))
-                        simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Unresolvable, Resources.ValidationString_InvalidDirectory, this.ExportToZViewCommand));
+                        simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resources.ValidationString_InvalidDirectory, this.ExportToZViewCommand));
 
                 }
                 catch (ArgumentException ex)
                 {
                     // Raised by GetFullPath or GetDirectoryName for empty or badly formed paths;
                     // the framework message is shown as an unresolvable result.
-                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Unresolvable, ex.Message, this.ExportToZViewCommand));
+                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this.ExportToZViewCommand));
                 }
                 catch (NotSupportedException ex)
                 {
                     // Raised for paths with an unsupported format, such as a colon inside the
                     // name; reported the same way as an argument error.
-                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Unresolvable, ex.Message, this.ExportToZViewCommand));
+                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this.ExportToZViewCommand));
                 }
 
             }
             // always check on invalid filemode
             if (this.ExportToZViewCommand.FileMode == AsciiFileMode.Undefined)
-                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Unresolvable, Resources.ValidationString_InvalidFileMode, this.ExecCommand));
+                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resources.ValidationString_InvalidFileMode, this.ExecCommand));
 
             // frequency, Z_Real and Z_Imaginary should be linked
             // frequency

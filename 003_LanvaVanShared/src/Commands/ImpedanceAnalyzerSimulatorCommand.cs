@@ -325,7 +325,7 @@ namespace LanvaVan.Shared.Commands
 
             // Finds the module that plays the frequency response analysis role on the instrument
             // reached through the FCL.
-            var module = TheRenteria.FindInstance(FCL).GetInstrument().FindModuleWithRole(ModuleRole.FrequencyResponseAnalysis);
+            var module = TheRenteria.FindInstance(FCL).GetInstrument().FindModuleWithRole(ModuleRole.Fra);
             // Creates or takes a reference to the embedded object; OnComplete releases it, so
             // every prepare must be followed by a complete.
             module.CreateOrAddRefEmbObject(FCL);

@@ -27,28 +27,28 @@ namespace LanvaVan.Shared.Commands
                     ProcedureNameParameter,
                     ProcedureNameParameter,
                     new ParameterObject("Procedure Name"),
-                    ParameterDirection.Output
+                    IParameterDirection.Out
                     ));
             CommandParameters13.Add(
                 new CommandParameter(
                     RemarksParameter,
                     RemarksParameter,
                     new ParameterObject(""),
-                    ParameterDirection.InputOutput
+                    IParameterDirection.InOut
                     ));
             CommandParameters13.Add(
                 new CommandParameter(
                     SerialNumberParameter,
                     SerialNumberParameter,
                     new ParameterObject("Serial Number"),
-                    ParameterDirection.Output
+                    IParameterDirection.Out
                     ));
             CommandParameters13.Add(
                 new CommandParameter(
                     DateParameter,
                     DateParameter,
                     new ParameterObject(DateParameter),
-                    ParameterDirection.Output
+                    IParameterDirection.Out
                     ));
 
             // Makes this command the parent of the parameters added above.

@@ -72,11 +72,11 @@ namespace LanvaVan.Shared.Commands
         public SMTPMailCommand()
         {
             LocalizedText = Name = ViewDataID = "SMTPMailCommand";
-            CommandParameters13.Add(new CommandParameter(ParameterNames.Host, ParameterNames.Host, new ParameterObject(string.Empty), ParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.From, ParameterNames.From, new ParameterObject(string.Empty), ParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.To, ParameterNames.To, new ParameterObject(string.Empty), ParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.Subject, ParameterNames.Subject, new ParameterObject(string.Empty), ParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.Body, ParameterNames.Body, new ParameterObject(string.Empty), ParameterDirection.Input));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.Host, ParameterNames.Host, new ParameterObject(string.Empty), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.From, ParameterNames.From, new ParameterObject(string.Empty), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.To, ParameterNames.To, new ParameterObject(string.Empty), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.Subject, ParameterNames.Subject, new ParameterObject(string.Empty), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.Body, ParameterNames.Body, new ParameterObject(string.Empty), IParameterDirection.In));
             CommandParameters13.SetParent(this);
         }
         #endregion

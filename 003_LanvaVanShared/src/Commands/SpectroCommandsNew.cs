@@ -50,11 +50,11 @@ namespace LanvaVan.Shared.Commands
             LocalizedText = Name = "ExecCommandSpectroSingleShot";
 
             CommandParameters13.Add(new CommandParameter(LambdaParameter, LambdaParameter,
-                new ParameterObject(new List<double>()), IParameterDirection.Output, "nm", ParameterType.List));
+                new ParameterObject(new List<double>()), IParameterDirection.Out, "nm", ParameterType.List));
             CommandParameters13.Add(new CommandParameter(ValuesParameter, ValuesParameter,
-                new ParameterObject(new List<double>()), IParameterDirection.Output, "a. u.", ParameterType.List));
+                new ParameterObject(new List<double>()), IParameterDirection.Out, "a. u.", ParameterType.List));
             CommandParameters13.Add(new CommandParameterDataArray(IndexParameter, new ParameterObject(new List<int>()),
-                IParameterDirection.Output, string.Empty, ParameterType.List));
+                IParameterDirection.Out, string.Empty, ParameterType.List));
 
             // Parents are set only after all three output parameters exist, so each added
             // parameter gets this command as owner.
@@ -62,7 +62,7 @@ namespace LanvaVan.Shared.Commands
             
             // Default shutter connector; on a HDioSystat it is forced back to Pulse1 after
             // deserialization.
-            PulseGroup = DioGroup.Pulse1;
+            PulseGroup = DioGroup.P1;
 
             // Resolved once at construction; a DIO passed by the caller takes precedence over the
             // default instance.
@@ -208,7 +208,7 @@ namespace LanvaVan.Shared.Commands
             // Index length equals the longest non-input list signal other than Index itself, so it
             // lines up with Lambda and Values.
             var capacity = CommandParameters13.SignalCommandParameters
-                           .Where(cp => cp.Name != IndexParameter && cp.Direction != IParameterDirection.Input).Select(signal => signal.Value)
+                           .Where(cp => cp.Name != IndexParameter && cp.Direction != IParameterDirection.In).Select(signal => signal.Value)
                            .OfType<IList>().Max(list => list.Count);
             // Index is 1-based: for capacity 3 it holds 1, 2, 3.
             CommandParameters13[IndexParameter].Value = Enumerable.Range(1, capacity).ToList();
@@ -225,7 +225,7 @@ namespace LanvaVan.Shared.Commands
         [OnDeserialized]
         private void UpdatePulseValues(StreamingContext context = new StreamingContext())
         {
-            if (_dio is HDioSystat) PulseGroup = DioGroup.Pulse1;
+            if (_dio is HDioSystat) PulseGroup = DioGroup.P1;
             else PulseGroup = _pulseGroup;
         }
     }
@@ -330,24 +330,24 @@ namespace LanvaVan.Shared.Commands
                                         StartWaveLengthParameter,
                                         StartWaveLengthParameter,
                                         new ParameterObject(250.0),
-                                        IParameterDirection.Input, "nm"));
+                                        IParameterDirection.In, "nm"));
 
             CommandParameters13.Add(new CommandParameter(
                                         StopWaveLengthParameter,
                                         StopWaveLengthParameter,
                                         new ParameterObject(600.0),
-                                        IParameterDirection.Input, "nm"));
+                                        IParameterDirection.In, "nm"));
 
             CommandParameters13.Add(new CommandParameter(
                                         IntegrationTimeParameter,
                                         IntegrationTimeParameter,
                                         new ParameterObject(500.0),
-                                        IParameterDirection.Input, "ms"));
+                                        IParameterDirection.In, "ms"));
 
             CommandParameters13.Add(new CommandParameter(
                                         NrAveragesParameter,
                                         NrAveragesParameter,
-                                        new ParameterObject(1), IParameterDirection.Input, ParameterType.Normal));
+                                        new ParameterObject(1), IParameterDirection.In, ParameterType.None));
 
             CommandParameters13.SetParent(this);
         }

@@ -55,11 +55,11 @@ namespace LanvaVan.Shared.Commands
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.Format,
                 ParameterNames.Format, new ParameterObject<string>(string.Empty),
-                ParameterDirection.Input));
+                IParameterDirection.In));
             // The Value output is given an empty display name.
             CommandParameters13.Add(new CommandParameter(ParameterNames.Value, "",
                 new ParameterObject<string>(string.Empty),
-                ParameterDirection.Output));
+                IParameterDirection.Out));
 
             // Handlers are not serialized, so OnDeserialize attaches this handler again.
             CommandParameters13[ParameterNames.Format].ValueChanged += TextParserCommand_ValueChanged;
@@ -127,7 +127,7 @@ namespace LanvaVan.Shared.Commands
                 // it would throw.
                 _params.Add(new CommandParameter(this, parameterName, "",
                     new ParameterObject(string.Empty),
-                    ParameterDirection.Input, string.Empty, ParameterType.String));
+                    IParameterDirection.In, string.Empty, ParameterType.String));
             }
             foreach (var param in _params)
             {

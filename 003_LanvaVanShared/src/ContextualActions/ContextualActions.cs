@@ -27,7 +27,7 @@ namespace LanvaVan.Shared.ContextualActions
         /// </summary>
         public static IEnumerable<ICommandParameter> GetAllLinkableSignals(IExecCommand command)
         {
-            return command.CommandParameters13.Where(cp => cp.Direction != IParameterDirection.NONE && ((cp.ParameterType & ParameterType.SIGNAL) == ParameterType.SIGNAL || (cp.ParameterType & ParameterType.SIGNAL_REFERENCE) == ParameterType.SIGNAL_REFERENCE));
+            return command.CommandParameters13.Where(cp => cp.Direction != IParameterDirection.NONE && ((cp.ParameterType & ParameterType.Signal) == ParameterType.Signal || (cp.ParameterType & ParameterType.SIGNAL_REFERENCE) == ParameterType.SIGNAL_REFERENCE));
         }
 
         public static SignalBuilderCommand AddBuildSignal(IExecCommand command)

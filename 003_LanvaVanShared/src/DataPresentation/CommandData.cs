@@ -170,7 +170,7 @@ namespace LanvaVan.Shared.DataPresentation
 		{
 			// Only output parameters are mirrored into ParameterDataCollection; input parameters
 			// never get a CommandParameterData here.
-			if ( ( e.Value.ParameterType & ParameterType.Output ) == ParameterType.Output )
+			if ( ( e.Value.ParameterType & ParameterType.Result ) == ParameterType.Result )
 				ParameterDataCollection.Add( new CommandParameterData( e.Value ) ) ;
 		}
 
@@ -182,7 +182,7 @@ namespace LanvaVan.Shared.DataPresentation
 		private void CommandParameters13_RemoveComplete( GenericCollectionWithEvents<ICommandParameter> sender, GenericCollectionEventArgs<ICommandParameter> e )
 		{
 			// remove parameter data
-			if ( ( e.Value.ParameterType & ParameterType.Output ) == ParameterType.Output )
+			if ( ( e.Value.ParameterType & ParameterType.Result ) == ParameterType.Result )
 			{
 				// Breaking right after Remove keeps the enumeration from continuing over a changed
 				// collection. Only the first match is removed.

@@ -260,7 +260,7 @@ namespace LanvaVan.Shared.DataPresentation
 				{
 					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = 88;
 				}
-				else if ( (commandParameter.Parameter.ParameterType & ParameterType.Output) == ParameterType.Output )
+				else if ( (commandParameter.Parameter.ParameterType & ParameterType.Result) == ParameterType.Result )
 				{
 					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = 86;
 				}
@@ -611,7 +611,7 @@ namespace LanvaVan.Shared.DataPresentation
 					{
 						node.ImageIndex = node.SelectedImageIndex = 88;
 					}
-					else if ( ( inserted.Parameter.ParameterType & ParameterType.Output ) == ParameterType.Output )
+					else if ( ( inserted.Parameter.ParameterType & ParameterType.Result ) == ParameterType.Result )
 					{
 						node.ImageIndex = node.SelectedImageIndex = 86;
 					}

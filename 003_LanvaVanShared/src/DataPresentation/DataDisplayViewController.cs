@@ -538,7 +538,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.PointSelect;
+                Plot2D.InteractionMode = InteractionMode.Point;
             }
         }
 
@@ -546,7 +546,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.IntervalSelect;
+                Plot2D.InteractionMode = InteractionMode.Range;
             }
         }
 
@@ -554,7 +554,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.SingleLineSelect;
+                Plot2D.InteractionMode = InteractionMode.Line;
             }
         }
 
@@ -581,7 +581,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.ZoomXY;
+                Plot2D.InteractionMode = InteractionMode.ZoomOrRotate;
             }
         }
         

@@ -70,7 +70,7 @@ namespace LanvaVan.Shared.DataPresentation
             System.Drawing.Brush b = new System.Drawing.SolidBrush(mergedNPlotDatasetSettingsTable2D.LineColor);
             // With points only there is no line, so the label takes the point colour rather than
             // the line colour.
-            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.onlyPoints)
+            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.PointPlot)
             {
                 b = new System.Drawing.SolidBrush(mergedNPlotDatasetSettingsTable2D.PointColor);
             }
@@ -82,8 +82,8 @@ namespace LanvaVan.Shared.DataPresentation
             // the label bounds.
             var lineStart = e.Bounds.Left - 10;
 
-            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.linesAndPoints ||
-                mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.onlyLines)
+            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.CombiPlot ||
+                mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.LinePlot)
             {
                 var lineWidth = mergedNPlotDatasetSettingsTable2D.LineSize;
                 // Line width is capped at 15 so that a thick plot line does not swamp the row.
@@ -100,8 +100,8 @@ namespace LanvaVan.Shared.DataPresentation
                 e.Graphics.DrawLine(pen, lineStart - 7, middleHeight, lineStart + 7, middleHeight);
             }
 
-            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.onlyPoints ||
-                mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.linesAndPoints)
+            if (mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.PointPlot ||
+                mergedNPlotDatasetSettingsTable2D.PlotStyle == PlotStyle.CombiPlot)
             {
                 var pointSize = mergedNPlotDatasetSettingsTable2D.PointSize;
                 // Marker size is capped at 10, so a plot marker of size 25 is drawn at 10.

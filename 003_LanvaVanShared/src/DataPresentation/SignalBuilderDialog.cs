@@ -218,7 +218,7 @@ namespace LanvaVan.Shared.DataPresentation
 			// the provider filter.
 			foreach (ICommandParameter commandParameter in command.CommandParameters13)
 			{
-				if ((commandParameter.ParameterType & ParameterType.Measurement) == 0 &&
+				if ((commandParameter.ParameterType & ParameterType.Signal) == 0 &&
 				    (commandParameter.ParameterType & ParameterType.Double) == 0)
 					continue;
 				AddProviderName(treeViewTypes, viewData, commandParameter);

@@ -200,7 +200,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
       var type = ParameterType.DoubleArray;
       var param = new CommandParameter(name, name,
         new ParameterObject(new List<double>()),
-                                       IParameterDirection.Output,
+                                       IParameterDirection.Out,
                                        type) { Text = text };
       return param;
     }

@@ -114,7 +114,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
     /// </summary>
     void FHLevel_CommandStateChanged(object sender, CommandStateEventArgs e)
     {
-      if (e.CommandState != CommandState.Starting && e.CommandState != CommandState.Started)
+      if (e.CommandState != CommandState.Starting && e.CommandState != CommandState.Running)
         Label1.Text = string.Empty;
     }
   }

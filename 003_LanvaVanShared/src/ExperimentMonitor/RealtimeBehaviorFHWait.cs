@@ -62,7 +62,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             // Value updates outside Executing or Holding are ignored so the label stays blank
             // after the step ends.
             CommandState state = this.FHWait.CommandState;
-            if (state == CommandState.Executing || state == CommandState.Holding)
+            if (state == CommandState.Running || state == CommandState.Paused)
             {
                 var v = (double)e.Value;
                 // Remaining time is clamped at zero; for example Time 10 with elapsed 12.5 shows
@@ -98,8 +98,8 @@ namespace LanvaVan.Shared.ExperimentMonitor
         private void FHWait_CommandStateChanged(object sender, CommandStateEventArgs e)
         {
             // Any state other than running or holding clears the countdown text.
-            if (e.CommandState != CommandState.Executing
-                      && e.CommandState != CommandState.Holding)
+            if (e.CommandState != CommandState.Running
+                      && e.CommandState != CommandState.Paused)
             {
                 this.Label1.Text = string.Empty;
             }

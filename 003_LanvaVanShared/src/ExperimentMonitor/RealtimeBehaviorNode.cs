@@ -124,7 +124,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
                 {
                     // The node stays highlighted only while the command is in the Started state;
                     // any later state clears it.
-                    node.HighLight = ((CommandStateEventArgs)e).CommandState == CommandState.Started;
+                    node.HighLight = ((CommandStateEventArgs)e).CommandState == CommandState.Running;
                 }
             }
             catch (Exception ex)

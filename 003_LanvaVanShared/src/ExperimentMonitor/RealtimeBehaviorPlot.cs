@@ -453,16 +453,16 @@ namespace LanvaVan.Shared.ExperimentMonitor
                     if (cp.Value is ResultFunction<double>)
                     {
                         _plotDataSet.DrawableItems.Add(new NPlotFunction(
-                                                      FunctionRelationX.RegularXInterval,
-                                                      FunctionRelationY.FunctionY,
+                                                      FunctionRelationX.Range,
+                                                      FunctionRelationY.FromX,
                                                       null, null, (ResultFunction<double>)cp.Value));
                     }
                     else if (cp.Value is List<ResultFunction<double>>)
                     {
                         foreach (ResultFunction<double> f in ((List<ResultFunction<double>>)cp.Value))
                             _plotDataSet.DrawableItems.Add(new NPlotFunction(
-                                                       FunctionRelationX.RegularXInterval,
-                                                       FunctionRelationY.FunctionY, null, null, f));
+                                                       FunctionRelationX.Range,
+                                                       FunctionRelationY.FromX, null, null, f));
                     }
                     else if (cp.Value is ResultFreeDraw)
                     {
@@ -503,7 +503,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             try
             {
-                if (e.CommandState == CommandState.Started)
+                if (e.CommandState == CommandState.Running)
                 {
                     lock (this)
                     {

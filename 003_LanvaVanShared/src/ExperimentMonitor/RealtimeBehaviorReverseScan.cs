@@ -111,7 +111,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             // Clicks are ignored unless the scan is running, so a leftover button cannot change a
             // stopped or waiting command.
-            if (this.FHCyclicVoltammetry2 != null && this.FHCyclicVoltammetry2.CommandState == CommandState.Executing)
+            if (this.FHCyclicVoltammetry2 != null && this.FHCyclicVoltammetry2.CommandState == CommandState.Running)
             {
                 this.FHCyclicVoltammetry2.ToggleScanDirection();
             }

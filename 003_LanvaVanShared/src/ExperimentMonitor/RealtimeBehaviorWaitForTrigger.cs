@@ -72,7 +72,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             // Any state other than Started, including finished or aborted, clears both labels so
             // no stale countdown stays visible.
-            if (Command.CommandState == CommandState.Started)
+            if (Command.CommandState == CommandState.Running)
             {
                 Label1.Text = Properties.Resources.WaitForTrigger;
             }

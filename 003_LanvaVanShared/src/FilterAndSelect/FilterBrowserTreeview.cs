@@ -87,7 +87,7 @@ namespace LanvaVan.Shared.FilterAndSelect
                     // The dialog edits a clone, so cancelling leaves the command's filter
                     // untouched; only OK writes it back.
                     if (command.Filter != null)
-                        filterdialog.Filter = command.Filter.Clone() as Shared.FilterAndSelect.Filters.FilterBase;
+                        filterdialog.Filter = command.Filter.Clone() as Shared.FilterAndSelect.FilterBase;
                     filterdialog.SortArraysHighToLow = command.SortArraysHighToLow;
                     filterdialog.SortArraysLowToHigh = command.SortArraysLowToHigh;
                     filterdialog.SearchDepth = command.SearchDepth;

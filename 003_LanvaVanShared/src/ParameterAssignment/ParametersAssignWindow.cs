@@ -13,6 +13,7 @@ using LanvaVan.Shared.ProcedureTreeviewExt;
 
 
 using System.Runtime.Serialization.Formatters.Binary;
+using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ParameterAssignment
 {

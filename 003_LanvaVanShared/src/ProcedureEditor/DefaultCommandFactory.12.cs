@@ -25,7 +25,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // A new list replaces any pre-settings inherited from the view data, so this cell-off
             // is the only pre-setting.
             fhref.PreGetSetValues = new List<GetSetValue>();
-            AddGetSetValue(GSVDefinitions["Cell"] as GetSetValue<OnOff>, OnOff.Off, GetSetValue.EnumReadWriteMode.ReadWriteControl, fhref.PreGetSetValues);
+            AddGetSetValue(GSVDefinitions["Cell"] as GetSetValue<OnOff>, OnOff.Off, GetSetValue.EnumReadWriteMode.ReadWrite, fhref.PreGetSetValues);
 
             return fhref;
         }

@@ -26,8 +26,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues basicSettings = hei.GetGetSetValueDescriptor().GetSetValues();
             // The current range is not set here, unlike the voltammetric sequence, so it stays
             // under the control of the later ranging step.
-            AddGetSetValue(basicSettings["Mode"] as GetSetValue<Mode>, Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWriteControl, Part1_SetConditionings.GetSetValues);
-            AddGetSetValue(basicSettings["Bandwidth"] as GetSetValue<Bandwidth>, Bandwidth.Fast, GetSetValue.EnumReadWriteMode.ReadWriteControl, Part1_SetConditionings.GetSetValues);
+            AddGetSetValue(basicSettings["Mode"] as GetSetValue<Mode>, Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
+            AddGetSetValue(basicSettings["Bandwidth"] as GetSetValue<Bandwidth>, Bandwidth.High_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
 
             RootCommand.Commands.Add(Part1_SetConditionings);
 

@@ -33,9 +33,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Each lookup by name is cast with "as". If a descriptor is missing or of another
             // type, a null is passed on, and the fault shows up later rather than here.
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.POTENSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             // The settings step is added first, so that mode and bandwidth are in place before any
             // setpoint is given.
@@ -109,9 +109,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
 
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.GALVANOSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Galvanostatic, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -167,14 +167,14 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
 
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.POWERSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Constant_Power, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             // The current range is fixed at CR_1mA in the power and resistance sequences. Those
             // modes get no automatic ranging step in these sequences, so a range has to be given
             // explicitly.
             AddGetSetValue<CurrentRange>(getSetValueGroup["CurrentRange"] as GetSetValue<CurrentRange>,
-                        CurrentRange.CR_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        CurrentRange.CR10_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -228,11 +228,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHGetSetValues fh_getsetvalues = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.RESISTANCESTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Constant_Resistance, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<CurrentRange>(getSetValueGroup["CurrentRange"] as GetSetValue<CurrentRange>,
-                        CurrentRange.CR_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        CurrentRange.CR10_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -288,9 +288,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHGetSetValues fh_getsetvalues = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.POTENSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -346,9 +346,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
 
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.GALVANOSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Galvanostatic, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -404,11 +404,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
 
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.POWERSTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Constant_Power, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<CurrentRange>(getSetValueGroup["CurrentRange"] as GetSetValue<CurrentRange>,
-                        CurrentRange.CR_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        CurrentRange.CR10_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 
@@ -463,11 +463,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues getSetValueGroup = hei.GetGetSetValueDescriptor().GetSetValues();
 
             AddGetSetValue<Mode>(getSetValueGroup["Mode"] as GetSetValue<Mode>,
-                        Mode.RESISTANCESTATIC, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Mode.Constant_Resistance, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<CurrentRange>(getSetValueGroup["CurrentRange"] as GetSetValue<CurrentRange>,
-                        CurrentRange.CR_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        CurrentRange.CR10_1mA, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
             AddGetSetValue<Bandwidth>(getSetValueGroup["Bandwidth"] as GetSetValue<Bandwidth>,
-                        Bandwidth.VeryHigh, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
+                        Bandwidth.UltraHigh_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, fh_getsetvalues.GetSetValues);
 
             command.Commands.Add(fh_getsetvalues);
 

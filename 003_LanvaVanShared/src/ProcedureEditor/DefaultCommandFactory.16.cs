@@ -117,7 +117,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             fh.PreGetSetValues = new List<GetSetValue>();
             // Before recording starts, the cell is set to Off, so the potential is read with the
             // cell switched off.
-            AddGetSetValue(setGetValueOcp["Cell"] as GetSetValue<OnOff>, OnOff.Off, GetSetValue.EnumReadWriteMode.Set, fh.PreGetSetValues);
+            AddGetSetValue(setGetValueOcp["Cell"] as GetSetValue<OnOff>, OnOff.Off, GetSetValue.EnumReadWriteMode.Write, fh.PreGetSetValues);
             return fh;
         }
 

@@ -99,13 +99,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues mGetSetValues = null;
             mGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             level.PreGetSetValues = new System.Collections.Generic.List<GetSetValue>();
-			level.PreGetSetValues.Add(DefaultSequences.GetAndPrepare(mGetSetValues, "IInterrupt", OnOff.ON));
+			level.PreGetSetValues.Add(DefaultSequences.GetAndPrepare(mGetSetValues, "IInterrupt", OnOff.On));
 
             // A fresh GetSetValues is fetched here rather than reusing the previous one, so the
             // Pre and Post entries stay separate objects.
             mGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
             level.PostGetSetValues = new System.Collections.Generic.List<GetSetValue>();
-            level.PostGetSetValues.Add(DefaultSequences.GetAndPrepare(mGetSetValues, "IInterrupt", OnOff.OFF));
+            level.PostGetSetValues.Add(DefaultSequences.GetAndPrepare(mGetSetValues, "IInterrupt", OnOff.Off));
 
             levelPulse.Commands.Add(level);
             level.Sample = true;
@@ -276,8 +276,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             // These two parameters are looked up by name, so the keys depend on the
             // DestinationName strings above. Marking them Output is what offers Ru as a procedure
             // result, and renaming either destination breaks this lookup.
-            thisExec.CommandParameters13["Ru linear"].ParameterType |= ParameterType.Output;
-            thisExec.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.Output;
+            thisExec.CommandParameters13["Ru linear"].ParameterType |= ParameterType.Result;
+            thisExec.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.Result;
 
 			// Setting links
 

@@ -32,19 +32,19 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // InterruptTime is linked to the high-speed container, so it sets how long the current
             // is interrupted and therefore the longest sensible EndXExp.
-            ICommandParameter par0 = new CommandParameter(command, "InterruptTime", "", new ParameterObject(2.0E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
+            ICommandParameter par0 = new CommandParameter(command, "InterruptTime", "", new ParameterObject(2.0E-3), IParameterDirection.In, "s", ParameterType.SetUpOption);
             command.CommandParameters13.Add(par0);
             // The linear window of 0 to 0.5 ms covers only the start of the decay, while the
             // exponential window of 0 to 2 ms matches the default 2 ms interrupt time and spans
             // the whole interruption.
-            ICommandParameter par2 = new CommandParameter(command, "StartXLinear", "", new ParameterObject(0.0), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
+            ICommandParameter par2 = new CommandParameter(command, "StartXLinear", "", new ParameterObject(0.0), IParameterDirection.In, "s", ParameterType.SetUpOption);
             command.CommandParameters13.Add(par2);
-            ICommandParameter par3 = new CommandParameter(command, "EndXLinear", "", new ParameterObject(0.5E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
+            ICommandParameter par3 = new CommandParameter(command, "EndXLinear", "", new ParameterObject(0.5E-3), IParameterDirection.In, "s", ParameterType.SetUpOption);
             command.CommandParameters13.Add(par3);
 
-            ICommandParameter par4 = new CommandParameter(command, "StartXExp", "", new ParameterObject(0.0), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
+            ICommandParameter par4 = new CommandParameter(command, "StartXExp", "", new ParameterObject(0.0), IParameterDirection.In, "s", ParameterType.SetUpOption);
             command.CommandParameters13.Add(par4);
-            ICommandParameter par5 = new CommandParameter(command, "EndXExp", "", new ParameterObject(2.0E-3), IParameterDirection.InForRecord, "s", ParameterType.SetUpOption);
+            ICommandParameter par5 = new CommandParameter(command, "EndXExp", "", new ParameterObject(2.0E-3), IParameterDirection.In, "s", ParameterType.SetUpOption);
             command.CommandParameters13.Add(par5);
 
             #region Procedure
@@ -251,8 +251,8 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // Marking both Ru values as result options exposes them as outputs of the command;
             // these parameters must exist on the command by this point or the lookups fail.
-            command.CommandParameters13["Ru linear"].ParameterType |= ParameterType.ResultOption;
-            command.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.ResultOption;
+            command.CommandParameters13["Ru linear"].ParameterType |= ParameterType.Result;
+            command.CommandParameters13["Ru exponential"].ParameterType |= ParameterType.Result;
 
             // Link
             SafeLinkTo(container3, "InterruptTime", command, "InterruptTime");

@@ -120,10 +120,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             SignalSetCommand signalsSetEvsF = new SignalSetCommand() { Text = "E vs f" };
 			signalsSetEvsF.GeneralSettingsTable = new LanvaVan.Utils.Datastore.GeneralSettingsTable()
 			{
-				NPlotDatasetSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotDatasetSettingsTable2D() { PlotStyle = Graphics.PlotStyle.Points },
+				NPlotDatasetSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotDatasetSettingsTable2D() { PlotStyle = Graphics.PlotStyle.PointPlot },
 				NPlotSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotSettingsTable2D()
 				{
-					Axis_Y = { AxisType = Graphics.AxisType.Log}
+					Axis_Y = { AxisType = Graphics.AxisType.LogarithmicAbsolute}
 				}
 			};
             seqEfmMeas.Commands.Add(signalsSetEvsF);
@@ -135,10 +135,10 @@ namespace LanvaVan.Shared.ProcedureEditor
 			// the potential spectrum plotted alongside it; red keeps the two datasets apart.
 			signalsSetIvsF.GeneralSettingsTable = new LanvaVan.Utils.Datastore.GeneralSettingsTable()
 			{
-				NPlotDatasetSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotDatasetSettingsTable2D() { PlotStyle = Graphics.PlotStyle.Points, LineColor = System.Drawing.Color.Red, UseDefaultYAxis = false },
+				NPlotDatasetSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotDatasetSettingsTable2D() { PlotStyle = Graphics.PlotStyle.PointPlot, LineColor = System.Drawing.Color.Red, UseDefaultYAxis = false },
 				NPlotSettingsTable2D = new LanvaVan.Graphics.Settings.NPlotSettingsTable2D()
 				{
-					Axis_Y = { AxisType = Graphics.AxisType.Log}
+					Axis_Y = { AxisType = Graphics.AxisType.LogarithmicAbsolute}
 				}
 			};
             seqEfmMeas.Commands.Add(signalsSetIvsF);
@@ -297,7 +297,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 },
                 NPlotSettingsTable3D = new Graphics.Settings.NPlotSettingsTable3D()
                 {
-                    Axis_Z = { AxisType = Graphics.AxisType.Log },
+                    Axis_Z = { AxisType = Graphics.AxisType.LogarithmicAbsolute },
                 },
             };
 
@@ -446,7 +446,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             ExternalDeviceCommandInitialize retval = DefaultFromViewData(viewdata) as ExternalDeviceCommandInitialize;
             // Initialize, Close, Dose and Empty all use the device name Dosino_1; they must match
             // for the later commands to address the initialized device.
-            retval.CommandParameters13["DeviceType"].Value = ExternalDeviceRepository.DeviceType.Dosimo;
+            retval.CommandParameters13["DeviceType"].Value = ExternalDeviceRepository.DeviceType.VelvivelDosino;
             retval.CommandParameters13["DeviceName"].Value = "Dosino_1";
             return retval;
         }

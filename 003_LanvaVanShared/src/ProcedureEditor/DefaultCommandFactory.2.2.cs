@@ -23,11 +23,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             FHGetSetValues Part1_SetConditionings = DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 
             GetSetValues basicSettings = hei.GetGetSetValueDescriptor().GetSetValues();
-            AddGetSetValue(basicSettings["Mode"] as GetSetValue<Mode>, Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWriteControl, Part1_SetConditionings.GetSetValues);
+            AddGetSetValue(basicSettings["Mode"] as GetSetValue<Mode>, Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
             // Starting at the maximum current range avoids overload before the ranging step picks
             // a suitable range.
-            AddGetSetValue(basicSettings["CurrentRange"] as GetSetValue<CurrentRange>, CurrentRange.Max, GetSetValue.EnumReadWriteMode.ReadWriteControl, Part1_SetConditionings.GetSetValues);
-            AddGetSetValue(basicSettings["Bandwidth"] as GetSetValue<Bandwidth>, Bandwidth.Fast, GetSetValue.EnumReadWriteMode.ReadWriteControl, Part1_SetConditionings.GetSetValues);
+            AddGetSetValue(basicSettings["CurrentRange"] as GetSetValue<CurrentRange>, CurrentRange.Max, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
+            AddGetSetValue(basicSettings["Bandwidth"] as GetSetValue<Bandwidth>, Bandwidth.High_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
 
             RootCommand.Commands.Add(Part1_SetConditionings);
 

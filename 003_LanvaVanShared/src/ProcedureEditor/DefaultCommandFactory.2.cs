@@ -45,12 +45,12 @@ namespace LanvaVan.Shared.ProcedureEditor
             NPlotSettingsTable2D item = new NPlotSettingsTable2D();
             // Only the X axis becomes logarithmic, in both the 2D and the 3D table, so the two
             // views stay consistent when the user switches between them.
-            item.Axis_X.AxisType = AxisType.Logarithmic;
+            item.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable2D = item;
             // The 3D table is configured separately from the 2D one; setting only one of them
             // would leave the other view with its default linear axes.
             NPlotSettingsTable3D table2 = new NPlotSettingsTable3D();
-            table2.Axis_X.AxisType = AxisType.Logarithmic;
+            table2.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable3D = table2;
             command.CommandParameters13["X"].AutoLinkNeeded = true;
             // The X candidates mix the system potential name with current signals, so the first
@@ -172,10 +172,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             // axis in both 2D and 3D, here applied to time.
             command.GeneralSettingsTable = new GeneralSettingsTable();
             NPlotSettingsTable2D item = new NPlotSettingsTable2D();
-            item.Axis_X.AxisType = AxisType.Logarithmic;
+            item.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable2D = item;
             NPlotSettingsTable3D table2 = new NPlotSettingsTable3D();
-            table2.Axis_X.AxisType = AxisType.Logarithmic;
+            table2.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable3D = table2;
             command.CommandParameters13["X"].AutoLinkNeeded = true;
             command.CommandParameters13["X"].AutoLink.Add("CalcTime");
@@ -198,13 +198,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Points are drawn as unconnected open triangles of size 8, because a Levich plot has
             // one point per rotation rate and connecting lines would imply a continuous curve.
             NPlotDatasetSettingsTable2D item = new NPlotDatasetSettingsTable2D();
-            item.PlotStyle = PlotStyle.Scatter;
-            item.PointStyle = PointStyle.OpenTriangle;
+            item.PlotStyle = PlotStyle.PointPlot;
+            item.PointStyle = PointStyle.TriangleUp;
             item.PointSize = 8;
             command.GeneralSettingsTable.NPlotDatasetSettingsTable2D = item;
             NPlotDatasetSettingsTable3D table3 = new NPlotDatasetSettingsTable3D();
-            table3.PlotStyle = PlotStyle.Scatter;
-            table3.PointStyle = PointStyle.OpenTriangle;
+            table3.PlotStyle = PlotStyle.PointPlot;
+            table3.PointStyle = PointStyle.TriangleUp;
             table3.PointSize = 8;
             command.GeneralSettingsTable.NPlotDatasetSettingsTable3D = table3;
             NPlotSettingsTable2D table4 = new NPlotSettingsTable2D();
@@ -241,8 +241,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             SignalSetCommand command2 = command;
             GeneralSettingsTable table = new GeneralSettingsTable
             {
-                NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { PlotStyle = PlotStyle.Scatter, PointStyle = PointStyle.OpenTriangle, PointSize = 8 },
-                NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D { PlotStyle = PlotStyle.Scatter, PointStyle = PointStyle.OpenTriangle, PointSize = 8 }
+                NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { PlotStyle = PlotStyle.PointPlot, PointStyle = PointStyle.TriangleUp, PointSize = 8 },
+                NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D { PlotStyle = PlotStyle.PointPlot, PointStyle = PointStyle.TriangleUp, PointSize = 8 }
             };
             GeneralSettingsTable table3 = table;
             NPlotSettingsTable2D table2 = new NPlotSettingsTable2D();
@@ -327,17 +327,17 @@ namespace LanvaVan.Shared.ProcedureEditor
             NPlotSettingsTable2D item = new NPlotSettingsTable2D();
             // For the FFT plot the Y axis, not the X axis, is logarithmic, since amplitudes span
             // several orders of magnitude while frequency bins stay linear.
-            item.Axis_Y.AxisType = AxisType.Logarithmic;
+            item.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable2D = item;
             NPlotSettingsTable3D table2 = new NPlotSettingsTable3D();
-            table2.Axis_Y.AxisType = AxisType.Logarithmic;
+            table2.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable3D = table2;
             NPlotDatasetSettingsTable2D table3 = new NPlotDatasetSettingsTable2D();
             // Bars are used because each FFT result is one amplitude per discrete frequency.
-            table3.PlotStyle = PlotStyle.Bar;
+            table3.PlotStyle = PlotStyle.HistogramPlot;
             command.GeneralSettingsTable.NPlotDatasetSettingsTable2D = table3;
             NPlotDatasetSettingsTable3D table4 = new NPlotDatasetSettingsTable3D();
-            table4.PlotStyle = PlotStyle.Bar;
+            table4.PlotStyle = PlotStyle.HistogramPlot;
             command.GeneralSettingsTable.NPlotDatasetSettingsTable3D = table4;
             command.CommandParameters13["X"].AutoLinkNeeded = true;
             command.CommandParameters13["X"].AutoLink.Add("FftResultX");

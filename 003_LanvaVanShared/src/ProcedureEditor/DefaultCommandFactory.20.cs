@@ -85,7 +85,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // DeviceType is set as an enum value, not a string. SAMP sets the type used for the
             // sample processor; the stirrer initialize step uses STIRR instead.
             c.CommandParameters13["DeviceType"].Value = 
-                LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.SAMP;
+                LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.VelvivelSampleProcessor;
             // This device name must match the name used by the close and special sample processor
             // steps below, so that a default procedure addresses one device.
             c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
@@ -237,7 +237,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandInitialize;
             c.CommandParameters13["DeviceType"].Value =
-                LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.STIRR;
+                LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.VelvivelStirrer;
             c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
             return c;
         }

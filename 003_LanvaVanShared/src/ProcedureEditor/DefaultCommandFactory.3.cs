@@ -82,24 +82,24 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ssc.GeneralSettingsTable = new GeneralSettingsTable();
 
 			NPlotSettingsTable2D plot2D = new NPlotSettingsTable2D();
-			plot2D.Axis_X.AxisType = AxisType.LogAxis;
-			plot2D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
 
 			var plot3D = new NPlotSettingsTable3D();
-			plot3D.Axis_X.AxisType = AxisType.LogAxis;
-			plot3D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
 
 			var dataset2D = new NPlotDatasetSettingsTable2D();
 			dataset2D.UseDefaultYAxis = true;
-			dataset2D.PlotStyle = PlotStyle.Points;
+			dataset2D.PlotStyle = PlotStyle.PointPlot;
 			dataset2D.PointColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			dataset2D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable2D = dataset2D;
 
 			var dataset3D = new NPlotDatasetSettingsTable3D();
-			dataset3D.PlotStyle = PlotStyle.Points;
+			dataset3D.PlotStyle = PlotStyle.PointPlot;
 			dataset3D.PointColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			dataset3D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
@@ -123,24 +123,24 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ssc.GeneralSettingsTable = new GeneralSettingsTable();
 
 			var plot2D = new NPlotSettingsTable2D();
-			plot2D.Axis_X.AxisType = AxisType.LogAxis;
-			plot2D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
 
 			var plot3D = new NPlotSettingsTable3D();
-			plot3D.Axis_X.AxisType = AxisType.LogAxis;
-			plot3D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
 
 			var dataset2D = new NPlotDatasetSettingsTable2D();
 			dataset2D.UseDefaultYAxis = false;
-			dataset2D.PlotStyle = PlotStyle.Points;
+			dataset2D.PlotStyle = PlotStyle.PointPlot;
 			dataset2D.PointColor = Color.Red;
 			dataset2D.LineColor = Color.Red;
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable2D = dataset2D;
 
 			var dataset3D = new NPlotDatasetSettingsTable3D();
-			dataset3D.PlotStyle = PlotStyle.Points;
+			dataset3D.PlotStyle = PlotStyle.PointPlot;
 			dataset3D.PointColor = Color.Red;
 			dataset3D.LineColor = Color.Red;
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
@@ -162,24 +162,24 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ssc.GeneralSettingsTable = new GeneralSettingsTable();
 
 			var plot2D = new NPlotSettingsTable2D();
-			plot2D.Axis_X.AxisType = AxisType.LogAxis;
-			plot2D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
 
 			var plot3D = new NPlotSettingsTable3D();
-			plot3D.Axis_X.AxisType = AxisType.LogAxis;
-			plot3D.Axis_Y.AxisType = AxisType.LogAxis;
+			plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+			plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
 			ssc.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
 
 			var dataset2D = new NPlotDatasetSettingsTable2D();
 			dataset2D.UseDefaultYAxis = true;
-			dataset2D.PlotStyle = PlotStyle.Points;
+			dataset2D.PlotStyle = PlotStyle.PointPlot;
 			dataset2D.PointColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			dataset2D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable2D = dataset2D;
 
 			var dataset3D = new NPlotDatasetSettingsTable3D();
-			dataset3D.PlotStyle = PlotStyle.Points;
+			dataset3D.PlotStyle = PlotStyle.PointPlot;
 			dataset3D.PointColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			dataset3D.LineColor = System.Drawing.ColorTranslator.FromHtml("#0070C0");
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
@@ -347,13 +347,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 												  {
 													  NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D()
 																									{
-																										PlotStyle = PlotStyle.Line,
+																										PlotStyle = PlotStyle.LinePlot,
 																										PointStyle = PointStyle.None,
 																										PointSize = 8
 																									},
 													  NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D()
 																									{
-																										PlotStyle = PlotStyle.Line,
+																										PlotStyle = PlotStyle.LinePlot,
 																										PointStyle = PointStyle.None,
 																										PointSize = 8
 																									},
@@ -381,13 +381,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 												   {
 													   NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D()
 																									 {
-																										 PlotStyle = PlotStyle.Line,
+																										 PlotStyle = PlotStyle.LinePlot,
 																										 PointStyle = PointStyle.None,
 																										 PointSize = 8
 																									 },
 													   NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D()
 																									 {
-																										 PlotStyle = PlotStyle.Line,
+																										 PlotStyle = PlotStyle.LinePlot,
 																										 PointStyle = PointStyle.None,
 																										 PointSize = 8
 																									 },
@@ -417,7 +417,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			iLimParser.SetKeys(expressionParserArray.Variables(iLimParser.Function));
 			// iₖ is kept as a single value but also flagged as an output array, so later steps can
 			// link to it like the other array signals.
-			iLimParser.CommandParameters13["iₖ"].ParameterType |= ParameterType.OutputArray;
+			iLimParser.CommandParameters13["iₖ"].ParameterType |= ParameterType.Result;
 			iLimParser.AddOrRenameDestination(iLimParser.DestinationName, iLimParser.DestinationUnit);
 			ecs.Commands.Add(iLimParser);
 			// The intercept is taken from the "a" output of the second regression, so it must link

@@ -16,7 +16,7 @@ namespace LanvaVan.Shared.ProcedureEditor
     {
         static ICommand Ragone(string viewdata)
         {
-            string signalPotential = Renteria.SystemSignal.PotApplied.ToString();
+            string signalPotential = Renteria.SystemSignal.SetpointApplied.ToString();
             string signalCurrent = "EI_0.CalcCurrent";
             string signalTime = "CalcTime";
             string parameterProvider = "Potential and Current data";
@@ -478,10 +478,10 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             NPlotDatasetSettingsTable2D datasetSettingsTable2D = new NPlotDatasetSettingsTable2D();
             datasetSettingsTable2D.UseDefaultYAxis = false;
-            datasetSettingsTable2D.PointStyle = PointStyle.Rect;
+            datasetSettingsTable2D.PointStyle = PointStyle.Square;
             result.GeneralSettingsTable.NPlotDatasetSettingsTable2D = datasetSettingsTable2D;
             NPlotDatasetSettingsTable3D datasetSettingsTable3D = new NPlotDatasetSettingsTable3D();
-            datasetSettingsTable3D.PointStyle = PointStyle.Rect;
+            datasetSettingsTable3D.PointStyle = PointStyle.Square;
             result.GeneralSettingsTable.NPlotDatasetSettingsTable3D = datasetSettingsTable3D;
 
             result.CommandParameters13["X"].AutoLinkNeeded = true;

@@ -207,14 +207,14 @@ public static partial class DefaultCommandFactory
 		NPlotDatasetSettingsTable2D d2 = new NPlotDatasetSettingsTable2D();
 		d2.UseDefaultYAxis = true;
 		d2.LineColor = ColorTranslator.FromHtml("#0070C0");
-		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable2D = d2;
 
 
 		NPlotDatasetSettingsTable3D d3 = new NPlotDatasetSettingsTable3D();
 		d3.LineColor = ColorTranslator.FromHtml("#0070C0");
-		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
@@ -242,14 +242,14 @@ public static partial class DefaultCommandFactory
 		// that uses the default axis.
 		d2.UseDefaultYAxis = false;
 		d2.LineColor = Color.Red;
-		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable2D = d2;
 
 
 		NPlotDatasetSettingsTable3D d3 = new NPlotDatasetSettingsTable3D();
 		d3.LineColor = Color.Red;
-		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
@@ -273,14 +273,14 @@ public static partial class DefaultCommandFactory
 		NPlotDatasetSettingsTable2D d2 = new NPlotDatasetSettingsTable2D();
 		d2.UseDefaultYAxis = true;
 		d2.LineColor = ColorTranslator.FromHtml("#0070C0");
-		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable2D = d2;
 
 
 		NPlotDatasetSettingsTable3D d3 = new NPlotDatasetSettingsTable3D();
 		d3.LineColor = ColorTranslator.FromHtml("#0070C0");
-		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
@@ -304,14 +304,14 @@ public static partial class DefaultCommandFactory
 		NPlotDatasetSettingsTable2D d2 = new NPlotDatasetSettingsTable2D();
 		d2.UseDefaultYAxis = false;
 		d2.LineColor = Color.Red;
-		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable2D = d2;
 
 
 		NPlotDatasetSettingsTable3D d3 = new NPlotDatasetSettingsTable3D();
 		d3.LineColor = Color.Red;
-		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
@@ -333,13 +333,13 @@ public static partial class DefaultCommandFactory
 		b.GeneralSettingsTable = new GeneralSettingsTable();
 
 		NPlotDatasetSettingsTable2D d2 = new NPlotDatasetSettingsTable2D();
-		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d2.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable2D = d2;
 
 
 		NPlotDatasetSettingsTable3D d3 = new NPlotDatasetSettingsTable3D();
-		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinesPlot;
+		d3.PlotStyle = LanvaVan.Graphics.PlotStyle.LinePlot;
 
 		b.GeneralSettingsTable.NPlotDatasetSettingsTable3D = d3;
 
@@ -364,14 +364,14 @@ public static partial class DefaultCommandFactory
 		NPlotSettingsTable2D d2 = new NPlotSettingsTable2D();
 
 		// A logarithmic X axis suits the frequency values. It needs positive frequencies.
-		d2.Axis_X.AxisType = AxisType.Logarithmic;
+		d2.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
 
 		b.GeneralSettingsTable.NPlotSettingsTable2D = d2;
 
 
 		NPlotSettingsTable3D d3 = new NPlotSettingsTable3D();
 
-		d3.Axis_X.AxisType = AxisType.Logarithmic;
+		d3.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
 
 		b.GeneralSettingsTable.NPlotSettingsTable3D = d3;
 

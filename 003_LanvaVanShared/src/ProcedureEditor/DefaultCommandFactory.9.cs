@@ -20,19 +20,19 @@ namespace LanvaVan.Shared.ProcedureEditor
             smoothFft.GeneralSettingsTable = new GeneralSettingsTable();
 
             NPlotSettingsTable2D smoothPlot2D = new NPlotSettingsTable2D();
-            smoothPlot2D.Axis_Y.AxisType = AxisType.Logarithmic;
+            smoothPlot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
             smoothFft.GeneralSettingsTable.NPlotSettingsTable2D = smoothPlot2D;
 
             NPlotSettingsTable3D smoothPlot3D = new NPlotSettingsTable3D();
-            smoothPlot3D.Axis_Y.AxisType = AxisType.Logarithmic;
+            smoothPlot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
             smoothFft.GeneralSettingsTable.NPlotSettingsTable3D = smoothPlot3D;
 
             NPlotDatasetSettingsTable2D smoothDataset2D = new NPlotDatasetSettingsTable2D();
-            smoothDataset2D.PlotStyle = PlotStyle.Line;
+            smoothDataset2D.PlotStyle = PlotStyle.LinePlot;
             smoothFft.GeneralSettingsTable.NPlotDatasetSettingsTable2D = smoothDataset2D;
 
             NPlotDatasetSettingsTable3D smoothDataset3D = new NPlotDatasetSettingsTable3D();
-            smoothDataset3D.PlotStyle = PlotStyle.Line;
+            smoothDataset3D.PlotStyle = PlotStyle.LinePlot;
             smoothFft.GeneralSettingsTable.NPlotDatasetSettingsTable3D = smoothDataset3D;
 
             // This one does not handle the plot for you, so we add a plot command ...
@@ -50,11 +50,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             fftPlotter.GeneralSettingsTable.NPlotSettingsTable3D = fftPlot3D;
 
             NPlotDatasetSettingsTable2D fftDataset2D = new NPlotDatasetSettingsTable2D();
-            fftDataset2D.PlotStyle = PlotStyle.Line;
+            fftDataset2D.PlotStyle = PlotStyle.LinePlot;
             fftPlotter.GeneralSettingsTable.NPlotDatasetSettingsTable2D = fftDataset2D;
 
             NPlotDatasetSettingsTable3D fftDataset3D = new NPlotDatasetSettingsTable3D();
-            fftDataset3D.PlotStyle = PlotStyle.Line;
+            fftDataset3D.PlotStyle = PlotStyle.LinePlot;
             fftPlotter.GeneralSettingsTable.NPlotDatasetSettingsTable3D = fftDataset3D;
 
             smoothFft.Commands.Add(fftPlotter);

@@ -187,7 +187,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // AutoLinkNeeded marks the axis for automatic linking. The names added after it are
             // the signals tried for that axis, listed in order of preference.
             s.CommandParameters13["X"].AutoLinkNeeded = true;
-            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["X"].AutoLink.Add("CalcSetpointApplied");
             s.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["X"].AutoLink.Add("Channel1");
@@ -195,7 +195,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.CommandParameters13["X"].AutoLink.Add("Calcnormpulse1.SetpointApplied");
 
             s.CommandParameters13["Y"].AutoLinkNeeded = true;
-            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.ChannelCurrent.ToString());
+            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.Current.ToString());
             s.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcCurrent");
             s.CommandParameters13["Y"].AutoLink.Add("Channel2");
             s.CommandParameters13["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
@@ -208,7 +208,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.CommandParameters13["Z"].AutoLinkNeeded = true;
             s.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
             s.CommandParameters13["Z"].AutoLink.Add("CalcTime");
-            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["Z"].AutoLink.Add("Channel1");
             s.CommandParameters13["Z"].AutoLink.Add("Column2");
@@ -260,22 +260,22 @@ namespace LanvaVan.Shared.ProcedureEditor
             // both the 2D and the 3D settings, so the 3D view keeps the log scale too.
             s.GeneralSettingsTable = new GeneralSettingsTable();
             LanvaVan.Graphics.Settings.NPlotSettingsTable2D plotsettings2D = new LanvaVan.Graphics.Settings.NPlotSettingsTable2D();
-            plotsettings2D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
+            plotsettings2D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
             s.GeneralSettingsTable.NPlotSettingsTable2D = plotsettings2D;
 
             LanvaVan.Graphics.Settings.NPlotSettingsTable3D plotsettings3D = new LanvaVan.Graphics.Settings.NPlotSettingsTable3D();
-            plotsettings3D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
+            plotsettings3D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
             s.GeneralSettingsTable.NPlotSettingsTable3D = plotsettings3D;
 
             s.CommandParameters13["X"].AutoLinkNeeded = true;
-            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["X"].AutoLink.Add("CalcSetpointApplied");
             s.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["X"].AutoLink.Add("Channel1");
             s.CommandParameters13["X"].AutoLink.Add("Column1");
 
             s.CommandParameters13["Y"].AutoLinkNeeded = true;
-            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.ChannelCurrent.ToString());
+            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.Current.ToString());
             s.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcCurrent");
             s.CommandParameters13["Y"].AutoLink.Add("Channel2");
             s.CommandParameters13["Y"].AutoLink.Add("BipotArray_0.CalcCurrent");
@@ -285,7 +285,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.CommandParameters13["Z"].AutoLinkNeeded = true;
             s.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
             s.CommandParameters13["Z"].AutoLink.Add("CalcTime");
-            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["Z"].AutoLink.Add("Channel1");
             s.CommandParameters13["Z"].AutoLink.Add("Column2");
@@ -303,13 +303,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             s.GeneralSettingsTable = new GeneralSettingsTable();
             LanvaVan.Graphics.Settings.NPlotSettingsTable2D plotsettings2D = new LanvaVan.Graphics.Settings.NPlotSettingsTable2D();
-            plotsettings2D.Axis_X.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
-            plotsettings2D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
+            plotsettings2D.Axis_X.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
+            plotsettings2D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
             s.GeneralSettingsTable.NPlotSettingsTable2D = plotsettings2D;
 
             LanvaVan.Graphics.Settings.NPlotSettingsTable3D plotsettings3D = new LanvaVan.Graphics.Settings.NPlotSettingsTable3D();
-            plotsettings3D.Axis_X.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
-            plotsettings3D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.Logarithmic;
+            plotsettings3D.Axis_X.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
+            plotsettings3D.Axis_Y.AxisType = LanvaVan.Graphics.AxisType.LogarithmicAbsolute;
             s.GeneralSettingsTable.NPlotSettingsTable3D = plotsettings3D;
 
             s.CommandParameters13["X"].AutoLinkNeeded = true;
@@ -355,7 +355,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.GeneralSettingsTable.NPlotDatasetSettingsTable3D = plotsettings3D;
 
             s.CommandParameters13["X"].AutoLinkNeeded = true;
-            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["X"].AutoLink.Add("Channel1");
             s.CommandParameters13["X"].AutoLink.Add("Column1");
@@ -366,7 +366,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.CommandParameters13["Z"].AutoLinkNeeded = true;
             s.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
             s.CommandParameters13["Z"].AutoLink.Add("CalcTime");
-            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["Z"].AutoLink.Add("Channel1");
             s.CommandParameters13["Z"].AutoLink.Add("Column2");
@@ -471,13 +471,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             SignalSetCommand s = DefaultFromViewData(viewdata) as SignalSetCommand;
 
             s.CommandParameters13["X"].AutoLinkNeeded = true;
-            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.ChannelCurrent.ToString());
+            s.CommandParameters13["X"].AutoLink.Add(SystemSignal.Current.ToString());
             s.CommandParameters13["X"].AutoLink.Add("EI_0.CalcCurrent");
             s.CommandParameters13["X"].AutoLink.Add("Channel2");
             s.CommandParameters13["X"].AutoLink.Add("Column1");
 
             s.CommandParameters13["Y"].AutoLinkNeeded = true;
-            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["Y"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["Y"].AutoLink.Add("CalcSetpointApplied");
             s.CommandParameters13["Y"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["Y"].AutoLink.Add("Channel1");
@@ -486,7 +486,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             s.CommandParameters13["Z"].AutoLinkNeeded = true;
             s.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
             s.CommandParameters13["Z"].AutoLink.Add("CalcTime");
-            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.ChannelPotential.ToString());
+            s.CommandParameters13["Z"].AutoLink.Add(SystemSignal.Potential.ToString());
             s.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
             s.CommandParameters13["Z"].AutoLink.Add("Channel1");
             s.CommandParameters13["Z"].AutoLink.Add("Column2");

@@ -139,7 +139,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             var fiaGetSetValues = fia.GetGetSetValueDescriptor().GetSetValues();
             // Potentiostatic mode is written before the generator output is enabled; list order is
             // the order of the writes.
-            AddGetSetValue(((GetSetValue<Mode>)heiGetSetValues["Mode"]), Mode.Potential, GetSetValue.EnumReadWriteMode.Write, fRAScan.PreGetSetValues);
+            AddGetSetValue(((GetSetValue<Mode>)heiGetSetValues["Mode"]), Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.Write, fRAScan.PreGetSetValues);
             AddGetSetValue(((GetSetValue<OnOff>)heiGetSetValues["E_Dsg"]), OnOff.On, GetSetValue.EnumReadWriteMode.Write, fRAScan.PreGetSetValues);
 
             heiGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -151,11 +151,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             fRAScan.Table.ExtendedProperties["FirstFrequency"] = 100000.0;
             fRAScan.Table.ExtendedProperties["LastFrequency"] = 0.1;
             fRAScan.Table.ExtendedProperties["NumberOfFrequencies"] = 10;
-            fRAScan.Table.ExtendedProperties["RangeType"] = LanvaVan.Maths.Generators.RangeGenerator.RangeType.Logarithmic;
+            fRAScan.Table.ExtendedProperties["RangeType"] = LanvaVan.Maths.Generators.RangeGenerator.RangeType.Log;
 
             // A 0.01 amplitude in volts, rounded to five significant digits.
             fRAScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.01, 5);
-            fRAScan.Table.ExtendedProperties["WaveType"] = LanvaVan.Renteria.Fra2.WaveType.Sinus;
+            fRAScan.Table.ExtendedProperties["WaveType"] = LanvaVan.Renteria.Fra2.WaveType.Sine;
             fRAScan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
             fRAScan.Table.ExtendedProperties["MinIntegrationCycles"] = 1;
 
@@ -164,8 +164,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             // logarithmic points from 100000 Hz to 0.1 Hz span six decades, about 0.67 decade
             // apart.
             FIAScan.GenerateScan(
-                fRAScan.Table, 100000.0, 0.1, 10, LanvaVan.Maths.Generators.RangeGenerator.RangeType.Logarithmic, 5, 0.01,
-                LanvaVan.Renteria.Fra2.WaveType.Sinus, 0.125, 1, true);
+                fRAScan.Table, 100000.0, 0.1, 10, LanvaVan.Maths.Generators.RangeGenerator.RangeType.Log, 5, 0.01,
+                LanvaVan.Renteria.Fra2.WaveType.Sine, 0.125, 1, true);
 
             // Command parameters are refreshed from the freshly generated table before the scan is
             // added to the sequence.
@@ -226,19 +226,19 @@ namespace LanvaVan.Shared.ProcedureEditor
             fRAScan.Table.ExtendedProperties["FirstFrequency"] = 100000.0;
             fRAScan.Table.ExtendedProperties["LastFrequency"] = 0.1;
             fRAScan.Table.ExtendedProperties["NumberOfFrequencies"] = 10;
-            fRAScan.Table.ExtendedProperties["RangeType"] = LanvaVan.Maths.Generators.RangeGenerator.RangeType.Logarithmic;
+            fRAScan.Table.ExtendedProperties["RangeType"] = LanvaVan.Maths.Generators.RangeGenerator.RangeType.Log;
 
             // A 1e-5 amplitude, which is in amperes once the unit is switched below.
             fRAScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.00001, 5);
-            fRAScan.Table.ExtendedProperties["WaveType"] = LanvaVan.Renteria.Fra2.WaveType.Sinus;
+            fRAScan.Table.ExtendedProperties["WaveType"] = LanvaVan.Renteria.Fra2.WaveType.Sine;
             fRAScan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
             fRAScan.Table.ExtendedProperties["MinIntegrationCycles"] = 1;
 
             // The arguments repeat the ExtendedProperties above, including the 1e-5 amplitude;
             // change both together.
             FIAScan.GenerateScan(
-                fRAScan.Table, 100000.0, 0.1, 10, LanvaVan.Maths.Generators.RangeGenerator.RangeType.Logarithmic, 5, 0.00001,
-                LanvaVan.Renteria.Fra2.WaveType.Sinus, 0.125, 1, true);
+                fRAScan.Table, 100000.0, 0.1, 10, LanvaVan.Maths.Generators.RangeGenerator.RangeType.Log, 5, 0.00001,
+                LanvaVan.Renteria.Fra2.WaveType.Sine, 0.125, 1, true);
 
             fRAScan.UpdateCommandParameters(null);
             // The galvanostatic sweep drives current, so the potential input's amplitude unit is

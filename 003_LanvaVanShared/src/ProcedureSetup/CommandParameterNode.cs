@@ -330,11 +330,11 @@ namespace LanvaVan.Shared.ProcedureSetup
         {
             get
             {
-                return CommandParameterAsHSetpointParameter.RelativeTo == SetpointReference.Reference;
+                return CommandParameterAsHSetpointParameter.RelativeTo == SetpointReference.ReferencePotential;
             }
             set
             {
-                if (value) CommandParameterAsHSetpointParameter.RelativeTo = SetpointReference.Reference;
+                if (value) CommandParameterAsHSetpointParameter.RelativeTo = SetpointReference.ReferencePotential;
             }
         }
 
@@ -342,11 +342,11 @@ namespace LanvaVan.Shared.ProcedureSetup
         {
             get
             {
-                return CommandParameterAsHSetpointParameter.RelativeTo == SetpointReference.Ocp;
+                return CommandParameterAsHSetpointParameter.RelativeTo == SetpointReference.OpenCircuitPotential;
             }
             set
             {
-                if (value) CommandParameterAsHSetpointParameter.RelativeTo = SetpointReference.Ocp;
+                if (value) CommandParameterAsHSetpointParameter.RelativeTo = SetpointReference.OpenCircuitPotential;
             }
         }
         #endregion

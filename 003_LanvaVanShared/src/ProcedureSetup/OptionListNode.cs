@@ -8,6 +8,7 @@ using System.Diagnostics;
 using LanvaVan.Utils;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
+using LanvaVan.Shared.ViewData;
 
 namespace LanvaVan.Shared.ProcedureSetup
 {

@@ -2165,7 +2165,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 				if (linkedCommandParameters != null) {
 					foreach (ICommandParameter lcp  in linkedCommandParameters) {
 						switch (lcp.Direction) {
-						case IParameterDirection.Output:
+						case IParameterDirection.Out:
 							// A second, different Output is refused because a link group can have
 							// only one source. Meeting the same Output again through another
 							// member of its group is allowed.
@@ -2182,7 +2182,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 							outputSignal = lcp;
 							break;
 
-						case IParameterDirection.Input:
+						case IParameterDirection.In:
 							foundInput = true;
 							break;
 
@@ -2193,7 +2193,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 					}
 				} else {
 					switch (cp.Direction) {
-						case IParameterDirection.Output:
+						case IParameterDirection.Out:
 							if (outputSignal != null) {
 								if (outputSignal.Equals(cp)) {//this linked to this
 									break;
@@ -2207,7 +2207,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 							outputSignal = cp;
 							break;
 
-						case IParameterDirection.Input:
+						case IParameterDirection.In:
 							foundInput = true;
 							break;
 
@@ -2271,13 +2271,13 @@ namespace LanvaVan.Shared.ProcedureSetup
 
 			foreach (Row row in rows) {
 				var nodeCP = GetItemNodeCommandParameter(row);
-				if (nodeCP.Direction == IParameterDirection.Output) {
+				if (nodeCP.Direction == IParameterDirection.Out) {
 					signalOutput = nodeCP;
 					totalOutputs += 1;
 				} else {
 					var linkedCPs = _parameterLinkWatcher.GetCommandParameters(nodeCP);
 					foreach (ICommandParameter cp in linkedCPs) {
-						if (cp.Direction == IParameterDirection.Output) {
+						if (cp.Direction == IParameterDirection.Out) {
 							signalOutput = cp;
 							totalOutputs += 1;
 						} else if (cp.Direction == IParameterDirection.InOut) {
@@ -2404,7 +2404,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// In a group of more than two, the Output source cannot be unlinked because the
 			// remaining inputs would have no source left. With exactly two, the pair can be split
 			// from either side.
-			if (param.Count > 2 && cp.Direction == IParameterDirection.Output)
+			if (param.Count > 2 && cp.Direction == IParameterDirection.Out)
 			{
 				if (showErrorBoxOnError)
 				{
@@ -2430,7 +2430,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// An Input leaves only its own group. When the source is unlinked, it is removed first
 			// and then every remaining member is unlinked, so the whole group breaks up. The
 			// members are copied into a list because unlinking changes the collection.
-			if (cp.Direction == IParameterDirection.Input) {
+			if (cp.Direction == IParameterDirection.In) {
 				_parameterLinkWatcher.UnlinkParameter(GetItemNodeCommandParameter(rows[0]));
 			} else {
 				CommandParameterCollection cppc = _parameterLinkWatcher.GetCommandParameters(cp.Parameter);

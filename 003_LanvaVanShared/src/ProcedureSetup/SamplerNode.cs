@@ -7,6 +7,7 @@ using System.Drawing.Design;
 using System.Text;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.SamplerEditor;
+using LanvaVan.Shared.ViewData;
 
 namespace LanvaVan.Shared.ProcedureSetup
 {
@@ -206,10 +207,10 @@ namespace LanvaVan.Shared.ProcedureSetup
                         case HRawPropertyIntegrator.CalcTypes.Rpc:
                             caption = LanvaVan.Renteria.ResourceText.GetDisplayName(((HRawProperty)hri).CalcProperty);
                             break;
-                        case HRawPropertyIntegrator.CalcTypes.Ic:
+                        case HRawPropertyIntegrator.CalcTypes.IntegratedCurrent:
                             caption = LanvaVan.Renteria.ResourceText.GetDisplayName(hri.CalcICProperty);
                             break;
-                        case HRawPropertyIntegrator.CalcTypes.NONE:
+                        case HRawPropertyIntegrator.CalcTypes.NotUsed:
                             throw new ApkException("Illegal integration calculated type");
                     }
                     return caption;

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
+using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ProcedureTreeviewExt
 {

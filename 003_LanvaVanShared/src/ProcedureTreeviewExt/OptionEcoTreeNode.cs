@@ -2,6 +2,7 @@ using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
 using LanvaVan.Utils.Sequencer;
+using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ProcedureTreeviewExt
 {

@@ -25,23 +25,23 @@ namespace LanvaVan.Shared.Profiles
 
         public HardwareProfile()
         {
-            _requiredModuleRoles.Add("[DifferentialPulseVoltammetry]", new List<ModuleRole> { ModuleRole.PotentialScan });
-            _requiredModuleRoles.Add("[SquareWaveVoltammetry]", new List<ModuleRole> { ModuleRole.PotentialScan });
-            _requiredModuleRoles.Add("[SampledDCPolarography]", new List<ModuleRole> { ModuleRole.PotentialScan });
+            _requiredModuleRoles.Add("[DifferentialPulseVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("[SquareWaveVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("[SampledDCPolarography]", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("[CyclicCurrentInt]", new List<ModuleRole> { ModuleRole.Interrupt });
             _requiredModuleRoles.Add("[CyclicVoltEQCM]", new List<ModuleRole> { ModuleRole.EqcmOffset });
-            _requiredModuleRoles.Add("[CyclicVoltBA]", new List<ModuleRole> { ModuleRole.PotentialBipot });
+            _requiredModuleRoles.Add("[CyclicVoltBA]", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("[CyclicVoltECD]", new List<ModuleRole> { ModuleRole.MainDac40 }); // cannot distinguish DAC20 from DAC40 at profile level! This feature should thus only work for DAC40.
             _requiredModuleRoles.Add("[ChronoCoulFast]", new List<ModuleRole> { ModuleRole.Interrupt });
-            _requiredModuleRoles.Add("[ChronoAmpHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeed });
-            _requiredModuleRoles.Add("[ChronoPotHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeed });
+            _requiredModuleRoles.Add("[ChronoAmpHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("[ChronoPotHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("[FRAImpedancePStat]", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("[FRAImpedanceGStat]", new List<ModuleRole> { ModuleRole.Fra });
             // Every listed role must be present; one missing role hides the item.
-            _requiredModuleRoles.Add("[LinearScanHighSpeed]", new List<ModuleRole> { ModuleRole.Bipot, ModuleRole.HighSpeed });
-            _requiredModuleRoles.Add("[LinearScanAdc164]", new List<ModuleRole> { ModuleRole.Bipot });
+            _requiredModuleRoles.Add("[LinearScanHighSpeed]", new List<ModuleRole> { ModuleRole.BipotArray, ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("[LinearScanAdc164]", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("[FRAPotentialscan]", new List<ModuleRole> { ModuleRole.Fra });
-            _requiredModuleRoles.Add("[IinterruptFast]", new List<ModuleRole> { ModuleRole.HighSpeed });
+            _requiredModuleRoles.Add("[IinterruptFast]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
 
             _requiredAutolabModules.Add("[CyclicVoltCP]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
             _requiredAutolabModules.Add("[CyclicVoltCR]", new List<RenteriaModule> { RenteriaModule.PGSTAT30 });
@@ -53,19 +53,19 @@ namespace LanvaVan.Shared.Profiles
             // Keys without brackets are checked as well; the same name can appear in both forms,
             // as with IinterruptFast, because Dictionary.Add throws on a duplicate key only within
             // one exact string.
-            _requiredModuleRoles.Add("IinterruptFast", new List<ModuleRole> { ModuleRole.HighSpeed });
-            _requiredModuleRoles.Add("PotentialBIPOT", new List<ModuleRole> { ModuleRole.PotentialBipot });
+            _requiredModuleRoles.Add("IinterruptFast", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("PotentialBIPOT", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("PxMeasTemp", new List<ModuleRole> { ModuleRole.RefTemp });
             _requiredModuleRoles.Add("FHEqcmOffset", new List<ModuleRole> { ModuleRole.EqcmOffset });
-            _requiredModuleRoles.Add("FHPurgeWait", new List<ModuleRole> { ModuleRole.PotentialScan });
-            _requiredModuleRoles.Add("GetSetValuesStirrer", new List<ModuleRole> { ModuleRole.PotentialScan });
-            _requiredModuleRoles.Add("GetSetValuesNewDrop", new List<ModuleRole> { ModuleRole.PotentialScan });
+            _requiredModuleRoles.Add("FHPurgeWait", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("GetSetValuesStirrer", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("GetSetValuesNewDrop", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("DetermineIntegratorDrift", new List<ModuleRole> { ModuleRole.Interrupt });
-            _requiredModuleRoles.Add("CVLinearScanAdc164", new List<ModuleRole> { ModuleRole.Bipot });
-            _requiredModuleRoles.Add("CVLinearScanAdcHs", new List<ModuleRole> { ModuleRole.Bipot, ModuleRole.HighSpeed });
-            _requiredModuleRoles.Add("HSequenceBasicPStatVA", new List<ModuleRole> { ModuleRole.PotentialScan });
-            _requiredModuleRoles.Add("HighspeedLevelsContainer", new List<ModuleRole> { ModuleRole.HighSpeed });
-            _requiredModuleRoles.Add("HighspeedLevelsContainerGalv", new List<ModuleRole> { ModuleRole.HighSpeed });
+            _requiredModuleRoles.Add("CVLinearScanAdc164", new List<ModuleRole> { ModuleRole.BipotArray });
+            _requiredModuleRoles.Add("CVLinearScanAdcHs", new List<ModuleRole> { ModuleRole.BipotArray, ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("HSequenceBasicPStatVA", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("HighspeedLevelsContainer", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("HighspeedLevelsContainerGalv", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("FIAMeasPotentiostatic", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("FIAMeasGalvanostatic", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("FIAMeasExternal", new List<ModuleRole> { ModuleRole.Fra });

@@ -73,7 +73,7 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
             {
                 // A panel is shown only while the command is Executing; any other state removes
                 // it, and removing a panel that was never added does nothing.
-                if (e.CommandState == CommandState.Executing)
+                if (e.CommandState == CommandState.Running)
                     UpdateControl.AddCommand(sender as IRealtimeParameterUpdates);
                 else
                     UpdateControl.RemoveCommand(sender as IRealtimeParameterUpdates);

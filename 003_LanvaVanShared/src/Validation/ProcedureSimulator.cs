@@ -53,7 +53,7 @@ namespace LanvaVan.Shared.Validation
                     bytesUsed / 1024,
                     availableMemory / 1024);
 
-                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Info,resultMessage, Sequence);
+                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Information,resultMessage, Sequence);
                 simulatorData.ResultInfoList.Add(resultInfo);
 
 

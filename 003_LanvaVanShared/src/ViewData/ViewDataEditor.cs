@@ -8,6 +8,7 @@ using LanvaVan.Utils;
 
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Collections;
+using LanvaVan.Renteria.FunctionHandlers;
 
 namespace LanvaVan.Shared.ViewData {
 	public class ViewDataEditor

@@ -72,7 +72,7 @@ namespace LanvaVan.Shared.Windower
 				//set the unit field
 				Unit = sourceparameter.Unit;
 
-				Direction = IParameterDirection.OUT;
+				Direction = IParameterDirection.Out;
 				// The output value starts as a fresh empty instance of the source value's type.
 				// This requires the source parameter's value to be non-null.
 				SetNewIParameter(

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 
-using LanvaVan.Graphics.GDI;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 
 namespace LanvaVan.Graphics

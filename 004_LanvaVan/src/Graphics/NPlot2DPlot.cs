@@ -6,7 +6,7 @@ namespace LanvaVan.Graphics
 	using System.Collections;
 	using System.Collections.Generic;
 	using LanvaVan.NPlot;
-	using LanvaVan.NPlot.AxesConstraint;
+	using static LanvaVan.NPlot.AxesConstraint;
 	using LanvaVan.Graphics.ThirdParty.Interactions;
 
 	using LanvaVan.Graphics.ContextMenus;

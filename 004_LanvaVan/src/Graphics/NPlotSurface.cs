@@ -18,7 +18,6 @@ using LanvaVan.Utils.Controls;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Graphics.ContextMenus;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
-using LanvaVan.Graphics.ThirdParty.Axis;
 using LanvaVan.Graphics.ThirdParty.Interactions;
 using LanvaVan.Graphics.Datastore;
 using LanvaVan.Utils.Collections;

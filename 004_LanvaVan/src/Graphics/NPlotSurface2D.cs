@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using LanvaVan.Graphics.ThirdParty.Interactions;
 using LanvaVan.NPlot;
-using Policy = LanvaVan.Utils.Policy.EcoPolicy;
 
 namespace LanvaVan.Graphics
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
-using Peak;
+using static LanvaVan.Maths.Peak;
 using LanvaVan.Utils;
 using LanvaVan.Properties;
 

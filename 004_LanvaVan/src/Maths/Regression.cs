@@ -143,10 +143,10 @@ namespace LanvaVan.Maths
         {
             List<ForwardReverseDataset> listOfSets;
 
-            // Unknown keeps all data as one set tagged Unknown, so the direction filter below
+            // All keeps all data as one set tagged All, so the direction filter below
             // still matches it. Other directions split the data into scans, and only scans with
             // exactly that direction are used.
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -305,7 +305,7 @@ namespace LanvaVan.Maths
         {
             List<ForwardReverseDataset> listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -439,7 +439,7 @@ namespace LanvaVan.Maths
 
             List<ForwardReverseDataset> listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -814,7 +814,7 @@ namespace LanvaVan.Maths
             nrOfPoints = 0;
             List<ForwardReverseDataset> listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -898,7 +898,7 @@ namespace LanvaVan.Maths
 
             List<ForwardReverseDataset> listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -1041,7 +1041,7 @@ namespace LanvaVan.Maths
         /// <param name="nrOfPointsUsed">Number of points used in the calculation.</param>
         /// <returns>The regressed polynomial function.</returns>
         /// <example>
-        /// fitFunction = PolynomialRegression(xData, yData, 2, -2.0, 2.0, Direction.Unknown, out numUsed);
+        /// fitFunction = PolynomialRegression(xData, yData, 2, -2.0, 2.0, Direction.All, out numUsed);
         /// </example>
         public static Polynomial<double> PolynomialRegression(IList fX, IList fY, int order, double x1, double x2, Direction direction, out int nrOfPointsUsed)
         {
@@ -1052,7 +1052,7 @@ namespace LanvaVan.Maths
 
             IList listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -1186,7 +1186,7 @@ namespace LanvaVan.Maths
         /// <param name="nrOfPointsUsed">Number of points used in the evaluation.</param>
         /// <returns>The chosen polynomial function.</returns>
         /// <example>
-        /// fitFunction = PolynomialRegression(xData, yData, 1, 5, -2.0, 2.0, Direction.Unknown, out numUsed);
+        /// fitFunction = PolynomialRegression(xData, yData, 1, 5, -2.0, 2.0, Direction.All, out numUsed);
         /// </example>
         public static Polynomial<double> PolynomialRegression(IList fX, IList fY, int smallestOrder, int largestOrder, double x1, double x2, Direction direction, out int nrOfPointsUsed)
         {
@@ -1197,7 +1197,7 @@ namespace LanvaVan.Maths
 
             IList tempList;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 tempList = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);
@@ -1423,7 +1423,7 @@ namespace LanvaVan.Maths
         {
             List<ForwardReverseDataset> listOfSets;
 
-            if (direction == Direction.Unknown)
+            if (direction == Direction.All)
             {
                 listOfSets = new List<ForwardReverseDataset>();
                 ForwardReverseDataset dataSet = new ForwardReverseDataset(direction);

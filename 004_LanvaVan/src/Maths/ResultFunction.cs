@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Peak;
 using LanvaVan.Maths.Functions;
 
 namespace LanvaVan.Maths

@@ -429,7 +429,7 @@ namespace LanvaVan.Maths
 			return new OfflineConvolution( c );
 		}
 
-		private static IOfflineFilter GetIirFilter(FilterType filterType, double samplingRate, double cutOffFrequency1, double cutOffFrequency2, double width)
+		private static IirFilter GetIirFilter(FilterType filterType, double samplingRate, double cutOffFrequency1, double cutOffFrequency2, double width)
 		{
 			FilterCoefficients c = null;
 
@@ -455,7 +455,7 @@ namespace LanvaVan.Maths
 					return null;
 			}
 
-			return new OfflineConvolution(c);
+			return new IirFilter(c);
 		}
 		
 		private static IOfflineFilter GetSavitzkyGolayFilter( int nrPointsLeft, int nrPointsRight, int derivativeOrder, int polynomialOrder )

@@ -63,6 +63,7 @@ namespace LanvaVan.NPlot
 			a._worldMax = b._worldMax;
 			a.Reversed = b.Reversed;
 			a.Hidden = b.Hidden;
+			a.Position = b.Position;
 			a.Label = b.Label;
 			a.Unit = b.Unit;
 			a.LabelFont = b.LabelFont;
@@ -126,6 +127,21 @@ namespace LanvaVan.NPlot
 		public bool Reversed { get; set; }
 
 		/// <summary>
+		/// Which edge of the 3D plot box the axis is drawn on.
+		/// </summary>
+		public enum AxisPosition
+		{
+			/// <summary>At the min ends of the other two axes.</summary>
+			Minimum = 0,
+			/// <summary>At the max end of the next axis, the min end of the other.</summary>
+			Maximum = 1,
+			/// <summary>At the min end of the next axis, the max end of the other.</summary>
+			MaximumAlternate = 2
+		}
+
+		public AxisPosition Position { get; set; }
+
+		/// <summary>
 		/// A hidden axis still maps values but draws nothing.
 		/// </summary>
 		public bool Hidden { get; set; }
@@ -151,6 +167,23 @@ namespace LanvaVan.NPlot
 				WorldMax = WorldMax + d;
 				WorldMin = WorldMin - d;
 			}
+		}
+
+		/// <summary>
+		/// Forgets the world range (both ends NaN); the settings stay.
+		/// </summary>
+		public void Reset()
+		{
+			_worldMin = double.NaN;
+			_worldMax = double.NaN;
+		}
+
+		/// <summary>
+		/// A world value written as the axis writes its tick text.
+		/// </summary>
+		public virtual string FormatValue(double value)
+		{
+			return TickText(value);
 		}
 
 		/// <summary>

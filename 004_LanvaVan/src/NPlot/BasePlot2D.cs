@@ -5,6 +5,8 @@ using System.Text;
 
 namespace LanvaVan.NPlot
 {
+	using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Summary description for BasePlot2D.
 	/// </summary>

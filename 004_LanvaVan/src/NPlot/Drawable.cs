@@ -68,6 +68,17 @@ namespace LanvaVan.NPlot
 			get { return _boundingBox; }
 		}
 
+		/// <summary>
+		/// Raised when a setting of the item changes.
+		/// </summary>
+		[field: NonSerialized]
+		public event EventHandler SettingChanged;
+
+		protected void OnSettingChanged(EventArgs e)
+		{
+			SettingChanged?.Invoke(this, e);
+		}
+
 		public abstract Rectangle Draw(System.Drawing.Graphics g, PhysicalAxis xAxis, PhysicalAxis yAxis);
 
 		public abstract Rectangle Draw(System.Drawing.Graphics g, ITransform3D transformation, AxisProjectionType axisProjectionType, int projectionAlphaValue);

@@ -4,6 +4,8 @@ using LanvaVan.NPlot.P3D.Transform3D;
 
 namespace LanvaVan.NPlot
 {
+    using Graphics = System.Drawing.Graphics;
+
   /// <summary>
   /// TextItem that is fixed on the bitmap/graph and does not move relative to axes changes.
   /// </summary>

@@ -5,6 +5,8 @@ using LanvaVan.NPlot.P3D.Transform3D;
 
 namespace LanvaVan.NPlot
 {
+    using Graphics = System.Drawing.Graphics;
+
     /// <summary>
     /// Represents a marker symbol drawn on a plot.
     /// </summary>

@@ -5,6 +5,8 @@ using LanvaVan.NPlot.P3D.Transform3D;
 
 namespace LanvaVan.NPlot
 {
+    using Graphics = System.Drawing.Graphics;
+
     /// <summary>
     /// Declaration of markers of all kind.
     /// </summary>
@@ -105,7 +107,7 @@ namespace LanvaVan.NPlot
         {
             // Markers appear only in the XY projection. Other projections and NaN positions return
             // the stored bounding box without drawing.
-            if (axisProjectionType != AxisProjectionType.OnXY)
+            if (axisProjectionType != AxisProjectionType.XY_ZMin)
                 return _boundingBox;
 
             if (PointD3D.IsNaN(Position))

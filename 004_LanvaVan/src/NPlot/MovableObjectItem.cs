@@ -4,6 +4,8 @@ using System.Windows.Forms;
 
 namespace LanvaVan.NPlot
 {
+    using Graphics = System.Drawing.Graphics;
+
     /// <summary>
     /// MovableObjectItem
     /// </summary>

@@ -3,6 +3,8 @@ using System.Drawing;
 
 namespace LanvaVan.NPlot
 {  
+    using Graphics = System.Drawing.Graphics;
+
     /// <summary>
     /// The PhysicalAxis class is used to model an Axis that has been put in 
     /// a position within the coordinate space of the associated <see cref="Surface2D"/>

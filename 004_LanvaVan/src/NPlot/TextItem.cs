@@ -3,6 +3,8 @@ using System.Drawing;
 
 namespace LanvaVan.NPlot
 {
+	using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Simple 2or3D text item drawable.
 	/// </summary>

@@ -3,6 +3,8 @@ using System.Drawing;
 
 namespace LanvaVan.NPlot
 {
+	using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Base class for titles used in NPlot.
 	/// </summary>

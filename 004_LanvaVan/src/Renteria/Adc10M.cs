@@ -105,16 +105,16 @@ namespace LanvaVan.Renteria
 
 		[Category("AD Conversion internal")]
 		[Description("(Register) Gain setting ADC channel #1. [Gain_1, Gain_2andHalf, Gain_5, Gain_10]")]
-		public Adc10MGain GainAdc1
+		public ADC10MGain GainAdc1
 		{
-			get { return (Adc10MGain)Channel1_Gain; }
+			get { return (ADC10MGain)Channel1_Gain; }
 			set { Channel1_Gain = (byte)value; }
 		}
         [Category("AD Conversion internal")]
         [Description("(Register) Gain setting ADC channel #2. [Gain_1, Gain_2andHalf, Gain_5, Gain_10]")]
-		public Adc10MGain GainAdc2
+		public ADC10MGain GainAdc2
 		{
-			get { return (Adc10MGain)Channel2_Gain; }
+			get { return (ADC10MGain)Channel2_Gain; }
 			set { Channel2_Gain = (byte)value; }
 		}
 
@@ -156,27 +156,27 @@ namespace LanvaVan.Renteria
 		/// Maps the generic gain to the register code. Gain 100 exists in the generic set but has
 		/// no register code on this module, so it throws instead of being silently clamped.
 		/// </summary>
-		public static Adc10MGain GainToRegisterGain(HighSpeedAdcGain gain)
+		public static ADC10MGain GainToRegisterGain(HighSpeedAdcGain gain)
 		{
 			switch (gain)
 			{
-				case HighSpeedAdcGain.Gain_1: return Adc10MGain.Gain_1;
-				case HighSpeedAdcGain.Gain_20: return Adc10MGain.Gain_20;
-				case HighSpeedAdcGain.Gain_5: return Adc10MGain.Gain_5;
-				case HighSpeedAdcGain.Gain_10: return Adc10MGain.Gain_10;
+				case HighSpeedAdcGain.Gain_1: return ADC10MGain.Gain_1;
+				case HighSpeedAdcGain.Gain_20: return ADC10MGain.Gain_20;
+				case HighSpeedAdcGain.Gain_5: return ADC10MGain.Gain_5;
+				case HighSpeedAdcGain.Gain_10: return ADC10MGain.Gain_10;
 				case HighSpeedAdcGain.Gain_100: throw new Exception("Gain 100 not supported");
 				default: throw new Exception("Unknown gain");
 			}
 		}
 
-		private HighSpeedAdcGain RegisterGainToGain(Adc10MGain gain)
+		private HighSpeedAdcGain RegisterGainToGain(ADC10MGain gain)
 		{
 			switch (gain)
 			{
-				case Adc10MGain.Gain_1: return HighSpeedAdcGain.Gain_1;
-				case Adc10MGain.Gain_20: return HighSpeedAdcGain.Gain_20;
-				case Adc10MGain.Gain_5: return HighSpeedAdcGain.Gain_5;
-				case Adc10MGain.Gain_10: return HighSpeedAdcGain.Gain_10;
+				case ADC10MGain.Gain_1: return HighSpeedAdcGain.Gain_1;
+				case ADC10MGain.Gain_20: return HighSpeedAdcGain.Gain_20;
+				case ADC10MGain.Gain_5: return HighSpeedAdcGain.Gain_5;
+				case ADC10MGain.Gain_10: return HighSpeedAdcGain.Gain_10;
 				default: throw new Exception("Unknown gain");
 			}
 		}

@@ -32,7 +32,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	channel,nLoops,delay,adWord,gain,µsTotal,(int)retVal};
             _fcl.CallEmbeddedFunction(GroupId, 0x0B, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[6].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleMeanGainSwitching returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanGainSwitching returned error");
             return new Adc164Sample( Convert.ToByte(args[4]), // gain
 									 Convert.ToUInt16(args[3]), // adWord
 									 Convert.ToInt32(args[5]) // µsDelay
@@ -51,7 +51,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x09, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("Adc_New()");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_New()");
 			handle	=		Convert.ToInt32(args[0]);
 			return handle;
 		} // Create
@@ -67,7 +67,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x02, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("Adc_Delete()");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_Delete()");
 		} // Delete
 
 
@@ -78,7 +78,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x01, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("Adc_Initialize()");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_Initialize()");
 		} // Initialize
 
 
@@ -93,7 +93,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,retVal,(int)appRetVal};
             _fcl.CallEmbeddedFunction(14, 0x03, ref args);
 			appRetVal				= (EmbRetVal)int.Parse(args[2].ToString());
-			if (appRetVal != EmbRetVal.OK) throw new ApkException("Adc_Initialize()");
+			if (appRetVal != EmbRetVal.S_OK) throw new ApkException("Adc_Initialize()");
 			retVal		=		Convert.ToByte(args[1]);
 			return (retVal!=0);
 		} // Call_IsConnected
@@ -109,7 +109,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,channel,(byte) gain,adWord,gotGain,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x07, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[5].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleOneFixed returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleOneFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[4]), Convert.ToUInt16(args[3]));
         }
 
@@ -124,7 +124,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,channel,(byte) gain,loops,delay,adWord,gotGain,µsTotal,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x04, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[8].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleMeanFixed returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[6]), Convert.ToUInt16(args[5]), Convert.ToInt32(args[7]));
         }
 
@@ -137,7 +137,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,channel,adWord,gotGain,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x08, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[4].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleOneGain returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleOneGain returned error");
             return new Adc164Sample(Convert.ToByte(args[3]), Convert.ToUInt16(args[2]));
         }
 
@@ -152,7 +152,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,channel,loops,delay,adWord,gotGain,µsTotal,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x05, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[7].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleMeanFixed returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[5]), Convert.ToUInt16(args[4]), Convert.ToInt32(args[6]));
         }
 
@@ -174,7 +174,7 @@ namespace LanvaVan.Renteria
 			object[] args = new object[]{	handle,channel,loops,delay,meanADWord,gain,sdADWord,sdGain,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x0A, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[8].ToString());
-			if (retVal != EmbRetVal.OK) throw new ApkException("SampleSD returned error");
+			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleSD returned error");
             sampleMeanADWord = Convert.ToUInt16(args[4]);
             sampleMeanGain = (ADCGain) int.Parse(args[5].ToString());
             sampleSDADWord = Convert.ToUInt16(args[6]);
@@ -197,7 +197,7 @@ namespace LanvaVan.Renteria
             object[] args = new object[]{	handle,channel,loops,delay,sampleMeanADWord,(byte)sampleMeanGain,sampleSDADWord,sdGain,(int)retVal};
             _fcl.CallEmbeddedFunction(14, 0x0A, ref args);
             retVal = (EmbRetVal)int.Parse(args[8].ToString());
-            if (retVal != EmbRetVal.OK) throw new ApkException("SampleSD returned error");
+            if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleSD returned error");
             sampleSDADWord = Convert.ToUInt16(args[6]);
             return new Adc164Sample((ADCGain)int.Parse(args[7].ToString()), sampleSDADWord);
         }
@@ -271,7 +271,7 @@ namespace LanvaVan.Renteria
     			Length              = (int)            int.Parse(args[1].ToString());
     			retVal			    = (EmbRetVal)      int.Parse(args[2].ToString());
 				// A zero length is treated as an error, so an empty list is never returned.
-				if ((retVal != EmbRetVal.OK) || (Length==0)) throw new ApkException("Getting AllSamples");
+				if ((retVal != EmbRetVal.S_OK) || (Length==0)) throw new ApkException("Getting AllSamples");
 				byte[] returnVal = _fcl.GetDataTransferLayer().RetrieveDataBlock(Address, Length);
                 int i = 0;
                 // Assumes the block length is a multiple of 6. A shorter tail makes BitConverter

@@ -399,7 +399,7 @@ namespace LanvaVan.Renteria
                 object[] parameter = new object[4] { _handle, 2, 0, 0 };
                 this._fcl.CallEmbeddedFunction(EMBED_FUNCTION.EF_BasePgstat, EMBED_METHOD.BasePGStat_GetItem, ref parameter);
                 EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[3]));
-                if (retval != EmbRetVal.ModuleRetval_SUCCESS)
+                if (retval != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error reading setting of embedded BasePGStat object.",retval);
                 // Convert.ToInt16 throws OverflowException if the device returns a value outside
                 // -32768..32767.
@@ -411,7 +411,7 @@ namespace LanvaVan.Renteria
                 object[] parameter = new object[4] { _handle, 2, (int)value, 0 };
                 this._fcl.CallEmbeddedFunction(EMBED_FUNCTION.EF_BasePgstat, EMBED_METHOD.BasePGStat_SetItem, ref parameter);
                 EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[3]));
-                if (retval != EmbRetVal.ModuleRetval_SUCCESS)
+                if (retval != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error writing setting of embedded BasePGStat object.", retval);
             }
         }
@@ -468,7 +468,7 @@ namespace LanvaVan.Renteria
             object[] parameter = new object[4] { _handle, (int)id, (int)OnOffConvert.ToADKOnOff(onoff), 0 };
             _fcl.CallEmbeddedFunction(EMBED_FUNCTION.EF_BasePgstat, EMBED_METHOD.BasePGStat_SetItem, ref parameter);
             EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[3]));
-            if (retval != EmbRetVal.ModuleRetval_SUCCESS)
+            if (retval != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error writing setting of embedded BasePGStat object.", retval);
         }
         /// <summary>
@@ -485,7 +485,7 @@ namespace LanvaVan.Renteria
             object[] parameter = new object[4] { _handle, (int)id, 0, 0 };
             _fcl.CallEmbeddedFunction(EMBED_FUNCTION.EF_BasePgstat, EMBED_METHOD.BasePGStat_GetItem, ref parameter);
             EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[3]));
-            if (retval != EmbRetVal.ModuleRetval_SUCCESS)
+            if (retval != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error reading setting of embedded BasePGStat object.", retval);
             // The raw firmware value in slot 2 is cast to ON_OFF before conversion, so an
             // unexpected number is passed on to ToOnOff unchecked.
@@ -635,7 +635,7 @@ namespace LanvaVan.Renteria
             // ID_SETTING even where the numbers overlap.
             _fcl.CallEmbeddedFunction(EMBED_FUNCTION.EF_BasePgstat, EMBED_METHOD.BasePGStat_GetRetValue, ref parameter);
             EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[3]));
-            if (retval != EmbRetVal.ModuleRetval_SUCCESS)
+            if (retval != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error reading status of embedded BasePGStat object.", retval);
             return (OnOffConvert.ON_OFF)(System.Convert.ToInt32(parameter[2]));
         }
@@ -649,7 +649,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retval = (EmbRetVal)(System.Convert.ToInt32(parameter[2]));
             // The handle is stored only on success, so it stays 0 on failure and
             // ReleaseEmbeddedObjects then skips Delete.
-            if (retval == EmbRetVal.ModuleRetval_SUCCESS)
+            if (retval == EmbRetVal.S_OK)
                 _handle = System.Convert.ToInt32(parameter[0]);
             else
                 throw ApkException.CreateException("Error creating embedded BasePGStat object.", retval);

@@ -247,7 +247,7 @@ namespace LanvaVan.Renteria
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 // Any code other than eNoError throws, so no range from a failed call is returned.
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting current range from embedded BaseStat object.", retVal);
 
                 Int16 value = Convert.ToInt16(param[1]);
@@ -261,7 +261,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 0x11, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error setting current range of embedded BaseStat object.", retVal);
             }
         }
@@ -319,7 +319,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 7, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting bandwidth from embedded BaseStat object.", retVal);
 
                 int bw = Convert.ToInt32(param[1]);
@@ -331,7 +331,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 6, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error setting bandwidth of embedded BaseStat object.", retVal);
             }
         }
@@ -373,7 +373,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 14, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting cell status of embedded BaseStat object.", retVal);
 
                 OnOffConvert.ON_OFF i = (OnOffConvert.ON_OFF)Convert.ToInt32(param[1]);
@@ -461,7 +461,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 13, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting feedback relay of embedded BaseStat object.", retVal);
 
                 int rs = Convert.ToInt32(param[1]);
@@ -473,7 +473,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 12, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error setting feedback relay of embedded BaseStat object.", retVal);
             }
         }
@@ -488,7 +488,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, Value_Id_Switch_FeedbackRelay, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting cell relay of embedded BaseStat object.", retVal);
 
                 int rs = Convert.ToInt32(param[1]);
@@ -500,7 +500,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, Value_Id_Switch_CellRelay, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error setting cell relay of embedded BaseStat object.", retVal);
             }
         }
@@ -514,7 +514,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(_eepromID, 2, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[1]);
-            if (retVal != EmbRetVal.eNoError)
+            if (retVal != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error deleting embedded BaseStat object.", retVal);
 
             _handle = 0;
@@ -531,7 +531,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(_eepromID, 3, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[5]);
-            if (retVal != EmbRetVal.eNoError)
+            if (retVal != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error initializing embedded BaseStat object.", retVal);
         }
     }

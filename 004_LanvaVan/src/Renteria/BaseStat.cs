@@ -100,7 +100,7 @@ namespace LanvaVan.Renteria
                 _fcl.CallEmbeddedFunction(_eepromID, 25, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-                if (retVal != EmbRetVal.eNoError)
+                if (retVal != EmbRetVal.S_OK)
                     throw ApkException.CreateException("Error getting current overload of embedded BaseStat object.", retVal);
 
                 OnOffConvert.ON_OFF i = (OnOffConvert.ON_OFF)Convert.ToInt32(param[1]);
@@ -133,7 +133,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(_eepromID, 0, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
-            if (retVal == EmbRetVal.eNoError)
+            if (retVal == EmbRetVal.S_OK)
                 _handle = Convert.ToInt32(param[0]);
             else
                 throw new ApkException("Error creating embedded BaseStat object.", retVal);

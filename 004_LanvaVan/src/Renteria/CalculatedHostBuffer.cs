@@ -181,12 +181,12 @@ namespace LanvaVan.Renteria
             var values = new List<double>(InputBuffers.Count);
             foreach (var b in InputBuffers)
             {
-                values.Add(Convert.ToDouble(b.GetValue3(index)));
+                values.Add(Convert.ToDouble(b.GetValue(index)));
             }
             return values;
         }
 
-        public object GetValue3(int index)
+        public object GetValue(int index)
         {
             return HCalcProperty.GetValue2(GetSourceValues(index));
         }
@@ -199,14 +199,14 @@ namespace LanvaVan.Renteria
         }
 
         /// <summary>
-        /// GetValues3 may lower count, so EndIndex reflects the number of values actually read. A
+        /// GetValues may lower count, so EndIndex reflects the number of values actually read. A
         /// count of 0 returns an empty list without touching the inputs.
         /// </summary>
         public OnlineReadData OnLineRead2(int startIndex, int count)
         {
             OnlineReadData retVal = new OnlineReadData();
 
-            IList<double> newValues = (count == 0) ? new List<double>() : GetValues3(startIndex, ref count) as IList<double>;
+            IList<double> newValues = (count == 0) ? new List<double>() : GetValues(startIndex, ref count) as IList<double>;
 
             retVal.NewValues = newValues;
             retVal.StartIndex = startIndex;
@@ -216,7 +216,7 @@ namespace LanvaVan.Renteria
         }
         /// <summary>
         /// For current, the first input must be an Adc164RawCrSample[], otherwise the cast throws.
-        /// Raw samples are kept only when store is true, which only GetValues3 passes.
+        /// Raw samples are kept only when store is true, which only GetValues passes.
         /// </summary>
         protected virtual List<double> ConvertRawDataToCalculatedValues(List<IList> inputBufferValues, bool store = false)
         {
@@ -234,14 +234,14 @@ namespace LanvaVan.Renteria
         /// is the minimum over all inputs. For example, a request of 10 where inputs give 8 and
         /// then 6 ends with count 6.
         /// </summary>
-        public IList GetValues3(int startIndex, ref int count)
+        public IList GetValues(int startIndex, ref int count)
         {
             var retVal = new List<IList>();
             var correctedCount = count;
             foreach (var hostBuffer in InputBuffers)
             {
                 count = correctedCount; //if we called the previous function, then the value of 'count' will have been modified
-                retVal.Add(hostBuffer.GetValues3(startIndex, ref count));
+                retVal.Add(hostBuffer.GetValues(startIndex, ref count));
                 correctedCount = Math.Min(count, correctedCount);
             }
             count = correctedCount;
@@ -252,12 +252,12 @@ namespace LanvaVan.Renteria
         /// <summary>
         /// Calculated buffers are read-only; both setters throw.
         /// </summary>
-        public virtual int SetValues3(Array srcArray, int destStartIndex, int nrElements)
+        public virtual int SetValues(Array srcArray, int destStartIndex, int nrElements)
         {
             throw new NotSupportedException();
         }
 
-        public virtual void SetValue3(object value, int index)
+        public virtual void SetValue(object value, int index)
         {
             throw new NotSupportedException();
         }

@@ -31,7 +31,7 @@ namespace LanvaVan.Renteria
             object[] objArr = { 0, 0 };
             _fcl.CallEmbeddedFunction(10, 7, ref objArr);
             EmbRetVal returnValue = (EmbRetVal)Convert.ToInt32(objArr[1]);
-            if (returnValue != EmbRetVal.E_OK)
+            if (returnValue != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error creating embedded Dac164 object.", returnValue);
             _handle = Convert.ToInt32(objArr[0]);
         }

@@ -144,7 +144,7 @@ namespace LanvaVan.Renteria
 				// The value passes through uint so error codes with the high bit set map onto the
 				// EmbRetVal values.
 				EmbRetVal rc = (EmbRetVal)(uint)Convert.ToInt32(paramsDUM[1]);  //evaluate return value
-				if (rc != EmbRetVal.E_NOERROR)
+				if (rc != EmbRetVal.S_OK)
 				{
 					throw ApkException.CreateException("Error releasing embedded EI object.", rc);
 				}
@@ -541,7 +541,7 @@ namespace LanvaVan.Renteria
 			// not as a value ID.
 			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, ValueId_EnableDisplay, ref paramsFCT);
 			rc = (EmbRetVal)(uint)Convert.ToInt32(paramsFCT[3]);
-			if (rc != EmbRetVal.E_NOERROR)
+			if (rc != EmbRetVal.S_OK)
 				throw ApkException.CreateException(string.Format("EEISetpointControl.SetActualSetpoint return {0:x}", rc), rc);
 			return Convert.ToDouble(paramsFCT[1]);
 		}
@@ -569,7 +569,7 @@ namespace LanvaVan.Renteria
 			// The method index is ValueId_Switch_CellRelay.
 			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, ValueId_Switch_CellRelay, ref paramsFCT);
 			rc = (EmbRetVal)(uint)Convert.ToInt32(paramsFCT[4]);
-			if (rc != EmbRetVal.E_NOERROR)
+			if (rc != EmbRetVal.S_OK)
 				throw ApkException.CreateException(string.Format("EEISetpointControl.SetActualSetpoint return {0:x}", rc), rc);
 			// Returns the value read from the resolution slot, not the voltage that was set.
 			return Convert.ToDouble(paramsFCT[3]);

@@ -139,7 +139,7 @@ namespace LanvaVan.Renteria
             // The status comes back as an int and is reinterpreted as unsigned, so codes with the
             // high bit set map correctly.
             EmbRetVal ret = (EmbRetVal)(uint)Convert.ToInt32(parameters[2]);
-            if (ret != EmbRetVal.E_OK)
+            if (ret != EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException("Error getting resulting setpoint of embedded EISetpointControl object.", ret);
             }
@@ -160,7 +160,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[2]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException(String.Format("EEISetpointControl.SetActualSetpoint return {0:x}", embRetVal), embRetVal);
             }
@@ -182,7 +182,7 @@ namespace LanvaVan.Renteria
             int retVal = Convert.ToInt32(parameters[3]);
             embRetVal = (EmbRetVal)(uint)retVal;
 
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException(String.Format("EEISetpointControl.ResetAllSetpoints return {0:x}", embRetVal), embRetVal);
             }
@@ -198,7 +198,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[2]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException(String.Format("EEISetpointControl.GetResultingSetpoint return {0:x}", embRetVal), embRetVal);
             }
@@ -226,7 +226,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[1]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException(String.Format("EEISetpointControl.ResetAllSetpoints return {0:x}", embRetVal), embRetVal);
             }
@@ -243,7 +243,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[1]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 // Unlike the reset and get calls, this exception carries no EmbRetVal code.
                 throw new ApkException(String.Format("EEISetpointControl.RemoveAllSetpoints return {0:x}", embRetVal));
@@ -265,7 +265,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[4]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw new ApkException(String.Format("EEISetpointControl.AddSetpoint return {0:x}", embRetVal));
             }
@@ -283,7 +283,7 @@ namespace LanvaVan.Renteria
 
             int retVal = Convert.ToInt32(parameters[1]);
             embRetVal = (EmbRetVal)(uint)retVal;
-            if (retVal != (int)EmbRetVal.E_OK)
+            if (retVal != (int)EmbRetVal.S_OK)
             {
                 throw new ApkException(String.Format("EEISetpointControl.ReleaseSetpoint return {0:x}", embRetVal));
             }

@@ -33,7 +33,7 @@ namespace LanvaVan.Renteria
                                     (int)ID_EI_TYPE.ET_EOBJ_FACTORY,
                                     (int)EI_FCT_FACTORY.EI_FIFUNC_CREATE_RAWPROPERTY,
                                     ref parameters);
-            if (Convert.ToInt32(parameters[1]) != (int)EmbRetVal.E_OK)
+            if (Convert.ToInt32(parameters[1]) != (int)EmbRetVal.S_OK)
                 throw new ApkException("Could not create ERawPropertyHandle", (EmbRetVal)Convert.ToInt32(parameters[1]));
 
             return Convert.ToInt32(parameters[0]);
@@ -120,7 +120,7 @@ namespace LanvaVan.Renteria
 
             // A non-OK error code leaves the handle at 0, so the method returns null rather than
             // throwing.
-            if (Convert.ToInt32(parameters[9]) == (int)EmbRetVal.E_OK)
+            if (Convert.ToInt32(parameters[9]) == (int)EmbRetVal.S_OK)
             {
                 hdndlNew = Convert.ToInt32(parameters[0]);
             }
@@ -361,7 +361,7 @@ namespace LanvaVan.Renteria
             fcl.CallEmbeddedFunction((int)ID_EI_TYPE.ET_EPARAM_FACTORY,
                 (int)EI_FCT_PARAM.EI_FIFUNC_CREATEEPARAM, ref parameters);
 
-            if (Convert.ToInt32(parameters[2]) != (int)EmbRetVal.E_OK)
+            if (Convert.ToInt32(parameters[2]) != (int)EmbRetVal.S_OK)
                 throw new ApkException("EObjectFactory.CreateEParameter failed.");
             
             handle = Convert.ToInt32(parameters[1]);

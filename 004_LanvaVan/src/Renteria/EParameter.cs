@@ -102,7 +102,7 @@ namespace LanvaVan.Renteria
 			_fcl.CallEmbeddedFunction(group_id, getFunctionIndex, ref args);
 
 			ret = (EmbRetVal)Convert.ToInt32(args[3]);
-			if (ret != EmbRetVal.E_OK)
+			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.GetAsString returns {1:x}\n{2}.", this, (int)ret, ret), ret);
 
 
@@ -122,7 +122,7 @@ namespace LanvaVan.Renteria
 			_fcl.CallEmbeddedFunction(group_id, getFunctionIndex, ref args);
 
 			ret = (EmbRetVal)Convert.ToInt32(args[2]);
-			if (ret != EmbRetVal.E_OK)
+			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.GetAsObject returns {1:x}\n{2}.", this, (int)ret, ret), ret);
 
 			return args[1];
@@ -138,7 +138,7 @@ namespace LanvaVan.Renteria
 			_fcl.CallEmbeddedFunction(group_id, setFunctionIndex, ref args);
 
 			ret = (EmbRetVal)Convert.ToInt32(args[2]);
-			if (ret != EmbRetVal.E_OK)
+			if (ret != EmbRetVal.S_OK)
 				throw ApkException.CreateException(String.Format("EParameter.SetAsObject({0},{1})", setFunctionIndex, aValue), ret);
 		}
 
@@ -211,7 +211,7 @@ namespace LanvaVan.Renteria
 				_fcl.CallEmbeddedFunction(group_id, index_Read, ref args);
 			}
 			ret = (EmbRetVal)Convert.ToInt32(args[5]);
-			if (ret != EmbRetVal.E_OK)
+			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.Read returns {1:x}\n{2}.", this, (int)ret, ret), ret);
 
 			pp = args[2];
@@ -281,7 +281,7 @@ namespace LanvaVan.Renteria
 
 			_fcl.CallEmbeddedFunction(group_id, index_Write, ref args);
 			ret = (EmbRetVal)Convert.ToInt32(args[5]);
-			if (ret != EmbRetVal.E_OK)
+			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.Read returns {1:x}\n{2}.", this, (int)ret, ret), ret);
 			iReadCount = Convert.ToInt32(args[4]);
 			return iReadCount;

@@ -72,7 +72,7 @@ namespace LanvaVan.Renteria
 				paramsCall[3] = (int) rc;
 				_fcl.CallEmbeddedFunction(18, 89, ref paramsCall);			
 				rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-				if (rc != EmbRetVal.E_NOERROR)
+				if (rc != EmbRetVal.S_OK)
 				{
 					throw new ApkException("EPropertyBuffer.get_Buffer returns " + rc, rc);
 				}			
@@ -104,7 +104,7 @@ namespace LanvaVan.Renteria
 
 				_fcl.CallEmbeddedFunction(18, 90, ref paramsCall);			
 				rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-				if (rc != EmbRetVal.E_NOERROR)
+				if (rc != EmbRetVal.S_OK)
 				{
 					throw new ApkException("EPropertyBuffer.set_TestValue returns " + rc, rc);
 				}			
@@ -144,7 +144,7 @@ namespace LanvaVan.Renteria
 
 				_fcl.CallEmbeddedFunction(18, 90, ref paramsCall);			
 				rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-				if (rc != EmbRetVal.E_NOERROR)
+				if (rc != EmbRetVal.S_OK)
 				{
 					throw new ApkException("EPropertyBuffer.set_EIProperty returns " + rc, rc);
 				}			

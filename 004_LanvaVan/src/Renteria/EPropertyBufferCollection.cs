@@ -84,7 +84,7 @@ namespace LanvaVan.Renteria
 
 			_fcl.CallEmbeddedFunction(18, 90, ref paramsCall);			
 			rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-			if (rc != EmbRetVal.E_NOERROR)
+			if (rc != EmbRetVal.S_OK)
 			{
 				throw new ApkException("EPropertyBufferCollection.Store returns " + rc, rc);
 			}			
@@ -110,7 +110,7 @@ namespace LanvaVan.Renteria
 
 			_fcl.CallEmbeddedFunction(18, 90, ref paramsCall);			
 			rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-			if (rc != EmbRetVal.E_NOERROR)
+			if (rc != EmbRetVal.S_OK)
 			{
 				throw new ApkException("EPropertyBufferCollection.Add returns " + rc, rc);
 			}			
@@ -134,7 +134,7 @@ namespace LanvaVan.Renteria
 
 			_fcl.CallEmbeddedFunction(18, 90, ref paramsCall);			
 			rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-			if (rc != EmbRetVal.E_NOERROR)
+			if (rc != EmbRetVal.S_OK)
 			{
 				throw new ApkException("EPropertyBufferCollection.Remove returns " + rc, rc);
 			}			
@@ -161,7 +161,7 @@ namespace LanvaVan.Renteria
 				paramsCall[3] = (int) rc;
 				_fcl.CallEmbeddedFunction(18, 89, ref paramsCall);			
 				rc = (EmbRetVal) Convert.ToInt32(paramsCall[3]);  //evaluate return value
-				if (rc != EmbRetVal.E_NOERROR)
+				if (rc != EmbRetVal.S_OK)
 				{
 					throw new ApkException("EPropertyBuffer.get_ElementSize returns " + rc, rc);
 				}			

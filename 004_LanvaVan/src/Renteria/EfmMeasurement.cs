@@ -60,48 +60,48 @@ namespace LanvaVan.Renteria
             FIASampler = FIASampler;
 
             // Remove non-EIS command parameters
-            CommandParameters["CurrentRangeError"].ParameterType = ParameterType.None;
+            CommandParameters13["CurrentRangeError"].ParameterType = ParameterType.None;
 
             // Remove 'old' conflicting Fra2 time and frequency command parameters
-            CommandParameters["Time"].ParameterType = ParameterType.None;
-            CommandParameters["Frequency"].ParameterType = ParameterType.None;
-            CommandParameters["H_Argument"].ParameterType = ParameterType.None;
-            CommandParameters["H_Imaginary"].ParameterType = ParameterType.None;
-            CommandParameters["H_Modulus"].ParameterType = ParameterType.None;
-            CommandParameters["H_Phase"].ParameterType = ParameterType.None;
-            CommandParameters["H_Real"].ParameterType = ParameterType.None;
+            CommandParameters13["Time"].ParameterType = ParameterType.None;
+            CommandParameters13["Frequency"].ParameterType = ParameterType.None;
+            CommandParameters13["H_Argument"].ParameterType = ParameterType.None;
+            CommandParameters13["H_Imaginary"].ParameterType = ParameterType.None;
+            CommandParameters13["H_Modulus"].ParameterType = ParameterType.None;
+            CommandParameters13["H_Phase"].ParameterType = ParameterType.None;
+            CommandParameters13["H_Real"].ParameterType = ParameterType.None;
 
-            CommandParameters.Add(new CommandParameter(Multiplier1Parameter, Multiplier1Parameter, new ParameterObject(2)));
-            CommandParameters.Add(new CommandParameter(Multiplier2Parameter, Multiplier2Parameter, new ParameterObject(5)));
-            CommandParameters.Add(new CommandParameter(NumberOfCyclesParameter, NumberOfCyclesParameter, new ParameterObject(4)));
-            CommandParameters.Add(new CommandParameter(DensityParameter, DensityParameter, new ParameterObject(7.87), IParameterDirection.In, "g/cm³"));
-            CommandParameters.Add(new CommandParameter(EquivalentWeightParameter, EquivalentWeightParameter, new ParameterObject(27.92), IParameterDirection.In, "g/mol"));
-            CommandParameters.Add(new CommandParameter(SurfaceAreaParameter, SurfaceAreaParameter, new ParameterObject(1d), IParameterDirection.In, "cm²"));
+            CommandParameters13.Add(new CommandParameter(Multiplier1Parameter, Multiplier1Parameter, new ParameterObject(2)));
+            CommandParameters13.Add(new CommandParameter(Multiplier2Parameter, Multiplier2Parameter, new ParameterObject(5)));
+            CommandParameters13.Add(new CommandParameter(NumberOfCyclesParameter, NumberOfCyclesParameter, new ParameterObject(4)));
+            CommandParameters13.Add(new CommandParameter(DensityParameter, DensityParameter, new ParameterObject(7.87), IParameterDirection.In, "g/cm³"));
+            CommandParameters13.Add(new CommandParameter(EquivalentWeightParameter, EquivalentWeightParameter, new ParameterObject(27.92), IParameterDirection.In, "g/mol"));
+            CommandParameters13.Add(new CommandParameter(SurfaceAreaParameter, SurfaceAreaParameter, new ParameterObject(1d), IParameterDirection.In, "cm²"));
             // Output signal, replaced on each PerformCalculations with one value per retained
             // frequency line.
-            CommandParameters.Add(new CommandParameter(CurrentDensityParameter, CurrentDensityParameter, new ParameterObject(new List<double>()), IParameterDirection.Out, "A/cm²", ParameterType.Signal));
-            CommandParameters.Add(new CommandParameter(CorrosionProcessParameter, CorrosionProcessParameter, new ParameterObject(CorrosionProcessType.Active)));
+            CommandParameters13.Add(new CommandParameter(CurrentDensityParameter, CurrentDensityParameter, new ParameterObject(new List<double>()), IParameterDirection.Out, "A/cm²", ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(CorrosionProcessParameter, CorrosionProcessParameter, new ParameterObject(CorrosionProcessType.Active)));
 
-            CommandParameters.Add(new CommandParameter(SlopeAnodicParameter, SlopeAnodicParameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(SlopeAnodicParameter, SlopeAnodicParameter, new ParameterObject(),
                 IParameterDirection.Out, "V/dec", ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(SlopeCathodicParameter, SlopeCathodicParameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(SlopeCathodicParameter, SlopeCathodicParameter, new ParameterObject(),
                 IParameterDirection.Out, "V/dec", ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(JcorrosionParameter, "Jcorrosion", new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(JcorrosionParameter, "Jcorrosion", new ParameterObject(),
                 IParameterDirection.Out, "A/cm²", ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(IcorrosionParameter, "Icorrosion", new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(IcorrosionParameter, "Icorrosion", new ParameterObject(),
                 IParameterDirection.Out, "A", ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(CorrosionRateParameter, CorrosionRateParameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(CorrosionRateParameter, CorrosionRateParameter, new ParameterObject(),
                 IParameterDirection.Out, "mm/year", ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(PolarizationResistanceParameter, PolarizationResistanceParameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(PolarizationResistanceParameter, PolarizationResistanceParameter, new ParameterObject(),
                 IParameterDirection.Out, Symbols.Ohm, ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(CausalityFactor2Parameter, CausalityFactor2Parameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(CausalityFactor2Parameter, CausalityFactor2Parameter, new ParameterObject(),
                 IParameterDirection.Out, ParameterType.Result));
-            CommandParameters.Add(new CommandParameter(CausalityFactor3Parameter, CausalityFactor3Parameter, new ParameterObject(),
+            CommandParameters13.Add(new CommandParameter(CausalityFactor3Parameter, CausalityFactor3Parameter, new ParameterObject(),
                 IParameterDirection.Out, ParameterType.Result));
 
             // Called after every Add so that each parameter added above receives this measurement
             // as its parent.
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         /// <summary>
@@ -110,8 +110,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public int Multiplier1
         {
-            get { return CommandParameters[Multiplier1Parameter].ValueAsInt; }
-            set { CommandParameters[Multiplier1Parameter].Value = value; }
+            get { return CommandParameters13[Multiplier1Parameter].ValueAsInt; }
+            set { CommandParameters13[Multiplier1Parameter].Value = value; }
         }
 
         /// <summary>
@@ -120,8 +120,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public int Multiplier2
         {
-            get { return CommandParameters[Multiplier2Parameter].ValueAsInt; }
-            set { CommandParameters[Multiplier2Parameter].Value = value; }
+            get { return CommandParameters13[Multiplier2Parameter].ValueAsInt; }
+            set { CommandParameters13[Multiplier2Parameter].Value = value; }
         }
 
         /// <summary>
@@ -130,8 +130,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public int NumberOfCycles
         {
-            get { return CommandParameters[NumberOfCyclesParameter].ValueAsInt; }
-            set { CommandParameters[NumberOfCyclesParameter].Value = value; }
+            get { return CommandParameters13[NumberOfCyclesParameter].ValueAsInt; }
+            set { CommandParameters13[NumberOfCyclesParameter].Value = value; }
         }
 
         /// <summary>
@@ -140,8 +140,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public CorrosionProcessType CorrosionProcess
         {
-            get { return (CorrosionProcessType)CommandParameters[CorrosionProcessParameter].Value; }
-            set { CommandParameters[CorrosionProcessParameter].Value = value; }
+            get { return (CorrosionProcessType)CommandParameters13[CorrosionProcessParameter].Value; }
+            set { CommandParameters13[CorrosionProcessParameter].Value = value; }
         }
 
         /// <summary>
@@ -168,8 +168,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double Density
         {
-            get { return CommandParameters[DensityParameter].ValueAsDouble; }
-            set { CommandParameters[DensityParameter].Value = value; }
+            get { return CommandParameters13[DensityParameter].ValueAsDouble; }
+            set { CommandParameters13[DensityParameter].Value = value; }
         }
 
         /// <summary>
@@ -178,8 +178,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double EquivalentWeight
         {
-            get { return CommandParameters[EquivalentWeightParameter].ValueAsDouble; }
-            set { CommandParameters[EquivalentWeightParameter].Value = value; }
+            get { return CommandParameters13[EquivalentWeightParameter].ValueAsDouble; }
+            set { CommandParameters13[EquivalentWeightParameter].Value = value; }
         }
 
         /// <summary>
@@ -188,8 +188,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double SurfaceArea
         {
-            get { return CommandParameters[SurfaceAreaParameter].ValueAsDouble; }
-            set { CommandParameters[SurfaceAreaParameter].Value = value; }
+            get { return CommandParameters13[SurfaceAreaParameter].ValueAsDouble; }
+            set { CommandParameters13[SurfaceAreaParameter].Value = value; }
         }
 
         /// <summary>
@@ -197,8 +197,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public List<double> CurrentDensity
         {
-            get { return (List<double>)CommandParameters[CurrentDensityParameter].Value; }
-            set { CommandParameters[CurrentDensityParameter].Value = value; }
+            get { return (List<double>)CommandParameters13[CurrentDensityParameter].Value; }
+            set { CommandParameters13[CurrentDensityParameter].Value = value; }
         }
 
         /// <summary>
@@ -206,8 +206,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double Jcorrosion
         {
-            get { return CommandParameters[JcorrosionParameter].ValueAsDouble; }
-            private set { CommandParameters[JcorrosionParameter].Value = value; }
+            get { return CommandParameters13[JcorrosionParameter].ValueAsDouble; }
+            private set { CommandParameters13[JcorrosionParameter].Value = value; }
         }
 
         /// <summary>
@@ -215,8 +215,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double Icorrosion
         {
-            get { return CommandParameters[IcorrosionParameter].ValueAsDouble; }
-            private set { CommandParameters[IcorrosionParameter].Value = value; }
+            get { return CommandParameters13[IcorrosionParameter].ValueAsDouble; }
+            private set { CommandParameters13[IcorrosionParameter].Value = value; }
         }
 
         /// <summary>
@@ -224,8 +224,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double SlopeAnodic
         {
-            get { return CommandParameters[SlopeAnodicParameter].ValueAsDouble; }
-            private set { CommandParameters[SlopeAnodicParameter].Value = value; }
+            get { return CommandParameters13[SlopeAnodicParameter].ValueAsDouble; }
+            private set { CommandParameters13[SlopeAnodicParameter].Value = value; }
         }
 
         /// <summary>
@@ -233,8 +233,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double SlopeCathodic
         {
-            get { return CommandParameters[SlopeCathodicParameter].ValueAsDouble; }
-            private set { CommandParameters[SlopeCathodicParameter].Value = value; }
+            get { return CommandParameters13[SlopeCathodicParameter].ValueAsDouble; }
+            private set { CommandParameters13[SlopeCathodicParameter].Value = value; }
         }
 
         /// <summary>
@@ -242,8 +242,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double CausalityFactor2
         {
-            get { return CommandParameters[CausalityFactor2Parameter].ValueAsDouble; }
-            private set { CommandParameters[CausalityFactor2Parameter].Value = value; }
+            get { return CommandParameters13[CausalityFactor2Parameter].ValueAsDouble; }
+            private set { CommandParameters13[CausalityFactor2Parameter].Value = value; }
         }
 
         /// <summary>
@@ -251,8 +251,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double CausalityFactor3
         {
-            get { return CommandParameters[CausalityFactor3Parameter].ValueAsDouble; }
-            private set { CommandParameters[CausalityFactor3Parameter].Value = value; }
+            get { return CommandParameters13[CausalityFactor3Parameter].ValueAsDouble; }
+            private set { CommandParameters13[CausalityFactor3Parameter].Value = value; }
         }
 
         /// <summary>
@@ -260,8 +260,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double CorrosionRate
         {
-            get { return CommandParameters[CorrosionRateParameter].ValueAsDouble; }
-            private set { CommandParameters[CorrosionRateParameter].Value = value; }
+            get { return CommandParameters13[CorrosionRateParameter].ValueAsDouble; }
+            private set { CommandParameters13[CorrosionRateParameter].Value = value; }
         }
 
         /// <summary>
@@ -269,8 +269,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public double PolarizationResistance
         {
-            get { return CommandParameters[PolarizationResistanceParameter].ValueAsDouble; }
-            private set { CommandParameters[PolarizationResistanceParameter].Value = value; }
+            get { return CommandParameters13[PolarizationResistanceParameter].ValueAsDouble; }
+            private set { CommandParameters13[PolarizationResistanceParameter].Value = value; }
         }
 
         public override double GetEstimatedDuration()
@@ -418,14 +418,14 @@ namespace LanvaVan.Renteria
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            if (!CommandParameters.Contains(JcorrosionParameter))
+            if (!CommandParameters13.Contains(JcorrosionParameter))
             {
                 var param = new CommandParameter(JcorrosionParameter, "Jcorrosion", new ParameterObject(),
                     IParameterDirection.Out, "A/cm²", ParameterType.Result)
                 {
                     Parent = this
                 };
-                CommandParameters.Add(param);
+                CommandParameters13.Add(param);
             }
         }
 

@@ -261,11 +261,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.DsgFrequency].ValueAsDouble;
+                return CommandParameters13[ParameterNames.DsgFrequency].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.DsgFrequency].Value = value;
+                CommandParameters13[ParameterNames.DsgFrequency].Value = value;
             }
         }
 
@@ -273,11 +273,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.DsgAmplitude].ValueAsDouble;
+                return CommandParameters13[ParameterNames.DsgAmplitude].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.DsgAmplitude].Value = value;
+                CommandParameters13[ParameterNames.DsgAmplitude].Value = value;
             }
         }
 
@@ -285,11 +285,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return (Fra2.WaveType)CommandParameters[ParameterNames.DsgWaveShape].Value;
+                return (Fra2.WaveType)CommandParameters13[ParameterNames.DsgWaveShape].Value;
             }
             set
             {
-                CommandParameters[ParameterNames.DsgWaveShape].Value = value;
+                CommandParameters13[ParameterNames.DsgWaveShape].Value = value;
             }
         }
 
@@ -297,11 +297,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AmplitudeUnit].ValueAsString;
+                return CommandParameters13[ParameterNames.AmplitudeUnit].ValueAsString;
             }
             set
             {
-                CommandParameters[ParameterNames.AmplitudeUnit].Value = value;
+                CommandParameters13[ParameterNames.AmplitudeUnit].Value = value;
             }
         }
 
@@ -310,11 +310,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AmplitudeRms].ValueAsBoolean;
+                return CommandParameters13[ParameterNames.AmplitudeRms].ValueAsBoolean;
             }
             set
             {
-                CommandParameters[ParameterNames.AmplitudeRms].Value = value;
+                CommandParameters13[ParameterNames.AmplitudeRms].Value = value;
             }
         }
 
@@ -325,11 +325,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.MeasurementCount].ValueAsInt;
+                return CommandParameters13[ParameterNames.MeasurementCount].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.MeasurementCount].Value = value;
+                CommandParameters13[ParameterNames.MeasurementCount].Value = value;
             }
         }
 
@@ -339,11 +339,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_IntegrationTime].ValueAsDouble;
+                return CommandParameters13[ParameterNames.Smpl_IntegrationTime].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_IntegrationTime].Value = value;
+                CommandParameters13[ParameterNames.Smpl_IntegrationTime].Value = value;
             }
         }
 
@@ -351,11 +351,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_IntegrationCycles].ValueAsInt;
+                return CommandParameters13[ParameterNames.Smpl_IntegrationCycles].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_IntegrationCycles].Value = value;
+                CommandParameters13[ParameterNames.Smpl_IntegrationCycles].Value = value;
             }
         }
 
@@ -363,11 +363,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_CyclesInAveragedData].ValueAsInt;
+                return CommandParameters13[ParameterNames.Smpl_CyclesInAveragedData].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_CyclesInAveragedData].Value = value;
+                CommandParameters13[ParameterNames.Smpl_CyclesInAveragedData].Value = value;
             }
         }
 
@@ -375,11 +375,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_PointsInAveragedData].ValueAsInt;
+                return CommandParameters13[ParameterNames.Smpl_PointsInAveragedData].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_PointsInAveragedData].Value = value;
+                CommandParameters13[ParameterNames.Smpl_PointsInAveragedData].Value = value;
             }
         }
 
@@ -387,11 +387,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_AddsPerPoint].ValueAsInt;
+                return CommandParameters13[ParameterNames.Smpl_AddsPerPoint].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_AddsPerPoint].Value = value;
+                CommandParameters13[ParameterNames.Smpl_AddsPerPoint].Value = value;
             }
         }
 
@@ -399,11 +399,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_LineFrequencyLowerThreshold].ValueAsDouble;
+                return CommandParameters13[ParameterNames.Smpl_LineFrequencyLowerThreshold].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_LineFrequencyLowerThreshold].Value = value;
+                CommandParameters13[ParameterNames.Smpl_LineFrequencyLowerThreshold].Value = value;
             }
         }
 
@@ -411,11 +411,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.Smpl_LineFrequencyUpperThreshold].ValueAsDouble;
+                return CommandParameters13[ParameterNames.Smpl_LineFrequencyUpperThreshold].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.Smpl_LineFrequencyUpperThreshold].Value = value;
+                CommandParameters13[ParameterNames.Smpl_LineFrequencyUpperThreshold].Value = value;
             }
         }
 
@@ -423,11 +423,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.SteadyStateMaximumTime].ValueAsDouble;
+                return CommandParameters13[ParameterNames.SteadyStateMaximumTime].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.SteadyStateMaximumTime].Value = value;
+                CommandParameters13[ParameterNames.SteadyStateMaximumTime].Value = value;
             }
         }
 
@@ -435,11 +435,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.SteadyStateMinimumCycles].ValueAsInt;
+                return CommandParameters13[ParameterNames.SteadyStateMinimumCycles].ValueAsInt;
             }
             set
             {
-                CommandParameters[ParameterNames.SteadyStateMinimumCycles].Value = value;
+                CommandParameters13[ParameterNames.SteadyStateMinimumCycles].Value = value;
             }
         }
 
@@ -447,11 +447,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.SteadyStateFraction].ValueAsDouble;
+                return CommandParameters13[ParameterNames.SteadyStateFraction].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.SteadyStateFraction].Value = value;
+                CommandParameters13[ParameterNames.SteadyStateFraction].Value = value;
             }
         }
 
@@ -460,11 +460,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedMeasuredValue].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedMeasuredValue].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedMeasuredValue].Value = value;
+                CommandParameters13[ParameterNames.PredictedMeasuredValue].Value = value;
             }
         }
 
@@ -473,11 +473,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedZ].Value as List<Complex>;
+                return CommandParameters13[ParameterNames.PredictedZ].Value as List<Complex>;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedZ].Value = value;
+                CommandParameters13[ParameterNames.PredictedZ].Value = value;
             }
         }
 
@@ -486,11 +486,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedCurrent].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedCurrent].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedCurrent].Value = value;
+                CommandParameters13[ParameterNames.PredictedCurrent].Value = value;
             }
         }
 
@@ -499,11 +499,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncNoiseX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncNoiseX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncNoiseX].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncNoiseX].Value = value;
             }
         }
 
@@ -512,11 +512,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncNoiseY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncNoiseY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncNoiseY].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncNoiseY].Value = value;
             }
         }
 
@@ -525,11 +525,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncVoltageX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncVoltageX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncVoltageX].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncVoltageX].Value = value;
             }
         }
 
@@ -538,11 +538,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncVoltageY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncVoltageY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncVoltageY].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncVoltageY].Value = value;
             }
         }
 
@@ -551,11 +551,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncOffsetX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncOffsetX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncOffsetX].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncOffsetX].Value = value;
             }
         }
 
@@ -564,11 +564,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncOffsetY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncOffsetY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncOffsetY].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncOffsetY].Value = value;
             }
         }
 
@@ -577,11 +577,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncAmplitudeX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncAmplitudeX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncAmplitudeX].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncAmplitudeX].Value = value;
             }
         }
 
@@ -590,11 +590,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBncAmplitudeY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBncAmplitudeY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBncAmplitudeY].Value = value;
+                CommandParameters13[ParameterNames.PredictedBncAmplitudeY].Value = value;
             }
         }
 
@@ -603,11 +603,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.GainX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.GainX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.GainX].Value = value;
+                CommandParameters13[ParameterNames.GainX].Value = value;
             }
         }
 
@@ -616,11 +616,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.GainY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.GainY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.GainY].Value = value;
+                CommandParameters13[ParameterNames.GainY].Value = value;
             }
         }
 
@@ -629,11 +629,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AutomaticGainingX].ValueAsBoolean;
+                return CommandParameters13[ParameterNames.AutomaticGainingX].ValueAsBoolean;
             }
             set
             {
-                CommandParameters[ParameterNames.AutomaticGainingX].Value = value;
+                CommandParameters13[ParameterNames.AutomaticGainingX].Value = value;
             }
         }
 
@@ -648,11 +648,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AutomaticGainingY].ValueAsBoolean;
+                return CommandParameters13[ParameterNames.AutomaticGainingY].ValueAsBoolean;
             }
             set
             {
-                CommandParameters[ParameterNames.AutomaticGainingY].Value = value;
+                CommandParameters13[ParameterNames.AutomaticGainingY].Value = value;
             }
         }
 
@@ -667,11 +667,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBiasedOffsetX].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBiasedOffsetX].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBiasedOffsetX].Value = value;
+                CommandParameters13[ParameterNames.PredictedBiasedOffsetX].Value = value;
             }
         }
 
@@ -680,11 +680,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.PredictedBiasedOffsetY].ValueAsDouble;
+                return CommandParameters13[ParameterNames.PredictedBiasedOffsetY].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.PredictedBiasedOffsetY].Value = value;
+                CommandParameters13[ParameterNames.PredictedBiasedOffsetY].Value = value;
             }
         }
 
@@ -693,11 +693,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AutomaticOffsetCompensationX].ValueAsBoolean;
+                return CommandParameters13[ParameterNames.AutomaticOffsetCompensationX].ValueAsBoolean;
             }
             set
             {
-                CommandParameters[ParameterNames.AutomaticOffsetCompensationX].Value = value;
+                CommandParameters13[ParameterNames.AutomaticOffsetCompensationX].Value = value;
             }
         }
 
@@ -706,11 +706,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.AutomaticOffsetCompensationY].ValueAsBoolean;
+                return CommandParameters13[ParameterNames.AutomaticOffsetCompensationY].ValueAsBoolean;
             }
             set
             {
-                CommandParameters[ParameterNames.AutomaticOffsetCompensationY].Value = value;
+                CommandParameters13[ParameterNames.AutomaticOffsetCompensationY].Value = value;
             }
         }
 
@@ -740,8 +740,8 @@ namespace LanvaVan.Renteria
                 // Only dynamic signal parameters owned by this command are removed, and then
                 // re-added as the sampler flags require. Removed instances are reused so their
                 // collected values survive.
-                CommandParameters tobedeleted = new CommandParameters();
-                foreach (var param in this.CommandParameters)
+                CommandParameters13 tobedeleted = new CommandParameters13();
+                foreach (var param in this.CommandParameters13)
                 {
                     if (param.Parent.Equals(this) && (param.ParameterType & ParameterType.Dynamic) == ParameterType.Dynamic && SignalParameters.Contains(param.Name))
                     {
@@ -751,7 +751,7 @@ namespace LanvaVan.Renteria
 
                 foreach (var param in tobedeleted)
                 {
-                    this.CommandParameters.Remove(param);
+                    this.CommandParameters13.Remove(param);
                 }
 
                 _FIASampler = value;
@@ -759,7 +759,7 @@ namespace LanvaVan.Renteria
                 if (FIASampler != null)
                 {
                     // The dynamic parameters
-                    CommandParameters dynamicP = new CommandParameters();
+                    CommandParameters13 dynamicP = new CommandParameters13();
                     if (FIASampler.SampleTimeDomainX || FIASampler.SampleTimeDomainY)
                     {
                         if (tobedeleted.Contains(ParameterNames.RawTime))
@@ -878,7 +878,7 @@ namespace LanvaVan.Renteria
                     }
 
                     dynamicP.SetParent(this);
-                    CommandParameters.Add(dynamicP);
+                    CommandParameters13.Add(dynamicP);
                 }
 
                 // Labels are refreshed because the set of dynamic parameters may have changed.
@@ -893,11 +893,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawTime].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawTime].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawTime].Value = value;
+                CommandParameters13[ParameterNames.RawTime].Value = value;
             }
         }
         /// <summary>
@@ -907,11 +907,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawADCResolutionX].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawADCResolutionX].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawADCResolutionX].Value = value;
+                CommandParameters13[ParameterNames.RawADCResolutionX].Value = value;
             }
         }
 
@@ -922,11 +922,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawADCResolutionY].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawADCResolutionY].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawADCResolutionY].Value = value;
+                CommandParameters13[ParameterNames.RawADCResolutionY].Value = value;
             }
         }
 
@@ -937,11 +937,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawChannelX].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawChannelX].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawChannelX].Value = value;
+                CommandParameters13[ParameterNames.RawChannelX].Value = value;
             }
         }
         /// <summary>
@@ -951,11 +951,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawChannelY].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawChannelY].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawChannelY].Value = value;
+                CommandParameters13[ParameterNames.RawChannelY].Value = value;
             }
         }
 
@@ -966,11 +966,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawFrequencies].Value as List<double>;
+                return CommandParameters13[ParameterNames.RawFrequencies].Value as List<double>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawFrequencies].Value = value;
+                CommandParameters13[ParameterNames.RawFrequencies].Value = value;
             }
         }
 
@@ -1002,11 +1002,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawFFTX].Value as List<Complex>;
+                return CommandParameters13[ParameterNames.RawFFTX].Value as List<Complex>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawFFTX].Value = value;
+                CommandParameters13[ParameterNames.RawFFTX].Value = value;
             }
         }
 
@@ -1040,11 +1040,11 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.RawFFTY].Value as List<Complex>;
+                return CommandParameters13[ParameterNames.RawFFTY].Value as List<Complex>;
             }
             set
             {
-                CommandParameters[ParameterNames.RawFFTY].Value = value;
+                CommandParameters13[ParameterNames.RawFFTY].Value = value;
             }
         }
 
@@ -1069,72 +1069,72 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return CommandParameters[ParameterNames.CurrentRangeError].ValueAsDouble;
+                return CommandParameters13[ParameterNames.CurrentRangeError].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.CurrentRangeError].Value = value;
+                CommandParameters13[ParameterNames.CurrentRangeError].Value = value;
             }
         }
 
         public List<double> Time
         {
-            get { return CommandParameters[ParameterNames.Time].Value as List<double>; }
-            set { CommandParameters[ParameterNames.Time].Value = value; }
+            get { return CommandParameters13[ParameterNames.Time].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.Time].Value = value; }
         }
 
         public List<double> Frequency
         {
-            get { return CommandParameters[ParameterNames.Frequency].Value as List<double>; }
-            set { CommandParameters[ParameterNames.Frequency].Value = value; }
+            get { return CommandParameters13[ParameterNames.Frequency].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.Frequency].Value = value; }
         }
 
         public List<Complex> Transfer
         {
-            get { return CommandParameters[ParameterNames.Transfer].Value as List<Complex>; }
-            set { CommandParameters[ParameterNames.Transfer].Value = value; }
+            get { return CommandParameters13[ParameterNames.Transfer].Value as List<Complex>; }
+            set { CommandParameters13[ParameterNames.Transfer].Value = value; }
         }
 
         public List<double> H_Real
         {
-            get { return CommandParameters[ParameterNames.H_Real].Value as List<double>; }
-            set { CommandParameters[ParameterNames.H_Real].Value = value; }
+            get { return CommandParameters13[ParameterNames.H_Real].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.H_Real].Value = value; }
         }
 
         public List<double> H_Imaginary
         {
-            get { return CommandParameters[ParameterNames.H_Imaginary].Value as List<double>; }
-            set { CommandParameters[ParameterNames.H_Imaginary].Value = value; }
+            get { return CommandParameters13[ParameterNames.H_Imaginary].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.H_Imaginary].Value = value; }
         }
 
         public List<double> H_Modulus
         {
-            get { return CommandParameters[ParameterNames.H_Modulus].Value as List<double>; }
-            set { CommandParameters[ParameterNames.H_Modulus].Value = value; }
+            get { return CommandParameters13[ParameterNames.H_Modulus].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.H_Modulus].Value = value; }
         }
 
         public List<double> H_Argument
         {
-            get { return CommandParameters[ParameterNames.H_Argument].Value as List<double>; }
-            set { CommandParameters[ParameterNames.H_Argument].Value = value; }
+            get { return CommandParameters13[ParameterNames.H_Argument].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.H_Argument].Value = value; }
         }
 
         public List<double> H_Phase
         {
-            get { return CommandParameters[ParameterNames.H_Phase].Value as List<double>; }
-            set { CommandParameters[ParameterNames.H_Phase].Value = value; }
+            get { return CommandParameters13[ParameterNames.H_Phase].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.H_Phase].Value = value; }
         }
 
         public List<double> ChannelXDC
         {
-            get { return CommandParameters[ParameterNames.ChannelXDC].Value as List<double>; }
-            set { CommandParameters[ParameterNames.ChannelXDC].Value = value; }
+            get { return CommandParameters13[ParameterNames.ChannelXDC].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.ChannelXDC].Value = value; }
         }
 
         public List<double> ChannelYDC
         {
-            get { return CommandParameters[ParameterNames.ChannelYDC].Value as List<double>; }
-            set { CommandParameters[ParameterNames.ChannelYDC].Value = value; }
+            get { return CommandParameters13[ParameterNames.ChannelYDC].Value as List<double>; }
+            set { CommandParameters13[ParameterNames.ChannelYDC].Value = value; }
         }
 
         [Category("Control")]
@@ -1243,82 +1243,82 @@ namespace LanvaVan.Renteria
             this.Smpl_CalculationMethod = CalculationMethod.IntegrationTime;
 
             // DSG
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.DsgFrequency, ParameterNames.DsgFrequency, new ParameterObject(100.0)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.DsgAmplitude, ParameterNames.DsgAmplitude, new ParameterObject(0.1)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.DsgWaveShape, ParameterNames.DsgWaveShape, new ParameterObject<Fra2.WaveType>(Fra2.WaveType.Sine)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AmplitudeUnit, ParameterNames.AmplitudeUnit, new ParameterObject(string.Empty)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AmplitudeRms, ParameterNames.AmplitudeRms, new ParameterObject(true)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.DsgFrequency, ParameterNames.DsgFrequency, new ParameterObject(100.0)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.DsgAmplitude, ParameterNames.DsgAmplitude, new ParameterObject(0.1)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.DsgWaveShape, ParameterNames.DsgWaveShape, new ParameterObject<Fra2.WaveType>(Fra2.WaveType.Sine)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AmplitudeUnit, ParameterNames.AmplitudeUnit, new ParameterObject(string.Empty)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AmplitudeRms, ParameterNames.AmplitudeRms, new ParameterObject(true)));
 
             // Smpl
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.SteadyStateMaximumTime, ParameterNames.SteadyStateMaximumTime, new ParameterObject(1.0)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.SteadyStateMinimumCycles, ParameterNames.SteadyStateMinimumCycles, new ParameterObject(10)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.SteadyStateFraction, ParameterNames.SteadyStateFraction, new ParameterObject(0.0)));            
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.SteadyStateMaximumTime, ParameterNames.SteadyStateMaximumTime, new ParameterObject(1.0)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.SteadyStateMinimumCycles, ParameterNames.SteadyStateMinimumCycles, new ParameterObject(10)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.SteadyStateFraction, ParameterNames.SteadyStateFraction, new ParameterObject(0.0)));            
 
             // Controlintermediates
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedMeasuredValue, ParameterNames.PredictedMeasuredValue, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedCurrent, ParameterNames.PredictedCurrent, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncNoiseX, ParameterNames.PredictedBncNoiseX, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncNoiseY, ParameterNames.PredictedBncNoiseY, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncVoltageX, ParameterNames.PredictedBncVoltageX, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncVoltageY, ParameterNames.PredictedBncVoltageY, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncOffsetX, ParameterNames.PredictedBncOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncOffsetY, ParameterNames.PredictedBncOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetX, ParameterNames.PredictedBiasedOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeX, ParameterNames.PredictedBncAmplitudeX, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeY, ParameterNames.PredictedBncAmplitudeY, new ParameterObject(0.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetY, ParameterNames.PredictedBiasedOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedMeasuredValue, ParameterNames.PredictedMeasuredValue, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedCurrent, ParameterNames.PredictedCurrent, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncNoiseX, ParameterNames.PredictedBncNoiseX, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncNoiseY, ParameterNames.PredictedBncNoiseY, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncVoltageX, ParameterNames.PredictedBncVoltageX, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncVoltageY, ParameterNames.PredictedBncVoltageY, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncOffsetX, ParameterNames.PredictedBncOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncOffsetY, ParameterNames.PredictedBncOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetX, ParameterNames.PredictedBiasedOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeX, ParameterNames.PredictedBncAmplitudeX, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeY, ParameterNames.PredictedBncAmplitudeY, new ParameterObject(0.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetY, ParameterNames.PredictedBiasedOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
 
             // Control
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.GainX, ParameterNames.GainX, new ParameterObject(1.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.GainY, ParameterNames.GainY, new ParameterObject(1.0), IParameterDirection.InOut));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticGainingX, ParameterNames.AutomaticGainingX, new ParameterObject(AutomaticGainingMethod.Full), IParameterDirection.In));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticGainingY, ParameterNames.AutomaticGainingY, new ParameterObject(AutomaticGainingMethod.Full), IParameterDirection.In));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationX, ParameterNames.AutomaticOffsetCompensationX, new ParameterObject(true), IParameterDirection.In));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationY, ParameterNames.AutomaticOffsetCompensationY, new ParameterObject(true), IParameterDirection.In));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.GainX, ParameterNames.GainX, new ParameterObject(1.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.GainY, ParameterNames.GainY, new ParameterObject(1.0), IParameterDirection.InOut));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticGainingX, ParameterNames.AutomaticGainingX, new ParameterObject(AutomaticGainingMethod.Full), IParameterDirection.In));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticGainingY, ParameterNames.AutomaticGainingY, new ParameterObject(AutomaticGainingMethod.Full), IParameterDirection.In));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationX, ParameterNames.AutomaticOffsetCompensationX, new ParameterObject(true), IParameterDirection.In));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationY, ParameterNames.AutomaticOffsetCompensationY, new ParameterObject(true), IParameterDirection.In));
 
             // Results
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.CurrentRangeError, ParameterNames.CurrentRangeError, new ParameterObject(0.0), IParameterDirection.Out, "%", ParameterType.Result));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Time, ParameterNames.Time, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Frequency, ParameterNames.Frequency, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Transfer, ParameterNames.Transfer, new ParameterObject(new List<Complex>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.H_Real, ParameterNames.H_Real, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.H_Imaginary, ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.H_Modulus, ParameterNames.H_Modulus, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.H_Argument, ParameterNames.H_Argument, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.H_Phase, ParameterNames.H_Phase, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.CurrentRangeError, ParameterNames.CurrentRangeError, new ParameterObject(0.0), IParameterDirection.Out, "%", ParameterType.Result));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Time, ParameterNames.Time, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Frequency, ParameterNames.Frequency, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Transfer, ParameterNames.Transfer, new ParameterObject(new List<Complex>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.H_Real, ParameterNames.H_Real, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.H_Imaginary, ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.H_Modulus, ParameterNames.H_Modulus, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.H_Argument, ParameterNames.H_Argument, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.H_Phase, ParameterNames.H_Phase, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
 
             // Sampler settings
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_IntegrationTime, "Smpl_IntegrationTime", new ParameterObject(1.0)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_IntegrationCycles, "Smpl_IntegrationCycles", new ParameterObject(1)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_CyclesInAveragedData, "Smpl_CyclesInAveragedData", new ParameterObject(128)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_PointsInAveragedData, "Smpl_PointsInAveragedData", new ParameterObject(4096)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_AddsPerPoint, "Smpl_AddsPerPoint", new ParameterObject(1)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyLowerThreshold, "Smpl_LineFrequencyLowerThreshold", new ParameterObject(20.0)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyUpperThreshold, "Smpl_LineFrequencyUpperThreshold", new ParameterObject(20.0)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_IntegrationTime, "Smpl_IntegrationTime", new ParameterObject(1.0)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_IntegrationCycles, "Smpl_IntegrationCycles", new ParameterObject(1)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_CyclesInAveragedData, "Smpl_CyclesInAveragedData", new ParameterObject(128)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_PointsInAveragedData, "Smpl_PointsInAveragedData", new ParameterObject(4096)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_AddsPerPoint, "Smpl_AddsPerPoint", new ParameterObject(1)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyLowerThreshold, "Smpl_LineFrequencyLowerThreshold", new ParameterObject(20.0)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyUpperThreshold, "Smpl_LineFrequencyUpperThreshold", new ParameterObject(20.0)));
 
             // Automatic settings
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticAmplitudeCompensation, ParameterNames.AutomaticAmplitudeCompensation, new ParameterObject(true), IParameterDirection.In, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.MeasurementCount, ParameterNames.MeasurementCount, new ParameterObject(0), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticAmplitudeCompensation, ParameterNames.AutomaticAmplitudeCompensation, new ParameterObject(true), IParameterDirection.In, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.MeasurementCount, ParameterNames.MeasurementCount, new ParameterObject(0), IParameterDirection.Out, string.Empty, ParameterType.None));
 
             // FIA plot output                        
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_Index, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_CurrentRange, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_CurrentRangeError, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudeMV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudeMVY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudePV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OffsetX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_VoltageX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_NoiseX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OverloadX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_ResolutionX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OffsetY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_VoltageY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_NoiseY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OverloadY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_ResolutionY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
-            this.CommandParameters.SetParent(this);
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_Index, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_CurrentRange, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_CurrentRangeError, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudeMV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudeMVY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudePV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OffsetX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_VoltageX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_NoiseX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OverloadX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_ResolutionX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OffsetY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_VoltageY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_NoiseY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OverloadY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_ResolutionY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+            this.CommandParameters13.SetParent(this);
 
             this.FCL = fcl;
             this.FIASampler = new FIASampler(FCL);
@@ -1725,22 +1725,22 @@ namespace LanvaVan.Renteria
             FIAAutomaticCurrentRanging cr = new FIAAutomaticCurrentRanging(hei, HOptionAutomaticCurrentRanging.Find(this.Options, hei));
 
             int index = 1;
-            CommandParameters[ParameterNames.Control_Index].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_CurrentRange].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_CurrentRangeError].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_AmplitudeMVY].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_AmplitudeMV].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_AmplitudePV].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_OverloadX].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_ResolutionX].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_OffsetX].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_VoltageX].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_NoiseX].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_OverloadY].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_ResolutionY].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_OffsetY].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_VoltageY].Value = new List<double>();
-            CommandParameters[ParameterNames.Control_NoiseY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_Index].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_CurrentRange].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_CurrentRangeError].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_AmplitudeMVY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_AmplitudeMV].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_AmplitudePV].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_OverloadX].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_ResolutionX].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_OffsetX].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_VoltageX].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_NoiseX].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_OverloadY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_ResolutionY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_OffsetY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_VoltageY].Value = new List<double>();
+            CommandParameters13[ParameterNames.Control_NoiseY].Value = new List<double>();
 
             ImpedanceAnalyzer.ChannelX.GainReset();
             ImpedanceAnalyzer.ChannelY.GainReset();
@@ -2500,22 +2500,22 @@ namespace LanvaVan.Renteria
                     }
                 }
 
-                (CommandParameters[ParameterNames.Control_Index].Value as List<double>).Add(index++);
-                (CommandParameters[ParameterNames.Control_CurrentRange].Value as List<double>).Add(Convert.ToDouble(fhe.CurrentRange));
-                (CommandParameters[ParameterNames.Control_CurrentRangeError].Value as List<double>).Add(fhe.CurrentRangeError);
-                (CommandParameters[ParameterNames.Control_AmplitudeMVY].Value as List<double>).Add(fhe.yAmplitudeMV);
-                (CommandParameters[ParameterNames.Control_AmplitudeMV].Value as List<double>).Add(fhe.xAmplitudeMV);
-                (CommandParameters[ParameterNames.Control_AmplitudePV].Value as List<double>).Add(fhe.AmplitudePV);
-                (CommandParameters[ParameterNames.Control_OverloadX].Value as List<double>).Add(Convert.ToDouble(fhe.xOverload));
-                (CommandParameters[ParameterNames.Control_ResolutionX].Value as List<double>).Add(Convert.ToDouble(fhe.xResolution));
-                (CommandParameters[ParameterNames.Control_OffsetX].Value as List<double>).Add(fhe.xPredictedtedBncOffset);
-                (CommandParameters[ParameterNames.Control_VoltageX].Value as List<double>).Add(fhe.xPredictedtedBncVoltage);
-                (CommandParameters[ParameterNames.Control_NoiseX].Value as List<double>).Add(fhe.xPredictedtedBncNoise);
-                (CommandParameters[ParameterNames.Control_OverloadY].Value as List<double>).Add(Convert.ToDouble(fhe.yOverload));
-                (CommandParameters[ParameterNames.Control_ResolutionY].Value as List<double>).Add(Convert.ToDouble(fhe.yResolution));
-                (CommandParameters[ParameterNames.Control_OffsetY].Value as List<double>).Add(fhe.yPredictedtedBncOffset);
-                (CommandParameters[ParameterNames.Control_VoltageY].Value as List<double>).Add(fhe.yPredictedtedBncVoltage);
-                (CommandParameters[ParameterNames.Control_NoiseY].Value as List<double>).Add(fhe.yPredictedtedBncNoise);
+                (CommandParameters13[ParameterNames.Control_Index].Value as List<double>).Add(index++);
+                (CommandParameters13[ParameterNames.Control_CurrentRange].Value as List<double>).Add(Convert.ToDouble(fhe.CurrentRange));
+                (CommandParameters13[ParameterNames.Control_CurrentRangeError].Value as List<double>).Add(fhe.CurrentRangeError);
+                (CommandParameters13[ParameterNames.Control_AmplitudeMVY].Value as List<double>).Add(fhe.yAmplitudeMV);
+                (CommandParameters13[ParameterNames.Control_AmplitudeMV].Value as List<double>).Add(fhe.xAmplitudeMV);
+                (CommandParameters13[ParameterNames.Control_AmplitudePV].Value as List<double>).Add(fhe.AmplitudePV);
+                (CommandParameters13[ParameterNames.Control_OverloadX].Value as List<double>).Add(Convert.ToDouble(fhe.xOverload));
+                (CommandParameters13[ParameterNames.Control_ResolutionX].Value as List<double>).Add(Convert.ToDouble(fhe.xResolution));
+                (CommandParameters13[ParameterNames.Control_OffsetX].Value as List<double>).Add(fhe.xPredictedtedBncOffset);
+                (CommandParameters13[ParameterNames.Control_VoltageX].Value as List<double>).Add(fhe.xPredictedtedBncVoltage);
+                (CommandParameters13[ParameterNames.Control_NoiseX].Value as List<double>).Add(fhe.xPredictedtedBncNoise);
+                (CommandParameters13[ParameterNames.Control_OverloadY].Value as List<double>).Add(Convert.ToDouble(fhe.yOverload));
+                (CommandParameters13[ParameterNames.Control_ResolutionY].Value as List<double>).Add(Convert.ToDouble(fhe.yResolution));
+                (CommandParameters13[ParameterNames.Control_OffsetY].Value as List<double>).Add(fhe.yPredictedtedBncOffset);
+                (CommandParameters13[ParameterNames.Control_VoltageY].Value as List<double>).Add(fhe.yPredictedtedBncVoltage);
+                (CommandParameters13[ParameterNames.Control_NoiseY].Value as List<double>).Add(fhe.yPredictedtedBncNoise);
                
                 RawIntermediateChannelX.Clear();
                 RawIntermediateChannelY.Clear();
@@ -2588,62 +2588,62 @@ namespace LanvaVan.Renteria
         {
             FIASampler.FIAInputSelectionProperty inputProps = FIASampler.FIAInputSelectionProperties[inputselection];
             this.AmplitudeUnit = inputProps.DsgAmplitudeUnit;
-            if (CommandParameters.Contains(ParameterNames.RawTime))
+            if (CommandParameters13.Contains(ParameterNames.RawTime))
             {
-                CommandParameters[ParameterNames.RawTime].Text = Properties.Resource.ImpedanceTime;
-                CommandParameters[ParameterNames.RawTime].Unit = Properties.Resource.ImpedanceTimeUnit;
+                CommandParameters13[ParameterNames.RawTime].Text = Properties.Resource.ImpedanceTime;
+                CommandParameters13[ParameterNames.RawTime].Unit = Properties.Resource.ImpedanceTimeUnit;
             }
-            if (CommandParameters.Contains(ParameterNames.RawChannelX))
+            if (CommandParameters13.Contains(ParameterNames.RawChannelX))
             {
-                CommandParameters[ParameterNames.RawChannelX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.ac);
-                CommandParameters[ParameterNames.RawChannelX].Unit = inputProps.ChannelXUnit;
+                CommandParameters13[ParameterNames.RawChannelX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.ac);
+                CommandParameters13[ParameterNames.RawChannelX].Unit = inputProps.ChannelXUnit;
             }
-            if (CommandParameters.Contains(ParameterNames.RawADCResolutionX))
+            if (CommandParameters13.Contains(ParameterNames.RawADCResolutionX))
             {
-                CommandParameters[ParameterNames.RawADCResolutionX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.Resolution);
-                CommandParameters[ParameterNames.RawADCResolutionX].Unit = "%";
+                CommandParameters13[ParameterNames.RawADCResolutionX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.Resolution);
+                CommandParameters13[ParameterNames.RawADCResolutionX].Unit = "%";
             }
-            if (CommandParameters.Contains(ParameterNames.RawFrequencies))
+            if (CommandParameters13.Contains(ParameterNames.RawFrequencies))
             {
-                CommandParameters[ParameterNames.RawFrequencies].Text = Properties.Resource.ImpedanceFrequency;
-                CommandParameters[ParameterNames.RawFrequencies].Unit = Properties.Resource.ImpedanceFrequencyUnit;
+                CommandParameters13[ParameterNames.RawFrequencies].Text = Properties.Resource.ImpedanceFrequency;
+                CommandParameters13[ParameterNames.RawFrequencies].Unit = Properties.Resource.ImpedanceFrequencyUnit;
             }
-            if (CommandParameters.Contains(ParameterNames.RawFFTX))
+            if (CommandParameters13.Contains(ParameterNames.RawFFTX))
             {
-                CommandParameters[ParameterNames.RawFFTX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.FrequencyDomain);
+                CommandParameters13[ParameterNames.RawFFTX].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.FrequencyDomain);
             }
-            if(CommandParameters.Contains(ParameterNames.ChannelXDC))
+            if(CommandParameters13.Contains(ParameterNames.ChannelXDC))
             {
-                CommandParameters[ParameterNames.ChannelXDC].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.dc);
-                CommandParameters[ParameterNames.ChannelXDC].Unit = inputProps.ChannelXUnit;
+                CommandParameters13[ParameterNames.ChannelXDC].Text = string.Format("{0} {1}", inputProps.ChannelXText, Properties.Resource.dc);
+                CommandParameters13[ParameterNames.ChannelXDC].Unit = inputProps.ChannelXUnit;
             }
-            if (CommandParameters.Contains(ParameterNames.RawChannelY))
+            if (CommandParameters13.Contains(ParameterNames.RawChannelY))
             {
-                CommandParameters[ParameterNames.RawChannelY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.ac);
-                CommandParameters[ParameterNames.RawChannelY].Unit = inputProps.ChannelYUnit;
+                CommandParameters13[ParameterNames.RawChannelY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.ac);
+                CommandParameters13[ParameterNames.RawChannelY].Unit = inputProps.ChannelYUnit;
             }
-            if (CommandParameters.Contains(ParameterNames.RawADCResolutionY))
+            if (CommandParameters13.Contains(ParameterNames.RawADCResolutionY))
             {
-                CommandParameters[ParameterNames.RawADCResolutionY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.Resolution);
-                CommandParameters[ParameterNames.RawADCResolutionY].Unit = "%";
+                CommandParameters13[ParameterNames.RawADCResolutionY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.Resolution);
+                CommandParameters13[ParameterNames.RawADCResolutionY].Unit = "%";
             }
-            if (CommandParameters.Contains(ParameterNames.RawFFTY))
+            if (CommandParameters13.Contains(ParameterNames.RawFFTY))
             {
-                CommandParameters[ParameterNames.RawFFTY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.FrequencyDomain);
+                CommandParameters13[ParameterNames.RawFFTY].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.FrequencyDomain);
             }
-            if (CommandParameters.Contains(ParameterNames.ChannelYDC))
+            if (CommandParameters13.Contains(ParameterNames.ChannelYDC))
             {
-                CommandParameters[ParameterNames.ChannelYDC].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.dc);
-                CommandParameters[ParameterNames.ChannelYDC].Unit = inputProps.ChannelYUnit;
+                CommandParameters13[ParameterNames.ChannelYDC].Text = string.Format("{0} {1}", inputProps.ChannelYText, Properties.Resource.dc);
+                CommandParameters13[ParameterNames.ChannelYDC].Unit = inputProps.ChannelYUnit;
             }
-            CommandParameters[ParameterNames.H_Modulus].Text = inputProps.TransferText;
-            CommandParameters[ParameterNames.H_Modulus].Unit = inputProps.TransferUnit;
-            CommandParameters[ParameterNames.H_Phase].Text = inputProps.PhaseText;
-            CommandParameters[ParameterNames.H_Phase].Unit = Symbols.Degrees;
-            CommandParameters[ParameterNames.H_Real].Text = inputProps.RealText;
-            CommandParameters[ParameterNames.H_Real].Unit = inputProps.TransferUnit;
-            CommandParameters[ParameterNames.H_Imaginary].Text = inputProps.ImaginaryText;
-            CommandParameters[ParameterNames.H_Imaginary].Unit = inputProps.TransferUnit;
+            CommandParameters13[ParameterNames.H_Modulus].Text = inputProps.TransferText;
+            CommandParameters13[ParameterNames.H_Modulus].Unit = inputProps.TransferUnit;
+            CommandParameters13[ParameterNames.H_Phase].Text = inputProps.PhaseText;
+            CommandParameters13[ParameterNames.H_Phase].Unit = Symbols.Degrees;
+            CommandParameters13[ParameterNames.H_Real].Text = inputProps.RealText;
+            CommandParameters13[ParameterNames.H_Real].Unit = inputProps.TransferUnit;
+            CommandParameters13[ParameterNames.H_Imaginary].Text = inputProps.ImaginaryText;
+            CommandParameters13[ParameterNames.H_Imaginary].Unit = inputProps.TransferUnit;
 
             if (ImpedanceAnalyzer != null)
             {
@@ -2701,349 +2701,349 @@ namespace LanvaVan.Renteria
         void OnDeserialized(StreamingContext context)
         {
             // Results
-            if (!CommandParameters.Contains("CurrentRangeError"))
+            if (!CommandParameters13.Contains("CurrentRangeError"))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.CurrentRangeError, ParameterNames.CurrentRangeError, new ParameterObject(0.0), IParameterDirection.Out, "%", ParameterType.Result));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.CurrentRangeError, ParameterNames.CurrentRangeError, new ParameterObject(0.0), IParameterDirection.Out, "%", ParameterType.Result));
             }
-            CommandParameters[ParameterNames.CurrentRangeError].Parent = this;
-            if (!CommandParameters.Contains("Time"))
+            CommandParameters13[ParameterNames.CurrentRangeError].Parent = this;
+            if (!CommandParameters13.Contains("Time"))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Time, ParameterNames.Time, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Time, ParameterNames.Time, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
             }
-            CommandParameters[ParameterNames.Time].Parent = this;
+            CommandParameters13[ParameterNames.Time].Parent = this;
 
             // Control
-            if (!CommandParameters.Contains(ParameterNames.AmplitudeRms))
+            if (!CommandParameters13.Contains(ParameterNames.AmplitudeRms))
             {
-                this.CommandParameters.Add(new CommandParameter(this, ParameterNames.AmplitudeRms, ParameterNames.AmplitudeRms, new ParameterObject(false), IParameterDirection.In, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(this, ParameterNames.AmplitudeRms, ParameterNames.AmplitudeRms, new ParameterObject(false), IParameterDirection.In, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.AmplitudeRms].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.AmplitudeUnit))
+            CommandParameters13[ParameterNames.AmplitudeRms].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.AmplitudeUnit))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AmplitudeUnit, ParameterNames.AmplitudeUnit, new ParameterObject(string.Empty)));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AmplitudeUnit, ParameterNames.AmplitudeUnit, new ParameterObject(string.Empty)));
             }
-            CommandParameters[ParameterNames.AmplitudeUnit].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.AutomaticAmplitudeCompensation))
+            CommandParameters13[ParameterNames.AmplitudeUnit].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.AutomaticAmplitudeCompensation))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticAmplitudeCompensation, ParameterNames.AutomaticAmplitudeCompensation, new ParameterObject(true), IParameterDirection.In, string.Empty, ParameterType.None));                
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticAmplitudeCompensation, ParameterNames.AutomaticAmplitudeCompensation, new ParameterObject(true), IParameterDirection.In, string.Empty, ParameterType.None));                
             }
-            CommandParameters[ParameterNames.AutomaticAmplitudeCompensation].Parent = this;
+            CommandParameters13[ParameterNames.AutomaticAmplitudeCompensation].Parent = this;
 
-            if (!CommandParameters.Contains(ParameterNames.MeasurementCount))
+            if (!CommandParameters13.Contains(ParameterNames.MeasurementCount))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.MeasurementCount, ParameterNames.MeasurementCount, new ParameterObject(0), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.MeasurementCount, ParameterNames.MeasurementCount, new ParameterObject(0), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.MeasurementCount].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.AutomaticOffsetCompensationX))
+            CommandParameters13[ParameterNames.MeasurementCount].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.AutomaticOffsetCompensationX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationX, ParameterNames.AutomaticOffsetCompensationX, new ParameterObject(true), IParameterDirection.In));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationX, ParameterNames.AutomaticOffsetCompensationX, new ParameterObject(true), IParameterDirection.In));
             }
-            CommandParameters[ParameterNames.AutomaticOffsetCompensationX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.AutomaticOffsetCompensationY))
+            CommandParameters13[ParameterNames.AutomaticOffsetCompensationX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.AutomaticOffsetCompensationY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationY, ParameterNames.AutomaticOffsetCompensationY, new ParameterObject(true), IParameterDirection.In));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticOffsetCompensationY, ParameterNames.AutomaticOffsetCompensationY, new ParameterObject(true), IParameterDirection.In));
             }
-            CommandParameters[ParameterNames.AutomaticOffsetCompensationY].Parent = this;
+            CommandParameters13[ParameterNames.AutomaticOffsetCompensationY].Parent = this;
             // Stored AutomaticGainingMethod values are converted to a boolean plus an interactive
             // flag: Full keeps interactive gaining, Prediction disables it, and Off disables
             // gaining.
-            if (CommandParameters.Contains(ParameterNames.AutomaticGainingX) && CommandParameters[ParameterNames.AutomaticGainingX].Value is AutomaticGainingMethod)
+            if (CommandParameters13.Contains(ParameterNames.AutomaticGainingX) && CommandParameters13[ParameterNames.AutomaticGainingX].Value is AutomaticGainingMethod)
             {
-                switch ((AutomaticGainingMethod)CommandParameters[ParameterNames.AutomaticGainingX].Value)
+                switch ((AutomaticGainingMethod)CommandParameters13[ParameterNames.AutomaticGainingX].Value)
                 {
                     case AutomaticGainingMethod.Full:
-                        CommandParameters[ParameterNames.AutomaticGainingX].Value = true;
+                        CommandParameters13[ParameterNames.AutomaticGainingX].Value = true;
                         AutomaticGainingXInteractive = true;
                         break;
                     case AutomaticGainingMethod.Prediction:
-                        CommandParameters[ParameterNames.AutomaticGainingX].Value = true;
+                        CommandParameters13[ParameterNames.AutomaticGainingX].Value = true;
                         AutomaticGainingXInteractive = false;
                         break;
                     default:
-                        CommandParameters[ParameterNames.AutomaticGainingX].Value = false;
+                        CommandParameters13[ParameterNames.AutomaticGainingX].Value = false;
                         AutomaticGainingXInteractive = false;
                         break;
                 }
             }
-            if (CommandParameters.Contains(ParameterNames.AutomaticGainingY) && CommandParameters[ParameterNames.AutomaticGainingY].Value is AutomaticGainingMethod)
+            if (CommandParameters13.Contains(ParameterNames.AutomaticGainingY) && CommandParameters13[ParameterNames.AutomaticGainingY].Value is AutomaticGainingMethod)
             {
-                switch ((AutomaticGainingMethod)CommandParameters[ParameterNames.AutomaticGainingY].Value)
+                switch ((AutomaticGainingMethod)CommandParameters13[ParameterNames.AutomaticGainingY].Value)
                 {
                     case AutomaticGainingMethod.Full:
-                        CommandParameters[ParameterNames.AutomaticGainingY].Value = true;
+                        CommandParameters13[ParameterNames.AutomaticGainingY].Value = true;
                         AutomaticGainingYInteractive = true;
                         break;
                     case AutomaticGainingMethod.Prediction:
-                        CommandParameters[ParameterNames.AutomaticGainingY].Value = true;
+                        CommandParameters13[ParameterNames.AutomaticGainingY].Value = true;
                         AutomaticGainingYInteractive = false;
                         break;
                     default:
-                        CommandParameters[ParameterNames.AutomaticGainingY].Value = false;
+                        CommandParameters13[ParameterNames.AutomaticGainingY].Value = false;
                         AutomaticGainingYInteractive = false;
                         break;
                 }
             }
-            if (!CommandParameters.Contains(ParameterNames.AutomaticGainingX))
+            if (!CommandParameters13.Contains(ParameterNames.AutomaticGainingX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticGainingX, ParameterNames.AutomaticGainingX, new ParameterObject(true), IParameterDirection.In));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticGainingX, ParameterNames.AutomaticGainingX, new ParameterObject(true), IParameterDirection.In));
             }
-            CommandParameters[ParameterNames.AutomaticGainingX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.AutomaticGainingY))
+            CommandParameters13[ParameterNames.AutomaticGainingX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.AutomaticGainingY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.AutomaticGainingY, ParameterNames.AutomaticGainingY, new ParameterObject(true), IParameterDirection.In));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.AutomaticGainingY, ParameterNames.AutomaticGainingY, new ParameterObject(true), IParameterDirection.In));
             }
-            CommandParameters[ParameterNames.AutomaticGainingY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.GainX))
+            CommandParameters13[ParameterNames.AutomaticGainingY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.GainX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.GainX, ParameterNames.GainX, new ParameterObject(1.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.GainX, ParameterNames.GainX, new ParameterObject(1.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.GainX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.GainY))
+            CommandParameters13[ParameterNames.GainX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.GainY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.GainY, ParameterNames.GainY, new ParameterObject(1.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.GainY, ParameterNames.GainY, new ParameterObject(1.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.GainY].Parent = this;
+            CommandParameters13[ParameterNames.GainY].Parent = this;
             // An old MinimumResolutionGain parameter moves its value into the plain property and
             // is removed, unless it was already bound to ResolutionX.
-            if (CommandParameters.Contains("MinimumResolutionGainX") && this.Equals(CommandParameters["MinimumResolutionGainX"].Parent) && CommandParameters["MinimumResolutionGainX"].PropertyName != "ResolutionX")
+            if (CommandParameters13.Contains("MinimumResolutionGainX") && this.Equals(CommandParameters13["MinimumResolutionGainX"].Parent) && CommandParameters13["MinimumResolutionGainX"].PropertyName != "ResolutionX")
             {
-                MinimumResolutionX = CommandParameters["MinimumResolutionGainX"].ValueAsDouble;
-                this.CommandParameters.Remove(CommandParameters["MinimumResolutionGainX"]);
+                MinimumResolutionX = CommandParameters13["MinimumResolutionGainX"].ValueAsDouble;
+                this.CommandParameters13.Remove(CommandParameters13["MinimumResolutionGainX"]);
             }
-            if (CommandParameters.Contains("MinimumResolutionGainY") && this.Equals(CommandParameters["MinimumResolutionGainY"].Parent) && CommandParameters["MinimumResolutionGainY"].PropertyName != "ResolutionY")
+            if (CommandParameters13.Contains("MinimumResolutionGainY") && this.Equals(CommandParameters13["MinimumResolutionGainY"].Parent) && CommandParameters13["MinimumResolutionGainY"].PropertyName != "ResolutionY")
             {
-                MinimumResolutionY = CommandParameters["MinimumResolutionGainY"].ValueAsDouble;
-                this.CommandParameters.Remove(CommandParameters["MinimumResolutionGainY"]);
+                MinimumResolutionY = CommandParameters13["MinimumResolutionGainY"].ValueAsDouble;
+                this.CommandParameters13.Remove(CommandParameters13["MinimumResolutionGainY"]);
             }
 
 
             // Sample settings
-            if(!CommandParameters.Contains(ParameterNames.Smpl_LineFrequencyLowerThreshold))
+            if(!CommandParameters13.Contains(ParameterNames.Smpl_LineFrequencyLowerThreshold))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyLowerThreshold, "Smpl_LineFrequencyLowerThreshold", new ParameterObject(20.0)));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyLowerThreshold, "Smpl_LineFrequencyLowerThreshold", new ParameterObject(20.0)));
             }
-            CommandParameters[ParameterNames.Smpl_LineFrequencyLowerThreshold].Parent = this;
-            if(!CommandParameters.Contains(ParameterNames.Smpl_LineFrequencyUpperThreshold))
+            CommandParameters13[ParameterNames.Smpl_LineFrequencyLowerThreshold].Parent = this;
+            if(!CommandParameters13.Contains(ParameterNames.Smpl_LineFrequencyUpperThreshold))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyUpperThreshold, "Smpl_LineFrequencyUpperThreshold", new ParameterObject(20.0)));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Smpl_LineFrequencyUpperThreshold, "Smpl_LineFrequencyUpperThreshold", new ParameterObject(20.0)));
             }
-            CommandParameters[ParameterNames.Smpl_LineFrequencyUpperThreshold].Parent = this;
+            CommandParameters13[ParameterNames.Smpl_LineFrequencyUpperThreshold].Parent = this;
 
             // Control intermediates
-            if (CommandParameters.Contains("ChannelXResolution") && this.Equals(CommandParameters["ChannelXResolution"].Parent))
+            if (CommandParameters13.Contains("ChannelXResolution") && this.Equals(CommandParameters13["ChannelXResolution"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["ChannelXResolution"]);
+                CommandParameters13.Remove(CommandParameters13["ChannelXResolution"]);
             }
-            if (CommandParameters.Contains("ChannelYResolution") && this.Equals(CommandParameters["ChannelYResolution"].Parent))
+            if (CommandParameters13.Contains("ChannelYResolution") && this.Equals(CommandParameters13["ChannelYResolution"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["ChannelYResolution"]);
+                CommandParameters13.Remove(CommandParameters13["ChannelYResolution"]);
             }
-            if (CommandParameters.Contains("PID_AmplitudeMV") && this.Equals(CommandParameters["PID_AmplitudeMV"].Parent))
+            if (CommandParameters13.Contains("PID_AmplitudeMV") && this.Equals(CommandParameters13["PID_AmplitudeMV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_AmplitudeMV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_AmplitudeMV"]);
             }
-            if (CommandParameters.Contains("PID_AmplitudePV") && this.Equals(CommandParameters["PID_AmplitudePV"].Parent))
+            if (CommandParameters13.Contains("PID_AmplitudePV") && this.Equals(CommandParameters13["PID_AmplitudePV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_AmplitudePV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_AmplitudePV"]);
             }
-            if (CommandParameters.Contains("PID_ResolutionXMV") && this.Equals(CommandParameters["PID_ResolutionXMV"].Parent))
+            if (CommandParameters13.Contains("PID_ResolutionXMV") && this.Equals(CommandParameters13["PID_ResolutionXMV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_ResolutionXMV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_ResolutionXMV"]);
             }
-            if (CommandParameters.Contains("PID_ResolutionXPV") && this.Equals(CommandParameters["PID_ResolutionXPV"].Parent))
+            if (CommandParameters13.Contains("PID_ResolutionXPV") && this.Equals(CommandParameters13["PID_ResolutionXPV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_ResolutionXPV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_ResolutionXPV"]);
             }
-            if (CommandParameters.Contains("PID_ResolutionYMV") && this.Equals(CommandParameters["PID_ResolutionYMV"].Parent))
+            if (CommandParameters13.Contains("PID_ResolutionYMV") && this.Equals(CommandParameters13["PID_ResolutionYMV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_ResolutionYMV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_ResolutionYMV"]);
             }
-            if (CommandParameters.Contains("PID_ResolutionYPV") && this.Equals(CommandParameters["PID_ResolutionYPV"].Parent))
+            if (CommandParameters13.Contains("PID_ResolutionYPV") && this.Equals(CommandParameters13["PID_ResolutionYPV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_ResolutionYPV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_ResolutionYPV"]);
             }
-            if (CommandParameters.Contains("PID_OffsetXMV") && this.Equals(CommandParameters["PID_OffsetXMV"].Parent))
+            if (CommandParameters13.Contains("PID_OffsetXMV") && this.Equals(CommandParameters13["PID_OffsetXMV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_OffsetXMV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_OffsetXMV"]);
             }
-            if (CommandParameters.Contains("PID_OffsetXPV") && this.Equals(CommandParameters["PID_OffsetXPV"].Parent))
+            if (CommandParameters13.Contains("PID_OffsetXPV") && this.Equals(CommandParameters13["PID_OffsetXPV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_OffsetXPV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_OffsetXPV"]);
             }
-            if (CommandParameters.Contains("PID_OffsetYMV") && this.Equals(CommandParameters["PID_OffsetYMV"].Parent))
+            if (CommandParameters13.Contains("PID_OffsetYMV") && this.Equals(CommandParameters13["PID_OffsetYMV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_OffsetYMV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_OffsetYMV"]);
             }
-            if (CommandParameters.Contains("PID_OffsetYPV") && this.Equals(CommandParameters["PID_OffsetYPV"].Parent))
+            if (CommandParameters13.Contains("PID_OffsetYPV") && this.Equals(CommandParameters13["PID_OffsetYPV"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_OffsetYPV"]);
+                CommandParameters13.Remove(CommandParameters13["PID_OffsetYPV"]);
             }
-            if (CommandParameters.Contains("PID_Index") && this.Equals(CommandParameters["PID_Index"].Parent))
+            if (CommandParameters13.Contains("PID_Index") && this.Equals(CommandParameters13["PID_Index"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PID_Index"]);
+                CommandParameters13.Remove(CommandParameters13["PID_Index"]);
             }
             // Parameters saved under the misspelt Predictedted names are renamed in place so their
             // values carry over.
-            if (CommandParameters.Contains("PredictedtedBncVoltageX") && this.Equals(CommandParameters["PredictedtedBncVoltageX"].Parent))
+            if (CommandParameters13.Contains("PredictedtedBncVoltageX") && this.Equals(CommandParameters13["PredictedtedBncVoltageX"].Parent))
             {
-                CommandParameters["PredictedtedBncVoltageX"].Name = CommandParameters["PredictedtedBncVoltageX"].PropertyName = ParameterNames.PredictedBncVoltageX;
+                CommandParameters13["PredictedtedBncVoltageX"].Name = CommandParameters13["PredictedtedBncVoltageX"].PropertyName = ParameterNames.PredictedBncVoltageX;
             }
-            if (CommandParameters.Contains("PredictedtedBncVoltageY") && this.Equals(CommandParameters["PredictedtedBncVoltageY"].Parent))
+            if (CommandParameters13.Contains("PredictedtedBncVoltageY") && this.Equals(CommandParameters13["PredictedtedBncVoltageY"].Parent))
             {
-                CommandParameters["PredictedtedBncVoltageY"].Name = CommandParameters["PredictedtedBncVoltageY"].PropertyName = ParameterNames.PredictedBncVoltageY;
+                CommandParameters13["PredictedtedBncVoltageY"].Name = CommandParameters13["PredictedtedBncVoltageY"].PropertyName = ParameterNames.PredictedBncVoltageY;
             }
-            if (CommandParameters.Contains("PredictedtedBncOffsetX") && this.Equals(CommandParameters["PredictedtedBncOffsetX"].Parent))
+            if (CommandParameters13.Contains("PredictedtedBncOffsetX") && this.Equals(CommandParameters13["PredictedtedBncOffsetX"].Parent))
             {
-                CommandParameters["PredictedtedBncOffsetX"].Name = CommandParameters["PredictedtedBncOffsetX"].PropertyName = ParameterNames.PredictedBncOffsetX;
+                CommandParameters13["PredictedtedBncOffsetX"].Name = CommandParameters13["PredictedtedBncOffsetX"].PropertyName = ParameterNames.PredictedBncOffsetX;
             }
-            if (CommandParameters.Contains("PredictedtedBncOffsetY") && this.Equals(CommandParameters["PredictedtedBncOffsetY"].Parent))
+            if (CommandParameters13.Contains("PredictedtedBncOffsetY") && this.Equals(CommandParameters13["PredictedtedBncOffsetY"].Parent))
             {
-                CommandParameters["PredictedtedBncOffsetY"].Name = CommandParameters["PredictedtedBncOffsetY"].PropertyName = ParameterNames.PredictedBncOffsetY;
+                CommandParameters13["PredictedtedBncOffsetY"].Name = CommandParameters13["PredictedtedBncOffsetY"].PropertyName = ParameterNames.PredictedBncOffsetY;
             }
-            if (CommandParameters.Contains("PredictedR") && this.Equals(CommandParameters["PredictedR"].Parent))
+            if (CommandParameters13.Contains("PredictedR") && this.Equals(CommandParameters13["PredictedR"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PredictedR"]);
+                CommandParameters13.Remove(CommandParameters13["PredictedR"]);
             }
-            if (CommandParameters.Contains("PredictedCurrentRange") && this.Equals(CommandParameters["PredictedCurrentRange"].Parent))
+            if (CommandParameters13.Contains("PredictedCurrentRange") && this.Equals(CommandParameters13["PredictedCurrentRange"].Parent))
             {
-                CommandParameters.Remove(CommandParameters["PredictedCurrentRange"]);
+                CommandParameters13.Remove(CommandParameters13["PredictedCurrentRange"]);
             }
-            if (!CommandParameters.Contains(ParameterNames.PredictedCurrent))
+            if (!CommandParameters13.Contains(ParameterNames.PredictedCurrent))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedCurrent, ParameterNames.PredictedCurrent, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedCurrent, ParameterNames.PredictedCurrent, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedCurrent].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedZ))
+            CommandParameters13[ParameterNames.PredictedCurrent].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedZ))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedZ].Parent = this;
+            CommandParameters13[ParameterNames.PredictedZ].Parent = this;
 
             // Older versions
-            if (CommandParameters[ParameterNames.PredictedZ].Value is Complex)
+            if (CommandParameters13[ParameterNames.PredictedZ].Value is Complex)
             {
-                CommandParameters.Remove(CommandParameters[ParameterNames.PredictedZ]);
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
+                CommandParameters13.Remove(CommandParameters13[ParameterNames.PredictedZ]);
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedZ, ParameterNames.PredictedZ, new ParameterObject(new List<Maths.Complex>()), IParameterDirection.InOut));
             }
 
-            CommandParameters[ParameterNames.PredictedZ].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedMeasuredValue))
+            CommandParameters13[ParameterNames.PredictedZ].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedMeasuredValue))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedMeasuredValue, ParameterNames.PredictedMeasuredValue, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedMeasuredValue, ParameterNames.PredictedMeasuredValue, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedMeasuredValue].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBncNoiseX))
+            CommandParameters13[ParameterNames.PredictedMeasuredValue].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBncNoiseX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncNoiseX, ParameterNames.PredictedBncNoiseX, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncNoiseX, ParameterNames.PredictedBncNoiseX, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBncNoiseX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBncNoiseY))
+            CommandParameters13[ParameterNames.PredictedBncNoiseX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBncNoiseY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncNoiseY, ParameterNames.PredictedBncNoiseY, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncNoiseY, ParameterNames.PredictedBncNoiseY, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBncNoiseY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBiasedOffsetX))
+            CommandParameters13[ParameterNames.PredictedBncNoiseY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBiasedOffsetX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetX, ParameterNames.PredictedBiasedOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetX, ParameterNames.PredictedBiasedOffsetX, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBiasedOffsetX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBiasedOffsetY))
+            CommandParameters13[ParameterNames.PredictedBiasedOffsetX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBiasedOffsetY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetY, ParameterNames.PredictedBiasedOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBiasedOffsetY, ParameterNames.PredictedBiasedOffsetY, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBiasedOffsetY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBncAmplitudeX))
+            CommandParameters13[ParameterNames.PredictedBiasedOffsetY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBncAmplitudeX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeX, ParameterNames.PredictedBncAmplitudeX, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeX, ParameterNames.PredictedBncAmplitudeX, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBncAmplitudeX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.PredictedBncAmplitudeY))
+            CommandParameters13[ParameterNames.PredictedBncAmplitudeX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.PredictedBncAmplitudeY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeY, ParameterNames.PredictedBncAmplitudeY, new ParameterObject(0.0), IParameterDirection.InOut));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.PredictedBncAmplitudeY, ParameterNames.PredictedBncAmplitudeY, new ParameterObject(0.0), IParameterDirection.InOut));
             }
-            CommandParameters[ParameterNames.PredictedBncAmplitudeY].Parent = this;
+            CommandParameters13[ParameterNames.PredictedBncAmplitudeY].Parent = this;
 
             // FIA channel chart output
-            if (!CommandParameters.Contains(ParameterNames.Control_Index))
+            if (!CommandParameters13.Contains(ParameterNames.Control_Index))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_Index, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_Index, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_Index].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_CurrentRange))
+            CommandParameters13[ParameterNames.Control_Index].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_CurrentRange))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_CurrentRange, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_CurrentRange, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_CurrentRange].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_CurrentRangeError))
+            CommandParameters13[ParameterNames.Control_CurrentRange].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_CurrentRangeError))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_CurrentRangeError, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_CurrentRangeError, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_CurrentRangeError].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_AmplitudeMVY))
+            CommandParameters13[ParameterNames.Control_CurrentRangeError].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_AmplitudeMVY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudeMVY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudeMVY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_AmplitudeMVY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_AmplitudeMV))
+            CommandParameters13[ParameterNames.Control_AmplitudeMVY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_AmplitudeMV))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudeMV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudeMV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_AmplitudeMV].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_AmplitudePV))
+            CommandParameters13[ParameterNames.Control_AmplitudeMV].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_AmplitudePV))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_AmplitudePV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_AmplitudePV, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_AmplitudePV].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_NoiseX))
+            CommandParameters13[ParameterNames.Control_AmplitudePV].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_NoiseX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_NoiseX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_NoiseX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_NoiseX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_OffsetX))
+            CommandParameters13[ParameterNames.Control_NoiseX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_OffsetX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OffsetX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OffsetX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_OffsetX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_VoltageX))
+            CommandParameters13[ParameterNames.Control_OffsetX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_VoltageX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_VoltageX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_VoltageX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_VoltageX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_OverloadX))
+            CommandParameters13[ParameterNames.Control_VoltageX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_OverloadX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OverloadX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OverloadX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_OverloadX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_ResolutionX))
+            CommandParameters13[ParameterNames.Control_OverloadX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_ResolutionX))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_ResolutionX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_ResolutionX, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_ResolutionX].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_NoiseY))
+            CommandParameters13[ParameterNames.Control_ResolutionX].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_NoiseY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_NoiseY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_NoiseY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_NoiseY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_OffsetY))
+            CommandParameters13[ParameterNames.Control_NoiseY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_OffsetY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OffsetY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OffsetY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_OffsetY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_VoltageY))
+            CommandParameters13[ParameterNames.Control_OffsetY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_VoltageY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_VoltageY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_VoltageY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_VoltageY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_OverloadY))
+            CommandParameters13[ParameterNames.Control_VoltageY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_OverloadY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_OverloadY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_OverloadY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_OverloadY].Parent = this;
-            if (!CommandParameters.Contains(ParameterNames.Control_ResolutionY))
+            CommandParameters13[ParameterNames.Control_OverloadY].Parent = this;
+            if (!CommandParameters13.Contains(ParameterNames.Control_ResolutionY))
             {
-                this.CommandParameters.Add(new CommandParameter(ParameterNames.Control_ResolutionY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
+                this.CommandParameters13.Add(new CommandParameter(ParameterNames.Control_ResolutionY, string.Empty, new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.None));
             }
-            CommandParameters[ParameterNames.Control_ResolutionY].Parent = this;
+            CommandParameters13[ParameterNames.Control_ResolutionY].Parent = this;
 
             // FIASampler - InputSelection - AmplitudeFFT
             if (this.FIASampler.FIAInputSelectionProperties.ContainsKey(InputSelection.ECI10M))

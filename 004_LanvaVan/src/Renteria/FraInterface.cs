@@ -51,7 +51,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
 
             retVal = (EmbRetVal)Convert.ToInt32(args[1]);
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("CallFunction returned: " + retVal, retVal);
             }
@@ -70,7 +70,7 @@ namespace LanvaVan.Renteria
             iHandle = Convert.ToInt32(args[0]);
             retVal = (EmbRetVal)Convert.ToInt32(args[1]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("GetHandle returned: " + retVal, retVal);
             }
@@ -93,7 +93,7 @@ namespace LanvaVan.Renteria
             value = Convert.ToInt32(args[1]);
             retVal = (EmbRetVal)Convert.ToInt32(args[2]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("GetValue returned: " + retVal, retVal);
             }
@@ -108,7 +108,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("GetValue(2) returned: " + retVal, retVal);
             }
@@ -126,7 +126,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[5]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("GetValue(3) returned: " + retVal, retVal);
             }
@@ -142,7 +142,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("SetValue(2) returned: " + retVal, retVal);
             }
@@ -165,7 +165,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[2]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception
                 throw new ApkException("SetValueList returned: " + retVal, retVal);
             }
@@ -180,7 +180,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception  
                 throw new ApkException("GetParamHndl returned: " + retVal, retVal);
             }
@@ -196,7 +196,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(15, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
-            if (retVal != EmbRetVal.EECF_SUCCESS)
+            if (retVal != EmbRetVal.S_OK)
             { // -> throw exception  
                 throw new ApkException("SetParameter returned: " + retVal, retVal);
             }

@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public ValueLimits GetValueLimits()
         {
-            SignalModuleProperties props = RenteriaFactory.FindAutolabModuleProperties(
+            SignalModuleProperties props = RenteriaFactory.FindRenteriaModuleProperties(
                 Target as HRenteriaModuleBase) as SignalModuleProperties;
             return new ValueLimits<LanvaVan.Utils.CurrentRange>
             {

@@ -84,12 +84,12 @@ namespace LanvaVan.Renteria
 
         public virtual Adc164RawCrSample GetHostValue(int index)
         {
-            return ValueAsAdc164RawCrSampleArray[GetIndexToUse2(index)];
+            return ValueAsAdc164RawCrSampleArray[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, Adc164RawCrSample crSample)
         {
-            ValueAsAdc164RawCrSampleArray[GetIndexToUse2(index)] = crSample;
+            ValueAsAdc164RawCrSampleArray[GetIndexToUse(index)] = crSample;
         }
 
         /// <summary>
@@ -134,17 +134,17 @@ namespace LanvaVan.Renteria
             return nrofElements;
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new Adc164RawCrSample[count];
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return new Adc164RawCrSample(elementsInBytes, 0);
         }
 
-        override protected Array ConvertToElements2(byte[] elementsInBytes, int nrofElements)
+        override protected Array ConvertToElements(byte[] elementsInBytes, int nrofElements)
         {
             return Adc164RawCrSample.ConvertToArray(elementsInBytes, nrofElements);
         }
@@ -154,23 +154,23 @@ namespace LanvaVan.Renteria
             return element.ToByteArray();
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((Adc164RawCrSample)element);
         }
 
-        override protected byte[] ConvertToByteArray2(Array elements)
+        override protected byte[] ConvertToByteArray(Array elements)
         {
-            return ConvertToByteArray2((Adc164RawCrSample[])elements);
+            return ConvertToByteArray((Adc164RawCrSample[])elements);
         }
 
         /// <summary>
         /// Concatenates the 6-byte images in array order. The result length is
-        /// ToByteSize2(elements.Length).
+        /// ToByteSize(elements.Length).
         /// </summary>
-        private byte[] ConvertToByteArray2(Adc164RawCrSample[] elements)
+        private byte[] ConvertToByteArray(Adc164RawCrSample[] elements)
         {
-            byte[] bytes = new byte[ToByteSize2(elements.Length)];
+            byte[] bytes = new byte[ToByteSize(elements.Length)];
             int size = SizeOfElement;
             long offset = 0;
 
@@ -187,16 +187,16 @@ namespace LanvaVan.Renteria
         /// The base works in bytes, but this copy is per element. Offsets and length are turned
         /// into element counts first, so they should be multiples of 6.
         /// </summary>
-        override protected void BlockCopy2(Array src, int srcOffset, Array dst, int dstOffset, int nrOfBytes)
+        override protected void BlockCopy(Array src, int srcOffset, Array dst, int dstOffset, int nrOfBytes)
         {
-            int nrOfElementsToSkipSrc = ToElementSize2(srcOffset);
-            int nrOfElementsToSkipDst = ToElementSize2(dstOffset);
-            int nrOfElements = ToElementSize2(nrOfBytes);
+            int nrOfElementsToSkipSrc = ToElementSize(srcOffset);
+            int nrOfElementsToSkipDst = ToElementSize(dstOffset);
+            int nrOfElements = ToElementSize(nrOfBytes);
 
-            BlockCopy2((Adc164RawCrSample[])src, nrOfElementsToSkipSrc, (Adc164RawCrSample[])dst, nrOfElementsToSkipDst, nrOfElements);
+            BlockCopy((Adc164RawCrSample[])src, nrOfElementsToSkipSrc, (Adc164RawCrSample[])dst, nrOfElementsToSkipDst, nrOfElements);
         }
 
-        private void BlockCopy2(Adc164RawCrSample[] src, int srcIndex, Adc164RawCrSample[] dst, int dstIndex, int count)
+        private void BlockCopy(Adc164RawCrSample[] src, int srcIndex, Adc164RawCrSample[] dst, int dstIndex, int count)
         {
             for (int i = 0; i < count; i++)
             {
@@ -265,12 +265,12 @@ namespace LanvaVan.Renteria
 
         public virtual double GetHostValue(int index)
         {
-            return ValueAsDoubleArray[GetIndexToUse2(index)];
+            return ValueAsDoubleArray[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, double sValue)
         {
-            ValueAsDoubleArray[GetIndexToUse2(index)] = sValue;
+            ValueAsDoubleArray[GetIndexToUse(index)] = sValue;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace LanvaVan.Renteria
             return nrofElements;
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new double[count];
         }
@@ -325,12 +325,12 @@ namespace LanvaVan.Renteria
             return BitConverter.GetBytes(element);
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((double)element);
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return BitConverter.ToDouble(elementsInBytes, 0);
         }
@@ -395,12 +395,12 @@ namespace LanvaVan.Renteria
 
         public virtual float GetHostValue(int index)
         {
-            return ValueAsFloatArray[GetIndexToUse2(index)];
+            return ValueAsFloatArray[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, float fValue)
         {
-            ValueAsFloatArray[GetIndexToUse2(index)] = fValue;
+            ValueAsFloatArray[GetIndexToUse(index)] = fValue;
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace LanvaVan.Renteria
             return nrofElements;
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new float[count];
         }
@@ -449,12 +449,12 @@ namespace LanvaVan.Renteria
             return BitConverter.GetBytes(element);
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((float)element);
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return BitConverter.ToSingle(elementsInBytes, 0);
         }
@@ -505,12 +505,12 @@ namespace LanvaVan.Renteria
 
         public virtual int GetHostValue(int index)
         {
-            return ValueAsIntArray[GetIndexToUse2(index)];
+            return ValueAsIntArray[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, int iValue)
         {
-            ValueAsIntArray[GetIndexToUse2(index)] = iValue;
+            ValueAsIntArray[GetIndexToUse(index)] = iValue;
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace LanvaVan.Renteria
             set { ValueAsArray = value; }
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new int[count];
         }
@@ -565,12 +565,12 @@ namespace LanvaVan.Renteria
             return BitConverter.GetBytes(element);
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((int)element);
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return BitConverter.ToInt32(elementsInBytes, 0);
         }
@@ -621,12 +621,12 @@ namespace LanvaVan.Renteria
 
         public virtual uint GetHostValue(int index)
         {
-            return ValueAsUInt32Array[GetIndexToUse2(index)];
+            return ValueAsUInt32Array[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, uint iValue)
         {
-            ValueAsUInt32Array[GetIndexToUse2(index)] = iValue;
+            ValueAsUInt32Array[GetIndexToUse(index)] = iValue;
         }
 
         override protected int CopyByteArrayToHostBuffer(int destStartIndex, int nrofBytes, byte[] bytes)
@@ -683,7 +683,7 @@ namespace LanvaVan.Renteria
             return elements;
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new uint[count];
         }
@@ -693,12 +693,12 @@ namespace LanvaVan.Renteria
             return BitConverter.GetBytes(element);
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((uint)element);
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return BitConverter.ToUInt32(elementsInBytes, 0);
         }
@@ -756,9 +756,9 @@ namespace LanvaVan.Renteria
 
         public uint ReadAndAddValues(ref List<ushort> ushorts, int startIndex, int count)
         {
-            // ReadBytes2 may lower count, for example when fewer elements are available. The loop
+            // ReadBytes may lower count, for example when fewer elements are available. The loop
             // uses the adjusted value so it never reads past the returned bytes.
-            byte[] bytes = ReadBytes2(startIndex, ref count);
+            byte[] bytes = ReadBytes(startIndex, ref count);
 
             for (int i = 0; i < count; i++)
             {
@@ -772,28 +772,28 @@ namespace LanvaVan.Renteria
 
         public virtual short GetHostValue(int index)
         {
-            return ValueAsShortArray[GetIndexToUse2(index)];
+            return ValueAsShortArray[GetIndexToUse(index)];
         }
 
         public virtual void SetHostValue(int index, short sValue)
         {
-            ValueAsShortArray[GetIndexToUse2(index)] = sValue;
+            ValueAsShortArray[GetIndexToUse(index)] = sValue;
         }
 
         /// <summary>
         /// Raw byte copy in machine byte order. elementsInBytes must hold at least nrofElements * 2
         /// bytes, for example 10 bytes for 5 words, or Buffer.BlockCopy throws.
         /// </summary>
-        override protected Array ConvertToElements2(byte[] elementsInBytes, int nrofElements)
+        override protected Array ConvertToElements(byte[] elementsInBytes, int nrofElements)
         {
             short[] hostArray = new short[nrofElements];
 
-            Buffer.BlockCopy(elementsInBytes, 0, hostArray, 0, ToByteSize2(nrofElements));
+            Buffer.BlockCopy(elementsInBytes, 0, hostArray, 0, ToByteSize(nrofElements));
 
             return hostArray;
         }
 
-        override protected object ConvertToElement2(byte[] elementsInBytes)
+        override protected object ConvertToElement(byte[] elementsInBytes)
         {
             return BitConverter.ToInt16(elementsInBytes, 0);
         }
@@ -803,12 +803,12 @@ namespace LanvaVan.Renteria
             return BitConverter.GetBytes(element);
         }
 
-        override protected byte[] ConvertToByteArray2(object element)
+        override protected byte[] ConvertToByteArray(object element)
         {
             return ConvertToByteArray((short)element);
         }
 
-        override protected Array CreateStronglyTypedArray2(int count)
+        override protected Array CreateStronglyTypedArray(int count)
         {
             return new short[count];
         }
@@ -854,9 +854,9 @@ namespace LanvaVan.Renteria
             return nrofElements;
         }
 
-        private byte[] ConvertToByteArray2(short[] elements)
+        private byte[] ConvertToByteArray(short[] elements)
         {
-            int nrOfBytesToSynchronize = ToByteSize2(elements.Length);
+            int nrOfBytesToSynchronize = ToByteSize(elements.Length);
             byte[] bytes = new byte[nrOfBytesToSynchronize];
             Buffer.BlockCopy(elements, 0, bytes, 0, nrOfBytesToSynchronize);
 

@@ -73,9 +73,9 @@ namespace LanvaVan.Renteria
 		/// <returns></returns>
 		public virtual byte GetHostValue(int index)
 		{
-			// The index goes through GetIndexToUse2, so with circular buffers it may not be the
+			// The index goes through GetIndexToUse, so with circular buffers it may not be the
 			// raw array position.
-			return this.ValueAsByteArray[GetIndexToUse2(index)];
+			return this.ValueAsByteArray[GetIndexToUse(index)];
 		}
 
 		/// <summary>Sets the value directly in the host buffer (<strong>dirty manual syncing needed</strong> -> manually syncing to embedded parameter needed after)</summary>
@@ -83,7 +83,7 @@ namespace LanvaVan.Renteria
 		/// <param name="iValue">Value to set, one out of the set discrete steps from 0 up to maximum, depending on selected fractional resolution</param>
 		public virtual void SetHostValue(int index, byte iValue)
 		{
-			this.ValueAsByteArray[GetIndexToUse2(index)] = iValue;
+			this.ValueAsByteArray[GetIndexToUse(index)] = iValue;
 		}
 
 		/// <summary>Copies byte[] bytes to the host buffer (ONLY HOST LAYER - in practice, BlockCopy will be used (e.g. after async getting all bytes from fw side))</summary>
@@ -147,7 +147,7 @@ namespace LanvaVan.Renteria
 			return value;
 		}
 
-		protected override Array CreateStronglyTypedArray2(int count)
+		protected override Array CreateStronglyTypedArray(int count)
 		{
 			return new byte[count];
 		}
@@ -158,12 +158,12 @@ namespace LanvaVan.Renteria
 			return data;
 		}
 
-		protected override byte[] ConvertToByteArray2(object element)
+		protected override byte[] ConvertToByteArray(object element)
 		{
 			return ConvertToByteArray((byte)element);
 		}
 
-		protected override object ConvertToElement2(byte[] elementsInBytes)
+		protected override object ConvertToElement(byte[] elementsInBytes)
 		{
 			return elementsInBytes[0];
 		}

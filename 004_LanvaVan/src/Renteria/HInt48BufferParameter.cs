@@ -88,19 +88,19 @@ namespace LanvaVan.Renteria
 			System.Buffer.BlockCopy(BitConverter.GetBytes(value), 0, array, dstOffset, 6);
 		}
 
-		protected override Array CreateStronglyTypedArray2(int count)
+		protected override Array CreateStronglyTypedArray(int count)
 		{
 			return new Int64[count];
 		}
 
-		protected override object ConvertToElement2(byte[] elementsInBytes)
+		protected override object ConvertToElement(byte[] elementsInBytes)
 		{
 			return EcoConvert.ToInt48(elementsInBytes);
 		}
 
-		protected override Array ConvertToElements2(byte[] elementsInBytes, int nrofElements)
+		protected override Array ConvertToElements(byte[] elementsInBytes, int nrofElements)
 		{
-			Int64[] arr = (Int64[])CreateStronglyTypedArray2(nrofElements);
+			Int64[] arr = (Int64[])CreateStronglyTypedArray(nrofElements);
 			
 			for (int k = 0; k < nrofElements; k++)
 			{
@@ -117,7 +117,7 @@ namespace LanvaVan.Renteria
 			return bytes;
 		}
 
-		protected override byte[] ConvertToByteArray2(object element)
+		protected override byte[] ConvertToByteArray(object element)
 		{
 			return ConvertToByteArray((long)element);
 		}
@@ -125,10 +125,10 @@ namespace LanvaVan.Renteria
 		/// <summary>
 		/// The output is packed at 6 bytes per element with no gaps: 4 values give 24 bytes.
 		/// </summary>
-		protected override byte[] ConvertToByteArray2(Array elements)
+		protected override byte[] ConvertToByteArray(Array elements)
 		{
 			// create new structur to return
-			byte[] tmpArr = new byte[ToByteSize2(elements.Length)];
+			byte[] tmpArr = new byte[ToByteSize(elements.Length)];
 
 			int offset = 0;
 			foreach (long value in elements)
@@ -144,11 +144,11 @@ namespace LanvaVan.Renteria
 		/// are turned into elements and then scaled by 8. For example, 12 bytes become 2 elements,
 		/// then 16 bytes.
 		/// </summary>
-		protected override void BlockCopy2(Array src, int srcOffset, Array dst, int dstOffset, int nrOfBytes)
+		protected override void BlockCopy(Array src, int srcOffset, Array dst, int dstOffset, int nrOfBytes)
 		{
 			// calculate number of elements to transfer
 			// copied element count
-			int tmpCount = ToElementSize2(nrOfBytes);
+			int tmpCount = ToElementSize(nrOfBytes);
 
 			// calculate longsize element count
 			// 8 is the size of an long element (I know 6 byte, but block copy assumes 8 bytes??)
@@ -156,19 +156,19 @@ namespace LanvaVan.Renteria
 
 			// calculate dstOffsetIndex
 			// dst element count
-			int tmpDstOffset = ToElementSize2(dstOffset);
+			int tmpDstOffset = ToElementSize(dstOffset);
 
 			// calculate long dstOffsetIndex
 			tmpDstOffset = tmpDstOffset * 8;
 
 			// calculate srcOffsetIndex
 			// src element count
-			int tmpSrcOffset = ToElementSize2(srcOffset);
+			int tmpSrcOffset = ToElementSize(srcOffset);
 
 			// calculate long
 			tmpSrcOffset = tmpSrcOffset * 8;
 
-			base.BlockCopy2(src, tmpSrcOffset, dst, tmpDstOffset, tmpCount);
+			base.BlockCopy(src, tmpSrcOffset, dst, tmpDstOffset, tmpCount);
 		}
 	}
 }

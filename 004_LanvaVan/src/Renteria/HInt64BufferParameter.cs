@@ -79,7 +79,7 @@ namespace LanvaVan.Renteria
 		/// <returns></returns>
 		public virtual long GetHostValue(int index)
 		{
-			return this.ValueAsIntArray[GetIndexToUse2(index)];
+			return this.ValueAsIntArray[GetIndexToUse(index)];
 		}
 
 		/// <summary>Sets the value directly in the host buffer (<strong>dirty manual syncing needed</strong> -> manually syncing to embedded parameter needed after)</summary>
@@ -87,7 +87,7 @@ namespace LanvaVan.Renteria
 		/// <param name="iValue">Value to set, one out of the set discrete steps from 0 up to maximum, depending on selected fractional resolution</param>
 		public virtual void SetHostValue(int index, long iValue)
 		{
-			this.ValueAsIntArray[GetIndexToUse2(index)] = iValue;
+			this.ValueAsIntArray[GetIndexToUse(index)] = iValue;
 		}
 
 		/// <summary>
@@ -166,7 +166,7 @@ namespace LanvaVan.Renteria
 			}
 		}
 
-		protected override Array CreateStronglyTypedArray2(int count)
+		protected override Array CreateStronglyTypedArray(int count)
 		{
 			return new Int64[count];
 		}
@@ -178,12 +178,12 @@ namespace LanvaVan.Renteria
 			return bytes;
 		}
 
-		protected override byte[] ConvertToByteArray2(object element)
+		protected override byte[] ConvertToByteArray(object element)
 		{
 				return ConvertToByteArray((Int64) element);
 		}
 
-		protected override object ConvertToElement2(byte[] elementsInBytes)
+		protected override object ConvertToElement(byte[] elementsInBytes)
 		{
 			// will only ever get 8 elements from this container (the others would be ignored anyway, as [0] is returned only...)
 			return BitConverter.ToInt64(elementsInBytes, 0);

@@ -413,11 +413,11 @@ namespace LanvaVan.Renteria
         {
             var dictionary = base.GetDictionary();
 
-            dictionary.Add(Resource.PowerPStatModeCV, EPowerPStat.PowerPStatMode.ModeCv);
-            dictionary.Add(Resource.PowerPStatModeCP, EPowerPStat.PowerPStatMode.ModeCp);
-            dictionary.Add(Resource.PowerPStatModeCR, EPowerPStat.PowerPStatMode.ModeCr);
-            dictionary.Add(Resource.PowerPStatModeCC, EPowerPStat.PowerPStatMode.ModeCc);
-            dictionary.Add(Resource.PowerPStatModeNO, EPowerPStat.PowerPStatMode.ModeNo);
+            dictionary.Add(Resource.PowerPStatModeCV, EPowerPStat.PowerPStatMode.EPowerPStat_MODE_CV);
+            dictionary.Add(Resource.PowerPStatModeCP, EPowerPStat.PowerPStatMode.EPowerPStat_MODE_CP);
+            dictionary.Add(Resource.PowerPStatModeCR, EPowerPStat.PowerPStatMode.EPowerPStat_MODE_CR);
+            dictionary.Add(Resource.PowerPStatModeCC, EPowerPStat.PowerPStatMode.EPowerPStat_MODE_CC);
+            dictionary.Add(Resource.PowerPStatModeNO, EPowerPStat.PowerPStatMode.EPowerPStat_MODE_NO);
 
             return dictionary;
         }
@@ -428,10 +428,10 @@ namespace LanvaVan.Renteria
         {
             var dictionary = base.GetDictionary();
 
-            dictionary.Add(Resource.PowerPStatLampOff, EPowerPStat.PowerPStatLamp.Off);
-            dictionary.Add(Resource.PowerPStatLampOn, EPowerPStat.PowerPStatLamp.On);
-            dictionary.Add(Resource.PowerPStatLampBlink1, EPowerPStat.PowerPStatLamp.Blink1);
-            dictionary.Add(Resource.PowerPStatLampBlink2, EPowerPStat.PowerPStatLamp.Blink2);
+            dictionary.Add(Resource.PowerPStatLampOff, EPowerPStat.PowerPStatLamp.EPowerPStat_ILLU_SW_ILL_OFF);
+            dictionary.Add(Resource.PowerPStatLampOn, EPowerPStat.PowerPStatLamp.EPowerPStat_ILLU_SW_ILL_ON);
+            dictionary.Add(Resource.PowerPStatLampBlink1, EPowerPStat.PowerPStatLamp.EPowerPStat_ILLU_SW_ILL_BLINK1);
+            dictionary.Add(Resource.PowerPStatLampBlink2, EPowerPStat.PowerPStatLamp.EPowerPStat_ILLU_SW_ILL_BLINK2);
 
             return dictionary;
         }
@@ -442,11 +442,11 @@ namespace LanvaVan.Renteria
         {
             var dictionary = base.GetDictionary();
 
-            dictionary.Add(Resource.PowerPStatCR500mA, EPowerPStat.PowerPStatCR.CR500mA);
-            dictionary.Add(Resource.PowerPStatCR5A, EPowerPStat.PowerPStatCR.CR5A);
-            dictionary.Add(Resource.PowerPStatCR50A, EPowerPStat.PowerPStatCR.CR50A);
+            dictionary.Add(Resource.PowerPStatCR500mA, EPowerPStat.PowerPStatCR.EPowerPStat_CR_500mA);
+            dictionary.Add(Resource.PowerPStatCR5A, EPowerPStat.PowerPStatCR.EPowerPStat_CR_5A);
+            dictionary.Add(Resource.PowerPStatCR50A, EPowerPStat.PowerPStatCR.EPowerPStat_CR_50A);
 
-            dictionary.Add(Resource.PowerPStatCRNO, EPowerPStat.PowerPStatCR.CRNO);
+            dictionary.Add(Resource.PowerPStatCRNO, EPowerPStat.PowerPStatCR.EPowerPStat_CR_NO);
 
             return dictionary;
         }
@@ -501,7 +501,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public void Reset()
         {
-            DialogueResult = Instrument.Error;
+            DialogueResult = Ats.Instrument.Error;
         }
         public void Remove(TheRenteria renteria)
         {
@@ -545,7 +545,7 @@ namespace LanvaVan.Renteria
 
         public Apk.RenteriaConnectionInfo ConflictingRenteria { get; private set; }
 
-        public Instrument DialogueResult { get; set; } = Instrument.Error;
+        public Ats.Instrument DialogueResult { get; set; } = Ats.Instrument.Error;
 
         /// <summary>
         /// Any 204-family instrument present lowers the factor from 10 to 9.
@@ -565,9 +565,9 @@ namespace LanvaVan.Renteria
             {
                 switch (DialogueResult)
                 {
-                    case Instrument.Systat:
+                    case Ats.Instrument.Systat:
                         return new List<TheRenteria>(_m204Type);                        
-                    case Instrument.Renteria:
+                    case Ats.Instrument.Renteria:
                         return new List<TheRenteria>(_nonM204Type);                        
 
                 }

@@ -1661,7 +1661,7 @@ namespace LanvaVan.Renteria {
 				AdcGetModeIA mode = this.ADC.Mode;
 
 				// Every ADC mode other than Finished and Off counts as busy.
-				if(((mode == AdcGetModeIA.Finished) || (mode == AdcGetModeIA.Off))) {
+				if(((mode == AdcGetModeIA.Finished) || (mode == AdcGetModeIA.Stop))) {
 					return false;
 				}else {
 					return true;

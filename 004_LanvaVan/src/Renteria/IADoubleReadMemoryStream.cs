@@ -27,8 +27,8 @@ namespace LanvaVan.Renteria
         public override void DumpHostData()
         {
             IList x, y =null;
-            x = Buffer1.GetValues3(0, DefaultNrOfPointsToRead);
-            y = Buffer2.GetValues3(0, DefaultNrOfPointsToRead);
+            x = Buffer1.GetValues(0, DefaultNrOfPointsToRead);
+            y = Buffer2.GetValues(0, DefaultNrOfPointsToRead);
             // Each line shows the index followed by the matching values from both channels.
             for (int k = 0; k < DefaultNrOfPointsToRead; k++)
             {

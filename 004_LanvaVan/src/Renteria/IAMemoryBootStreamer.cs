@@ -18,7 +18,7 @@ namespace LanvaVan.Renteria
         {
             Buffer1 = new HByteBufferParameter(10, false);
             Buffer1.SizeRequired = srcArray.Length;
-            Buffer1.SetValues3(srcArray, 0, srcArray.Length);
+            Buffer1.SetValues(srcArray, 0, srcArray.Length);
         }
 
         /// <summary>

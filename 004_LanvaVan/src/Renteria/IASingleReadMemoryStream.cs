@@ -28,7 +28,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public override void DumpHostData()
         {
-            IList x = Buffer1.GetValues3(0, DefaultNrOfPointsToRead);
+            IList x = Buffer1.GetValues(0, DefaultNrOfPointsToRead);
             for (int k = 0; k < DefaultNrOfPointsToRead; k++)
             {
                 Console.WriteLine("[{0}]\t{1}", k, x[k]);

@@ -536,7 +536,7 @@ namespace LanvaVan.Renteria
         }
         else
         {
-          ShuntCR.AddRange(SupportedCR.FindAll(c => c >= CurrentRange.CR10_10uA));
+          ShuntCR.AddRange(SupportedCR.FindAll(c => c >= CurrentRange.CR12_10uA));
           TransImpedanceShunt = 1; // Ohm
           CrosstalkDCcomponent = -180.0; // dB
           CrosstalkFrequencyComponent = 10000000.0; // Hz
@@ -626,21 +626,21 @@ namespace LanvaVan.Renteria
       switch (HEI.GetRenteriaModuleProperties().RenteriaModule)
       {
         case RenteriaModule.PGSTAT20:
-          if (cr == CurrentRange.CR02_10A)
+          if (cr == CurrentRange.CR06_10A)
             return 0.80;
           break;
         case RenteriaModule.PGSTAT30:
-          if (cr == CurrentRange.CR02_10A)
+          if (cr == CurrentRange.CR06_10A)
             return 0.80;
           break;
         case RenteriaModule.PGSTAT302N:
         case RenteriaModule.PGSTAT302:
         case RenteriaModule.PGSTAT302F:
-          if (cr == CurrentRange.CR02_10A)
+          if (cr == CurrentRange.CR06_10A)
             return 1.80;
           break;
         case RenteriaModule.PGSTAT128N:
-          if (cr == CurrentRange.CR02_10A)
+          if (cr == CurrentRange.CR06_10A)
             return 0.70;
           break;
         case RenteriaModule.PGSTAT12:

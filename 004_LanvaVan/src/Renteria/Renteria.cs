@@ -785,18 +785,18 @@ namespace LanvaVan.Renteria
 
     public interface IBuffer
     {
-         System.Collections.IList GetValues3(int startIndex, ref int count) ;
+         System.Collections.IList GetValues(int startIndex, ref int count) ;
 
         /// <summary>
         /// Retrieves an individual element from the buffer
         /// </summary>
         /// <param name="index">The index of the element.</param>
         /// <returns>The element.</returns>
-        object GetValue3(int index);
+        object GetValue(int index);
 
-        int SetValues3(Array srcArray, int startIndex, int nrElements);
+        int SetValues(Array srcArray, int startIndex, int nrElements);
 
-        void SetValue3(object  value, int index) ;
+        void SetValue(object  value, int index) ;
 
 
          IList GetValuesAsSequentialArray() ;

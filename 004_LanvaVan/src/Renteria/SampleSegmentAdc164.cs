@@ -153,7 +153,7 @@ namespace LanvaVan.Renteria
 					if (renteria != null)
 						break;
 				}
-				LineFrequency lineFreq = renteria != null ? renteria.LineFrequency : LineFrequency.Hz50;
+				LineFrequency lineFreq = renteria != null ? renteria.LineFrequency : LineFrequency._50Hz;
 				// An optimized segment samples for exactly one line period, which averages out
 				// mains hum.
 				SetOptimized(optimized, TheRenteria.LinePeriodTimeInMicroseconds(lineFreq));

@@ -70,9 +70,17 @@ namespace LanvaVan.Utils
         /// <summary>
         /// A 2D point as a 3D point with Z 0.
         /// </summary>
-        public static explicit operator XYZPosition(XYPosition position)
+        public static implicit operator XYZPosition(XYPosition position)
         {
             return new XYZPosition(position.Index, position.X, position.Y, 0.0);
+        }
+
+        /// <summary>
+        /// The X and Y part of a 3D point, with its index.
+        /// </summary>
+        public static implicit operator XYPosition(XYZPosition position)
+        {
+            return position.XYPosition;
         }
 
         public override bool Equals(object obj)

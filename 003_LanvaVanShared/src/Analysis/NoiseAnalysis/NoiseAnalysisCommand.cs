@@ -55,25 +55,25 @@ namespace LanvaVan.Shared.Analysis.NoiseAnalysis
         {
             Name = LocalizedText = ViewDataID = "NoiseAnalysisCommand";
 
-            CommandParameters13.Add(new CommandParameter(ParameterNames.InputE, "InputE", new ParameterObject(new List<double>()), IParameterDirection.In, "V", ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.InputI, "InputI", new ParameterObject(new List<double>()), IParameterDirection.In, "A", ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.InputT, "InputT", new ParameterObject(new List<double>()), IParameterDirection.In, "s", ParameterType.Measurement));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.InputE, "InputE", new ParameterObject(new List<double>()), IParameterDirection.In, "V", ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.InputI, "InputI", new ParameterObject(new List<double>()), IParameterDirection.In, "A", ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.InputT, "InputT", new ParameterObject(new List<double>()), IParameterDirection.In, "s", ParameterType.Signal));
 
             CommandParameters13.Add(new CommandParameter(ParameterNames.SubtractBaseline, "SubtractBaseline", new ParameterObject(false), IParameterDirection.In));
             CommandParameters13.Add(new CommandParameter(ParameterNames.WindowFunction, "WindowFunction", new ParameterObject(LanvaVan.Shared.Analysis.NoiseAnalysis.WindowFunction.Square), IParameterDirection.In));
             CommandParameters13.Add(new CommandParameter(ParameterNames.NoiseAnalysisMethod, "NoiseAnalysisMethod", new ParameterObject(LanvaVan.Shared.Analysis.NoiseAnalysis.NoiseAnalysisMethod.FFT), IParameterDirection.In));
             CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfMemsCoefficients, "NrOfMemsCoefficients", new ParameterObject(20), IParameterDirection.In));
 
-            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputF, "OutputF", new ParameterObject(new List<double>()), IParameterDirection.Out, "Hz", ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputE, "OutputE", new ParameterObject(new List<double>()), IParameterDirection.Out, String.Format("V{0}/Hz", Symbols.Power2), ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputI, "OutputI", new ParameterObject(new List<double>()), IParameterDirection.Out, String.Format("A{0}/Hz", Symbols.Power2), ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputZ, "OutputZ", new ParameterObject(new List<double>()), IParameterDirection.Out, Symbols.Ohm, ParameterType.Measurement));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.SkewnessE, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.Unknown));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.KurtosisE, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.Unknown));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.SkewnessI, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.Unknown));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.KurtosisI, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.Unknown));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.NoiseResistance, "", new ParameterObject(0.0), IParameterDirection.Out, Symbols.Ohm, ParameterType.Unknown));
-            CommandParameters13.Add(new CommandParameter(ParameterNames.LocalizationIndex, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.Unknown));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputF, "OutputF", new ParameterObject(new List<double>()), IParameterDirection.Out, "Hz", ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputE, "OutputE", new ParameterObject(new List<double>()), IParameterDirection.Out, String.Format("V{0}/Hz", Symbols.Power2), ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputI, "OutputI", new ParameterObject(new List<double>()), IParameterDirection.Out, String.Format("A{0}/Hz", Symbols.Power2), ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.OutputZ, "OutputZ", new ParameterObject(new List<double>()), IParameterDirection.Out, Symbols.Ohm, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.SkewnessE, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.KurtosisE, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.SkewnessI, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.KurtosisI, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.NoiseResistance, "", new ParameterObject(0.0), IParameterDirection.Out, Symbols.Ohm, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.LocalizationIndex, "", new ParameterObject(0.0), IParameterDirection.Out, ParameterType.None));
 
             CommandParameters13.SetParent(this);
         }
@@ -336,7 +336,7 @@ namespace LanvaVan.Shared.Analysis.NoiseAnalysis
 
         public override EnumCommandType Type
         {
-            get { return EnumCommandType.NoiseAnalysis; }
+            get { return EnumCommandType.Math; }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using LanvaVan.Shared.Properties;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using RalraLio.Welderen;
+using LanvaVan.Renteria;
 
 namespace LanvaVan.Shared.Commands.Simulators
 {
@@ -40,7 +41,7 @@ namespace LanvaVan.Shared.Commands.Simulators
 				InstrumentSimulator simulator = simulatorData["Instrument"] as InstrumentSimulator;
 				if (simulator != null && simulator.Instrument.ElectrochemicalInterface.IsConnected == false)
 				{
-					simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ResourceText.GetValidationStringGeneral_NoAutolabConnection(), ExecCommand));
+					simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ResourceText.GetValidationStringGeneral_NoRenteriaConnection(), ExecCommand));
 				}
 			}
 

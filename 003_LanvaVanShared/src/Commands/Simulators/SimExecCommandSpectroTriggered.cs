@@ -102,7 +102,7 @@ namespace LanvaVan.Shared.Commands.Simulators
                 }
                 else if (darkSpecParam?.Parent != null && darkSpecParam.Parent != stopCommand && darkSpecParam.Value as IList != null)
                 {
-                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Info,
+                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Information,
                                                                     string.Format(Resources.ValidationNotSpectroCommandLinked,
                                                                                   Resources.DarkSpectrumParameter), execCommand));
                 }
@@ -121,7 +121,7 @@ namespace LanvaVan.Shared.Commands.Simulators
                 }
                 else if (refSpecParam?.Parent != null && refSpecParam.Parent != stopCommand && refSpecParam.Value as IList != null)
                 {
-                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Info,
+                    simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Information,
                                                                     string.Format(Resources.ValidationNotSpectroCommandLinked,
                                                                                   Resources.ReferenceSpectrumParameter), execCommand));
                 }

@@ -28,7 +28,7 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
     /// </summary>
     private List<NumberFormatter> _numberFormatters;
     private DecimalSeparator _lastUsedSeparator;
-    private DelimiterType _lastUsedDelimiter = DelimiterType.Tabulator;
+    private DelimiterType _lastUsedDelimiter = DelimiterType.Tab;
     private AsciiFileMode _lastUsedFileMode;
     private bool _lastUsedWriteHeaders = true;
 

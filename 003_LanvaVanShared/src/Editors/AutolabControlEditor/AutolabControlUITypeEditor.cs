@@ -37,7 +37,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // The view model gets the simulator after simulation, so the dialog shows
                 // instrument state as it would be at this step.
                 var vm = new AutolabControlViewModel(simulator, getSetCommand.GetSetValues);
-                var autolabControlEditor = new LanvaVan.Components.Shared.Editors.AutolabControlEditor.AutolabControlEditor { DataContext = vm };
+                var autolabControlEditor = new LanvaVan.Shared.Editors.AutolabControlEditor.AutolabControlEditor { DataContext = vm };
                 
                 var wih = new WindowInteropHelper(autolabControlEditor);
                 // Owning the WPF window by the property form's handle keeps the dialog modal over

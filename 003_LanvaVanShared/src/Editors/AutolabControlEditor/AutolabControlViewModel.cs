@@ -101,19 +101,19 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             CreateExternalProperties(simulator.Instrument.FindModuleWithRole<HExternal>(ModuleRole.External));
             // BA, EQCM, FRA, MDE and pX1000 can occur several times, so their keys carry a
             // per-module prefix. The other modules use fixed keys.
-            CreateBAProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.BipotentiostatGalvanostat));
+            CreateBAProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.BipotArray));
             CreateDioProperties(simulator.Instrument.FindDio());
             CreateEcdProperties(simulator.Instrument.FindModuleWithRole<HECD>(ModuleRole.ElectrochemicalCell));
-            CreateEcnProperties(simulator.Instrument.FindModuleWithRole<HEcn>(ModuleRole.PotentialSetpoint));
-            CreateEqcmProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.QuartzMicrobalance));
-            CreateF20Properties(simulator.Instrument.FindModuleWithRole<HF20>(ModuleRole.RCFilter));
+            CreateEcnProperties(simulator.Instrument.FindModuleWithRole<HEcn>(ModuleRole.Setpoint));
+            CreateEqcmProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.Eqcm));
+            CreateF20Properties(simulator.Instrument.FindModuleWithRole<HF20>(ModuleRole.Filter));
             CreateI20Properties(simulator.Instrument.FindModuleWithRole<HI20>(ModuleRole.Integrator));
-            CreateFraProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer));
-            CreateMdeProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode));
-            CreateMuxProperties(simulator.Instrument.FindModuleWithRole<HMux>(ModuleRole.MultiplexerInterface));
-            CreatePowerPstatProperties(simulator.Instrument.FindModuleWithRole<HPowerPStat>(ModuleRole.PowerExtension));
+            CreateFraProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.Fra));
+            CreateMdeProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.Mde));
+            CreateMuxProperties(simulator.Instrument.FindModuleWithRole<HMux>(ModuleRole.Mux));
+            CreatePowerPstatProperties(simulator.Instrument.FindModuleWithRole<HPowerPStat>(ModuleRole.Booster));
             // Of the modules with the Pxi role, only HpX1000 instances get entries.
-            CreatePx1000Properties(simulator.Instrument.FindModulesWithRole(ModuleRole.Pxi).OfType<HpX1000>());
+            CreatePx1000Properties(simulator.Instrument.FindModulesWithRole(ModuleRole.pX1000).OfType<HpX1000>());
 
             // Collect initial values from the model.
             foreach (GetSetValue gsv in model)
@@ -823,7 +823,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have at least one bipotentiostat module?
         /// </summary>
-        public bool BAAvailable => _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotentiostatGalvanostat).Count > 0;
+        public bool BAAvailable => _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotArray).Count > 0;
 
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                var module = _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotentiostatGalvanostat).FirstOrDefault();
+                var module = _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotArray).FirstOrDefault();
                 return module != null ? module.GetRenteriaModuleProperties().GetDisplayName() : "!BA";
             }
         }
@@ -847,7 +847,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // Every enumeration yields a new BAViewModel per module, each given this view
                 // model.
-                foreach (var module in _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotentiostatGalvanostat))
+                foreach (var module in _simulator.Instrument.FindModulesWithRole(ModuleRole.BipotArray))
                     yield return new BAViewModel(module, this);
             }
         }
@@ -1197,13 +1197,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         public bool EcdOn
         {
             // Any operation mode other than ECDOn reads as off, and clearing writes ECDOff.
-            get { return GetValue<OperationMode>("EcdOn") == OperationMode.ECDOn; }
+            get { return GetValue<OperationMode>("EcdOn") == OperationMode.Mode_ECD; }
             set
             {
                 if (value)
-                    SetValue("EcdOn", OperationMode.ECDOn);
+                    SetValue("EcdOn", OperationMode.Mode_ECD);
                 else
-                    SetValue("EcdOn", OperationMode.ECDOff);
+                    SetValue("EcdOn", OperationMode.Mode_Normal);
             }
         }
 
@@ -1365,7 +1365,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Is the instrument module port supporting the ECN (HEcn.ReferenceVoltage)?
         /// </summary>
-        public bool EcnSupported => _simulator.Instrument.FindModuleWithRole(ModuleRole.PotentialSetpoint) != null;
+        public bool EcnSupported => _simulator.Instrument.FindModuleWithRole(ModuleRole.Setpoint) != null;
 
         /// <summary>
         /// Reference voltage of the ECN module.
@@ -1387,12 +1387,12 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have at least one EQCM module?
         /// </summary>
-        public bool EqcmSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.QuartzMicrobalance).Count() > 0;
+        public bool EqcmSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.Eqcm).Count() > 0;
 
         /// <summary>
         /// View model class instances for all EQCM modules in the Autolab.
         /// </summary>
-        public IEnumerable<EqcmViewModel> EqcmViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.QuartzMicrobalance).Select(module => new EqcmViewModel(module, this));
+        public IEnumerable<EqcmViewModel> EqcmViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.Eqcm).Select(module => new EqcmViewModel(module, this));
 
         #endregion
 
@@ -1414,7 +1414,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // "Integrator" is used only with an I20 and no F20, and only when the main
                 // interface lists Fi20 among its on-board modules. Every other case gives "FI20".
-                if (I20Supported && !F20Supported && AutolabHardware.ModuleDataBase.OnBoardModules(_simulator.Instrument.ElectrochemicalInterface.RenteriaModule).Contains(RenteriaModule.I20))
+                if (I20Supported && !F20Supported && Renteria.AutolabHardware.ModuleDataBase.OnBoardModules(_simulator.Instrument.ElectrochemicalInterface.RenteriaModule).Contains(RenteriaModule.I20))
                     return "Integrator";
                 else
                     return "FI20";
@@ -1424,7 +1424,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Is the instrument module port supporting the F20 (HF20.FilterRCTime)?
         /// </summary>
-        public bool F20Supported => _simulator.Instrument.FindModuleWithRole(ModuleRole.RCFilter) != null;
+        public bool F20Supported => _simulator.Instrument.FindModuleWithRole(ModuleRole.Filter) != null;
 
         /// <summary>
         /// Stores the value of F20Filter if it isn't OFF.
@@ -1438,7 +1438,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // Same rule as for the ECD filter: the last time that is not OFF is remembered on
                 // read, starting from Time1s.
                 var result = GetValue<RCTime>("F20Filter");
-                if (result != RCTime.OFF)
+                if (result != RCTime.NoFilter)
                     _previousF20Filter = result;
                 return result;
             }
@@ -1450,7 +1450,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             get
             {
                 // F20Filter and FI20Mode are not mutually exclusive, so a check is needed.
-                return F20Filter != RCTime.OFF && GetValue<FI20Mode>("FI20Mode") == FI20Mode.FILTER;
+                return F20Filter != RCTime.NoFilter && GetValue<FI20Mode>("FI20Mode") == FI20Mode.FILTER;
             }
             set
             {
@@ -1465,7 +1465,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 }
                 else
                 {
-                    F20Filter = RCTime.OFF;
+                    F20Filter = RCTime.NoFilter;
                     SetValue("FI20Mode", FI20Mode.NORMAL);
                 }
             }
@@ -1473,11 +1473,11 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
 
         public bool F20Filter100ms
         {
-            get { return F20Filter == RCTime.Time100ms; }
+            get { return F20Filter == RCTime.RC100ms; }
             set
             {
                 if (value)
-                    F20Filter = RCTime.Time100ms;
+                    F20Filter = RCTime.RC100ms;
             }
         }
 
@@ -1570,17 +1570,17 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have at least one FRA module?
         /// </summary>
-        public bool FraSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer).Count > 0;
+        public bool FraSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.Fra).Count > 0;
 
         /// <summary>
         /// GroupName for the GroupBox containing the FRA module controls.
         /// </summary>
-        public string FraModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "FRA";
+        public string FraModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.Fra).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "FRA";
 
         /// <summary>
         /// View model class instances for all FRA modules in the Autolab.
         /// </summary>
-        public IEnumerable<FraViewModel> FraViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.FrequencyResponseAnalyzer).Select(module => new FraViewModel(module, this));
+        public IEnumerable<FraViewModel> FraViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.Fra).Select(module => new FraViewModel(module, this));
 
         #endregion
 
@@ -1588,17 +1588,17 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have at least one MDE module?
         /// </summary>
-        public bool MdeSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode).Count() > 0;
+        public bool MdeSupported => _simulator.Instrument.FindModulesWithRole(ModuleRole.Mde).Count() > 0;
 
         /// <summary>
         /// GroupName for the GroupBox containing the MDE module controls.
         /// </summary>
-        public string MdeModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "MDE";
+        public string MdeModuleName => _simulator.Instrument.FindModulesWithRole(ModuleRole.Mde).FirstOrDefault()?.GetRenteriaModuleProperties().GetDisplayName() ?? "MDE";
 
         /// <summary>
         /// View model class instances for all MDE modules in the Autolab.
         /// </summary>
-        public IEnumerable<MdeViewModel> MdeViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.MercuryDropElectrode).Select(module => new MdeViewModel(module, this));
+        public IEnumerable<MdeViewModel> MdeViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.Mde).Select(module => new MdeViewModel(module, this));
 
         #endregion
         
@@ -1606,7 +1606,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have a multiplexer module?
         /// </summary>
-        public bool MuxSupported => _simulator.Instrument.FindModuleWithRole(ModuleRole.MultiplexerInterface) != null;
+        public bool MuxSupported => _simulator.Instrument.FindModuleWithRole(ModuleRole.Mux) != null;
 
         /// <summary>
         /// Measurement channel of an integrated multiplexer interface or of an external multiplexer system.
@@ -1622,7 +1622,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Maximum number of supported channels (of HMux instance) for measuring several samples simultanously on several electrode pairs.
         /// </summary>
-        public int MaxChannel => (_simulator.Instrument.FindModuleWithRole<HMux>(ModuleRole.MultiplexerInterface))?.MaxNrOfChannels ?? 0;
+        public int MaxChannel => (_simulator.Instrument.FindModuleWithRole<HMux>(ModuleRole.Mux))?.MaxNrOfChannels ?? 0;
 
         /// <summary>
         /// True if Channed has changed already, but has not been written to the device yet.
@@ -1634,7 +1634,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have a PowerPstat module.
         /// </summary>
-        public bool PowerPstatSupported => _simulator.Instrument.FindModuleWithRole<HPowerPStat>(ModuleRole.PowerExtension) != null;
+        public bool PowerPstatSupported => _simulator.Instrument.FindModuleWithRole<HPowerPStat>(ModuleRole.Booster) != null;
 
         /// <summary>
         /// Switches the DAC input of the power unit module on/off.
@@ -1754,12 +1754,12 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Does the instrument have at least one PX module?
         /// </summary>
-        public bool Px1000Supported => _simulator.Instrument.FindModulesWithRole(ModuleRole.Pxi).OfType<HpX1000>().Count() > 0;
+        public bool Px1000Supported => _simulator.Instrument.FindModulesWithRole(ModuleRole.pX1000).OfType<HpX1000>().Count() > 0;
 
         /// <summary>
         /// View model class instances for all PX modules in the Autolab.
         /// </summary>
-        public IEnumerable<PXViewModel> PXViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.Pxi).OfType<HpX1000>().Select(px => new PXViewModel(px, this));
+        public IEnumerable<PXViewModel> PXViewModels => _simulator.Instrument.FindModulesWithRole(ModuleRole.pX1000).OfType<HpX1000>().Select(px => new PXViewModel(px, this));
 
         #endregion
 

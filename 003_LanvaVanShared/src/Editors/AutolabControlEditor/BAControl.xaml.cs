@@ -226,13 +226,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return Mode == BAMode.ScanningBipot;
+                return Mode == BAMode.Bipot;
             }
             set
             {
                 if (value)
                 {
-                    Mode = BAMode.ScanningBipot;
+                    Mode = BAMode.Bipot;
                 }
             }
         }

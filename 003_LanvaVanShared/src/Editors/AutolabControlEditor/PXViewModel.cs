@@ -35,7 +35,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return Mode == ModepX1000.Ph;
+                return Mode == ModepX1000.pH;
             }
             // Only a true write changes Mode, so unchecking the other radio button leaves the
             // value alone.
@@ -43,7 +43,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 if (value)
                 {
-                    Mode = ModepX1000.Ph;
+                    Mode = ModepX1000.pH;
                 }
             }
         }
@@ -52,13 +52,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return Mode == ModepX1000.Px;
+                return Mode == ModepX1000.pX;
             }
             set
             {
                 if (value)
                 {
-                    Mode = ModepX1000.Px;
+                    Mode = ModepX1000.pX;
                 }
             }
         }

@@ -75,7 +75,7 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
 				// The "Setpoint" parameter must be a CommandHParameter holding an
 				// HSetpointParameter, otherwise the casts throw.
 				var setpoint = (HSetpointParameter)( ( (CommandHParameter)step.CommandParameters13[ "Setpoint" ] ).HParameter );
-				SetpointRelativeToRef = setpoint.RelativeTo == WBSetPoint.Reference;
+				SetpointRelativeToRef = setpoint.RelativeTo == WBSetPoint.ReferencePotential;
 			}
 
 			var loop = model as LevelsContainer;
@@ -766,7 +766,7 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
 				step.Setpoint = Setpoint;
 
 				var setpoint = (HSetpointParameter)( (CommandHParameter)step.CommandParameters13[ "Setpoint" ] ).HParameter;
-				setpoint.RelativeTo = SetpointRelativeToRef ? WBSetPoint.Reference : WBSetPoint.Absolute;
+				setpoint.RelativeTo = SetpointRelativeToRef ? WBSetPoint.ReferencePotential : WBSetPoint.ReferencePotential;
 			}
 
 			var loop = Model as LevelsContainer;

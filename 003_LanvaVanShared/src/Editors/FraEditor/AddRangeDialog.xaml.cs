@@ -52,14 +52,14 @@ namespace LanvaVan.Shared.Editors.FraEditor
 
 		public bool LogarithmicStep
 		{
-			get { return RangeType == RangeGenerator.RangeType.Logarithmic; }
-			set { if (value) RangeType = RangeGenerator.RangeType.Logarithmic; }
+			get { return RangeType == RangeGenerator.RangeType.Log; }
+			set { if (value) RangeType = RangeGenerator.RangeType.Log; }
 		}
 
 		public bool SquareRootStep
 		{
-			get { return RangeType == RangeGenerator.RangeType.SquareRoot; }
-			set { if (value) RangeType = RangeGenerator.RangeType.SquareRoot; }
+			get { return RangeType == RangeGenerator.RangeType.Sqrt; }
+			set { if (value) RangeType = RangeGenerator.RangeType.Sqrt; }
 		}
 
 		public bool DecadeStep

@@ -280,7 +280,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 					}
 					return (RangeGenerator.RangeType)value;
 				}
-				return RangeGenerator.RangeType.Logarithmic;
+				return RangeGenerator.RangeType.Log;
 			}
 			set
 			{
@@ -311,12 +311,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return RangeType == RangeGenerator.RangeType.Logarithmic;
+				return RangeType == RangeGenerator.RangeType.Log;
 			}
 			set
 			{
 				if(value) {
-					RangeType = RangeGenerator.RangeType.Logarithmic;
+					RangeType = RangeGenerator.RangeType.Log;
 				}
 			}
 		}
@@ -557,12 +557,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return LowestBandwidth == Bandwidth.LowestSpeed;
+				return LowestBandwidth == Bandwidth.High_Stability;
 			}
 			set
 			{
 				if(value) {
-					LowestBandwidth = Bandwidth.LowestSpeed;
+					LowestBandwidth = Bandwidth.High_Stability;
 				}
 			}
 		}
@@ -571,12 +571,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return LowestBandwidth == Bandwidth.LowSpeed;
+				return LowestBandwidth == Bandwidth.High_Stability;
 			}
 			set
 			{
 				if(value) {
-					LowestBandwidth = Bandwidth.LowSpeed;
+					LowestBandwidth = Bandwidth.High_Stability;
 				}
 			}
 		}
@@ -585,12 +585,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return LowestBandwidth == Bandwidth.HighSpeed;
+				return LowestBandwidth == Bandwidth.High_Speed;
 			}
 			set
 			{
 				if(value) {
-					LowestBandwidth = Bandwidth.HighSpeed;
+					LowestBandwidth = Bandwidth.High_Speed;
 				}
 			}
 		}
@@ -612,7 +612,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		public bool AutomaticCurrentRanging { get; set; }
 		public IEnumerable<CurrentRange> AvailableCurrentRanges { get; private set; }
 
-		CurrentRange _highestCurrentRange = CurrentRange._1kA;
+		CurrentRange _highestCurrentRange = CurrentRange.CR00_1000A;
 		public CurrentRange HighestCurrentRange
 		{
 			get
@@ -631,7 +631,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 			}
 		}
 
-		CurrentRange _lowestCurrentRange = CurrentRange._1pA;
+		CurrentRange _lowestCurrentRange = CurrentRange.CR19_1pA;
 		public CurrentRange LowestCurrentRange
 		{
 			get

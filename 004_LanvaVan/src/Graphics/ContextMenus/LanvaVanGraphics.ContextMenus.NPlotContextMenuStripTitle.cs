@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 
-using NPlot;
 using LanvaVan.NPlot;
 using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Properties;

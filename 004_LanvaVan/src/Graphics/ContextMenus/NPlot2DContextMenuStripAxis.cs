@@ -4,7 +4,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using LanvaVan.Graphics.ThirdParty.Interactions;
-using NPlotSurface.Interactions;
+using static LanvaVan.Graphics.NPlotSurface.Interactions;
 using LanvaVan.NPlot;
 
 namespace LanvaVan.Graphics.ContextMenus

@@ -4,7 +4,6 @@ using LanvaVan.Graphics.ThirdParty;
 using LanvaVan.Graphics.ThirdParty.Interactions;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 using LanvaVan.Graphics.ThirdParty.NPlotChart.NPlotAdditions;
-using LanvaVan.Graphics.ThirdParty.NPlotChart.PlotSource3D;
 
 namespace LanvaVan.Graphics.ContextMenus
 {

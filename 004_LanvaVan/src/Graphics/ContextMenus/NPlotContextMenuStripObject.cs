@@ -3,7 +3,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using NPlot;
 using LanvaVan.NPlot;
 using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Properties;

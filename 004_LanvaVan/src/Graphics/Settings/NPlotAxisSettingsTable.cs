@@ -316,7 +316,7 @@ namespace LanvaVan.Graphics.Settings
         /// Copies every axis setting to the axis. An empty label and a null font leave the axis's
         /// current value unchanged.
         /// </summary>
-        public virtual void ApplyTo(ITelrovikAxis axis)
+        public virtual void ApplyTo(IEcoAxis axis)
         {
             axis.AxisType = AxisType;
             axis.FormatStyle = FormatStyle;

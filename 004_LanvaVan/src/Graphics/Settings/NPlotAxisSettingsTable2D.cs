@@ -20,7 +20,7 @@ namespace LanvaVan.Graphics.Settings
 
         }
 
-        public override void ApplyTo(ITelrovikAxis axis)
+        public override void ApplyTo(IEcoAxis axis)
         {
             base.ApplyTo(axis);
         }

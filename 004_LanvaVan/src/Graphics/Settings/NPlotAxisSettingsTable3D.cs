@@ -38,7 +38,7 @@ namespace LanvaVan.Graphics.Settings
         /// <summary>
         /// Position is set before the shared settings are copied.
         /// </summary>
-        public override void ApplyTo(ITelrovikAxis axis)
+        public override void ApplyTo(IEcoAxis axis)
         {
             axis.Position = this.Position;
             base.ApplyTo(axis);

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms.Design;
-using LanvaVan.Donax.Graphics;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 

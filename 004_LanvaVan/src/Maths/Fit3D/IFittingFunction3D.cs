@@ -1,4 +1,3 @@
-using LanvaVan.Maths.Matrices;
 using LanvaVan.Maths.Functions;
 
 namespace LanvaVan.Maths.Fit3D

@@ -5,6 +5,13 @@ using System.Collections;
 namespace LanvaVan.Maths.Functions
 {
     /// <summary>
+    /// Marks every function and relation, whatever its input and output types.
+    /// </summary>
+    public interface IFunction
+    {
+    }
+
+    /// <summary>
     /// y = f(x)
     ///
     /// With (nearly) all functions also x = f(y)

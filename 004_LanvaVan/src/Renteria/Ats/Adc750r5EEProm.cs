@@ -47,7 +47,7 @@ namespace LanvaVan.Renteria.Ats
          // Only layout revision 0 is accepted; any other version throws NotSupportedException.
          set
          {
-            if (value == LayoutVersion.Revision0)
+            if (value == LayoutVersion.Version_0)
             {
                base.Version = value;
             }

@@ -1,6 +1,7 @@
 using System;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.Ats
 {

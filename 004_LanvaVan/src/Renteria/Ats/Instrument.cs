@@ -5,9 +5,9 @@ namespace LanvaVan.Renteria.Ats
     /// </summary>
     public enum Instrument
     {
-        Autolab = 0,
+        Renteria = 0,
         µRenteria_III = 1,
-        µAutolab_III_FRA = 2,
+        µRenteria_III_FRA = 2,
         CT797 = 3,
         UpdateBox = 4,
         Systat=5,

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using System.Threading;
+using LanvaVan.Renteria.RenteriaConnectionService;
 
 namespace LanvaVan.Renteria.AutolabConnectionService
 {

@@ -156,7 +156,7 @@ namespace LanvaVan.Renteria.Forms
 		/// </summary>
 		public BoosterWindow(HStackBooster hStackBooster, 
 			LanvaVan.Renteria.Apk.RenteriaConnection connection)
-			: this(hStackBooster, null, DioGroup.P1A, 0, connection)
+			: this(hStackBooster, null, DioGroup.P1, 0, connection)
 		{
 		}
 

@@ -68,23 +68,23 @@ namespace LanvaVan.Renteria.FunctionHandlers
             LocalizedText = Name;
             // The first six Adds must stay in ParameterIndices order, because the properties read
             // and write parameters by index.
-            CommandParameters.Add(new CommandHParameter(ParameterNames.StartValue, ParameterNames.StartValue, new HSetpointParameter(0.0), IParameterDirection.In, "V"));
-            CommandParameters.Add(new CommandHParameter(ParameterNames.UpperVertex, ParameterNames.UpperVertex, new HSetpointParameter(1.0), IParameterDirection.In, "V"));
-            CommandParameters.Add(new CommandHParameter(ParameterNames.LowerVertex, ParameterNames.LowerVertex, new HSetpointParameter(-1.0), IParameterDirection.In, "V"));
-            CommandParameters.Add(new CommandParameter(ParameterNames.NumberOfStopCrossings, ParameterNames.NumberOfStopCrossings, new HLongParameter(3), IParameterDirection.In));
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.StartValue, ParameterNames.StartValue, new HSetpointParameter(0.0), IParameterDirection.In, "V"));
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.UpperVertex, ParameterNames.UpperVertex, new HSetpointParameter(1.0), IParameterDirection.In, "V"));
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.LowerVertex, ParameterNames.LowerVertex, new HSetpointParameter(-1.0), IParameterDirection.In, "V"));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.NumberOfStopCrossings, ParameterNames.NumberOfStopCrossings, new HLongParameter(3), IParameterDirection.In));
             // This sets the starting sample interval. The 0.0024 is written as a decimal literal
             // and then converted to double.
             IntervalTime = Convert.ToDouble(0.0024M);
-            CommandParameters.Add(new CommandParameter(ParameterNames.ScanRate, ParameterNames.ScanRate, new HDoubleParameter(0.1), IParameterDirection.In, "V/s"));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.ScanRate, ParameterNames.ScanRate, new HDoubleParameter(0.1), IParameterDirection.In, "V/s"));
             // This handler keeps the voltage step per sample constant when the scan rate changes,
             // by rescaling IntervalTime.
-            CommandParameters[ParameterNames.ScanRate].ValueChanged += CVLinearScan_ScanRateValueChanged;
-            CommandParameters.Add(new CommandParameter(ParameterNames.StopCrossCounter, ParameterNames.StopCrossCounter, new HLongParameter(0), IParameterDirection.Out, String.Empty));
+            CommandParameters13[ParameterNames.ScanRate].ValueChanged += CVLinearScan_ScanRateValueChanged;
+            CommandParameters13.Add(new CommandParameter(ParameterNames.StopCrossCounter, ParameterNames.StopCrossCounter, new HLongParameter(0), IParameterDirection.Out, String.Empty));
             CommandParameterDataArray SignalScanNumber = new CommandParameterDataArray(SystemSignal.ScanNumber.ToString(),
                                                         new ParameterObject<System.Collections.Generic.List<int>>(new System.Collections.Generic.List<int>()), IParameterDirection.Out, String.Empty,
                                                         ParameterType.Signal);
             SignalScanNumber.Text = global::LanvaVan.Properties.Resource.ScanNumber;
-            CommandParameters.Add(SignalScanNumber);
+            CommandParameters13.Add(SignalScanNumber);
             _initialDirection = Scangen.ScangenDirection.Up;
             _stopOnStartValueOrVertex = Scangen250.TerminationMode.LastVertex;
             // The scan generator is looked up on the same instrument that owns the default
@@ -93,9 +93,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // Setting HScangen also creates the MonitorScangen through the property setter.
             HScangen = (HScangen)TheRenteria.GetInstrument(HEI).FindModuleWithRole(ModuleRole.ScanGen);
 
-            CommandParameters.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()), IParameterDirection.Out, String.Empty, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()), IParameterDirection.Out, String.Empty, ParameterType.Signal));
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// </summary>
         public void OnDeserialization(object sender)
         {
-            CommandParameters[ParameterNames.ScanRate].ValueChanged += CVLinearScan_ScanRateValueChanged;
+            CommandParameters13[ParameterNames.ScanRate].ValueChanged += CVLinearScan_ScanRateValueChanged;
             
             if (HEI == null)
             {
@@ -121,35 +121,35 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // Older stored data may hold plain parameters at these slots. Each one is swapped for
             // a CommandHParameter linked to the old one and reinserted at its index, so the
             // index-based properties keep working.
-            if (!(CommandParameters[ParameterNames.StartValue] is LanvaVan.Renteria.CommandHParameter))
+            if (!(CommandParameters13[ParameterNames.StartValue] is LanvaVan.Renteria.CommandHParameter))
             {
-                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.StartValue];
-                CommandParameters.Remove(cp);
+                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters13[ParameterNames.StartValue];
+                CommandParameters13.Remove(cp);
                 CommandHParameter chp = new CommandHParameter(ParameterNames.StartValue, ParameterNames.StartValue, new HDoubleParameter(), IParameterDirection.In, "V");
                 chp.Parent = this;
                 chp.LinkTo(cp);
                 HSetpointParameter.ReplaceDoubleParameter(chp);
-                CommandParameters.Insert((int)ParameterIndices.StartValue, chp);                
+                CommandParameters13.Insert((int)ParameterIndices.StartValue, chp);                
             }
-            if (!(CommandParameters[ParameterNames.UpperVertex] is LanvaVan.Renteria.CommandHParameter))
+            if (!(CommandParameters13[ParameterNames.UpperVertex] is LanvaVan.Renteria.CommandHParameter))
             {
-                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.UpperVertex];
-                CommandParameters.Remove(cp);
+                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters13[ParameterNames.UpperVertex];
+                CommandParameters13.Remove(cp);
                 CommandHParameter chp = new CommandHParameter(ParameterNames.UpperVertex, ParameterNames.UpperVertex, new HDoubleParameter(), IParameterDirection.In, "V");
                 chp.Parent = this;                
                 chp.LinkTo(cp);
                 HSetpointParameter.ReplaceDoubleParameter(chp);
-                CommandParameters.Insert((int)ParameterIndices.UpperVertex, chp);
+                CommandParameters13.Insert((int)ParameterIndices.UpperVertex, chp);
             }
-            if (!(CommandParameters[ParameterNames.LowerVertex] is LanvaVan.Renteria.CommandHParameter))
+            if (!(CommandParameters13[ParameterNames.LowerVertex] is LanvaVan.Renteria.CommandHParameter))
             {
-                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters[ParameterNames.LowerVertex];
-                CommandParameters.Remove(cp);
+                LanvaVan.Utils.Sequencer.ICommandParameter cp = CommandParameters13[ParameterNames.LowerVertex];
+                CommandParameters13.Remove(cp);
                 CommandHParameter chp = new CommandHParameter(ParameterNames.LowerVertex, ParameterNames.LowerVertex, new HDoubleParameter(), IParameterDirection.In, "V");
                 chp.Parent = this;
                 chp.LinkTo(cp);
                 HSetpointParameter.ReplaceDoubleParameter(chp);
-                CommandParameters.Insert((int)ParameterIndices.LowerVertex, chp);
+                CommandParameters13.Insert((int)ParameterIndices.LowerVertex, chp);
             }
         }
         #endregion
@@ -304,11 +304,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.StartValue].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.StartValue].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.StartValue].Value = value;
+                CommandParameters13[(int)ParameterIndices.StartValue].Value = value;
             }
         }
 
@@ -318,11 +318,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.UpperVertex].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.UpperVertex].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.UpperVertex].Value = value;
+                CommandParameters13[(int)ParameterIndices.UpperVertex].Value = value;
             }
         }
 
@@ -332,11 +332,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.LowerVertex].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.LowerVertex].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.LowerVertex].Value = value;
+                CommandParameters13[(int)ParameterIndices.LowerVertex].Value = value;
             }
         }
 
@@ -354,11 +354,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.ScanRate].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.ScanRate].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.ScanRate].Value = value;
+                CommandParameters13[(int)ParameterIndices.ScanRate].Value = value;
             }
         }
 
@@ -418,11 +418,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
             get
             {
                 // The value is cast to ushort, so a stored value outside 0 to 65535 wraps around.
-                return (ushort)CommandParameters[(int)ParameterIndices.NumberOfStopCrossings].ValueAsInt;
+                return (ushort)CommandParameters13[(int)ParameterIndices.NumberOfStopCrossings].ValueAsInt;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.NumberOfStopCrossings].Value = (int)value;
+                CommandParameters13[(int)ParameterIndices.NumberOfStopCrossings].Value = (int)value;
             }
         }
         [Description("Number of occurred crossings (start value or vertex).")]
@@ -431,11 +431,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return (ushort)CommandParameters[(int)ParameterIndices.StopCrossCounter].ValueAsInt;
+                return (ushort)CommandParameters13[(int)ParameterIndices.StopCrossCounter].ValueAsInt;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.StopCrossCounter].Value = (int)value;
+                CommandParameters13[(int)ParameterIndices.StopCrossCounter].Value = (int)value;
             }
         }
 
@@ -585,13 +585,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
         protected virtual void OnPostStart()
         {
             // make index
-            var signalParameters = from cp in CommandParameters.SignalCommandParameters where cp.Name != "Index" && cp.Direction != IParameterDirection.In select cp;
+            var signalParameters = from cp in CommandParameters13.SignalCommandParameters where cp.Name != "Index" && cp.Direction != IParameterDirection.In select cp;
             // Index holds the numbers 1 to N, where N is the length of the longest output signal
             // list. For example, lists of 5 and 7 points give an Index of 1 to 7.
             if (signalParameters.Count() != 0)
             {
                 int nrOfRows = signalParameters.Select(signal => signal.Value).OfType<System.Collections.IList>().Select(list => list.Count).Max();
-                CommandParameters["Index"].Value = Enumerable.Range(1, nrOfRows).ToList();
+                CommandParameters13["Index"].Value = Enumerable.Range(1, nrOfRows).ToList();
             }
         }
 

@@ -12,11 +12,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public DotnetField()
         {
             Name = ViewDataID = LocalizedText = "DotnetField";
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
             BindingFlags = BindingFlags.Instance | BindingFlags.Public;
             // Instance is linked automatically to an upstream "Instance" output.
-            CommandParameters["Instance"].AutoLinkNeeded = true;
-            CommandParameters["Instance"].AutoLink.Add("Instance");
+            CommandParameters13["Instance"].AutoLinkNeeded = true;
+            CommandParameters13["Instance"].AutoLink.Add("Instance");
         }
 
 		/// <summary>
@@ -26,13 +26,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		[Description("The reference to the object")]
 		public override object Instance
         {
-			get { return CommandParameters["Instance"].Value; }
-			protected set { CommandParameters["Instance"].Value = value; }
+			get { return CommandParameters13["Instance"].Value; }
+			protected set { CommandParameters13["Instance"].Value = value; }
 		}
 
         internal override Type GetTypeOfClass()
         {
-            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["Instance"]);
+            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["Instance"]);
             // Only DotnetClass providers count; a plain value upstream gives no type here, unlike
             // DotnetInvoker.
             ICommandParameter cp = parameters.LastOrDefault(p => p.Parent != null && (p.Parent as DotnetClass) != null && p.Direction != IParameterDirection.Out);

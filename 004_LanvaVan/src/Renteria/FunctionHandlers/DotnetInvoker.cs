@@ -13,21 +13,21 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             Name = ViewDataID = LocalizedText = "DotnetCast";
 
-            CommandParameters.Add(new CommandParameter("Instance", "Instance", new ParameterObject(null), IParameterDirection.In, ParameterType.None));
-            CommandParameters.Add(new CommandParameter("ReturnValue", "ReturnValue", new ParameterObject(null), IParameterDirection.Out, ParameterType.None));
-            CommandParameters.SetParent(this);
+            CommandParameters13.Add(new CommandParameter("Instance", "Instance", new ParameterObject(null), IParameterDirection.In, ParameterType.None));
+            CommandParameters13.Add(new CommandParameter("ReturnValue", "ReturnValue", new ParameterObject(null), IParameterDirection.Out, ParameterType.None));
+            CommandParameters13.SetParent(this);
         }
 
         internal object Instance
         {
-            get { return CommandParameters["Instance"].Value; }
-            set { CommandParameters["Instance"].Value = value; }
+            get { return CommandParameters13["Instance"].Value; }
+            set { CommandParameters13["Instance"].Value = value; }
         }
 
         internal Object ReturnValue
         {
-            get { return CommandParameters["ReturnValue"].Value; }
-            set { CommandParameters["ReturnValue"].Value = value; }
+            get { return CommandParameters13["ReturnValue"].Value; }
+            set { CommandParameters13["ReturnValue"].Value = value; }
         }
 
         /// <summary>
@@ -47,11 +47,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public DotnetInvoker()
         {
             Name = ViewDataID = LocalizedText = "DotnetInvoker";
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
             BindingFlags = BindingFlags.Instance | BindingFlags.Public;
             // Instance is linked automatically to an upstream "Instance" output.
-            CommandParameters["Instance"].AutoLinkNeeded = true;
-            CommandParameters["Instance"].AutoLink.Add("Instance");
+            CommandParameters13["Instance"].AutoLinkNeeded = true;
+            CommandParameters13["Instance"].AutoLink.Add("Instance");
         }
 
         internal override Assembly GetAssembly()
@@ -68,7 +68,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// </summary>
         internal override Type GetTypeOfClass()
         {
-            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["Instance"]);
+            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["Instance"]);
             if (parameters.Count == 0)
             {
                 if (Instance != null)
@@ -111,10 +111,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public DotnetCreator()
         {
             Name = ViewDataID = LocalizedText = "DotnetCreator";
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
             // Instance becomes an output here because the creator produces the object instead of
             // consuming it.
-            CommandParameters["Instance"].Direction = IParameterDirection.Out;
+            CommandParameters13["Instance"].Direction = IParameterDirection.Out;
             BindingFlags = BindingFlags.Instance | BindingFlags.Public;
         }
 
@@ -144,7 +144,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public DotnetInvokerStatic()
         {
             Name = ViewDataID = LocalizedText = "DotnetInvokerStatic";
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
             BindingFlags = BindingFlags.Static | BindingFlags.Public;
         }
 

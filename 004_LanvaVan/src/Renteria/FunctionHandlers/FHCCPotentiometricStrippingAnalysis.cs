@@ -34,14 +34,14 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // These parameters are added after the base ones, so they must stay in the order given
             // by ParameterIndicesCC.
-            CommandParameters.Add ( new CommandHParameter (ParameterNames.ConstantCurrent , 
+            CommandParameters13.Add ( new CommandHParameter (ParameterNames.ConstantCurrent , 
                 "ConstantCurrent" , new HDoubleParameter ( -0.000001 ) , IParameterDirection.In ) );
-            CommandParameters.Add(new CommandHParameter(ParameterNames.ElectroChemicalInterface,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.ElectroChemicalInterface,
                 "ElectroChemicalInterface",
                 new HObjectParameter(null)));
-            CommandParameters.Add(new CommandHParameter(ParameterNames.Setpoint,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.Setpoint,
                 "SetpointInput" , new HObjectParameter (null), true));
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
             // Set the EI to main EI
             this.SetElectroChemicalInterface(instrument);
             // Set the autocurrentrange to on as default
@@ -108,10 +108,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return ( this.CommandParameters[ParameterNames.ConstantCurrent].ValueAsDouble);
+                return ( this.CommandParameters13[ParameterNames.ConstantCurrent].ValueAsDouble);
             } set
             {
-                this.CommandParameters [ParameterNames.ConstantCurrent].Value = value;
+                this.CommandParameters13 [ParameterNames.ConstantCurrent].Value = value;
             }
         }
 
@@ -124,7 +124,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndicesCC.SetpointInput].Value as HEISetpoint;
+                return CommandParameters13[(int)ParameterIndicesCC.SetpointInput].Value as HEISetpoint;
             }
             set
             {
@@ -210,7 +210,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 // An interface that is linked directly comes first; otherwise it is taken from the
                 // setpoint and cached in the parameter.
-                HEI currentEI = CommandParameters[(int)ParameterIndicesCC.ElectroChemInterface].Value
+                HEI currentEI = CommandParameters13[(int)ParameterIndicesCC.ElectroChemInterface].Value
                     as HEI;
                 if (currentEI != null)
                 {

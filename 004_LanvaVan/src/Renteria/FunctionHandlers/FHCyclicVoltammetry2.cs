@@ -118,56 +118,56 @@ namespace LanvaVan.Renteria.FunctionHandlers
             ViewDataID = "FHCyclicVoltammetry2";
   
             //setting up CommandParameters
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Start value", "StartValue", new HSetpointParameter(0.0), "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Upper vertex", "UpperVertex", new HSetpointParameter(1.0), "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Lower vertex", "LowerVertex", new HSetpointParameter(-1.0), "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Step", "Step", new HDoubleParameter(0.00244), "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Interval time", "IntervalTime", new HDoubleParameter(0.0244), "s"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("NrOfStopCrossings", "NrofStopCrossings", new HLongParameter(2)));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Electrochemical interface", "ElectroChemicalInterface", new HObjectParameter(null)));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Setpoint input", "SetpointInput", new HObjectParameter(null), true));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Signals sampler", "Sampler", new HObjectParameter(null), true));  
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Options", "Options", new HObjectParameter(null), IParameterDirection.InOut, true));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Signal buffer", "PropertyBufferContainer", 
                                             new HObjectParameter(null), IParameterDirection.InOut, true));   
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Number of datapoints", "NrOfDataPoints", new HLongParameter(0),
                                             IParameterDirection.Out)); 
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter(ParameterNames.SetpointBuffer, "NULL", 
                                             new HObjectParameter(null), IParameterDirection.InOut, true, "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Stop value", "StopValue", new HSetpointParameter(0.0), "V"));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Stop cross counter", "StopCrossCounter",
                                             new HLongParameter(-1), IParameterDirection.Out));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandParameter("Scanrate", "ScanRate", new ParameterObject(0.09999999999999999), "V/s"));
             // The order of additions must match ParameterIndices, since properties read these
             // parameters by index.
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter(ParameterNames.PreScanOptions, "PreScanOptions", new HObjectParameter(null), IParameterDirection.InOut, true));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter(ParameterNames.PostScanOptions, "PostScanOptions", new HObjectParameter(null), IParameterDirection.InOut, true));
-            CommandParameters.Add(new CommandHParameter(ParameterNames.ValueOfAlpha,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.ValueOfAlpha,
                             "ValueOfAlpha",
                             new HDoubleParameter(1.0D), ""));
 
             CommandParameterDataArray aSetpointBuffer =
                 new CommandParameterDataArray(ParameterNames.SetpointApplied, new ParameterObject(null), IParameterDirection.Out, "V", ParameterType.Signal);
             aSetpointBuffer.PropertyName = "SetpointApplied";
-            CommandParameters.Add(aSetpointBuffer);
+            CommandParameters13.Add(aSetpointBuffer);
 
             PropertyBufferContainer = new HPropertyBufferContainer(this);
             PropertyBufferContainer.UseCircularBuffers = UseCircularBuffers;
@@ -179,19 +179,19 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     new CommandParameterDataArray(SystemSignal.ScanNumber.ToString(), new ParameterObject<List<int>>(new List<int>()),
                                                             IParameterDirection.Out, "", ParameterType.Signal);
                 aScanSignal.Text = Resource.ScanNumber;
-                CommandParameters.Add(aScanSignal);
+                CommandParameters13.Add(aScanSignal);
             }
 
 
-            CommandParameters.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()),
+            CommandParameters13.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()),
                                    IParameterDirection.Out, "", ParameterType.Signal));
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
 
             List<ICommandParameter> inputAndOutputs = new List<ICommandParameter>();
-            inputAndOutputs.Add(CommandParameters[ParameterNames.ScanRate]);
-            inputAndOutputs.Add(CommandParameters[ParameterNames.Step]);
-            inputAndOutputs.Add(CommandParameters[ParameterNames.IntervalTime]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.ScanRate]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.Step]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.IntervalTime]);
             List<CommandParameterDependancy.CalculateParameter> functions = new List<CommandParameterDependancy.CalculateParameter>();
             // Each function is paired by position with an entry in inputAndOutputs, presumably as
             // the value to recompute when that entry changes.
@@ -202,10 +202,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
             ScanRateDependancy = new CommandParameterDependancy(inputAndOutputs, functions);
 
             inputAndOutputs = new List<ICommandParameter>();
-            inputAndOutputs.Add(CommandParameters[ParameterNames.Step]);
-            inputAndOutputs.Add(CommandParameters[ParameterNames.StartValue]);
-            inputAndOutputs.Add(CommandParameters[ParameterNames.LowerVertex]);
-            inputAndOutputs.Add(CommandParameters[ParameterNames.UpperVertex]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.Step]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.StartValue]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.LowerVertex]);
+            inputAndOutputs.Add(CommandParameters13[ParameterNames.UpperVertex]);
             functions = new List<CommandParameterDependancy.CalculateParameter>();
             functions.Add(CalculateInitialDirection);
             functions.Add(CalculateInitialDirection);
@@ -262,7 +262,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public virtual void SetElectroChemicalInterface(Instrument instrument)
         {
-            ICommandParameter parameter = CommandParameters[(int)ParameterIndices.ElectroChemInterface];
+            ICommandParameter parameter = CommandParameters13[(int)ParameterIndices.ElectroChemInterface];
             if (instrument != null)
             {
                 // Only instruments known to the registry are accepted, since linking needs their
@@ -277,7 +277,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 RemovePreSampleGetSetValues(ElectroChemicalInterface);
 
                 parameter.LinkTo(instrument.ElectrochemicalInterface.EIParameters.ElectrochemicalInterfaceAsCommandParameter);
-                parameter = CommandParameters[(int)ParameterIndices.SetpointInput];
+                parameter = CommandParameters13[(int)ParameterIndices.SetpointInput];
                 parameter.LinkTo(instrument.ElectrochemicalInterface.EIParameters.SetpointParameters.GetAsCommandHParameter(SystemSignal.FastSetpoint.ToString()));
 
                 Sampler = HEISampler.CreateSingleSegmentSampler(instrument, true, true, true, 5000);
@@ -297,7 +297,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 RemovePreSampleGetSetValues(ElectroChemicalInterface);
                 parameter.LinkTo(new CommandHParameter(string.Empty, "null", new HObjectParameter(null)));
-                parameter = CommandParameters[(int)ParameterIndices.SetpointInput];
+                parameter = CommandParameters13[(int)ParameterIndices.SetpointInput];
                 parameter.LinkTo(new CommandHParameter(string.Empty, "null", new HObjectParameter(null)));
                 Sampler = null;
                 CalculatedSetpointBuffer = null;
@@ -310,7 +310,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // The setpoint buffer is marked output-only before the host-to-embedded sync, so it is
             // not uploaded to the device.
-            CommandParameters[(int)ParameterIndices.SetpointBuffer].Direction = IParameterDirection.Out;
+            CommandParameters13[(int)ParameterIndices.SetpointBuffer].Direction = IParameterDirection.Out;
 
             base.SyncHostToEmbedded();
         }
@@ -499,12 +499,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.StartValue].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.StartValue].ValueAsDouble;
 
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.StartValue].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.StartValue].Value = value;
 
             }
         }
@@ -514,12 +514,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.StopValue].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.StopValue].ValueAsDouble;
 
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.StopValue].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.StopValue].Value = value;
             }
         }
 
@@ -528,11 +528,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.UpperVertex].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.UpperVertex].ValueAsDouble;
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.UpperVertex].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.UpperVertex].Value = value;
             }
         }
 
@@ -541,11 +541,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.LowerVertex].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.LowerVertex].ValueAsDouble;
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.LowerVertex].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.LowerVertex].Value = value;
             }
         }
 
@@ -554,11 +554,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.Step].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.Step].ValueAsDouble;
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.Step].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.Step].Value = value;
             }
         }
 
@@ -566,7 +566,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.Step].Unit;
+                return this.CommandParameters13[(int)ParameterIndices.Step].Unit;
             }
         }
         
@@ -576,11 +576,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.IntervalTime].ValueAsDouble;
+                return this.CommandParameters13[(int)ParameterIndices.IntervalTime].ValueAsDouble;
             }
             set
             {
-                this.CommandParameters[(int)ParameterIndices.IntervalTime].Value = value;
+                this.CommandParameters13[(int)ParameterIndices.IntervalTime].Value = value;
             }
         }
 
@@ -589,11 +589,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.NrofStopCrossings].ValueAsInt;
+                return CommandParameters13[(int)ParameterIndices.NrofStopCrossings].ValueAsInt;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.NrofStopCrossings].Value = value;
+                CommandParameters13[(int)ParameterIndices.NrofStopCrossings].Value = value;
             }
         }
 
@@ -602,11 +602,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[ParameterNames.ValueOfAlpha].ValueAsDouble;
+                return CommandParameters13[ParameterNames.ValueOfAlpha].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.ValueOfAlpha].Value = value;
+                CommandParameters13[ParameterNames.ValueOfAlpha].Value = value;
             }
         }
 
@@ -615,7 +615,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.ElectroChemInterface].Value as HEI;
+                return CommandParameters13[(int)ParameterIndices.ElectroChemInterface].Value as HEI;
             }
         }
 
@@ -624,7 +624,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return this.CommandParameters[(int)ParameterIndices.NrOfDataPoints].ValueAsInt;
+                return this.CommandParameters13[(int)ParameterIndices.NrOfDataPoints].ValueAsInt;
             }
         }
 
@@ -773,11 +773,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.Scanrate].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.Scanrate].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.Scanrate].Value = value;
+                CommandParameters13[(int)ParameterIndices.Scanrate].Value = value;
             }
         }
 
@@ -790,7 +790,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             get
             {
 
-                return CommandParameters[(int)ParameterIndices.StopCrossCounter].ValueAsInt;
+                return CommandParameters13[(int)ParameterIndices.StopCrossCounter].ValueAsInt;
                 
             }
         }
@@ -811,7 +811,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.SetpointInput].Value as HEISetpoint;
+                return CommandParameters13[(int)ParameterIndices.SetpointInput].Value as HEISetpoint;
             }
             set
             {
@@ -829,11 +829,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.Sampler].Value as HEISampler;
+                return CommandParameters13[(int)ParameterIndices.Sampler].Value as HEISampler;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.Sampler].Value = value;
+                CommandParameters13[(int)ParameterIndices.Sampler].Value = value;
                 if (value != null)
                 {
                     value.Parent = this;
@@ -849,11 +849,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.Options].Value as HOption;
+                return CommandParameters13[(int)ParameterIndices.Options].Value as HOption;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.Options].Value = value;
+                CommandParameters13[(int)ParameterIndices.Options].Value = value;
             }
         }
 
@@ -878,11 +878,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.PreScanOptions].Value as HOption;
+                return CommandParameters13[(int)ParameterIndices.PreScanOptions].Value as HOption;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.PreScanOptions].Value = value;
+                CommandParameters13[(int)ParameterIndices.PreScanOptions].Value = value;
             }
         }
 
@@ -898,11 +898,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.PostScanOptions].Value as HOption;
+                return CommandParameters13[(int)ParameterIndices.PostScanOptions].Value as HOption;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.PostScanOptions].Value = value;
+                CommandParameters13[(int)ParameterIndices.PostScanOptions].Value = value;
             }
         }
 
@@ -959,11 +959,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.PropertyBuffer].Value as HPropertyBufferContainer;
+                return CommandParameters13[(int)ParameterIndices.PropertyBuffer].Value as HPropertyBufferContainer;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.PropertyBuffer].Value = value;
+                CommandParameters13[(int)ParameterIndices.PropertyBuffer].Value = value;
                 ReflectToNewSamplerTimes();
 
             }
@@ -1030,15 +1030,15 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                 if (_calculatedSetpointBuffer == null)
                 {
-                    ((CommandHParameter)CommandParameters[(int)ParameterIndices.SetpointBuffer]).Parameter = null;
+                    ((CommandHParameter)CommandParameters13[(int)ParameterIndices.SetpointBuffer]).Parameter = null;
 
-                    CommandParameters[setpointAppliedName].Value = null;
+                    CommandParameters13[setpointAppliedName].Value = null;
                 }
                 else
                 {
                     HParameter buffer = _calculatedSetpointBuffer.HWordBufferParameter;
-                    ((CommandHParameter)CommandParameters[(int)ParameterIndices.SetpointBuffer]).Parameter = buffer;
-                    CommandParameters[setpointAppliedName].Value = _calculatedSetpointBuffer.ValueAsArray;
+                    ((CommandHParameter)CommandParameters13[(int)ParameterIndices.SetpointBuffer]).Parameter = buffer;
+                    CommandParameters13[setpointAppliedName].Value = _calculatedSetpointBuffer.ValueAsArray;
                 }
             }
         }
@@ -1047,7 +1047,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // This returns null unless a setpoint buffer is set, since the buffer setter assigns
             // this value.
-            get { return CommandParameters[ParameterNames.SetpointApplied].Value as List<double>; }
+            get { return CommandParameters13[ParameterNames.SetpointApplied].Value as List<double>; }
         }
 
         #region Overrides for improving robustness during huge downloads
@@ -1103,13 +1103,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public override void Reset()
         {
             // The index is cleared so a stale long index cannot outlive a shorter new run.
-            CommandParameters["Index"].Value = new List<int>(); //clear the index so it wont break the grid when going from 33.000 to 100 datapoints while not having downloaded the fh
+            CommandParameters13["Index"].Value = new List<int>(); //clear the index so it wont break the grid when going from 33.000 to 100 datapoints while not having downloaded the fh
 
             if (IsScanSupported()) 
             {
-                if (CommandParameters.Contains(SystemSignal.ScanNumber.ToString()))
+                if (CommandParameters13.Contains(SystemSignal.ScanNumber.ToString()))
                 {
-                    CommandParameterDataArray cpdarray = CommandParameters[SystemSignal.ScanNumber.ToString()] as CommandParameterDataArray;
+                    CommandParameterDataArray cpdarray = CommandParameters13[SystemSignal.ScanNumber.ToString()] as CommandParameterDataArray;
                     if (cpdarray != null)
                     {
                         cpdarray.Value = new List<int>();
@@ -1351,9 +1351,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 // Scan numbers are derived on the host after the run from the collected data.
                 if (IsScanSupported()) //host computations required due to a lack of enough memory in the embedded layer
                 {
-                    if (CommandParameters.Contains(SystemSignal.ScanNumber.ToString()))
+                    if (CommandParameters13.Contains(SystemSignal.ScanNumber.ToString()))
                     {
-                        CommandParameterDataArray cpdarray = CommandParameters[SystemSignal.ScanNumber.ToString()] as CommandParameterDataArray;
+                        CommandParameterDataArray cpdarray = CommandParameters13[SystemSignal.ScanNumber.ToString()] as CommandParameterDataArray;
                         if (cpdarray != null)
                         {
                             cpdarray.Value = ScanExtractor.ExtractScans(this);
@@ -1363,21 +1363,21 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                 // The index runs from 1 to the longest output signal. Max throws if no signal
                 // holds an IList.
-                var maxSignalLength = CommandParameters.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In).Select(signal => signal.Value).OfType<IList>().Select(list => list.Count).Max();
-                CommandParameters["Index"].Value = Enumerable.Range(1, maxSignalLength).ToList();
+                var maxSignalLength = CommandParameters13.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In).Select(signal => signal.Value).OfType<IList>().Select(list => list.Count).Max();
+                CommandParameters13["Index"].Value = Enumerable.Range(1, maxSignalLength).ToList();
 
                 if (UseDynamicHostBuffers)
                 {
 
 
-                    if (CommandParameters.Contains("EI_0.CalcCurrent") && CommandParameters.Contains("EI_0.RawCurrent"))
+                    if (CommandParameters13.Contains("EI_0.CalcCurrent") && CommandParameters13.Contains("EI_0.RawCurrent"))
                     {
-                        ICommandParameter calcCurrentParameter = CommandParameters["EI_0.CalcCurrent"];
+                        ICommandParameter calcCurrentParameter = CommandParameters13["EI_0.CalcCurrent"];
                         CalculatedHostBuffer buffer = PropertyBufferContainer.FindCalculatedHostBuffer(calcCurrentParameter);
                         if (buffer != null)
                         {
                             List<Adc164RawCrSample> rawData = buffer.Adc164RawCrSamples;
-                            ICommandParameter rawCurrentParameter = CommandParameters["EI_0.RawCurrent"];
+                            ICommandParameter rawCurrentParameter = CommandParameters13["EI_0.RawCurrent"];
                             if (rawData != null && rawData.Any())
                             {
                                 // Raw current samples are copied out and then cleared from the
@@ -1498,9 +1498,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
             if (ScanRateDependancy != null)
             {
                 List<ICommandParameter> inputAndOutputs = new List<ICommandParameter>();
-                inputAndOutputs.Add(CommandParameters[ParameterNames.ScanRate]);
-                inputAndOutputs.Add(CommandParameters[ParameterNames.Step]);
-                inputAndOutputs.Add(CommandParameters[ParameterNames.IntervalTime]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.ScanRate]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.Step]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.IntervalTime]);
                 List<CommandParameterDependancy.CalculateParameter> functions = new List<CommandParameterDependancy.CalculateParameter>();
                 functions.Add(CommandParameterDependancy.CalculateIntervalTime);
                 functions.Add(CommandParameterDependancy.CalculateIntervalTime);
@@ -1513,10 +1513,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
             if (InitialDirectionDependancy != null)
             {
                 List<ICommandParameter> inputAndOutputs = new List<ICommandParameter>();
-                inputAndOutputs.Add(CommandParameters[ParameterNames.Step]);
-                inputAndOutputs.Add(CommandParameters[ParameterNames.StartValue]);
-                inputAndOutputs.Add(CommandParameters[ParameterNames.LowerVertex]);
-                inputAndOutputs.Add(CommandParameters[ParameterNames.UpperVertex]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.Step]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.StartValue]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.LowerVertex]);
+                inputAndOutputs.Add(CommandParameters13[ParameterNames.UpperVertex]);
                 List<CommandParameterDependancy.CalculateParameter> functions = new List<CommandParameterDependancy.CalculateParameter>();
                 functions.Add(CalculateInitialDirection);
                 functions.Add(CalculateInitialDirection);
@@ -1530,32 +1530,32 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
             // Parameters missing from older serialised data are inserted at their enum index, so
             // index-based access stays valid.
-            if (!CommandParameters.Contains(ParameterNames.PreScanOptions))
+            if (!CommandParameters13.Contains(ParameterNames.PreScanOptions))
             {
                 CommandHParameter cp = new CommandHParameter(ParameterNames.PreScanOptions, "PreScanOptions", new HObjectParameter(null), IParameterDirection.InOut, true);
                 cp.Parent = this;
-                this.CommandParameters.Insert((int)ParameterIndices.PreScanOptions, cp);
+                this.CommandParameters13.Insert((int)ParameterIndices.PreScanOptions, cp);
             }
-            if (!CommandParameters.Contains(ParameterNames.PostScanOptions))
+            if (!CommandParameters13.Contains(ParameterNames.PostScanOptions))
             {
                 CommandHParameter cp = new CommandHParameter(ParameterNames.PostScanOptions, "PostScanOptions", new HObjectParameter(null), IParameterDirection.InOut, true);
                 cp.Parent = this;
-                this.CommandParameters.Insert((int)ParameterIndices.PostScanOptions, cp);
+                this.CommandParameters13.Insert((int)ParameterIndices.PostScanOptions, cp);
             }
-            if (!CommandParameters.Contains(ParameterNames.ValueOfAlpha))
+            if (!CommandParameters13.Contains(ParameterNames.ValueOfAlpha))
             {
                 CommandHParameter cp = new CommandHParameter(ParameterNames.ValueOfAlpha, "ValueOfAlpha", new HDoubleParameter(1.0D), "");
                 cp.Parent = this;
-                this.CommandParameters.Insert((int)ParameterIndices.ValueOfAlpha, cp);
+                this.CommandParameters13.Insert((int)ParameterIndices.ValueOfAlpha, cp);
             }
 
             this.RemoveHiddenMathParserIndexers("Index");
 
             // Plain double parameters from older data are upgraded to setpoint parameters.
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters[ParameterNames.StartValue]);
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters[ParameterNames.UpperVertex]);
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters[ParameterNames.LowerVertex]);
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters[ParameterNames.StopValue]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13[ParameterNames.StartValue]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13[ParameterNames.UpperVertex]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13[ParameterNames.LowerVertex]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13[ParameterNames.StopValue]);
         }
 
         public IList<HPropertyBufferContainer> PropertyBufferContainers
@@ -1617,12 +1617,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public virtual IEnumerable<ICommandParameter> GetRealtimeParameters()
         {
-            yield return CommandParameters[ParameterNames.UpperVertex];
-            yield return CommandParameters[ParameterNames.LowerVertex];
-            yield return CommandParameters[ParameterNames.StopValue];
-            yield return CommandParameters[ParameterNames.NrOfStopCrossings];
-            yield return CommandParameters[ParameterNames.Step];
-            yield return CommandParameters[ParameterNames.ScanRate];
+            yield return CommandParameters13[ParameterNames.UpperVertex];
+            yield return CommandParameters13[ParameterNames.LowerVertex];
+            yield return CommandParameters13[ParameterNames.StopValue];
+            yield return CommandParameters13[ParameterNames.NrOfStopCrossings];
+            yield return CommandParameters13[ParameterNames.Step];
+            yield return CommandParameters13[ParameterNames.ScanRate];
         }
 
         public bool RequiresHold(ICommandParameter parameter)

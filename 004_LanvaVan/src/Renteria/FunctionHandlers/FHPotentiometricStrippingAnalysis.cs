@@ -24,7 +24,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// Out parameter that receives one count per raw potential step; its first
         /// ElementsAvailable entries are the measured data.
         /// </summary>
-        HLongBufferParameter _buffer { get { return ((CommandHParameter)CommandParameters[ParameterNames.RawBuffer]).HParameter as HLongBufferParameter; } }
+        HLongBufferParameter _buffer { get { return ((CommandHParameter)CommandParameters13[ParameterNames.RawBuffer]).HParameter as HLongBufferParameter; } }
 		#region Member variables.
 
         /// <summary>
@@ -154,58 +154,58 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
 
             // Configuration parameters:
-            CommandParameters.Add(new CommandHParameter(ParameterNames.FltrTime,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.FltrTime,
                 "FilterTime",
                 new HDoubleParameter(0),
                 IParameterDirection.In));
 
-            CommandParameters.Add(new CommandHParameter(ParameterNames.PotentialLimit,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.PotentialLimit,
                 "PotentialLimit",
                 new HDoubleParameter(0.001),
                 IParameterDirection.In, "V"));
 
-            CommandParameters.Add(new CommandHParameter(ParameterNames.MaxTime,
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.MaxTime,
                 "MaxTime",
                 new HDoubleParameter(10),
                 IParameterDirection.In,
                 "s"));
             // Return data:
-            CommandParameters.Add(new CommandHParameter(ParameterNames.RawBuffer, "",
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.RawBuffer, "",
                 new HLongBufferParameter(65536, false), IParameterDirection.Out, true));
 
             // Outputs filled by PostStart: the raw ADC samples, the converted potentials and the
             // per-step time per volt.
-            CommandParameters.Add(new CommandParameterDataArray(ParameterNames.RawIx,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.RawIx,
                 new ParameterObject(),
                 IParameterDirection.Out, ParameterType.None));           
 
-            CommandParameters.Add(new CommandParameterDataArray(ParameterNames.Potential,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.Potential,
                 new ParameterObject(),
                 IParameterDirection.Out,  "V" , ParameterType.Signal));
 
-            CommandParameters.Add(new CommandParameterDataArray(ParameterNames.Value,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.Value,
                 new ParameterObject(),
                 IParameterDirection.Out, "s/V", ParameterType.None));
 
             // Run after all parameters are added so each one gets this command as parent.
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
 
             // Initialize the filter time to calculated value
             LineFrequency lineFrequency = TheRenteria.DefaultInstance.LineFrequency;
             // Default filter time is one mains period, turned from microseconds into seconds; at
             // 50 Hz that gives 20000 * 0.000001 = 0.02 s.
-            CommandParameters[(int)ParameterIndices.FltrTime].Value = Convert.ToDouble(TheRenteria.LinePeriodTimeInMicroseconds(lineFrequency)) * 0.000001;
+            CommandParameters13[(int)ParameterIndices.FltrTime].Value = Convert.ToDouble(TheRenteria.LinePeriodTimeInMicroseconds(lineFrequency)) * 0.000001;
             // Setting false applies the line-period default again and clears the flag; the handler
             // is attached after this, so the default does not count as a user change.
             FilterTimeOverride = false;
-            ((CommandParameters[(int)ParameterIndices.FltrTime]) as CommandHParameter).HParameter.ValueChanged += new ValueChangeEventHandler(HParameter_ValueChanged);
+            ((CommandParameters13[(int)ParameterIndices.FltrTime]) as CommandHParameter).HParameter.ValueChanged += new ValueChangeEventHandler(HParameter_ValueChanged);
 
 			FilterOnOff = OnOff.On;
             // Potential is converted through these calculated properties; the DivX one is used
             // when the embedded side reports the extended range.
             _calcPotential = instrument.Signals.CalcProperties.FindPropertyByRole("EI_0.CalcPotential");
             _calcPotentialDivX = instrument.Signals.CalcProperties.FindPropertyByRole("EI_0.CalcPotentialDivX");
-            CommandParameters[ParameterNames.Potential].Text = _calcPotential.GetDisplayName();
+            CommandParameters13[ParameterNames.Potential].Text = _calcPotential.GetDisplayName();
 			AutoCurrentRangeOnOff = OnOff.Off;
 		}
         /// <summary>
@@ -238,11 +238,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.FltrTime].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.FltrTime].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.FltrTime].Value = value;
+                CommandParameters13[(int)ParameterIndices.FltrTime].Value = value;
             }
         }
 
@@ -293,11 +293,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.MaxTime].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.MaxTime].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.MaxTime].Value = value;
+                CommandParameters13[(int)ParameterIndices.MaxTime].Value = value;
             }
         }
 
@@ -310,11 +310,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.PotentialLimit].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.PotentialLimit].ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.PotentialLimit].Value = value;
+                CommandParameters13[(int)ParameterIndices.PotentialLimit].Value = value;
             }
         }
 
@@ -552,9 +552,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     _buffer.ValueAsIntArray = rawStripIxBuffer.ToArray();
                 }
 
-                CommandParameters[ParameterNames.Potential].Value = potential;
-				CommandParameters[ParameterNames.Value].Value = rawStripIx;
-                CommandParameters[ParameterNames.RawIx].Value = rawPotential;
+                CommandParameters13[ParameterNames.Potential].Value = potential;
+				CommandParameters13[ParameterNames.Value].Value = rawStripIx;
+                CommandParameters13[ParameterNames.RawIx].Value = rawPotential;
             }
         finally
             {
@@ -689,9 +689,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
              // Initialize the filter time to time of one mains-sinus if filtertimeoverride is false
-            if (CommandParameters != null && CommandParameters.Count >= 0)
+            if (CommandParameters13 != null && CommandParameters13.Count >= 0)
             {
-                CommandHParameter filterTimeParam = (CommandParameters[(int)ParameterIndices.FltrTime] as CommandHParameter);
+                CommandHParameter filterTimeParam = (CommandParameters13[(int)ParameterIndices.FltrTime] as CommandHParameter);
                 if (filterTimeParam != null && filterTimeParam.HParameter != null && filterTimeParam.HParameter is HDoubleParameter)
                 {
                     // A stored user value is kept; otherwise the filter time is taken from the

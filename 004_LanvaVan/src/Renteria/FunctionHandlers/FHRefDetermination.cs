@@ -85,11 +85,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             LocalizedText = Name = ViewDataID = "FHRefDetermination";
 
-            CommandParameters.Add(new CommandHParameter("ReferenceValue", "ReferenceValue", new HDoubleParameter(0), IParameterDirection.Out));
-            CommandParameters[ParameterNames.ReferenceValue].ParameterType = ParameterType.Result;
-            CommandParameters.Add(new CommandHParameter("Number of datapoints", "NrOfDataPoints", new HLongParameter(0), IParameterDirection.Out));
-            CommandParameters.Add(new CommandHParameter("PropertyBufferContainer", "PropertyBufferContainer", new HObjectParameter(null), IParameterDirection.InOut, true));
-            CommandParameters.Add(new CommandHParameter("Timeout", "Timeout", new HDoubleParameter(0), IParameterDirection.In));
+            CommandParameters13.Add(new CommandHParameter("ReferenceValue", "ReferenceValue", new HDoubleParameter(0), IParameterDirection.Out));
+            CommandParameters13[ParameterNames.ReferenceValue].ParameterType = ParameterType.Result;
+            CommandParameters13.Add(new CommandHParameter("Number of datapoints", "NrOfDataPoints", new HLongParameter(0), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandHParameter("PropertyBufferContainer", "PropertyBufferContainer", new HObjectParameter(null), IParameterDirection.InOut, true));
+            CommandParameters13.Add(new CommandHParameter("Timeout", "Timeout", new HDoubleParameter(0), IParameterDirection.In));
 
             // The container must exist before SetSampler runs, because SetSampler buffers the
             // sampler's properties into it and clears it when given null.
@@ -120,7 +120,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // the instance created above.
             SetSampler(Sampler);
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
 
             // Temp, this init is needed to make deserialization successfull.
             SetDefaultGraphicalSettings();
@@ -133,12 +133,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
         [OnDeserialized()]
         private void OnDeserialization(StreamingContext context)
         {
-            if (!CommandParameters.Contains("Timeout"))
+            if (!CommandParameters13.Contains("Timeout"))
             {
                 // Restored with the same 120 s default the constructor uses, and parented like the
                 // other parameters.
-                CommandParameters.Add(new CommandHParameter("Timeout", "Timeout", new HDoubleParameter(120), IParameterDirection.In));
-                CommandParameters["Timeout"].Parent = this;
+                CommandParameters13.Add(new CommandHParameter("Timeout", "Timeout", new HDoubleParameter(120), IParameterDirection.In));
+                CommandParameters13["Timeout"].Parent = this;
             }
         }
 
@@ -255,11 +255,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 // Read from the command parameter so that the value seen by the sequence and by
                 // this property is always the same.
-                return (double)CommandParameters[ParameterNames.ReferenceValue].ValueAsDouble;
+                return (double)CommandParameters13[ParameterNames.ReferenceValue].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.ReferenceValue].Value = value;
+                CommandParameters13[ParameterNames.ReferenceValue].Value = value;
             }
         }
 
@@ -272,7 +272,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[ParameterNames.NrOfDataPoints].ValueAsInt;
+                return CommandParameters13[ParameterNames.NrOfDataPoints].ValueAsInt;
             }
         }
 
@@ -284,11 +284,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[ParameterNames.Timeout].ValueAsDouble;
+                return CommandParameters13[ParameterNames.Timeout].ValueAsDouble;
             }
             set
             {
-                CommandParameters[ParameterNames.Timeout].Value = value;
+                CommandParameters13[ParameterNames.Timeout].Value = value;
             }
         }  	
 
@@ -381,11 +381,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters["PropertyBufferContainer"].Value as HPropertyBufferContainer;
+                return CommandParameters13["PropertyBufferContainer"].Value as HPropertyBufferContainer;
             }
             set
             {
-                CommandParameters["PropertyBufferContainer"].Value = value;
+                CommandParameters13["PropertyBufferContainer"].Value = value;
             }
         }
         #endregion Parameters
@@ -662,12 +662,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     { _referenceDialog.Close(); }));
                 }
                 // abort not supported at the moment.
-                if (CommandParameters.Contains("EI_0.CalcPotential"))
+                if (CommandParameters13.Contains("EI_0.CalcPotential"))
                 {
                     // Target lists are cleared and refilled in place, so anything linked to the
                     // same list objects sees the new data. If no dialog data exists, they are left
                     // empty.
-                    IList potentialList = CommandParameters["EI_0.CalcPotential"].Value as IList;
+                    IList potentialList = CommandParameters13["EI_0.CalcPotential"].Value as IList;
                     potentialList.Clear();
                     if (_dialogPotentialList != null)
                     {
@@ -677,9 +677,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                         }
                     }
                 }
-                if (CommandParameters.Contains("EI_0.CalcCurrent"))
+                if (CommandParameters13.Contains("EI_0.CalcCurrent"))
                 {
-                    IList currentList = CommandParameters["EI_0.CalcCurrent"].Value as IList;
+                    IList currentList = CommandParameters13["EI_0.CalcCurrent"].Value as IList;
                     currentList.Clear();
                     if (_dialogCurrentList != null)
                     {
@@ -689,9 +689,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                         }
                     }
                 }
-                if (CommandParameters.Contains("CalcTime"))
+                if (CommandParameters13.Contains("CalcTime"))
                 {
-                    IList timeList = CommandParameters["CalcTime"].Value as IList;
+                    IList timeList = CommandParameters13["CalcTime"].Value as IList;
                     timeList.Clear();
                     if (_dialogTimeList != null)
                     {

@@ -32,14 +32,14 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // 0 and 1.
             ViewDataID = "FHSetReference";
 
-            CommandParameters.Add(new CommandHParameter(ParameterNames.ParamName_ElectroChemicalInterface, "ElectroChemicalInterface", new HObjectParameter(null)));
-            CommandParameters.Add(new CommandHParameter(ParameterNames.ParamName_Value, "ReferencePotential", new HDoubleParameter(0.0), IParameterDirection.In));
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.ParamName_ElectroChemicalInterface, "ElectroChemicalInterface", new HObjectParameter(null)));
+            CommandParameters13.Add(new CommandHParameter(ParameterNames.ParamName_Value, "ReferencePotential", new HDoubleParameter(0.0), IParameterDirection.In));
 
             // This runs after the parameters are added, because linking replaces the parameter at
             // index 0. A null instrument, or one with no interface, leaves that parameter reset.
             SetElectroChemicalInterface(instrument);
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 // The "as" cast yields null when the parameter holds no HEI, for example after a
                 // reset.
-                return CommandParameters[(int)ParameterIndices.ElectroChemInterface].Value as HEI;
+                return CommandParameters13[(int)ParameterIndices.ElectroChemInterface].Value as HEI;
             }
             private set
             {
@@ -121,13 +121,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             get
             {
-                return CommandParameters[(int)ParameterIndices.ReferenceValue].ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.ReferenceValue].ValueAsDouble;
             }
             set
             {
                 // The value is stored in the command parameter itself, so it travels with the
                 // parameter list rather than living in a field.
-                CommandParameters[(int)ParameterIndices.ReferenceValue].Value = value;
+                CommandParameters13[(int)ParameterIndices.ReferenceValue].Value = value;
             }
         }
         #region ISimulatable Members

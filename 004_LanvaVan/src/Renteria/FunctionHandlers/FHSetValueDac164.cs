@@ -49,12 +49,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
             Name = LocalizedText = "FHSetValueDac164";
             ViewDataID = Name;
 
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandParameter("Value", "Value", new ParameterObject2<double>(0.0), IParameterDirection.InOut));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandParameter("Unit", "Unit",
                     new ParameterObject<string>(String.Empty)));
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         public FHSetValueDac164(double clipMinimum, double clipMaximum)
@@ -105,18 +105,18 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public double Value
         {
-            get { return CommandParameters[Index_Value].ValueAsDouble; }
+            get { return CommandParameters13[Index_Value].ValueAsDouble; }
             set
             {
-                CommandParameters[Index_Value].Value = value;
+                CommandParameters13[Index_Value].Value = value;
                 Voltage = ValueToDacVoltage(value);
             }
         }
 
         public string Unit
         {
-            get { return CommandParameters["Unit"].ValueAsString; }
-            set { CommandParameters["Unit"].Value = value; }
+            get { return CommandParameters13["Unit"].ValueAsString; }
+            set { CommandParameters13["Unit"].Value = value; }
         }
 
         #endregion Properties 
@@ -155,8 +155,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // Older saved files lack Unit; it is added with the parent set, since SetParent is not
             // called here.
-            if (!CommandParameters.Contains("Unit"))
-                CommandParameters.Add(
+            if (!CommandParameters13.Contains("Unit"))
+                CommandParameters13.Add(
                     new CommandParameter("Unit", "Unit",
                         new ParameterObject<string>(String.Empty)) {Parent = this});
         }

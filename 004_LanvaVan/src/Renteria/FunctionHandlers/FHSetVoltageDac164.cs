@@ -25,16 +25,16 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public FHSetVoltageDac164()
             : base("FHSetVoltageDac164", 131329)
         {
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Dac164", "null", new HLongParameter(-1)));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Channel", "Channel", new HLongParameter(3)));
-            CommandParameters.Add(
+            CommandParameters13.Add(
                 new CommandHParameter("Voltage", "Voltage", new HDoubleParameter(0.0)));
 
             // Called again after adding parameters so the new ones also get this handler as
             // parent.
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         #endregion Constructors 
@@ -43,8 +43,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public int Channel
         {
-            get { return CommandParameters[Index_Channel].ValueAsInt; }
-            set { CommandParameters[Index_Channel].Value = value; }
+            get { return CommandParameters13[Index_Channel].ValueAsInt; }
+            set { CommandParameters13[Index_Channel].Value = value; }
         }
 
         public const int Index_Channel = 1;
@@ -55,8 +55,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public double Voltage
         {
-            get { return CommandParameters[Index_Voltage].ValueAsDouble; }
-            set { CommandParameters[Index_Voltage].Value = value; }
+            get { return CommandParameters13[Index_Voltage].ValueAsDouble; }
+            set { CommandParameters13[Index_Voltage].Value = value; }
         }
 
         #endregion Properties 

@@ -67,52 +67,52 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// </summary>
         private static void FillList()
         {
-            _availableCommands.Add(CreateCommand("FHWait", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHWait, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSetVoltageDac164", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSetVoltageDac164, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSetValueDac164", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSetValueDac164, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSwitchCell", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSwitchCell, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSetSetpoint", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSetSetpoint, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSetReference", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSetReference, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHSampler", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHSampler, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHCyclicVoltammetry2", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHCyclicVoltammetry2, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryGalvanostatic", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHCyclicVoltammetryGalvanostatic, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryConstantPower", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHCyclicVoltammetryConstantPower, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryConstantResistance", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHCyclicVoltammetryConstantResistance, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHLinearSweep", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHLinearSweep, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHLinearSweepGalvanostatic", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHLinearSweepGalvanostatic, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHLinearSweepConstantPower", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHLinearSweepConstantPower, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHLinearSweepConstantResistance", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHLinearSweepConstantResistance, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHLevel", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHLevel, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHWaitLevel", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHWaitLevel, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHPreCurrentRangingCV", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHPreCurrentRangingCV, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHPotentiometricStrippingAnalysis", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHPotentiometricStrippingAnalysis, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHCCPotentiometricStrippingAnalysis", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHCCPotentiometricStrippingAnalysis, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHWait", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHWait, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSetVoltageDac164", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSetVoltageDac164, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSetValueDac164", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSetValueDac164, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSwitchCell", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSwitchCell, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSetSetpoint", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSetSetpoint, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSetReference", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSetReference, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSampler", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHSampler, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHCyclicVoltammetry2", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetry2, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryGalvanostatic", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetryGalvanostatic, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryConstantPower", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetryConstantPower, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHCyclicVoltammetryConstantResistance", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetryConstantResistance, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHLinearSweep", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHLinearSweep, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHLinearSweepGalvanostatic", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHLinearSweepGalvanostatic, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHLinearSweepConstantPower", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHLinearSweepConstantPower, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHLinearSweepConstantResistance", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHLinearSweepConstantResistance, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHLevel", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHLevel, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHWaitLevel", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHWaitLevel, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHPreCurrentRangingCV", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHPreCurrentRangingCV, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHPotentiometricStrippingAnalysis", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHPotentiometricStrippingAnalysis, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHCCPotentiometricStrippingAnalysis", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHCCPotentiometricStrippingAnalysis, LanvaVan"));
             
             // HSequence is the only entry flagged both Embedded and Control. A test for exactly
             // Embedded, like the one in FunctionHandlerCollectionEditor, does not match it.
-            _availableCommands.Add(CreateCommand("HSequence", EnumCommandType.Embedded | EnumCommandType.Control, "LanvaVan.Autolab.HSequence, LanvaVan"));
+            _availableCommands.Add(CreateCommand("HSequence", EnumCommandType.Embedded | EnumCommandType.Control, "LanvaVan.Renteria.HSequence, LanvaVan"));
             // Commands typed Other are listed here but are not offered as embedded functions by
             // the collection editor.
-            _availableCommands.Add(CreateCommand("PxMeasurementTemperature", EnumCommandType.Other, "LanvaVan.Autolab.PxMeasurementTemperature, LanvaVan"));
+            _availableCommands.Add(CreateCommand("PxMeasurementTemperature", EnumCommandType.Other, "LanvaVan.Renteria.PxMeasurementTemperature, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("LevelsContainer", EnumCommandType.Embedded, "LanvaVan.Autolab.Levels.LevelsContainer, LanvaVan"));
-            _availableCommands.Add(CreateCommand("RecordLevelsContainer", EnumCommandType.Embedded, "LanvaVan.Autolab.Levels.RecordLevelsContainer, LanvaVan"));
-            _availableCommands.Add(CreateCommand("HighspeedLevelsContainer", EnumCommandType.Embedded, "LanvaVan.Autolab.Levels.HighspeedLevelsContainer, LanvaVan"));
+            _availableCommands.Add(CreateCommand("LevelsContainer", EnumCommandType.Embedded, "LanvaVan.Renteria.Levels.LevelsContainer, LanvaVan"));
+            _availableCommands.Add(CreateCommand("RecordLevelsContainer", EnumCommandType.Embedded, "LanvaVan.Renteria.Levels.RecordLevelsContainer, LanvaVan"));
+            _availableCommands.Add(CreateCommand("HighspeedLevelsContainer", EnumCommandType.Embedded, "LanvaVan.Renteria.Levels.HighspeedLevelsContainer, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("FHEcdOffset", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHEcdOffset, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHEqcmOffset", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHEqcmOffset, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHEcdOffset", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHEcdOffset, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHEqcmOffset", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHEqcmOffset, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("FIAMeasurement", EnumCommandType.Other, "LanvaVan.Autolab.FIAMeasurement, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FIAScan", EnumCommandType.Other, "LanvaVan.Autolab.FIAScan, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FIAMeasurement", EnumCommandType.Other, "LanvaVan.Renteria.FIAMeasurement, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FIAScan", EnumCommandType.Other, "LanvaVan.Renteria.FIAScan, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("FHGetSetValues", EnumCommandType.Embedded, "LanvaVan.Autolab.FHGetSetValues, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHGetSetValues", EnumCommandType.Embedded, "LanvaVan.Renteria.FHGetSetValues, LanvaVan"));
 
             // The two CV linear scan variants differ in type: the Adc164 one is Embedded, the
             // AdcHs one is Other.
-            _availableCommands.Add(CreateCommand("CVLinearScanAdcHs", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.CVLinearScanAdcHs, LanvaVan"));
-            _availableCommands.Add(CreateCommand("CVLinearScanAdc164", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.CVLinearScanAdc164, LanvaVan"));
+            _availableCommands.Add(CreateCommand("CVLinearScanAdcHs", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.CVLinearScanAdcHs, LanvaVan"));
+            _availableCommands.Add(CreateCommand("CVLinearScanAdc164", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.CVLinearScanAdc164, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("FHRefDetermination", EnumCommandType.Embedded, "LanvaVan.Autolab.FunctionHandlers.FHRefDetermination, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHRefDetermination", EnumCommandType.Embedded, "LanvaVan.Renteria.FunctionHandlers.FHRefDetermination, LanvaVan"));
 
             _availableCommands.Add(CreateCommand("ExternalDeviceCommandInitialize", EnumCommandType.Embedded, "LanvaVan.Communication.External.ExternalDeviceCommandInitialize, LanvaVan"));
             _availableCommands.Add(CreateCommand("ExternalDeviceCommandClose", EnumCommandType.Embedded, "LanvaVan.Communication.External.ExternalDeviceCommandClose, LanvaVan"));
@@ -121,23 +121,23 @@ namespace LanvaVan.Renteria.FunctionHandlers
             _availableCommands.Add(CreateCommand("ExternalDeviceCommandSpecial", EnumCommandType.Embedded, "LanvaVan.Communication.External.ExternalDeviceCommandSpecial, LanvaVan"));
             _availableCommands.Add(CreateCommand("WaitForRemoteInputs", EnumCommandType.Embedded, "LanvaVan.Communication.External.WaitForRemoteInputs, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("SquareWave", EnumCommandType.Embedded, "LanvaVan.Autolab.PulseMeasurement.SquareWave, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DifferentialPulse", EnumCommandType.Embedded, "LanvaVan.Autolab.PulseMeasurement.DifferentialPulse, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DifferentialNormalPulse", EnumCommandType.Embedded, "LanvaVan.Autolab.PulseMeasurement.DifferentialNormalPulse, LanvaVan"));
-            _availableCommands.Add(CreateCommand("NormalPulse", EnumCommandType.Embedded, "LanvaVan.Autolab.PulseMeasurement.NormalPulse, LanvaVan"));
-            _availableCommands.Add(CreateCommand("SampledDC", EnumCommandType.Embedded, "LanvaVan.Autolab.PulseMeasurement.SampledDC, LanvaVan"));
+            _availableCommands.Add(CreateCommand("SquareWave", EnumCommandType.Embedded, "LanvaVan.Renteria.PulseMeasurement.SquareWave, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DifferentialPulse", EnumCommandType.Embedded, "LanvaVan.Renteria.PulseMeasurement.DifferentialPulse, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DifferentialNormalPulse", EnumCommandType.Embedded, "LanvaVan.Renteria.PulseMeasurement.DifferentialNormalPulse, LanvaVan"));
+            _availableCommands.Add(CreateCommand("NormalPulse", EnumCommandType.Embedded, "LanvaVan.Renteria.PulseMeasurement.NormalPulse, LanvaVan"));
+            _availableCommands.Add(CreateCommand("SampledDC", EnumCommandType.Embedded, "LanvaVan.Renteria.PulseMeasurement.SampledDC, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("WaitForDioTrigger", EnumCommandType.Embedded, "LanvaVan.Autolab.WaitForDioTrigger, LanvaVan"));
+            _availableCommands.Add(CreateCommand("WaitForDioTrigger", EnumCommandType.Embedded, "LanvaVan.Renteria.WaitForDioTrigger, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("FHSoftSync", EnumCommandType.Embedded, "LanvaVan.Autolab.Synchronization.FHSoftSync, LanvaVan"));
-            _availableCommands.Add(CreateCommand("FHHardSyncSystat", EnumCommandType.Embedded, "LanvaVan.Autolab.Synchronization.FHHardSyncSystat, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHSoftSync", EnumCommandType.Embedded, "LanvaVan.Renteria.Synchronization.FHSoftSync, LanvaVan"));
+            _availableCommands.Add(CreateCommand("FHHardSyncSystat", EnumCommandType.Embedded, "LanvaVan.Renteria.Synchronization.FHHardSyncSystat, LanvaVan"));
 
-            _availableCommands.Add(CreateCommand("DotnetInvoker", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetInvoker, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DotnetInvokerStatic", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetInvokerStatic, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DotnetField", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetField, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DotnetFieldStatic", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetFieldStatic, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DotnetCreator", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetCreator, LanvaVan"));
-            _availableCommands.Add(CreateCommand("DotnetCast", EnumCommandType.Other, "LanvaVan.Autolab.FunctionHandlers.DotnetCast, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetInvoker", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetInvoker, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetInvokerStatic", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetInvokerStatic, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetField", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetField, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetFieldStatic", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetFieldStatic, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetCreator", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetCreator, LanvaVan"));
+            _availableCommands.Add(CreateCommand("DotnetCast", EnumCommandType.Other, "LanvaVan.Renteria.FunctionHandlers.DotnetCast, LanvaVan"));
         }
 
         #region INovassembly Member

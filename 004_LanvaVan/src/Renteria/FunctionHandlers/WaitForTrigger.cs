@@ -128,25 +128,25 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public WaitForTrigger()
         {
             // setup parameters
-            CommandParameters.Add(new CommandParameter(
+            CommandParameters13.Add(new CommandParameter(
                 ParameterNames.Mask,
                 ParameterNames.Mask,
                 new ParameterObject(_defaultMask),
                 IParameterDirection.In));
 
-            CommandParameters.Add(new CommandParameter(
+            CommandParameters13.Add(new CommandParameter(
                 ParameterNames.TimeOut,
                 ParameterNames.TimeOut,
                 new ParameterObject(_defaultTimeOut),
                 IParameterDirection.In));
 
-            CommandParameters.Add(new CommandParameter(
+            CommandParameters13.Add(new CommandParameter(
                 ParameterNames.TimeLimit,
                 ParameterNames.TimeLimit,
                 new ParameterObject(_defaultTimeLimit),
                 IParameterDirection.In));
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 		#endregion Construction/destruction.
 
@@ -172,11 +172,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		{
 			get
 			{
-				return CommandParameters[ParameterNames.Mask].ValueAsString;
+				return CommandParameters13[ParameterNames.Mask].ValueAsString;
 			}
 			set
 			{
-				CommandParameters[ParameterNames.Mask].Value = value;
+				CommandParameters13[ParameterNames.Mask].Value = value;
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                 try
                 {
-                    returnValue = CommandParameters[ParameterNames.TimeOut].ValueAsBoolean;
+                    returnValue = CommandParameters13[ParameterNames.TimeOut].ValueAsBoolean;
                 }
                 catch
                 {
@@ -203,7 +203,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 			}
 			set
 			{
-				CommandParameters[ParameterNames.TimeOut].Value = value;
+				CommandParameters13[ParameterNames.TimeOut].Value = value;
 			}
 		}
 
@@ -218,7 +218,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                 try
                 {
-                    returnValue = CommandParameters[ParameterNames.TimeLimit].ValueAsInt;
+                    returnValue = CommandParameters13[ParameterNames.TimeLimit].ValueAsInt;
                 }
                 catch
                 {
@@ -229,7 +229,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 			}
 			set
 			{
-				CommandParameters[ParameterNames.TimeLimit].Value = value;
+				CommandParameters13[ParameterNames.TimeLimit].Value = value;
 			}
 		}
 

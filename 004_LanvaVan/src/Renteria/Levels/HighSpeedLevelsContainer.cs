@@ -365,11 +365,11 @@ namespace LanvaVan.Renteria.Levels
 
             // Existing arrays are reused, so calling this again (for example from
             // SetSamplerAndBuffer) does not create duplicates.
-            HighSpeedAdcCommandHelper.GetOrCreateSignalArray(this, CommandParameters, new string[] {tString, c1String, c2String});
+            HighSpeedAdcCommandHelper.GetOrCreateSignalArray(this, CommandParameters13, new string[] {tString, c1String, c2String});
 
-            CommandParameters[tString].Unit = "s";
-            CommandParameters[c1String].Unit = "V";
-            CommandParameters[c2String].Unit = "A";
+            CommandParameters13[tString].Unit = "s";
+            CommandParameters13[c1String].Unit = "V";
+            CommandParameters13[c2String].Unit = "A";
 
             SetTextForSignalArrays();
         }
@@ -377,7 +377,7 @@ namespace LanvaVan.Renteria.Levels
         private void SetTextForSignalArrays()
         {
             string tString = "Calc" + SystemSignal.Time;
-            CommandParameters[tString].Text = Resource.Time;
+            CommandParameters13[tString].Text = Resource.Time;
             // Without an ADC, only the time label can be set.
             if (HighSpeedAdc == null)
             {
@@ -391,13 +391,13 @@ namespace LanvaVan.Renteria.Levels
                 new HighspeedSettingsChannel1TypeConverter(),
                 HighSpeedAdcSettings.Channel1Selection,
                 calcProps[0]);
-            CommandParameters[ParameterNames.Channel1Array].Text = text;
+            CommandParameters13[ParameterNames.Channel1Array].Text = text;
             
             text = CommandParameterTextChannel(
                 new HighspeedSettingsChannel2TypeConverter(),
                 HighSpeedAdcSettings.Channel2Selection,
                 calcProps[1]);
-            CommandParameters[ParameterNames.Channel2Array].Text = text;
+            CommandParameters13[ParameterNames.Channel2Array].Text = text;
         }
         
         /// <summary>
@@ -516,17 +516,17 @@ namespace LanvaVan.Renteria.Levels
             ParameterObject<List<double>> rawTimeParameterObject = new ParameterObject<List<double>>(times);
             // RawTime is created on the first run and updated in place on later runs. With
             // ParameterType None it is not treated as a signal.
-            if (CommandParameters.Contains("RawTime"))
+            if (CommandParameters13.Contains("RawTime"))
             {
-                CommandParameters["RawTime"].Value = times;
+                CommandParameters13["RawTime"].Value = times;
             }
             else
             {
                 CreateAndAddCommandParameter("RawTime", rawTimeParameterObject);
             }
-            CommandParameters["RawTime"].ParameterType = ParameterType.None;
+            CommandParameters13["RawTime"].ParameterType = ParameterType.None;
             
-            CommandParameters["Calc" + SystemSignal.Time].Parameter.Value = HCalcPropertyTime.ToDoubles(times);
+            CommandParameters13["Calc" + SystemSignal.Time].Parameter.Value = HCalcPropertyTime.ToDoubles(times);
 
             /// Get channel selection and apply gain on the values
             HighSpeedSettingsConverter highSpeedConv = HighSpeedAdc.GetSettingsConverter();
@@ -561,21 +561,21 @@ namespace LanvaVan.Renteria.Levels
             List<double> values = _temporaryAdcMemory.CalculatePropertyValues(myChannel1, calcProps[0], _measuredAtCr);
             if (values != null)
             {
-                CommandParameters[ParameterNames.Channel1Array].Parameter.Value = values;
+                CommandParameters13[ParameterNames.Channel1Array].Parameter.Value = values;
             }
             else
             {
-                CommandParameters[ParameterNames.Channel1Array].Parameter.Value = myChannel1;
+                CommandParameters13[ParameterNames.Channel1Array].Parameter.Value = myChannel1;
             }
 
             values = _temporaryAdcMemory.CalculatePropertyValues(myChannel2, calcProps[1], _measuredAtCr);
             if (values != null)
             {
-                CommandParameters[ParameterNames.Channel2Array].Parameter.Value = values;
+                CommandParameters13[ParameterNames.Channel2Array].Parameter.Value = values;
             }
             else
             {
-                CommandParameters[ParameterNames.Channel2Array].Parameter.Value = myChannel2;
+                CommandParameters13[ParameterNames.Channel2Array].Parameter.Value = myChannel2;
             }
             // Released so the large buffer is not held between runs. ProcessData needs a new
             // SyncEmbeddedToHost before it can run again.
@@ -588,7 +588,7 @@ namespace LanvaVan.Renteria.Levels
         {
             CommandParameter cp = new CommandParameterDataArray(name, parameter, IParameterDirection.Out, ParameterType.Signal);
             cp.Parent = this;
-            CommandParameters.Add(cp);
+            CommandParameters13.Add(cp);
         }
         #endregion
 
@@ -684,7 +684,7 @@ namespace LanvaVan.Renteria.Levels
             }
             
             // When called from ICommandParameter.ItemChanged parent is empty
-            foreach (ICommandParameter cp in CommandParameters)
+            foreach (ICommandParameter cp in CommandParameters13)
             {
                 if (cp.Parent == null)
                     cp.Parent = this;

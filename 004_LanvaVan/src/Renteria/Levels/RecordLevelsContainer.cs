@@ -144,7 +144,7 @@ namespace LanvaVan.Renteria.Levels
 			ICommandParameter cp;
 			try
 			{
-				cp = CommandParameters["Raw" + SystemSignal.Time];
+				cp = CommandParameters13["Raw" + SystemSignal.Time];
 			}
 			catch (ArgumentException)
 			{
@@ -188,12 +188,12 @@ namespace LanvaVan.Renteria.Levels
 
 			// The Levelcount parameter is created once and then reused, so repeated runs replace
 			// its value instead of adding duplicate parameters.
-			if (!CommandParameters.Contains("Levelcount"))
+			if (!CommandParameters13.Contains("Levelcount"))
 			{
-				CommandParameters.Add(new CommandParameterDataArray("Levelcount", new ParameterObject(new List<int>()), IParameterDirection.Out, "", ParameterType.Signal));
-				CommandParameters["Levelcount"].Parent = this;
+				CommandParameters13.Add(new CommandParameterDataArray("Levelcount", new ParameterObject(new List<int>()), IParameterDirection.Out, "", ParameterType.Signal));
+				CommandParameters13["Levelcount"].Parent = this;
 			}
-			CommandParameters["Levelcount"].Value = levelCounters;
+			CommandParameters13["Levelcount"].Value = levelCounters;
 		}
 
 		/// <summary>
@@ -450,9 +450,9 @@ namespace LanvaVan.Renteria.Levels
 
 				if (IsRootLevel)
 				{
-					if (CommandParameters.Contains("Calc" + SystemSignal.Time))
+					if (CommandParameters13.Contains("Calc" + SystemSignal.Time))
 					{
-						var calcTimeList = CommandParameters["Calc" + SystemSignal.Time].Value as List<double>;
+						var calcTimeList = CommandParameters13["Calc" + SystemSignal.Time].Value as List<double>;
 						if (calcTimeList != null && calcTimeList.Count > 0)
 						{
 							var list = new List<double>(calcTimeList.Count);
@@ -464,23 +464,23 @@ namespace LanvaVan.Renteria.Levels
 								// 0.9}.
 								list.Add(Math.Max(0.0, calcd - startValue));
 							}
-							if (!CommandParameters.Contains("Corrected time"))
+							if (!CommandParameters13.Contains("Corrected time"))
 							{
-								CommandParameters.Add(new CommandParameterDataArray("Corrected time", new ParameterObject(new List<double>()), IParameterDirection.Out, "s", ParameterType.Signal));
-								CommandParameters["Corrected time"].Parent = this;
+								CommandParameters13.Add(new CommandParameterDataArray("Corrected time", new ParameterObject(new List<double>()), IParameterDirection.Out, "s", ParameterType.Signal));
+								CommandParameters13["Corrected time"].Parent = this;
 							}
 
-							CommandParameters["Corrected time"].Value = list;
+							CommandParameters13["Corrected time"].Value = list;
 						}
 					}
 
 					// Index covers the longest output signal. The Index parameter itself is left
 					// out so its old length is not counted.
 					int maxLength =
-						CommandParameters.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In)
+						CommandParameters13.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In)
 							.Select(signal => signal.Value).OfType<IList>().Max(list => list.Count);
 					// The index is 1-based. With maxLength 4 it is {1, 2, 3, 4}.
-					CommandParameters["Index"].Value = Enumerable.Range(1, maxLength).ToList();
+					CommandParameters13["Index"].Value = Enumerable.Range(1, maxLength).ToList();
 				}
 			}
 			finally

@@ -112,7 +112,7 @@ namespace LanvaVan.Renteria.Options
       this._fcl.CallEmbeddedFunction(this.GroupId, (short) 5, ref args);
       retVal = (EmbRetVal) System.Convert.ToInt32(args[3]);
       // Any status other than E_OK throws ApkException with the status in hex and by name.
-      if (retVal != EmbRetVal.E_OK)
+      if (retVal != EmbRetVal.S_OK)
         throw new ApkException(string.Format("{0}.GetENetParameter returns {1:x}\n{2}.", (object) this, (object) (int) retVal, (object) retVal), retVal);
       return System.Convert.ToInt32(args[2]);
     }
@@ -135,7 +135,7 @@ namespace LanvaVan.Renteria.Options
       };
       this._fcl.CallEmbeddedFunction(this.GroupId, (short) 6, ref args);
       retVal = (EmbRetVal) System.Convert.ToInt32(args[3]);
-      if (retVal != EmbRetVal.E_OK)
+      if (retVal != EmbRetVal.S_OK)
         throw new ApkException(string.Format("{0}.SetENetParameter returns {1:x}\n{2}.", (object) this, (object) (int) retVal, (object) retVal), retVal);
     }
   }

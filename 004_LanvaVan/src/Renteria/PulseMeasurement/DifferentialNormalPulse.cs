@@ -19,19 +19,19 @@ namespace LanvaVan.Renteria.PulseMeasurement
 		{
 			// The base value is a setpoint parameter, so it can carry a reference through
 			// BaseValueReference.
-			CommandParameters.Add(new CommandHParameter(@"Base value", @"BaseValue", new LanvaVan.Renteria.Parameters.HSetpointParameter(0.0), @"V"));
-			CommandParameters.Add(new CommandParameter(@"Pulse 1 time", @"Pulse1Time", new ParameterObject(0.0), @"s"));
-			CommandParameters.Add(new CommandParameter(@"Pulse 2 value", @"Pulse2Value", new ParameterObject(0.0), @"V"));
-			CommandParameters.Add(new CommandParameter(@"Pulse 2 time", @"Pulse2Time", new ParameterObject(0.0), @"s"));
-			CommandParameters.SetParent(this);
+			CommandParameters13.Add(new CommandHParameter(@"Base value", @"BaseValue", new LanvaVan.Renteria.Parameters.HSetpointParameter(0.0), @"V"));
+			CommandParameters13.Add(new CommandParameter(@"Pulse 1 time", @"Pulse1Time", new ParameterObject(0.0), @"s"));
+			CommandParameters13.Add(new CommandParameter(@"Pulse 2 value", @"Pulse2Value", new ParameterObject(0.0), @"V"));
+			CommandParameters13.Add(new CommandParameter(@"Pulse 2 time", @"Pulse2Time", new ParameterObject(0.0), @"s"));
+			CommandParameters13.SetParent(this);
 
 			var pulse0 = AddPulse(@"dnpvpulse0.{0}");
 			var pulse1 = StopPulse = AddPulse(@"dnpvpulse1.{0}");
 			var pulse2 = AddPulse(@"dnpvpulse2.{0}");
 			var diffpulse0 = AddDiffPulse(@"dnpvdiffpulse0.{0}", pulse1, pulse0);
 			var diffpulse1 = AddDiffPulse(@"dnpvdiffpulse1.{0}", pulse2, pulse1);
-			CommandParameters[@"Calcdnpvpulse0.SetpointApplied"].ParameterType = ParameterType.None;
-			CommandParameters[@"Calcdnpvpulse2.SetpointApplied"].ParameterType = ParameterType.None;
+			CommandParameters13[@"Calcdnpvpulse0.SetpointApplied"].ParameterType = ParameterType.None;
+			CommandParameters13[@"Calcdnpvpulse2.SetpointApplied"].ParameterType = ParameterType.None;
 
 			pulse0.DefaultParameterType = ParameterType.None;
 			pulse1.FormatRename = "dnpvpulse1.{0}";
@@ -70,19 +70,19 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		#region parameters
 		[Category(@"aPulse measurement")]
-		public double BaseValue { get { return (double)CommandParameters[@"Base value"].ValueAsDouble; } set { CommandParameters[@"Base value"].Value = value; } }
+		public double BaseValue { get { return (double)CommandParameters13[@"Base value"].ValueAsDouble; } set { CommandParameters13[@"Base value"].Value = value; } }
 		[Category(@"aPulse measurement")]
 		internal SetpointReference BaseValueReference
 		{
-			get { return ((LanvaVan.Renteria.Parameters.HSetpointParameter)((CommandHParameter)CommandParameters[@"Base value"]).HParameter).RelativeTo; }
-			set { ((LanvaVan.Renteria.Parameters.HSetpointParameter)((CommandHParameter)CommandParameters[@"Base value"]).HParameter).RelativeTo = value; }
+			get { return ((LanvaVan.Renteria.Parameters.HSetpointParameter)((CommandHParameter)CommandParameters13[@"Base value"]).HParameter).RelativeTo; }
+			set { ((LanvaVan.Renteria.Parameters.HSetpointParameter)((CommandHParameter)CommandParameters13[@"Base value"]).HParameter).RelativeTo = value; }
 		}
 		[Category(@"aPulse measurement")]
-		public double Pulse1Time { get { return (double)CommandParameters[@"Pulse 1 time"].ValueAsDouble; } set { CommandParameters[@"Pulse 1 time"].Value = value; } }
+		public double Pulse1Time { get { return (double)CommandParameters13[@"Pulse 1 time"].ValueAsDouble; } set { CommandParameters13[@"Pulse 1 time"].Value = value; } }
 		[Category(@"aPulse measurement")]
-		public double Pulse2Value { get { return (double)CommandParameters[@"Pulse 2 value"].ValueAsDouble; } set { CommandParameters[@"Pulse 2 value"].Value = value; } }
+		public double Pulse2Value { get { return (double)CommandParameters13[@"Pulse 2 value"].ValueAsDouble; } set { CommandParameters13[@"Pulse 2 value"].Value = value; } }
 		[Category(@"aPulse measurement")]
-		public double Pulse2Time { get { return (double)CommandParameters[@"Pulse 2 time"].ValueAsDouble; } set { CommandParameters[@"Pulse 2 time"].Value = value; } }
+		public double Pulse2Time { get { return (double)CommandParameters13[@"Pulse 2 time"].ValueAsDouble; } set { CommandParameters13[@"Pulse 2 time"].Value = value; } }
 		#endregion
 
 		private void BaseValueChanged(object sender, Utils.ValueChangeEventArgs e)
@@ -133,13 +133,13 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		private void SubscribeToParameterChangeEvents()
 		{
-			CommandParameters[@"Base value"].ValueChanged += BaseValueChanged;
-			CommandParameters[@"Pulse 1 time"].ValueChanged += Pulse1Time_ValueChanged;
-			CommandParameters[@"Pulse 2 time"].ValueChanged += Pulse2Time_ValueChanged;
-			CommandParameters[@"Pulse 2 value"].ValueChanged += Pulse2ValueChanged;
-			CommandParameters[@"Step"].ValueChanged += StepValue_ValueChanged;
-			CommandParameters[@"Start value"].ValueChanged += StartValue_ValueChanged;
-			CommandParameters[@"Interval time"].ValueChanged += IntervalTime_ValueChanged;
+			CommandParameters13[@"Base value"].ValueChanged += BaseValueChanged;
+			CommandParameters13[@"Pulse 1 time"].ValueChanged += Pulse1Time_ValueChanged;
+			CommandParameters13[@"Pulse 2 time"].ValueChanged += Pulse2Time_ValueChanged;
+			CommandParameters13[@"Pulse 2 value"].ValueChanged += Pulse2ValueChanged;
+			CommandParameters13[@"Step"].ValueChanged += StepValue_ValueChanged;
+			CommandParameters13[@"Start value"].ValueChanged += StartValue_ValueChanged;
+			CommandParameters13[@"Interval time"].ValueChanged += IntervalTime_ValueChanged;
 		}
 
 		public override void OnDeserialization(object sender)
@@ -149,15 +149,15 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			// Procedures saved with a plain base value parameter are migrated: the parameter is
 			// replaced by an H-parameter linked to the old one, then converted into a setpoint
 			// parameter so BaseValueReference can cast it.
-			if(!(CommandParameters[@"Base value"] is CommandHParameter))
+			if(!(CommandParameters13[@"Base value"] is CommandHParameter))
 			{
-				var o = CommandParameters[@"Base value"];
-				CommandParameters.Remove(o);
-				CommandParameters.Add(new CommandHParameter(@"Base value", @"BaseValue", new HDoubleParameter(0.0), @"V"));
-				CommandParameters[@"Base value"].Parent = this;
-				CommandParameters[@"Base value"].LinkTo(o);
+				var o = CommandParameters13[@"Base value"];
+				CommandParameters13.Remove(o);
+				CommandParameters13.Add(new CommandHParameter(@"Base value", @"BaseValue", new HDoubleParameter(0.0), @"V"));
+				CommandParameters13[@"Base value"].Parent = this;
+				CommandParameters13[@"Base value"].LinkTo(o);
 			}
-			LanvaVan.Renteria.Parameters.HSetpointParameter.ReplaceDoubleParameter(CommandParameters[@"Base value"]);
+			LanvaVan.Renteria.Parameters.HSetpointParameter.ReplaceDoubleParameter(CommandParameters13[@"Base value"]);
 			// Subscribing happens after the replacement so the handler is attached to the
 			// parameter that is kept.
 			SubscribeToParameterChangeEvents();
@@ -170,13 +170,13 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		public IEnumerable<ICommandParameter> GetRealtimeParameters()
 		{
-			yield return CommandParameters["Stop value"];
-			yield return CommandParameters["Step"];
-			yield return CommandParameters["Base value"];
-			yield return CommandParameters["Pulse 2 value"];
-			yield return CommandParameters["Pulse 1 time"];
-			yield return CommandParameters["Interval time"];
-			yield return CommandParameters["Pulse 2 time"];
+			yield return CommandParameters13["Stop value"];
+			yield return CommandParameters13["Step"];
+			yield return CommandParameters13["Base value"];
+			yield return CommandParameters13["Pulse 2 value"];
+			yield return CommandParameters13["Pulse 1 time"];
+			yield return CommandParameters13["Interval time"];
+			yield return CommandParameters13["Pulse 2 time"];
 		}
 
 		/// <summary>

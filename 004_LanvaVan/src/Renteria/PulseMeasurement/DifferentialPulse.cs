@@ -16,9 +16,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		public DifferentialPulse(HEI ei) : base(ei)
 		{
-			CommandParameters.Add(new CommandParameter(@"Pulse value", @"PulseValue", new ParameterObject(0.0), @"V"));
-			CommandParameters.Add(new CommandParameter(@"Pulse time", @"PulseTime", new ParameterObject(0.0), @"S"));
-			CommandParameters.SetParent(this);
+			CommandParameters13.Add(new CommandParameter(@"Pulse value", @"PulseValue", new ParameterObject(0.0), @"V"));
+			CommandParameters13.Add(new CommandParameter(@"Pulse time", @"PulseTime", new ParameterObject(0.0), @"S"));
+			CommandParameters13.SetParent(this);
 
 			// Pulse order is fixed: Pulse reads Pulses[1], and the difference is taken as pulse1
 			// minus pulse0.
@@ -27,7 +27,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			var diffPulse = AddDiffPulse(@"dpvdiffpulse0.{0}", pulse1, pulse0);
 			// The applied setpoint of the pulse is hidden from the parameters; only the base pulse
 			// reports it.
-			CommandParameters[@"Calcdpvpulse1.SetpointApplied"].ParameterType = ParameterType.None;
+			CommandParameters13[@"Calcdpvpulse1.SetpointApplied"].ParameterType = ParameterType.None;
 
 			pulse0.DefaultParameterType = ParameterType.Signal;
 			pulse1.DefaultParameterType = ParameterType.None;
@@ -52,9 +52,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		#region parameters
 		[Category(@"aPulse measurement")]
-		public double PulseValue { get { return (double)CommandParameters[@"Pulse value"].ValueAsDouble; } set { CommandParameters[@"Pulse value"].Value = value; } }
+		public double PulseValue { get { return (double)CommandParameters13[@"Pulse value"].ValueAsDouble; } set { CommandParameters13[@"Pulse value"].Value = value; } }
 		[Category(@"aPulse measurement")]
-		public double PulseTime { get { return (double)CommandParameters[@"Pulse time"].ValueAsDouble; } set { CommandParameters[@"Pulse time"].Value = value; } }
+		public double PulseTime { get { return (double)CommandParameters13[@"Pulse time"].ValueAsDouble; } set { CommandParameters13[@"Pulse time"].Value = value; } }
 		#endregion
 
 		private void PulseValueChanged(object sender, Utils.ValueChangeEventArgs e)
@@ -102,11 +102,11 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		private void SubscribeToParameterChangeEvents()
 		{
-			CommandParameters[@"Pulse value"].ValueChanged += PulseValueChanged;
-			CommandParameters[@"Pulse time"].ValueChanged += PulseTime_ValueChanged;
-			CommandParameters[@"Step"].ValueChanged += StepValue_ValueChanged;
-			CommandParameters[@"Interval time"].ValueChanged += IntervalTime_ValueChanged;
-			CommandParameters[@"Start value"].ValueChanged += StartValue_ValueChanged;
+			CommandParameters13[@"Pulse value"].ValueChanged += PulseValueChanged;
+			CommandParameters13[@"Pulse time"].ValueChanged += PulseTime_ValueChanged;
+			CommandParameters13[@"Step"].ValueChanged += StepValue_ValueChanged;
+			CommandParameters13[@"Interval time"].ValueChanged += IntervalTime_ValueChanged;
+			CommandParameters13[@"Start value"].ValueChanged += StartValue_ValueChanged;
 		}
 
 		/// <summary>
@@ -125,11 +125,11 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		public IEnumerable<ICommandParameter> GetRealtimeParameters()
 		{
-			yield return CommandParameters["Stop value"];
-			yield return CommandParameters["Step"];
-			yield return CommandParameters["Pulse value"];
-			yield return CommandParameters["Pulse time"];
-			yield return CommandParameters["Interval time"];
+			yield return CommandParameters13["Stop value"];
+			yield return CommandParameters13["Step"];
+			yield return CommandParameters13["Pulse value"];
+			yield return CommandParameters13["Pulse time"];
+			yield return CommandParameters13["Interval time"];
 		}
 
 		/// <summary>

@@ -23,11 +23,11 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		public FHACVoltammetry(HEI ei) : base(ei)
 		{
-			CommandParameters.Add(new CommandParameter(@"Frequency", @"Frequency", new ParameterObject(0.0), @"Hz"));
-			CommandParameters.Add(new CommandParameter(@"Modulation amplitude", @"ModulationAmplitude", new ParameterObject(0.0), @"V"));
-			CommandParameters.Add(new CommandParameter(@"Modulation time", @"ModulationTime", new ParameterObject(0.0), @"s"));
-			CommandParameters.Add(new CommandParameter(@"Harmonic", @"Harmonic", new ParameterObject(1)));
-			CommandParameters.SetParent(this);
+			CommandParameters13.Add(new CommandParameter(@"Frequency", @"Frequency", new ParameterObject(0.0), @"Hz"));
+			CommandParameters13.Add(new CommandParameter(@"Modulation amplitude", @"ModulationAmplitude", new ParameterObject(0.0), @"V"));
+			CommandParameters13.Add(new CommandParameter(@"Modulation time", @"ModulationTime", new ParameterObject(0.0), @"s"));
+			CommandParameters13.Add(new CommandParameter(@"Harmonic", @"Harmonic", new ParameterObject(1)));
+			CommandParameters13.SetParent(this);
 
 			// The AC pulse must be the second pulse added, because ACPulse reads it from
 			// Pulses[1].
@@ -61,12 +61,12 @@ namespace LanvaVan.Renteria.PulseMeasurement
 		#region Weergegeven parameters
 
 		[Category(@"aPulse measurement")]
-		public double Frequency { get { return CommandParameters[@"Frequency"].ValueAsDouble; } set { CommandParameters[@"Frequency"].Value = value; } }
+		public double Frequency { get { return CommandParameters13[@"Frequency"].ValueAsDouble; } set { CommandParameters13[@"Frequency"].Value = value; } }
 		[Category(@"aPulse measurement")]
-		public double ModulationAmplitude { get { return CommandParameters[@"Modulation amplitude"].ValueAsDouble; } set { CommandParameters[@"Modulation amplitude"].Value = value; } }
+		public double ModulationAmplitude { get { return CommandParameters13[@"Modulation amplitude"].ValueAsDouble; } set { CommandParameters13[@"Modulation amplitude"].Value = value; } }
 		[Category(@"aPulse measurement")]
-		public double ModulationTime { get { return CommandParameters[@"Modulation time"].ValueAsDouble; } set { CommandParameters[@"Modulation time"].Value = value; } }
-		public int Harmonic { get { return CommandParameters[@"Harmonic"].ValueAsInt; } set { CommandParameters[@"Harmonic"].Value = value; } }
+		public double ModulationTime { get { return CommandParameters13[@"Modulation time"].ValueAsDouble; } set { CommandParameters13[@"Modulation time"].Value = value; } }
+		public int Harmonic { get { return CommandParameters13[@"Harmonic"].ValueAsInt; } set { CommandParameters13[@"Harmonic"].Value = value; } }
 		#endregion
 
 		#region Parameternames
@@ -241,11 +241,11 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			// Tstep is in microseconds, so 1e6 / Tstep is the sample rate; a Tstep of 20 gives
 			// 50000 samples/s.
 			double samplesPerSecond = 1e6 / sinusCalculator.Tstep;
-			double alias = LanvaVan.Utils.Measurements.Impedance.FrequencyToFAlias(frequency, samplesPerSecond);
+			double alias = LanvaVan.Renteria.Impedance.FrequencyToFAlias(frequency, samplesPerSecond);
 			// The frequency is aliased to the sample rate and divided over the waves per cycle to
 			// get the averaging bin width that the harmonic index is counted in.
 			double averagingFrequency = alias / Convert.ToDouble(sinusCalculator.NrOfWavesPerCycle);
-			return LanvaVan.Utils.Measurements.Impedance.FrequencyToIndex(harmonic * frequency, samplesPerSecond, averagingFrequency);
+			return LanvaVan.Renteria.Impedance.FrequencyToIndex(harmonic * frequency, samplesPerSecond, averagingFrequency);
 		}
 
 		private void StartValue_ValueChanged(object sender, Utils.ValueChangeEventArgs e)
@@ -271,10 +271,10 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		private void SubscribeToParameterChangeEvents()
 		{
-			CommandParameters["Start value"].ValueChanged += StartValue_ValueChanged;
-			CommandParameters["Step"].ValueChanged += StepValue_ValueChanged;
-			CommandParameters["Interval time"].ValueChanged += IntervalTime_ValueChanged;
-			CommandParameters["Modulation time"].ValueChanged += ModulationTime_ValueChanged;
+			CommandParameters13["Start value"].ValueChanged += StartValue_ValueChanged;
+			CommandParameters13["Step"].ValueChanged += StepValue_ValueChanged;
+			CommandParameters13["Interval time"].ValueChanged += IntervalTime_ValueChanged;
+			CommandParameters13["Modulation time"].ValueChanged += ModulationTime_ValueChanged;
 		}
 
 		/// <summary>
@@ -295,9 +295,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
 		public IEnumerable<ICommandParameter> GetRealtimeParameters()
 		{
-			yield return CommandParameters["Stop value"];
-			yield return CommandParameters["Step"];
-			yield return CommandParameters["Interval time"];
+			yield return CommandParameters13["Stop value"];
+			yield return CommandParameters13["Step"];
+			yield return CommandParameters13["Interval time"];
 		}
 
 		/// <summary>

@@ -59,14 +59,14 @@ namespace LanvaVan.Renteria.PulseMeasurement
             // FIX: the commandparamters must be on construction time! other they will be lost 
             // after serialisation / seriaization
             //
-            CommandParameters.Add(new CommandHParameter("Stop value", "StopValue", new HSetpointParameter(1.0), "V"));
+            CommandParameters13.Add(new CommandHParameter("Stop value", "StopValue", new HSetpointParameter(1.0), "V"));
             // Number of datapoints is an output parameter; the command updater created in
             // CreateCommandUpdater watches it and uses it as the indexer.
-            CommandParameters.Add(new CommandHParameter("Number of datapoints", "NrOfDataPoints", new HLongParameter(0), IParameterDirection.Out));
-            CommandParameters.Add(new CommandParameter("Interval time", "IntervalTime", new ParameterObject(0.100), "s"));
-            CommandParameters.Add(new CommandParameter("Step", "StepValue", new ParameterObject(0.01), "V"));
-            CommandParameters.Add(new CommandParameter("Scanrate", "ScanRate", new ParameterObject(0.09999999999999999), "V/s"));
-            CommandParameters.Add(new CommandHParameter("Start value", "StartValue", new HSetpointParameter(0.0), "V"));
+            CommandParameters13.Add(new CommandHParameter("Number of datapoints", "NrOfDataPoints", new HLongParameter(0), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandParameter("Interval time", "IntervalTime", new ParameterObject(0.100), "s"));
+            CommandParameters13.Add(new CommandParameter("Step", "StepValue", new ParameterObject(0.01), "V"));
+            CommandParameters13.Add(new CommandParameter("Scanrate", "ScanRate", new ParameterObject(0.09999999999999999), "V/s"));
+            CommandParameters13.Add(new CommandHParameter("Start value", "StartValue", new HSetpointParameter(0.0), "V"));
 
 			HEI = ei;
 			HEISetpoint = ei.HEISetpointControl.SetpointDynamic;
@@ -74,9 +74,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 		    // The three parameters are paired by position with the three calculators below, so a
 		    // change to Scanrate, Step or Interval time runs the calculator at the same index.
 		    var parameters = new List<ICommandParameter>();
-		    parameters.Add(CommandParameters["Scanrate"]);
-		    parameters.Add(CommandParameters["Step"]);
-		    parameters.Add(CommandParameters["Interval time"]);
+		    parameters.Add(CommandParameters13["Scanrate"]);
+		    parameters.Add(CommandParameters13["Step"]);
+		    parameters.Add(CommandParameters13["Interval time"]);
 
 		    var calculators = new List<CommandParameterDependancy.CalculateParameter>();
 		    calculators.Add(CommandParameterDependancy.CalculateIntervalTime);
@@ -89,9 +89,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			// A change to Step, Start value or Stop value runs CalculateInitialDirection, which
 			// sets the sign of Step from the start and stop values.
 			parameters = new List<ICommandParameter>();
-			parameters.Add(CommandParameters["Step"]);
-			parameters.Add(CommandParameters["Start value"]);
-			parameters.Add(CommandParameters["Stop value"]);
+			parameters.Add(CommandParameters13["Step"]);
+			parameters.Add(CommandParameters13["Start value"]);
+			parameters.Add(CommandParameters13["Stop value"]);
 
 			calculators = new List<CommandParameterDependancy.CalculateParameter>();
 			calculators.Add(CalculateInitialDirection);
@@ -105,8 +105,8 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
             // Index is added after the dependencies because no dependency lists it; PostStart
             // fills it with 1..N.
-            CommandParameters.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()), IParameterDirection.Out, "", ParameterType.Signal));
-			CommandParameters.SetParent(this);
+            CommandParameters13.Add(new CommandParameterDataArray("Index", new ParameterObject(new List<int>()), IParameterDirection.Out, "", ParameterType.Signal));
+			CommandParameters13.SetParent(this);
 			UseDynamicHostBuffers = true;
 		}
 		#endregion
@@ -146,14 +146,14 @@ namespace LanvaVan.Renteria.PulseMeasurement
 		    var reAddHparameters = CollectNotOwnedCommandHParameters();
             foreach (var p in reAddHparameters)
             { 
-                CommandParameters.Remove(p);
+                CommandParameters13.Remove(p);
             }
 
 			base.OnCreateSubcomponents(fh, fcl);
 
             foreach (var p in reAddHparameters)
             {
-                CommandParameters.Add(p);
+                CommandParameters13.Add(p);
             }
         }
 
@@ -170,9 +170,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
                 // Each HVA pulse adds its own raw "setpoint applied" parameter to this command in
                 // PulseAdded, so that parameter is treated as pulse-owned here.
                 var name = pulse.Rename("Raw" + SystemSignal.SetpointApplied);
-                if (CommandParameters.Contains(name))
+                if (CommandParameters13.Contains(name))
                 {
-                    list.Add(CommandParameters[name]);
+                    list.Add(CommandParameters13[name]);
                 }
             }
 
@@ -207,14 +207,14 @@ namespace LanvaVan.Renteria.PulseMeasurement
             var reAddHparameters = CollectNotOwnedCommandHParameters();
             foreach (var p in reAddHparameters)
             {
-                CommandParameters.Remove(p);
+                CommandParameters13.Remove(p);
             }
 
 			base.ReleaseSubComponents();
 
             foreach (var p in reAddHparameters)
             {
-                CommandParameters.Add(p);
+                CommandParameters13.Add(p);
             }
 		}
 
@@ -337,58 +337,58 @@ namespace LanvaVan.Renteria.PulseMeasurement
 		[Category("aPulse measurement - Advanced")]
 		public int NrOfDataPoints
 		{
-			get { return CommandParameters["Number of datapoints"].ValueAsInt; }
-			set { CommandParameters["Number of datapoints"].Value = value; }
+			get { return CommandParameters13["Number of datapoints"].ValueAsInt; }
+			set { CommandParameters13["Number of datapoints"].Value = value; }
 		}
 
 		[Category("aPulse measurement")]
 		public double ScanRate
 		{
-			get { return CommandParameters["Scanrate"].ValueAsDouble; }
-			set { CommandParameters["Scanrate"].Value = value; }
+			get { return CommandParameters13["Scanrate"].ValueAsDouble; }
+			set { CommandParameters13["Scanrate"].Value = value; }
 		}
 
 		[Category("aPulse measurement")]
 		public double StartValue
 		{
-			get { return CommandParameters["Start value"].ValueAsDouble; }
-			set { CommandParameters["Start value"].Value = value; }
+			get { return CommandParameters13["Start value"].ValueAsDouble; }
+			set { CommandParameters13["Start value"].Value = value; }
 		}
         [Category("aPulse measurement")]
         internal SetpointReference StartValueReference
         {
             // These casts need the Start and Stop parameters to be CommandHParameter wrapping an
             // HSetpointParameter; OnDeserialization converts older parameters into that form.
-            get { return ((HSetpointParameter)((CommandHParameter)CommandParameters["Start value"]).HParameter).RelativeTo; }
-            set { ((HSetpointParameter)((CommandHParameter)CommandParameters["Start value"]).HParameter).RelativeTo = value; }
+            get { return ((HSetpointParameter)((CommandHParameter)CommandParameters13["Start value"]).HParameter).RelativeTo; }
+            set { ((HSetpointParameter)((CommandHParameter)CommandParameters13["Start value"]).HParameter).RelativeTo = value; }
         }
 
 		[Category("aPulse measurement")]
 		public double StopValue
 		{
-			get { return CommandParameters["Stop value"].ValueAsDouble; }
-			set { CommandParameters["Stop value"].Value = value; }
+			get { return CommandParameters13["Stop value"].ValueAsDouble; }
+			set { CommandParameters13["Stop value"].Value = value; }
 		}
 
         [Category("aPulse measurement")]
         internal SetpointReference StopValueReference
         {
-            get { return ((HSetpointParameter)((CommandHParameter)CommandParameters["Stop value"]).HParameter).RelativeTo; }
-            set { ((HSetpointParameter)((CommandHParameter)CommandParameters["Stop value"]).HParameter).RelativeTo = value; }
+            get { return ((HSetpointParameter)((CommandHParameter)CommandParameters13["Stop value"]).HParameter).RelativeTo; }
+            set { ((HSetpointParameter)((CommandHParameter)CommandParameters13["Stop value"]).HParameter).RelativeTo = value; }
         }
 
 		[Category("aPulse measurement")]
 		public double StepValue
 		{
-			get { return CommandParameters["Step"].ValueAsDouble; }
-			set { CommandParameters["Step"].Value = value; }
+			get { return CommandParameters13["Step"].ValueAsDouble; }
+			set { CommandParameters13["Step"].Value = value; }
 		}
 
 		[Category("aPulse measurement")]
 		public double IntervalTime
 		{
-			get { return CommandParameters["Interval time"].ValueAsDouble; }
-			set { CommandParameters["Interval time"].Value = value; }
+			get { return CommandParameters13["Interval time"].ValueAsDouble; }
+			set { CommandParameters13["Interval time"].Value = value; }
 		}
 		#endregion
 		#region Command Parameter Dependancies
@@ -718,9 +718,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
             if (ScanRateDependancy != null)
             {
                 var parameters = new List<ICommandParameter>();
-                parameters.Add(CommandParameters["Scanrate"]);
-                parameters.Add(CommandParameters["Step"]);
-                parameters.Add(CommandParameters["Interval time"]);
+                parameters.Add(CommandParameters13["Scanrate"]);
+                parameters.Add(CommandParameters13["Step"]);
+                parameters.Add(CommandParameters13["Interval time"]);
 
                 var calculators = new List<CommandParameterDependancy.CalculateParameter>();
                 calculators.Add(CommandParameterDependancy.CalculateIntervalTime);
@@ -733,9 +733,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
             if (InitialDirectionDependancy != null)
             {
                 var parameters = new List<ICommandParameter>();
-                parameters.Add(CommandParameters["Step"]);
-                parameters.Add(CommandParameters["Start value"]);
-                parameters.Add(CommandParameters["Stop value"]);
+                parameters.Add(CommandParameters13["Step"]);
+                parameters.Add(CommandParameters13["Start value"]);
+                parameters.Add(CommandParameters13["Stop value"]);
 
                 var calculators = new List<CommandParameterDependancy.CalculateParameter>();
                 calculators.Add(CalculateInitialDirection);
@@ -757,20 +757,20 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
             // Older data stored Start value as a plain parameter. It is replaced at the same index
             // by an H-parameter linked to the old one, so its position and value are kept.
-            if (!(CommandParameters["Start value"] is CommandHParameter))
+            if (!(CommandParameters13["Start value"] is CommandHParameter))
             {
-                var oldParameter = CommandParameters["Start value"];
-                var index = CommandParameters.IndexOf(oldParameter);
-                CommandParameters.Remove(oldParameter);
+                var oldParameter = CommandParameters13["Start value"];
+                var index = CommandParameters13.IndexOf(oldParameter);
+                CommandParameters13.Remove(oldParameter);
                 // This will insert a complete new commandparameter based on the meta data in the constructor
-                CommandParameters.Insert(index, new CommandHParameter("Start value", "StartValue", new HDoubleParameter(0.0), "V"));
-                CommandParameters["Start value"].Parent = this;
-                CommandParameters["Start value"].LinkTo(oldParameter);
+                CommandParameters13.Insert(index, new CommandHParameter("Start value", "StartValue", new HDoubleParameter(0.0), "V"));
+                CommandParameters13["Start value"].Parent = this;
+                CommandParameters13["Start value"].LinkTo(oldParameter);
             }
             // Both setpoint parameters are converted to setpoint form, which the
             // StartValueReference and StopValueReference casts need.
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters["Start value"]);
-            HSetpointParameter.ReplaceDoubleParameter(CommandParameters["Stop value"]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13["Start value"]);
+            HSetpointParameter.ReplaceDoubleParameter(CommandParameters13["Stop value"]);
         }
 
         #endregion	
@@ -981,12 +981,12 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			    // The two setpoint parameters added in PulseAdded are removed and cleared. The
 			    // indexer is expected to find both names, so a missing parameter would fail here.
 			    var rawApplied = pulse.Rename("Raw" + SystemSignal.SetpointApplied);
-			    var cp = CommandParameters[rawApplied];
-			    CommandParameters.Remove(cp);
+			    var cp = CommandParameters13[rawApplied];
+			    CommandParameters13.Remove(cp);
 			    cp.Parameter = null;
 			    var applied = pulse.Rename(SystemSignal.SetpointApplied.ToString());
-			    var cp2 = CommandParameters[applied];
-			    CommandParameters.Remove(cp2);
+			    var cp2 = CommandParameters13[applied];
+			    CommandParameters13.Remove(cp2);
 			    cp2.Value = null;
 			    hvaPulseBase.SetSampler(null, 0);
             }
@@ -1025,7 +1025,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
 				// word buffer of the pulse's calculated setpoint buffer.
 				var property = new CommandHParameter(pulse.Rename("Raw" + SystemSignal.SetpointApplied), "NULL", new HObjectParameter((HObjectBase)null), IParameterDirection.Out, true, "V");
                 property.Parent = this;
-				CommandParameters.Add(property);
+				CommandParameters13.Add(property);
 
 				string name = "Calc" + pulse.Rename(SystemSignal.SetpointApplied.ToString());
 				var displayText = ResourceText.GetDisplayName(name);
@@ -1169,13 +1169,13 @@ namespace LanvaVan.Renteria.PulseMeasurement
 				//
 				// Create an index signal containing the number of datapoints that we got.
 				//
-				var length = CommandParameters.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In)
+				var length = CommandParameters13.SignalCommandParameters.Where(cp => cp.Name != "Index" && cp.Direction != IParameterDirection.In)
 										   .Select(signal => signal.Value)
 										   .OfType<IList>()
 										   .Max(list => list.Count);
 
 				// Example: a length of 3 gives the list [1, 2, 3].
-				CommandParameters["Index"].Value = Enumerable.Range(1, length).ToList();
+				CommandParameters13["Index"].Value = Enumerable.Range(1, length).ToList();
 			}
 			finally
 			{

@@ -3,6 +3,7 @@ using System.Linq;
 using LanvaVan.Renteria.Ats;
 using LanvaVan.Utils;
 using System.Windows.Forms;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

@@ -229,17 +229,17 @@ namespace LanvaVan.Renteria.RenteriaHardware
             return _cabinetNbrSlots[type];
         }
 
-		public static Dictionary<Instrument, String> RenteriaPrefixes()
+		public static Dictionary<Ats.Instrument, String> RenteriaPrefixes()
 		{
-			return new Dictionary<Instrument, string>()
+			return new Dictionary<Ats.Instrument, string>()
 			{
-				{Instrument.Renteria, "AUT"},
-				{Instrument.Systat, "AUT"},
-				{Instrument.µRenteria_III, "µ3AUT"},
-				{Instrument.µRenteria_III_FRA, "µ3AUT"},
-				{Instrument.CT797, "µ3AUT"},
-				{Instrument.UpdateBox, "USB"},
-				{Instrument.Error, ""}
+				{Ats.Instrument.Renteria, "AUT"},
+				{Ats.Instrument.Systat, "AUT"},
+				{Ats.Instrument.µRenteria_III, "µ3AUT"},
+				{Ats.Instrument.µRenteria_III_FRA, "µ3AUT"},
+				{Ats.Instrument.CT797, "µ3AUT"},
+				{Ats.Instrument.UpdateBox, "USB"},
+				{Ats.Instrument.Error, ""}
 			};
 		}
 

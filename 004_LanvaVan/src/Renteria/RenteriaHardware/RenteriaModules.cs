@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 
 using LanvaVan.Utils;
+using LanvaVan.Renteria.AutolabHardware;
 
 namespace LanvaVan.Renteria.RenteriaHardware
 {

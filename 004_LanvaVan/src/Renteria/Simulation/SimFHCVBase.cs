@@ -7,6 +7,7 @@ using LanvaVan.Renteria.Parameters;
 using LanvaVan.Renteria.AutolabHardware;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Properties;
+using LanvaVan.Utils.Sequencer;
 
 namespace LanvaVan.Renteria.Simulation
 {

@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria.Simulation
 			// added here or simulation throws.
 			switch (CVLinearScan.StopOnStartValueOrVertex)
 			{
-				case Scangen250.TerminationMode.ZeroCrossingOrVertex:
+				case Scangen250.TerminationMode.LastZeroCrossing:
 					start = GetSetpointParameter("StartValue");
 					break;
 				case Scangen250.TerminationMode.LastVertex:
@@ -409,7 +409,7 @@ namespace LanvaVan.Renteria.Simulation
 					simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, message, ExecCommand));
 				}
 			}
-			else if (CVLinearScan.HScangen != null && CVLinearScan.StopOnStartValueOrVertex == Scangen250.TerminationMode.ZeroCrossingOrVertex)
+			else if (CVLinearScan.HScangen != null && CVLinearScan.StopOnStartValueOrVertex == Scangen250.TerminationMode.LastZeroCrossing)
 			{
 				string message = string.Format(Properties.Resource.Check_ErrorCVLinearScanStopOnZeroCrossing,  CVLinearScan.HScangen.GetRenteriaModuleProperties().GetDisplayName());
 				simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, message, ExecCommand));

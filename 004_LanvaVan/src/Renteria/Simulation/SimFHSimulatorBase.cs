@@ -852,7 +852,7 @@ namespace LanvaVan.Renteria.Simulation {
 			List<ResultInfo> r = new List<ResultInfo>();
 			if(IsEcnSampled(sampler)) {
 				var cr = simulator.GetSetValue_Get<CurrentRange>(hei, "CurrentRange").ValueT;
-				if(cr > CurrentRange.CRMin2) {
+				if(cr > CurrentRange.CR09_10mA) {
 					r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.ValidationStringEcn_CrTooHigh,
 					                     ExecCommand));
 				}
@@ -870,7 +870,7 @@ namespace LanvaVan.Renteria.Simulation {
 		protected List<ResultInfo> CheckEcnAcr(HOptionAutomaticCurrentRanging acr, HEISampler sampler) {
 			List<ResultInfo> r = new List<ResultInfo>();
 			if(IsEcnSampled(sampler)) {
-				if(acr.HighestCurrentRange > CurrentRange.CRMin2) {
+				if(acr.HighestCurrentRange > CurrentRange.CR09_10mA) {
 					r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.ValidationStringEcn_AcrTooHigh,
 					                     ExecCommand));
 				}
@@ -997,7 +997,7 @@ namespace LanvaVan.Renteria.Simulation {
 					if (instr.GetSetValues_Contains(hei, "IrCompensation") && !instr.GetSetValue_Check(hei, "IrCompensation", OnOff.Off)) {
 						r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.Check_AcrNotAllowedWithIRCompensation, ExecCommand));
 					}
-					if(instr.GetSetValue_Get<Mode>(hei, "Mode").ValueT!=Mode.Mode_Potentiostatic) {
+					if(instr.GetSetValue_Get<Mode>(hei, "Mode").ValueT!=Mode.Potentiostatic) {
 						r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.Check_AcrOnlyAllowedInPotentiostaticMode,
 			                     ExecCommand));
 					}
@@ -1092,7 +1092,7 @@ namespace LanvaVan.Renteria.Simulation {
 			List<ResultInfo> r = new List<ResultInfo>();
 			foreach (var cr in list) {
 				// Any range above CRMin2 is too high for ECN sampling and is an error.
-				if(cr > CurrentRange.CRMin2) {
+				if(cr > CurrentRange.CR09_10mA) {
 					r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.ValidationStringEcn_CrTooHigh,
 					                     ExecCommand));
 				}

@@ -3,6 +3,7 @@ using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
+using LanvaVan.Utils.Threading;
 using System.Xml.Serialization;
 
 namespace LanvaVan.Renteria.Synchronization

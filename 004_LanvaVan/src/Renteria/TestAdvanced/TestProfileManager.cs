@@ -86,7 +86,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 List<HObjectBase> lst = new List<HObjectBase>();
                 lst.Add(RenteriaFactory.CreateElectroChemicalInterface(RenteriaModule.PGSTAT302N));
                 lst.Add(new LanvaVan.Renteria.IO.HWait());
-                lst.Add(new LanvaVan.Renteria.IO.HRenteriaIO());
+                lst.Add(new LanvaVan.Renteria.IO.HAutolabIO());
                 foreach (LanvaVan.Renteria.RenteriaModule mod in Enum.GetValues(typeof(LanvaVan.Renteria.RenteriaModule)))
                 {
                     if (RenteriaFactory.CanCreateHRenteriaModule(mod))
@@ -103,7 +103,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 }
                 // Only objects implementing IGetSetValueDescriptor are offered to the editor.
                 // Modules whose creation throws are left out silently.
-                return new List<HObjectBase>( lst.FindAll(m => m is LanvaVan.Utils.Devices.IGetSetValueDescriptor) );
+                return new List<HObjectBase>( lst.FindAll(m => m is LanvaVan.Renteria.IGetSetValueDescriptor) );
             }
 
             public static List<GetSetValue> EditGetSetValuesToTest(List<GetSetValue> gsValues)

@@ -340,10 +340,10 @@ namespace LanvaVan.Utils.Sequencer
 			}
 
 			// HOption parameters of commands with options count as referencing parameters too.
-			Autolab.IOptionSupport optionSupport = command as Autolab.IOptionSupport;
+			Renteria.IOptionSupport optionSupport = command as Renteria.IOptionSupport;
 			if (optionSupport != null && optionSupport.Options != null)
 			{
-				foreach (Autolab.Options.HOption option in optionSupport.Options.Find<Autolab.Options.HOption>())
+				foreach (Renteria.Options.HOption option in optionSupport.Options.Find<Renteria.Options.HOption>())
 				{
 					if (option.CommandParameters13 != null)
 					{
@@ -526,7 +526,7 @@ namespace LanvaVan.Utils.Sequencer
 
 		public static string Dump(IExecCommand c, string indent, bool showParameters)
 		{
-			string result = string.Format("{0} + {1}({2}) \t{3}", indent, c.Name, c.Text, c.TimeStamp.ToMillisecondsTime());
+			string result = string.Format("{0} + {1}({2}) \t{3}", indent, c.Name, c.Text, EcoConvert.ToMillisecondsTime(c.TimeStamp));
 			result += Environment.NewLine;
 			indent += "  ";
 
@@ -611,7 +611,7 @@ namespace LanvaVan.Utils.Sequencer
 				command = command.Parent;
 			} while (command != null);
 
-			mergedTable.MergeWithTable(Settings.Settings.GraphicalSettingsOverall);
+			mergedTable.MergeWithTable(Overall.Settings.Settings.GraphicalSettingsOverall);
 
 			return mergedTable;
 		}

@@ -58,6 +58,16 @@ namespace LanvaVan.Utils.Sequencer
 		{
 		}
 
+		public CommandParameter(string name, string propertyName, IParameter parameter, string unit)
+			: this(null, name, propertyName, parameter, IParameterDirection.In, unit, ParameterType.None)
+		{
+		}
+
+		public CommandParameter(string name, string propertyName, IParameter parameter, ParameterType parameterType)
+			: this(null, name, propertyName, parameter, IParameterDirection.In, string.Empty, parameterType)
+		{
+		}
+
 		public CommandParameter(string name, string propertyName, IParameter parameter, IParameterDirection direction, string unit)
 			: this(null, name, propertyName, parameter, direction, unit, ParameterType.None)
 		{

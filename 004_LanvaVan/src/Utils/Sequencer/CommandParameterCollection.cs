@@ -10,7 +10,7 @@ namespace LanvaVan.Utils.Sequencer
     /// </summary>
     [Serializable]
     [System.ComponentModel.Editor(typeof( LanvaVan.Utils.ComponentModel.CommandParameterCollectionEditor),typeof(System.Drawing.Design.UITypeEditor))]
-    public class CommandParameterCollection : CollectionBaseWithEvents
+    public class CommandParameterCollection : GenericCollectionWithEvents<ICommandParameter>
     {
         private readonly ICommand _parent;
         public CommandParameterCollection()

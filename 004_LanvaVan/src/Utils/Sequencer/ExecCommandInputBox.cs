@@ -35,19 +35,19 @@ namespace LanvaVan.Utils.Sequencer
         {
             LocalizedText = Name = "ExecCommandInputBox";
 
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_Message, "Message",
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_Message, "Message",
                 new ParameterObject(LanvaVan.Properties.Resource.Message)));
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_Title, "Title",
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_Title, "Title",
                 new ParameterObject(LanvaVan.Properties.Resource.Title)));
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_Value, "Value",
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_Value, "Value",
                 new ParameterObject(LanvaVan.Properties.Resource.DefaultValue), IParameterDirection.InOut));
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_TimeLimit, "TimeLimit",
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_TimeLimit, "TimeLimit",
                 new ParameterObject(30)));
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_UseTimeLimit, "UseTimeLimit",
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_UseTimeLimit, "UseTimeLimit",
                 new ParameterObject(false)));
             // Sets each parameter's parent to this command, which Fixup repeats by hand for any
             // parameters it adds.
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
 
         /// <summary>
@@ -59,33 +59,33 @@ namespace LanvaVan.Utils.Sequencer
         [Editor(typeof (MessageTypeEditor), typeof (UITypeEditor))]
         public string Message
         {
-            get { return CommandParameters[ParameterNames.param_Message].ValueAsString; }
-            set { CommandParameters[ParameterNames.param_Message].Value = value; }
+            get { return CommandParameters13[ParameterNames.param_Message].ValueAsString; }
+            set { CommandParameters13[ParameterNames.param_Message].Value = value; }
         }
 
         public string Title
         {
-            get { return CommandParameters[ParameterNames.param_Title].ValueAsString; }
-            set { CommandParameters[ParameterNames.param_Title].Value = value; }
+            get { return CommandParameters13[ParameterNames.param_Title].ValueAsString; }
+            set { CommandParameters13[ParameterNames.param_Title].Value = value; }
         }
 
         public string Value
         {
-            get { return CommandParameters[ParameterNames.param_Value].ValueAsString; }
-            set { CommandParameters[ParameterNames.param_Value].Value = value; }
+            get { return CommandParameters13[ParameterNames.param_Value].ValueAsString; }
+            set { CommandParameters13[ParameterNames.param_Value].Value = value; }
         }
 
         public int TimeLimit
         {
-            get { return CommandParameters[ParameterNames.param_TimeLimit].ValueAsInt; }
-            set { CommandParameters[ParameterNames.param_TimeLimit].Value = value; }
+            get { return CommandParameters13[ParameterNames.param_TimeLimit].ValueAsInt; }
+            set { CommandParameters13[ParameterNames.param_TimeLimit].Value = value; }
         }
 
         [TypeConverter(typeof (BooleanTypeConverter))]
         public bool UseTimeLimit
         {
-            get { return CommandParameters[ParameterNames.param_UseTimeLimit].ValueAsBoolean; }
-            set { CommandParameters[ParameterNames.param_UseTimeLimit].Value = value; }
+            get { return CommandParameters13[ParameterNames.param_UseTimeLimit].ValueAsBoolean; }
+            set { CommandParameters13[ParameterNames.param_UseTimeLimit].Value = value; }
         }
 
         private void ShowInputBox(Icon icon, EventWaitHandle waitHandle, IWin32Window owner)
@@ -225,17 +225,17 @@ namespace LanvaVan.Utils.Sequencer
         private void Fixup(StreamingContext context)
         {
             const string paramName = ParameterNames.param_TimeLimit;
-            if (!CommandParameters.Contains(paramName))
+            if (!CommandParameters13.Contains(paramName))
             {
-                CommandParameters.Add(new CommandParameter(paramName, "TimeLimit", new ParameterObject(30)));
-                CommandParameters[paramName].Parent = this;
+                CommandParameters13.Add(new CommandParameter(paramName, "TimeLimit", new ParameterObject(30)));
+                CommandParameters13[paramName].Parent = this;
             }
 
             const string paramName2 = ParameterNames.param_UseTimeLimit;
-            if (!CommandParameters.Contains(paramName2))
+            if (!CommandParameters13.Contains(paramName2))
             {
-                CommandParameters.Add(new CommandParameter(paramName2, "UseTimeLimit", new ParameterObject(false)));
-                CommandParameters[paramName2].Parent = this;
+                CommandParameters13.Add(new CommandParameter(paramName2, "UseTimeLimit", new ParameterObject(false)));
+                CommandParameters13[paramName2].Parent = this;
             }
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 
 using LanvaVan.Renteria;
-using LanvaVan.Renteria.TechniqueBase;
 
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Datastore;
@@ -85,11 +84,11 @@ namespace LanvaVan.Utils.Sequencer
 
             LocalizedText = Name = "ExecCommandRepeat";
 
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_Repeat, ParameterNames.param_Repeat, new ParameterObject(-1)));
-            CommandParameters.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_Repeat, ParameterNames.param_Repeat, new ParameterObject(-1)));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
 
             this._storedRepeats = new CommandCollection(this);
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
 
         }
 
@@ -101,8 +100,8 @@ namespace LanvaVan.Utils.Sequencer
 
             // This overload seeds the Repeat parameter with a boolean. The Repeat property reads
             // it back through ValueAsInt.
-            CommandParameters.Add(new CommandParameter(ParameterNames.param_Repeat, ParameterNames.param_Repeat, new ParameterObject(true)));
-            CommandParameters.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.param_Repeat, ParameterNames.param_Repeat, new ParameterObject(true)));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
             this._storedRepeats = new CommandCollection(this);
         }
 
@@ -117,8 +116,8 @@ namespace LanvaVan.Utils.Sequencer
         /// </summary>
         public virtual int Repeat
         {
-            get { return this.CommandParameters[ParameterNames.param_Repeat].ValueAsInt; }
-            set { this.CommandParameters[ParameterNames.param_Repeat].Value = value; }
+            get { return this.CommandParameters13[ParameterNames.param_Repeat].ValueAsInt; }
+            set { this.CommandParameters13[ParameterNames.param_Repeat].Value = value; }
         }
 
         /// <summary>
@@ -136,8 +135,8 @@ namespace LanvaVan.Utils.Sequencer
 
         public virtual int RepeatNumber
         {
-            get { return this.CommandParameters["RepeatNumber"].ValueAsInt; }
-            set { this.CommandParameters["RepeatNumber"].Value = value; }
+            get { return this.CommandParameters13["RepeatNumber"].ValueAsInt; }
+            set { this.CommandParameters13["RepeatNumber"].Value = value; }
         }
 
         /// <summary>
@@ -211,9 +210,9 @@ namespace LanvaVan.Utils.Sequencer
         {
             base.OnComplete(args);
             // Removes the handler added in OnStart, so handlers do not pile up over repeated runs.
-            if (this.CommandParameters.Contains(ParameterNames.param_Repeat))
+            if (this.CommandParameters13.Contains(ParameterNames.param_Repeat))
             {
-                this.CommandParameters[ParameterNames.param_Repeat].ValueChanged -= new ValueChangeEventHandler(Repeat_ValueChanged);
+                this.CommandParameters13[ParameterNames.param_Repeat].ValueChanged -= new ValueChangeEventHandler(Repeat_ValueChanged);
             }
         }
 
@@ -259,9 +258,9 @@ namespace LanvaVan.Utils.Sequencer
             foreach (ExecCommandRepeat2 child in CommandModel.CollectCommands<ExecCommandRepeat2>(repeatCommand))
                 child.OutsideParameters = new List<ICommandParameter>(OutsideParameters);
 
-            if(this.CommandParameters.Contains(ParameterNames.param_Repeat))
+            if(this.CommandParameters13.Contains(ParameterNames.param_Repeat))
             {
-                this.CommandParameters[ParameterNames.param_Repeat].ValueChanged += new ValueChangeEventHandler(Repeat_ValueChanged);
+                this.CommandParameters13[ParameterNames.param_Repeat].ValueChanged += new ValueChangeEventHandler(Repeat_ValueChanged);
             }
             // Setting Repeat raises Repeat_ValueChanged, which resets RepeatNumber to 0.
             this.Repeat = this.NrOfRepeats;
@@ -385,11 +384,11 @@ namespace LanvaVan.Utils.Sequencer
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            if (!CommandParameters.Contains(ParameterNames.RepeatNumber))
+            if (!CommandParameters13.Contains(ParameterNames.RepeatNumber))
             {
                 CommandParameter p = new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out);
                 p.Parent = this;
-                this.CommandParameters.Add(p);
+                this.CommandParameters13.Add(p);
             }
         }
 
@@ -486,12 +485,12 @@ namespace LanvaVan.Utils.Sequencer
           
             command.Reset();
 
-            Autolab.IOptionSupport os = command as Autolab.IOptionSupport;
+            Renteria.IOptionSupport os = command as Renteria.IOptionSupport;
             if (os != null && os.Options != null)
             {
-                foreach (Autolab.Options.HOption option in os.Options.OnAction)
+                foreach (Renteria.Options.HOption option in os.Options.OnAction)
                     option.Reset();
-                foreach (Autolab.Options.HOption option in os.Options.OnNoAction)
+                foreach (Renteria.Options.HOption option in os.Options.OnNoAction)
                     option.Reset();
             }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using LanvaVan.Utils.ComponentModel;
-using LanvaVan.Utils.Sequencer.Command.Interfaces;
 
 namespace LanvaVan.Utils.Sequencer
 {
@@ -32,17 +31,17 @@ namespace LanvaVan.Utils.Sequencer
             LocalizedText = Name = "ExecCommandRepeatCount";
             ViewDataID = "ExecCommandRepeatCount";
             // Replaces the base parameters. "Count" takes the base Repeat display name.
-            this.CommandParameters.Clear();
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.ParamRepeatCount, ExecCommandRepeat2.ParameterNames.param_Repeat, new ParameterObject(repeatCount)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.ParamNrOfRepeats, ParameterNames.ParamNrOfRepeats, new ParameterObject(repeatCount)));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
-            this.CommandParameters.SetParent(this);
+            this.CommandParameters13.Clear();
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.ParamRepeatCount, ExecCommandRepeat2.ParameterNames.param_Repeat, new ParameterObject(repeatCount)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.ParamNrOfRepeats, ParameterNames.ParamNrOfRepeats, new ParameterObject(repeatCount)));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.RepeatNumber, ParameterNames.RepeatNumber, new ParameterObject(0), IParameterDirection.Out));
+            this.CommandParameters13.SetParent(this);
         }
 
         public override int Repeat
         {
-            get { return this.CommandParameters[ParameterNames.ParamRepeatCount].ValueAsInt; }
-            set { this.CommandParameters[ParameterNames.ParamRepeatCount].Value = value; }
+            get { return this.CommandParameters13[ParameterNames.ParamRepeatCount].ValueAsInt; }
+            set { this.CommandParameters13[ParameterNames.ParamRepeatCount].Value = value; }
         }
 
         public override int NrOfRepeats
@@ -51,12 +50,12 @@ namespace LanvaVan.Utils.Sequencer
             {
                 // A parameter list without NrOfRepeats, for example from an older saved file, gets
                 // it inserted at index 1 and seeded from the current counter.
-                if (this.CommandParameters[ParameterNames.ParamNrOfRepeats] == null)
-                    this.CommandParameters.Insert(1, new CommandParameter(ParameterNames.ParamNrOfRepeats, ParameterNames.ParamNrOfRepeats, new ParameterObject(Repeat)));
+                if (this.CommandParameters13[ParameterNames.ParamNrOfRepeats] == null)
+                    this.CommandParameters13.Insert(1, new CommandParameter(ParameterNames.ParamNrOfRepeats, ParameterNames.ParamNrOfRepeats, new ParameterObject(Repeat)));
 
                 try
                 {
-                    return this.CommandParameters[ParameterNames.ParamNrOfRepeats].ValueAsInt;
+                    return this.CommandParameters13[ParameterNames.ParamNrOfRepeats].ValueAsInt;
                   
                 }
                 catch (InvalidCastException)
@@ -71,7 +70,7 @@ namespace LanvaVan.Utils.Sequencer
                     return 0;
                 }
             }
-            set { this.CommandParameters[ParameterNames.ParamNrOfRepeats].Value = value; }
+            set { this.CommandParameters13[ParameterNames.ParamNrOfRepeats].Value = value; }
         }
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace LanvaVan.Utils.Sequencer
         /// </summary>
         public IEnumerable<ICommandParameter> GetRealtimeParameters()
         {
-            yield return this.CommandParameters[ParameterNames.ParamNrOfRepeats];
+            yield return this.CommandParameters13[ParameterNames.ParamNrOfRepeats];
         }
 
         public bool RequiresHold(ICommandParameter parameter)
@@ -89,15 +88,15 @@ namespace LanvaVan.Utils.Sequencer
 
         protected override void OnStart(object[] args)
         {
-            this.CommandParameters[ParameterNames.ParamNrOfRepeats].ValueChanged += NrOfRepeats_ValueChanged;
-            this.CommandParameters[ParameterNames.ParamRepeatCount].ValueChanged += Repeat_ValueChanged;
+            this.CommandParameters13[ParameterNames.ParamNrOfRepeats].ValueChanged += NrOfRepeats_ValueChanged;
+            this.CommandParameters13[ParameterNames.ParamRepeatCount].ValueChanged += Repeat_ValueChanged;
             base.OnStart(args);
         }
 
         protected override void OnComplete(object[] args)
         {
-            this.CommandParameters[ParameterNames.ParamNrOfRepeats].ValueChanged -= NrOfRepeats_ValueChanged;
-            this.CommandParameters[ParameterNames.ParamRepeatCount].ValueChanged -= Repeat_ValueChanged;
+            this.CommandParameters13[ParameterNames.ParamNrOfRepeats].ValueChanged -= NrOfRepeats_ValueChanged;
+            this.CommandParameters13[ParameterNames.ParamRepeatCount].ValueChanged -= Repeat_ValueChanged;
             base.OnComplete(args);
         }
 

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using LanvaVan.Renteria.TechniqueBase;
 using LanvaVan.Properties;
 using LanvaVan.Utils.Sequencer.Simulation;
 

@@ -6,13 +6,10 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.BackgroundReader;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils.ComponentModel;
-using LanvaVan.Utils.Expression;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Utils.Sequencer.Controllers;
-using LanvaVan.Utils.Sequencer.MethodExpert.Action;
 
 namespace LanvaVan.Utils.Sequencer
 {
@@ -138,7 +135,7 @@ namespace LanvaVan.Utils.Sequencer
       base.OnStart(args);
 
       List<IExecCommand> sequenceToRun = new List<IExecCommand>();
-      var processor = TheAutolab.FindInstance((this as ExtendedSequence)?.Instrument)?.Connection?.Ast.ProcessorType ?? ProcessorType.USB_IF030;
+      var processor = TheRenteria.FindInstance((this as ExtendedSequence)?.Instrument)?.Connection?.Ast.ProcessorType ?? ProcessorType.USB_IF030;
       BuildSequence(new List<ICommand>(Commands), sequenceToRun);
 
       OnStart(args, sequenceToRun, BuildTimedSequence(sequenceToRun, processor: processor));
@@ -958,7 +955,7 @@ namespace LanvaVan.Utils.Sequencer
         {
           // A reference is taken once per batch when it enters the queue. It is given back either
           // when the batch is dequeued or when the sequencer finishes.
-          h.CreateOrAddRefEmbObject();
+          h.CreateOrAddRefEmbObject(h.ESequencer.FunctionCallLayer);
           _hSequencerQueue.Enqueue(h);
         }
       }

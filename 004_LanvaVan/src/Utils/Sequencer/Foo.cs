@@ -22,7 +22,7 @@ namespace LanvaVan.Utils.Sequencer
             }
             Console.WriteLine("C - {0} [{1}]", e.Text, e.GetHashCode());
 
-            foreach( var p in e.CommandParameters)
+            foreach( var p in e.CommandParameters13)
             {
                 // The field may be declared on any base class, and GetField with Instance does not
                 // return private fields of base types, so the lookup walks the hierarchy until

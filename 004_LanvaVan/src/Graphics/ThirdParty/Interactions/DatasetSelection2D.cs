@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using LanvaVan.NPlot;
-using LanvaVan.Graphics.Extended;
 
 namespace LanvaVan.Graphics.ThirdParty.Interactions
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanvaVan.Graphics.Extended;
 using System.Windows.Forms;
 using Resource = LanvaVan.Properties.Resource;
 using LanvaVan.NPlot;

@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using LanvaVan.Controls;
-using LanvaVan.Enumerations;
-using LanvaVan.Extensions;
 using LanvaVan.NPlot;
 
 namespace LanvaVan.Graphics.ThirdParty.Interactions

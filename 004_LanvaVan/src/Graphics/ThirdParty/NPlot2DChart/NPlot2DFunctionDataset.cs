@@ -9,7 +9,7 @@ using System.Collections;
 using LanvaVan.Utils;
 using LanvaVan.Maths;
 using LanvaVan.Graphics;
-using LanvaVan.NPlot.PlotSurface;
+using static LanvaVan.NPlot.PlotSurface;
 using LanvaVan.Graphics.Settings;
 
 namespace LanvaVan.Graphics.ThirdParty.NPlot2DChart

@@ -1,3 +1,4 @@
+using LanvaVan.NPlot;
 using LanvaVan.NPlot.P3D;
 using System.Drawing;
 

@@ -11,10 +11,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
     using LanvaVan.NPlot;
     using LanvaVan.NPlot.P3D;
     using LanvaVan.Utils;
-    using LanvaVan.Utils.Calculate3.Tabular;
 
-    using BinaryOperationOnChromatogram = LanvaVan.Maths.BinaryOperationOnChromatogram;
-    using IEcoTabular = LanvaVan.Utils.IEcoTabular;
     using LogAbsAxis = LanvaVan.NPlot.LogAbsAxis;
     using PiAxis = LanvaVan.NPlot.PiAxis;
     using SquareRootAbsAxis = LanvaVan.NPlot.SquareRootAbsAxis;

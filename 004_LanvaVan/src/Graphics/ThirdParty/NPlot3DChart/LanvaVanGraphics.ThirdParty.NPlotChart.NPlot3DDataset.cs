@@ -11,9 +11,6 @@ using LanvaVan.NPlot.P3D;
 
 
 
-using IEcoTabular = LanvaVan.Utils.IEcoTabular;
-using BinaryOperationOnChromatogram = LanvaVan.Maths.BinaryOperationOnChromatogram;
-using LanvaVan.Utils.Calculate3.Tabular;
 using LanvaVan.Graphics.ThirdParty.NPlot2DChart;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 

@@ -6,7 +6,7 @@ using LanvaVan.NPlot;
 
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
 
-using LanvaVan.NPlot.PlotSurface;
+using static LanvaVan.NPlot.PlotSurface;
 using LanvaVan.Utils;
 
 namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart

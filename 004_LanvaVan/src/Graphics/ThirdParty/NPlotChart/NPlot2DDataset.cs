@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using LanvaVan.Data;
 using LanvaVan.Utils.General;
 using LanvaVan.NPlot;
 using LanvaVan.Maths;
-using LanvaVan.NPlot.PlotSurface;
+using static LanvaVan.NPlot.PlotSurface;
 using System.Drawing;
 using System.Collections;
 using Color = System.Drawing.Color;
 using LanvaVan.Utils;
-using LanvaVan.NPlot.PlotSurface2D_Internal;
 
 
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Collections.Generic;
 
-using LanvaVan.Settings.Attributes;
 using LanvaVan.Graphics.Settings;
 using LanvaVan.Utils;
 using LanvaVan.Maths;

@@ -1,6 +1,5 @@
 using System.Drawing;
 
-using LanvaVan.Settings.Attributes;
 using LanvaVan.Graphics.Settings;
 
 using NP = LanvaVan.NPlot;

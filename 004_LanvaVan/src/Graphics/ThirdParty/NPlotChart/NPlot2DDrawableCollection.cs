@@ -3,14 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 
-using LanvaVan.Settings.Attributes;
 using LanvaVan.Graphics.Settings;
 using LanvaVan.Utils;
 
 using NP = LanvaVan.NPlot;
 using LanvaVan.NPlot;
 using System.Windows.Forms;
-using LanvaVan.NPlot.PlotSurface;
+using static LanvaVan.NPlot.PlotSurface;
 
 namespace LanvaVan.Graphics.ThirdParty.NPlotChart
 {

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvaVan.Maths;
-using LanvaVan.Maths.Models;
 using System.Collections;
 using System.Drawing;
 using LanvaVan.NPlot;
-using LanvaVan.Utils.Colors;
 
 namespace LanvaVan.Graphics.ThirdParty.NPlotChart
 {

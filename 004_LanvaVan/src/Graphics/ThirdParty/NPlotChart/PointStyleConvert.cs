@@ -1,4 +1,4 @@
-using LanvaVan.NPlot.Marker;
+using static LanvaVan.NPlot.Marker;
 using System.Drawing;
 
 namespace LanvaVan.Graphics.ThirdParty.NPlotChart

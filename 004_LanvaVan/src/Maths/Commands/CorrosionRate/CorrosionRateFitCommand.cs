@@ -160,7 +160,7 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
   }
 
   [Serializable]
-  public class CorrosionFittedLineFunction<TIn> : Functions.Exponential<TIn> where TIn : IConvertible
+  public class CorrosionFittedLineFunction<TIn> : LanvaVan.Maths.Functions.Exponential<TIn> where TIn : IConvertible
   {
     public CorrosionFittedLineFunction() : base(new double[0]) { }
 

@@ -255,7 +255,7 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
       var x1 = Statistics.Min(xData, double.NaN);
       var x2 = Statistics.Max(xData);
 
-      Functions.Function<double,double> ownFunction = new CorrosionLineFunction<double>(function.Coefficients.ToArray());
+      LanvaVan.Maths.Functions.Function<double,double> ownFunction = new CorrosionLineFunction<double>(function.Coefficients.ToArray());
       PlotFunction = new ResultFunction<double>(ownFunction, x1, x2, xData.Count);
     }
 

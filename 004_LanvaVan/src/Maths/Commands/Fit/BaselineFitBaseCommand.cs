@@ -450,16 +450,16 @@ namespace LanvaVan.Maths.Commands.Fit
                         (PlotFunction as ResultFunction<double>).InputStart = start;
                         (PlotFunction as ResultFunction<double>).InputEnd = end;
 
-                        if (this.Fitting.Function is Functions.IDomainSupport<double>)
+                        if (this.Fitting.Function is LanvaVan.Maths.Functions.IDomainSupport<double>)
                         {
-                            Functions.IDomain<double> domain = ((Functions.IDomainSupport<double>)this.Fitting.Function).Domain;
+                            LanvaVan.Maths.Functions.IDomain<double> domain = ((LanvaVan.Maths.Functions.IDomainSupport<double>)this.Fitting.Function).Domain;
 
                             // A function that declares its own range is plotted over that range
                             // instead of the data's min and max.
-                            if (domain is Functions.DomainRange<double>)
+                            if (domain is LanvaVan.Maths.Functions.DomainRange<double>)
                             {
                                 //use Domain (Start, End) instead of Min, Max
-                                Functions.DomainRange<double> dr = domain as Functions.DomainRange<double>;
+                                LanvaVan.Maths.Functions.DomainRange<double> dr = domain as LanvaVan.Maths.Functions.DomainRange<double>;
                                 (PlotFunction as ResultFunction<double>).InputStart = dr.Start;
                                 (PlotFunction as ResultFunction<double>).InputEnd = dr.End;
                             }

@@ -6,14 +6,10 @@ using System.Linq;
 using System.Runtime.Serialization;
 using LanvaVan.Maths.Commands;
 using LanvaVan.Maths.Generators;
-using LanvaVan.Plotting;
-using LanvaVan.Serialization;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;
-using LanvaVan.Utils.Logging;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Maths.Commands.Generators.CommandParameters;
 using LanvaVan.Properties;
 using ResultLevel = LanvaVan.Utils.Sequencer.ResultInfo.ResultLevel;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
-using LanvaVan.Maths.ComponentModel;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;

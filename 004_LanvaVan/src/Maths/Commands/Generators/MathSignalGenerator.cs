@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
-using LanvaVan.Maths.Data;
 using LanvaVan.Maths.Functions;
 using LanvaVan.Utils;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Maths.Commands.Generators.CommandParameters;
 using LanvaVan.Maths.Generators;
-using LanvaVan.Plotting;
-using LanvaVan.Serialization;
 
 namespace LanvaVan.Maths.Commands.Generators
 {

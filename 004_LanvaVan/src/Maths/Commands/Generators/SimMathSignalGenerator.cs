@@ -1,10 +1,7 @@
 using System;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Maths.Commands.Generators.CommandParameters;
-using LanvaVan.Maths.Data;
 using LanvaVan.Maths.Generators;
-using LanvaVan.Maths.Signals;
 
 namespace LanvaVan.Maths.Commands.Generators
 {

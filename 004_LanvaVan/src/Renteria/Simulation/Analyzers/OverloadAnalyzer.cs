@@ -189,7 +189,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             // maxAdWord is the saturation limit; zero counts as the opposite end of the scale.
             if ((rawValue & 0xFFFF) == 0 || (rawValue & 0xFFFF) >= maxAdWord)
             {
-                if (gain > GainChannelSelector.GainSelectUser.G1)
+                if (gain > GainChannelSelector.GainSelectUser.Gain1)
                 {
                     adcOverload = OverloadStatus.AdcOverloadImprovable;
                 }
@@ -242,7 +242,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             var adcOverload = OverloadStatus.NoOverload;
             if ((rawValue & 0xFFFF) == 0 || (rawValue & 0xFFFF) >= maxAdWord)
             {
-                if (gain > GainChannelSelector.GainSelectUser.G1)
+                if (gain > GainChannelSelector.GainSelectUser.Gain1)
                 {
                     adcOverload = OverloadStatus.AdcOverloadImprovable;
                 }
