@@ -91,7 +91,7 @@ namespace BRILATO
             // search, and settings are reloaded so registry changes take effect.
             ClearDeviceList();
             BRILATOGlobalSettings.LoadSettings();
-            MicrocellHCController.SetTraceOutputLevel(BRILATOGlobalSettings.EnableMicrocellLogging ? TraceLogLevel.All : TraceLogLevel.None);
+            MicrocellHCController.SetTraceOutputLevel(BRILATOGlobalSettings.EnableMicrocellLogging ? TraceLogLevel.Debug : TraceLogLevel.Off);
 
             string[] ports;
 

@@ -9,7 +9,7 @@ namespace BRILATO
     {
         static GlobalLog()
         {
-            MicrocellHCController.SetTraceOutputLevel(TraceLogLevel.None);
+            MicrocellHCController.SetTraceOutputLevel(TraceLogLevel.Off);
         }
 
         /// <summary>
