@@ -16,7 +16,7 @@ namespace LanvaVan.Graphics
             var range = LanvaVan.Maths.Generators.RangeGenerator.GetRange(
                 function.InputStart, function.InputEnd, function.InputCount,
                 LanvaVan.Maths.Generators.RangeGenerator.RangeType.Linear);
-            this.AddRange(range);
+            this.AddRange((IList<double>)range);
 
             return;
         }
@@ -26,7 +26,7 @@ namespace LanvaVan.Graphics
             var range = LanvaVan.Maths.Generators.RangeGenerator.GetRange(
                 start, end, count,
                 LanvaVan.Maths.Generators.RangeGenerator.RangeType.Linear);
-            this.AddRange(range);
+            this.AddRange((IList<double>)range);
 
             return;
         }

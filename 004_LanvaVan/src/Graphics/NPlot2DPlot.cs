@@ -24,7 +24,7 @@ namespace LanvaVan.Graphics
 	/// This Control actually combines a PlotSurface and a legend Control.
 	/// </summary>
 	[ToolboxItem(true)]
-	public class NPlot2DPlot : NPlotSurface2D, IPeldaDor, DataStorer.IDatastorerControlled, IThemeSupport
+	public class NPlot2DPlot : NPlotSurface2D, IPeldaDor, LanvaVan.Utils.Datastore.DataStorer.IDatastorerControlled, IThemeSupport
 	{
 		public enum AdjustAxisRule
 		{

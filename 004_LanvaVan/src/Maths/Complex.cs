@@ -54,11 +54,12 @@ namespace LanvaVan.Maths
 		}
 
 		/// <summary>
-		/// The absolute value |z|.
+		/// The absolute value |z|; setting it keeps the argument.
 		/// </summary>
 		public double Modulus
 		{
 			get { return ToNumerics(this).Magnitude; }
+			set { this = FromModulusPhase(value, Phase); }
 		}
 
 		/// <summary>
@@ -75,6 +76,30 @@ namespace LanvaVan.Maths
 		public double GetArgument()
 		{
 			return Phase;
+		}
+
+		/// <summary>
+		/// Sets the argument (radians), keeping the modulus.
+		/// </summary>
+		public void SetArgument(double argument)
+		{
+			this = FromModulusPhase(Modulus, argument);
+		}
+
+		/// <summary>
+		/// A copy of this number.
+		/// </summary>
+		public Complex Clone()
+		{
+			return new Complex(Re, Im);
+		}
+
+		/// <summary>
+		/// The number as one double: its modulus.
+		/// </summary>
+		public double ToDouble(IFormatProvider provider)
+		{
+			return Modulus;
 		}
 
 		public static Complex FromModulusPhase(double modulus, double phase)

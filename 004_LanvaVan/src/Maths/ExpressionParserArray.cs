@@ -270,7 +270,7 @@ namespace LanvaVan.Maths
 					(argv, l) =>
 					{
 						var result = new double[l];
-						double m = Statistics.StdDev(argv[0]);
+						double m = Statistics.StdDev((IList<double>)argv[0]);
 						for (int i = 0; i < l; i++)
 						{
 							result[i] = m;

@@ -61,7 +61,7 @@ namespace LanvaVan.Renteria
                     // +0.1 V.
                     return (fRealValue * (VoltageScale / 10) / 10) - ((VoltageScale / 10) / 10 / 2);
                 default:
-                    throw new Apk.ApkException("Adc750Convert.ToRealValue: Gain value is not supported");
+                    throw new ApkException("Adc750Convert.ToRealValue: Gain value is not supported");
             }
         }
         public double ToRealValue(int rawValue, Adc750.HighSpeedAdcGain gain)
@@ -101,7 +101,7 @@ namespace LanvaVan.Renteria
                     break;
 
                 default:
-                    throw new Apk.ApkException("Adc750Convert.ToRawValue: Gain value is not supported");
+                    throw new ApkException("Adc750Convert.ToRawValue: Gain value is not supported");
             }
             // The cast truncates toward zero and nothing clamps the result, so a voltage at or
             // above the top of the span gives 65536 or more and one below it gives a negative raw

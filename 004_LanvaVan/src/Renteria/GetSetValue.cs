@@ -174,7 +174,7 @@ namespace LanvaVan.Renteria
 		}
 
 
-		EmbValue _embValue = null;
+		EmbValue _embValue = default(EmbValue);
 		[NonSerialized]
 		bool _embValueEditing = false;
 

@@ -147,7 +147,7 @@ namespace LanvaVan.Renteria
 
         public Ats.AtsSupport GetAtsSupport()
         {
-            if (!IsConnected) throw new Apk.ApkExceptionNotConnected();
+            if (!IsConnected) throw new ApkExceptionNotConnected();
 
             return new AtsSupportDacSystat(0, 0, 0x2, Dac164.FunctionCallLayer);
         }

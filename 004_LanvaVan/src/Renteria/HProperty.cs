@@ -91,6 +91,17 @@ namespace LanvaVan.Renteria
 			return 0;
 		}
 
+		/// <summary>
+		/// <see cref="CheckValue"/> of every value of the list, in order.
+		/// </summary>
+		public int[] CheckValues(IList values)
+		{
+			int[] results = new int[values.Count];
+			for (int i = 0; i < values.Count; i++)
+				results[i] = CheckValue(values[i]);
+			return results;
+		}
+
 		public virtual string CheckValueMessage(int checkResult, object value)
 		{
 			return string.Format("{0}: value {1} failed check {2}.", Name, value, checkResult);

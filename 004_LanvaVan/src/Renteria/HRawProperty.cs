@@ -56,14 +56,14 @@ namespace LanvaVan.Renteria
         {
             // The module's embedded object is created or reference-counted before this property's
             // own subcomponents, so the module handle exists when the property connects.
-            if (HAutolabModule != null) HAutolabModule.CreateOrAddRefEmbObject(fcl);
+            if (HRenteriaModule != null) HRenteriaModule.CreateOrAddRefEmbObject(fcl);
             base.CreateSubComponents(fcl);
         }
 
         protected override void ReleaseSubComponents()
         {
 			// Mirrors CreateSubComponents by dropping the module reference taken there.
-			if(HAutolabModule != null) HAutolabModule.ReleaseConnection();
+			if(HRenteriaModule != null) HRenteriaModule.ReleaseConnection();
 			base.ReleaseSubComponents();
         }
         #endregion HObjectBase overrides
@@ -75,7 +75,7 @@ namespace LanvaVan.Renteria
 		{
 			// Reassigning through the setters replays the cached module and channel onto the newly
 			// connected embedded object.
-			HAutolabModule = _hardwareModule;
+			HRenteriaModule = _hardwareModule;
 			Channel = _channel;
 		}
 
@@ -115,7 +115,7 @@ namespace LanvaVan.Renteria
 		private HEIObjectBase _hardwareModule;
         [Category("Configuration")]
         [Description("AutolabModule which is used to measure the property")]
-		public HEIObjectBase HAutolabModule
+		public HEIObjectBase HRenteriaModule
 		{
 			get{ return _hardwareModule;}
 			protected set 

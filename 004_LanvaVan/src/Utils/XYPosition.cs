@@ -53,6 +53,14 @@ namespace LanvaVan.Utils
         }
 
         /// <summary>
+        /// This position as 3D position with Z 0.
+        /// </summary>
+        public XYZPosition XYZPosition
+        {
+            get { return new XYZPosition(_index, _x, _y, 0.0); }
+        }
+
+        /// <summary>
         /// True when X or Y is NaN.
         /// </summary>
         public static bool IsNaN(XYPosition position)

@@ -30,7 +30,7 @@ namespace LanvaVan.Graphics.ContextMenus
 				Items.Add(new ToolStripSeparator());
 
 				// axis type
-				var menuItem = new PlotAxisTypeMenuItem(this, Properties.Resource.AxisScaleType, null);
+				ToolStripMenuItem menuItem = new PlotAxisTypeMenuItem(this, Properties.Resource.AxisScaleType, null);
 				AddTypeSubMenu(menuItem);
 				Items.Add(menuItem);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using LanvaVan.Graphics.ThirdParty.NPlotChart;
+using LanvaVan.Graphics.ThirdParty.NPlotChart.NPlotAdditions;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections.Images;
 using Resource = LanvaVan.Properties.Resource;
@@ -138,23 +139,23 @@ namespace LanvaVan.Graphics.ContextMenus
             tmi.Checked = true;
             Items.Add(tmi);
 
-            tmi = new ToolStripMenuItem(Resource.StringPlotStylePoint, icons.Images[(int)ImageName.GraphPoint], null);
+            tmi = new ToolStripMenuItem(Resource.StringPlotStylePoint, icons.Images[(int)ImageName.GraphPoint], (EventHandler)null);
             tmi.Tag = "POINTPLOT";
             AddPointStyleSubMenu(tmi, icons);
             Items.Add(tmi);
 
-            tmi = new ToolStripMenuItem(Resource.StringPlotStylePoint, icons.Images[(int)ImageName.GraphPointChecked], null);
+            tmi = new ToolStripMenuItem(Resource.StringPlotStylePoint, icons.Images[(int)ImageName.GraphPointChecked], (EventHandler)null);
             tmi.Tag = "POINTPLOT";
             tmi.Checked = true;
             AddPointStyleSubMenu(tmi, icons);
             Items.Add(tmi);
 
-            tmi = new ToolStripMenuItem(Resource.StringPlotStyleLinePoint, icons.Images[(int)ImageName.GraphLinePoint], null);
+            tmi = new ToolStripMenuItem(Resource.StringPlotStyleLinePoint, icons.Images[(int)ImageName.GraphLinePoint], (EventHandler)null);
             tmi.Tag = "COMBIPLOT";
             AddPointStyleSubMenu(tmi, icons);
             Items.Add(tmi);
 
-            tmi = new ToolStripMenuItem(Resource.StringPlotStyleLinePoint, icons.Images[(int)ImageName.GraphLinePointChecked], null);
+            tmi = new ToolStripMenuItem(Resource.StringPlotStyleLinePoint, icons.Images[(int)ImageName.GraphLinePointChecked], (EventHandler)null);
             tmi.Tag = "COMBIPLOT";
             tmi.Checked = true;
             AddPointStyleSubMenu(tmi, icons);
@@ -367,7 +368,7 @@ namespace LanvaVan.Graphics.ContextMenus
         {
             if (!_selectionInitiated)
             {
-                var control = new NPlotAdditions.EditControl();
+                var control = new EditControl();
                 var surface = _nplot.InnerPlotSurface;
                 // The edit box sits _controlPadding pixels inside the top-left corner of the plot
                 // area. For example, an area at left 50, top 30 gives the box position (70, 50).
@@ -519,7 +520,7 @@ namespace LanvaVan.Graphics.ContextMenus
         {
             if (!_selectionInitiated)
             {
-                var control = new NPlotAdditions.EditControl();
+                var control = new EditControl();
                 var surface = _nplot.InnerPlotSurface;
                 control.Location = new System.Drawing.Point(surface.PlotAreaBoundingBoxCache.Left + _controlPadding, surface.PlotAreaBoundingBoxCache.Top + _controlPadding);
                 control.KeyUp += control_KeyUpPointSize;
@@ -560,7 +561,7 @@ namespace LanvaVan.Graphics.ContextMenus
         {
             if (!_selectionInitiated)
             {
-                var control = new NPlotAdditions.EditControl();
+                var control = new EditControl();
                 var surface = _nplot.InnerPlotSurface;
                 control.Location = new System.Drawing.Point(surface.PlotAreaBoundingBoxCache.Left + _controlPadding, surface.PlotAreaBoundingBoxCache.Top + _controlPadding);
                 control.KeyUp += control_KeyUpLineSize;

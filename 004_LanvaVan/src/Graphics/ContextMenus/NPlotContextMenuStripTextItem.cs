@@ -216,7 +216,7 @@ namespace LanvaVan.Graphics.ContextMenus
                     {
                         // Unlike the plot-level branch, every dataset is visited, so each dataset
                         // list that holds the item re-adds it.
-                        foreach (var ds in _nplot.Datasets)
+                        foreach (Dataset ds in _nplot.Datasets)
                         {
                             if ((d = ds.DrawableItemsAdditional.Remove(_item)) != null)
                             {
@@ -289,7 +289,7 @@ namespace LanvaVan.Graphics.ContextMenus
                 else
                 {
 
-                    foreach (var dataset in _nplot.Datasets)
+                    foreach (Dataset dataset in _nplot.Datasets)
                     {
                         if ((drawableItem = dataset.DrawableItemsAdditional.Remove(_item)) != null )
                         {
@@ -336,7 +336,7 @@ namespace LanvaVan.Graphics.ContextMenus
                 }
                 else
                 {
-                    foreach (var dataset in _nplot.Datasets)
+                    foreach (Dataset dataset in _nplot.Datasets)
                     {
                         if ((drawableItem = dataset.DrawableItemsAdditional.Remove(_item)) != null)
                         {
@@ -428,7 +428,7 @@ namespace LanvaVan.Graphics.ContextMenus
             {
                 // The first list that holds the item ends the search through the break statements,
                 // so the item moves within one dataset only.
-                foreach (var ds in _nplot.Datasets)
+                foreach (Dataset ds in _nplot.Datasets)
                 {
                     drawableItem = ds.DrawableItemsAdditional.Remove(_item);
 

@@ -115,8 +115,7 @@ namespace LanvaVan.Graphics.Settings
             var context = drawable.InternalDrawable.ContextMenuStrip;
             drawable.Color = this.Color;
             drawable.LineSize = this.LineSize;
-            // The stored marker size is an integer, so a size of 3 is applied as 3.0f.
-            drawable.PointSize = (float)this.PointSize;
+            drawable.PointSize = this.PointSize;
             drawable.PointStyle = this.PointStyle;
             drawable.InternalDrawable.ContextMenuStrip = context;
 

@@ -151,7 +151,7 @@ namespace LanvaVan.Utils.Sequencer
                 {
                     // The box is created on the main form's thread, so it never runs on the
                     // sequencer thread.
-                    mainForm.CallMethod(() => ShowInputBox(mainForm.Icon, waitHandle, mainForm));
+                    Threadsafe.CallMethod(mainForm, () => ShowInputBox(mainForm.Icon, waitHandle, mainForm));
                 }
                 else
                 {

@@ -132,7 +132,7 @@ namespace LanvaVan.Utils.Sequencer
                 {
                     // The window is built on the main form's thread; the sequencer thread only
                     // waits.
-                    mainForm.CallMethod(() => ShowMessageWindow(mainForm.Icon, waitHandle, mainForm));
+                    Threadsafe.CallMethod(mainForm, () => ShowMessageWindow(mainForm.Icon, waitHandle, mainForm));
                 }
                 else
                 {

@@ -3,6 +3,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Drawing;
 
     using LanvaVan.Graphics;
     using LanvaVan.Graphics.ThirdParty.NPlot2DChart;
@@ -428,13 +429,13 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
         {
             // A 2D point is stored with z = 0.
             OnAddDataPoint(x, y, 0);
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         public override void AddDatapoint(double x, double y, double z)
         {
             OnAddDataPoint(x, y, z);
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         public override void AddDataPoints(IList<double> x, IList<double> y, IList<double> z)
@@ -461,7 +462,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
 
             }
             
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         public override void AddDataPoints(IList x, IList y, IList z)
@@ -482,7 +483,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
                 }
             }
             
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         public override void AddDataPoints(IList<double> x, IList<double> y)
@@ -494,7 +495,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
                 OnAddDataPoint(x[i], y[i], 0);
             }
 
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         public override void AddDataPoints(IList x, IList y)
@@ -505,7 +506,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
                 OnAddDataPoint(Convert.ToDouble(x[i]), Convert.ToDouble(y[i]), 0);
             }
 
-            OnDatasetDataChanged(new KeyValueEventArgs(this.DefaultName, null));
+            OnDatasetDataChanged(new KeyValueEventArgs(DefaultName, null));
         }
 
         /// <summary>

@@ -831,7 +831,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlotChart
 		protected void DrawRealTimeMarker()
 		{
 			// markers
-			string latestValueTagname = this.LatestValueTagName;		// "MarkerLatestValue" & nr
+			string latestValueTagname = LatestValueTagName;		// "MarkerLatestValue" & nr
 
 			// The number counts from 1 and is this dataset's position in Plot.Datasets, so each
 			// dataset's marker has its own tag; for example, the second dataset uses tag name +

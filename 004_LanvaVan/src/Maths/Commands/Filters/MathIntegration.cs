@@ -258,7 +258,7 @@ namespace LanvaVan.Maths.Commands.Filters
             {
                 // Integration failures are reported as results instead of being thrown, so the run
                 // still continues to base.OnStart.
-                var item = new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this);
+                var item = new ResultInfo(LanvaVan.Utils.Sequencer.ResultInfo.ResultLevel.Error, ex.Message, this);
                 ResultInfo.Add(item);
             }
             // Renaming runs even when integration failed, so labels follow the current y source.

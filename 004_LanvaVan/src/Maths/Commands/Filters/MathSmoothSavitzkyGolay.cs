@@ -114,13 +114,13 @@ namespace LanvaVan.Maths.Commands.Filters
             {
                 // A filter failure becomes an error entry in ResultInfo instead of stopping the
                 // sequence; the plot and renaming below still run.
-                ResultInfo ri = new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this);
+                ResultInfo ri = new ResultInfo(LanvaVan.Utils.Sequencer.ResultInfo.ResultLevel.Error, ex.Message, this);
                 ResultInfo.Add(ri);
             }
 
             // Built even after a failure, possibly from results left over from an earlier run. The
             // abscissa count comes from InputX, not from the filtered lists.
-            PlotSmoothed = new ResultFreeDraw(SmoothResultX, SmoothResultY, SignalGenerator.GetAbscissaList(InputX.Count));
+            PlotSmoothed = new ResultFreeDraw(SmoothResultX, SmoothResultY, SignalGenerator.GetAbscissaList(InputX.Count, 0.0d, 0.0d));
 
             // Only the first provider of InputY is used to name the parameters.
             ICommandParameter dataProviderParameter = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["InputY"]).FirstOrDefault();
