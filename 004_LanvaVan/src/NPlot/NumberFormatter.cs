@@ -60,6 +60,7 @@ namespace LanvaVan.NPlot
 			// returns 7 here.
 			_significantNumbers = MaxSignificantDigits;
 			_unit = string.Empty;
+			_numberFormat = GetNumberFormat( _formatStyle );
 		}
 
 		/// <summary>

@@ -20,11 +20,6 @@ namespace LanvaVan.Properties
         internal static string AsciiFileMode_Append => ResourceManager.GetString("AsciiFileMode_Append", Culture);
         internal static string AsciiFileMode_Overwrite => ResourceManager.GetString("AsciiFileMode_Overwrite", Culture);
         internal static string AsciiFileMode_Unique => ResourceManager.GetString("AsciiFileMode_Unique", Culture);
-        internal static string Autolab16_32 => ResourceManager.GetString("Autolab16_32", Culture);
-        internal static string AutolabBusy16_32 => ResourceManager.GetString("AutolabBusy16_32", Culture);
-        internal static string AutolabNoConnect16_32 => ResourceManager.GetString("AutolabNoConnect16_32", Culture);
-        internal static string AutolabNotInit16_32 => ResourceManager.GetString("AutolabNotInit16_32", Culture);
-        internal static string AutolabUpdate16_32 => ResourceManager.GetString("AutolabUpdate16_32", Culture);
         internal static string Average => ResourceManager.GetString("Average", Culture);
         internal static string AverageOcp => ResourceManager.GetString("AverageOcp", Culture);
         internal static string Averages => ResourceManager.GetString("Averages", Culture);
@@ -715,7 +710,6 @@ namespace LanvaVan.Properties
         internal static string ac => ResourceManager.GetString("ac", Culture);
         internal static string dEdt => ResourceManager.GetString("dEdt", Culture);
         internal static string dc => ResourceManager.GetString("dc", Culture);
-        internal static string notOK16_32 => ResourceManager.GetString("notOK16_32", Culture);
         internal static string µRenteria_III => ResourceManager.GetString("µRenteria_III", Culture);
     }
 }

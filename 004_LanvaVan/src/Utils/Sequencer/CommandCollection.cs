@@ -163,7 +163,9 @@ namespace LanvaVan.Utils.Sequencer
 
         public IEnumerator<ICommand> GetEnumerator()
         {
-            foreach (ICommand item in List)
+            // InnerList: List is this collection itself, whose IEnumerable.GetEnumerator comes
+            // back here.
+            foreach (ICommand item in InnerList)
             {
                 yield return item;
             }

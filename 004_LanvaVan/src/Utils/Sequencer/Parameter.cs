@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using LanvaVan.Utils.ComponentModel;
 
 namespace LanvaVan.Utils.Sequencer
 {

@@ -15,6 +15,13 @@ namespace LanvaVan.Utils.Sequencer.Editing
 		private readonly IExecCommand _command;
 		private IAnalysisValueProvider _valueProvider;
 
+		/// <summary>
+		/// For the forms designer; such an editor has no command.
+		/// </summary>
+		protected AnalysisEditorUserControl()
+		{
+		}
+
 		public AnalysisEditorUserControl(IExecCommand command)
 		{
 			_command = command;
