@@ -441,7 +441,7 @@ namespace LanvaVan.Shared
 			foreach (double t in InputFrequency)
 			{
 				Frequency.Add(t);
-				AngularFrequency.Add(Maths.Trigonometry.ToAngularFrequency(t));
+				AngularFrequency.Add(Trigonometry.ToAngularFrequency(t));
 			}
 
 			inputDataFrequency.Reverse();

@@ -106,6 +106,12 @@ namespace Infralution.Controls.VirtualTree
             }
         }
 
+        /// <summary>True while one of the row's cells is being edited.</summary>
+        public bool Editing
+        {
+            get { return _tree.IsEditing(this); }
+        }
+
         /// <summary>The child items, as the row binding gives them (never null).</summary>
         public IList ChildItems
         {

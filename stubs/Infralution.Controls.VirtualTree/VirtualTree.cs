@@ -27,7 +27,7 @@ namespace Infralution.Controls.VirtualTree
         private readonly PanelWidget _panel;
         private readonly ObjectRowBinding _defaultBinding = new ObjectRowBinding();
         private readonly VScrollBar _vScroll = new VScrollBar();
-        private readonly ToolTip _toolTip = new ToolTip();
+        private ToolTip _toolTip = new ToolTip();
         private readonly HashSet<Control> _initializedControls = new HashSet<Control>();
 
         private object _dataSource;
@@ -180,6 +180,26 @@ namespace Infralution.Controls.VirtualTree
             OnRowsChanged();
         }
 
+        /// <summary>The tooltip component that shows the cells' tooltips.</summary>
+        public ToolTip ToolTipComponent
+        {
+            get { return _toolTip; }
+            set
+            {
+                if (value == null || value == _toolTip)
+                    return;
+                _toolTip.Dispose();
+                _toolTip = value;
+                _toolTipText = null;
+            }
+        }
+
+        /// <summary>Where the mouse button last went down, in client coordinates.</summary>
+        public Point MouseDownLocation
+        {
+            get { return _mouseDownPoint; }
+        }
+
         public List<Widget> Widgets
         {
             get { return _widgets; }
@@ -200,7 +220,6 @@ namespace Infralution.Controls.VirtualTree
                 _rootRow = value == null ? null : NewRow(value, null, 0);
                 _focusRow = null;
                 _topRowIndex = 0;
-                bool hadSelection = _selectedRows.Count > 0;
                 _selectedRows.Set(Enumerable.Empty<Row>());
                 OnRowsChanged();
             }
@@ -415,6 +434,20 @@ namespace Infralution.Controls.VirtualTree
                     return found;
             }
             return null;
+        }
+
+        /// <summary>Expands the ancestors of the item's row and scrolls it into view.</summary>
+        public void EnsureItemVisible(object item)
+        {
+            Row row = FindRow(item);
+            if (row != null)
+                row.EnsureVisible();
+        }
+
+        /// <summary>True when the row has the open cell editor.</summary>
+        internal bool IsEditing(Row row)
+        {
+            return _editHost != null && row.Equals(_editRow);
         }
 
         /// <summary>The shown rows have changed (expansion, children, data source).</summary>
@@ -1036,8 +1069,6 @@ namespace Infralution.Controls.VirtualTree
             base.OnMouseMove(e);
             if (_resizeColumn != null)
             {
-                int left;
-                ColumnAt(0, out left);
                 int x = 0;
                 foreach (Column column in _columns)
                 {

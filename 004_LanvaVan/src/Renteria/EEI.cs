@@ -108,7 +108,7 @@ namespace LanvaVan.Renteria
 				object[] paramsUM = new object[2];
 				paramsUM[0] = 0; //Embedded EI handle
 				paramsUM[1] = 0; //Return value
-				_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, (int)EmbFunction.EmbedObject_Constructor, ref paramsUM);
+				_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, FGH.EI.FunctionId.EI_Create, ref paramsUM);
 				// The constructor's return code is not checked; a handle of 0 marks the object as
 				// not connected, which ReleaseEmbeddedObjects and GetEICtrl rely on.
 				_handle = Convert.ToInt32(paramsUM[1]);
@@ -140,7 +140,7 @@ namespace LanvaVan.Renteria
 				object[] paramsDUM = new object[2];
 				paramsDUM[0] = _handle; //Embedded EI handle
 				paramsDUM[1] = 0; //Return value
-				_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, (int)EmbFunction.EmbedObject_Destructor, ref paramsDUM);
+				_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, FGH.EI.FunctionId.EI_Release, ref paramsDUM);
 				// The value passes through uint so error codes with the high bit set map onto the
 				// EmbRetVal values.
 				EmbRetVal rc = (EmbRetVal)(uint)Convert.ToInt32(paramsDUM[1]);  //evaluate return value
@@ -170,7 +170,7 @@ namespace LanvaVan.Renteria
 			object[] paramsGet = new object[2];
 			paramsGet[0] = _handle; //Embedded EI handle
 			paramsGet[1] = 0;		//return value
-			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, (int)EmbFunction.EmbedEi_GetEEIHandle, ref paramsGet);
+			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, FGH.EI.FunctionId.EI_GetIEICtrl, ref paramsGet);
 			// Each call asks the firmware for the handle again; the wrapper below does not own a
 			// cached handle.
 			return Convert.ToInt32(paramsGet[1]);
@@ -189,7 +189,7 @@ namespace LanvaVan.Renteria
 			object[] paramsGet = new object[2];
 			paramsGet[0] = _handle; //Embedded EI handle
 			paramsGet[1] = 0;		//return value
-			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, (int)EmbFunction.EmbEi_GetSetpoint, ref paramsGet);
+			_fcl.CallEmbeddedFunction(ValueId_CheckOverloadUnderload, FGH.EI.FunctionId.EI_GetSetpointControl, ref paramsGet);
 			return Convert.ToInt32(paramsGet[1]);
 		}
 		#endregion

@@ -146,22 +146,22 @@ namespace LanvaVan.Renteria
             {
                 GetSetValues gsvs = base.GetSetValues();
                 gsvs.Add(new GetSetValue(HBAModule,
-                    (int)BAValueIds.CheckOverloadUnderload,
+                    (int)BipotArray.ValueId.CheckOverloadUnderload,
                     ValueNames.CheckOverloadUnderload, GetSetValue.EnumReadWriteMode.Read));
                 gsvs.Add(new GetSetValueOnOff(HBAModule,
-                    (int)BAValueIds.Cell,
+                    (int)BipotArray.ValueId.CellOnOff,
                     ValueNames.CellOnOff, OnOff.On));
                 gsvs.Add(new HBipotArrayGetSetValueCurrentRange(HBAModule,
-                    (int)BAValueIds.CurrentRange,
+                    (int)BipotArray.ValueId.CurrentRange,
                     ValueNames.CurrentRange, CurrentRange.CR10_1mA));
                 gsvs.Add(new GetSetValueDouble(HBAModule,
-                    (int)BAValueIds.BaSetpoint,
+                    (int)BAModule.ValueIdBaModule.DacVoltage,
                     ValueNames.Setpoint, 0));
                 gsvs.Add(new GetSetValueBAMode(HBAModule,
-                    (int)BAValueIds.BaMode,
+                    (int)BAModule.ValueIdBaModule.SetMode,
                     ValueNames.Mode, LanvaVan.Renteria.BAMode.Bipot));
                 gsvs.Add(new GetSetValueBAEnable(HBAModule,
-(int)BAValueIds.BaEnable,
+(int)BipotArray.ValueId.Enabled,
 ValueNames.Enabled, LanvaVan.Renteria.BAEnable.Enable));
 
                 return gsvs;
@@ -176,17 +176,17 @@ ValueNames.Enabled, LanvaVan.Renteria.BAEnable.Enable));
                 switch (name)
                 {
                     case ValueNames.CheckOverloadUnderload:
-                        return (int)BAValueIds.CheckOverloadUnderload;
+                        return (int)BipotArray.ValueId.CheckOverloadUnderload;
                     case ValueNames.CellOnOff:
-                        return (int)BAValueIds.Cell;
+                        return (int)BipotArray.ValueId.CellOnOff;
                     case ValueNames.CurrentRange:
-                        return (int)BAValueIds.CurrentRange;
+                        return (int)BipotArray.ValueId.CurrentRange;
                     case ValueNames.Setpoint:
-                        return (int)BAValueIds.BaSetpoint;
+                        return (int)BAModule.ValueIdBaModule.DacVoltage;
                     case ValueNames.Mode:
-                        return (int)BAValueIds.BaMode;
+                        return (int)BAModule.ValueIdBaModule.SetMode;
                     case ValueNames.Enabled:
-                        return (int)BAValueIds.BaEnable;
+                        return (int)BipotArray.ValueId.Enabled;
                 }
                 return -1;
             }

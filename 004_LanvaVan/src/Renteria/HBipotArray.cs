@@ -109,14 +109,14 @@ namespace LanvaVan.Renteria
             {
                 GetSetValues gsvs = base.GetSetValues();
                 gsvs.Add(new GetSetValue(HBipotArray,
-                    (int)BipotArrayValueIds.CheckOverloadUnderload,
+                    (int)BipotArray.ValueId.CheckOverloadUnderload,
                     ValueNames.CheckOverloadUnderload, GetSetValue.EnumReadWriteMode.Read));
                 gsvs.Add(new GetSetValueOnOff(HBipotArray,
-                    (int)BipotArrayValueIds.Cell, ValueNames.CellOnOff, OnOff.On));
+                    (int)BipotArray.ValueId.CellOnOff, ValueNames.CellOnOff, OnOff.On));
                 gsvs.Add(new HBipotArrayGetSetValueCurrentRange(HBipotArray,
-                    (int)BipotArrayValueIds.CurrentRange, ValueNames.CurrentRange, CurrentRange.CR10_1mA));
+                    (int)BipotArray.ValueId.CurrentRange, ValueNames.CurrentRange, CurrentRange.CR10_1mA));
                 gsvs.Add(new GetSetValueBAEnable(HBipotArray,
-                    (int)BipotArrayValueIds.BAEnable,
+                    (int)BipotArray.ValueId.Enabled,
 ValueNames.Enabled, BAEnable.Enable));
               
                 return gsvs;
@@ -130,13 +130,13 @@ ValueNames.Enabled, BAEnable.Enable));
                 switch (name)
                 {
                     case ValueNames.CellOnOff:
-                        return (int)BipotArrayValueIds.Cell;
+                        return (int)BipotArray.ValueId.CellOnOff;
                     case ValueNames.CheckOverloadUnderload:
-                        return (int)BipotArrayValueIds.CheckOverloadUnderload;
+                        return (int)BipotArray.ValueId.CheckOverloadUnderload;
                     case ValueNames.CurrentRange:
-                        return (int)BipotArrayValueIds.CurrentRange;
+                        return (int)BipotArray.ValueId.CurrentRange;
                     case ValueNames.Enabled:
-                        return (int)BipotArrayValueIds.BAEnable;
+                        return (int)BipotArray.ValueId.Enabled;
                     default:
                         return -1;
                 }

@@ -872,7 +872,7 @@ namespace LanvaVan.Renteria
 		{
 			get
 			{
-				return EEI.GetValue((int)ValueId.IrCompensationValue).dblVal;
+				return EEI.GetValue(EEI.ValueId_IrCompensationValue).dblVal;
 			}
 			set
 			{
@@ -888,7 +888,7 @@ namespace LanvaVan.Renteria
 					return;
 				}
 				
-				EEI.SetValue((int)ValueId.IrCompensationValue, new EmbValue(value));
+				EEI.SetValue(EEI.ValueId_IrCompensationValue, new EmbValue(value));
 			}
 		}
 
@@ -898,7 +898,7 @@ namespace LanvaVan.Renteria
 		/// </summary>
 		public OnOff IInterrupt
 		{
-			get { return EEI.GetOnOffValue((int)ValueId.IInterrupt); }
+			get { return EEI.GetOnOffValue(EEI.ValueId_IInterrupt); }
 			set
 			{
                 if (!IsConnected)
@@ -910,13 +910,13 @@ namespace LanvaVan.Renteria
 					return;
 				}
 				
-				EEI.SetOnOffValue((int)ValueId.IInterrupt, value);
+				EEI.SetOnOffValue(EEI.ValueId_IInterrupt, value);
 			}
 		}
 
 		public OnOff EnableDsgInput
 		{
-			get { return EEI.GetOnOffValue((int)ValueId.EnableDsgInput); }
+			get { return EEI.GetOnOffValue(EEI.ValueId_E_Dsg); }
 			set
 			{
                 if (!IsConnected)
@@ -928,13 +928,13 @@ namespace LanvaVan.Renteria
 					return;
 				}
 				
-				EEI.SetOnOffValue((int)ValueId.EnableDsgInput, value);
+				EEI.SetOnOffValue(EEI.ValueId_E_Dsg, value);
 			}
 		}
 
 		public OnOff EnableExternalInput
 		{
-			get { return EEI.GetOnOffValue((int)ValueId.EnableExternalInput); }
+			get { return EEI.GetOnOffValue(EEI.ValueId_E_Extern); }
 			set
 			{
                 if (!IsConnected)
@@ -946,13 +946,13 @@ namespace LanvaVan.Renteria
 					return;
 				}
 				
-				EEI.SetOnOffValue((int)ValueId.EnableExternalInput, value);
+				EEI.SetOnOffValue(EEI.ValueId_E_Extern, value);
 			}
 		}
 
 		public OnOff EnableScangenInput
 		{
-            get { return EEI.GetOnOffValue((int) ValueId.EnableScangenInput); }
+            get { return EEI.GetOnOffValue(EEI.ValueId_E_Scangen); }
 			set
 			{
                 if (!IsConnected)
@@ -964,13 +964,13 @@ namespace LanvaVan.Renteria
 					return;
 				}
 				
-				EEI.SetOnOffValue((int)ValueId.EnableScangenInput, value);
+				EEI.SetOnOffValue(EEI.ValueId_E_Scangen, value);
 			}
 		}
 
         	public OnOff EnableFeedBackSoftwareControl
         	{
-        		get { return EEI.GetOnOffValue((int)ValueId.FeedBackSoftwareControl); }
+        		get { return EEI.GetOnOffValue(EEI.ValueId_FeedbackControl); }
         		set
         		{
         			if (!IsConnected)
@@ -982,7 +982,7 @@ namespace LanvaVan.Renteria
         				return;
         			}
         			
-        			EEI.SetOnOffValue((int)ValueId.FeedBackSoftwareControl, value);
+        			EEI.SetOnOffValue(EEI.ValueId_FeedbackControl, value);
         		}
         	}
 
@@ -995,7 +995,7 @@ namespace LanvaVan.Renteria
 					return _irCompensation.Value;
 				}
 
-				return _irCompensation.SetValue(EEI.GetBoolValue((int)ValueId.IrCompensation));
+				return _irCompensation.SetValue(EEI.GetBoolValue(EEI.ValueId_IrCompensation));
 			}
 
 			set
@@ -1005,7 +1005,7 @@ namespace LanvaVan.Renteria
 					return;
 				}
 
-				EEI.SetBoolValue((int)ValueId.IrCompensation, value);
+				EEI.SetBoolValue(EEI.ValueId_IrCompensation, value);
 				_irCompensation.SetValue(value);
 			}
 		}
@@ -1028,7 +1028,7 @@ namespace LanvaVan.Renteria
 					return OnOff.On;
 				}
 				
-				return EEI.GetOnOffValue((int)ValueId.OscillationProtection);
+				return EEI.GetOnOffValue(EEI.ValueId_OscillationProtection);
 			}
 
 			set
@@ -1038,7 +1038,7 @@ namespace LanvaVan.Renteria
 					return;
 				}
 
-				EEI.SetOnOffValue((int)ValueId.OscillationProtection, value);
+				EEI.SetOnOffValue(EEI.ValueId_OscillationProtection, value);
 			}
 		}
 		
@@ -1055,7 +1055,7 @@ namespace LanvaVan.Renteria
 					return _currentRange.SetValue(CurrentRange.CR10_1mA);
 				}
 
-				return _currentRange.SetValue((CurrentRange)EEI.GetIntValue((int)ValueId.CurrentRange));
+				return _currentRange.SetValue((CurrentRange)EEI.GetIntValue(EEI.ValueId_CurrentRange));
 			}
 
 			set
@@ -1067,12 +1067,12 @@ namespace LanvaVan.Renteria
 
 				// The hardware is read again on each set so that a write already in effect is
 				// skipped; the cache is updated only after a real write.
-				if (EEI.GetIntValue((int)ValueId.CurrentRange) == (int) value)
+				if (EEI.GetIntValue(EEI.ValueId_CurrentRange) == (int) value)
 				{
 					return;
 				}
 
-				EEI.SetValue((int)ValueId.CurrentRange, (int)value);
+				EEI.SetValue(EEI.ValueId_CurrentRange, (int)value);
 				_currentRange.SetValue(value);
 			}
 		}
@@ -1138,7 +1138,7 @@ namespace LanvaVan.Renteria
 					return _operationMode.Value;	
 				}
 
-				return _operationMode.SetValue((OperationMode)EEI.GetIntValue((int)ValueId.OperationMode));
+				return _operationMode.SetValue((OperationMode)EEI.GetIntValue(EEI.ValueId_OperationMode));
 			}
 
 			// This is the only setter here that updates the cache while disconnected, so a value
@@ -1150,12 +1150,12 @@ namespace LanvaVan.Renteria
 					// When connected and the hardware already holds the value, the method returns
 					// before the cache update, so the cache keeps its old value until the next
 					// read.
-					if (EEI.GetIntValue((int) ValueId.OperationMode) == (int) value)
+					if (EEI.GetIntValue(EEI.ValueId_OperationMode) == (int) value)
 					{
 						return;
 					}
 
-					EEI.SetValue((int) ValueId.OperationMode, (int) value);
+					EEI.SetValue(EEI.ValueId_OperationMode, (int) value);
 				}
 
 				_operationMode.SetValue(value);
@@ -1181,7 +1181,7 @@ namespace LanvaVan.Renteria
 					return FI20Mode.ModeFI20_Off;	
 				}
 
-				return (FI20Mode)EEI.GetIntValue((int)ValueId.FI20Mode);
+				return (FI20Mode)EEI.GetIntValue(EEI.ValueId_FI20Mode);
 			}
 
 			set
@@ -1196,7 +1196,7 @@ namespace LanvaVan.Renteria
 					return;
 				}
 
-				EEI.SetValue((int)ValueId.FI20Mode, (int)value);
+				EEI.SetValue(EEI.ValueId_FI20Mode, (int)value);
 			}
 		}
 
@@ -1220,7 +1220,7 @@ namespace LanvaVan.Renteria
 					return _adcFilters.Value;
 				}
 
-				return _adcFilters.SetValue(EEI.GetBoolValue((int)ValueId.AdcFilters));
+				return _adcFilters.SetValue(EEI.GetBoolValue(EEI.ValueId_AdcFilters));
 			}
 
 			set
@@ -1233,7 +1233,7 @@ namespace LanvaVan.Renteria
 				// The write and the cache update happen only when the hardware value differs.
 				if (AdcFiltersOn != value)
 				{
-					EEI.SetBoolValue((int)ValueId.AdcFilters, value);
+					EEI.SetBoolValue(EEI.ValueId_AdcFilters, value);
 					_adcFilters.SetValue(value);
 				}
 			}
@@ -1258,14 +1258,14 @@ namespace LanvaVan.Renteria
 					return OnOff.Off;	
 				}
 
-				return EEI.GetOnOffValue((int)ValueId.SyncBit);
+				return EEI.GetOnOffValue(EEI.ValueId_SyncBit);
 			}
 
 			set
 			{
 				if (IsConnected)
 				{
-					EEI.SetOnOffValue((int)ValueId.SyncBit, value);
+					EEI.SetOnOffValue(EEI.ValueId_SyncBit, value);
 				}
 			}
 		}
@@ -1645,7 +1645,7 @@ namespace LanvaVan.Renteria
 				switch (name)
 				{
 					case ValueNames.CellOnOff:
-						return new GetSetValueOnOff(HEI, (int)ValueId.CellOnOff, name, OnOff.On);
+						return new GetSetValueOnOff(HEI, EEI.ValueId_CellOnOff, name, OnOff.On);
 				}
 
 				return base.CreateGetSetValue(name);
@@ -1655,35 +1655,35 @@ namespace LanvaVan.Renteria
 			public override GetSetValues GetSetValues()
 			{
 				GetSetValues result = base.GetSetValues();
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.CellOnOff, ValueNames.CellOnOff, OnOff.Off));
-				result.Add(new HEIGetSetValueCurrentRange(HEI, (int)ValueId.CurrentRange, ValueNames.CurrentRange, CurrentRange.CR10_1mA));
-				result.Add(new HEIGetSetValueBandwidth(HEI, (int) ValueId.Bandwidth, ValueNames.Bandwidth,
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_CellOnOff, ValueNames.CellOnOff, OnOff.Off));
+				result.Add(new HEIGetSetValueCurrentRange(HEI, EEI.ValueId_CurrentRange, ValueNames.CurrentRange, CurrentRange.CR10_1mA));
+				result.Add(new HEIGetSetValueBandwidth(HEI, EEI.ValueId_Bandwidth, ValueNames.Bandwidth,
                     Bandwidth.High_Stability));
-				result.Add(new GetSetValueMode(HEI, (int) ValueId.Mode, ValueNames.Mode, global::LanvaVan.Renteria.Mode.Potentiostatic));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.IrCompensation, ValueNames.IrCompensation, OnOff.Off));
-				result.Add(new GetSetValueDouble(HEI, (int)ValueId.IrCompensationValue, ValueNames.IrCompensationValue, 0.0));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.IInterrupt, ValueNames.IInterrupt, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.EnableDsgInput, ValueNames.E_Dsg, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.EnableExternalInput, ValueNames.E_Extern, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.EnableScangenInput, ValueNames.E_Scangen, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI,(int)ValueId.ManualCellswitch, ValueNames.ManualCellswitch, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.OscillationProtection, ValueNames.OscillationProtection, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.TemperatureOverload, ValueNames.TemperatureOverload, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.Oscillation, ValueNames.Oscillation, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.CurrentOverload, ValueNames.CurrentOverload, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.PotentialOverload, ValueNames.PotentialOverload, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValue(HEI, (int)ValueId.CheckOverloadUnderload, ValueNames.CheckOverloadUnderload, GetSetValue.EnumReadWriteMode.Read));
-				result.Add(new GetSetValueDouble(HEI, (int)ValueId.ReferencePotential, ValueNames.ReferencePotential, 0.0));
-				result.Add(new GetSetValueDouble(HEI, (int)ValueId.OpenCircuitPotential, ValueNames.OpenCircuitPotential, 0.0));
-				result.Add(new HEIGetSetValueOperationMode(HEI, (int)ValueId.OperationMode, ValueNames.OperationMode, OperationMode.Mode_Normal));
-				result.Add(new HEIGetSetValueFI20Mode(HEI, (int)ValueId.FI20Mode, ValueNames.FI20Mode, global::LanvaVan.Renteria.FI20Mode.ModeFI20_Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.InternalDummyCell, ValueNames.InternalDummyCell, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.AdcFilters, ValueNames.AdcFilters, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.SyncBit,ValueNames.SyncBit, OnOff.Off));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.EnableDisplay, ValueNames.EnableDisplay, OnOff.On));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.SwitchCellRelay, ValueNames.SwitchCellRelay, OnOff.On));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.SwitchFeedBackRelay,ValueNames.SwitchFeedBackRelay, OnOff.On));
-				result.Add(new GetSetValueOnOff(HEI, (int)ValueId.FeedBackSoftwareControl, ValueNames.FeedBackSoftwareControl, OnOff.Off));
+				result.Add(new GetSetValueMode(HEI, EEI.ValueId_Mode, ValueNames.Mode, global::LanvaVan.Renteria.Mode.Potentiostatic));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_IrCompensation, ValueNames.IrCompensation, OnOff.Off));
+				result.Add(new GetSetValueDouble(HEI, EEI.ValueId_IrCompensationValue, ValueNames.IrCompensationValue, 0.0));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_IInterrupt, ValueNames.IInterrupt, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_E_Dsg, ValueNames.E_Dsg, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_E_Extern, ValueNames.E_Extern, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_E_Scangen, ValueNames.E_Scangen, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI,EEI.ValueId_ManualCellswitch, ValueNames.ManualCellswitch, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_OscillationProtection, ValueNames.OscillationProtection, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_TemperatureOverload, ValueNames.TemperatureOverload, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_Oscillation, ValueNames.Oscillation, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_CurrentOverload, ValueNames.CurrentOverload, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_PotentialOverload, ValueNames.PotentialOverload, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValue(HEI, EEI.ValueId_CheckOverloadUnderload, ValueNames.CheckOverloadUnderload, GetSetValue.EnumReadWriteMode.Read));
+				result.Add(new GetSetValueDouble(HEI, EEI.ValueId_ReferencePotential, ValueNames.ReferencePotential, 0.0));
+				result.Add(new GetSetValueDouble(HEI, EEI.ValueId_OpenCircuitPotential, ValueNames.OpenCircuitPotential, 0.0));
+				result.Add(new HEIGetSetValueOperationMode(HEI, EEI.ValueId_OperationMode, ValueNames.OperationMode, OperationMode.Mode_Normal));
+				result.Add(new HEIGetSetValueFI20Mode(HEI, EEI.ValueId_FI20Mode, ValueNames.FI20Mode, global::LanvaVan.Renteria.FI20Mode.ModeFI20_Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_InternalDummyCell, ValueNames.InternalDummyCell, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_AdcFilters, ValueNames.AdcFilters, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_SyncBit,ValueNames.SyncBit, OnOff.Off));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_EnableDisplay, ValueNames.EnableDisplay, OnOff.On));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_Switch_CellRelay, ValueNames.SwitchCellRelay, OnOff.On));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_Switch_FeedBackRelay,ValueNames.SwitchFeedBackRelay, OnOff.On));
+				result.Add(new GetSetValueOnOff(HEI, EEI.ValueId_FeedbackControl, ValueNames.FeedBackSoftwareControl, OnOff.Off));
 				
 				
 				// Each setpoint adds its own values after the interface values, so the list grows
@@ -1701,88 +1701,88 @@ namespace LanvaVan.Renteria
 				switch (name)
 				{
 					case ValueNames.CellOnOff:
-						return (int)ValueId.CellOnOff;
+						return EEI.ValueId_CellOnOff;
 
 					case ValueNames.CurrentRange:
-						return (int)ValueId.CurrentRange;
+						return EEI.ValueId_CurrentRange;
 
 					case ValueNames.Bandwidth:
-						return (int)ValueId.Bandwidth;
+						return EEI.ValueId_Bandwidth;
 
 					case ValueNames.Mode:
-						return (int)ValueId.Mode;
+						return EEI.ValueId_Mode;
 
 					case ValueNames.IrCompensation:
-						return (int)ValueId.IrCompensation;
+						return EEI.ValueId_IrCompensation;
 
 					case ValueNames.IrCompensationValue:
-						return (int)ValueId.IrCompensationValue;
+						return EEI.ValueId_IrCompensationValue;
 
 					case ValueNames.IInterrupt:
-						return (int)ValueId.IInterrupt;
+						return EEI.ValueId_IInterrupt;
 
 					case ValueNames.E_Dsg:
-						return (int)ValueId.EnableDsgInput;
+						return EEI.ValueId_E_Dsg;
 
 					case ValueNames.E_Extern:
-						return (int)ValueId.EnableExternalInput;
+						return EEI.ValueId_E_Extern;
 
 					case ValueNames.E_Scangen:
-						return (int)ValueId.EnableScangenInput;
+						return EEI.ValueId_E_Scangen;
 
 					case ValueNames.ManualCellswitch:
-						return (int)ValueId.ManualCellswitch;
+						return EEI.ValueId_ManualCellswitch;
 
 					case ValueNames.OscillationProtection:
-						return (int)ValueId.OscillationProtection;
+						return EEI.ValueId_OscillationProtection;
 
 					case ValueNames.TemperatureOverload:
-						return (int)ValueId.TemperatureOverload;
+						return EEI.ValueId_TemperatureOverload;
 
 					case ValueNames.Oscillation:
-						return (int)ValueId.Oscillation;
+						return EEI.ValueId_Oscillation;
 
 					case ValueNames.CurrentOverload:
-						return (int)ValueId.CurrentOverload;
+						return EEI.ValueId_CurrentOverload;
 
 					case ValueNames.PotentialOverload:
-						return (int)ValueId.PotentialOverload;
+						return EEI.ValueId_PotentialOverload;
 
 					case ValueNames.CheckOverloadUnderload:
-						return (int)ValueId.CheckOverloadUnderload;
+						return EEI.ValueId_CheckOverloadUnderload;
 
 						case ValueNames.ReferencePotential:
-						return (int)ValueId.ReferencePotential;
+						return EEI.ValueId_ReferencePotential;
 
 						case ValueNames.OpenCircuitPotential:
-						return (int)ValueId.OpenCircuitPotential;
+						return EEI.ValueId_OpenCircuitPotential;
 
 					case ValueNames.OperationMode:
-						return (int)ValueId.OperationMode;
+						return EEI.ValueId_OperationMode;
 
 					case ValueNames.FI20Mode:
-						return (int)ValueId.FI20Mode;
+						return EEI.ValueId_FI20Mode;
 
 					case ValueNames.InternalDummyCell:
-						return (int)ValueId.InternalDummyCell;
+						return EEI.ValueId_InternalDummyCell;
 
 					case ValueNames.AdcFilters:
-						return (int)ValueId.AdcFilters;
+						return EEI.ValueId_AdcFilters;
 
 					case ValueNames.SyncBit:
-						return (int)ValueId.SyncBit;
+						return EEI.ValueId_SyncBit;
 
 					case ValueNames.EnableDisplay:
-						return (int)ValueId.EnableDisplay;
+						return EEI.ValueId_EnableDisplay;
 
 					case ValueNames.SwitchCellRelay:
-						return (int)ValueId.SwitchCellRelay;
+						return EEI.ValueId_Switch_CellRelay;
 
 					case ValueNames.SwitchFeedBackRelay:
-						return (int)ValueId.SwitchFeedBackRelay;
+						return EEI.ValueId_Switch_FeedBackRelay;
 
 					case ValueNames.FeedBackSoftwareControl:
-                        		return (int)ValueId.FeedBackSoftwareControl;
+                        		return EEI.ValueId_FeedbackControl;
 				}
 
 				// Unknown names return -1 rather than throwing, so callers must check for it.

@@ -267,22 +267,22 @@ namespace LanvaVan.Renteria
             {
                 var result = base.GetSetValues();
 
-                result.Add(new GetSetValuePowerPStatMode(HPowerPStat, (int)ValueID.PSPS_MODE, "Mode"));
-                result.Add(new GetSetValuePowerPStatLamp(HPowerPStat, (int)ValueID.PSPS_LAMP, "Lamp"));
-                result.Add(new GetSetValuePowerPStatCR(HPowerPStat, (int)ValueID.PSPS_CURRENT_RANGE, "CR"));
+                result.Add(new GetSetValuePowerPStatMode(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_MODE, "Mode"));
+                result.Add(new GetSetValuePowerPStatLamp(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_ILLUMINATION, "Lamp"));
+                result.Add(new GetSetValuePowerPStatCR(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_CURRENTRANGE, "CR"));
 
 
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_INPUT_DAC, "InputDac", OnOff.Off));
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_INPUT_DSG_1, "InputDsg1", OnOff.Off));
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_INPUT_DSG_10, "InputDsg10", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DAC2, "InputDac", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DSG1, "InputDsg1", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DSG10, "InputDsg10", OnOff.Off));
                 // Ext10 is registered before Ext1; the order here sets the order of the returned
                 // collection, not the IDs.
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_INPUT_EXT_10, "InputExt10", OnOff.Off));
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_INPUT_EXT_1, "InputExt1", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EXTIN10, "InputExt10", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EXTIN1, "InputExt1", OnOff.Off));
 
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_PSU_INTERNAL_LOOP, "PsuInLoop", OnOff.Off));
-                result.Add(new GetSetValueOnOff(HPowerPStat, (int)ValueID.PSPS_IR_COMPENSATION, "IrCompensation", OnOff.Off));
-                result.Add(new GetSetValueDouble(HPowerPStat, (int)ValueID.PSPS_IR_COMP_RESISTANCE, "IrCompensationValue", 0.0D));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_ADD_PSU, "PsuInLoop", OnOff.Off));
+                result.Add(new GetSetValueOnOff(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EN_IRCOMP, "IrCompensation", OnOff.Off));
+                result.Add(new GetSetValueDouble(HPowerPStat, (int)EPowerPStat.ValueId.EPowerPStat_GetSet_IRCOMP_VALUE, "IrCompensationValue", 0.0D));
 
                 return result;
             }
@@ -296,17 +296,17 @@ namespace LanvaVan.Renteria
             {
                 switch (name)
                 {
-                    case ValueNames.Mode: return (int)ValueID.PSPS_MODE;
-                    case ValueNames.Lamp: return (int)ValueID.PSPS_LAMP;
-                    case ValueNames.CR: return (int)ValueID.PSPS_CURRENT_RANGE;
-                    case ValueNames.InputDac: return (int)ValueID.PSPS_INPUT_DAC;
-                    case ValueNames.InputDsg1: return (int)ValueID.PSPS_INPUT_DSG_1;    
-                    case ValueNames.InputDsg10: return (int)ValueID.PSPS_INPUT_DSG_10;  
-                    case ValueNames.InputExt1: return (int)ValueID.PSPS_INPUT_EXT_1;    
-                    case ValueNames.InputExt10: return (int)ValueID.PSPS_INPUT_EXT_10;  
-                    case ValueNames.PsuInLoop: return (int)ValueID.PSPS_PSU_INTERNAL_LOOP;  
-                    case ValueNames.IrCompensation: return (int)ValueID.PSPS_IR_COMPENSATION;  
-                    case ValueNames.IrCompensationValue: return (int)ValueID.PSPS_IR_COMP_RESISTANCE;
+                    case ValueNames.Mode: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_MODE;
+                    case ValueNames.Lamp: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_ILLUMINATION;
+                    case ValueNames.CR: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_CURRENTRANGE;
+                    case ValueNames.InputDac: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DAC2;
+                    case ValueNames.InputDsg1: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DSG1;    
+                    case ValueNames.InputDsg10: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_TO_DSG10;  
+                    case ValueNames.InputExt1: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EXTIN1;    
+                    case ValueNames.InputExt10: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EXTIN10;  
+                    case ValueNames.PsuInLoop: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_ADD_PSU;  
+                    case ValueNames.IrCompensation: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_EN_IRCOMP;  
+                    case ValueNames.IrCompensationValue: return (int)EPowerPStat.ValueId.EPowerPStat_GetSet_IRCOMP_VALUE;
                     default: return -1;
                 };
             }

@@ -34,4 +34,48 @@ namespace LanvaVan.Renteria
         IBIAS_OVL,
         MAINS_SW
     }
+
+    /// <summary>
+    /// Value ids of the embedded stack booster (EStackBooster), passed to its GetValue and SetValue.
+    /// </summary>
+    public enum SBValueId
+    {
+        GetModuleHandle = 1,
+        CheckConnection = 2,
+        ResetFailures = 3,
+        ResetWarnings = 4,
+        SBCheckAlarms = 5,
+        CellState = 6,
+        InputSignal = 7,
+        ActiveCurrentRange = 8,
+        StaticCurrentRange = 9,
+        BypassMode = 10
+    }
+
+    /// <summary>
+    /// Value ids of the stack booster's master module (EStackBoosterMasterModule).
+    /// </summary>
+    public enum SBMasterValueId
+    {
+        CellState = 1,
+        ByPassMode = 2,
+        InputSingnal = 3,
+        CurrentRange = 4,
+        AlarmStatus = 5,
+        BoosterID = 6,
+        SlaveSwitchStatus = 7
+    }
+
+    /// <summary>
+    /// Value ids of a stack booster module (EStackBoosterModule).
+    /// </summary>
+    public enum SBModuleValueId
+    {
+        ModuleEnable = 1,
+        CurrentEnable = 2,
+        AlarmStatus = 3,
+        ResetAlarms = 4,
+        ResetWarnings = 5,
+        GetMasterModuleHandle = 6
+    }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LanvaVan.Properties;
+using LanvaVan.Maths.Commands.Generators;
 
 namespace LanvaVan.Utils
 {

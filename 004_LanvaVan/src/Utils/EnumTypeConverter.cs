@@ -5,7 +5,6 @@ namespace LanvaVan.Utils
   using System.ComponentModel;
   using System.Globalization;
   using LanvaVan.Properties;
-  using Autolab; 
 
   /// <summary>
   /// Base type converter that maps values to their display strings.

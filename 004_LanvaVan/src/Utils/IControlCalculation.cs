@@ -1,7 +1,7 @@
 namespace LanvaVan.Utils
 {
   using System;
-  using Autolab.DacCalibrator;
+  using LanvaVan.Renteria.DacCalibrator;
 
   /// <summary>
   /// Defines a class that represents an IControlCalculation procedure.

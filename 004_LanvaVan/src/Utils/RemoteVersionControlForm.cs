@@ -21,7 +21,7 @@ namespace LanvaVan.Utils
     public void Fill(string msg, RemoteVersionControl rvc,
       bool showCurrentVersion, bool showNotes)
     {
-      if (rvc.Role != RemoteVersionControl.RoleNames.None)
+      if (rvc.Role != RemoteVersionControl.RoleNames.Production)
       {
         var vs = _displayVersion;
         if (string.IsNullOrEmpty(vs))
@@ -188,7 +188,7 @@ namespace LanvaVan.Utils
       {
         switch (VersionData.GetLevel())
         {
-          case RemoteVersionControl.RoleNames.None:
+          case RemoteVersionControl.RoleNames.Production:
             s = " - version ";
             break;
           default:

@@ -12,7 +12,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
   internal class DrawingGenerator
   {
     private static ICollection<Shape> _shapes;
-    private static Dictionary<Connection, MultiConnection> _drawn;
+    private static Dictionary<FitAndSimulation.Connection, MultiConnection> _drawn;
 
     private DrawingGenerator()
     {
@@ -22,7 +22,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
     /// Deduce flattens sub-circuits into the model before anything is laid out; the caller's
     /// connection graph is changed in place.
     /// </summary>
-    public static ICollection<Shape> GenerateDrawing(Drawing drawing, Connection connection)
+    public static ICollection<Shape> GenerateDrawing(Drawing drawing, FitAndSimulation.Connection connection)
     {
       // Deduce returns false after each sub-circuit it expands, so it is called again until a pass
       // finds none.
@@ -30,13 +30,13 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
       // The static fields are reset on every call, so this method is not reentrant.
       _shapes = new List<Shape>();
-      _drawn = new Dictionary<Connection, MultiConnection>();
+      _drawn = new Dictionary<FitAndSimulation.Connection, MultiConnection>();
       DrawConnection(drawing, connection, new Point(0, drawing.ActualHeight / 2));
 
       return _shapes;
     }
 
-    private static MultiConnection DrawConnection(Drawing drawing, Connection model, Point position)
+    private static MultiConnection DrawConnection(Drawing drawing, FitAndSimulation.Connection model, Point position)
     {
       var drawMultiConnection = true;
       // An end or pass-through node with at most one element on its single side gets no junction
@@ -158,7 +158,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
       return (tEnd + 1);
     }
 
-    private static bool Deduce(Connection connection)
+    private static bool Deduce(FitAndSimulation.Connection connection)
     {
       foreach (var e in connection.OutElements)
       {
@@ -228,7 +228,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
           }
           else
           {
-            bufferCon = new Connection();
+            bufferCon = new FitAndSimulation.Connection();
             bufferCon.InElements.Add(element);
             element.OutConnection = bufferCon;
           }

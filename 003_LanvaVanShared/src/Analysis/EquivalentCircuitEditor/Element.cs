@@ -421,7 +421,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
           // When joining element to element directly, the neighbour's existing connection is
           // reused so both models share one node; a new node is made only if the neighbour has
           // none yet.
-          var c = connectionPoint.Connected.Element.Model.OutConnection ?? new Connection();
+          var c = connectionPoint.Connected.Element.Model.OutConnection ?? new FitAndSimulation.Connection();
           c.OutElements.Add(Model);
           Model.InConnection = c;
         }
@@ -433,7 +433,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
         else if (connectionPoint.Connected.Element != null)
         {
           // Mirror of the in-side case: this model's out side joins the neighbour's in side.
-          var c = connectionPoint.Connected.Element.Model.InConnection ?? new Connection();
+          var c = connectionPoint.Connected.Element.Model.InConnection ?? new FitAndSimulation.Connection();
           c.InElements.Add(Model);
           Model.OutConnection = c;
         }

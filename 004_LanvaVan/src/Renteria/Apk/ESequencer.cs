@@ -56,7 +56,7 @@ namespace LanvaVan.Renteria.Apk
             // The arguments are passed by ref and the call fills slot 0 with the new handle. The
             // initial 0 only reserves that slot.
             object[] args = new object[] { handle, procedureCount };
-            this._fcl.CallEmbeddedFunction((int)EObjectKind.kind_Sequencer, (int)SequencerIndex.CreateSequencer, ref args);
+            this._fcl.CallEmbeddedFunction(FGH.Sequencer.GroupId, FGH.Sequencer.FunctionId.CreateSequencer, ref args);
 
             handle = Convert.ToInt32(args[0]);
             // A zero handle means the device did not create the object. Throwing here ensures a
@@ -74,7 +74,7 @@ namespace LanvaVan.Renteria.Apk
         private void ReleaseEmbeddedSequencer()
         {
             object[] args = new object[] { this.Handle };
-            this._fcl.CallEmbeddedFunction((int)EObjectKind.kind_Sequencer, (int)SequencerIndex.ReleaseSequencer, ref args);
+            this._fcl.CallEmbeddedFunction(FGH.Sequencer.GroupId, FGH.Sequencer.FunctionId.Release, ref args);
         }
 
         #endregion Create+Release
@@ -208,7 +208,7 @@ namespace LanvaVan.Renteria.Apk
 
             object[] args = new object[] { functionID, handle, (int)returnValue };
 
-            this._fcl.CallEmbeddedFunction((int)EmbTypes.kind_Sequencer, (int)SequencerIndex.CreateEmbeddedFunctionHandler, ref args);
+            this._fcl.CallEmbeddedFunction(FGH.FunctionHandler.GroupId, FGH.FunctionHandler.FunctionId.CreateFunctionHandler, ref args);
 
 
             // The return code in slot 2 is checked first. A nonzero code throws with that code,

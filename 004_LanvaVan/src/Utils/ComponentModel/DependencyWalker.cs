@@ -321,11 +321,11 @@ namespace LanvaVan.Utils.ComponentModel
 
         private void CaptureScreen()
         {
-            Graphics myGraphics = CreateGraphics();
+            System.Drawing.Graphics myGraphics = CreateGraphics();
             Size s = Size;
 
             memoryImage = new Bitmap(s.Width, s.Height, myGraphics);
-            Graphics memoryGraphics = Graphics.FromImage(memoryImage);
+            System.Drawing.Graphics memoryGraphics = System.Drawing.Graphics.FromImage(memoryImage);
             // Location and Size are the outer bounds in screen coordinates, so title bar and
             // border are copied too. Any window lying over the form also ends up in the image.
             memoryGraphics.CopyFromScreen(Location.X, Location.Y, 0, 0, s);

@@ -162,7 +162,7 @@ namespace LanvaVan.Utils.Controls
 		//'// 绘制LED
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
 		{
-			Graphics g = e.Graphics;
+			System.Drawing.Graphics g = e.Graphics;
 
 			StringFormat strft = new StringFormat();
 			strft.Alignment = _text_H_Alignment;

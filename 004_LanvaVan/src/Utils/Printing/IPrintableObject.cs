@@ -13,6 +13,6 @@ namespace LanvaVan.Utils.Printing
 		///<summary>Gets the height of the object.</summary>
 		float GetHeight(object sender, PrintPageEventArgs e);
 		///<summary>Gets the height of the object for the given width.</summary>
-		float GetHeight(object sender, Graphics graphics, int width);
+		float GetHeight(object sender, System.Drawing.Graphics graphics, int width);
   }
 }

@@ -19,7 +19,7 @@ namespace LanvaVan.Utils.Printing
         /// <summary>
         /// Returns the vertical space the object needs when laid out in the given width.
         /// </summary>
-        protected abstract float OnGetHeight(object sender, Graphics graphics, int width);
+        protected abstract float OnGetHeight(object sender, System.Drawing.Graphics graphics, int width);
         #region IPrintable Members
 
         public void Print(object sender, PrintPageEventArgs e, float yPosition)
@@ -34,7 +34,7 @@ namespace LanvaVan.Utils.Printing
             return OnGetHeight(sender, e.Graphics, e.MarginBounds.Width);
         }
 
-        public float GetHeight(object sender, Graphics graphics, int width)
+        public float GetHeight(object sender, System.Drawing.Graphics graphics, int width)
         {
             return OnGetHeight(sender, graphics, width);
         }

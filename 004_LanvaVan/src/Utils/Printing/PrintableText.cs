@@ -59,7 +59,7 @@ namespace LanvaVan.Utils.Printing
                 );
         }
 
-        protected override float OnGetHeight(object sender, Graphics graphics, int width)
+        protected override float OnGetHeight(object sender, System.Drawing.Graphics graphics, int width)
         {
             // The height is measured with text wrapped at the given width, so long text reports
             // several lines.

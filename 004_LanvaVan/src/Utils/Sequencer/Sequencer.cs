@@ -87,8 +87,8 @@ namespace LanvaVan.Utils.Sequencer
 		public void Start(object[] args)
 		{
 			Args = args;
-			// An abort that came before the start leaves the run empty.
-			if (!IsEnded)
+			// An abort that came before the start leaves the run empty; a hold keeps it waiting.
+			if (!IsEnded && CommandState != CommandState.Paused)
 				CommandState = CommandState.Running;
 
 			try
