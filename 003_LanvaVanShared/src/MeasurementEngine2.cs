@@ -345,7 +345,7 @@ namespace LanvaVan.Shared
                         seq.AsyncStart = false;
                         // The clone is taken before the run starts, so it keeps the commands as
                         // they were before execution.
-                        pd.OriginalExecCommand = seq.Clone();
+                        pd.OriginalExecCommand = ExecCommandBase.Clone(seq);
 
                         var exceptionSequencer = seq as ExecCommandSequence;
                         // The as-cast assumes every ExecCommand is an ExecCommandSequence; any
@@ -499,7 +499,7 @@ namespace LanvaVan.Shared
 
 
                         seq.AsyncStart = false;
-                        pd.OriginalExecCommand = seq.Clone();
+                        pd.OriginalExecCommand = ExecCommandBase.Clone(seq);
 
                         var args = new MeasurementEngineInstrumentRealtimeViewsRequestArgs
                         {

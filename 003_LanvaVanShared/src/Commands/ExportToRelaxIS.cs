@@ -171,7 +171,7 @@ namespace LanvaVan.Shared.Commands
 
         if (queryAttributesCategory != null)
         {
-          CommandParameter parameter = CommandParameters13.CommandParameters13<CommandParameter>()
+          CommandParameter parameter = CommandParameters13.CommandParameters<CommandParameter>()
             .FirstOrDefault(cmd => cmd.PropertyName == prop.Name);
           // A metadata line is written only when more than one parameter references this one, so
           // an unlinked metadata field is left out instead of being written with an empty value.

@@ -428,7 +428,7 @@ namespace LanvaVan.Shared.DataPresentation
 
             // Signal parameters that are not in the signal list are appended after it, each only
             // once, so signals from the list keep the front positions.
-            List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters13.CommandParameters13(ParameterType.Signal)).
+            List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters13.CommandParameters(ParameterType.Signal)).
                 FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown && !signals2.Contains(cp); });
 
             signals.AddRange(signals2);

@@ -160,7 +160,7 @@ namespace LanvaVan.Shared.ProcedureSetup
             ItemNodeList tempNodeList = new ItemNodeList();
             foreach (ViewDataElement viewDataElement in ViewDataElement.SubViewDataElementsSorted)
             {
-                if (viewDataElement.ViewMode == ViewDataMode.None)
+                if (viewDataElement.ViewMode == ViewMode.None)
                 {
                     continue;
                 }

@@ -732,8 +732,8 @@ namespace LanvaVan.Shared.ProcedureSetup
 				return IsHOption((IExecCommand) command);
 			}
 			// A command that is not an IExecCommand counts as an option when its type name lies in
-			// the Autolab options namespace.
-			if (command.FullyQualifiedName.IndexOf("LanvaVan.Autolab.Options") >= 0) {
+			// the Renteria options namespace.
+			if (command.FullyQualifiedName.IndexOf("LanvaVan.Renteria.Options") >= 0) {
 				return true;
 			}
 			return false;

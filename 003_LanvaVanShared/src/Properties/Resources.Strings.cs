@@ -181,8 +181,14 @@ namespace LanvaVan.Shared.Properties
         internal static string MAMeasuringState_Paused => ResourceManager.GetString("MAMeasuringState_Paused", Culture);
         internal static string MAMeasuringState_Preparing => ResourceManager.GetString("MAMeasuringState_Preparing", Culture);
         internal static string MAMeasuringState_Waiting => ResourceManager.GetString("MAMeasuringState_Waiting", Culture);
+        internal static string MAValidation_AlreadyMeasuring => ResourceManager.GetString("MAValidation_AlreadyMeasuring", Culture);
+        internal static string MAValidation_InvalidOutputDir => ResourceManager.GetString("MAValidation_InvalidOutputDir", Culture);
         internal static string MAValidation_NoConfigurationName => ResourceManager.GetString("MAValidation_NoConfigurationName", Culture);
+        internal static string MAValidation_NoConnection => ResourceManager.GetString("MAValidation_NoConnection", Culture);
+        internal static string MAValidation_NoInstrumentSelected => ResourceManager.GetString("MAValidation_NoInstrumentSelected", Culture);
         internal static string MAValidation_NoInstrumentsSelected => ResourceManager.GetString("MAValidation_NoInstrumentsSelected", Culture);
+        internal static string MAValidation_NoOutputFile => ResourceManager.GetString("MAValidation_NoOutputFile", Culture);
+        internal static string MAValidation_NonExProcedure => ResourceManager.GetString("MAValidation_NonExProcedure", Culture);
         internal static string MAValidation_ProcedureVersionMismatch => ResourceManager.GetString("MAValidation_ProcedureVersionMismatch", Culture);
         internal static string MAValidation_SameInstrument => ResourceManager.GetString("MAValidation_SameInstrument", Culture);
         internal static string MAValidation_SameOutput => ResourceManager.GetString("MAValidation_SameOutput", Culture);
@@ -221,6 +227,9 @@ namespace LanvaVan.Shared.Properties
         internal static string ReferenceSpectrumParameter => ResourceManager.GetString("ReferenceSpectrumParameter", Culture);
         internal static string Remarks => ResourceManager.GetString("Remarks", Culture);
         internal static string RemoveFromFavorites => ResourceManager.GetString("RemoveFromFavorites", Culture);
+        internal static string SMTPMailCommand_InvalidAddress => ResourceManager.GetString("SMTPMailCommand_InvalidAddress", Culture);
+        internal static string SMTPMailCommand_InvalidAddressDomain => ResourceManager.GetString("SMTPMailCommand_InvalidAddressDomain", Culture);
+        internal static string SMTPMailCommand_InvalidServer => ResourceManager.GetString("SMTPMailCommand_InvalidServer", Culture);
         internal static string SamplerIsNull => ResourceManager.GetString("SamplerIsNull", Culture);
         internal static string SaveChangesQuestion => ResourceManager.GetString("SaveChangesQuestion", Culture);
         internal static string SaveDataInDatabase => ResourceManager.GetString("SaveDataInDatabase", Culture);

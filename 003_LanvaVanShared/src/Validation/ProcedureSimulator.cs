@@ -163,7 +163,7 @@ namespace LanvaVan.Shared.Validation
             }
             catch (Exception exception)
             {
-                ResultInfo resultInfo = new ResultInfo(command, -1, exception.Message);
+                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Error, exception.Message, command);
                 simulatorData.ResultInfoList.Add(resultInfo);
 
             }
@@ -184,7 +184,7 @@ namespace LanvaVan.Shared.Validation
             }
             catch (Exception exception)
             {
-                ResultInfo resultInfo = new ResultInfo(command, -1, exception.Message);
+                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Error, exception.Message, command);
                 simulatorData.ResultInfoList.Add(resultInfo);
 
             }
@@ -199,7 +199,7 @@ namespace LanvaVan.Shared.Validation
             }
             catch (Exception exception)
             {
-                ResultInfo resultInfo = new ResultInfo(command, -1, exception.Message);
+                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Error, exception.Message, command);
                 simulatorData.ResultInfoList.Add(resultInfo);
             }
         }
@@ -213,7 +213,7 @@ namespace LanvaVan.Shared.Validation
             }
             catch (Exception exception)
             {
-                ResultInfo resultInfo = new ResultInfo(command, -1, exception.Message);
+                ResultInfo resultInfo = new ResultInfo(ResultInfo.ResultLevel.Error, exception.Message, command);
                 simulatorData.ResultInfoList.Add(resultInfo);
 
             }

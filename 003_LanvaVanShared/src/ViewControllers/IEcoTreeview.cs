@@ -1,3 +1,5 @@
+using LanvaVan.Utils.Controls.ProcedureTreeview;
+
 namespace LanvaVan.Shared.ViewControllers
 {
 	/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using LanvaVan.Utils;
 
 namespace LanvaVan.Renteria
 {

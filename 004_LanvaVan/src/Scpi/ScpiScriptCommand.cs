@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-using LanvaVan.Utils.Serialization;
 
 namespace LanvaVan.Scpi
 {

@@ -46,7 +46,7 @@ namespace LanvaVan.Communication.External
                     {
                         // Every key Formatters returns must exist in CommandParameters, or the
                         // indexer throws before validation.
-                        parameters.Add(ExternalDeviceCommandSpecial.CommandParameters[k].Value);
+                        parameters.Add(ExternalDeviceCommandSpecial.CommandParameters13[k].Value);
                     }
                     // The input is formatted with the collected values in the order Formatters
                     // returns them, which must match the placeholder indexes in Input.

@@ -88,7 +88,7 @@ namespace LanvaVan.Communication.External
         {
             // Ready when idle, or as soon as the last command reported an error, so a failed
             // command never leaves callers waiting on a state that will not return to idle.
-            get { return (State == eState.ST_IDLE || LastReturnState != eReturnstate.RET_NO_ERROR) && base.IsReady; }
+            get { return (State == eDeviceState.DOS_STAT_IDLE || LastReturnState != eReturnstate.RET_STAT_OK) && base.IsReady; }
         }
 
         public int CylinderVolume { get; set; }
@@ -284,16 +284,16 @@ namespace LanvaVan.Communication.External
                 do
                 {
                     LastReturnState = DU_Prep(Device, p.InPort, p.InVolume, p.InRate, p.OutPort, p.OutVolume, p.OutRate, p.SpecPort, p.SpecVolume, p.SpecRate);
-                    if ((LastReturnState != eReturnstate.RET_NO_ERROR)) break;
+                    if ((LastReturnState != eReturnstate.RET_STAT_OK)) break;
                     // Decrementing before the idle wait means the last cycle returns without
                     // waiting, so the caller sees the device still busy after it returns.
                     if ((cycles = (cycles - 1)) <= 0) break;
-                    while ((State != eState.ST_IDLE && LastReturnState == eReturnstate.RET_NO_ERROR))
+                    while ((State != eDeviceState.DOS_STAT_IDLE && LastReturnState == eReturnstate.RET_STAT_OK))
                     {
                         Thread.Sleep(100);
                     }
 
-                    if ((LastReturnState != eReturnstate.RET_NO_ERROR)) break;
+                    if ((LastReturnState != eReturnstate.RET_STAT_OK)) break;
                 } while ((StopRequested == false));
             }
             finally
@@ -301,7 +301,7 @@ namespace LanvaVan.Communication.External
                 MultipleActive = false;
             }
 
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 // Reading the property refreshes the cached cock position and raises its change
                 // event after a successful move.
@@ -315,7 +315,7 @@ namespace LanvaVan.Communication.External
         {
             var p = Properties;
             LastReturnState = DU_Empty(Device, p.InPort, p.InVolume, p.InRate, p.OutPort, p.OutVolume, p.OutRate, p.SpecPort, p.SpecVolume, p.SpecRate);
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 var v1 = CockPosition;
             }
@@ -327,7 +327,7 @@ namespace LanvaVan.Communication.External
         {
             var p = Properties;
             LastReturnState = DU_Fill(Device, p.InPort, p.InRate);
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 var v1 = CockPosition;
             }
@@ -348,12 +348,12 @@ namespace LanvaVan.Communication.External
             // The piston must not move until the cock has finished switching, otherwise liquid
             // goes through the wrong port.
             Wait("");
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 LastReturnState = DU_ToEnd(Device, rate);
             }
 
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 var v1 = CockPosition;
             }
@@ -381,7 +381,7 @@ namespace LanvaVan.Communication.External
         {
             var p = Properties;
             LastReturnState = DU_Exchange(Device, p.InPort, p.InRate);
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 var v1 = CockPosition;
             }
@@ -400,20 +400,20 @@ namespace LanvaVan.Communication.External
             if ((values.Count != 2)) return eReturnstate.RET_STAT_argError.ToString();
             float volume = Convert.ToSingle(values[0]);
             int port = Convert.ToInt32(values[1]);
-            eDirection dir = (volume < 0d) ? eDirection.DIR_Fill : eDirection.DIR_Dose;
+            eDirection dir = (volume < 0d) ? eDirection.DIR_rev : eDirection.DIR_fwd;
             volume = Math.Abs(volume);
             var portrate = PortRate(port);
             var exvrate = p.InRate;
             CockPosition = port;
             Wait(string.Empty);
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 // The two rates are swapped according to direction. Dosing uses the port rate
                 // first and the In rate second, and filling uses them the other way round.
-                LastReturnState = DU_MakeStep(Device, p.InPort, volume, dir, (dir == eDirection.DIR_Dose) ? portrate : exvrate, (dir == eDirection.DIR_Dose) ? exvrate : portrate);
+                LastReturnState = DU_MakeStep(Device, p.InPort, volume, dir, (dir == eDirection.DIR_fwd) ? portrate : exvrate, (dir == eDirection.DIR_fwd) ? exvrate : portrate);
             }
 
-            if ((LastReturnState == eReturnstate.RET_NO_ERROR))
+            if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 var v1 = CockPosition;
             }
@@ -478,7 +478,7 @@ namespace LanvaVan.Communication.External
                 float old = _dosedVolume;
                 float v = old;
                 LastReturnState = Volume(Device, ref v);
-                if (((LastReturnState == eReturnstate.RET_NO_ERROR) 
+                if (((LastReturnState == eReturnstate.RET_STAT_OK) 
                             && (old != v)))
                 {
                     _dosedVolume = v;
@@ -500,7 +500,7 @@ namespace LanvaVan.Communication.External
                 var old = _pistonPosition;
                 int v = old;
                 LastReturnState = PistonPos(Device, ref v);
-                if (((LastReturnState == eReturnstate.RET_NO_ERROR) 
+                if (((LastReturnState == eReturnstate.RET_STAT_OK) 
                             && (old != v)))
                 {
                     _pistonPosition = v;
@@ -519,7 +519,7 @@ namespace LanvaVan.Communication.External
                 int v = old;
                 LastReturnState = CockPos(Device, ref v);
                 // A reported position of 0 is ignored, so the cache keeps the last real port.
-                if (((LastReturnState == eReturnstate.RET_NO_ERROR) 
+                if (((LastReturnState == eReturnstate.RET_STAT_OK) 
                             && ((old != v) 
                             && (v != 0))))
                 {

@@ -536,7 +536,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // The text box content is passed unparsed. ValidateSpecial returns an empty
                 // message when the command is accepted. Any message it returns is shown instead,
@@ -559,7 +559,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 string message = SampleProcessor.ValidateSpecial("LIFT", string.Format("{0};{1}", 1, this.tbLiftPosition.Text));
                 if (string.IsNullOrEmpty(message))
@@ -575,7 +575,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // The lift target is the processor's work position for tower 1, not the value
                 // typed in the text box.
@@ -590,7 +590,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // Lift position 0 is sent for tower 1, whatever the text box holds.
                 SampleProcessor.Special("LIFT", string.Format("{0};{1}", 1, 0));
@@ -603,7 +603,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // HOME takes only the tower number, with no value part.
                 SampleProcessor.Special("HOME", string.Format("{0}", 1));
@@ -625,7 +625,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("PUMP", string.Format("{0};{1}", 1, requestedValue));
 
@@ -647,7 +647,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("PUMP", string.Format("{0};{1}", 1, requestedValue));
 
@@ -670,7 +670,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("VALVE", string.Format("{0};{1}", 1, requestedValue));
 
@@ -688,7 +688,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("VALVE", string.Format("{0};{1}", 1, requestedValue));
 
@@ -700,7 +700,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("STIR", string.Format("{0};{1}", 1, this.numericSpeed.Value));
 
@@ -716,7 +716,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 string message = SampleProcessor.ValidateSpecial("MOVE", string.Format("{0};{1}", 2, this.tbRackPosition1.Text));
                 if (string.IsNullOrEmpty(message))
@@ -732,7 +732,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 string message = SampleProcessor.ValidateSpecial("LIFT", string.Format("{0};{1}", 2, this.tbLiftPosition1.Text));
                 if (string.IsNullOrEmpty(message))
@@ -748,7 +748,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 string command = string.Format("{0};{1}", 2, SampleProcessor.WorkPosition(2));
                 SampleProcessor.Special("LIFT", command);
@@ -761,7 +761,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // Lift position 0 for tower 2.
                 SampleProcessor.Special("LIFT", string.Format("{0};{1}", 2, 0));
@@ -774,7 +774,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // Homes tower 2; the argument is only the tower number.
                 SampleProcessor.Special("HOME", string.Format("{0}", 2));
@@ -797,7 +797,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("PUMP", string.Format("{0};{1}", 2, requestedValue));
 
@@ -815,7 +815,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("PUMP", string.Format("{0};{1}", 2, requestedValue));
 
@@ -837,7 +837,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("VALVE", string.Format("{0};{1}", 2, requestedValue));
 
@@ -855,7 +855,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("VALVE", string.Format("{0};{1}", 2, requestedValue));
 
@@ -867,7 +867,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor != null
                 && SampleProcessor.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 SampleProcessor.Special("STIR", string.Format("{0};{1}", 2, this.numericSpeed1.Value));
 
@@ -879,7 +879,7 @@ namespace LanvaVan.Communication.External
         {
             if (SampleProcessor858 != null
                 && SampleProcessor858.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor858.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor858.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // The 858 commands take no tower prefix. The argument is only the speed, e.g.
                 // "-5".
@@ -901,7 +901,7 @@ namespace LanvaVan.Communication.External
 
             if (SampleProcessor858 != null
                 && SampleProcessor858.State == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
-                && SampleProcessor858.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                && SampleProcessor858.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
             {
                 // The argument is only the valve state, with no tower prefix.
                 SampleProcessor858.Special("INJECT", string.Format("{0}", requestedValue));
@@ -938,7 +938,7 @@ namespace LanvaVan.Communication.External
             {
                 ExternalVelvivelOEM.eDeviceState state = SampleProcessor.State;
 
-                if (SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnState.READY)
+                if (SampleProcessor.LastReturnState == ExternalVelvivelOEM.eReturnstate.RET_STAT_OK)
                 {
                     if (state == ExternalVelvivelOEM.eDeviceState.CHG_STAT_HOLD)
                         SampleProcessor.Continue();

@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using System.Windows;
 using System.IO.Ports;
 using System.Net.NetworkInformation;
-using WinUSBNet.API;
 using LanvaVan.Utils;
 
 

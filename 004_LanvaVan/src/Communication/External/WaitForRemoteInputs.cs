@@ -7,11 +7,7 @@ using System.Reflection;
 using LanvaVan.Properties;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
-using LanvaVan.Utils.Message;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.ConfigurationSettings;
-using LanvaVan.Utils.Measurement;
-using LanvaVan.XmlInterface.Sequence;
 
 namespace LanvaVan.Communication.External
 {
@@ -25,9 +21,9 @@ namespace LanvaVan.Communication.External
 			Name			= MethodBase.GetCurrentMethod().DeclaringType.Name; 
 
 			//Parameters
-			this.CommandParameters.Add(new CommandParameter(DeviceNameParameter, DeviceNameParameter, new ParameterObject<string>("DigitalIO_1"), IParameterDirection.In));
+			this.CommandParameters13.Add(new CommandParameter(DeviceNameParameter, DeviceNameParameter, new ParameterObject<string>("DigitalIO_1"), IParameterDirection.In));
 
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 		}
 
 		#region Parameters
@@ -39,12 +35,12 @@ namespace LanvaVan.Communication.External
 		{
 			get
 			{
-				object value = CommandParameters[DeviceNameParameter].Value;
+				object value = CommandParameters13[DeviceNameParameter].Value;
 				return (string)(value);
 			}
 			set
 			{
-				CommandParameters[DeviceNameParameter].Value = value;
+				CommandParameters13[DeviceNameParameter].Value = value;
 			}
 		}
 

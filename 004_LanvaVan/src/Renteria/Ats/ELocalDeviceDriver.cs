@@ -55,7 +55,7 @@ namespace LanvaVan.Renteria.Ats
 
             try
             {
-                _handle = CreateEmbeddedObject ((short)EmbeddedObjectId.LocalDeviceDriver);
+                _handle = CreateEmbeddedObject ((short)FGH.LDD.FunctionId.CreateLDD);
             }
             catch
             {

@@ -28,7 +28,7 @@ namespace LanvaVan.Renteria.Ats
         /// offset and count pick the slice of source to write.
         /// </summary>
         void WriteValues(IList<byte> source, int offset, int count);
-        void WriteValues(IList<byte> trimdacValues);
+        void WriteValues(IEnumerable<byte> trimdacValues);
         /// <summary>
         /// Size of one value for this device type, used alongside WriteValues.
         /// </summary>

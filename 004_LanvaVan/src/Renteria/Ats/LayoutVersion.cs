@@ -19,6 +19,7 @@ namespace LanvaVan.Renteria.Ats
         Version_7 = 0x49,
         Version_8 = 0x65,
         Version_9 = 0x56,
+        Version_10 = 0x10,
         Version_Error = 0xFF
     }
 }

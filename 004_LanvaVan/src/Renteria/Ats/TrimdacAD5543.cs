@@ -3,7 +3,7 @@ namespace LanvaVan.Renteria.Ats
 	/// <summary>
 	/// Summary description for TrimdacAD5543.
 	/// </summary>
-	public class TrimdacAD5543 : Trimdac
+	public class TrimdacAD5543 : TrimDacDigiPot
 	{
 		public TrimdacAD5543(): base (0,16)
 		{

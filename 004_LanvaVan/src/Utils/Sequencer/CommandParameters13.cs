@@ -110,6 +110,11 @@ namespace LanvaVan.Utils.Sequencer
 			get { return OfParameterType(ParameterType.Signal); }
 		}
 
+		public List<ICommandParameter> CommandParameters(ParameterType parameterType)
+		{
+			return OfParameterType(parameterType);
+		}
+
 		public List<ICommandParameter> SignalCommandParameterList()
 		{
 			return OfParameterType(ParameterType.Signal);

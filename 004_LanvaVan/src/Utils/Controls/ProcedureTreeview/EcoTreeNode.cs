@@ -152,7 +152,7 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
             foreach (TreeNode node in EcoTreeNodes)
             {
                 EcoTreeNode ecoTreeNode = node as EcoTreeNode;
-                if (ecoTreeNode != null && ecoTreeNode.DataSource == dataSource)
+                if (ecoTreeNode != null && Equals(dataSource, ecoTreeNode.DataSource))
                 {
                     return ecoTreeNode;
                 }
