@@ -10,6 +10,7 @@ using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.Properties;
 using LanvaVan.Shared.ViewData;
+using Resources = LanvaVan.Shared.Properties.Resources;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.ComponentModel;

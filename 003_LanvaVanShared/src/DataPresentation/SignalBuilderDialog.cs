@@ -8,6 +8,7 @@ using LanvaVan.Renteria;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Shared.Properties;
 using LanvaVan.Shared.ViewData;
+using Resources = LanvaVan.Shared.Properties.Resources;
 using LanvaVan.Shared.FilterAndSelect;
 using LanvaVan.Shared.FilterAndSelect.Filters;
 using LanvaVan.Shared.FilterAndSelect.Selectors;

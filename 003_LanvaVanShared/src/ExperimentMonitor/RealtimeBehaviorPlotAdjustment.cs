@@ -12,7 +12,6 @@ namespace LanvaVan.Shared.ExperimentMonitor
     using System;
     using System.Linq;
     using System.Windows.Forms;
-    using LanvaVan.Utils.Collections.Tree;
 
     /// <summary>
     /// Adds plot menus to the procedure tree for each command under this provider's command, and

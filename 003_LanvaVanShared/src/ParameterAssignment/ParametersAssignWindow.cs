@@ -13,7 +13,6 @@ using LanvaVan.Shared.ProcedureTreeviewExt;
 
 
 using System.Runtime.Serialization.Formatters.Binary;
-using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ParameterAssignment
 {

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
-using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ProcedureTreeviewExt
 {

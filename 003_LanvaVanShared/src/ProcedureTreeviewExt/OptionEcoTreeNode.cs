@@ -2,7 +2,6 @@ using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Collections;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ProcedureTreeviewExt
 {

@@ -1,7 +1,6 @@
 using LanvaVan.Renteria.Options;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ProcedureTreeviewExt
 {

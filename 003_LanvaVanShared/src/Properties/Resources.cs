@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.IO.Packaging;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -72,28 +72,35 @@ namespace LanvaVan.Shared.Properties
             {
                 const string main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
                 const string relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+                const string packageRelationships = "http://schemas.openxmlformats.org/package/2006/relationships";
                 using (var stream = new MemoryStream())
                 {
-                    using (Package package = Package.Open(stream, FileMode.Create, FileAccess.ReadWrite))
+                    using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
                     {
-                        PackagePart workbook = package.CreatePart(new Uri("/xl/workbook.xml", UriKind.Relative),
-                            "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml", CompressionOption.Normal);
-                        WritePart(workbook, "<workbook xmlns=\"" + main + "\" xmlns:r=\"" + relationships + "\"><sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
-                        package.CreateRelationship(workbook.Uri, TargetMode.Internal, relationships + "/officeDocument", "rId1");
-
-                        PackagePart sheet = package.CreatePart(new Uri("/xl/worksheets/sheet1.xml", UriKind.Relative),
-                            "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", CompressionOption.Normal);
-                        WritePart(sheet, "<worksheet xmlns=\"" + main + "\"><sheetData/></worksheet>");
-                        workbook.CreateRelationship(new Uri("worksheets/sheet1.xml", UriKind.Relative), TargetMode.Internal, relationships + "/worksheet", "rId1");
+                        WriteEntry(zip, "[Content_Types].xml",
+                            "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">" +
+                            "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>" +
+                            "<Default Extension=\"xml\" ContentType=\"application/xml\"/>" +
+                            "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>" +
+                            "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/>" +
+                            "</Types>");
+                        WriteEntry(zip, "_rels/.rels",
+                            "<Relationships xmlns=\"" + packageRelationships + "\"><Relationship Id=\"rId1\" Type=\"" + relationships + "/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+                        WriteEntry(zip, "xl/workbook.xml",
+                            "<workbook xmlns=\"" + main + "\" xmlns:r=\"" + relationships + "\"><sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+                        WriteEntry(zip, "xl/_rels/workbook.xml.rels",
+                            "<Relationships xmlns=\"" + packageRelationships + "\"><Relationship Id=\"rId1\" Type=\"" + relationships + "/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
+                        WriteEntry(zip, "xl/worksheets/sheet1.xml",
+                            "<worksheet xmlns=\"" + main + "\"><sheetData/></worksheet>");
                     }
                     return stream.ToArray();
                 }
             }
         }
 
-        private static void WritePart(PackagePart part, string xml)
+        private static void WriteEntry(ZipArchive zip, string name, string xml)
         {
-            using (Stream stream = part.GetStream(FileMode.Create, FileAccess.Write))
+            using (Stream stream = zip.CreateEntry(name).Open())
             {
                 byte[] bytes = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml);
                 stream.Write(bytes, 0, bytes.Length);

@@ -4,7 +4,6 @@ using LanvaVan.Utils;
 
 using LanvaVan.Shared;
 using LanvaVan.Utils.Controls.ProcedureTreeview;
-using LanvaVan.Utils.Collections.Tree;
 
 namespace LanvaVan.Shared.ViewControllers
 {

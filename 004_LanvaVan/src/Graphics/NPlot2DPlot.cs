@@ -1154,14 +1154,14 @@ namespace LanvaVan.Graphics
 		{
 			// the axes will be manipulated
 			PlotSurface2D ps = plot.InnerPlotSurface2D;
-			// Only MinusPlus and Pi axes on both X and Y are coupled. For any other axis type the
+			// Only linear and Pi axes on both X and Y are coupled. For any other axis type the
 			// method returns before it clears constraints or touches limits.
-			if (plot.Axes[0].AxisType != AxisType.MinusPlus &&
+			if (plot.Axes[0].AxisType != AxisType.Linear &&
 				plot.Axes[0].AxisType != AxisType.Pi)
 			{
 				return;
 			}
-			if (plot.Axes[1].AxisType != AxisType.MinusPlus &&
+			if (plot.Axes[1].AxisType != AxisType.Linear &&
 				plot.Axes[1].AxisType != AxisType.Pi)
 			{
 				return;

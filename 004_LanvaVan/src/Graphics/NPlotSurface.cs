@@ -648,9 +648,9 @@ namespace LanvaVan.Graphics
             pd.OriginAtMargins = false;
             DialogResult result = DialogResult.OK;
 
-            // ImmediatePrint skips any dialog and prints with result left at OK; any method other
+            // Direct skips any dialog and prints with result left at OK; any method other
             // than Dialog shows the preview dialog.
-            if (method != PrintMethod.ImmediatePrint)
+            if (method != PrintMethod.Direct)
             {
                 if (method == PrintMethod.Dialog)
                 {

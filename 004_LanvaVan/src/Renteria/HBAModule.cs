@@ -156,7 +156,7 @@ namespace LanvaVan.Renteria
                     ValueNames.CurrentRange, CurrentRange.CR10_1mA));
                 gsvs.Add(new GetSetValueDouble(HBAModule,
                     (int)BAModule.ValueIdBaModule.DacVoltage,
-                    ValueNames.Setpoint, 0));
+                    ValueNames.Setpoint, 0.0));
                 gsvs.Add(new GetSetValueBAMode(HBAModule,
                     (int)BAModule.ValueIdBaModule.SetMode,
                     ValueNames.Mode, LanvaVan.Renteria.BAMode.Bipot));

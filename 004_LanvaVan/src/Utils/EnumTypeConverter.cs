@@ -5,6 +5,7 @@ namespace LanvaVan.Utils
   using System.ComponentModel;
   using System.Globalization;
   using LanvaVan.Properties;
+  using LanvaVan.Renteria;
 
   /// <summary>
   /// Base type converter that maps values to their display strings.

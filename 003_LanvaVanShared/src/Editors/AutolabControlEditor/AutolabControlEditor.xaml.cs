@@ -85,7 +85,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         private static bool HasErrors(DependencyObject element)
         {
             // Any validation error anywhere in the logical tree blocks OK.
-            return Validation.GetHasError(element) || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(child => HasErrors(child));
+            return System.Windows.Controls.Validation.GetHasError(element) || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(child => HasErrors(child));
         }
     }
 }

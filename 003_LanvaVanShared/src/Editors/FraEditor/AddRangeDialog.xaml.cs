@@ -32,7 +32,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			// Recurses through the logical tree. OfType drops children that are plain content,
 			// such as strings, since these cannot carry validation errors.
-			return Validation.GetHasError(element)
+			return System.Windows.Controls.Validation.GetHasError(element)
 		           || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(HasErrors);
 		}
 

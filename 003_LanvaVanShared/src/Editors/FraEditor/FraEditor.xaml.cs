@@ -126,7 +126,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
         {
             // Controls on tabs that are not selected are still in the logical tree, so their
             // errors also block OK.
-            return Validation.GetHasError(element) || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(child => HasErrors(child));
+            return System.Windows.Controls.Validation.GetHasError(element) || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(child => HasErrors(child));
         }
 
         private void tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)

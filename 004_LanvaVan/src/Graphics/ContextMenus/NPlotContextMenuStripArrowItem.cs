@@ -81,14 +81,14 @@ namespace LanvaVan.Graphics.ContextMenus {
                     Items.Add(menuItem);
                 }
 
-                menuItem = new ToolStripMenuItem(Resource.Remove, imagelist.Images[(int)ImageName.Remove], menuRemove_Click);
+                menuItem = new ToolStripMenuItem(Resource.Remove, imagelist.Images[(int)ImageName.Delete], menuRemove_Click);
                 Items.Add(menuItem);
 
                 if (plotdrawable.Name == "UserItem") {
-                    menuItem = new ToolStripMenuItem(Resource.StringEditText, imagelist.Images[(int)ImageName.Text], menuEditText_Click);
+                    menuItem = new ToolStripMenuItem(Resource.StringEditText, imagelist.Images[(int)ImageName.Font], menuEditText_Click);
                     Items.Add(menuItem);
 
-                    menuItem = new ToolStripMenuItem(Resource.StringEditDirection, imagelist.Images[(int)ImageName.Angle], menuEditDirection_Click);
+                    menuItem = new ToolStripMenuItem(Resource.StringEditDirection, imagelist.Images[(int)ImageName.Circle], menuEditDirection_Click);
                     Items.Add(menuItem);
 
                     menuItem = new ToolStripMenuItem(Resource.StringEditFont, imagelist.Images[(int)ImageName.Font], menuEditFont_Click);

@@ -25,7 +25,7 @@ namespace LanvaVan.Graphics.Datastore
             foreach (IPlotDrawable drawable in drawableCollection)
             {
                 StorableDrawableItem item = new StorableDrawableItem (drawable);
-                if (drawable.Name == "UserItem" && item.Type != DrawableCollection.DrawableType.None)
+                if (drawable.Name == "UserItem" && item.Type != DrawableCollection.DrawableType.Unspecified)
                 {
                     items.Add (item);
                 }

@@ -6,6 +6,6 @@ namespace LanvaVan.Utils.Controls
 	public interface IFormDataStorage2
 	{
 		///<summary>Returns control(s) persistable on control level by formdatastorer </summary>
-		Control.ControlCollection GetControlsToPersist();
+		Control[] GetControlsToPersist();
 	}
 }

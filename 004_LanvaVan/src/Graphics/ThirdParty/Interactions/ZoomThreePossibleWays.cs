@@ -239,9 +239,9 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 						_axis.WorldMin += a * change;
 						_axis.WorldMax -= (1.0f - a) * change;
 
-						// Shrinking the range drives the isometric adjustment as a zoom, growing
-						// it as a pan.
-						NPlot2DPlot.AdjustAxisRule isoMetricRule = deltaX < 0 ? NPlot2DPlot.AdjustAxisRule.Zoom : NPlot2DPlot.AdjustAxisRule.Pan;
+						// A growing range (deltaX < 0) widens the other axis to match, a shrinking
+						// one narrows it, so the dragged axis leads.
+						NPlot2DPlot.AdjustAxisRule isoMetricRule = deltaX < 0 ? NPlot2DPlot.AdjustAxisRule.TakeOuterValues : NPlot2DPlot.AdjustAxisRule.TakeInnerValues;
 						NPlot2DPlot.AdjustIsoMetricAxis(p, false, isoMetricRule);
 					}
 

@@ -32,7 +32,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot2DChart
             X = new DataRange(function);
             Y = new DataFunction(function,(DataArray)X);
 
-            if (relationY == FunctionRelationY.Array)
+            if (relationY == FunctionRelationY.List)
             {
                 Y = new DataArray(yList);
             }
@@ -41,7 +41,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot2DChart
                 Y = new DataRange(function);
             }
 
-            if (relationX == FunctionRelationX.Array)
+            if (relationX == FunctionRelationX.List)
             {
                 X = new DataArray(xList);
             }

@@ -33,15 +33,15 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
             Z = null;
 
             // for what array are the values given?
-            if (FunctionRelationX.ArrayGiven == relationX)
+            if (FunctionRelationX.List == relationX)
                 X = new DataArray(xList);
             else if (FunctionRelationX.Range == relationX)
                 X = new DataRange(function);
-            if (FunctionRelationY.ArrayGiven == relationY)
+            if (FunctionRelationY.List == relationY)
                 Y = new DataArray(yList);
             else if (FunctionRelationY.Range == relationY)
                 Y = new DataRange(function);
-            if (FunctionRelationZ.ArrayGiven == relationZ)
+            if (FunctionRelationZ.List == relationZ)
                 Z = new DataArray(zList);
             else if (FunctionRelationZ.Range == relationZ)
                 Z = new DataRange(function);

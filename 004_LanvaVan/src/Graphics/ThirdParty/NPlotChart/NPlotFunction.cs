@@ -61,12 +61,12 @@ namespace LanvaVan.Graphics.ThirdParty.NPlotChart
       DataArray x = null;
       DataArray y = null;
 
-      if (relationY == FunctionRelationY.Values)
+      if (relationY == FunctionRelationY.List)
         y = new DataArray(yList);
       else if (relationY == FunctionRelationY.Range)
         y = new DataRange(Function);
 
-      if (relationX == FunctionRelationX.Values)
+      if (relationX == FunctionRelationX.List)
         x = new DataArray(xList);
       else if (relationX == FunctionRelationX.Range)
         x = new DataRange(Function);
@@ -94,17 +94,17 @@ namespace LanvaVan.Graphics.ThirdParty.NPlotChart
       DataArray y = null;
       DataArray z = null;
 
-      if (relationX == FunctionRelationX.Values)
+      if (relationX == FunctionRelationX.List)
         x = new DataArray(xList);
       else if (relationX == FunctionRelationX.Range)
         x = new DataRange(Function);
 
-      if (relationY == FunctionRelationY.Values)
+      if (relationY == FunctionRelationY.List)
         y = new DataArray(yList);
       else if (relationY == FunctionRelationY.Range)
         y = new DataRange(Function);
 
-      if (relationZ == FunctionRelationZ.Values)
+      if (relationZ == FunctionRelationZ.List)
         z = new DataArray(zList);
       else if (relationZ == FunctionRelationZ.Range)
         z = new DataRange(Function);
