@@ -46,7 +46,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public void InitializeDacs(EEPromDacSystat eepromDacSystat)
         {
-            AtsSelectionData selectionData = CreateAtsSelectionData((int)LocalDeviceSelect.Diostat);
+            AtsSelectionData selectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.Digipot_DacSystat);
             IRWAts ats = selectionData.CreateAts();
 
             for (int ch = 0; ch < 4; ch++)
@@ -84,7 +84,7 @@ namespace LanvaVan.Renteria
 
         public void InitializeDacs(EEPromDacSystat eepromDacSystat)
         {
-            AtsSelectionData selectionData = CreateAtsSelectionData((int)LocalDeviceSelect.Diostat);
+            AtsSelectionData selectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.Digipot_DacSystat);
             IRWAts ats = selectionData.CreateAts();
 
             for (int ch = 0; ch < 4; ch++)

@@ -170,7 +170,7 @@ namespace LanvaVan.Renteria
 			AtsSelectionData trimdacSelectionData = atsModule.AtsSelectionData.CreateAtsSelectionData(32);
 			// The trim DAC values are taken as the 1..8 block followed by the 9..16 block. They
 			// are written in that order.
-			Trimdac trimdac = new LanvaVan.Renteria.Ats.TrimDacAD8842();
+			LanvaVan.Renteria.Ats.TrimDacDigiPot trimdac = new LanvaVan.Renteria.Ats.TrimDacAD8842();
 			trimdac.AtsSelectionData = trimdacSelectionData;
             List<Byte> val = new List<byte>();
             val.AddRange(myScan250.Trimdacs1_8.Values);

@@ -1,0 +1,60 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace LanvaVan.Utils.Controls
+{
+	/// <summary>
+	/// A window that asks for one line of text, with OK and Cancel; it can close itself after
+	/// TimeOut seconds (as a cancel).
+	/// </summary>
+	public class InputBox : TimedDialog
+	{
+		private readonly Label _messageLabel;
+		private readonly TextBox _inputTextBox;
+
+		public InputBox()
+		{
+			ClientSize = new Size(400, 140);
+			_messageLabel = new Label { Dock = DockStyle.Fill, Padding = new Padding(6) };
+			_inputTextBox = new TextBox { Dock = DockStyle.Bottom };
+			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
+			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+			FlowLayoutPanel buttons = new FlowLayoutPanel
+			{
+				Dock = DockStyle.Bottom,
+				FlowDirection = FlowDirection.RightToLeft,
+				AutoSize = true
+			};
+			buttons.Controls.Add(cancelButton);
+			buttons.Controls.Add(okButton);
+			Controls.Add(_messageLabel);
+			Controls.Add(_inputTextBox);
+			Controls.Add(buttons);
+			AcceptButton = okButton;
+			CancelButton = cancelButton;
+		}
+
+		/// <param name="message">The question shown above the text box.</param>
+		/// <param name="inputText">The text the box starts with.</param>
+		/// <param name="caption">The window title.</param>
+		public InputBox(string message, string inputText, string caption)
+			: this()
+		{
+			Message = message;
+			InputText = inputText;
+			Text = caption;
+		}
+
+		public string Message
+		{
+			get { return _messageLabel.Text; }
+			set { _messageLabel.Text = value; }
+		}
+
+		public string InputText
+		{
+			get { return _inputTextBox.Text; }
+			set { _inputTextBox.Text = value; }
+		}
+	}
+}
