@@ -303,13 +303,13 @@ namespace LanvaVan.Shared.DataPresentation
                 {
                     if (cp.Value is ResultFunction<double>)
                     {
-                        dataset.DrawableItems.Add(new NPlotFunction(FunctionRelationX.X, FunctionRelationY.Y, null, null, (ResultFunction<double>)cp.Value));
+                        dataset.DrawableItems.Add(new NPlotFunction(FunctionRelationX.Range, FunctionRelationY.FromX, null, null, (ResultFunction<double>)cp.Value));
                     }
                     else if (cp.Value is List<ResultFunction<double>>)
                     {
                         foreach (ResultFunction<double> value in (List<ResultFunction<double>>)cp.Value)
                         {
-                            dataset.DrawableItems.Add(new NPlotFunction(FunctionRelationX.X, FunctionRelationY.Y, null, null, value));
+                            dataset.DrawableItems.Add(new NPlotFunction(FunctionRelationX.Range, FunctionRelationY.FromX, null, null, value));
                         }
                     }
                     else if (cp.Value is ResultFreeDraw)

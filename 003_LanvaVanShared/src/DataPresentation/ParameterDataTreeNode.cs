@@ -23,7 +23,7 @@ namespace LanvaVan.Shared.DataPresentation
             SetText(ParameterData.Text);
 
             // Only result parameters get child entries; input parameters show their caption alone.
-            if ((ParameterData.Parameter.ParameterType & CommandParameterType.Result) == CommandParameterType.Result)
+            if ((ParameterData.Parameter.ParameterType & ParameterType.Result) == ParameterType.Result)
             {
                 UpdateChildNodes();
             }
@@ -74,7 +74,7 @@ namespace LanvaVan.Shared.DataPresentation
                 SetText(ParameterData.Text);
             }
 
-            if ((ParameterData.Parameter.ParameterType & CommandParameterType.Result) == CommandParameterType.Result)
+            if ((ParameterData.Parameter.ParameterType & ParameterType.Result) == ParameterType.Result)
             {
                 UpdateChildNodes();
             }

@@ -187,7 +187,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             MathRegression par3_0 = DefaultFromFactory("MathRegression") as MathRegression;
             par3_0.Text = "Determine Eintercept linear";
             par3_0.RegressionMode = AnalysisMode.Training;
-            par3_0.RegressionMethod = MathRegression.RegressionType.LinearApproach;
+            par3_0.RegressionMethod = MathRegression.RegressionType.Linear;
             par3_0.PolynomialOrder = 1;
             par3_0.RealtimeBehaviorDescriptors.Add(RealtimeBehaviorPlot.Descriptor);
 
@@ -392,7 +392,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             MathRegression command4 = DefaultFromFactory("MathRegression") as MathRegression;
             command4.RegressionMode = AnalysisMode.Training;
-            command4.RegressionMethod = MathRegression.RegressionType.LinearApproach;
+            command4.RegressionMethod = MathRegression.RegressionType.Linear;
             command4.PolynomialOrder = 1;
             command4.ViewDataID = "HiddenMathParser";
             cCalculate.Commands.Add(command4);

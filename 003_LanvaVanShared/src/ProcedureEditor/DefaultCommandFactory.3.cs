@@ -341,7 +341,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			// Both fits are first order (straight lines) starting at x = 0. ShowOrigin keeps the
 			// axis origin in view, where the intercept is read.
 			regression.StartX = 0d;
-			regression.RegressionMethod = MathRegression.RegressionType.Polynomial;
+			regression.RegressionMethod = MathRegression.RegressionType.PolynomialFixedOrder;
 			regression.PolynomialOrder = 1;
 			regression.GeneralSettingsTable = new GeneralSettingsTable()
 												  {
@@ -375,7 +375,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 
 			MathRegression regression2 = (MathRegression)DefaultFromFactory("MathRegression");
 			regression2.StartX = 0d;
-			regression2.RegressionMethod = MathRegression.RegressionType.Polynomial;
+			regression2.RegressionMethod = MathRegression.RegressionType.PolynomialFixedOrder;
 			regression2.PolynomialOrder = 1;
 			regression2.GeneralSettingsTable = new GeneralSettingsTable()
 												   {

@@ -243,8 +243,8 @@ namespace LanvaVan.Shared.ProcedureSetup
             foreach (ICommandParameter dataParameter in ExecCommand.CommandParameters13)
             {
                 if (FindParameter(dataParameter) == null && (dataParameter.ParameterType 
-                    & CommandParameterType.Dynamic) == CommandParameterType.Dynamic 
-                    && (dataParameter.ParameterType & CommandParameterType.Opposite) == 0)
+                    & ParameterType.Dynamic) == ParameterType.Dynamic 
+                    && (dataParameter.ParameterType & ParameterType.Opposite) == 0)
                 {
                     tempList.Add(dataParameter);
                 }

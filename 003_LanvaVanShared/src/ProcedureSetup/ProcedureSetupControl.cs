@@ -1106,7 +1106,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 				}
 			}
 
-			foreach (var child in command.Commands)
+			foreach (IExecCommand child in command.Commands)
 			{
 				BuildFlatSequences(sequences, child);
 			}
@@ -1935,7 +1935,7 @@ namespace LanvaVan.Shared.ProcedureSetup
             // An output parameter whose value is a list gets the dynamic style. Otherwise a signal
             // parameter gets the signal style, and a read-only value cell gets the disabled style.
             // Only the first style that applies is used.
-            if (cpn != null && (cpn.CommandParameter.ParameterType & ParameterTypeFlag.Output) == ParameterTypeFlag.Output && cpn.CommandParameter.Value is IList)
+            if (cpn != null && (cpn.CommandParameter.ParameterType & ParameterType.Output) == ParameterType.Output && cpn.CommandParameter.Value is IList)
 			{
 				ApplyStyle(cellData, _dynamicParameterStyles);
 			}
@@ -2075,7 +2075,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 		/// </summary>
 		/// <param name="graphics">The Graphics object to paint the widgets on.</param>
 		/// <param name="clipRectangle">A rectangle indicating the region of the control which should be redrawn.</param>
-		protected override void PaintWidgets(Graphics graphics, Rectangle clipRectangle)
+		protected override void PaintWidgets(System.Drawing.Graphics graphics, Rectangle clipRectangle)
 		{
 			// Link groups are rebuilt only on paints whose clip starts at the top of the control.
 			// Partial repaints lower down reuse the groups from the last full pass.

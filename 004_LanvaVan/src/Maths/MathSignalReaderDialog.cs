@@ -86,10 +86,10 @@ namespace LanvaVan.Maths
 
             for (int i = 0; i < newCount; i++)
             {
-                string text = _command.CommandParameters[_signalNames[i]].Text;
+                string text = _command.CommandParameters13[_signalNames[i]].Text;
 
-                if (!String.IsNullOrEmpty(_command.CommandParameters[_signalNames[i]].Unit))
-                    text += " (" + _command.CommandParameters[_signalNames[i]].Unit + ")";
+                if (!String.IsNullOrEmpty(_command.CommandParameters13[_signalNames[i]].Unit))
+                    text += " (" + _command.CommandParameters13[_signalNames[i]].Unit + ")";
 
                 listBoxSignals.Items.Add(text);
             }
@@ -155,7 +155,7 @@ namespace LanvaVan.Maths
                 return;
             }
 
-            var commandParameter = _command.CommandParameters[_signalNames[index]];
+            var commandParameter = _command.CommandParameters13[_signalNames[index]];
             var internalName = commandParameter.Name;
 	        var text = commandParameter.Text;
             var unit = commandParameter.Unit;
@@ -171,9 +171,9 @@ namespace LanvaVan.Maths
             // come before the name lists are switched to the new name.
             if (dlg.ShowDialog() == DialogResult.OK)
 	        {
-                _command.CommandParameters[_signalNames[index]].Text = dlg.SignalText;
-                _command.CommandParameters[_signalNames[index]].Unit = dlg.Unit;
-                _command.CommandParameters[_signalNames[index]].Name = dlg.SignalName;
+                _command.CommandParameters13[_signalNames[index]].Text = dlg.SignalText;
+                _command.CommandParameters13[_signalNames[index]].Unit = dlg.Unit;
+                _command.CommandParameters13[_signalNames[index]].Name = dlg.SignalName;
 
 	            _command.SignalNames[index] = dlg.SignalName;
                 _signalNames[index] = dlg.SignalName;

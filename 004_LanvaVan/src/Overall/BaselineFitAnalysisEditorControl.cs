@@ -6,7 +6,7 @@ using LanvaVan.Maths.Commands.Fit;
 using LanvaVan.Maths.CurveFitting;
 using LanvaVan.NPlot;
 using LanvaVan.Utils;
-using LanvaVan.Utils.IO;
+using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Maths;
 

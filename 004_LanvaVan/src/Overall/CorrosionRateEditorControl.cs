@@ -9,7 +9,6 @@ namespace LanvaVan.Overall
 	using LanvaVan.Maths.Functions;
 	using LanvaVan.Maths.Commands;
 	using LanvaVan.Maths.Commands.CorrosionRate;
-    using LanvaVan.Maths.Commands.Graphical;
     using LanvaVan.Utils;
 	using LanvaVan.Utils.Sequencer;
 	using LanvaVan.Utils.Sequencer.Editing;

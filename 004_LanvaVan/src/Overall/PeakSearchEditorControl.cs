@@ -18,7 +18,7 @@ namespace LanvaVan.Overall
 		private Peak _peakToChange = null;
 		private int _peakIndex = -1;
 		private bool _leftBasePoint;
-		SelectionInformation _originalSelectionData = null;
+		SelectionInformation _originalSelectionData;
 		private bool _editPoint = false;
 		private bool _snapToDataPoints = true;
 

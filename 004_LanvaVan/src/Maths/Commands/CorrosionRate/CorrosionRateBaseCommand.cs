@@ -62,35 +62,35 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 
 		public CorrosionRateBaseCommand()
 		{
-			CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.InputX, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
-			CommandParameters.Add(new CommandParameterDataArray<double>(ParameterNames.InputY, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
+			CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.InputX, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
+			CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.InputY, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
 
-			CommandParameters.Add(new CommandParameter(ParameterNames.PCathodic1, "PointCathodic1", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
-			CommandParameters.Add(new CommandParameter(ParameterNames.PCathodic2, "PointCathodic2", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
-			CommandParameters.Add(new CommandParameter(ParameterNames.PAnodic1, "PointAnodic1", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
-			CommandParameters.Add(new CommandParameter(ParameterNames.PAnodic2, "PointAnodic2", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
-			CommandParameters.Add(new CommandParameter(ParameterNames.UserDefinedPoints, ParameterNames.UserDefinedPoints, new ParameterObject(new List<ResultPoint>()), IParameterDirection.In, ParameterType.Drawable));
-			CommandParameters.Add(new CommandParameter(ParameterNames.ECorrosionObs, "ECorrosionObserved", new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
-			CommandParameters.Add(new CommandParameter(ParameterNames.I_Corrosion, ParameterNames.I_Corrosion, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
-			CommandParameters.Add(new CommandParameter(ParameterNames.iCorrosion, ParameterNames.iCorrosion, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
-			CommandParameters.Add(new CommandParameter(ParameterNames.CorrosionRate, ParameterNames.CorrosionRate, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
-			CommandParameters.Add(new CommandParameter(ParameterNames.PolarizationResistance, ParameterNames.PolarizationResistance, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
-			CommandParameters.Add(new CommandParameter(ParameterNames.SurfaceArea, ParameterNames.SurfaceArea, new ParameterObject(10.0), IParameterDirection.In, ParameterType.None));
-			CommandParameters.Add(new CommandParameter(ParameterNames.EquivalentWeight, ParameterNames.EquivalentWeight, new ParameterObject(5.0), IParameterDirection.In, ParameterType.None));
-			CommandParameters.Add(new CommandParameter(ParameterNames.Density, ParameterNames.Density, new ParameterObject(10.0), IParameterDirection.In, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.PCathodic1, "PointCathodic1", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.PCathodic2, "PointCathodic2", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.PAnodic1, "PointAnodic1", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.PAnodic2, "PointAnodic2", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.UserDefinedPoints, ParameterNames.UserDefinedPoints, new ParameterObject(new List<ResultPoint>()), IParameterDirection.In, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.ECorrosionObs, "ECorrosionObserved", new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.I_Corrosion, ParameterNames.I_Corrosion, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.iCorrosion, ParameterNames.iCorrosion, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.CorrosionRate, ParameterNames.CorrosionRate, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.PolarizationResistance, ParameterNames.PolarizationResistance, new ParameterObject(Double.NaN), IParameterDirection.Out, ParameterType.Result));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.SurfaceArea, ParameterNames.SurfaceArea, new ParameterObject(10.0), IParameterDirection.In, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.EquivalentWeight, ParameterNames.EquivalentWeight, new ParameterObject(5.0), IParameterDirection.In, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.Density, ParameterNames.Density, new ParameterObject(10.0), IParameterDirection.In, ParameterType.None));
 
-			CommandParameters.Add(new CommandParameter(ParameterNames.IndexBegin, "IndexBegin", new ParameterObject( 0), IParameterDirection.InOut, ParameterType.None));
-			CommandParameters.Add(new CommandParameter(ParameterNames.IndexEnd, "IndexEnd", new ParameterObject(0), IParameterDirection.InOut, ParameterType.None));
-			CommandParameters.Add(new CommandParameter(ParameterNames.NrOfSignificants, ParameterNames.NrOfSignificants, new ParameterObject(5), IParameterDirection.In, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.IndexBegin, "IndexBegin", new ParameterObject( 0), IParameterDirection.InOut, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.IndexEnd, "IndexEnd", new ParameterObject(0), IParameterDirection.InOut, ParameterType.None));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, ParameterNames.NrOfSignificants, new ParameterObject(5), IParameterDirection.In, ParameterType.None));
 
-			CommandParameters.Add(new CommandParameter(ParameterNames.SlopeCrossing, ParameterNames.SlopeCrossing, new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowDownText)), IParameterDirection.Out, ParameterType.Drawable));
+			CommandParameters13.Add(new CommandParameter(ParameterNames.SlopeCrossing, ParameterNames.SlopeCrossing, new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowDownText)), IParameterDirection.Out, ParameterType.Drawable));
 
 
-			CommandParameters.SetParent(this);
+			CommandParameters13.SetParent(this);
 			// Linked signals bring their unit along, so results keep the units of the source
 			// curve.
-			CommandParameters[ParameterNames.InputX].CopyUnitWhenLinking = true;
-			CommandParameters[ParameterNames.InputY].CopyUnitWhenLinking = true;
+			CommandParameters13[ParameterNames.InputX].CopyUnitWhenLinking = true;
+			CommandParameters13[ParameterNames.InputY].CopyUnitWhenLinking = true;
 
 			GeneralSettingsTable = new GeneralSettingsTable();
 			GeneralSettingsTable.NPlotSettingsTable2D = new NPlotSettingsTable2D();
@@ -115,8 +115,8 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 				// This means SelectedPoints may end up shorter than before.
 				try
 				{
-					ICommandParameter pX = CommandParameters[sX];
-					ICommandParameter pY = CommandParameters[sY];
+					ICommandParameter pX = CommandParameters13[sX];
+					ICommandParameter pY = CommandParameters13[sY];
 					XYPosition p = new XYPosition(-1, pX.ValueAsDouble, pY.ValueAsDouble);
 					SelectedPoints.Add(p);
 				}
@@ -253,47 +253,47 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 		[Category("Data")]
 		public IList InputX
 		{
-			get { return (IList)CommandParameters[ParameterNames.InputX].Value; }
-			set { CommandParameters[ParameterNames.InputX].Value = value; }
+			get { return (IList)CommandParameters13[ParameterNames.InputX].Value; }
+			set { CommandParameters13[ParameterNames.InputX].Value = value; }
 		}
 
 		[Category("Data")]
 		public IList InputY
 		{
-			get { return (IList)CommandParameters[ParameterNames.InputY].Value; }
-			set { CommandParameters[ParameterNames.InputY].Value = value; }
+			get { return (IList)CommandParameters13[ParameterNames.InputY].Value; }
+			set { CommandParameters13[ParameterNames.InputY].Value = value; }
 		}
 
 		[Category("Configuration")]
 		public int NrOfSignificants
 		{
-			get { return CommandParameters[ParameterNames.NrOfSignificants].ValueAsInt; }
-			set { CommandParameters[ParameterNames.NrOfSignificants].Value = value; }
+			get { return CommandParameters13[ParameterNames.NrOfSignificants].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.NrOfSignificants].Value = value; }
 		}
 
 		[Category("Graphical result")]
 		public ResultPoint PointCathodic1
 		{
-			get { return (ResultPoint)CommandParameters[ParameterNames.PCathodic1].Value; }
-			set { CommandParameters[ParameterNames.PCathodic1].Value = value; }
+			get { return (ResultPoint)CommandParameters13[ParameterNames.PCathodic1].Value; }
+			set { CommandParameters13[ParameterNames.PCathodic1].Value = value; }
 		}
 		[Category("Graphical result")]
 		public ResultPoint PointCathodic2
 		{
-			get { return (ResultPoint)CommandParameters[ParameterNames.PCathodic2].Value; }
-			set { CommandParameters[ParameterNames.PCathodic2].Value = value; }
+			get { return (ResultPoint)CommandParameters13[ParameterNames.PCathodic2].Value; }
+			set { CommandParameters13[ParameterNames.PCathodic2].Value = value; }
 		}
 		[Category("Graphical result")]
 		public ResultPoint PointAnodic1
 		{
-			get { return (ResultPoint)CommandParameters[ParameterNames.PAnodic1].Value; }
-			set { CommandParameters[ParameterNames.PAnodic1].Value = value; }
+			get { return (ResultPoint)CommandParameters13[ParameterNames.PAnodic1].Value; }
+			set { CommandParameters13[ParameterNames.PAnodic1].Value = value; }
 		}
 		[Category("Graphical result")]
 		public ResultPoint PointAnodic2
 		{
-			get { return (ResultPoint)CommandParameters[ParameterNames.PAnodic2].Value; }
-			set { CommandParameters[ParameterNames.PAnodic2].Value = value; }
+			get { return (ResultPoint)CommandParameters13[ParameterNames.PAnodic2].Value; }
+			set { CommandParameters13[ParameterNames.PAnodic2].Value = value; }
 		}
 
 		
@@ -306,15 +306,15 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 		[Category("Graphical result")]
 		public ResultPoint SlopeCrossing
 		{
-			get { return (ResultPoint)(CommandParameters[ParameterNames.SlopeCrossing].Value); }
-			set { CommandParameters[ParameterNames.SlopeCrossing].Value = value; }
+			get { return (ResultPoint)(CommandParameters13[ParameterNames.SlopeCrossing].Value); }
+			set { CommandParameters13[ParameterNames.SlopeCrossing].Value = value; }
 		}
 
 		[Category("Graphical result")]
 		public List<ResultPoint> UserDefinedPoints
 		{
-			get { return (List<ResultPoint>)CommandParameters[ParameterNames.UserDefinedPoints].Value; }
-			private set { CommandParameters[ParameterNames.UserDefinedPoints].Value = value; }
+			get { return (List<ResultPoint>)CommandParameters13[ParameterNames.UserDefinedPoints].Value; }
+			private set { CommandParameters13[ParameterNames.UserDefinedPoints].Value = value; }
 		}
 
 		[Browsable(false)]
@@ -327,19 +327,19 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 		[Category("Result")]
 		public double ECorrosionObserved
 		{
-			get { return CommandParameters[ParameterNames.ECorrosionObs].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.ECorrosionObs].Value = value; }
+			get { return CommandParameters13[ParameterNames.ECorrosionObs].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.ECorrosionObs].Value = value; }
 		}
 
 		[Category("Result")]
 		public double iCorrosion
 		{
-			get { return CommandParameters[ParameterNames.iCorrosion].ValueAsDouble; }
+			get { return CommandParameters13[ParameterNames.iCorrosion].ValueAsDouble; }
 			// Setting iCorrosion recomputes I_Corrosion and CorrosionRate straight away, using the
 			// current area, weight and density.
 			set
 			{
-				CommandParameters[ParameterNames.iCorrosion].Value = value;
+				CommandParameters13[ParameterNames.iCorrosion].Value = value;
 				CalculateCorrosionRateAndICorrosion();
 			}
 		}
@@ -374,54 +374,54 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 		[Category("Result")]
 		public double I_Corrosion
 		{
-			get { return CommandParameters[ParameterNames.I_Corrosion].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.I_Corrosion].Value = value; }
+			get { return CommandParameters13[ParameterNames.I_Corrosion].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.I_Corrosion].Value = value; }
 		}
 
 		[Category("Result")]
 		public double CorrosionRate
 		{
-			get { return CommandParameters[ParameterNames.CorrosionRate].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.CorrosionRate].Value = value; }
+			get { return CommandParameters13[ParameterNames.CorrosionRate].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.CorrosionRate].Value = value; }
 		}
 
 		[Category("Result")]
 		public double PolarizationResistance
 		{
-			get { return CommandParameters[ParameterNames.PolarizationResistance].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.PolarizationResistance].Value = value; }
+			get { return CommandParameters13[ParameterNames.PolarizationResistance].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.PolarizationResistance].Value = value; }
 		}
 
 		public int IndexBegin
 		{
-			get { return CommandParameters[ParameterNames.IndexBegin].ValueAsInt; }
-			set { CommandParameters[ParameterNames.IndexBegin].Value = value; }
+			get { return CommandParameters13[ParameterNames.IndexBegin].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.IndexBegin].Value = value; }
 		}
 		public int IndexEnd
 		{
-			get { return CommandParameters[ParameterNames.IndexEnd].ValueAsInt; }
-			set { CommandParameters[ParameterNames.IndexEnd].Value = value; }
+			get { return CommandParameters13[ParameterNames.IndexEnd].ValueAsInt; }
+			set { CommandParameters13[ParameterNames.IndexEnd].Value = value; }
 		}
 
 		[Category("Configuration")]
 		public double SurfaceArea
 		{
-			get { return CommandParameters[ParameterNames.SurfaceArea].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.SurfaceArea].Value = value; }
+			get { return CommandParameters13[ParameterNames.SurfaceArea].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.SurfaceArea].Value = value; }
 		}
 
 		[Category("Configuration")]
 		public double EquivalentWeight
 		{
-			get { return CommandParameters[ParameterNames.EquivalentWeight].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.EquivalentWeight].Value = value; }
+			get { return CommandParameters13[ParameterNames.EquivalentWeight].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.EquivalentWeight].Value = value; }
 		}
 
 		[Category("Configuration")]
 		public double Density
 		{
-			get { return CommandParameters[ParameterNames.Density].ValueAsDouble; }
-			set { CommandParameters[ParameterNames.Density].Value = value; }
+			get { return CommandParameters13[ParameterNames.Density].ValueAsDouble; }
+			set { CommandParameters13[ParameterNames.Density].Value = value; }
 		}
 
 		#endregion
@@ -432,9 +432,9 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 		/// </summary>
 		public void UpdateXandYCommandParameters()
 		{
-			foreach (ICommandParameter parameter in (from ICommandParameter p in CommandParameters where p.Name.StartsWith("X ") || p.Name.StartsWith("Y ") select p).ToList())
+			foreach (ICommandParameter parameter in (from ICommandParameter p in CommandParameters13 where p.Name.StartsWith("X ") || p.Name.StartsWith("Y ") select p).ToList())
 			{
-				CommandParameters.Remove(parameter);
+				CommandParameters13.Remove(parameter);
 			}
 			AddXandYParameters();
 		}
@@ -449,14 +449,14 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 			foreach (XYPosition pos in SelectedPoints)
 			{
 				string sX = "X " + i;
-				if (!CommandParameters.Contains(sX))
+				if (!CommandParameters13.Contains(sX))
 				{
-					CommandParameters.Add(new CommandParameter(this, sX, sX, new ParameterObject(pos.X), IParameterDirection.In, string.Empty, ParameterType.Signal));
+					CommandParameters13.Add(new CommandParameter(this, sX, sX, new ParameterObject(pos.X), IParameterDirection.In, string.Empty, ParameterType.Signal));
 				}
 				string sY = "Y " + i;
-				if (!CommandParameters.Contains(sY))
+				if (!CommandParameters13.Contains(sY))
 				{
-					CommandParameters.Add(new CommandParameter(this, sY, sY, new ParameterObject(pos.Y), IParameterDirection.In, string.Empty, ParameterType.Signal));
+					CommandParameters13.Add(new CommandParameter(this, sY, sY, new ParameterObject(pos.Y), IParameterDirection.In, string.Empty, ParameterType.Signal));
 				}
 				i++;
 			}

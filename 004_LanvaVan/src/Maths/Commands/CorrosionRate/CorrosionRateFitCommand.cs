@@ -22,10 +22,10 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
     {
       Name = "CorrosionRateFitCommand";
       ViewDataID = Name;
-      CommandParameters.Add(new CommandParameter(CorrosionRateBaseCommand.ParameterNames.ChiSquare, "ChiSquare", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      CommandParameters.Add(new CommandParameter("NumberOfIterations", "NumberOfIterations", new ParameterObject(0), IParameterDirection.Out, ParameterType.Result));
-      CommandParameters.Add(new CommandParameter("FitFunction", "PlotFunctionFit", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
-      CommandParameters.SetParent(this);
+      CommandParameters13.Add(new CommandParameter(CorrosionRateBaseCommand.ParameterNames.ChiSquare, "ChiSquare", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      CommandParameters13.Add(new CommandParameter("NumberOfIterations", "NumberOfIterations", new ParameterObject(0), IParameterDirection.Out, ParameterType.Result));
+      CommandParameters13.Add(new CommandParameter("FitFunction", "PlotFunctionFit", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
+      CommandParameters13.SetParent(this);
     }
 
     [Category("Configuration")]
@@ -38,22 +38,22 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
     [Category("Result")]
     public double ChiSquare
     {
-      get { return CommandParameters[CorrosionRateBaseCommand.ParameterNames.ChiSquare].ValueAsDouble; }
-      set { CommandParameters[CorrosionRateBaseCommand.ParameterNames.ChiSquare].Value = value; }
+      get { return CommandParameters13[CorrosionRateBaseCommand.ParameterNames.ChiSquare].ValueAsDouble; }
+      set { CommandParameters13[CorrosionRateBaseCommand.ParameterNames.ChiSquare].Value = value; }
     }
 
     [Category("Result")]
     public int NumberOfIterations
     {
-      get { return CommandParameters["NumberOfIterations"].ValueAsInt; }
-      set { CommandParameters["NumberOfIterations"].Value = value; }
+      get { return CommandParameters13["NumberOfIterations"].ValueAsInt; }
+      set { CommandParameters13["NumberOfIterations"].Value = value; }
     }
 
     [Category("Graphical result")]
     public ResultFunction<double> PlotFunctionFit
     {
-      get { return (ResultFunction<double>)CommandParameters["FitFunction"].Value; }
-      set { CommandParameters["FitFunction"].Value = value; }
+      get { return (ResultFunction<double>)CommandParameters13["FitFunction"].Value; }
+      set { CommandParameters13["FitFunction"].Value = value; }
     }
 
     private void Reset()

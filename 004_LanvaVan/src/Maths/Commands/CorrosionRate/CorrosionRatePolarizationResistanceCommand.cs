@@ -20,30 +20,30 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
     [Category("Configuration")]
     public double SlopeAnodic
     {
-      get { return CommandParameters["SlopeAnodic"].ValueAsDouble; }
-      set { CommandParameters["SlopeAnodic"].Value = value; }
+      get { return CommandParameters13["SlopeAnodic"].ValueAsDouble; }
+      set { CommandParameters13["SlopeAnodic"].Value = value; }
     }
 
     [Category("Configuration")]
     public double SlopeCathodic
     {
-      get { return CommandParameters["SlopeCathodic"].ValueAsDouble; }
-      set { CommandParameters["SlopeCathodic"].Value = value; }
+      get { return CommandParameters13["SlopeCathodic"].ValueAsDouble; }
+      set { CommandParameters13["SlopeCathodic"].Value = value; }
     }
 
     [Category("Configuration")]
     public double Range
     {
-      get { return CommandParameters["Range"].ValueAsDouble; }
-      set { CommandParameters["Range"].Value = value; }
+      get { return CommandParameters13["Range"].ValueAsDouble; }
+      set { CommandParameters13["Range"].Value = value; }
     }
 
     public CorrosionRatePolarizationResistanceCommand()
     {
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeAnodic","SlopeAnodic", new ParameterObject(double.NaN),  IParameterDirection.In, ParameterType.None));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeCathodic","SlopeCathodic", new ParameterObject(double.NaN), IParameterDirection.In, ParameterType.None));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("Range", "Range", new ParameterObject(double.NaN), IParameterDirection.In, ParameterType.None));
-      CommandParameters.SetParent(this);
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeAnodic","SlopeAnodic", new ParameterObject(double.NaN),  IParameterDirection.In, ParameterType.None));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeCathodic","SlopeCathodic", new ParameterObject(double.NaN), IParameterDirection.In, ParameterType.None));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("Range", "Range", new ParameterObject(double.NaN), IParameterDirection.In, ParameterType.None));
+      CommandParameters13.SetParent(this);
 
       Name = "CorrosionRatePolarizationResistanceCommand";    	
       ViewDataID = Name;

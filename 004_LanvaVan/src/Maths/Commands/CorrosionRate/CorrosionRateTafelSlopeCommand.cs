@@ -28,48 +28,48 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
     [Category("Result")]
     public double ECorrosionCalc
     {
-      get { return CommandParameters["ECorrosionCalc"].ValueAsDouble; }
-      set { CommandParameters["ECorrosionCalc"].Value = value; }
+      get { return CommandParameters13["ECorrosionCalc"].ValueAsDouble; }
+      set { CommandParameters13["ECorrosionCalc"].Value = value; }
     }
 
     [Category("Result")]
     public double EBegin
     {
-      get { return CommandParameters["EBegin"].ValueAsDouble; }
-      set { CommandParameters["EBegin"].Value = value; }
+      get { return CommandParameters13["EBegin"].ValueAsDouble; }
+      set { CommandParameters13["EBegin"].Value = value; }
     }
 
     [Category("Result")]
     public double EEnd
     {
-      get { return CommandParameters["EEnd"].ValueAsDouble; }
-      set { CommandParameters["EEnd"].Value = value; }
+      get { return CommandParameters13["EEnd"].ValueAsDouble; }
+      set { CommandParameters13["EEnd"].Value = value; }
     }
 
     [Category("Result")]
     public double SlopeAnodic
     {
-      get { return CommandParameters["SlopeAnodic"].ValueAsDouble; }
-      set { CommandParameters["SlopeAnodic"].Value = value; }
+      get { return CommandParameters13["SlopeAnodic"].ValueAsDouble; }
+      set { CommandParameters13["SlopeAnodic"].Value = value; }
     }
 
     [Category("Result")]
     public double SlopeCathodic
     {
-      get { return CommandParameters["SlopeCathodic"].ValueAsDouble; }
-      set { CommandParameters["SlopeCathodic"].Value = value; }
+      get { return CommandParameters13["SlopeCathodic"].ValueAsDouble; }
+      set { CommandParameters13["SlopeCathodic"].Value = value; }
     }
 
     public CorrosionRateTafelSlopeCommand()
     {
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("ECorrosionCalc", "ECorrosionCalc", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeAnodic", "SlopeAnodic", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeCathodic", "SlopeCathodic", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("EBegin", "EBegin", new ParameterObject(double.NaN), IParameterDirection.InOut, ParameterType.Result));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("EEnd", "EEnd", new ParameterObject(double.NaN), IParameterDirection.InOut, ParameterType.Result));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeAnodicFunction", "PlotFunctionAnodic", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
-      CommandParameters.Add(new Utils.Sequencer.CommandParameter("SlopeCathodicFunction", "PlotFunctionCathodic", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
-      CommandParameters.SetParent(this);
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("ECorrosionCalc", "ECorrosionCalc", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeAnodic", "SlopeAnodic", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeCathodic", "SlopeCathodic", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("EBegin", "EBegin", new ParameterObject(double.NaN), IParameterDirection.InOut, ParameterType.Result));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("EEnd", "EEnd", new ParameterObject(double.NaN), IParameterDirection.InOut, ParameterType.Result));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeAnodicFunction", "PlotFunctionAnodic", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
+      CommandParameters13.Add(new Utils.Sequencer.CommandParameter("SlopeCathodicFunction", "PlotFunctionCathodic", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
+      CommandParameters13.SetParent(this);
 
       Name = "CorrosionRateTafelSlopeCommand";
       ViewDataID = Name;
@@ -208,14 +208,14 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 
     public ResultFunction<double> PlotFunctionAnodic
     {
-      get { return (ResultFunction<double>)CommandParameters["SlopeAnodicFunction"].Value; }
-      set { CommandParameters["SlopeAnodicFunction"].Value = value; }
+      get { return (ResultFunction<double>)CommandParameters13["SlopeAnodicFunction"].Value; }
+      set { CommandParameters13["SlopeAnodicFunction"].Value = value; }
     }
 
     public ResultFunction<double> PlotFunctionCathodic
     {
-      get { return (ResultFunction<double>)CommandParameters["SlopeCathodicFunction"].Value; }
-      set { CommandParameters["SlopeCathodicFunction"].Value = value; }
+      get { return (ResultFunction<double>)CommandParameters13["SlopeCathodicFunction"].Value; }
+      set { CommandParameters13["SlopeCathodicFunction"].Value = value; }
     }   
   }
 

@@ -19,10 +19,10 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       this.Name = this.LocalizedText = this.ViewDataID = "MathFft";
 
-      this.CommandParameters.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
 
-      this.CommandParameters.Add(
+      this.CommandParameters13.Add(
         new CommandParameter(
           ParameterNames.FftResultX, 
           ParameterNames.FftResultX, 
@@ -31,7 +31,7 @@ namespace LanvaVan.Maths.Commands.Filters
           "Hz", 
           ParameterType.Signal));
 
-      this.CommandParameters.Add(
+      this.CommandParameters13.Add(
         new CommandParameter(
           ParameterNames.FftResultYReal, 
           ParameterNames.FftResultYReal, 
@@ -39,7 +39,7 @@ namespace LanvaVan.Maths.Commands.Filters
           IParameterDirection.Out, 
           ParameterType.Signal));
 
-      this.CommandParameters.Add(
+      this.CommandParameters13.Add(
         new CommandParameter(
           ParameterNames.FftResultYImaginary, 
           ParameterNames.FftResultYImaginary, 
@@ -47,7 +47,7 @@ namespace LanvaVan.Maths.Commands.Filters
           IParameterDirection.Out, 
           ParameterType.Signal));
 
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.SetParent(this);
       
       this.ShowDC = true;
       this.Normalized = true;            
@@ -57,12 +57,12 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        return this.CommandParameters["InputX"].Value as IList<double>;
+        return this.CommandParameters13["InputX"].Value as IList<double>;
       }
 
       set
       {
-        this.CommandParameters["InputX"].Value = value;
+        this.CommandParameters13["InputX"].Value = value;
       }
     }
 
@@ -70,12 +70,12 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        return this.CommandParameters["InputY"].Value as IList<double>;
+        return this.CommandParameters13["InputY"].Value as IList<double>;
       }
 
       set
       {
-        this.CommandParameters["InputY"].Value = value;
+        this.CommandParameters13["InputY"].Value = value;
       }
     }
     
@@ -83,12 +83,12 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        return this.CommandParameters[ParameterNames.FftResultX].Value as IList<double>;
+        return this.CommandParameters13[ParameterNames.FftResultX].Value as IList<double>;
       }
 
       private set
       {
-        this.CommandParameters[ParameterNames.FftResultX].Value = value;
+        this.CommandParameters13[ParameterNames.FftResultX].Value = value;
       }
     }
     
@@ -96,12 +96,12 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        return this.CommandParameters[ParameterNames.FftResultYReal].Value as IList<double>;
+        return this.CommandParameters13[ParameterNames.FftResultYReal].Value as IList<double>;
       }
 
       private set
       {
-        this.CommandParameters[ParameterNames.FftResultYReal].Value = value;
+        this.CommandParameters13[ParameterNames.FftResultYReal].Value = value;
       }
     }
     
@@ -109,12 +109,12 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        return this.CommandParameters[ParameterNames.FftResultYImaginary].Value as IList<double>;
+        return this.CommandParameters13[ParameterNames.FftResultYImaginary].Value as IList<double>;
       }
 
       private set
       {
-        this.CommandParameters[ParameterNames.FftResultYImaginary].Value = value;
+        this.CommandParameters13[ParameterNames.FftResultYImaginary].Value = value;
       }
     }
 

@@ -26,11 +26,11 @@ namespace LanvaVan.Maths.Commands.Filters
 
       this.ViewDataID = this.Name;
 
-      this.CommandParameters.Add(new CommandParameter(ParameterNames.InputX, ParameterNames.InputX, new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter(ParameterNames.InputY, ParameterNames.InputY, new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter(ParameterNames.Requested, ParameterNames.Requested, new ParameterObject(0.0), IParameterDirection.In, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter(ParameterNames.Index, ParameterNames.Index, new ParameterObject(new List<int>()), IParameterDirection.Out, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter(ParameterNames.Results, ParameterNames.Results, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputX, ParameterNames.InputX, new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputY, ParameterNames.InputY, new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter(ParameterNames.Requested, ParameterNames.Requested, new ParameterObject(0.0), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter(ParameterNames.Index, ParameterNames.Index, new ParameterObject(new List<int>()), IParameterDirection.Out, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter(ParameterNames.Results, ParameterNames.Results, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
       
       this.InterpolationMode = InterpolationModes.FindY;
     }
@@ -50,7 +50,7 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        var xs = this.CommandParameters[ParameterNames.InputX].Parameter.Value as IList;
+        var xs = this.CommandParameters13[ParameterNames.InputX].Parameter.Value as IList;
         return xs == null ? null : xs.OfType<double>().ToList();
       }
     }
@@ -61,7 +61,7 @@ namespace LanvaVan.Maths.Commands.Filters
     {
       get
       {
-        var xs = this.CommandParameters[ParameterNames.InputY].Parameter.Value as IList;
+        var xs = this.CommandParameters13[ParameterNames.InputY].Parameter.Value as IList;
         return xs == null ? null : xs.OfType<double>().ToList();
       }
     }
@@ -70,24 +70,24 @@ namespace LanvaVan.Maths.Commands.Filters
     [Category("Data")]
     public List<int> Index 
     {
-      get { return this.CommandParameters[ParameterNames.Index].Parameter.Value as List<int>; }
-      set { this.CommandParameters[ParameterNames.Index].Parameter.Value = value; }
+      get { return this.CommandParameters13[ParameterNames.Index].Parameter.Value as List<int>; }
+      set { this.CommandParameters13[ParameterNames.Index].Parameter.Value = value; }
     }
     
     [Description("Results.")]
     [Category("Data")]
     public List<double> Results 
     {
-      get { return this.CommandParameters[ParameterNames.Results].Parameter.Value as List<double>; }
-      set { this.CommandParameters[ParameterNames.Results].Parameter.Value = value; }
+      get { return this.CommandParameters13[ParameterNames.Results].Parameter.Value as List<double>; }
+      set { this.CommandParameters13[ParameterNames.Results].Parameter.Value = value; }
     }
     
     [Description("Search value")]
     [Category("Data")]
     public double Requested
     {
-      get { return this.CommandParameters[ParameterNames.Requested].Parameter.ValueAsDouble; }
-      set { this.CommandParameters[ParameterNames.Requested].Parameter.Value = value; }
+      get { return this.CommandParameters13[ParameterNames.Requested].Parameter.ValueAsDouble; }
+      set { this.CommandParameters13[ParameterNames.Requested].Parameter.Value = value; }
     }
 
     public InterpolationModes InterpolationMode { get; set; }
@@ -209,8 +209,8 @@ namespace LanvaVan.Maths.Commands.Filters
 
     public override void Validate(SimulatedData simulatorData, bool fix)
     {
-      simulatorData.ResultInfoList.AddRange(this.ValidateCommandParameterIsLinked(this.ExecCommand.CommandParameters[MathInterpolateLinear.ParameterNames.InputX], Properties.Resource.ValidationStringInputXNotLinked, fix));
-      simulatorData.ResultInfoList.AddRange(this.ValidateCommandParameterIsLinked(this.ExecCommand.CommandParameters[MathInterpolateLinear.ParameterNames.InputY], Properties.Resource.ValidationStringInputYNotLinked, fix));
+      simulatorData.ResultInfoList.AddRange(this.ValidateCommandParameterIsLinked(this.ExecCommand.CommandParameters13[MathInterpolateLinear.ParameterNames.InputX], Properties.Resource.ValidationStringInputXNotLinked, fix));
+      simulatorData.ResultInfoList.AddRange(this.ValidateCommandParameterIsLinked(this.ExecCommand.CommandParameters13[MathInterpolateLinear.ParameterNames.InputY], Properties.Resource.ValidationStringInputYNotLinked, fix));
       base.Validate(simulatorData, fix);
     }
   }

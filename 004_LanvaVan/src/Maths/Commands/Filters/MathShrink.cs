@@ -26,20 +26,20 @@ namespace LanvaVan.Maths.Commands.Filters
             // Registration order matters: NewSize, InputX and InputY are read back by position
             // through ParameterIndices (0, 1, 2), so these three must stay first and in this
             // order.
-            base.CommandParameters.Add(new CommandParameter("NewSize", "NewSize", new ParameterObject(100)));
-            base.CommandParameters.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            base.CommandParameters.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            base.CommandParameters.Add(new CommandParameter("ShrinkResultX", "ShrinkResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
-            base.CommandParameters.Add(new CommandParameter("ShrinkResultY", "ShrinkResultY", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
+            base.CommandParameters13.Add(new CommandParameter("NewSize", "NewSize", new ParameterObject(100)));
+            base.CommandParameters13.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            base.CommandParameters13.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            base.CommandParameters13.Add(new CommandParameter("ShrinkResultX", "ShrinkResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
+            base.CommandParameters13.Add(new CommandParameter("ShrinkResultY", "ShrinkResultY", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
             // Differential is the default method, so a new command needs NewSize of at least 3 to
             // pass validation.
-            base.CommandParameters.Add(new CommandParameter("ShrinkType", "ShrinkType", new ParameterObject(ShrinkMethod.Differential)));
+            base.CommandParameters13.Add(new CommandParameter("ShrinkType", "ShrinkType", new ParameterObject(ShrinkMethod.Differential)));
 
             // When an input is linked, its unit is taken over from the linked source parameter.
-            base.CommandParameters["InputX"].CopyUnitWhenLinking = true;
-            base.CommandParameters["InputY"].CopyUnitWhenLinking = true;
+            base.CommandParameters13["InputX"].CopyUnitWhenLinking = true;
+            base.CommandParameters13["InputY"].CopyUnitWhenLinking = true;
 
-            base.CommandParameters.SetParent(this);
+            base.CommandParameters13.SetParent(this);
         }
         #endregion
 
@@ -85,24 +85,24 @@ namespace LanvaVan.Maths.Commands.Filters
         {
           // Reads by position, not by name; relies on NewSize being the first registered
           // parameter.
-          get { return base.CommandParameters[(int)ParameterIndices.NewSize].Parameter.ValueAsInt; }
-          set { base.CommandParameters[(int)ParameterIndices.NewSize].Parameter.ValueAsInt = value; }
+          get { return base.CommandParameters13[(int)ParameterIndices.NewSize].Parameter.ValueAsInt; }
+          set { base.CommandParameters13[(int)ParameterIndices.NewSize].Parameter.ValueAsInt = value; }
         }
 
         [Description("InputX")]
         [Category("Data")]
         public IList InputX
         {
-          get { return base.CommandParameters[(int)ParameterIndices.InputX].Parameter.Value as IList; }
-          set { base.CommandParameters[(int)ParameterIndices.InputX].Parameter.Value = value; }
+          get { return base.CommandParameters13[(int)ParameterIndices.InputX].Parameter.Value as IList; }
+          set { base.CommandParameters13[(int)ParameterIndices.InputX].Parameter.Value = value; }
         }
 
         [Description("InputY")]
         [Category("Data")]
         public IList InputY
         {
-          get { return base.CommandParameters[(int)ParameterIndices.InputY].Parameter.Value as IList; }
-          set { base.CommandParameters[(int)ParameterIndices.InputY].Parameter.Value = value; }
+          get { return base.CommandParameters13[(int)ParameterIndices.InputY].Parameter.Value as IList; }
+          set { base.CommandParameters13[(int)ParameterIndices.InputY].Parameter.Value = value; }
         }
 
         [Description("ShrinkResultX")]
@@ -111,23 +111,23 @@ namespace LanvaVan.Maths.Commands.Filters
         {
           // The result and type properties are looked up by name, so they do not depend on
           // registration order.
-          get { return base.CommandParameters[ParameterNames.ShrinkResultX].Parameter.Value as IList; }
-          set { base.CommandParameters[ParameterNames.ShrinkResultX].Parameter.Value = value; }
+          get { return base.CommandParameters13[ParameterNames.ShrinkResultX].Parameter.Value as IList; }
+          set { base.CommandParameters13[ParameterNames.ShrinkResultX].Parameter.Value = value; }
         }
 
         [Description("ShrinkResultY")]
         [Category("Data")]
         public IList ShrinkResultY
         {
-          get { return base.CommandParameters[ParameterNames.ShrinkResultY].Parameter.Value as IList; }
-          set { base.CommandParameters[ParameterNames.ShrinkResultY].Parameter.Value = value; }
+          get { return base.CommandParameters13[ParameterNames.ShrinkResultY].Parameter.Value as IList; }
+          set { base.CommandParameters13[ParameterNames.ShrinkResultY].Parameter.Value = value; }
         }
 
         public ShrinkMethod ShrinkType
         {
             // Direct cast; the stored value must be a ShrinkMethod, as set in the constructor.
-            get { return (ShrinkMethod)base.CommandParameters[ParameterNames.ShrinkType].Parameter.Value; }
-            set { base.CommandParameters[ParameterNames.ShrinkType].Parameter.Value = value; }
+            get { return (ShrinkMethod)base.CommandParameters13[ParameterNames.ShrinkType].Parameter.Value; }
+            set { base.CommandParameters13[ParameterNames.ShrinkType].Parameter.Value = value; }
         }
 
         #endregion
@@ -191,8 +191,8 @@ namespace LanvaVan.Maths.Commands.Filters
         /// </summary>
         public override void Validate(SimulatedData simulatorData, bool fix)
         {
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputX"], Resource.ValidationStringInputXNotLinked, fix));
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputY"], Resource.ValidationStringInputYNotLinked, fix));
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputX"], Resource.ValidationStringInputXNotLinked, fix));
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputY"], Resource.ValidationStringInputYNotLinked, fix));
             // A reduced signal with fewer than two points has no span to cover.
             if (Shrink.NewSize < 2 && Shrink.ShrinkType != MathShrink.ShrinkMethod.Differential)
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, "Minimum size is 2", ExecCommand));

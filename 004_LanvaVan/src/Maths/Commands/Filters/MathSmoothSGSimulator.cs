@@ -18,9 +18,9 @@ namespace LanvaVan.Maths.Commands.Filters
         /// </summary>
         public override void Validate(SimulatedData simulatorData, bool fix)
         {
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputX"],
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputX"],
                                                                                     Resource.ValidationStringInputXNotLinked, fix));
-            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters["InputY"],
+            simulatorData.ResultInfoList.AddRange(ValidateCommandParameterIsLinked(ExecCommand.CommandParameters13["InputY"],
                                                                                     Resource.ValidationStringInputYNotLinked, fix));
 
             // A derivative order above the polynomial order is rejected, e.g. derivative 3 with a

@@ -30,30 +30,30 @@ namespace LanvaVan.Maths.Commands.Filters
             this.Name = "MathSmoothSavitzkyGolay";
             this.ViewDataID = Name;
 
-            CommandParameters.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            CommandParameters.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            CommandParameters.Add(new CommandParameter("DerivativeOrder", "DerivativeOrder", new ParameterObject(0)));
-            CommandParameters.Add(new CommandParameter("PolynomialOrder", "PolynomialOrder", new ParameterObject(2)));
-            CommandParameters.Add(new CommandParameter("NrPointsLeft", "NrPointsLeft", new ParameterObject(11)));
-            CommandParameters.Add(new CommandParameter("NrPointsRight", "NrPointsRight", new ParameterObject(11)));
+            CommandParameters13.Add(new CommandParameter("InputX", "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter("InputY", "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter("DerivativeOrder", "DerivativeOrder", new ParameterObject(0)));
+            CommandParameters13.Add(new CommandParameter("PolynomialOrder", "PolynomialOrder", new ParameterObject(2)));
+            CommandParameters13.Add(new CommandParameter("NrPointsLeft", "NrPointsLeft", new ParameterObject(11)));
+            CommandParameters13.Add(new CommandParameter("NrPointsRight", "NrPointsRight", new ParameterObject(11)));
 
-            CommandParameters["InputX"].CopyUnitWhenLinking = true;
-            CommandParameters["InputY"].CopyUnitWhenLinking = true;
+            CommandParameters13["InputX"].CopyUnitWhenLinking = true;
+            CommandParameters13["InputY"].CopyUnitWhenLinking = true;
 
             // Level2 is the default strength. Setting the points here overrides the 11/11
             // registered above with 4/4, so the default window is 4 + 4 + 1 = 9 points.
             SavitzkyGolayLevel sgt = SavitzkyGolayLevel.Level2;
-            CommandParameters.Add(new CommandParameter("SGLevel", "SGLevel", new ParameterObject(sgt)));
+            CommandParameters13.Add(new CommandParameter("SGLevel", "SGLevel", new ParameterObject(sgt)));
             // Must run after NrPointsLeft and NrPointsRight are registered, because it writes
             // through their properties.
             SetNrPointsLeftAndRight(sgt);
-            CommandParameters.Add(new CommandParameter("SpikeRejection", "SpikeRejection", new ParameterObject(true)));
-            CommandParameters.Add(new CommandParameter("SmoothResultX", "SmoothResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
-            CommandParameters.Add(new CommandParameter("SmoothResultY", "SmoothResultY", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter("SpikeRejection", "SpikeRejection", new ParameterObject(true)));
+            CommandParameters13.Add(new CommandParameter("SmoothResultX", "SmoothResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
+            CommandParameters13.Add(new CommandParameter("SmoothResultY", "SmoothResultY", new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Signal));
             // Drawable output built on each run; starts as null until DoWork assigns it.
-            CommandParameters.Add(new CommandParameter("PlotSmoothed", "PlotSmoothed", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
+            CommandParameters13.Add(new CommandParameter("PlotSmoothed", "PlotSmoothed", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
 
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
         #endregion
 
@@ -123,7 +123,7 @@ namespace LanvaVan.Maths.Commands.Filters
             PlotSmoothed = new ResultFreeDraw(SmoothResultX, SmoothResultY, SignalGenerator.GetAbscissaList(InputX.Count, 0.0d, 0.0d));
 
             // Only the first provider of InputY is used to name the parameters.
-            ICommandParameter dataProviderParameter = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["InputY"]).FirstOrDefault();
+            ICommandParameter dataProviderParameter = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["InputY"]).FirstOrDefault();
             RenameParameters(dataProviderParameter);
         }
 
@@ -144,19 +144,19 @@ namespace LanvaVan.Maths.Commands.Filters
             var source = sourceParameterY != null ? sourceParameterY.Parent : null;
             if (source != null && source != this)
             {
-                CommandParameters["InputY"].Text = "Input " + sourceParameterY.Text;
+                CommandParameters13["InputY"].Text = "Input " + sourceParameterY.Text;
 
-                CommandParameters["SmoothResultY"].Text = "Smoothed " + sourceParameterY.Text;
+                CommandParameters13["SmoothResultY"].Text = "Smoothed " + sourceParameterY.Text;
                 // The smoothed Y takes the unit of its source, matching the input's copied unit.
-                CommandParameters["SmoothResultY"].Unit = sourceParameterY.Unit;
+                CommandParameters13["SmoothResultY"].Unit = sourceParameterY.Unit;
                 
-                ICommandParameter sourceParameterX = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["InputX"]).FirstOrDefault();
+                ICommandParameter sourceParameterX = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["InputX"]).FirstOrDefault();
                 
                 // X falls back to the default resource texts and an empty unit when no X provider
                 // is linked.
-                CommandParameters["InputX"].Text = sourceParameterX != null ? "Input " + sourceParameterX.Text : Resource.InputX;
-                CommandParameters["SmoothResultX"].Text = sourceParameterX != null ? sourceParameterX.Text : Resource.ResultX;
-                CommandParameters["SmoothResultX"].Unit = sourceParameterX != null ? sourceParameterX.Unit : string.Empty;
+                CommandParameters13["InputX"].Text = sourceParameterX != null ? "Input " + sourceParameterX.Text : Resource.InputX;
+                CommandParameters13["SmoothResultX"].Text = sourceParameterX != null ? sourceParameterX.Text : Resource.ResultX;
+                CommandParameters13["SmoothResultX"].Unit = sourceParameterX != null ? sourceParameterX.Unit : string.Empty;
             }
         }
         
@@ -165,16 +165,16 @@ namespace LanvaVan.Maths.Commands.Filters
             // Removes only the parameters this command added dynamically; other parameters of the
             // destination stay.
             if (DestinationCommand != null)
-                DestinationCommand.CommandParameters.RemoveDynamic(this);
+                DestinationCommand.CommandParameters13.RemoveDynamic(this);
             DestinationCommand = null;
 
-            CommandParameters["SmoothResultX"].Text = Resource.ResultX;
-            CommandParameters["SmoothResultX"].Unit = string.Empty;
+            CommandParameters13["SmoothResultX"].Text = Resource.ResultX;
+            CommandParameters13["SmoothResultX"].Unit = string.Empty;
             
-            CommandParameters["InputX"].Text = Resource.InputX;
-            CommandParameters["InputY"].Text = Resource.InputY;
-            CommandParameters["SmoothResultY"].Text = Resource.MathSmoothSavitzkyGolay_SmoothResultY;
-            CommandParameters["SmoothResultY"].Unit = string.Empty;
+            CommandParameters13["InputX"].Text = Resource.InputX;
+            CommandParameters13["InputY"].Text = Resource.InputY;
+            CommandParameters13["SmoothResultY"].Text = Resource.MathSmoothSavitzkyGolay_SmoothResultY;
+            CommandParameters13["SmoothResultY"].Unit = string.Empty;
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace LanvaVan.Maths.Commands.Filters
         /// </summary>
         public void AddDestination()
         {
-            var sourceParameterY = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters["InputY"]).FirstOrDefault();
+            var sourceParameterY = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["InputY"]).FirstOrDefault();
             var source = sourceParameterY != null ? sourceParameterY.Parent : null;
             if (source != null && source != this)
             {
@@ -193,12 +193,12 @@ namespace LanvaVan.Maths.Commands.Filters
                 IExecCommand destination = (IExecCommand)CommandModel.FindDataParent(source, sourceParameterY);
                 DestinationCommand = destination;
                 // add parameter of this to destination:
-                var rangeParameter = CommandParameters["SmoothResultY"];
+                var rangeParameter = CommandParameters13["SmoothResultY"];
                 // deletes only dynamically added parameters of this command:
-                var parameterList = DestinationCommand.CommandParameters.RemoveDynamic(this);
+                var parameterList = DestinationCommand.CommandParameters13.RemoveDynamic(this);
                 if (!parameterList.Contains(rangeParameter))
                     parameterList.Add(rangeParameter);
-                DestinationCommand.CommandParameters.AddDynamic(this, parameterList);
+                DestinationCommand.CommandParameters13.AddDynamic(this, parameterList);
             }
             else // no source command found from which data are read -> remove this
                 RemoveDestination();
@@ -236,48 +236,48 @@ namespace LanvaVan.Maths.Commands.Filters
         [Category("Data")]
         public IList InputX
         {
-          get { return CommandParameters["InputX"].Parameter.Value as IList; }
-          set { CommandParameters["InputX"].Parameter.Value = value; }
+          get { return CommandParameters13["InputX"].Parameter.Value as IList; }
+          set { CommandParameters13["InputX"].Parameter.Value = value; }
         }
 
         [Description("InputY")]
         [Category("Data")]
         public IList InputY
         {
-          get { return CommandParameters["InputY"].Parameter.Value as IList; }
-          set { CommandParameters["InputY"].Parameter.Value = value; }
+          get { return CommandParameters13["InputY"].Parameter.Value as IList; }
+          set { CommandParameters13["InputY"].Parameter.Value = value; }
         }
 
         [Description("Order of differentation.")]
         [Category("Configuration")]
         public int DerivativeOrder
         {
-            get { return CommandParameters["DerivativeOrder"].Parameter.ValueAsInt; }
-            set { CommandParameters["DerivativeOrder"].Parameter.ValueAsInt = value; }
+            get { return CommandParameters13["DerivativeOrder"].Parameter.ValueAsInt; }
+            set { CommandParameters13["DerivativeOrder"].Parameter.ValueAsInt = value; }
         }
 
         [Description("Polynomial order.")]
         [Category("Configuration")]
         public int PolynomialOrder
         {
-            get { return CommandParameters["PolynomialOrder"].Parameter.ValueAsInt; }
-            set { CommandParameters["PolynomialOrder"].Parameter.ValueAsInt = value; }
+            get { return CommandParameters13["PolynomialOrder"].Parameter.ValueAsInt; }
+            set { CommandParameters13["PolynomialOrder"].Parameter.ValueAsInt = value; }
         }
 
         [Description("Number of points on the left to use for convolution.")]
         [Category("Configuration")]
         public int NrPointsLeft
         {
-            get { return CommandParameters["NrPointsLeft"].Parameter.ValueAsInt; }
-            set { CommandParameters["NrPointsLeft"].Parameter.ValueAsInt = value; }
+            get { return CommandParameters13["NrPointsLeft"].Parameter.ValueAsInt; }
+            set { CommandParameters13["NrPointsLeft"].Parameter.ValueAsInt = value; }
         }
 
         [Description("Number of points on the right to use for convolution.")]
         [Category("Configuration")]
         public int NrPointsRight
         {
-            get { return CommandParameters["NrPointsRight"].Parameter.ValueAsInt; }
-            set { CommandParameters["NrPointsRight"].Parameter.ValueAsInt = value; }
+            get { return CommandParameters13["NrPointsRight"].Parameter.ValueAsInt; }
+            set { CommandParameters13["NrPointsRight"].Parameter.ValueAsInt = value; }
         }
 
         [Description("Perform spike rejection filtering first before SG-smoothing.")]
@@ -285,8 +285,8 @@ namespace LanvaVan.Maths.Commands.Filters
         [TypeConverter(typeof(BooleanTypeConverter))]
         public bool SpikeRejection
         {
-          get { return CommandParameters["SpikeRejection"].Parameter.ValueAsBoolean; }
-          set { CommandParameters["SpikeRejection"].Parameter.ValueAsBoolean = value; }
+          get { return CommandParameters13["SpikeRejection"].Parameter.ValueAsBoolean; }
+          set { CommandParameters13["SpikeRejection"].Parameter.ValueAsBoolean = value; }
         }
 
         public class SGLevelTypeConverter : EnumTypeConverter<SavitzkyGolayLevel> 
@@ -316,10 +316,10 @@ namespace LanvaVan.Maths.Commands.Filters
         {
             // Stored as an int, so the value maps to SavitzkyGolayLevel by its numeric value (see
             // the enum numbers).
-            get { return (SavitzkyGolayLevel)CommandParameters["SGLevel"].Parameter.ValueAsInt; }
+            get { return (SavitzkyGolayLevel)CommandParameters13["SGLevel"].Parameter.ValueAsInt; }
             set 
             {  
-                CommandParameters["SGLevel"].Parameter.ValueAsInt = (int)value;
+                CommandParameters13["SGLevel"].Parameter.ValueAsInt = (int)value;
                 // Choosing a level overwrites the point counts; UserDefined leaves the current
                 // counts as they are, so they can be edited by hand.
                 SetNrPointsLeftAndRight(value);
@@ -357,16 +357,16 @@ namespace LanvaVan.Maths.Commands.Filters
         [Category("Data")]
         public List<double> SmoothResultX
         {
-          get { return CommandParameters["SmoothResultX"].Parameter.Value as List<double>; }
-          set { CommandParameters["SmoothResultX"].Parameter.Value = value; }
+          get { return CommandParameters13["SmoothResultX"].Parameter.Value as List<double>; }
+          set { CommandParameters13["SmoothResultX"].Parameter.Value = value; }
         }
 
         [Description("ResultY")]
         [Category("Data")]
         public List<double> SmoothResultY
         {
-          get { return CommandParameters["SmoothResultY"].Parameter.Value as List<double>; }
-          set { CommandParameters["SmoothResultY"].Parameter.Value = value; }
+          get { return CommandParameters13["SmoothResultY"].Parameter.Value as List<double>; }
+          set { CommandParameters13["SmoothResultY"].Parameter.Value = value; }
         }
 
         [Description("Smoothed drawable.")]
@@ -374,8 +374,8 @@ namespace LanvaVan.Maths.Commands.Filters
         public ResultFreeDraw PlotSmoothed
         {
           // Direct cast; the stored value is null or a ResultFreeDraw.
-          get { return (ResultFreeDraw)CommandParameters["PlotSmoothed"].Value; } 
-          set { CommandParameters["PlotSmoothed"].Value = value; }
+          get { return (ResultFreeDraw)CommandParameters13["PlotSmoothed"].Value; } 
+          set { CommandParameters13["PlotSmoothed"].Value = value; }
         }
         #endregion
 

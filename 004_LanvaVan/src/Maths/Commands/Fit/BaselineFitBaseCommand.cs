@@ -54,29 +54,29 @@ namespace LanvaVan.Maths.Commands.Fit
         /// </summary>
         public BaselineFitBaseCommand(FunctionBase fitting)
         {
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.InputX, "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.InputY, "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.Function, "Fitting", new ParameterObject(null), IParameterDirection.Out));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.NumberOfSteps, "NumberOfSteps", new ParameterObject(100), IParameterDirection.Out));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.UserDefinedPoints, "SelectedPoints", new ParameterObject(new List<ResultPoint>()), IParameterDirection.In, ParameterType.Drawable));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PlotFunction, "PlotFunction", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.FunctionDescription, "FunctionDescription", new ParameterObject(string.Empty), IParameterDirection.Out, ParameterType.None));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.PointSelectionStyle, "PointSelectionStyle", new ParameterObject(PointSelection.SnapToDataset), IParameterDirection.In));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), IParameterDirection.In, ParameterType.None)); 
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.ResultX, "ResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.CorrectedY, "CorrectedY", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
-            this.CommandParameters.Add(new CommandParameter(ParameterNames.FittedY, "FittedY", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputX, "InputX", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputY, "InputY", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.Function, "Fitting", new ParameterObject(null), IParameterDirection.Out));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.NumberOfSteps, "NumberOfSteps", new ParameterObject(100), IParameterDirection.Out));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.UserDefinedPoints, "SelectedPoints", new ParameterObject(new List<ResultPoint>()), IParameterDirection.In, ParameterType.Drawable));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PlotFunction, "PlotFunction", new ParameterObject(null), IParameterDirection.Out, ParameterType.Drawable));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.FunctionDescription, "FunctionDescription", new ParameterObject(string.Empty), IParameterDirection.Out, ParameterType.None));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.PointSelectionStyle, "PointSelectionStyle", new ParameterObject(PointSelection.SnapToDataset), IParameterDirection.In));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), IParameterDirection.In, ParameterType.None)); 
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.ResultX, "ResultX", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.CorrectedY, "CorrectedY", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
+            this.CommandParameters13.Add(new CommandParameter(ParameterNames.FittedY, "FittedY", new ParameterObject(new List<double>()), IParameterDirection.Out, string.Empty, ParameterType.Signal));
 
             this.Fitting = fitting;
 
             // Linking InputX or InputY to a source copies the source's unit. RenameParameters
             // relies on this when it labels the outputs after that source.
-            this.CommandParameters[ParameterNames.InputX].CopyUnitWhenLinking = true;
-            this.CommandParameters[ParameterNames.InputY].CopyUnitWhenLinking = true;
+            this.CommandParameters13[ParameterNames.InputX].CopyUnitWhenLinking = true;
+            this.CommandParameters13[ParameterNames.InputY].CopyUnitWhenLinking = true;
 
             // This must run after every parameter is added, so each one reports this command as
             // its parent. RenameParameters compares that parent against the source command.
-            this.CommandParameters.SetParent(this);
+            this.CommandParameters13.SetParent(this);
         }
 
         public override EnumCommandType Type
@@ -105,12 +105,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return (FunctionBase)this.CommandParameters[ParameterNames.Function].Value;
+                return (FunctionBase)this.CommandParameters13[ParameterNames.Function].Value;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.Function].Value = value;
+                this.CommandParameters13[ParameterNames.Function].Value = value;
             }
         }
 
@@ -118,12 +118,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return (int)this.CommandParameters[ParameterNames.NumberOfSteps].Value;
+                return (int)this.CommandParameters13[ParameterNames.NumberOfSteps].Value;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.NumberOfSteps].Value = value;
+                this.CommandParameters13[ParameterNames.NumberOfSteps].Value = value;
             }
         }
 
@@ -165,12 +165,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return (List<ResultPoint>)this.CommandParameters[ParameterNames.UserDefinedPoints].Value;
+                return (List<ResultPoint>)this.CommandParameters13[ParameterNames.UserDefinedPoints].Value;
             }
 
             private set
             {
-                this.CommandParameters[ParameterNames.UserDefinedPoints].Value = value;
+                this.CommandParameters13[ParameterNames.UserDefinedPoints].Value = value;
             }
         }
 
@@ -179,12 +179,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get 
             { 
-                return (ResultFunction<double>)this.CommandParameters[ParameterNames.PlotFunction].Value; 
+                return (ResultFunction<double>)this.CommandParameters13[ParameterNames.PlotFunction].Value; 
             }
 
             set 
             { 
-                this.CommandParameters[ParameterNames.PlotFunction].Value = value; 
+                this.CommandParameters13[ParameterNames.PlotFunction].Value = value; 
             }
         }
 
@@ -193,12 +193,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get 
             { 
-                return this.CommandParameters[ParameterNames.FunctionDescription].ValueAsString; 
+                return this.CommandParameters13[ParameterNames.FunctionDescription].ValueAsString; 
             }
             
             set 
             { 
-                this.CommandParameters[ParameterNames.FunctionDescription].Value = value; 
+                this.CommandParameters13[ParameterNames.FunctionDescription].Value = value; 
             }
         }
 
@@ -207,12 +207,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return this.CommandParameters[ParameterNames.ResultX].Value as List<double>;
+                return this.CommandParameters13[ParameterNames.ResultX].Value as List<double>;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.ResultX].Value = value;
+                this.CommandParameters13[ParameterNames.ResultX].Value = value;
             }
         }
 
@@ -221,12 +221,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return this.CommandParameters[ParameterNames.FittedY].Value as List<double>;
+                return this.CommandParameters13[ParameterNames.FittedY].Value as List<double>;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.FittedY].Value = value;
+                this.CommandParameters13[ParameterNames.FittedY].Value = value;
             }
         }
 
@@ -235,20 +235,20 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return this.CommandParameters[ParameterNames.CorrectedY].Value as List<double>;
+                return this.CommandParameters13[ParameterNames.CorrectedY].Value as List<double>;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.CorrectedY].Value = value;
+                this.CommandParameters13[ParameterNames.CorrectedY].Value = value;
             }
         }
 
         [Category("Data")]
         public System.Collections.IList InputX
         {
-            get { return (System.Collections.IList)this.CommandParameters[ParameterNames.InputX].Value; }
-            set { this.CommandParameters[ParameterNames.InputX].Value = value; }
+            get { return (System.Collections.IList)this.CommandParameters13[ParameterNames.InputX].Value; }
+            set { this.CommandParameters13[ParameterNames.InputX].Value = value; }
         }
 
         [Category("Data")]
@@ -256,12 +256,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return (System.Collections.IList) this.CommandParameters[ParameterNames.InputY].Value;
+                return (System.Collections.IList) this.CommandParameters13[ParameterNames.InputY].Value;
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.InputY].Value = value;
+                this.CommandParameters13[ParameterNames.InputY].Value = value;
             }
         }
 
@@ -270,12 +270,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get
             {
-                return (PointSelection)(this.CommandParameters[ParameterNames.PointSelectionStyle].Value);
+                return (PointSelection)(this.CommandParameters13[ParameterNames.PointSelectionStyle].Value);
             }
 
             set
             {
-                this.CommandParameters[ParameterNames.PointSelectionStyle].Value = value;
+                this.CommandParameters13[ParameterNames.PointSelectionStyle].Value = value;
             }
         }
 
@@ -284,12 +284,12 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             get 
             { 
-                return this.CommandParameters[ParameterNames.NrOfSignificants].ValueAsInt; 
+                return this.CommandParameters13[ParameterNames.NrOfSignificants].ValueAsInt; 
             }
             
             set 
             { 
-                this.CommandParameters[ParameterNames.NrOfSignificants].Value = value;
+                this.CommandParameters13[ParameterNames.NrOfSignificants].Value = value;
             }
         }
 
@@ -335,8 +335,8 @@ namespace LanvaVan.Maths.Commands.Fit
 
                     try
                     {
-                        ICommandParameter paramX = this.CommandParameters[nameX];
-                        ICommandParameter paramY = this.CommandParameters[nameY];
+                        ICommandParameter paramX = this.CommandParameters13[nameX];
+                        ICommandParameter paramY = this.CommandParameters13[nameY];
                         XYPosition point = new XYPosition(-1, paramX.ValueAsDouble, paramY.ValueAsDouble);
                         this.SelectedPoints.Add(point);
                     }
@@ -433,9 +433,9 @@ namespace LanvaVan.Maths.Commands.Fit
                             // such a parameter are dropped. UpdateDynamicCommandParameters creates
                             // these parameters.
                             string name = Excel.GetColumnName(i);
-                            if (this.CommandParameters.Contains(name))
+                            if (this.CommandParameters13.Contains(name))
                             {
-                                this.CommandParameters[name].Value = this.Fitting.Function.Coefficients[i];
+                                this.CommandParameters13[name].Value = this.Fitting.Function.Coefficients[i];
                             }
                         }
 
@@ -492,7 +492,7 @@ namespace LanvaVan.Maths.Commands.Fit
             }
 
             // Runs even when no fit was made, so output labels follow the currently linked source.
-            par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters[ParameterNames.InputY]).FirstOrDefault();
+            par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters13[ParameterNames.InputY]).FirstOrDefault();
             this.RenameParameters(par);
         }
 
@@ -517,17 +517,17 @@ namespace LanvaVan.Maths.Commands.Fit
             // when source command is not this command then destination exist
             if (source != null && source != this)
             {
-                this.CommandParameters[ParameterNames.InputY].Text = "Input " + sourceParameterY.Text;
-                this.CommandParameters[ParameterNames.CorrectedY].Text = "Baseline corrected " + sourceParameterY.Text;
-                this.CommandParameters[ParameterNames.FittedY].Text = "Fitted " + sourceParameterY.Text;
-                this.CommandParameters[ParameterNames.CorrectedY].Unit = sourceParameterY.Unit;
+                this.CommandParameters13[ParameterNames.InputY].Text = "Input " + sourceParameterY.Text;
+                this.CommandParameters13[ParameterNames.CorrectedY].Text = "Baseline corrected " + sourceParameterY.Text;
+                this.CommandParameters13[ParameterNames.FittedY].Text = "Fitted " + sourceParameterY.Text;
+                this.CommandParameters13[ParameterNames.CorrectedY].Unit = sourceParameterY.Unit;
 
-                ICommandParameter par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters[ParameterNames.InputX]).FirstOrDefault();
+                ICommandParameter par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters13[ParameterNames.InputX]).FirstOrDefault();
                 // When InputX has no source, the default resource names and an empty unit are
                 // used.
-                this.CommandParameters[ParameterNames.InputX].Text = par == null ? Resource.InputX : "Input " + par.Text;
-                this.CommandParameters[ParameterNames.ResultX].Text = par == null ? Resource.ResultX : par.Text;
-                this.CommandParameters[ParameterNames.ResultX].Unit = par == null ? string.Empty : par.Unit;
+                this.CommandParameters13[ParameterNames.InputX].Text = par == null ? Resource.InputX : "Input " + par.Text;
+                this.CommandParameters13[ParameterNames.ResultX].Text = par == null ? Resource.ResultX : par.Text;
+                this.CommandParameters13[ParameterNames.ResultX].Unit = par == null ? string.Empty : par.Unit;
             }
         }
 
@@ -541,19 +541,19 @@ namespace LanvaVan.Maths.Commands.Fit
             {
                 // Removes every dynamic parameter this command had registered in the destination,
                 // not only CorrectedY.
-                this.DestinationCommand.CommandParameters.RemoveDynamic(this);
+                this.DestinationCommand.CommandParameters13.RemoveDynamic(this);
             }
 
             // The default labels and empty units are restored, undoing RenameParameters.
             this.DestinationCommand = null;
-            this.CommandParameters[ParameterNames.ResultX].Text = Resource.ResultX;
-            this.CommandParameters[ParameterNames.ResultX].Unit = string.Empty;
-            this.CommandParameters[ParameterNames.InputX].Text = Resource.InputX;
+            this.CommandParameters13[ParameterNames.ResultX].Text = Resource.ResultX;
+            this.CommandParameters13[ParameterNames.ResultX].Unit = string.Empty;
+            this.CommandParameters13[ParameterNames.InputX].Text = Resource.InputX;
 
-            this.CommandParameters[ParameterNames.InputY].Text = Resource.InputY;
-            this.CommandParameters[ParameterNames.FittedY].Text = Resource.FittedY;
-            this.CommandParameters[ParameterNames.CorrectedY].Text = Resource.BaselineFitCommand_CorrectedY;
-            this.CommandParameters[ParameterNames.CorrectedY].Unit = string.Empty;
+            this.CommandParameters13[ParameterNames.InputY].Text = Resource.InputY;
+            this.CommandParameters13[ParameterNames.FittedY].Text = Resource.FittedY;
+            this.CommandParameters13[ParameterNames.CorrectedY].Text = Resource.BaselineFitCommand_CorrectedY;
+            this.CommandParameters13[ParameterNames.CorrectedY].Unit = string.Empty;
         }
 
         /// <summary>
@@ -563,7 +563,7 @@ namespace LanvaVan.Maths.Commands.Fit
         {
             // The destination is found from the command that provides InputY. With no such
             // command, or when the provider is this command, everything is detached.
-            ICommandParameter par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters[ParameterNames.InputY]).FirstOrDefault();
+            ICommandParameter par = CommandModel.FindAllDataProviderCommandParameters(this, this.CommandParameters13[ParameterNames.InputY]).FirstOrDefault();
             IExecCommand source = par == null ? null : par.Parent;
 
             if (source == null || source == this) // no source @ reset
@@ -577,15 +577,15 @@ namespace LanvaVan.Maths.Commands.Fit
             ICommand dest = CommandModel.FindDataParent(source, par);
             this.DestinationCommand = (IExecCommand)dest;
 
-            ICommandParameter corr = this.CommandParameters[ParameterNames.CorrectedY];
+            ICommandParameter corr = this.CommandParameters13[ParameterNames.CorrectedY];
             // The current set is taken out, CorrectedY is added once, and the set is put back.
             // Calling this repeatedly therefore never shares the signal twice.
-            CommandParameters d = this.DestinationCommand.CommandParameters.RemoveDynamic(this);
+            CommandParameters13 d = this.DestinationCommand.CommandParameters13.RemoveDynamic(this);
             if (d.Contains(corr) == false)
             {
                 d.Add(corr); // use override from Hashtable
             }
-            this.DestinationCommand.CommandParameters.AddDynamic(this, d);
+            this.DestinationCommand.CommandParameters13.AddDynamic(this, d);
         }
 
         #region Parent
@@ -637,9 +637,9 @@ namespace LanvaVan.Maths.Commands.Fit
 
             // Coefficient parameters are zeroed, not removed. CorrectedY is excluded because it
             // holds a list, not a number.
-            foreach (ICommandParameter par in this.CommandParameters.GetDynamic(this))
+            foreach (ICommandParameter par in this.CommandParameters13.GetDynamic(this))
             {
-                if (par != this.CommandParameters[ParameterNames.CorrectedY])
+                if (par != this.CommandParameters13[ParameterNames.CorrectedY])
                 {
                     par.Value = 0.0;
                 }
@@ -684,9 +684,9 @@ namespace LanvaVan.Maths.Commands.Fit
         /// </summary>
         public void UpdateXandYCommandParameters(IEnumerable<XYPosition> points)
         {
-            foreach (ICommandParameter item in this.CommandParameters.Where(p => p.Name.StartsWith("X ") || p.Name.StartsWith("Y ")).ToList())
+            foreach (ICommandParameter item in this.CommandParameters13.Where(p => p.Name.StartsWith("X ") || p.Name.StartsWith("Y ")).ToList())
             {
-                this.CommandParameters.Remove(item);
+                this.CommandParameters13.Remove(item);
             }
 
             this.AddXandYParameters(points);
@@ -700,8 +700,8 @@ namespace LanvaVan.Maths.Commands.Fit
         public void UpdateDynamicCommandParameters()
         {
             // save
-            ICommandParameter currentY = this.CommandParameters[ParameterNames.CorrectedY];
-            CommandParameters cpp = this.CommandParameters.RemoveDynamic(this);
+            ICommandParameter currentY = this.CommandParameters13[ParameterNames.CorrectedY];
+            CommandParameters13 cpp = this.CommandParameters13.RemoveDynamic(this);
 
             bool containsY = cpp.Contains(currentY);
             if (containsY)
@@ -732,7 +732,7 @@ namespace LanvaVan.Maths.Commands.Fit
                 cpp.Add(currentY);
             }
 
-            this.CommandParameters.AddDynamic(this, cpp);
+            this.CommandParameters13.AddDynamic(this, cpp);
         }
 
         /// <summary>
@@ -770,15 +770,15 @@ namespace LanvaVan.Maths.Commands.Fit
             foreach (XYPosition position in points)
             {
                 string nameX = "X " + count;
-                if (!this.CommandParameters.Contains(nameX))
+                if (!this.CommandParameters13.Contains(nameX))
                 {
-                    this.CommandParameters.Add(new CommandParameter(this, nameX, nameX, new ParameterObject(position.X), IParameterDirection.In, string.Empty, ParameterType.Signal));
+                    this.CommandParameters13.Add(new CommandParameter(this, nameX, nameX, new ParameterObject(position.X), IParameterDirection.In, string.Empty, ParameterType.Signal));
                 }
 
                 string nameY = "Y " + count;
-                if (!this.CommandParameters.Contains(nameY))
+                if (!this.CommandParameters13.Contains(nameY))
                 {
-                    this.CommandParameters.Add(new CommandParameter(this, nameY, nameY, new ParameterObject(position.Y), IParameterDirection.In, string.Empty, ParameterType.Signal));
+                    this.CommandParameters13.Add(new CommandParameter(this, nameY, nameY, new ParameterObject(position.Y), IParameterDirection.In, string.Empty, ParameterType.Signal));
                 }
 
                 count++;

@@ -22,10 +22,10 @@ namespace LanvaVan.Maths.Commands.Fit
       this.Name = "CircleFitCommand";
       this.ViewDataID = this.Name;
 
-      this.CommandParameters.Add(new CommandParameter("CentreX", "CentreX", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      this.CommandParameters.Add(new CommandParameter("CentreY", "CentreY", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      this.CommandParameters.Add(new CommandParameter("CentreAngle", "CentreAngle", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.Add(new CommandParameter("CentreX", "CentreX", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("CentreY", "CentreY", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("CentreAngle", "CentreAngle", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.SetParent(this);
 
       this.UpdateDynamicCommandParameters();
     }
@@ -77,24 +77,24 @@ namespace LanvaVan.Maths.Commands.Fit
     // ReSharper disable UnusedParameter.Local
     private void Repair(StreamingContext context)
     {
-      if (!this.CommandParameters.Contains("CentreX"))
+      if (!this.CommandParameters13.Contains("CentreX"))
       {
-        this.CommandParameters.Add(new CommandParameter("CentreX", "CentreX", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+        this.CommandParameters13.Add(new CommandParameter("CentreX", "CentreX", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
         // The parent is set for each added parameter one by one, because SetParent is not called
         // on this path.
-        this.CommandParameters["CentreX"].Parent = this;
+        this.CommandParameters13["CentreX"].Parent = this;
       }
 
-      if (!this.CommandParameters.Contains("CentreY"))
+      if (!this.CommandParameters13.Contains("CentreY"))
       {
-        this.CommandParameters.Add(new CommandParameter("CentreY", "CentreY", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-        this.CommandParameters["CentreY"].Parent = this;
+        this.CommandParameters13.Add(new CommandParameter("CentreY", "CentreY", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+        this.CommandParameters13["CentreY"].Parent = this;
       }
 
-      if (!this.CommandParameters.Contains("CentreAngle"))
+      if (!this.CommandParameters13.Contains("CentreAngle"))
       {
-        this.CommandParameters.Add(new CommandParameter("CentreAngle", "CentreAngle", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-        this.CommandParameters["CentreAngle"].Parent = this;
+        this.CommandParameters13.Add(new CommandParameter("CentreAngle", "CentreAngle", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+        this.CommandParameters13["CentreAngle"].Parent = this;
       }
     }
     // ReSharper restore UnusedParameter.Local
@@ -104,12 +104,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["CentreX"].ValueAsDouble;
+        return this.CommandParameters13["CentreX"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["CentreX"].Value = value;
+        this.CommandParameters13["CentreX"].Value = value;
       }
     }
 
@@ -117,12 +117,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["CentreY"].ValueAsDouble;
+        return this.CommandParameters13["CentreY"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["CentreY"].Value = value;
+        this.CommandParameters13["CentreY"].Value = value;
       }
     }
 
@@ -130,12 +130,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["CentreAngle"].ValueAsDouble;
+        return this.CommandParameters13["CentreAngle"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["CentreAngle"].Value = value;
+        this.CommandParameters13["CentreAngle"].Value = value;
       }
     }
 

@@ -24,17 +24,17 @@ namespace LanvaVan.Maths.Commands.Fit
 
       // The base InputX and InputY are passed below as the frequency and the imaginary part. This
       // extra input supplies the real part.
-      this.CommandParameters.Add(new CommandParameter("InputZ", "InputZ", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
-      this.CommandParameters.Add(new CommandParameter("CPE", "CPE", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      this.CommandParameters.Add(new CommandParameter("Rp", "Rp", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
-      this.CommandParameters.Add(new CommandParameter("Rs", "Rs", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("InputZ", "InputZ", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Signal));
+      this.CommandParameters13.Add(new CommandParameter("CPE", "CPE", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("Rp", "Rp", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("Rs", "Rs", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
       // WMax is an output but has ParameterType.None rather than Result, unlike the other outputs.
-      this.CommandParameters.Add(new CommandParameter("WMax", "WMax", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.None));
-      this.CommandParameters.Add(new CommandParameter("n", "n", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+      this.CommandParameters13.Add(new CommandParameter("WMax", "WMax", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.None));
+      this.CommandParameters13.Add(new CommandParameter("n", "n", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
 
-      this.CommandParameters["InputZ"].CopyUnitWhenLinking = true;
+      this.CommandParameters13["InputZ"].CopyUnitWhenLinking = true;
 
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.SetParent(this);
     }
 
     [Category("Result")]
@@ -42,12 +42,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return (IList)this.CommandParameters["InputZ"].Value;
+        return (IList)this.CommandParameters13["InputZ"].Value;
       }
 
       set
       {
-        this.CommandParameters["InputZ"].Value = value;
+        this.CommandParameters13["InputZ"].Value = value;
       }
     }
 
@@ -56,12 +56,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["CPE"].ValueAsDouble;
+        return this.CommandParameters13["CPE"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["CPE"].Value = value;
+        this.CommandParameters13["CPE"].Value = value;
       }
     }
 
@@ -70,12 +70,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["Rp"].ValueAsDouble;
+        return this.CommandParameters13["Rp"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["Rp"].Value = value;
+        this.CommandParameters13["Rp"].Value = value;
       }
     }
 
@@ -84,12 +84,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["Rs"].ValueAsDouble;
+        return this.CommandParameters13["Rs"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["Rs"].Value = value;
+        this.CommandParameters13["Rs"].Value = value;
       }
     }
 
@@ -98,12 +98,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["WMax"].ValueAsDouble;
+        return this.CommandParameters13["WMax"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["WMax"].Value = value;
+        this.CommandParameters13["WMax"].Value = value;
       }
     }
 
@@ -112,12 +112,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["n"].ValueAsDouble;
+        return this.CommandParameters13["n"].ValueAsDouble;
       }
 
       set
       {
-        this.CommandParameters["n"].Value = value;
+        this.CommandParameters13["n"].Value = value;
       }
     }
 

@@ -21,8 +21,8 @@ namespace LanvaVan.Maths.Commands.Fit
       this.Name = "ExponentialFitCommand";
       this.ViewDataID = this.Name;
 
-      this.CommandParameters.Add(new CommandParameter("UseOffset", "UseOffset", new ParameterObject(true), IParameterDirection.Out, string.Empty, ParameterType.None));
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.Add(new CommandParameter("UseOffset", "UseOffset", new ParameterObject(true), IParameterDirection.Out, string.Empty, ParameterType.None));
+      this.CommandParameters13.SetParent(this);
 
       this.UpdateDynamicCommandParameters();
     }
@@ -32,14 +32,14 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["UseOffset"].ValueAsBoolean;
+        return this.CommandParameters13["UseOffset"].ValueAsBoolean;
       }
 
       set
       {
         // The stored parameter and the fitting object must be updated together. Otherwise the
         // saved setting and the fit would differ.
-        this.CommandParameters["UseOffset"].Value = value;
+        this.CommandParameters13["UseOffset"].Value = value;
         ((Exponential)this.Fitting).UseOffset = value;
       }
     }

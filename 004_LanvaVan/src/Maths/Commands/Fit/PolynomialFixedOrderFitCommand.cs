@@ -20,8 +20,8 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       this.Name = "PolynomialFixedOrderFitCommand";
       this.ViewDataID = this.Name;
-      this.CommandParameters.Add(new CommandParameter("PolynomialFixedOrder", "PolynomialFixedOrder", new ParameterObject(1), IParameterDirection.In));
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.Add(new CommandParameter("PolynomialFixedOrder", "PolynomialFixedOrder", new ParameterObject(1), IParameterDirection.In));
+      this.CommandParameters13.SetParent(this);
 
       this.UpdateDynamicCommandParameters();
     }
@@ -31,12 +31,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["PolynomialFixedOrder"].ValueAsInt;
+        return this.CommandParameters13["PolynomialFixedOrder"].ValueAsInt;
       }
 
       set
       {
-        this.CommandParameters["PolynomialFixedOrder"].Value = value;
+        this.CommandParameters13["PolynomialFixedOrder"].Value = value;
         ((PolynomialKnownOrder)this.Fitting).PolynomialOrder = value;
         // The number of coefficients depends on the order, so the dynamic parameters are rebuilt
         // after every change.

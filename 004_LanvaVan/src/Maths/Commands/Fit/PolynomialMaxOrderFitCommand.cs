@@ -22,8 +22,8 @@ namespace LanvaVan.Maths.Commands.Fit
       this.Name = "PolynomialMaxOrderFitCommand";
       this.ViewDataID = this.Name;
 
-      this.CommandParameters.Add(new CommandParameter("PolynomialMaximumOrder", "PolynomialMaximumOrder", new ParameterObject(1), IParameterDirection.In));
-      this.CommandParameters.SetParent(this);
+      this.CommandParameters13.Add(new CommandParameter("PolynomialMaximumOrder", "PolynomialMaximumOrder", new ParameterObject(1), IParameterDirection.In));
+      this.CommandParameters13.SetParent(this);
 
       this.UpdateDynamicCommandParameters();
     }
@@ -33,12 +33,12 @@ namespace LanvaVan.Maths.Commands.Fit
     {
       get
       {
-        return this.CommandParameters["PolynomialMaximumOrder"].ValueAsInt;
+        return this.CommandParameters13["PolynomialMaximumOrder"].ValueAsInt;
       }
 
       set
       {
-        this.CommandParameters["PolynomialMaximumOrder"].Value = value;
+        this.CommandParameters13["PolynomialMaximumOrder"].Value = value;
         ((PolynomialUnknownOrder)this.Fitting).PolynomialMaxOrder = value;
         // Rebuilds the dynamic coefficient parameters so that they match the new maximum order.
         this.UpdateDynamicCommandParameters();

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using LanvaVan.Utils;
 
 namespace LanvaVan.Maths.Commands.Generators
 {

@@ -32,33 +32,33 @@ namespace LanvaVan.Maths.Commands.Generators
 
                 // Filename is flagged as a Result parameter; OnDeserialized adds the same flag to
                 // older saved commands that lack it.
-                CommandParameters.Add(new CommandParameter("Filename", "Filename", new ParameterObject("Filename"),
+                CommandParameters13.Add(new CommandParameter("Filename", "Filename", new ParameterObject("Filename"),
                     ParameterType.Result));
-                CommandParameters.Add(new CommandParameter("Frequency", "Frequency",
+                CommandParameters13.Add(new CommandParameter("Frequency", "Frequency",
                     new ParameterObject(new List<double>()),
                     IParameterDirection.Out, ParameterType.Signal));
-                CommandParameters.Add(new CommandParameter("H_Real", "H_Real", new ParameterObject(new List<double>()),
+                CommandParameters13.Add(new CommandParameter("H_Real", "H_Real", new ParameterObject(new List<double>()),
                     IParameterDirection.Out, "", ParameterType.Signal));
-                CommandParameters.Add(new CommandParameter("H_Imaginary", "H_Imaginary",
+                CommandParameters13.Add(new CommandParameter("H_Imaginary", "H_Imaginary",
                     new ParameterObject(new List<double>()),
                     IParameterDirection.Out, "", ParameterType.Signal));
-                CommandParameters.Add(new CommandParameter("H_Modulus",
+                CommandParameters13.Add(new CommandParameter("H_Modulus",
                     "H_Modulus", new ParameterObject(new List<double>()),
                     IParameterDirection.Out, "", ParameterType.Signal));
                 // H_Argument is the only output registered with ParameterType.None rather than
                 // Signal.
-                CommandParameters.Add(new CommandParameter("H_Argument",
+                CommandParameters13.Add(new CommandParameter("H_Argument",
                     "H_Argument", new ParameterObject(new List<double>()),
                     IParameterDirection.Out, "", ParameterType.None));
-                CommandParameters.Add(new CommandParameter("H_Phase", "H_Phase",
+                CommandParameters13.Add(new CommandParameter("H_Phase", "H_Phase",
                     new ParameterObject(new List<double>()),
                     IParameterDirection.Out, "", ParameterType.Signal));
 
-                CommandParameters.Add(new CommandParameter("Scan", "Scan",
+                CommandParameters13.Add(new CommandParameter("Scan", "Scan",
                     new ParameterObject(new List<int>()),
                     IParameterDirection.Out, "", ParameterType.Signal));
                 // Must run after all parameters are added so each one gets this command as parent.
-                CommandParameters.SetParent(this);
+                CommandParameters13.SetParent(this);
             }
             #endregion
 
@@ -150,8 +150,8 @@ namespace LanvaVan.Maths.Commands.Generators
             [Editor(typeof(FileSelectionEditor), typeof(UITypeEditor))]
             public string Filename
             {
-                get { return CommandParameters[(int)ParameterIndices.Filename].Parameter.ValueAsString; }
-                set { CommandParameters[(int)ParameterIndices.Filename].Parameter.ValueAsString = value; }
+                get { return CommandParameters13[(int)ParameterIndices.Filename].Parameter.ValueAsString; }
+                set { CommandParameters13[(int)ParameterIndices.Filename].Parameter.ValueAsString = value; }
             }
 
             /// <summary>
@@ -163,9 +163,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[(int)ParameterIndices.Frequencies].Parameter.Value as List<double>;
+                    return CommandParameters13[(int)ParameterIndices.Frequencies].Parameter.Value as List<double>;
                 }
-                set { CommandParameters[(int)ParameterIndices.Frequencies].Parameter.Value = value; }
+                set { CommandParameters13[(int)ParameterIndices.Frequencies].Parameter.Value = value; }
             }
 
             [Category("Data")]
@@ -173,9 +173,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.H_Real].Value as List<double>;
+                    return CommandParameters13[ParameterNames.H_Real].Value as List<double>;
                 }
-                set { CommandParameters[ParameterNames.H_Real].Value = value; }
+                set { CommandParameters13[ParameterNames.H_Real].Value = value; }
             }
 
             [Category("Data")]
@@ -183,9 +183,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.H_Imaginary].Value as List<double>;
+                    return CommandParameters13[ParameterNames.H_Imaginary].Value as List<double>;
                 }
-                set { CommandParameters[ParameterNames.H_Imaginary].Value = value; }
+                set { CommandParameters13[ParameterNames.H_Imaginary].Value = value; }
             }
 
             [Category("Data")]
@@ -193,9 +193,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.H_Modulus].Value as List<double>;
+                    return CommandParameters13[ParameterNames.H_Modulus].Value as List<double>;
                 }
-                set { CommandParameters[ParameterNames.H_Modulus].Value = value; }
+                set { CommandParameters13[ParameterNames.H_Modulus].Value = value; }
             }
 
             [Category("Data")]
@@ -203,9 +203,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.H_Argument].Value as List<double>;
+                    return CommandParameters13[ParameterNames.H_Argument].Value as List<double>;
                 }
-                set { CommandParameters[ParameterNames.H_Argument].Value = value; }
+                set { CommandParameters13[ParameterNames.H_Argument].Value = value; }
             }
 
             [Category("Data")]
@@ -213,9 +213,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.H_Phase].Value as List<double>;
+                    return CommandParameters13[ParameterNames.H_Phase].Value as List<double>;
                 }
-                set { CommandParameters[ParameterNames.H_Phase].Value = value; }
+                set { CommandParameters13[ParameterNames.H_Phase].Value = value; }
             }
 
             [Category("Data")]
@@ -223,9 +223,9 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 get
                 {
-                    return CommandParameters[ParameterNames.Scan].Value as List<int>;
+                    return CommandParameters13[ParameterNames.Scan].Value as List<int>;
                 }
-                set { CommandParameters[ParameterNames.Scan].Value = value; }
+                set { CommandParameters13[ParameterNames.Scan].Value = value; }
             }
             #endregion
 
@@ -267,7 +267,7 @@ namespace LanvaVan.Maths.Commands.Generators
             [OnDeserialized]
             void OnDeserialized(StreamingContext context)
             {
-                var filenameParameter = CommandParameters[ParameterNames.Filename];
+                var filenameParameter = CommandParameters13[ParameterNames.Filename];
                 if (filenameParameter != null)
                 {
                     if (!filenameParameter.ParameterType.HasFlag(ParameterType.Result))
@@ -281,14 +281,14 @@ namespace LanvaVan.Maths.Commands.Generators
                     _resultInfo = new List<ResultInfo>();
                 }
 
-                if (!CommandParameters.Contains(ParameterNames.Scan))
+                if (!CommandParameters13.Contains(ParameterNames.Scan))
                 {
-                    CommandParameters.Add(new CommandParameter("Scan", "Scan",
+                    CommandParameters13.Add(new CommandParameter("Scan", "Scan",
                         new ParameterObject(new List<int>()),
                         IParameterDirection.Out, "", ParameterType.Signal));
                     // Parameters added here need their parent set by hand, because SetParent is
                     // only called in the constructor.
-                    CommandParameters[ParameterNames.Scan].Parent = this;
+                    CommandParameters13[ParameterNames.Scan].Parent = this;
                 }
             }
     }

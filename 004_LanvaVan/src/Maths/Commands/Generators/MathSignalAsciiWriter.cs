@@ -108,7 +108,7 @@ namespace LanvaVan.Maths.Commands.Generators
 				// is one; otherwise it keeps its own text.
 				if( command.Parent != null )
 				{
-					foreach( var link in command.Parent.FindAllReferencingCommandParameters( command ) )
+					foreach( var link in CommandModel.FindAllReferencingCommandParameters( command.Parent, command ) )
 					{
 						if( link.Direction == IParameterDirection.Out )
 						{

@@ -25,32 +25,32 @@ namespace LanvaVan.Maths.Commands.Generators
         {
             Name = "MathSignalGenerator";
             ViewDataID = Name;
-            CommandParameters.Add(new CommandParameter("ResultLength", "ResultLength", new ParameterObject(100)));
-            CommandParameters.Add(new CommandParameter("NumberOfPeriods", "NumberOfPeriods",
+            CommandParameters13.Add(new CommandParameter("ResultLength", "ResultLength", new ParameterObject(100)));
+            CommandParameters13.Add(new CommandParameter("NumberOfPeriods", "NumberOfPeriods",
                                                        new ParameterObject(1.0d)));
-            CommandParameters.Add(new CommandParameter("Phase", "Phase",
+            CommandParameters13.Add(new CommandParameter("Phase", "Phase",
                                                        new ParameterObject(0.0d)));
-            CommandParameters.Add(new CommandParameter("MinimumY", "MinimumY", new ParameterObject(-1.0d)));
-            CommandParameters.Add(new CommandParameter("MaximumY", "MaximumY",
+            CommandParameters13.Add(new CommandParameter("MinimumY", "MinimumY", new ParameterObject(-1.0d)));
+            CommandParameters13.Add(new CommandParameter("MaximumY", "MaximumY",
                                                        new ParameterObject(1.0d)));
-            CommandParameters.Add(new CommandParameter("SignalType", "SignalType",
+            CommandParameters13.Add(new CommandParameter("SignalType", "SignalType",
                                                        new ParameterObject(SignalGenerator.SignalType.Sine)));
-            CommandParameters.Add(new CommandParameter("MinimumX", "MinimumX", new ParameterObject(0.0d)));
-            CommandParameters.Add(new CommandParameter("MaximumX", "MaximumX",
+            CommandParameters13.Add(new CommandParameter("MinimumX", "MinimumX", new ParameterObject(0.0d)));
+            CommandParameters13.Add(new CommandParameter("MaximumX", "MaximumX",
                                                        new ParameterObject(1.0d)));
-            CommandParameters.Add(new CommandParameter("ResultX", "ResultX",
+            CommandParameters13.Add(new CommandParameter("ResultX", "ResultX",
                                                        new ParameterObject(new List<double>()),
                                                        IParameterDirection.Out, ParameterType.Signal));
-            CommandParameters.Add(new CommandParameter("ResultY", "ResultY",
+            CommandParameters13.Add(new CommandParameter("ResultY", "ResultY",
                                                        new ParameterObject(new List<double>()),
                                                        IParameterDirection.Out, ParameterType.Signal));
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
         #endregion
 
         #region Private members
         /// <summary>
-        /// Values must match the order of the CommandParameters.Add calls in the constructor, since
+        /// Values must match the order of the CommandParameters13.Add calls in the constructor, since
         /// the properties index the collection by these numbers.
         /// </summary>
         private enum ParameterIndices
@@ -172,7 +172,7 @@ namespace LanvaVan.Maths.Commands.Generators
         [Category("Configuration")]
         public int ResultLength
         {
-            get { return CommandParameters[(int)ParameterIndices.ResultLength].Parameter.ValueAsInt; }
+            get { return CommandParameters13[(int)ParameterIndices.ResultLength].Parameter.ValueAsInt; }
             set
             {
                 // Lengths below 1, including zero and negatives, are clamped to 1, so at least one
@@ -181,7 +181,7 @@ namespace LanvaVan.Maths.Commands.Generators
                 {
                     value = 1;
                 }
-                CommandParameters[(int)ParameterIndices.ResultLength].Parameter.ValueAsInt = value;
+                CommandParameters13[(int)ParameterIndices.ResultLength].Parameter.ValueAsInt = value;
             }
         }
 
@@ -203,13 +203,13 @@ namespace LanvaVan.Maths.Commands.Generators
                     return Double.NaN;
                 }
 
-                return CommandParameters[(int)ParameterIndices.NumberOfPeriods].Parameter.ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.NumberOfPeriods].Parameter.ValueAsDouble;
             }
             set
             {
                 // Negative period counts are stored as their absolute value, e.g. -2.5 becomes
                 // 2.5.
-                CommandParameters[(int)ParameterIndices.NumberOfPeriods].Parameter.ValueAsDouble = Math.Abs(value);
+                CommandParameters13[(int)ParameterIndices.NumberOfPeriods].Parameter.ValueAsDouble = Math.Abs(value);
             }
         }
 
@@ -228,11 +228,11 @@ namespace LanvaVan.Maths.Commands.Generators
                     return Double.NaN;
                 }
 
-                return CommandParameters[(int)ParameterIndices.Phase].Parameter.ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.Phase].Parameter.ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.Phase].Parameter.ValueAsDouble = value;
+                CommandParameters13[(int)ParameterIndices.Phase].Parameter.ValueAsDouble = value;
             }
         }
 
@@ -277,11 +277,11 @@ namespace LanvaVan.Maths.Commands.Generators
                     return Double.NaN;
                 }
 
-                return CommandParameters[(int)ParameterIndices.MinimumY].Parameter.ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.MinimumY].Parameter.ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.MinimumY].Parameter.ValueAsDouble = value;
+                CommandParameters13[(int)ParameterIndices.MinimumY].Parameter.ValueAsDouble = value;
             }
         }
 
@@ -301,11 +301,11 @@ namespace LanvaVan.Maths.Commands.Generators
                     return Double.NaN;
                 }
 
-                return CommandParameters[(int)ParameterIndices.MaximumY].Parameter.ValueAsDouble;
+                return CommandParameters13[(int)ParameterIndices.MaximumY].Parameter.ValueAsDouble;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.MaximumY].Parameter.ValueAsDouble = value;
+                CommandParameters13[(int)ParameterIndices.MaximumY].Parameter.ValueAsDouble = value;
             }
         }
 
@@ -320,11 +320,11 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 // The type is stored as an int via a short cast, so enum values must fit in a
                 // short.
-                return (SignalGenerator.SignalType)(short)CommandParameters[(int)ParameterIndices.SignalType].Parameter.ValueAsInt;
+                return (SignalGenerator.SignalType)(short)CommandParameters13[(int)ParameterIndices.SignalType].Parameter.ValueAsInt;
             }
             set
             {
-                CommandParameters[(int)ParameterIndices.SignalType].Parameter.ValueAsInt = (short)value;
+                CommandParameters13[(int)ParameterIndices.SignalType].Parameter.ValueAsInt = (short)value;
                 if (value == SignalGenerator.SignalType.CircleFunction)
                 {
                     // A new default function is installed only when the current one is not already
@@ -362,8 +362,8 @@ namespace LanvaVan.Maths.Commands.Generators
         [Category("Configuration")]
         public double MinimumX
         {
-            get { return CommandParameters[(int)ParameterIndices.MinimumX].Parameter.ValueAsDouble; }
-            set { CommandParameters[(int)ParameterIndices.MinimumX].Parameter.ValueAsDouble = value; }
+            get { return CommandParameters13[(int)ParameterIndices.MinimumX].Parameter.ValueAsDouble; }
+            set { CommandParameters13[(int)ParameterIndices.MinimumX].Parameter.ValueAsDouble = value; }
         }
 
         /// <summary>
@@ -373,8 +373,8 @@ namespace LanvaVan.Maths.Commands.Generators
         [Category("Configuration")]
         public double MaximumX
         {
-            get { return CommandParameters[(int)ParameterIndices.MaximumX].Parameter.ValueAsDouble; }
-            set { CommandParameters[(int)ParameterIndices.MaximumX].Parameter.ValueAsDouble = value; }
+            get { return CommandParameters13[(int)ParameterIndices.MaximumX].Parameter.ValueAsDouble; }
+            set { CommandParameters13[(int)ParameterIndices.MaximumX].Parameter.ValueAsDouble = value; }
         }
 
         /// <summary>
@@ -384,8 +384,8 @@ namespace LanvaVan.Maths.Commands.Generators
         [Category("Data")]
         public List<double> ResultX
         {
-            get { return CommandParameters[(int)ParameterIndices.ResultX].Parameter.Value as List<double>; }
-            set { CommandParameters[(int)ParameterIndices.ResultX].Parameter.Value = value; }
+            get { return CommandParameters13[(int)ParameterIndices.ResultX].Parameter.Value as List<double>; }
+            set { CommandParameters13[(int)ParameterIndices.ResultX].Parameter.Value = value; }
         }
 
         /// <summary>
@@ -395,8 +395,8 @@ namespace LanvaVan.Maths.Commands.Generators
         [Category("Data")]
         public List<double> ResultY
         {
-            get { return CommandParameters[(int)ParameterIndices.ResultY].Parameter.Value as List<double>; }
-            set { CommandParameters[(int)ParameterIndices.ResultY].Parameter.Value = value; }
+            get { return CommandParameters13[(int)ParameterIndices.ResultY].Parameter.Value as List<double>; }
+            set { CommandParameters13[(int)ParameterIndices.ResultY].Parameter.Value = value; }
         }
         #endregion
 
