@@ -27,7 +27,7 @@ namespace LanvaVan.Renteria.Sdk
         }
 
         /// <summary>
-        /// Values are cast straight to Ei.EiBandwidth, so each number must equal its counterpart in
+        /// Values are cast straight to Renteria.Bandwidth, so each number must equal its counterpart in
         /// that enum.
         /// </summary>
         public enum EIBandwidth : int
@@ -45,7 +45,7 @@ namespace LanvaVan.Renteria.Sdk
             }
             set
             {
-                EcoObject.Bandwidth = (Ei.EiBandwidth)value;
+                EcoObject.Bandwidth = (Bandwidth)value;
             }
         }
 
@@ -63,7 +63,7 @@ namespace LanvaVan.Renteria.Sdk
             }
             set
             {
-                EcoObject.Cell = (Ei.CellOnOff)value;
+                EcoObject.Cell = (OnOff)value;
             }
         }
 
@@ -81,7 +81,7 @@ namespace LanvaVan.Renteria.Sdk
             }
             set
             {
-                EcoObject.Mode = (Ei.Mode)value;
+                EcoObject.Mode = (Mode)value;
             }
         }
 
@@ -105,7 +105,7 @@ namespace LanvaVan.Renteria.Sdk
         }
 
         /// <summary>
-        /// Cast straight to Ei.CurrentRange. The decade ranges use the power of ten in amperes,
+        /// Cast straight to Utils.CurrentRange. The decade ranges use the power of ten in amperes,
         /// e.g. CR10_1mA = -3 gives 10^-3 A. The 20 to 80 entries follow no such rule, so never
         /// compute a range arithmetically.
         /// </summary>
@@ -141,7 +141,7 @@ namespace LanvaVan.Renteria.Sdk
             }
             set
             {
-                EcoObject.CurrentRange = (Ei.CurrentRange)value;
+                EcoObject.CurrentRange = (LanvaVan.Utils.CurrentRange)value;
             }
         }
 

@@ -560,7 +560,7 @@ namespace LanvaVan.Renteria.Sdk
                 if (_ba_sdk == null)
                 {
                     // The as cast gives null when that module is not an HBAModule.
-                    HBAModule h = RenteriaInstrument.FindModuleWithRole(ModuleRole.GeneralPurpose, 0) as HBAModule;
+                    HBAModule h = RenteriaInstrument.FindModuleWithRole(ModuleRole.BipotArray, 0) as HBAModule;
                     _ba_sdk = new BAModule(h);
                 }
                 return _ba_sdk;

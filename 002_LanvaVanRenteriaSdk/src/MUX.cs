@@ -24,5 +24,33 @@ namespace LanvaVan.Renteria.Sdk
                 return EcoObject.MaxNrOfChannels;
             }
         }
+
+        private GetSetValue<int> _channel;
+        /// <summary>
+        /// Reads the channel last written; a write is sent to the instrument at once.
+        /// </summary>
+        public Int32 MuxChannel
+        {
+            get
+            {
+                return ChannelValue.ValueT;
+            }
+            set
+            {
+                ChannelValue.ValueT = value;
+                ChannelValue.Execute();
+            }
+        }
+
+        private GetSetValue<int> ChannelValue
+        {
+            get
+            {
+                if (_channel == null)
+                    _channel = EcoObject.GetGetSetValueDescriptor().GetSetValues()
+                        .Find<int>(HMux.MuxGetSetValueDescriptor.ValueNames.Channel);
+                return _channel;
+            }
+        }
     }
 }

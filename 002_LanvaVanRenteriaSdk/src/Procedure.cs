@@ -109,6 +109,39 @@ namespace LanvaVan.Renteria.Sdk
             }
         }
 
+        /// <summary>
+        /// Aborts the running measurement; does nothing before the first measurement.
+        /// </summary>
+        public void Abort()
+        {
+            if (this.MeasurementEngine != null)
+                this.MeasurementEngine.Abort();
+        }
+
+        /// <summary>
+        /// Pauses the procedure; Continue resumes it.
+        /// </summary>
+        public void Hold()
+        {
+            this.ProcedureDescription.ExecCommand.Hold();
+        }
+
+        public void Continue()
+        {
+            this.ProcedureDescription.ExecCommand.Continue();
+        }
+
+        /// <summary>
+        /// Stops the innermost running command, so the procedure goes on with the next one.
+        /// </summary>
+        public void Skip()
+        {
+            IExecCommand running = CommandModel.BuildFlatExecuteList(this.ProcedureDescription.ExecCommand)
+                .LastOrDefault(c => c.CommandState == CommandState.Running);
+            if (running != null)
+                running.Stop();
+        }
+
         private readonly List<Exception> exceptions = new List<Exception>();
         void MeasurementEngine_ExceptionOccured(object sender, LanvaVan.Utils.ValueEventArgs<Exception> e)
         {

@@ -67,7 +67,7 @@ namespace LanvaVan
                 {
                     ret = false;
                 }
-                foreach (ICommandParameter item in c.CommandParameters)
+                foreach (ICommandParameter item in c.CommandParameters13)
                 {
                     if (!CheckIntegrity(item))
                     {

@@ -4,24 +4,20 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
+using System.ComponentModel.Design;
 using System.Collections.Generic;
 
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Commands;
 using LanvaVan.Renteria.FunctionHandlers;
-using LanvaVan.Renteria.Connectivity;
 using LanvaVan.Renteria.Options;
-using LanvaVan.Renteria.Kernel;
 using LanvaVan.Renteria.Ats;
-using LanvaVan.Renteria.CellTest;
-using LanvaVan.Renteria.GeneralTest;
 using LanvaVan.Renteria.SamplerEditor;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Utils.Sequencer;
 using System.Reflection;
 using System.Runtime.Serialization;
-using LanvaVan.Renteria.Play;
 
 #endregion
 
@@ -58,11 +54,11 @@ namespace LanvaVan
             // Both instrument parameters must exist before the Instrument and
             // InstrumentDescription properties are used, since those index CommandParameters by
             // name without a check.
-            CommandParameters.Add(new CommandParameter(ParameterNames.Instrument, ParameterNames.Instrument, new ParameterObject(), IParameterDirection.Out));
-            CommandParameters.Add(new CommandParameter(ParameterNames.InstrumentDescription, ParameterNames.InstrumentDescription, new ParameterObject(), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.Instrument, ParameterNames.Instrument, new ParameterObject(), IParameterDirection.Out));
+            CommandParameters13.Add(new CommandParameter(ParameterNames.InstrumentDescription, ParameterNames.InstrumentDescription, new ParameterObject(), IParameterDirection.Out));
             // Parents must be set after all parameters are added so each one points back to this
             // sequence.
-            CommandParameters.SetParent(this);
+            CommandParameters13.SetParent(this);
         }
         public ExtendedSequence(string text) : this()
         {
@@ -237,16 +233,16 @@ namespace LanvaVan
         {
             // Throws if the Instrument parameter is missing; constructor and OnDeserialized make
             // sure it exists.
-            get { return CommandParameters[ParameterNames.Instrument].ValueAsString; }
-            set { CommandParameters[ParameterNames.Instrument].Value = value; }
+            get { return CommandParameters13[ParameterNames.Instrument].ValueAsString; }
+            set { CommandParameters13[ParameterNames.Instrument].Value = value; }
         }
         /// <summary>
         /// CommandsParameter.      InstrumentDescription
         /// </summary>
         public String InstrumentDescription
         {
-            get { return CommandParameters[ParameterNames.InstrumentDescription].ValueAsString; }
-            set { CommandParameters[ParameterNames.InstrumentDescription].Value = value; }
+            get { return CommandParameters13[ParameterNames.InstrumentDescription].ValueAsString; }
+            set { CommandParameters13[ParameterNames.InstrumentDescription].Value = value; }
         }
         #endregion
         /// <summary>
@@ -456,17 +452,17 @@ namespace LanvaVan
                     fix.FixVersion(VersionCreated, VersionModified, current);
                 }
                 // Some parameters CommandParameters
-                if (!CommandParameters.Contains(ParameterNames.Instrument))
+                if (!CommandParameters13.Contains(ParameterNames.Instrument))
                 {
-                    CommandParameters.Add(new CommandParameter(ParameterNames.Instrument, ParameterNames.Instrument, new ParameterObject(), IParameterDirection.Out));
+                    CommandParameters13.Add(new CommandParameter(ParameterNames.Instrument, ParameterNames.Instrument, new ParameterObject(), IParameterDirection.Out));
                     // The parent is set per parameter because SetParent is not called again after
                     // deserialization.
-                    CommandParameters[ParameterNames.Instrument].Parent = this;
+                    CommandParameters13[ParameterNames.Instrument].Parent = this;
                 }
-                if (!CommandParameters.Contains(ParameterNames.InstrumentDescription))
+                if (!CommandParameters13.Contains(ParameterNames.InstrumentDescription))
                 {
-                    CommandParameters.Add(new CommandParameter(ParameterNames.InstrumentDescription, ParameterNames.InstrumentDescription, new ParameterObject(), IParameterDirection.Out));
-                    CommandParameters[ParameterNames.InstrumentDescription].Parent = this;
+                    CommandParameters13.Add(new CommandParameter(ParameterNames.InstrumentDescription, ParameterNames.InstrumentDescription, new ParameterObject(), IParameterDirection.Out));
+                    CommandParameters13[ParameterNames.InstrumentDescription].Parent = this;
                 }
             }
 

@@ -46,11 +46,11 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
                                                                 LanvaVan.Renteria.Apk.EmbeddedApplication.GetMinRequiredAdkVersion,
                                                                 false);
 
-            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.ADK] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.ADK));
-            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.EI] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.EI));
-            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.FI] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.FI));
-            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.ASIC] = System.IO.Path.Combine(embFolder, Renteria.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.ASIC));
-            upLoadSettings.RequiredAppName = Renteria.RenteriaConnection.DetermineAppName(app);
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.USB_IF030] = System.IO.Path.Combine(embFolder, Renteria.Apk.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.USB_IF030));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.USB_IF040] = System.IO.Path.Combine(embFolder, Renteria.Apk.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.USB_IF040));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.USB_IF050] = System.IO.Path.Combine(embFolder, Renteria.Apk.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.USB_IF050));
+            upLoadSettings.EmbeddedExefiles[Renteria.ProcessorType.USB_IF041] = System.IO.Path.Combine(embFolder, Renteria.Apk.RenteriaConnection.DetermineExeFilename(app, Renteria.ProcessorType.USB_IF041));
+            upLoadSettings.RequiredAppName = Renteria.Apk.RenteriaConnection.DetermineAppName(app);
 
 
             // Detection is a blocking call. Automatic upload follows readSerialNr, so asking for

@@ -117,3 +117,13 @@ namespace LanvaVan.Shared.Database
         }
     }
 }
+
+namespace LanvaVan.Shared.Database
+{
+    /// <summary>
+    /// The filters set on a listing; an item is listed when it fits all of them.
+    /// </summary>
+    public class FilterCollection : System.Collections.ObjectModel.Collection<Filter>
+    {
+    }
+}

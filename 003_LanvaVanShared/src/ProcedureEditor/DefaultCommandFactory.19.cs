@@ -59,7 +59,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // Only the first collected FIAMeasurement gets its input set to REAL; this indexing
             // throws if the scan contains no FIAMeasurement.
-            CommonCommand[] commonCommandsTemp = CommandModel.CollectCommands<FIAMeasurement>(seqScan, null, null);
+            var commonCommandsTemp = CommandModel.CollectCommands<FIAMeasurement>(seqScan, null, null);
             commonCommandsTemp[0].InputSelectionEx = Renteria.InputSelection.REAL;
             // The scan is added before the signal builder so the builder, which searches one level
             // deep, finds the FIAMeasurement results already in the sequence.

@@ -499,6 +499,20 @@ namespace LanvaVan.Renteria
 			}
 		}
 
+		public class ECD
+		{
+			public const short GroupId = FGH.GroupId.ECD;
+			public class FunctionId
+			{
+				/// <summary>
+				/// 25 is a create id no other type of group 25 takes.
+				/// </summary>
+				public const int Create = 25;
+				public const int GetValue = 16;
+				public const int SetValue = 17;
+			}
+		}
+
 		public class PxEcn
 		{
 			public const short GroupId = FGH.GroupId.PxEcn;

@@ -327,8 +327,8 @@ namespace LanvaVan.Renteria
 		public LanvaVan.Utils.ValueLimits GetValueLimits()
 		{
 			LanvaVan.Utils.ValueLimits<LanvaVan.Renteria.ECD.ECD_FILTER> limits = new LanvaVan.Utils.ValueLimits<LanvaVan.Renteria.ECD.ECD_FILTER>();
-			// The order of this list is the order shown to the user and does not follow frequency.
-			limits.SupportedValuesT = new System.Collections.Generic.List<ECD.ECD_FILTER>(new ECD.ECD_FILTER[] { ECD.ECD_FILTER.FILTER_8Hz, ECD.ECD_FILTER.FILTER_Off, ECD.ECD_FILTER.FILTER_250Hz, ECD.ECD_FILTER.FILTER_2kHz });
+			// The order of this list is the order shown to the user and does not follow the time constant.
+			limits.SupportedValuesT = new System.Collections.Generic.List<ECD.ECD_FILTER>(new ECD.ECD_FILTER[] { ECD.ECD_FILTER.FILTER_620ms, ECD.ECD_FILTER.FILTER_Off, ECD.ECD_FILTER.FILTER_102ms, ECD.ECD_FILTER.FILTER_11ms });
 			return limits;
 		}
 

@@ -466,6 +466,19 @@ namespace LanvaVan.Renteria
         }
     }
 
+    /// <summary>
+    /// A command that can take the sampler of the procedure (global sampler) instead of one of its
+    /// own; <see cref="IsGlobalSampler"/> tells which it has.
+    /// </summary>
+    public interface IGlobalSamplerSupport
+    {
+        HEISampler Sampler { get; }
+
+        void SetSampler(HEISampler sampler);
+
+        bool IsGlobalSampler { get; set; }
+    }
+
     public class GlobalSamplerSupport
     {
 

@@ -12,6 +12,7 @@ namespace LanvaVan.Renteria.Ats
         IA = 9,
         ECI10M_I = 10,
         PGxxxDig = 11,
+        Reserved = 12,
         SwitchBox = 13,
         AutoDummy = 14,
         ECI10M_E = 15,

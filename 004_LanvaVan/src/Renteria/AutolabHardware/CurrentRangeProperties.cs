@@ -86,7 +86,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
         public override string ToString()
         {
-            return string.Format("CurrentRange[{0}]", CurrentRange.ConvertToString<CurrentRange>());
+            return string.Format("CurrentRange[{0}]", EcoConvert.ConvertToString<CurrentRange>(CurrentRange));
         }
         public override void Merge(object mergeObject)
         {

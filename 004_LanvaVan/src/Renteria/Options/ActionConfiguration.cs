@@ -10,6 +10,10 @@ namespace LanvaVan.Renteria.Options
     {
         ValueEqualsCheckValue,
         ValueGreaterThenCheckValue,
-        ValueSmallerThenCheckValue
+        ValueSmallerThenCheckValue,
+        Always,
+        StartOf,
+        While,
+        WhileNot
     }
 }

@@ -205,10 +205,10 @@ namespace LanvaVan.Renteria.Options
 
                 var properties = new List<HCalcProperty>();
 
-                TheRenteria.DefaultInstance.GetInstrument().Signals.CalcProperties.ForEachDo(cp => {
+                foreach (HCalcProperty cp in TheRenteria.DefaultInstance.GetInstrument().Signals.CalcProperties) {
                     if (!exclusions.Contains(cp.Name))
                         properties.Add(cp);
-                });
+                }
 
                 // Sorting gives a stable, ordered list for the drop-down; the projection is
                 // deferred, so CutoffSignal objects are created on enumeration.

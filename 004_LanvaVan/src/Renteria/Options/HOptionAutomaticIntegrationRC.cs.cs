@@ -58,8 +58,8 @@ namespace LanvaVan.Renteria.Options
     /// </summary>
     public override void SyncHostToEmbedded()
     {
-      this.EOptionAutomaticIntegrationRC.IntegratorHandle = HObjectBase.GetHandle((object) this.RenteriaModule);
-      this.EOptionAutomaticIntegrationRC.RawPropertyHandle = HObjectBase.GetHandle((object) this.IntegratorRawProperty);
+      this.EOptionAutomaticIntegrationRC.IntegratorHandle = HObjectBase.GetHandle(this.RenteriaModule);
+      this.EOptionAutomaticIntegrationRC.RawPropertyHandle = HObjectBase.GetHandle(this.IntegratorRawProperty);
       base.SyncHostToEmbedded();
     }
 

@@ -64,7 +64,7 @@ namespace LanvaVan.Renteria.Options
 
         // Only values the target supports get embedded objects. Release and sync use the same
         // filter, so reference counts stay balanced.
-        IList<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
+        IEnumerable<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
         foreach (GetSetValue gsv in gsvSupportedByTarget)
         {
           gsv.CreateOrAddRefEmbObject(fcl);
@@ -78,7 +78,7 @@ namespace LanvaVan.Renteria.Options
     {
       if (GetSetValues != null)
       {
-        IList<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
+        IEnumerable<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
         foreach (GetSetValue gsv in gsvSupportedByTarget)
         {
           gsv.ReleaseConnection();
@@ -118,7 +118,7 @@ namespace LanvaVan.Renteria.Options
       int gsvLinkedListHandle = 0;
       if (_gsvLinkedList != null)
       {
-        IList<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
+        IEnumerable<GetSetValue> gsvSupportedByTarget = GetSetValue.GetSetValuesSupportedByTarget(GetSetValues);
         foreach (GetSetValue gsv in gsvSupportedByTarget)
         {
           gsv.SyncHostToEmbedded();

@@ -235,7 +235,7 @@ namespace LanvaVan.Utils.Controls
 
         //---------------------------------------------------------------
 
-        public static void CallMethod(Control control, CallMethodDelegate method)
+        public static void CallMethod(this Control control, CallMethodDelegate method)
         {
             Control invoker;
             if (InvokeRequiredEx(control, out invoker))

@@ -4,7 +4,8 @@ namespace LanvaVan.Utils.Datastore
 {
     /// <summary>
     /// The settings a command (or the program as a whole) keeps for showing its data: the plot,
-    /// dataset and drawable tables for 2D and 3D, the tree view table, and free keys. A table this
+    /// dataset and drawable tables for 2D and 3D, the tree view table, and free keys (set through
+    /// the indexer or Add). A table this
     /// table does not hold itself reads as null, so a caller that changes one creates it here
     /// rather than changing the one of a merged (ancestor's) table; the tables it holds read the
     /// keys they lack from the tables of the same name in the merged tables.
@@ -20,69 +21,51 @@ namespace LanvaVan.Utils.Datastore
         private const string NPlotDrawableSettingsTable3DKey = "NPlotDrawableSettingsTable3D";
         private const string TreeViewSettingsTableKey = "TreeViewSettingsTable";
 
-        public object this[string key]
-        {
-            get { return GetValue(key, null); }
-            set { SetValue(key, value); }
-        }
-
-        /// <summary>
-        /// Sets a key that is not set yet in this table; an existing key throws.
-        /// </summary>
-        public void Add(string key, object value)
-        {
-            if (ContainsKey(key))
-            {
-                throw new ArgumentException(string.Format("The key '{0}' is already in the table.", key), "key");
-            }
-            SetValue(key, value);
-        }
-
-        public SettingsTableWrapperbase NPlotSettingsTable2D
+        public SettingsTable NPlotSettingsTable2D
         {
             get { return GetOwnTable(NPlotSettingsTable2DKey); }
             set { SetValue(NPlotSettingsTable2DKey, value); }
         }
 
-        public SettingsTableWrapperbase NPlotSettingsTable3D
+        public SettingsTable NPlotSettingsTable3D
         {
             get { return GetOwnTable(NPlotSettingsTable3DKey); }
             set { SetValue(NPlotSettingsTable3DKey, value); }
         }
 
-        public SettingsTableWrapperbase NPlotDatasetSettingsTable2D
+        public SettingsTable NPlotDatasetSettingsTable2D
         {
             get { return GetOwnTable(NPlotDatasetSettingsTable2DKey); }
             set { SetValue(NPlotDatasetSettingsTable2DKey, value); }
         }
 
-        public SettingsTableWrapperbase NPlotDatasetSettingsTable3D
+        public SettingsTable NPlotDatasetSettingsTable3D
         {
             get { return GetOwnTable(NPlotDatasetSettingsTable3DKey); }
             set { SetValue(NPlotDatasetSettingsTable3DKey, value); }
         }
 
-        public SettingsTableWrapperbase NPlotDrawableSettingsTable2D
+        public SettingsTable NPlotDrawableSettingsTable2D
         {
             get { return GetOwnTable(NPlotDrawableSettingsTable2DKey); }
             set { SetValue(NPlotDrawableSettingsTable2DKey, value); }
         }
 
-        public SettingsTableWrapperbase NPlotDrawableSettingsTable3D
+        public SettingsTable NPlotDrawableSettingsTable3D
         {
             get { return GetOwnTable(NPlotDrawableSettingsTable3DKey); }
             set { SetValue(NPlotDrawableSettingsTable3DKey, value); }
         }
 
-        public SettingsTableWrapperbase TreeViewSettingsTable
+        public SettingsTable TreeViewSettingsTable
         {
             get { return GetOwnTable(TreeViewSettingsTableKey); }
             set { SetValue(TreeViewSettingsTableKey, value); }
         }
 
-        private SettingsTableWrapperbase GetOwnTable(string key)
+        private SettingsTable GetOwnTable(string key)
         {
-            return ContainsKey(key) ? (SettingsTableWrapperbase)GetValue(key, null) : null;
+            return ContainsKey(key) ? (SettingsTable)GetValue(key, null) : null;
         }
     }
 }

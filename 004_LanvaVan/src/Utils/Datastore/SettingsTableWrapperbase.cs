@@ -5,20 +5,21 @@ using System.Collections.Generic;
 namespace LanvaVan.Utils.Datastore
 {
     /// <summary>
-    /// Base of the typed settings tables: each property of a derived table reads its key through
-    /// GetValue with a default and writes it through SetValue, into the wrapped SettingsTable.
+    /// Base of the typed settings tables: a settings table whose values live in a wrapped
+    /// SettingsTable (which can be shared). Each property of a derived table reads its key through
+    /// GetValue with a default and writes it through SetValue.
     /// Other tables can be merged in: a key this table does not hold is then read from them, in
     /// the order they were merged, so values set closer to a command take precedence over those of
     /// its ancestors and the overall settings. Nested tables (a table kept under a key) are merged
     /// the same way, key by key.
     /// </summary>
     [Serializable]
-    public abstract class SettingsTableWrapperbase
+    public abstract class SettingsTableWrapperbase : SettingsTable
     {
         private SettingsTable _table;
 
         [NonSerialized]
-        private List<SettingsTableWrapperbase> _mergedTables;
+        private List<SettingsTable> _mergedTables;
 
         protected SettingsTableWrapperbase()
             : this(new SettingsTable())
@@ -33,13 +34,13 @@ namespace LanvaVan.Utils.Datastore
             _table = table ?? new SettingsTable();
         }
 
-        private List<SettingsTableWrapperbase> MergedTables
+        private List<SettingsTable> MergedTables
         {
             get
             {
                 if (_mergedTables == null)
                 {
-                    _mergedTables = new List<SettingsTableWrapperbase>();
+                    _mergedTables = new List<SettingsTable>();
                 }
                 return _mergedTables;
             }
@@ -50,7 +51,7 @@ namespace LanvaVan.Utils.Datastore
         /// has it, else the default. A default that is itself a settings table is kept in this
         /// table (merged with the nested tables of the merged tables), so changes made to it stay.
         /// </summary>
-        public object GetValue(string key, object defaultValue)
+        public override object GetValue(string key, object defaultValue)
         {
             if (_table.ContainsKey(key))
             {
@@ -60,9 +61,9 @@ namespace LanvaVan.Utils.Datastore
             if (nested != null)
             {
                 _table.SetValue(key, nested);
-                foreach (SettingsTableWrapperbase merged in MergedTables)
+                foreach (SettingsTable merged in MergedTables)
                 {
-                    nested.MergeWithTable(merged.GetMergedValue(key) as SettingsTableWrapperbase);
+                    nested.MergeWithTable(GetValueOf(merged, key) as SettingsTable);
                 }
                 return nested;
             }
@@ -70,24 +71,35 @@ namespace LanvaVan.Utils.Datastore
             return TryGetMergedValue(key, out value) ? value : defaultValue;
         }
 
-        public void SetValue(string key, object value)
+        public override void SetValue(string key, object value)
         {
             _table.SetValue(key, value);
+        }
+
+        public override object this[string key]
+        {
+            get { return GetValue(key, null); }
+            set { SetValue(key, value); }
         }
 
         /// <summary>
         /// Says whether this table itself (not a merged one) holds the key.
         /// </summary>
-        protected bool ContainsKey(string key)
+        public override bool ContainsKey(string key)
         {
             return _table.ContainsKey(key);
+        }
+
+        public override ICollection Keys
+        {
+            get { return _table.Keys; }
         }
 
         /// <summary>
         /// Reads the keys this table does not hold from the given table from now on (after the
         /// tables merged before it).
         /// </summary>
-        public void MergeWithTable(SettingsTableWrapperbase table)
+        public void MergeWithTable(SettingsTable table)
         {
             if (table == null || table == this || MergedTables.Contains(table))
             {
@@ -99,7 +111,7 @@ namespace LanvaVan.Utils.Datastore
                 SettingsTableWrapperbase nested = _table[(string)key] as SettingsTableWrapperbase;
                 if (nested != null)
                 {
-                    nested.MergeWithTable(table.GetMergedValue((string)key) as SettingsTableWrapperbase);
+                    nested.MergeWithTable(GetValueOf(table, (string)key) as SettingsTable);
                 }
             }
         }
@@ -139,21 +151,6 @@ namespace LanvaVan.Utils.Datastore
         }
 
         /// <summary>
-        /// Applies the settings to the object they are for; tables that apply to something
-        /// override this.
-        /// </summary>
-        public virtual void ApplyTo(object target)
-        {
-        }
-
-        /// <summary>
-        /// Applies the settings to an item of a plot; tables for plot items override this.
-        /// </summary>
-        public virtual void ApplyTo(object plot, object item)
-        {
-        }
-
-        /// <summary>
         /// Throws when a combination of settings is not allowed; tables with such rules override
         /// this.
         /// </summary>
@@ -169,6 +166,20 @@ namespace LanvaVan.Utils.Datastore
         {
         }
 
+        /// <summary>
+        /// Gets the value a table gives for a key: its own or, for a settings table wrapper, that
+        /// of its merged tables; null when it gives none.
+        /// </summary>
+        private static object GetValueOf(SettingsTable table, string key)
+        {
+            SettingsTableWrapperbase wrapper = table as SettingsTableWrapperbase;
+            if (wrapper != null)
+            {
+                return wrapper.GetMergedValue(key);
+            }
+            return table.GetValue(key, null);
+        }
+
         private object GetMergedValue(string key)
         {
             if (_table.ContainsKey(key))
@@ -181,14 +192,15 @@ namespace LanvaVan.Utils.Datastore
 
         private bool TryGetMergedValue(string key, out object value)
         {
-            foreach (SettingsTableWrapperbase merged in MergedTables)
+            foreach (SettingsTable merged in MergedTables)
             {
-                if (merged._table.ContainsKey(key))
+                if (merged.ContainsKey(key))
                 {
-                    value = merged._table[key];
+                    value = merged[key];
                     return true;
                 }
-                if (merged.TryGetMergedValue(key, out value))
+                SettingsTableWrapperbase wrapper = merged as SettingsTableWrapperbase;
+                if (wrapper != null && wrapper.TryGetMergedValue(key, out value))
                 {
                     return true;
                 }
@@ -204,9 +216,20 @@ namespace LanvaVan.Utils.Datastore
             {
                 keys.Add((string)key);
             }
-            foreach (SettingsTableWrapperbase merged in MergedTables)
+            foreach (SettingsTable merged in MergedTables)
             {
-                keys.UnionWith(merged.GetKeys());
+                SettingsTableWrapperbase wrapper = merged as SettingsTableWrapperbase;
+                if (wrapper != null)
+                {
+                    keys.UnionWith(wrapper.GetKeys());
+                }
+                else
+                {
+                    foreach (object key in merged.Keys)
+                    {
+                        keys.Add((string)key);
+                    }
+                }
             }
             return keys;
         }

@@ -54,7 +54,7 @@ namespace LanvaVan.Utils.Collections.Images
 			// 
 			// _theImageList16x16
 			// 
-			this._theImageList16x16.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("_theImageList16x16.ImageStream")));
+			SetImages(this._theImageList16x16, resources, "_theImageList16x16.ImageStream", 123, 16);
 			this._theImageList16x16.TransparentColor = System.Drawing.Color.Transparent;
 			this._theImageList16x16.Images.SetKeyName(0, "Save.png");
 			this._theImageList16x16.Images.SetKeyName(1, "");
@@ -182,7 +182,7 @@ namespace LanvaVan.Utils.Collections.Images
 			// 
 			// _theImageList32x32
 			// 
-			this._theImageList32x32.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("_theImageList32x32.ImageStream")));
+			SetImages(this._theImageList32x32, resources, "_theImageList32x32.ImageStream", 5, 32);
 			this._theImageList32x32.TransparentColor = System.Drawing.Color.Transparent;
 			this._theImageList32x32.Images.SetKeyName(0, "");
 			this._theImageList32x32.Images.SetKeyName(1, "");
@@ -377,6 +377,35 @@ namespace LanvaVan.Utils.Collections.Images
 		public ImageList TheImageList32x32
 		{
 			get					{ return _theImageList32x32; }
+		}
+
+		/// <summary>
+		/// Fills the image list from its image strip in the form's resources. Where the strip is
+		/// missing (the art is not in the repository) the list gets that many blank images of the
+		/// right size, so every index and key still exists.
+		/// </summary>
+		private static void SetImages(ImageList imageList, System.ComponentModel.ComponentResourceManager resources,
+			string name, int count, int size)
+		{
+			ImageListStreamer imageStream = null;
+			try
+			{
+				imageStream = resources.GetObject(name) as ImageListStreamer;
+			}
+			catch (System.Resources.MissingManifestResourceException)
+			{
+			}
+			if (imageStream != null)
+			{
+				imageList.ImageStream = imageStream;
+				return;
+			}
+			imageList.ColorDepth = ColorDepth.Depth32Bit;
+			imageList.ImageSize = new Size(size, size);
+			for (int i = 0; i < count; i++)
+			{
+				imageList.Images.Add(new Bitmap(size, size));
+			}
 		}
 		#endregion
 	}
