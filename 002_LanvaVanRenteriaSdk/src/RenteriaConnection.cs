@@ -64,12 +64,12 @@ namespace LanvaVan.Renteria.Sdk
             var connections = FirmwareUploadManager.CreateFirmwareUploadManager(upLoadSettings, upload)
                 .DetectRenteriaConnections(true).ToList();
 
+            // The EEPROM holds the serial number, which registration needs as well.
             foreach (var connection in connections)
             {
-                if (string.IsNullOrEmpty(serial))
-                    return connection;
                 connection.ReadAndCacheEEProm();
-                if (serial.Equals(connection.RenteriaConnectionInfo.InstrumentId.SerialUsedInUI))
+                if (string.IsNullOrEmpty(serial)
+                    || serial.Equals(connection.RenteriaConnectionInfo.InstrumentId.SerialUsedInUI))
                     return connection;
             }
 

@@ -7,7 +7,9 @@ namespace LanvaVan.Utils
 {
     /// <summary>
     /// The program's environment: its main window, the switches set at start and the folders and
-    /// files it keeps its data in. Every folder getter creates the folder when it is missing.
+    /// files it keeps its data in. The folder getters make the folder when it is missing, so it
+    /// can be written to; where that is not allowed they still give the path, and reading from or
+    /// writing to it then fails where the caller does it.
     /// </summary>
     public static partial class EcoEnvironment
     {
@@ -36,8 +38,8 @@ namespace LanvaVan.Utils
         }
 
         /// <summary>
-        /// The folder name the program's data goes under: "NOVA major.minor" of the entry assembly,
-        /// as the automatic procedure save uses below the Personal folder.
+        /// The folder name the program's data goes under: the program's name with the major and
+        /// minor version of the entry assembly.
         /// </summary>
         private static string ApplicationFolderName
         {
@@ -45,28 +47,28 @@ namespace LanvaVan.Utils
             {
                 Assembly assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
                 Version version = assembly.GetName().Version;
-                return string.Format("NOVA {0}.{1}", version.Major, version.Minor);
+                return string.Format("LanvaVan {0}.{1}", version.Major, version.Minor);
             }
         }
 
         public static string GetUserLocalApplicationDataFolder()
         {
-            return CreateFolder(Environment.SpecialFolder.LocalApplicationData, ApplicationFolderName);
+            return GetFolder(Environment.SpecialFolder.LocalApplicationData, ApplicationFolderName);
         }
 
         public static string GetAllUsersApplicationDataFolder()
         {
-            return CreateFolder(Environment.SpecialFolder.CommonApplicationData, ApplicationFolderName);
+            return GetFolder(Environment.SpecialFolder.CommonApplicationData, ApplicationFolderName);
         }
 
         public static string GetAllUsersApplicationDataHardwareSetupFolder()
         {
-            return CreateFolder(Environment.SpecialFolder.CommonApplicationData, ApplicationFolderName, HardwareSetupFolderName);
+            return GetFolder(Environment.SpecialFolder.CommonApplicationData, ApplicationFolderName, HardwareSetupFolderName);
         }
 
         public static string GetUserMyDocumentsFolder()
         {
-            return CreateFolder(Environment.SpecialFolder.Personal, ApplicationFolderName);
+            return GetFolder(Environment.SpecialFolder.Personal, ApplicationFolderName);
         }
 
         /// <summary>
@@ -79,7 +81,7 @@ namespace LanvaVan.Utils
 
         public static string NovaReadyFileName()
         {
-            return Path.Combine(GetAllUsersApplicationDataFolder(), "NovaReady.dat");
+            return Path.Combine(GetAllUsersApplicationDataFolder(), "Ready.dat");
         }
 
         /// <summary>
@@ -87,22 +89,31 @@ namespace LanvaVan.Utils
         /// </summary>
         public static string NovaReadyFileNameAlternate()
         {
-            return Path.Combine(GetUserLocalApplicationDataFolder(), "NovaReady.dat");
+            return Path.Combine(GetUserLocalApplicationDataFolder(), "Ready.dat");
         }
 
         public static string NovaRegisteredFileName()
         {
-            return Path.Combine(GetAllUsersApplicationDataFolder(), "NovaRegistered.dat");
+            return Path.Combine(GetAllUsersApplicationDataFolder(), "Registered.dat");
         }
 
-        private static string CreateFolder(Environment.SpecialFolder root, params string[] parts)
+        private static string GetFolder(Environment.SpecialFolder root, params string[] parts)
         {
             string folder = Environment.GetFolderPath(root);
             foreach (string part in parts)
             {
                 folder = Path.Combine(folder, part);
             }
-            FilePath.CreateFolderIfNotExists(folder, false);
+            try
+            {
+                FilePath.CreateFolderIfNotExists(folder, false);
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            catch (IOException)
+            {
+            }
             return folder;
         }
     }

@@ -34,7 +34,19 @@ namespace LanvaVan.Utils
 
         public static string GetSIString(double value, string unit, ushort minimumIntegerDigits, SIFormat format)
         {
-            return GetSIString(value, unit, minimumIntegerDigits, AllSignificantDigits);
+            SI_Prefix prefix;
+            string number = FormatWithPrefix(value, minimumIntegerDigits, AllSignificantDigits, CultureInfo.CurrentCulture, out prefix);
+            string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            if (number.Contains(decimalSeparator))
+            {
+                // The value as it is: the zeros the fixed number of digits adds are left out.
+                number = number.TrimEnd('0');
+                if (number.EndsWith(decimalSeparator))
+                {
+                    number = number.Substring(0, number.Length - decimalSeparator.Length);
+                }
+            }
+            return number + " " + GetPrefixString(prefix) + unit;
         }
 
         /// <summary>

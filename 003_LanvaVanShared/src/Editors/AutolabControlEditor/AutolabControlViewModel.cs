@@ -7,6 +7,7 @@ using LanvaVan.Renteria;
 using LanvaVan.Renteria.External;
 using static LanvaVan.Renteria.F20;
 using static LanvaVan.Renteria.I20;
+using static LanvaVan.Renteria.ECD;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Utils;
 
@@ -1218,7 +1219,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // restore it. The memory changes only when this getter runs, for instance through
                 // one of the radio properties. Until then Time1s is restored.
                 var result = GetValue<ECD_FILTER>("EcdFilter");
-                if (result != ECD_FILTER.OFF)
+                if (result != ECD_FILTER.FILTER_Off)
                     _previousEcdFilter = result;
                 return result;
             }
@@ -1227,51 +1228,51 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Stores the value of EcdFilter if it isn't OFF.
         /// </summary>
-        private ECD_FILTER _previousEcdFilter = ECD_FILTER.Time1s;
+        private ECD_FILTER _previousEcdFilter = ECD_FILTER.FILTER_102ms;
 
 
         public bool EcdFilterOn
         {
-            get { return EcdFilter != ECD_FILTER.OFF; }
+            get { return EcdFilter != ECD_FILTER.FILTER_Off; }
             set
             {
                 // Turning the filter on restores the remembered time rather than a fixed default.
                 if (value)
                     EcdFilter = _previousEcdFilter;
                 else
-                    EcdFilter = ECD_FILTER.OFF;
+                    EcdFilter = ECD_FILTER.FILTER_Off;
             }
         }
 
         public bool EcdFilter100ms
         {
-            get { return EcdFilter == ECD_FILTER.Time100ms; }
+            get { return EcdFilter == ECD_FILTER.FILTER_11ms; }
             set
             {
                 // Radio-style setter. False is ignored, and the newly selected option's true
                 // writes the value. Switching the filter off goes through EcdFilterOn.
                 if (value)
-                    EcdFilter = ECD_FILTER.Time100ms;
+                    EcdFilter = ECD_FILTER.FILTER_11ms;
             }
         }
 
         public bool EcdFilter1s
         {
-            get { return EcdFilter == ECD_FILTER.Time1s; }
+            get { return EcdFilter == ECD_FILTER.FILTER_102ms; }
             set
             {
                 if (value)
-                    EcdFilter = ECD_FILTER.Time1s;
+                    EcdFilter = ECD_FILTER.FILTER_102ms;
             }
         }
 
         public bool EcdFilter5s
         {
-            get { return EcdFilter == ECD_FILTER.Time5s; }
+            get { return EcdFilter == ECD_FILTER.FILTER_620ms; }
             set
             {
                 if (value)
-                    EcdFilter = ECD_FILTER.Time5s;
+                    EcdFilter = ECD_FILTER.FILTER_620ms;
             }
         }
 
@@ -1288,7 +1289,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // Reading remembers the last resolution that is not OFF, so EcdOffsetOn can
                 // restore it. Until a non-OFF value has been read, MODE2 is restored.
                 var result = GetValue<ECD_OffsetCurrentSensitivity>("EcdOffsetResolution");
-                if (result != ECD_OffsetCurrentSensitivity.OFF)
+                if (result != ECD_OffsetCurrentSensitivity.Off)
                     _previousEcdOffsetResolution = result;
                 return result;
             }
@@ -1302,7 +1303,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
 
         public bool EcdOffsetOn
         {
-            get { return EcdOffsetResolution != ECD_OffsetCurrentSensitivity.OFF; }
+            get { return EcdOffsetResolution != ECD_OffsetCurrentSensitivity.Off; }
             set
             {
                 // Switching on keeps the pending DAC value. The displayed offset becomes that DAC
@@ -1310,7 +1311,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 if (value)
                     EcdOffsetResolution = _previousEcdOffsetResolution;
                 else
-                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.OFF;
+                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.Off;
             }
         }
 

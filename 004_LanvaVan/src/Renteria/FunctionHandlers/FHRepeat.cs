@@ -4,6 +4,7 @@ using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Renteria.FunctionHandlers.CommandUpdaters;
 using System;
+using System.ComponentModel;
 using System.Linq;
 
 namespace LanvaVan.Renteria.FunctionHandlers

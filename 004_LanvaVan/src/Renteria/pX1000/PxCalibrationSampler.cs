@@ -86,7 +86,7 @@ namespace LanvaVan.Renteria.pX1000
             // Initialize sampler
             _sampler = HEISampler.CreateMultiSegmentSampler(instrument, false, false, true);
             _sampler.SampleSegments.Add(segment);
-            _sampler.CreateOrAddRefEmbObject(_module.EObjectBase.FunctionCallLayer);
+            _sampler.CreateOrAddRefEmbObject(((EmbObjectBase) _module.EObjectBase).FunctionCallLayer);
 
             // Get calculated properties
             _calcTime = _sampler.HTimeProperty.CalcProperty;

@@ -5,10 +5,10 @@ namespace LanvaVan.Utils.Datastore
     /// <summary>
     /// The settings a command (or the program as a whole) keeps for showing its data: the plot,
     /// dataset and drawable tables for 2D and 3D, the tree view table, and free keys (set through
-    /// the indexer or Add). A table this
-    /// table does not hold itself reads as null, so a caller that changes one creates it here
-    /// rather than changing the one of a merged (ancestor's) table; the tables it holds read the
-    /// keys they lack from the tables of the same name in the merged tables.
+    /// the indexer or Add). A table this table does not hold itself reads as null, so a caller
+    /// that changes one creates it here rather than changing the one of a merged (ancestor's)
+    /// table; the tables it holds read the keys they lack from the tables of the same name in the
+    /// merged tables.
     /// </summary>
     [Serializable]
     public class GeneralSettingsTable : SettingsTableWrapperbase
