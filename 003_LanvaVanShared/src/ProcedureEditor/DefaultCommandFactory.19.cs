@@ -23,7 +23,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             ExecCommandSequence seqFIAMeas = DefaultFromViewData(viewdata) as ExecCommandSequence;
 
-            ElectrochemicalInterface electrochemicalInterface = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            HEI electrochemicalInterface = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
 
             FIAScan seqScan = DefaultFromFactory("FIAScan") as FIAScan;
             IGetSetValueDescriptor fia = TheRenteria.DefaultInstance.FindFIA() as IGetSetValueDescriptor;

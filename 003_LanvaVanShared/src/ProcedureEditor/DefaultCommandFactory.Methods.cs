@@ -156,7 +156,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         /// </summary>
         private static ICommand DefaultFromViewData(string viewdata)
         {
-            BasicViewDataElement viewDataElement = ViewDataElementHelper.FindViewDataElement(viewdata);
+            ViewDataElement viewDataElement = ViewDataElementHelper.FindViewDataElement(viewdata);
 
             ClassViewDataElement classViewDataElement = viewDataElement as ClassViewDataElement;
             if (classViewDataElement == null)

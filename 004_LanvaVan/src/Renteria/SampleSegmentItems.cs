@@ -406,7 +406,7 @@ namespace LanvaVan.Renteria
 	/// Collection of SampleSegmentItems
 	/// </summary>
 	[Serializable]
-	public class SampleSegmentGetValueItemCollection : SampleSegmentItemCollection2
+	public class SampleSegmentGetValueItemCollection : SampleSegmentItemCollection
 	{
 		/// <summary>
 		/// Add an item to the collection

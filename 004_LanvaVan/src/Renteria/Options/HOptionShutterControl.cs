@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using LanvaVan.Renteria.IO;
 
 namespace LanvaVan.Renteria.Options
 {
