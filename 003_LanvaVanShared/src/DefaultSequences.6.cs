@@ -102,7 +102,7 @@ namespace LanvaVan.Shared
                 // The cast assumes the factory's level command always has a SignalSetCommand as
                 // its first child. Any other type there throws InvalidCastException.
                 SignalSetCommand ssc = (SignalSetCommand)loops[count].Commands[0];
-                ssc.RealtimePlot = RealtimePlot.Potential;
+                ssc.RealtimePlot = 1;
             }
 
             // 5 seconds code, 0 A

@@ -96,7 +96,7 @@ namespace LanvaVan.Shared.ViewControllers
 				if (chb.HCalcProperty != null
 					&& pbc.PropertyCommandParameterDictionary.ContainsKey(chb.HCalcProperty) &&
 					(pbc.PropertyCommandParameterDictionary[chb.HCalcProperty].ParameterType
-						& EcoParameterType.PropertyBuffer) == EcoParameterType.PropertyBuffer)
+						& ParameterType.PropertyBuffer) == ParameterType.PropertyBuffer)
 				{
 					retValue.Add(chb.HCalcProperty);
 				}

@@ -698,7 +698,7 @@ namespace LanvaVan.Renteria
 		{
 			// This assumes the removed setpoint is in the parameter list; if it is not, IndexOf
 			// gives -1 and RemoveAt throws.
-			int index = _eiParameters.SetpointParameters.IndexOf(e.Value as HParameter);
+			int index = _eiParameters.SetpointParameters.IndexOf(e.Value as HEISetpoint);
 			_eiParameters.SetpointParameters.RemoveAt(index);
 		}
 

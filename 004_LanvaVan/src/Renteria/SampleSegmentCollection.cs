@@ -67,6 +67,26 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>
+		/// The get-value segments, in order.
+		/// </summary>
+		public List<SampleSegmentGetValues> SampleSegmentGetValues
+		{
+			get
+			{
+				List<SampleSegmentGetValues> segments = new List<SampleSegmentGetValues>();
+				foreach (object segment in InnerList)
+				{
+					SampleSegmentGetValues getValues = segment as SampleSegmentGetValues;
+					if (getValues != null)
+					{
+						segments.Add(getValues);
+					}
+				}
+				return segments;
+			}
+		}
+
+		/// <summary>
 		/// The ADC164 segments that sample optimized (over one line period), in order.
 		/// </summary>
 		public List<SampleSegmentAdc164> OptimizedSampleSegmentsAdc164

@@ -29,11 +29,12 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>
-		/// Adds a new item that samples the given ADC164 raw property.
+		/// Adds a new item that samples the given raw property, which must be an ADC164 raw
+		/// property.
 		/// </summary>
-		public int Add(HRawPropertyAdc164 rawProperty)
+		public int Add(HRawProperty rawProperty)
 		{
-			return Add(new HSampleSegmentItem(rawProperty));
+			return Add(new HSampleSegmentItem((HRawPropertyAdc164)rawProperty));
 		}
 
 		/// <summary>

@@ -58,11 +58,11 @@ namespace LanvaVan.Graphics.ContextMenus {
 
             return new ImageList {
                 Images = {
-                    images.Images16x16[(int)EcoImagelist.Imaging16x16.Icon_001_001],
-                    images.Images16x16[(int)EcoImagelist.Imaging16x16.Icon_002_002],
-                    images.Images16x16[(int)EcoImagelist.Imaging16x16.Icon_002_003],
-                    images.Images16x16[(int)EcoImagelist.Imaging16x16.Icon_002_006],
-                    images.Images16x16[(int)EcoImagelist.Imaging16x16.Icon_076_006]
+                    images.Images16x16[(int)EcoImagelist.Image16x16Name.Formatter],
+                    images.Images16x16[(int)EcoImagelist.Image16x16Name.Font],
+                    images.Images16x16[(int)EcoImagelist.Image16x16Name.FontDialog],
+                    images.Images16x16[(int)EcoImagelist.Image16x16Name.Angle],
+                    images.Images16x16[(int)EcoImagelist.Image16x16Name.TextColor]
                 }
             };
         }

@@ -87,15 +87,15 @@ namespace LanvaVan.Graphics.ContextMenus
                                   {
                                       Images =
                                           {
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.BlackCross],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.NoColour],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.NoColourChecked],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.ColourLine],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.ColourLineChecked],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.ColourShadow],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.ColourShadowChecked],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.FontDialog],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.Font]
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.Hide],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderNone],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderNoneChecked],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderLine],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderLineChecked],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderShadow],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.BorderShadowChecked],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.FontDialog],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.Font]
                                           }
                                   };
 

@@ -114,11 +114,11 @@ namespace LanvaVan.Graphics.ContextMenus
                                   {
                                       Images =
                                           {
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.Cross],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.HollowCircle],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.FontDialog],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.Font],
-                                              imageList.Images16x16[(int)EcoImagelist.ImageEnum16X16.CommentCapsWhite]
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.Circle],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.FontDialog],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.Font],
+                                              imageList.Images16x16[(int)EcoImagelist.Image16x16Name.TextColor]
                                           }
                                   };
 

@@ -79,9 +79,9 @@ namespace LanvaVan.Renteria.pX1000
             HRawProperty temperature = rpCollcetion[SystemSignal.Temperature];
 
             var segment = new SampleSegmentAdc164(100000, false);
-            segment.Adc164SegmentItems.Add(pX);
+            segment.Adc164SegmentItems.Add((HRawPropertyAdc164) pX);
             if (temperature != null)
-                segment.Adc164SegmentItems.Add(temperature);
+                segment.Adc164SegmentItems.Add((HRawPropertyAdc164) temperature);
 
             // Initialize sampler
             _sampler = HEISampler.CreateMultiSegmentSampler(instrument, false, false, true);

@@ -7,7 +7,7 @@ namespace LanvaVan.Renteria.EI.EIParameters
     /// Keeps each parameter's embedded object in step with the collection: items are connected on
     /// insert and released on remove or clear, but only while the interface is connected.
     /// </summary>
-    internal class PropertyAsHCommandParameterCollection : CommandParameterCollection
+    public class PropertyAsHCommandParameterCollection : CommandParameterCollection
     {
         private readonly HEI _ei;
 
@@ -18,6 +18,38 @@ namespace LanvaVan.Renteria.EI.EIParameters
             : base(null)
         {
             _ei = ei;
+        }
+
+        /// <summary>
+        /// Adds the property as a command parameter named after the property; the parameter points
+        /// at the property.
+        /// </summary>
+        public int Add(HProperty property)
+        {
+            return Add(new CommandHParameter(property.Name, property.Name, new HObjectParameter(property)));
+        }
+
+        /// <summary>
+        /// Index of the command parameter that points at the property; -1 when there is none.
+        /// </summary>
+        public int IndexOf(HProperty property)
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (ReferenceEquals(((CommandHParameter)this[i]).HParameter.Value, property))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The command parameter with the given name, or null.
+        /// </summary>
+        public CommandHParameter GetAsCommandHParameter(string name)
+        {
+            return Contains(name) ? this[name] as CommandHParameter : null;
         }
 
         /// <inheritdoc/>
