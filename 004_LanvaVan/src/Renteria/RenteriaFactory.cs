@@ -437,6 +437,14 @@ namespace LanvaVan.Renteria
             {
                 return new HpX1000(index);
             }
+            else if (module == RenteriaModule.pX)
+            {
+                return new HPx(index);
+            }
+            else if (module == RenteriaModule.Ecn)
+            {
+                return new HEcn(index);
+            }
 
             // This exception is the signal CanCreateHRenteriaModule relies on to report
             // "unsupported".
