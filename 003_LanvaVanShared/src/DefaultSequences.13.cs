@@ -456,7 +456,7 @@ namespace LanvaVan.Shared
 			seq.EndCommands.Add(fhEnd as IExecCommand);
 			seq.EndCommands.Add(new EndStatusCommand());
 
-			var heiSampler = HEISampler.CreateMultiSegmentSampler(instrument);
+			var heiSampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
 			seq.Sampler = heiSampler;
 
 			// MA_10 and UA_100 are passed as the two current-range arguments of the global option
@@ -591,7 +591,7 @@ namespace LanvaVan.Shared
 			seq.EndCommands.Add(fhEnd as IExecCommand);
 			seq.EndCommands.Add(new EndStatusCommand());
 
-			var heiSampler = HEISampler.CreateMultiSegmentSampler(instrument);
+			var heiSampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
 			seq.Sampler = heiSampler;
 
 			var go = CreateDefaultGlobalOptionList(hei,

@@ -445,7 +445,7 @@ namespace LanvaVan.Shared
             // potential, Y is the integrated current from the first integrator, and Z is the scan
             // number, so that each cycle is kept apart. Each link goes by signal name, so a
             // renamed signal breaks only that axis.
-            DefaultCommandFactory.SafeLinkTo(sigSetCommand, "X", cV, SystemSignal.SetPointPotential.ToString());
+            DefaultCommandFactory.SafeLinkTo(sigSetCommand, "X", cV, SystemSignal.SetpointApplied.ToString());
             DefaultCommandFactory.SafeLinkTo(sigSetCommand, "Y", cV, "Integrator_0.CalcIntegratedCurrent");
             DefaultCommandFactory.SafeLinkTo(sigSetCommand, "Z", cV, SystemSignal.ScanNumber.ToString());
             return extSeq;

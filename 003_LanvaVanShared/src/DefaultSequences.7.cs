@@ -422,7 +422,7 @@ namespace LanvaVan.Shared
             // ***************************************
             // A sampler determines which properties are sampled and saved to data file during a sequence execution
             // This sequence uses a multisegment sampler            
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true, 2500);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true, 2500, 0);
 
             // Add sampler to the sequence
             sequence.Sampler = sampler;

@@ -83,35 +83,35 @@ namespace LanvaVan.Shared
                 new ParameterObject(new Connection()),
                 IParameterDirection.Out));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Real, 
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Real, 
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Imaginary,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Imaginary,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_RealError,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_RealError,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_ImaginaryError,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_ImaginaryError,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Modulus,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Modulus,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Phase,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Phase,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.Frequency,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.Frequency,
                 new ParameterObject(new List<double>()),
                 IParameterDirection.Out, ParameterType.Input));
 
-            CommandParameters13.Add(new CommandParameterDataArray<Complex>(ParameterNames.ComplexResults,
+            CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.ComplexResults,
                 new ParameterObject(new List<Complex>()),
                 IParameterDirection.Out, ParameterType.None));
 

@@ -292,25 +292,25 @@ namespace LanvaVan.Shared
 			this.ViewDataID = this.Name;
 
 			// Command parameters
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputFrequency, "InputFrequency", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputReal,"InputReal", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputImaginary, "InputImaginary", new ParameterObject(new List<double>()), EnumParameterDirection.In, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Real, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_RealError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_ImaginaryError, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Modulus, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.H_Phase, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.Frequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.AngularFrequency, new ParameterObject(new List<double>()), EnumParameterDirection.Out, EnumParameterType.Optional));
-			this.CommandParameters13.Add(new CommandParameterDataArray<Complex>(ParameterNames.ComplexResults, new ParameterObject(new List<Complex>()), EnumParameterDirection.Out, EnumParameterType.Mandatory));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputFrequency, "InputFrequency", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputReal,"InputReal", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.InputImaginary, "InputImaginary", new ParameterObject(new List<double>()), IParameterDirection.In, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Real, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_RealError, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Imaginary, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_ImaginaryError, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Modulus, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.H_Phase, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.Frequency, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.AngularFrequency, new ParameterObject(new List<double>()), IParameterDirection.Out, ParameterType.Optional));
+			this.CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.ComplexResults, new ParameterObject(new List<Complex>()), IParameterDirection.Out, ParameterType.Mandatory));
 			// Five significant digits unless configured otherwise. This value rounds the three
 			// chi-square results.
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), EnumParameterDirection.In, EnumParameterType.Mandatory));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), IParameterDirection.In, ParameterType.Mandatory));
 			// NaN marks chi-square values that have not been computed yet.
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), EnumParameterDirection.Out, EnumParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
 
 			this.CommandParameters13[ParameterNames.InputFrequency].Unit = "Hz";
 			this.CommandParameters13[ParameterNames.InputReal].Unit = Symbols.Ohm;

@@ -315,7 +315,7 @@ namespace LanvaVan.Shared
 		{
 			get 
             {
-                ICommand cmd = this;
+                IExecCommand cmd = this;
                 var depth = TargetDepth;
                 // Depth counts parent steps and stops at the root, e.g. depth 1 is the direct
                 // parent and depth 0 is this command itself.

@@ -16,8 +16,8 @@ namespace LanvaVan.Shared.Commands
         {
             Name = ViewDataID = "ExecCommandSaveProcedure";
             LocalizedText = "ExecCommandSaveProcedure";
-            CommandParameters13.Add(new CommandParameter("FileName", "FileName", new ParameterObject<string>(string.Empty), EnumCommandParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter("Automatic", "Automatic", new ParameterObject<bool>(true), EnumCommandParameterDirection.Input));
+            CommandParameters13.Add(new CommandParameter("FileName", "FileName", new ParameterObject<string>(string.Empty), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter("Automatic", "Automatic", new ParameterObject<bool>(true), IParameterDirection.In));
 
             CommandParameters13.SetParent(this);
         }

@@ -25,12 +25,12 @@ namespace LanvaVan.Shared.Commands
         {
             LocalizedText = Name = "ExecCommandWelderenStart";
             #region Add parameters with ranges
-            CommandParameters13.Add(new CommandParameter("IntegrationDelay", "IntegrationDelay", new ParameterObject(0.0), EnumCommandParameterDirection.Input, "ms"));
-            CommandParameters13.Add(new CommandParameter("DarkCorrectionEnable", "DarkCorrectionEnable", new ParameterObject(0), EnumCommandParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter("DarkCorrectionForgetPercentage", "DarkCorrectionForgetPercentage", new ParameterObject(0), EnumCommandParameterDirection.Input, "%"));
-            CommandParameters13.Add(new CommandParameter("SmoothingSmoothModel", "SmoothingSmoothModel", new ParameterObject(0), EnumCommandParameterDirection.Input));
-            CommandParameters13.Add(new CommandParameter("SmoothingSmoothPix", "SmoothingSmoothPix", new ParameterObject(0), EnumCommandParameterDirection.Input, "ms"));
-            CommandParameters13.Add(new CommandParameter("UseHighResAdc", "UseHighResAdc", new ParameterObject(true), EnumCommandParameterDirection.Input));
+            CommandParameters13.Add(new CommandParameter("IntegrationDelay", "IntegrationDelay", new ParameterObject(0.0), IParameterDirection.In, "ms"));
+            CommandParameters13.Add(new CommandParameter("DarkCorrectionEnable", "DarkCorrectionEnable", new ParameterObject(0), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter("DarkCorrectionForgetPercentage", "DarkCorrectionForgetPercentage", new ParameterObject(0), IParameterDirection.In, "%"));
+            CommandParameters13.Add(new CommandParameter("SmoothingSmoothModel", "SmoothingSmoothModel", new ParameterObject(0), IParameterDirection.In));
+            CommandParameters13.Add(new CommandParameter("SmoothingSmoothPix", "SmoothingSmoothPix", new ParameterObject(0), IParameterDirection.In, "ms"));
+            CommandParameters13.Add(new CommandParameter("UseHighResAdc", "UseHighResAdc", new ParameterObject(true), IParameterDirection.In));
             #endregion
             CommandParameters13.SetParent(this);
         }

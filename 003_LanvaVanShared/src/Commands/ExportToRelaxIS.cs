@@ -206,7 +206,7 @@ namespace LanvaVan.Shared.Commands
       catch (Exception ex)
       {
         // A failure is recorded as an error result rather than rethrown, so the sequence goes on.
-        ResultInfo.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this));
+        ResultInfo.Add(new ResultInfo(LanvaVan.Utils.Sequencer.ResultInfo.ResultLevel.Error, ex.Message, this));
       }
       // The writer's results are attributed to this command and added even after an exception.
       writer.ResultInfo.ForEach(ri => ri.Source = this);

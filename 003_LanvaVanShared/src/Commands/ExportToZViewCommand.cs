@@ -183,7 +183,7 @@ namespace LanvaVan.Shared.Commands
       }
       catch (Exception ex)
       {
-        ResultInfo.Add(new ResultInfo(ResultInfo.ResultLevel.Error, ex.Message, this));
+        ResultInfo.Add(new ResultInfo(LanvaVan.Utils.Sequencer.ResultInfo.ResultLevel.Error, ex.Message, this));
       }
       writer.ResultInfo.ForEach(ri => ri.Source = this);
       ResultInfo.AddRange(writer.ResultInfo);      

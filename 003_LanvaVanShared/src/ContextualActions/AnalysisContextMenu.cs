@@ -107,7 +107,7 @@ namespace LanvaVan.Shared.ContextualActions
                     // The convolution entry is shown only when every parameter that needs an auto
                     // link finds a matching signal here; a template with no such parameters
                     // passes, because All on an empty sequence is true.
-                    IExecCommand convolutionCommand = DefaultCommandFactory.DefaultFromFactory("ConvolutionCommand");
+                    IExecCommand convolutionCommand = DefaultCommandFactory.DefaultFromFactory("ConvolutionCommand") as IExecCommand;
                     if (convolutionCommand.CommandParameters13.Where(cp => cp.AutoLinkNeeded).All(cp => _context.CommandParameters13.FindSignal(cp.AutoLink) != null))
                     {
                         Items.Add(convolutionCommand.Text, null, AddAnalysisAutoLink).Tag = convolutionCommand;

@@ -424,12 +424,12 @@ namespace LanvaVan.Shared.DataPresentation
 
             // wave parameters are sorted first
             List<ICommandParameter> signals2 = commandData.Command.CommandParameters13.SignalCommandParameterList().
-                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown; });
+                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE; });
 
             // Signal parameters that are not in the signal list are appended after it, each only
             // once, so signals from the list keep the front positions.
             List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters13.CommandParameters(ParameterType.Signal)).
-                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown && !signals2.Contains(cp); });
+                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE && !signals2.Contains(cp); });
 
             signals.AddRange(signals2);
             signals.AddRange(signalParams);
@@ -449,7 +449,7 @@ namespace LanvaVan.Shared.DataPresentation
 
             // all vaulable signals with direction wo/i/o
             List<ICommandParameter> signalParamters = command.CommandParameters13.SignalCommandParameterList().
-                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.Unknown; });
+                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE; });
 
             signals.AddRange(signalParamters);
             return signals;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
+using LanvaVan.Utils.Sequencer;
 using LanvaVan.Shared.Properties;
 
 namespace LanvaVan.Shared.DataPresentation

@@ -101,13 +101,13 @@ namespace LanvaVan.Shared.FilterAndSelect
       {
         List<ICommand> resultList = new List<ICommand>();
         foreach (ICommand parentCommand in ParentFilter.Result(command))
-          resultList.AddRange(parentCommand.CollectCommands<ICommand>(FilterFunction, null));
+          resultList.AddRange(CommandModel.CollectCommands<ICommand>(parentCommand, FilterFunction, null));
 
         if (resultList.Count > 0)
           return resultList;
       }
 
-      return command.CollectCommands<ICommand>(FilterFunction, null);
+      return CommandModel.CollectCommands<ICommand>(command, FilterFunction, null);
     }
 
     public override string ToString()

@@ -143,9 +143,9 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
         {
             // The status text is shown only while the instrument is not Idle. The whole settings
             // panel is disabled during that time, so nothing can be edited while measuring.
-            statusLabel.SetControlText(Resources.MAInstrumentControl_StatusLabel + " " + EcoConvert.ConvertToString(e.Value));
-            statusLabel.SetControlVisible(e.Value != MAMeasuringState.Idle);
-            settingsPanel.SetControlEnable(e.Value == MAMeasuringState.Idle);
+            Threadsafe.SetControlText(statusLabel, Resources.MAInstrumentControl_StatusLabel + " " + EcoConvert.ConvertToString(e.Value));
+            Threadsafe.SetControlVisible(statusLabel, e.Value != MAMeasuringState.Idle);
+            Threadsafe.SetControlEnable(settingsPanel, e.Value == MAMeasuringState.Idle);
         }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
 
             // Linear scan needs a module with the WE_VOLTAGE_SCAN role; without it neither scan
             // entry is added.
-            if (instrument.FindModuleWithRole(ModuleRole.WE_VOLTAGE_SCAN) != null)
+            if (instrument.FindModuleWithRole(ModuleRole.BipotArray) != null)
             {
                 node.Nodes.Add(new DefaultProcedureTreeNode(
                     Properties.Resources.DefaultSequenceLinearScanAdc164 + " " + additionalString,
@@ -163,7 +163,7 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
 
                 // The high speed scan is nested under the voltage scan check, so it needs both the
                 // WE_VOLTAGE_SCAN and METHODER roles.
-                if (instrument.FindModuleWithRole(ModuleRole.METHODER) != null)
+                if (instrument.FindModuleWithRole(ModuleRole.HighSpeedAdc) != null)
                 {
                     node.Nodes.Add(new DefaultProcedureTreeNode(
                         Properties.Resources.DefaultSequenceHighSpeedLinearScan + " " + additionalString,

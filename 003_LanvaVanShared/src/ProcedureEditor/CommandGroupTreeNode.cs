@@ -27,8 +27,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             : base(name)
         {
             EcoImagelist imageList = new EcoImagelist();
-            _sortAscending = new ToolStripMenuItem(Resources.ProcedureSortAscending, imageList.Images16x16[(int)eImageList16x16.SortAscending], SortAscending);
-            _sortDescending = new ToolStripMenuItem(Resources.ProcedureSortDescending, imageList.Images16x16[(int)eImageList16x16.SortDescending], SortDescending);
+            _sortAscending = new ToolStripMenuItem(Resources.ProcedureSortAscending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.SortAscending], SortAscending);
+            _sortDescending = new ToolStripMenuItem(Resources.ProcedureSortDescending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.SortDescending], SortDescending);
             _sortOriginal = new ToolStripMenuItem(Resources.ContextMenuSortOriginal, null, SortOriginal);
             this.ContextMenuStrip = new ContextMenuStrip();
             this.ContextMenuStrip.Opening += ContextMenuStrip_Opening;

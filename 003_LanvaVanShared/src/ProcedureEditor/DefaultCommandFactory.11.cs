@@ -17,7 +17,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         /// </summary>
         private static ICommand CalculateCharge(string viewdata)
         {
-            string PotentialColumn = SystemSignal.CalcPotential_Applied.ToString();
+            string PotentialColumn = SystemSignal.SetpointApplied.ToString();
             string CurrentColumn = "EI_0.CalcCurrent";
             string TimeColumn = "CalcTime";
             string SourceName = "Potential and Current data";

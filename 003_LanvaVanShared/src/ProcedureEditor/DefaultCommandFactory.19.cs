@@ -5,6 +5,7 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Communication.External;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
+using LanvaVan.Renteria.External;
 using LanvaVan.Maths.Parser;
 using LanvaVan.Maths;
 using LanvaVan.Maths.Commands.CorrosionRate;
@@ -60,7 +61,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Only the first collected FIAMeasurement gets its input set to REAL; this indexing
             // throws if the scan contains no FIAMeasurement.
             var commonCommandsTemp = CommandModel.CollectCommands<FIAMeasurement>(seqScan, null, null);
-            commonCommandsTemp[0].InputSelectionEx = Renteria.InputSelection.REAL;
+            commonCommandsTemp[0].InputSelectionEx = Renteria.InputSelection.External;
             // The scan is added before the signal builder so the builder, which searches one level
             // deep, finds the FIAMeasurement results already in the sequence.
             seqFIAMeas.Commands.Add(seqScan);
@@ -319,6 +320,45 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             return circleFit;
         }
+
+        /// <summary>
+        /// The baseline fits below each get a plot of the corrected Y against the result X; the
+        /// inputs are linked where the fit is added to a plot.
+        /// </summary>
+        static ICommand CircFitBaseline(string viewdata)
+        {
+            CircleFitCommand circleFit = DefaultFromViewData(viewdata) as CircleFitCommand;
+            AddResidualBaselinePlot(circleFit);
+            return circleFit;
+        }
+
+        static ICommand ExpFitBaseline(string viewdata)
+        {
+            ExponentialFitCommand expFit = DefaultFromViewData(viewdata) as ExponentialFitCommand;
+            AddResidualBaselinePlot(expFit);
+            return expFit;
+        }
+
+        static ICommand PolFixBaseline(string viewdata)
+        {
+            PolynomialFixedOrderFitCommand polFit = DefaultFromViewData(viewdata) as PolynomialFixedOrderFitCommand;
+            AddResidualBaselinePlot(polFit);
+            return polFit;
+        }
+
+        static ICommand PolMaxBaseline(string viewdata)
+        {
+            PolynomialMaxOrderFitCommand polFit = DefaultFromViewData(viewdata) as PolynomialMaxOrderFitCommand;
+            AddResidualBaselinePlot(polFit);
+            return polFit;
+        }
+
+        static ICommand MovingAverageBaseline(string viewdata)
+        {
+            MovingAverageFitCommand movingAverageFit = DefaultFromViewData(viewdata) as MovingAverageFitCommand;
+            AddResidualBaselinePlot(movingAverageFit);
+            return movingAverageFit;
+        }
         #endregion // Commands/Fit
 
         #region SpecialCommands/AutolabRDE
@@ -434,6 +474,27 @@ namespace LanvaVan.Shared.ProcedureEditor
             gsv = TheRenteria.DefaultInstance.GetInstrument().HWait.GetGetSetValueDescriptor().GetSetValues();
             retval.PostGetSetValues = new List<GetSetValue>();
             retval.PostGetSetValues.Add(DefaultSequences.GetAndPrepare<int>(gsv, "MilliSeconds", 500));
+
+            return retval;
+        }
+
+        /// <summary>
+        /// Sets the value of every external signal of the instrument's external module, starting
+        /// from its present value. Without an external module the list stays empty.
+        /// </summary>
+        static ICommand ControlExternalDevice(string viewdata)
+        {
+            FHGetSetValues retval = DefaultFromViewData(viewdata) as FHGetSetValues;
+
+            HExternal external = TheRenteria.DefaultInstance.GetInstrument().FindModuleWithRole<HExternal>(ModuleRole.External);
+            if (external != null)
+            {
+                foreach (HExternalProperty externalProperty in external.ExternalProperties)
+                {
+                    GetSetValues gsv = externalProperty.GetGetSetValueDescriptor().GetSetValues();
+                    retval.GetSetValues.Add(DefaultSequences.GetAndPrepare<double>(gsv, "Value", externalProperty.Value));
+                }
+            }
 
             return retval;
         }

@@ -213,7 +213,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ssc.GeneralSettingsTable.NPlotDatasetSettingsTable3D = dataset3D;
 
 			ssc.CommandParameters13["X"].AutoLinkNeeded = true;
-			ssc.CommandParameters13["X"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
+			ssc.CommandParameters13["X"].AutoLink.Add("Calc" + SystemSignal.Potential);
 			ssc.CommandParameters13["X"].AutoLink.Add("EI_0.CalcPotential");
 			ssc.CommandParameters13["X"].AutoLink.Add("Channel1");
 			ssc.CommandParameters13["X"].AutoLink.Add("ImportResultX");
@@ -223,7 +223,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ssc.CommandParameters13["Z"].AutoLinkNeeded = true;
 			ssc.CommandParameters13["Z"].AutoLink.Add("ScanNumber");
 			ssc.CommandParameters13["Z"].AutoLink.Add("CalcTime");
-			ssc.CommandParameters13["Z"].AutoLink.Add(SystemSignal.CalcPotential.ToString());
+			ssc.CommandParameters13["Z"].AutoLink.Add("Calc" + SystemSignal.Potential);
 			ssc.CommandParameters13["Z"].AutoLink.Add("EI_0.CalcPotential");
 			ssc.CommandParameters13["Z"].AutoLink.Add("Channel1");
 			ssc.CommandParameters13["Z"].AutoLink.Add("ImportResultY");

@@ -107,13 +107,13 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.PointStyle", 3);
             result.GeneralSettingsTable.Add("Dataset.PointColor", "#FFFF0000");
             result.GeneralSettingsTable.Add("Dataset.PointSize", 8.0);
-            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)LineStyle.Solid);
+            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)System.Drawing.Drawing2D.DashStyle.Solid);
             result.GeneralSettingsTable.Add("Dataset.LineColor", "#FFFF0000");
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
 
             // Scales
-            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisScale.Logarithmic);
-            result.GeneralSettingsTable.Add("YAxis.ScaleType", (int)AxisScale.Logarithmic);
+            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
+            result.GeneralSettingsTable.Add("YAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
             result.GeneralSettingsTable.Add("YAxis.Color", "#FFFF0000");
 
             // Задаем отображении График Bode для | Z + | (Модуля)
@@ -143,7 +143,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.PointStyle", (int)PointStyle.Circle);
             result.GeneralSettingsTable.Add("Dataset.PointColor", "#FF0070C0");
             result.GeneralSettingsTable.Add("Dataset.PointSize", 8.0);
-            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)LineStyle.Solid);
+            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)System.Drawing.Drawing2D.DashStyle.Solid);
             result.GeneralSettingsTable.Add("Dataset.LineColor", "#FF0070C0");
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
             // Y axis index 1 puts the phase on a second Y axis, so it can share a chart with the
@@ -151,7 +151,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.YAxisIndex", 1);
 
             // Scales
-            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisScale.Logarithmic);
+            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
             result.GeneralSettingsTable.Add("YAxis.Color", "#FF0070C0");
 
             result.CommandParameters13["X"].AutoLinkNeeded = true;
@@ -181,7 +181,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.PointStyle", (int)PointStyle.Circle);
             result.GeneralSettingsTable.Add("Dataset.PointColor", "#FF0070C0");
             result.GeneralSettingsTable.Add("Dataset.PointSize", 8.0);
-            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)LineStyle.Solid);
+            result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)System.Drawing.Drawing2D.DashStyle.Solid);
             result.GeneralSettingsTable.Add("Dataset.LineColor", "#FF0070C0");
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
             // Coupled axes keep equal scaling on X and Y, so semicircles keep their shape.

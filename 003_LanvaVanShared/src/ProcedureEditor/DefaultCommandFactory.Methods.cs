@@ -41,8 +41,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             // each of the three impedance plots so that they stay alike.
             if (bLinePlot)
             {
-                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.PointStyle"] = PointStyles.None;
-                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.LineStyle"] = LineStyles.Solid;
+                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
 
@@ -66,8 +66,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             #region remove dots
             if (bLinePlot)
             {
-                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.PointStyle"] = PointStyles.None;
-                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.LineStyle"] = LineStyles.Solid;
+                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
 
@@ -87,8 +87,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             #region remove dots
             if (bLinePlot)
             {
-                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.PointStyle"] = PointStyles.None;
-                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.LineStyle"] = LineStyles.Solid;
+                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
 

@@ -16,41 +16,41 @@ namespace LanvaVan.Shared.ProcedureEditor
             var fiaMeasurement = DefaultFromViewData(viewdata) as FIAMeasurement;
 
             // defaults for Potentiostatic Mode
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].DsgAmplitudeUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].ChannelXText = Properties.Resources.Potential;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].ChannelXUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].ChannelYText = Properties.Resources.Current;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].ChannelYUnit = "A";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].TransferText = Properties.Resources.DisplayZModulus;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].TransferUnit = Symbols.Ohm;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].RealText = Properties.Resources.DisplayZReal;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].ImaginaryText = Properties.Resources.DisplayZImaginary;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].PhaseText = Properties.Resources.DisplayZPhase;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].DsgAmplitudeUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].ChannelXText = Properties.Resources.Potential;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].ChannelXUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].ChannelYText = Properties.Resources.Current;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].ChannelYUnit = "A";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].TransferText = Properties.Resources.DisplayZModulus;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].TransferUnit = Symbols.Ohm;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].RealText = Properties.Resources.DisplayZReal;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].ImaginaryText = Properties.Resources.DisplayZImaginary;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.Internal].PhaseText = Properties.Resources.DisplayZPhase;
 
             // defaults for Galvanostatic Mode
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].DsgAmplitudeUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].ChannelXText = Properties.Resources.Potential;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].ChannelXUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].ChannelYText = Properties.Resources.Current;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].ChannelYUnit = "A";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].TransferText = Properties.Resources.DisplayZModulus;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].TransferUnit = Symbols.Ohm;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].RealText = Properties.Resources.DisplayZReal;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].ImaginaryText = Properties.Resources.DisplayZImaginary;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.CurrentK3].PhaseText = Properties.Resources.DisplayZPhase;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].DsgAmplitudeUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXText = Properties.Resources.Potential;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYText = Properties.Resources.Current;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYUnit = "A";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].TransferText = Properties.Resources.DisplayZModulus;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].TransferUnit = Symbols.Ohm;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].RealText = Properties.Resources.DisplayZReal;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].ImaginaryText = Properties.Resources.DisplayZImaginary;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ECI10M].PhaseText = Properties.Resources.DisplayZPhase;
 
             // defaults for external input A
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].DsgAmplitudeUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].ChannelXText = Properties.Resources.DisplayChannelX;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].ChannelXUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].ChannelYText = Properties.Resources.DisplayChannelY;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].ChannelYUnit = "V";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].TransferText = Properties.Resources.DisplayHModulus;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].DsgAmplitudeUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].ChannelXText = Properties.Resources.DisplayChannelX;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].ChannelXUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].ChannelYText = Properties.Resources.DisplayChannelY;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].ChannelYUnit = "V";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].TransferText = Properties.Resources.DisplayHModulus;
             // External input A compares two voltages, so the transfer function has no unit.
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].TransferUnit = "";
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].RealText = Properties.Resources.DisplayHReal;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].ImaginaryText = Properties.Resources.DisplayHImaginary;
-            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.ExternalInputA].PhaseText = Properties.Resources.DisplayHPhase;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].TransferUnit = "";
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].RealText = Properties.Resources.DisplayHReal;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].ImaginaryText = Properties.Resources.DisplayHImaginary;
+            fiaMeasurement.FIASampler.FIAInputSelectionProperties[InputSelection.External].PhaseText = Properties.Resources.DisplayHPhase;
             
             fiaMeasurement.FIASampler.SampleDC = true;
 
@@ -245,10 +245,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             // switched from V to A on the first measurement inside the scan. This assumes the
             // FIAScan factory default holds at least one FIAMeasurement; otherwise indexing [0]
             // throws.
-            CommandModel.CollectCommands<FIAMeasurement>(fRAScan, null, null)[0].FIASampler.FIAInputSelectionProperties[InputSelection.PotentialK1].DsgAmplitudeUnit = "A";
+            CommandModel.CollectCommands<FIAMeasurement>(fRAScan, null, null)[0].FIASampler.FIAInputSelectionProperties[InputSelection.Internal].DsgAmplitudeUnit = "A";
             // Renaming must follow the unit change so the channel parameters pick up the new
             // amplitude unit.
-            CommandModel.CollectCommands<FIAMeasurement>(fRAScan, null, null)[0].RenameChannelParameters(InputSelection.PotentialK1);
+            CommandModel.CollectCommands<FIAMeasurement>(fRAScan, null, null)[0].RenameChannelParameters(InputSelection.Internal);
             command.Commands.Add(fRAScan);
             var signalBuilderCommand = new SignalBuilderCommand();
             signalBuilderCommand.ViewDataID = "SignalBuilderCommand";

@@ -24,7 +24,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             EcoImagelist imagelist = new EcoImagelist();
             ContextMenuStrip.Items.Add(Resources.EditRemarks + "...", null, ContextMenuStrip_EditRemarks);
             ContextMenuStrip.Items.Add(Resources.ExportCommand, null, ContextMenuStrip_Export);
-            ContextMenuStrip.Items.Add(Resources.Delete, imagelist.Images16x16[(int)Icons16.Delete], OnContextMenuDelete);
+            ContextMenuStrip.Items.Add(Resources.Delete, imagelist.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], OnContextMenuDelete);
         }
 
         private void OnContextMenuDelete(object sender, System.EventArgs e)

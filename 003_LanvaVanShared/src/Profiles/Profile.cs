@@ -28,11 +28,11 @@ namespace LanvaVan.Shared.Profiles
             _requiredModuleRoles.Add("[DifferentialPulseVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("[SquareWaveVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("[SampledDCPolarography]", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("[CyclicCurrentInt]", new List<ModuleRole> { ModuleRole.Interrupt });
-            _requiredModuleRoles.Add("[CyclicVoltEQCM]", new List<ModuleRole> { ModuleRole.EqcmOffset });
+            _requiredModuleRoles.Add("[CyclicCurrentInt]", new List<ModuleRole> { ModuleRole.Integrator });
+            _requiredModuleRoles.Add("[CyclicVoltEQCM]", new List<ModuleRole> { ModuleRole.Eqcm });
             _requiredModuleRoles.Add("[CyclicVoltBA]", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("[CyclicVoltECD]", new List<ModuleRole> { ModuleRole.MainDac40 }); // cannot distinguish DAC20 from DAC40 at profile level! This feature should thus only work for DAC40.
-            _requiredModuleRoles.Add("[ChronoCoulFast]", new List<ModuleRole> { ModuleRole.Interrupt });
+            _requiredModuleRoles.Add("[ChronoCoulFast]", new List<ModuleRole> { ModuleRole.Integrator });
             _requiredModuleRoles.Add("[ChronoAmpHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("[ChronoPotHighSpeed]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("[FRAImpedancePStat]", new List<ModuleRole> { ModuleRole.Fra });
@@ -55,12 +55,12 @@ namespace LanvaVan.Shared.Profiles
             // one exact string.
             _requiredModuleRoles.Add("IinterruptFast", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("PotentialBIPOT", new List<ModuleRole> { ModuleRole.BipotArray });
-            _requiredModuleRoles.Add("PxMeasTemp", new List<ModuleRole> { ModuleRole.RefTemp });
-            _requiredModuleRoles.Add("FHEqcmOffset", new List<ModuleRole> { ModuleRole.EqcmOffset });
+            _requiredModuleRoles.Add("PxMeasTemp", new List<ModuleRole> { ModuleRole.pX1000 });
+            _requiredModuleRoles.Add("FHEqcmOffset", new List<ModuleRole> { ModuleRole.Eqcm });
             _requiredModuleRoles.Add("FHPurgeWait", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("GetSetValuesStirrer", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("GetSetValuesNewDrop", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("DetermineIntegratorDrift", new List<ModuleRole> { ModuleRole.Interrupt });
+            _requiredModuleRoles.Add("DetermineIntegratorDrift", new List<ModuleRole> { ModuleRole.Integrator });
             _requiredModuleRoles.Add("CVLinearScanAdc164", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("CVLinearScanAdcHs", new List<ModuleRole> { ModuleRole.BipotArray, ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("HSequenceBasicPStatVA", new List<ModuleRole> { ModuleRole.ScanGen });
@@ -117,12 +117,12 @@ namespace LanvaVan.Shared.Profiles
         /// </summary>
         private static bool IsAvailable(ModuleRole role)
         {
-            return TheRenteria.DefaultInstance.GetInstrument().AutolabModules.FindAvailableModulesByModuleRole(role).Count > 0;
+            return TheRenteria.DefaultInstance.GetInstrument().RenteriaModules.FindAvailableModulesByModuleRole(role).Count > 0;
         }
 
         private static bool IsAvailable(RenteriaModule module)
         {
-            return TheRenteria.DefaultInstance.GetInstrument().AutolabModules.AvailableAutolabModules.Any(mp => mp.RenteriaModule == module);
+            return TheRenteria.DefaultInstance.GetInstrument().RenteriaModules.AvailableRenteriaModules.Any(mp => mp.RenteriaModule == module);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace LanvaVan.Shared.ViewControllers
 		/// Does nothing when no delegate was supplied; any exception is shown in an error box
 		/// instead of propagating.
 		/// </summary>
-		public void Update(Delegate UpdateMethod, Object[] args)
+		public void Update(Delegate UpdateMethod, params Object[] args)
 		{
 			try
 			{

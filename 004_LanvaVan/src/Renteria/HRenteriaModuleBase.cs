@@ -63,6 +63,7 @@ namespace LanvaVan.Renteria
 		public int Index
 		{
 			get { return _index; }
+			internal set { _index = value; }
 		}
 
 		/// <summary>

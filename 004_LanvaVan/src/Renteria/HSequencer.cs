@@ -326,9 +326,9 @@ namespace LanvaVan.Renteria
                 fcl = this.ESequencer.FunctionCallLayer;
             }
             TheRenteria srt = TheRenteria.FindInstance(fcl);
-            // Falls back to SSC167 when no instance matches, for example while disconnected with a
+            // Falls back to USB_IF030 when no instance matches, for example while disconnected with a
             // null layer.
-            ProcessorType procTpye = srt == null ? ProcessorType.SSC167 : (ProcessorType)srt.Connection.Ast.ProcessorType;
+            ProcessorType procTpye = srt == null ? ProcessorType.USB_IF030 : (ProcessorType)srt.Connection.Ast.ProcessorType;
             foreach (FunctionHandler functionHandler in this.GetAllFunctionhandlers)
             {
                 functionHandler.Processor = procTpye;

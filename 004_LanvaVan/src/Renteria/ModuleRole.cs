@@ -33,5 +33,7 @@ namespace LanvaVan.Renteria
         Integrator,
         Cba,
         DacCba,
+        /// <summary>Main DAC40 module; required by the ECD cyclic voltammetry profile.</summary>
+        MainDac40,
     }
 }

@@ -43,6 +43,22 @@ namespace LanvaVan.Renteria
         /// <summary>
         /// None marks no signal; it is not the default, because Current is 0.
         /// </summary>
-        None
+        None,
+        /// <summary>cycle position signal, first auto-link choice of the cycle plots</summary>
+        Controller_Enum_CyclePosition,
+        /// <summary>current interrupt sample times ("Raw" + IInterrupt)</summary>
+        IInterrupt,
+        /// <summary>tau values of the Q+/Q- analysis</summary>
+        TauArray,
+        /// <summary>second working electrode (BA module) raw signal</summary>
+        WE2,
+        /// <summary>integrator potential raw signal</summary>
+        Potential_Integrator,
+        /// <summary>current interrupt real value ("Calc" + IIReal)</summary>
+        IIReal,
+        /// <summary>counter electrode signal; fallback of the increment-with-signal command</summary>
+        CE,
+        /// <summary>charge signal looked for by the charge analysis</summary>
+        Charge
     }
 }

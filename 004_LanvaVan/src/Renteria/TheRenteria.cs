@@ -408,7 +408,7 @@ namespace LanvaVan.Renteria
             RegisterTable.Remove(ei.HEIControl.RoleUri);
             // The main module's role is removed here even though RegisterEI does not add it.
             RegisterTable.Remove(ei.MainModule.RoleUri);
-            foreach (var setpoint in ei.HEISetpointControl.HEISetpointCollection)
+            foreach (HEISetpoint setpoint in ei.HEISetpointControl.HEISetpointCollection)
             {
                 RegisterTable.Remove(setpoint.RoleUri);
             }

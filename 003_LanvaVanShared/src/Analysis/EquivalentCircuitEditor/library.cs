@@ -140,7 +140,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 				SerializeHelper.Deserialize<string>(fileStream);
 				SerializeHelper.Deserialize<string>(fileStream);
 
-				UpgradeSerializationBinder binder = new UpgradeSerializationBinder(Assembly.GetExecutingAssembly());
+				UpgradeSerializationBinder binder = new UpgradeSerializationBinder(Assembly.GetExecutingAssembly(), null);
 				shapes = SerializeHelper.Deserialize<ICollection<Shape>>(fileStream, binder);
 			}
 			finally

@@ -69,7 +69,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                         // grid instance being a FitAndSimulationSettingsTable whenever
                         // UseAsCircuit is set. A second clone keeps InConnection from sharing
                         // objects with the value returned below.
-                        settings.InConnection = LanvaVan.Utils.SerializeHelper.Clone<Connection>(cd.DataSource, default(System.Runtime.Serialization.StreamingContextStates));
+                        settings.InConnection = LanvaVan.Utils.SerializeHelper.Clone<Connection>(cd.DataSource, default(System.Runtime.Serialization.StreamingContextStates), null);
                     }
                     return cd.DataSource;
                 }

@@ -195,7 +195,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 {
                     // Only the first [] group is unwrapped. The arithmetic below needs
                     // newPart.Length to be the number of characters between '[' and its match.
-                    string newPart = CircuitDescription.FindMatchingParenthesis('[', circuitDescription.Substring(position, circuitDescription.Length - position));
+                    string newPart = LanvaVan.Shared.Analysis.FitAndSimulation.CircuitDescription.FindMatchingParenthesis('[', circuitDescription.Substring(position, circuitDescription.Length - position));
 
                     // The closing bracket is removed first, so the opening index stays valid. For
                     // "R[CL]" with newPart "CL", index 4 and then index 1 go, giving "RCL".

@@ -104,7 +104,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             // per-module prefix. The other modules use fixed keys.
             CreateBAProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.BipotArray));
             CreateDioProperties(simulator.Instrument.FindDio());
-            CreateEcdProperties(simulator.Instrument.FindModuleWithRole<HECD>(ModuleRole.ElectrochemicalCell));
+            CreateEcdProperties(simulator.Instrument.FindModuleWithRole<HECD>(ModuleRole.ECD));
             CreateEcnProperties(simulator.Instrument.FindModuleWithRole<HEcn>(ModuleRole.Setpoint));
             CreateEqcmProperties(simulator.Instrument.FindModulesWithRole(ModuleRole.Eqcm));
             CreateF20Properties(simulator.Instrument.FindModuleWithRole<HF20>(ModuleRole.Filter));
@@ -633,7 +633,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                var calculator = new SetpointCalculator(_simulator.Instrument.ElectrochemicalInterface, Mode, CurrentRange);
+                var calculator = new SetpointCalculator(_simulator.Instrument.ElectrochemicalInterface, Mode, CurrentRange, false);
                 // In Calibration mode the lower limit is fixed at 0. Otherwise it is what
                 // VoltageToSetpoint returns for -5.0 with the current Mode and CurrentRange. The
                 // table entries for both re-raise OffsetMinimum.
@@ -646,7 +646,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Maximum value of Offset (based on setpoint's capabilities).
         /// </summary> 
-        public double OffsetMaximum => new SetpointCalculator(_simulator.Instrument.ElectrochemicalInterface, Mode, CurrentRange) { Mode = Mode, CurrentRange = CurrentRange }.VoltageToSetpoint(5.0);
+        public double OffsetMaximum => new SetpointCalculator(_simulator.Instrument.ElectrochemicalInterface, Mode, CurrentRange, false) { Mode = Mode, CurrentRange = CurrentRange }.VoltageToSetpoint(5.0);
 
         /// <summary>
         /// The value of Offset has changed already, but has not been written to the device yet.
@@ -799,7 +799,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 // Returns 1 for the four listed module types and 0 otherwise. The module with the
                 // ContentsControl role is looked up again on every read.
-                var module = _simulator.Instrument.FindModuleWithRole(ModuleRole.ContentsControl).RenteriaModule;
+                var module = _simulator.Instrument.FindModuleWithRole(ModuleRole.Dac).RenteriaModule;
                 if (module == RenteriaModule.DAC164 || module == RenteriaModule.Dac164Extended || module == RenteriaModule.AutoilabDAC_UNIT || module == RenteriaModule.AutoilabMSAC_INTERFACE)
                     return 1;
                 else
@@ -1188,7 +1188,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get 
             {
-                var ecdModule = _simulator.Instrument.FindModuleWithRole(ModuleRole.ElectrochemicalCell);
+                var ecdModule = _simulator.Instrument.FindModuleWithRole(ModuleRole.ECD);
                 // The ECD counts only when its module is one of the HEI's additional modules, not
                 // merely present in the instrument.
                 return ecdModule != null && _simulator.Instrument.ElectrochemicalInterface.AdditionalRenteriaModules.Contains(ecdModule);
@@ -1768,7 +1768,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Calculates a header for the summary part of the instrument control editor.
         /// </summary>
-        public string ScangenModuleName => _simulator.Instrument.FindModuleWithRole(ModuleRole.GeneralFunction)?.GetRenteriaModuleProperties().GetDisplayName() ?? "Scangen";
+        public string ScangenModuleName => _simulator.Instrument.FindModuleWithRole(ModuleRole.ScanGen)?.GetRenteriaModuleProperties().GetDisplayName() ?? "Scangen";
         #endregion
 
         #region Summary

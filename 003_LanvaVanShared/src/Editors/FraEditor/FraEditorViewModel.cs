@@ -136,7 +136,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return _measurement.InputSelectionEx == InputSelection.VoltageExternal;
+				return _measurement.InputSelectionEx == InputSelection.External;
 			}
 		}
 

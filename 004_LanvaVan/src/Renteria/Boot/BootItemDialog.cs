@@ -385,7 +385,7 @@ namespace LanvaVan.Renteria.Boot
 			this.Controls.Add(this.groupBox2);
 			this.Controls.Add(this.groupBox1);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+			this.Icon = LanvaVan.Properties.Resource.Autolab16_32;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "BootItemDialog";

@@ -328,7 +328,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             /* Set Index */
             int maxPointsMeasured = CommandParameters13.SignalCommandParameters
                 .Where(cp => cp.Name != "Index")
-                .Where(cp => cp.Direction != IParameterDirection.send)
+                .Where(cp => cp.Direction != IParameterDirection.In)
                 .Select(signal => signal.Value)
                 .OfType<System.Collections.IList>()
                 .Select(list => list.Count)

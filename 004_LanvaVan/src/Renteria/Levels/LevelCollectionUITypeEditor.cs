@@ -555,7 +555,7 @@ namespace LanvaVan.Renteria.Levels {
             this.multiSelectTreeview1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.multiSelectTreeview1.Location = new System.Drawing.Point(0, 0);
             this.multiSelectTreeview1.Name = "multiSelectTreeview1";
-            this.multiSelectTreeview1.SelectedNodes = ((System.Collections.Generic.List<System.Windows.Forms.TreeNode>)(resources.GetObject("multiSelectTreeview1.SelectedNodes")));
+            this.multiSelectTreeview1.SelectedNodes = new System.Collections.Generic.List<System.Windows.Forms.TreeNode>();
             this.multiSelectTreeview1.Size = new System.Drawing.Size(306, 307);
             this.multiSelectTreeview1.TabIndex = 0;
             this.multiSelectTreeview1.TrackedNode = null;

@@ -110,7 +110,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             this.Controls.Add(this.extendedSamplerEditControl);
             this.Controls.Add(this.btnOK);
             this.Controls.Add(this.btnCancel);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.Icon = LanvaVan.Properties.Resource.Autolab16_32;
             this.MinimumSize = new System.Drawing.Size(383, 231);
             this.Name = "SamplerEditorWindow";
             this.ShowInTaskbar = false;

@@ -32,5 +32,27 @@ namespace LanvaVan.Utils.Sequencer
 		/// The command is a MathCommand (ie. to DIV, to SUM)
 		/// </summary>
     Math        = 16,
+    /// <summary>The command writes results out (file, mail, device setpoint).</summary>
+    Output = 32,
+    /// <summary>The command produces measured/derived signals.</summary>
+    Measurement = 64,
+    /// <summary>The command performs a single action (e.g. save the procedure).</summary>
+    Action = 128,
+    /// <summary>The fit and simulation command.</summary>
+    BioLogic = 256,
+    /// <summary>The command manages data sets (e.g. signal set).</summary>
+    DataManagement = 512,
+    /// <summary>The command drives the impedance analyzer.</summary>
+    FIA = 1024,
+    /// <summary>The command generates output data (e.g. an export file).</summary>
+    Generator = 2048,
+    /// <summary>The command drives an external instrument.</summary>
+    Instrument = 4096,
+    /// <summary>The signal windower command.</summary>
+    SignalWindower = 8192,
+    /// <summary>The type depends on the command's state.</summary>
+    StateDependent = 16384,
+    /// <summary>The command prompts the user; not counted as executed work.</summary>
+    UserPrompt = 32768,
   }
 }

@@ -66,7 +66,11 @@ namespace LanvaVan.Utils.Sequencer
 		/// <summary>
 		/// InOut: the value is read in and then written back.
 		/// </summary>
-		InOut
+		InOut,
+		/// <summary>NONE: no direction; such parameters are left out of signal linking.</summary>
+		NONE,
+		/// <summary>Programming: the value is used to program the device (e.g. dark/reference spectrum).</summary>
+		Programming
 	}
 
 	///<summary>ParameterType specifies the type of parameter</summary>
@@ -82,6 +86,52 @@ namespace LanvaVan.Utils.Sequencer
 		///<summary>A drawable parameter, provides extra provider for drawing objects on a graph, see ISupportPaint.</summary>
 		Drawable = 4,
 		///<summary>A dynamically created parameter. For parameters owned by the procedure editor.</summary>
-		Dynamic = 8
+		Dynamic = 8,
+		///<summary>An input parameter (tree views show it with the input image).</summary>
+		Input = 16,
+		///<summary>A parameter that only reads a value from a linked source, e.g. for export.</summary>
+		Observer = 32,
+		///<summary>A parameter that sets up the command itself.</summary>
+		CommandParameter = 64,
+		///<summary>A parameter that is exported but not shown.</summary>
+		ExportAsHidden = 128,
+		///<summary>A parameter used when programming the device.</summary>
+		Programming = 256,
+		///<summary>A set-up option of the command.</summary>
+		SetUpOption = 512,
+		///<summary>A plain value parameter.</summary>
+		Value = 1024,
+		///<summary>A parameter that is ignored when presenting results.</summary>
+		Ignored = 2048,
+		///<summary>A parameter whose value is a list.</summary>
+		List = 4096,
+		///<summary>An optional parameter.</summary>
+		Optional = 8192,
+		///<summary>A parameter whose value is a double (also offered as a selector).</summary>
+		Double = 16384,
+		///<summary>A parameter whose value is a list of doubles.</summary>
+		DoubleList = 32768,
+		///<summary>An output parameter (a list value gets the dynamic style).</summary>
+		Output = 65536,
+		///<summary>A parameter backed by a property buffer, shown on the instrument display.</summary>
+		PropertyBuffer = 131072,
+		///<summary>A parameter that refers to a signal.</summary>
+		SIGNAL_REFERENCE = 262144,
+		///<summary>A constant that a signal parameter may take, e.g. a window boundary.</summary>
+		SignalConstant = 524288,
+		///<summary>A parameter whose value is an array of doubles.</summary>
+		DoubleArray = 1048576,
+		///<summary>A dynamic parameter that is left out when dynamic parameters are reloaded.</summary>
+		Opposite = 2097152,
+		///<summary>A parameter created by the signal builder.</summary>
+		SignalBuilder = 4194304,
+		///<summary>A parameter whose value is a string.</summary>
+		String = 8388608,
+		///<summary>A temperature parameter.</summary>
+		Temperature = 16777216,
+		///<summary>A parameter entered in units by the user.</summary>
+		Units = 33554432,
+		///<summary>An output of the signal windower.</summary>
+		WindowedOutput = 67108864
 	}
 }

@@ -483,7 +483,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
          List<IFunction<double, double>> channelX_functions = new List<IFunction<double, double>>();
          // In dipolar mode channel X carries the current, which is the inverse of the applied
          // voltage, so the data is multiplied by -1.
-         if ( this.InputSelectionEx == InputSelection.Dipolar )
+         if ( this.InputSelectionEx == InputSelection.Internal )
          {
             // diplar mode, applied DC-current is inverse of applied voltage
             channelX_functions.Add( new FunctionFactor( -1.0 ) );
@@ -496,7 +496,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
          List<IFunction<double, double>> channelY_functions = new List<IFunction<double, double>>();
          // In these modes channel Y is scaled by one over the current-range multiplier of the main
          // electrochemical interface. This needs FCL to resolve an instance.
-         if ( this.InputSelectionEx == InputSelection.Dipolar || this.InputSelectionEx == InputSelection.ECI10M )
+         if ( this.InputSelectionEx == InputSelection.Internal || this.InputSelectionEx == InputSelection.ECI10M )
          {
             HEI pstatOutput = TheRenteria.FindInstance( this.FCL ).GetMainElectrochemicalInterface();
             channelY_functions.Add( new FunctionFactor( Convert.ToDouble( 1.0 / LanvaVan.Utils.CurrentRangeConverter.ConvertToMultiplier( pstatOutput.CurrentRange ) ) ) );
