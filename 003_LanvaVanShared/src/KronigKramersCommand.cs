@@ -308,9 +308,9 @@ namespace LanvaVan.Shared
 			// chi-square results.
 			this.CommandParameters13.Add(new CommandParameter(ParameterNames.NrOfSignificants, "NrOfSignificants", new ParameterObject(5), IParameterDirection.In, ParameterType.Mandatory));
 			// NaN marks chi-square values that have not been computed yet.
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
-			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Calculated));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareComplex, "ChiSquareComplex", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareReal, "ChiSquareReal", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
+			this.CommandParameters13.Add(new CommandParameter(ParameterNames.ChiSquareImaginary, "ChiSquareImaginary", new ParameterObject(double.NaN), IParameterDirection.Out, ParameterType.Result));
 
 			this.CommandParameters13[ParameterNames.InputFrequency].Unit = "Hz";
 			this.CommandParameters13[ParameterNames.InputReal].Unit = Symbols.Ohm;

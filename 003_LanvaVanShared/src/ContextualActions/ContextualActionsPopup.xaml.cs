@@ -162,8 +162,8 @@ namespace LanvaVan.Shared.ContextualActions
                 return;
 
             // Options and sampler can be edited only while the step is still in configuration.
-            bool optionsVisible = context.CommandState == CommandState.CONFIGURATION && context is IOptionSupport;
-            bool samplerVisible = context.CommandState == CommandState.CONFIGURATION && context is ILocalSamplerSupport && !(context is IHighSpeedMeasurement);
+            bool optionsVisible = context.CommandState == CommandState.Created && context is IOptionSupport;
+            bool samplerVisible = context.CommandState == CommandState.Created && context is ILocalSamplerSupport && !(context is IHighSpeedMeasurement);
             
             var analysisMenu = new AnalysisContextMenu(context);
             analysisMenu.AnalysisCommandAdded += OnCommandAdded;

@@ -9,5 +9,5 @@ namespace LanvaVan.Graphics
     /// The type converter supplies the names shown in property grids.
     /// </summary>
     [TypeConverter(typeof(PlotStyleTypeConverter))]
-    public enum PlotStyle { PointPlot, LinePlot, CombiPlot, StepPlot, HistogramPlot }
+    public enum PlotStyle { PointPlot, LinePlot, CombiPlot, StepPlot, HistogramPlot, Points_And_VerticalLines } // Points_And_VerticalLines: residual plots (points with vertical lines)
 }

@@ -70,6 +70,15 @@ namespace LanvaVan.Renteria
 					return new ApkException(message, embRetVal);
 			}
 		}
+
+		/// <summary>
+		/// Creates the exception for a COM error: its error code is the code of the embedded
+		/// controller.
+		/// </summary>
+		public static ApkException CreateException(string message, System.Runtime.InteropServices.COMException comException)
+		{
+			return CreateException(message, (EmbRetVal)unchecked((uint)comException.ErrorCode));
+		}
 	}
 
 	/// <summary>

@@ -10,7 +10,7 @@ namespace LanvaVan.Renteria
 {
     /// <summary>
     /// Base for the PC-side pgstat objects. Every property forwards to the embedded object selected
-    /// by _eepromID and _handle. The public wrappers also raise a change event when the value read
+    /// by GroupId and _handle. The public wrappers also raise a change event when the value read
     /// or written differs from the last one seen.
     /// </summary>
     [TypeConverter(typeof(ExpandableObjectConverter))]
@@ -53,7 +53,7 @@ namespace LanvaVan.Renteria
             : base(fcl)
         {
             // Every later embedded call uses the function table (17) and the addresses set here.
-            InitializeIndices(eepromID: 17, addrGetSetClassname: 30, addrIsInitialized: 29);
+            InitializeIndices(groupId: 17, functionIndexSetValue: 30, functionIndexGetValue: 29);
         }
 
         public override int PointerToMyGetValueMethod
@@ -243,7 +243,7 @@ namespace LanvaVan.Renteria
                 // Function 0x12 returns the range in param[1] as Int16 and the error code in
                 // param[2].
                 object[] param = { _handle, (short)0, 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 0x12, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 0x12, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 // Any code other than eNoError throws, so no range from a failed call is returned.
@@ -258,7 +258,7 @@ namespace LanvaVan.Renteria
             {
                 // Function 0x11 writes the range as Int16, the same width the getter reads back.
                 object[] param = { _handle, (Int16)value, 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 0x11, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 0x11, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -303,7 +303,7 @@ namespace LanvaVan.Renteria
             int retVal = -1;
             // param[3] starts at -1, so a call that leaves it unchanged still throws.
             object[] param = { _handle, (Int16)cr, ((on) ? OnOffConvert.ON_OFF.s_ON : OnOffConvert.ON_OFF.s_OFF), retVal };
-            _fcl.CallEmbeddedFunction(_eepromID, 28, ref param);
+            _fcl.CallEmbeddedFunction(GroupId, 28, ref param);
 
             retVal = Convert.ToInt32(param[3]);
             if (retVal != 0) throw new ApkException("WriteCurrentRange returned " + retVal);
@@ -316,7 +316,7 @@ namespace LanvaVan.Renteria
                 // Function 7 reads and 6 writes. Bandwidth crosses as the embedded
                 // PGSTAT_BANDWIDTH code, converted by BandwidthConvert each way.
                 object[] param = { _handle, 0, 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 7, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 7, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -328,7 +328,7 @@ namespace LanvaVan.Renteria
             set
             {
                 object[] param = { _handle, (int)BandwidthConvert.ToAdk(value), 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 6, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 6, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -370,7 +370,7 @@ namespace LanvaVan.Renteria
             get
             {
                 object[] param = { _handle, 0, 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 14, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 14, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -458,7 +458,7 @@ namespace LanvaVan.Renteria
                 // Functions 13 and 12 read and write this relay state through
                 // RelayStateClosedConvert. FeedbackRelay_Closed uses value id 11 instead.
                 object[] param = { _handle, 0, 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 13, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 13, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -470,7 +470,7 @@ namespace LanvaVan.Renteria
             set
             {
                 object[] param = { _handle, (int)RelayStateClosedConvert.ToAdk(value), 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, 12, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, 12, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -485,7 +485,7 @@ namespace LanvaVan.Renteria
                 object[] param = { _handle, 0, 0 };
                 // Function numbers come from the Value_Id_Switch constants: 11 to read, 10 to
                 // write.
-                _fcl.CallEmbeddedFunction(_eepromID, Value_Id_Switch_FeedbackRelay, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, Value_Id_Switch_FeedbackRelay, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -497,7 +497,7 @@ namespace LanvaVan.Renteria
             set
             {
                 object[] param = { _handle, (int)RelayStateClosedConvert.ToAdk(value), 0 };
-                _fcl.CallEmbeddedFunction(_eepromID, Value_Id_Switch_CellRelay, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, Value_Id_Switch_CellRelay, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -511,7 +511,7 @@ namespace LanvaVan.Renteria
         protected void Delete()
         {
             object[] param = { _handle, 0 };
-            _fcl.CallEmbeddedFunction(_eepromID, 2, ref param);
+            _fcl.CallEmbeddedFunction(GroupId, 2, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[1]);
             if (retVal != EmbRetVal.S_OK)
@@ -528,7 +528,7 @@ namespace LanvaVan.Renteria
             // Function 3 applies all four start settings in one call; the error code returns in
             // param[5].
             object[] param = { _handle, (int)mode, (int)bandwidth, (Int16)currentRange, (int)cell, 0 };
-            _fcl.CallEmbeddedFunction(_eepromID, 3, ref param);
+            _fcl.CallEmbeddedFunction(GroupId, 3, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[5]);
             if (retVal != EmbRetVal.S_OK)

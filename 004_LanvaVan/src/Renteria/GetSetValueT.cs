@@ -60,8 +60,8 @@ namespace LanvaVan.Renteria
 			ValueT = value;
 		}
 
-		public GetSetValueDouble(HObjectBase target, int valueId, string name, EnumReadWriteMode mode)
-			: base(target, valueId, name, mode)
+		public GetSetValueDouble(HObjectBase target, int valueId, string name)
+			: base(target, valueId, name)
 		{
 		}
 

@@ -126,7 +126,7 @@ namespace LanvaVan.Renteria
         {
             RawProperty.CreateOrAddRefEmbObject(true, fcl);
             RawProperty.CalcProperty.CreateOrAddRefEmbObject(true, fcl);
-            EmbeddedObject emb = EObjectFactory.CreateDacSetpoint(RawProperty.HRenteriaModule.Handle,
+            int emb = EObjectFactory.CreateDacSetpoint(RawProperty.HRenteriaModule.Handle,
                                                                   RawProperty.ERawProperty,
                                                                   RawProperty.CalcProperty.ECalcProperty,
                                                                   fcl);

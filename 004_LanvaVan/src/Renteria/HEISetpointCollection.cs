@@ -16,6 +16,17 @@ namespace LanvaVan.Renteria
 
         #region Collection specific
 
+        /// <summary>
+        /// Typed enumeration of the items.
+        /// </summary>
+        public new System.Collections.Generic.IEnumerator<HEISetpoint> GetEnumerator()
+        {
+            foreach (object item in InnerList)
+            {
+                yield return (HEISetpoint)item;
+            }
+        }
+
         public int Add(HEISetpoint aHEISetpoint)
         {
             // The collection sets the parent as provider, so a setpoint added to both collections

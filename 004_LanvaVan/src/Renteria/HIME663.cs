@@ -127,7 +127,7 @@ namespace LanvaVan.Renteria
 		private int _timeBetweenDrops = 500;
 
 		/// <summary>
-		/// This defaults to IME663 and can be replaced through SetAutolabModule.
+		/// This defaults to IME663 and can be replaced through SetRenteriaModule.
 		/// </summary>
 		private RenteriaModule _module = RenteriaModule.IME663; // default IME663; but in some DL Titrino are both modules installed
 		/// <summary>
@@ -227,7 +227,7 @@ namespace LanvaVan.Renteria
 			}
 		}
 
-		internal void SetAutolabModule(RenteriaModule module)
+		internal void SetRenteriaModule(RenteriaModule module)
 		{
 			this._module = module;
 		}

@@ -47,10 +47,14 @@ namespace LanvaVan.Renteria
 		protected abstract void OnSyncHostToEmbedded();
 
 		/// <summary>
-		/// Creates a copy of this parameter.
+		/// Creates a copy of this parameter: a deep copy through serialization, so a copy starts
+		/// disconnected.
 		/// </summary>
 		/// <returns>The copy.</returns>
-		public abstract object Clone();
+		public virtual object Clone()
+		{
+			return SerializeHelper.Clone<HParameter>(this);
+		}
 
 		/// <summary>
 		/// Gets or sets the value of this parameter.

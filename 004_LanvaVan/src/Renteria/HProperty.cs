@@ -46,6 +46,7 @@ namespace LanvaVan.Renteria
 		public string Name
 		{
 			get { return _name; }
+			protected set { _name = value; }
 		}
 
 		/// <summary>

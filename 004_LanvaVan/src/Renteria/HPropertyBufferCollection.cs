@@ -16,6 +16,17 @@ namespace LanvaVan.Renteria
 
 		#region Class specific methods
 
+		/// <summary>
+		/// Typed enumeration of the items.
+		/// </summary>
+		public new System.Collections.Generic.IEnumerator<HPropertyBuffer> GetEnumerator()
+		{
+			foreach (object item in InnerList)
+			{
+				yield return (HPropertyBuffer)item;
+			}
+		}
+
 		public int Add(HPropertyBuffer pb)
 		{
 			if (pb.HProperty is LanvaVan.Renteria.HCalcProperty)

@@ -310,7 +310,7 @@ namespace LanvaVan.Renteria
 		/// Returns how many points fit in device memory for the given processor; the larger limit
 		/// applies only to USB_IF040 and USB_IF050.
 		/// </summary>
-		internal Int32 CalculateMaxNrOfElements(Int32 externalBuffersDatapointSize, ProcessorType processor = ProcessorType.USB_IF030)
+		internal Int32 CalculateMaxNrOfElements(Int32 externalBuffersDatapointSize = 0, ProcessorType processor = ProcessorType.USB_IF030)
 		{
 			Int32 totalSize = CalcAllDataPointsize(externalBuffersDatapointSize);
 			// A total of zero means no buffer holds any elements, so zero is returned here rather

@@ -364,7 +364,7 @@ namespace LanvaVan.Renteria
 		Mux,
 		pX,
 		/// <summary>
-		/// 43 leaves 41 and 42 unused. pX is 40, and the last member, RENTERIA_IMP, is 60.
+		/// 43 leaves 41 and 42 unused. pX is 40, and RENTERIA_IMP is 60.
 		/// </summary>
 		IME663 = 43,
 		IME303 ,
@@ -384,6 +384,18 @@ namespace LanvaVan.Renteria
         M204,
         DacECI10M,
 		RENTERIA_IMP,
+		/// <summary>PGSTAT128 main module (61); high-speed limit as PGSTAT128N</summary>
+		PGSTAT128,
+		/// <summary>extended DAC164 module (62); counted as a DAC by the control editor</summary>
+		Dac164Extended,
+		/// <summary>DAC unit module (63); counted as a DAC by the control editor</summary>
+		RenteriaDAC_UNIT,
+		/// <summary>MSAC interface module (64); counted as a DAC by the control editor</summary>
+		RenteriaMSAC_INTERFACE,
+		/// <summary>main module (65) with its own current-interrupt delay</summary>
+		GAMRY_SOLUTIONS,
+		/// <summary>hybrid main module (66) with its own current-interrupt delay</summary>
+		HYBRID,
 	}
 
 	[TypeConverter(typeof(BandwidthTypeConverter))]

@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria
 
 		/// <summary>
 		/// Returns true only for the main units listed; CBA, ADC, DAC, FRA and other add-on modules
-		/// return false, and so does PGSTAT10.
+		/// return false.
 		/// </summary>
 		public static bool IsMainModule(RenteriaModule module)
 		{
@@ -70,7 +70,7 @@ namespace LanvaVan.Renteria
 				return true;
 			else if (module == RenteriaModule.PSTAT10)
 				return true;
-			else if (module == RenteriaModule.BASE)
+			else if (module == RenteriaModule.PGSTAT10)
 				return true;
 			else if (module == RenteriaModule.PGSTAT100)
 				return true;
@@ -117,9 +117,9 @@ namespace LanvaVan.Renteria
 			// ends up reported as not a basestat.
 			if ((!IsMainModule(module)) && (module!=RenteriaModule.CBA))
 				throw new ArgumentException(string.Format("IsBaseStat, module is not a mainmodule: {0}", module));
-			// Only BASE, PSTAT10, PGSTAT797, µRenteria_II and µRenteria_III count as basestats;
+			// Only PGSTAT10, PSTAT10, PGSTAT797, µRenteria_II and µRenteria_III count as basestats;
 			// every other accepted module falls through to false.
-			if (module == RenteriaModule.BASE)
+			if (module == RenteriaModule.PGSTAT10)
 				return true;
 			if (module == RenteriaModule.PSTAT10)
 				return true;
@@ -159,7 +159,7 @@ namespace LanvaVan.Renteria
 				return RENTERIA_MODULE.PGSTAT30;
 			else if (module == RenteriaModule.PGSTAT30_9)
 				return RENTERIA_MODULE.PGSTAT30;
-			else if (module == RenteriaModule.BASE)
+			else if (module == RenteriaModule.PGSTAT10)
 				return RENTERIA_MODULE.PGSTAT10;
 			else if (module == RenteriaModule.PGSTAT100)
 				return RENTERIA_MODULE.PGSTAT100;

@@ -20,5 +20,40 @@ namespace LanvaVan.Renteria
         /// Error.
         /// </summary>
         Error,
+
+        /// <summary>
+        /// Staircase sampling (cyclic staircase procedures).
+        /// </summary>
+        Staircase,
+
+        /// <summary>
+        /// Amperometry sampling with time values.
+        /// </summary>
+        AmperometryAndTimeValues,
+
+        /// <summary>
+        /// Sample always (other choices: integrate, only on segment enter).
+        /// </summary>
+        Always,
+
+        /// <summary>
+        /// Sampled DC polarography sampling.
+        /// </summary>
+        DCPolarography,
+
+        /// <summary>
+        /// Normal sampling.
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// Differential pulse sampling; shown apart in the sampler node.
+        /// </summary>
+        DPV,
+
+        /// <summary>
+        /// Continuous sampling; the CV simulator treats it apart when not optimized.
+        /// </summary>
+        Continuous,
     }
 }

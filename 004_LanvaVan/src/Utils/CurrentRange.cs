@@ -43,5 +43,7 @@ namespace LanvaVan.Utils
         CR17_100pA  = -10,
         CR18_10pA   = -11,
         CR19_1pA    = -12,
+        // Not a range: marks a highest/lowest range that is not known yet.
+        Invalid     = 81,
     }
 }

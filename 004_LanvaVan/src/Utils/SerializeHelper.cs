@@ -15,7 +15,7 @@ namespace LanvaVan.Utils
         /// Copies an object (and all it refers to) through the binary formatter, in the Clone
         /// streaming state.
         /// </summary>
-        public static T Clone<T>(T obj)
+        public static T Clone<T>(this T obj)
         {
             return Clone(obj, StreamingContextStates.Clone, null);
         }

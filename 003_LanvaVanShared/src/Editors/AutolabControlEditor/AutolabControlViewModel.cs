@@ -800,7 +800,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // Returns 1 for the four listed module types and 0 otherwise. The module with the
                 // ContentsControl role is looked up again on every read.
                 var module = _simulator.Instrument.FindModuleWithRole(ModuleRole.Dac).RenteriaModule;
-                if (module == RenteriaModule.DAC164 || module == RenteriaModule.Dac164Extended || module == RenteriaModule.AutoilabDAC_UNIT || module == RenteriaModule.AutoilabMSAC_INTERFACE)
+                if (module == RenteriaModule.DAC164 || module == RenteriaModule.Dac164Extended || module == RenteriaModule.RenteriaDAC_UNIT || module == RenteriaModule.RenteriaMSAC_INTERFACE)
                     return 1;
                 else
                     return 0;

@@ -94,13 +94,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return CellSetup == ReferenceModepX1000.Separate;
+                return CellSetup == ReferenceModepX1000.UNREF;
             }
             set
             {
                 if (value)
                 {
-                    CellSetup = ReferenceModepX1000.Separate;
+                    CellSetup = ReferenceModepX1000.UNREF;
                 }
             }
         }
@@ -109,13 +109,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return CellSetup == ReferenceModepX1000.Same;
+                return CellSetup == ReferenceModepX1000.REF;
             }
             set
             {
                 if (value)
                 {
-                    CellSetup = ReferenceModepX1000.Same;
+                    CellSetup = ReferenceModepX1000.REF;
                 }
             }
         }

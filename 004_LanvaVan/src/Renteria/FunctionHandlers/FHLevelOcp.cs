@@ -141,7 +141,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         private void RemoveCutoffOptions()
         {
             // Removes only the first cutoff option; First throws when none is present.
-            HOptionCutoffOnCalculatedProperty cutoff = (from o in Options.OnAction
+            HOptionCutoffOnCalculatedProperty cutoff = (from HOption o in Options.OnAction
                                                         where o is HOptionCutoffOnCalculatedProperty
                                                         select o as HOptionCutoffOnCalculatedProperty).First();
 

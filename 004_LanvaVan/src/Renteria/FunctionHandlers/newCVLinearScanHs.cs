@@ -584,9 +584,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)cv.CommandParameters13["Start value"])
                     .HParameter as HSetpointParameter;
             double customStart = startSetpoint.ValueAsDouble;
-            if (cv.Mode == ParameterizationMode.Both)
+            if (cv.CanApplyRelativeSetpoints)
             {
-                customStart += startSetpoint.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+                customStart += startSetpoint.RelativeTo == SetpointReference.ReferencePotential
                                    ? cv.ReferencePotentialUsed
                                    : cv.OpenCircuitPotentialUsed;
             }
@@ -595,9 +595,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)cv.CommandParameters13["Stop value"]).HParameter
                     as HSetpointParameter;
             double customStop = stopSetpoint.ValueAsDouble;
-            if (cv.Mode == ParameterizationMode.Both)
+            if (cv.CanApplyRelativeSetpoints)
             {
-                customStop += stopSetpoint.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+                customStop += stopSetpoint.RelativeTo == SetpointReference.ReferencePotential
                                   ? cv.ReferencePotentialUsed
                                   : cv.OpenCircuitPotentialUsed;
             }
@@ -660,7 +660,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)ls.CommandParameters13["StartValue"])
                     .HParameter as HSetpointParameter;
             double start = lsStart.ValueAsDouble;
-            start += lsStart.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            start += lsStart.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 
@@ -668,7 +668,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)ls.CommandParameters13["UpperVertex"])
                     .HParameter as HSetpointParameter;
             double upper = lsUpper.ValueAsDouble;
-            upper += lsUpper.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            upper += lsUpper.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 
@@ -676,7 +676,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)ls.CommandParameters13["LowerVertex"])
                     .HParameter as HSetpointParameter;
             double lower = lsLower.ValueAsDouble;
-            lower += lsLower.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            lower += lsLower.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 
@@ -694,7 +694,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                ((CommandHParameter)ls.CommandParameters13["StartValue"])
                    .HParameter as HSetpointParameter;
             double start = lsStart.ValueAsDouble;
-            start += lsStart.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            start += lsStart.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 
@@ -702,7 +702,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)ls.CommandParameters13["UpperVertex"])
                     .HParameter as HSetpointParameter;
             double upper = lsUpper.ValueAsDouble;
-            upper += lsUpper.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            upper += lsUpper.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 
@@ -710,7 +710,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 ((CommandHParameter)ls.CommandParameters13["LowerVertex"])
                     .HParameter as HSetpointParameter;
             double lower = lsLower.ValueAsDouble;
-            lower += lsLower.RelativeTo == SetpointParameter.RelativeToEnum.Reference
+            lower += lsLower.RelativeTo == SetpointReference.ReferencePotential
                          ? ls.ReferencePotentialUsed
                          : ls.OpenCircuitPotentialUsed;
 

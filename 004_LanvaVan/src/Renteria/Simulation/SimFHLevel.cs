@@ -62,7 +62,7 @@ namespace LanvaVan.Renteria.Simulation
 
 				int globalBufferSize = FHLevel.GlobalBufferSize;
 				int totalIfMemory = FHLevel.PropertyBufferContainer.CalculateMaxNrOfElements(processor: ProcessorType.USB_IF030);
-				foreach (var buffer in FHLevel.PropertyBufferContainer.HPropertyBufferCollection) {
+				foreach (HPropertyBuffer buffer in FHLevel.PropertyBufferContainer.HPropertyBufferCollection) {
 					simulatorData.ResultInfoList.AddRange(ValidateBufferParameter(buffer.BufferParameter, globalBufferSize, totalIfMemory));
 				}
 			}

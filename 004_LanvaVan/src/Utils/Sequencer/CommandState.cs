@@ -56,5 +56,14 @@ namespace LanvaVan.Utils.Sequencer
 		TimerOverRun = 20,
 
 		TimerError = 21,
+
+		/// <summary>The command is starting (before Running)</summary>
+		Starting = 22,
+
+		/// <summary>The command is not ready yet (e.g. a record container before its sampler is set)</summary>
+		NotReady = 23,
+
+		/// <summary>The command is invalid; the simulator skips its post-validation</summary>
+		Invalid = 24,
 	}
 }

@@ -132,6 +132,8 @@ namespace LanvaVan.Utils.Sequencer
 		///<summary>A parameter entered in units by the user.</summary>
 		Units = 33554432,
 		///<summary>An output of the signal windower.</summary>
-		WindowedOutput = 67108864
+		WindowedOutput = 67108864,
+		///<summary>A parameter the command cannot do without.</summary>
+		Mandatory = 134217728
 	}
 }
