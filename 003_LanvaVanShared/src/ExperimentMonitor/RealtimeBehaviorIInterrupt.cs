@@ -75,12 +75,12 @@ namespace LanvaVan.Shared.ExperimentMonitor
       set;
     }
 
-    private BoxedDisplay LinearDisplay
+    private BoxedDVMDisplay LinearDisplay
     {
       get;
       set;
     }
-    private BoxedDisplay ExponentialDisplay
+    private BoxedDVMDisplay ExponentialDisplay
     {
       get;
       set;

@@ -109,9 +109,9 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
         private QPlusQMinCalculator QCalculator { get; set; }
 
-        private LanvaVan.Utils.Controls.BoxedDisplay QPlusDisplay { get; set; }
+        private LanvaVan.Utils.Controls.BoxedDVMDisplay QPlusDisplay { get; set; }
 
-        private LanvaVan.Utils.Controls.BoxedDisplay QMinDisplay { get; set; }
+        private LanvaVan.Utils.Controls.BoxedDVMDisplay QMinDisplay { get; set; }
 
         /// <summary>
         /// Handlers name this parameter with or without spaces; an empty string means neither

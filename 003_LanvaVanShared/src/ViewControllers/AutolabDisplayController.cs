@@ -20,7 +20,7 @@ namespace LanvaVan.Shared.ViewControllers
 	class AutolabDisplayController
 	{
 		readonly PGDisplayLcdHei _pgDisplay;
-		readonly List<BoxedDisplay> _ownedBoxedDisplays = new List<BoxedDisplay>();
+		readonly List<BoxedDVMDisplay> _ownedBoxedDisplays = new List<BoxedDVMDisplay>();
 		readonly Dictionary<HCalcProperty, UserControl> _table;
 		readonly Dictionary<Control, int> _hasBeenSet = new Dictionary<Control, int>();
 
@@ -61,7 +61,7 @@ namespace LanvaVan.Shared.ViewControllers
 				// create duplicate boxes or event handlers.
 				if (!_table.ContainsKey(calcProperty))
 				{
-					BoxedDisplay box = GetOrCreateDisplay(calcProperty, calcProperty.Unit, double.NaN, 4);
+					BoxedDVMDisplay box = GetOrCreateDisplay(calcProperty, calcProperty.Unit, double.NaN, 4);
 					if (box != null)
 					{
 						RegisterCalcProperty(calcProperty, box);
@@ -120,7 +120,7 @@ namespace LanvaVan.Shared.ViewControllers
 
 		#region Private Functions
 
-		List<BoxedDisplay> OwnedBoxedDisplays
+		List<BoxedDVMDisplay> OwnedBoxedDisplays
 		{
 			get { return _ownedBoxedDisplays; }
 		}
@@ -131,17 +131,17 @@ namespace LanvaVan.Shared.ViewControllers
 		#endregion
 		public IAutolabManualControl AutolabManualControl { get => _autolabManualControl; private set => _autolabManualControl = value; }
 
-		public BoxedDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificanDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificanDigits)
 		{
 			string name = GetBoxName(cp);
 			string label = Symbols.ToLowerLatinOnly(name);
 			return GetOrCreateDisplay(name, label, unit, value, nrOfSignificanDigits);
 		}
-		public BoxedDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificanDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificanDigits)
 		{
 			return AutolabManualControl.ShowBoxedDisplay(name, label, unit, value, nrOfSignificanDigits);
 		}
-		public void RemoveDisplay(BoxedDisplay display)
+		public void RemoveDisplay(BoxedDVMDisplay display)
 		{
 			AutolabManualControl.HideBoxedDisplay(display);
 		}
@@ -177,7 +177,7 @@ namespace LanvaVan.Shared.ViewControllers
 		public void Remove()
 		{
 			_pgDisplay.EIUpdater.IntervalTime = 1000;
-			foreach (BoxedDisplay boxedDisplay in OwnedBoxedDisplays)
+			foreach (BoxedDVMDisplay boxedDisplay in OwnedBoxedDisplays)
 			{
 				AutolabManualControl.HideBoxedDisplay(boxedDisplay);
 			}
@@ -233,7 +233,7 @@ namespace LanvaVan.Shared.ViewControllers
 			// again.
 			if (double.IsNaN(value))
 			{
-				((BoxedDisplay)control).Value = value;
+				((BoxedDVMDisplay)control).Value = value;
 
 				if (_hasBeenSet.ContainsKey(control))
 					_hasBeenSet.Remove(control);
@@ -252,7 +252,7 @@ namespace LanvaVan.Shared.ViewControllers
 			if (_hasBeenSet[control]++ < 2)
 				return;
 
-			((BoxedDisplay)control).Value = value;
+			((BoxedDVMDisplay)control).Value = value;
 		}
 		public void ResetDisplay()
 		{

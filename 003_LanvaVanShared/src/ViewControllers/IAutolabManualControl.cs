@@ -14,9 +14,9 @@ namespace LanvaVan.Shared.ViewControllers
         /// Returns the box named <paramref name="name"/>, creating and showing it if it is not
         /// there yet, set to <paramref name="value"/>.
         /// </summary>
-        BoxedDisplay ShowBoxedDisplay(string name, string label, string unit, double value, int nrOfSignificantDigits);
+        BoxedDVMDisplay ShowBoxedDisplay(string name, string label, string unit, double value, int nrOfSignificantDigits);
 
-        void HideBoxedDisplay(BoxedDisplay display);
+        void HideBoxedDisplay(BoxedDVMDisplay display);
 
         /// <summary>
         /// Returns the button named <paramref name="name"/>, creating and showing it if it is not

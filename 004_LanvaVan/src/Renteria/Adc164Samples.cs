@@ -145,6 +145,14 @@ namespace LanvaVan.Renteria
             set { _currentRange = (Int16)value; }
         }
 
+        /// <summary>
+        /// The current: the converter reading scaled by the multiplier of its current range.
+        /// </summary>
+        public double ToDouble()
+        {
+            return adc164RawSample.ToDouble() * LanvaVan.Utils.CurrentRangeConverter.ConvertToMultiplier(CurrentRange);
+        }
+
         public byte[] ToByteArray()
         {
             byte[] result = new byte[SizeInBytes];

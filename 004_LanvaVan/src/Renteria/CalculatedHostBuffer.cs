@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 
@@ -188,7 +189,7 @@ namespace LanvaVan.Renteria
 
         public object GetValue(int index)
         {
-            return HCalcProperty.GetValue2(GetSourceValues(index));
+            return HCalcProperty.GetValue2(GetSourceValues(index).ToArray());
         }
 
         public struct OnlineReadData

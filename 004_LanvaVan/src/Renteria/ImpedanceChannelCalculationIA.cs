@@ -161,7 +161,7 @@ namespace LanvaVan.Renteria
                 // One read covers all averaged points. Channel1 is copied into a new list, so
                 // later reads do not change RawAdcData.
                 RawAdcDataStreamer.Read(snapshot.PointsInAverageData);
-                RawAdcData = new List<float>(RawAdcDataStreamer.Channel1);
+                RawAdcData = new List<float>(RawAdcDataStreamer.Channel1 as float[]);
             }
             else
             {
@@ -192,8 +192,8 @@ namespace LanvaVan.Renteria
                 // Half the averaged points are requested, e.g. 1024 points give 512 complex bins.
                 // The loop then uses however many values the streamer returns.
                 RawAdcData_fft_Streamer.Read(snapshot.PointsInAverageData / 2);
-                float[] real = RawAdcData_fft_Streamer.Channel1;
-                float[] imaginary = RawAdcData_fft_Streamer.Channel2;
+                float[] real = RawAdcData_fft_Streamer.Channel1 as float[];
+                float[] imaginary = RawAdcData_fft_Streamer.Channel2 as float[];
                 for (int i = 0; i < real.Length; i++)
                 {
                     RawAdcData_fft.Add(new Complex(System.Convert.ToDouble(real[i]), System.Convert.ToDouble(imaginary[i])));
@@ -217,8 +217,8 @@ namespace LanvaVan.Renteria
                 }
 
                 RawAdcData_fft_of_interest_Streamer.Read(count);
-                float[] real = RawAdcData_fft_of_interest_Streamer.Channel1;
-                float[] imaginary = RawAdcData_fft_of_interest_Streamer.Channel2;
+                float[] real = RawAdcData_fft_of_interest_Streamer.Channel1 as float[];
+                float[] imaginary = RawAdcData_fft_of_interest_Streamer.Channel2 as float[];
                 for (int i = 0; i < real.Length; i++)
                 {
                     RawAdcData_fft_of_interest.Add(new Complex(System.Convert.ToDouble(real[i]), System.Convert.ToDouble(imaginary[i])));
@@ -360,7 +360,7 @@ namespace LanvaVan.Renteria
         {
             // Gain correction acts on the modulus. Each calibration function then takes the
             // previous result, so the sequence in CalibrationCalculators sets the outcome.
-            var biased_fft = new ImpedanceChannelCalculation.ModulusFunction(GainCorrection).Values(adcVoltage_fft);
+            IList<ComplexFreq> biased_fft = new ImpedanceChannelCalculation.ModulusFunction(GainCorrection).Values(adcVoltage_fft);
             foreach (LanvaVan.Maths.Functions.IFunction<System.Collections.Generic.IList<ComplexFreq>, System.Collections.Generic.IList<ComplexFreq>> function in CalibrationCalculators.GetFunctions<IList<ComplexFreq>, IList<ComplexFreq>>())
             {
                 biased_fft = function.Value(biased_fft);

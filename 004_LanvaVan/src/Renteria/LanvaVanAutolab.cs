@@ -1181,6 +1181,15 @@ namespace LanvaVan.Renteria
         new ComplexFreq(x.Frequency, x.Complex * Factor);
     }
 
+    /// <summary>
+    /// Undoes Value: divides by the factor, in Modulus mode only the magnitude.
+    /// </summary>
+    public ComplexFreq Reverse(ComplexFreq x)
+    {
+      return this.Modulus ? new ComplexFreq(x.Frequency, x.Complex.Modulus / Factor, x.Complex.GetArgument()) :
+        new ComplexFreq(x.Frequency, x.Complex / Factor);
+    }
+
     public List<ComplexFreq> Values(IList<ComplexFreq> xList)
     {
       List<ComplexFreq> res = new List<ComplexFreq>();

@@ -22,7 +22,9 @@ namespace LanvaVan.Renteria
         V_OVERLOAD,
         I_OVERLOAD,
         EM_STOP,
-        MANUAL_CELL_SW
+        MANUAL_CELL_SW,
+        // Bit of the combined alarm word that EStackBooster.IsManualCellOn tests.
+        ARRAY_ALARM_COMMUNICATION = 0x100
     }
 
     public enum SBModuleAlarm
@@ -32,7 +34,9 @@ namespace LanvaVan.Renteria
         T_OVERLOAD_WARNING,
         MAINS_FAILURE,
         IBIAS_OVL,
-        MAINS_SW
+        MAINS_SW,
+        // Bit of the combined alarm word that EStackBooster's alarm check tests.
+        ALARM_COMBINED = 0x100
     }
 
     /// <summary>

@@ -711,7 +711,7 @@ namespace LanvaVan.Renteria.Forms {
         }
 
         private void _pgstat_CurrentRangeChanged(object sender,
-                      CurrentRangeChangeEventArgs e) {
+                      LanvaVan.Renteria.CurrentRangeChangeEventArgs e) {
             pgDisplay1.SelectedCurrentRange = e.CurrentRange;
         }
 

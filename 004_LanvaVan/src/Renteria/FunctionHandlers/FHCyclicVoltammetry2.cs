@@ -318,7 +318,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         public override void SyncEmbeddedToHost()
         {
             bool test = EFunctionHandler.Enabled;
-            int timeStamp = TimeStampEmbedded;
+            long timeStamp = TimeStampEmbedded;
             CommandState state = CommandState;
             int nrOfPoints = NrOfDataPoints;
                                              

@@ -78,7 +78,7 @@ namespace LanvaVan.Renteria.Levels
                 RecordLevelsContainer rec_level = LevelBase.FindRootLevel(level) as RecordLevelsContainer;
                 // Reassigning the sampler refreshes it from the edited levels, but only while the
                 // root recording collection is still initialising.
-                if(rec_level != null && rec_level.CommandState == EChemStates.Init)
+                if(rec_level != null && rec_level.CommandState == LanvaVan.Utils.Sequencer.CommandState.NotReady)
                 {
                     rec_level.SetSampler(rec_level.Sampler);
                 }

@@ -275,7 +275,7 @@ namespace LanvaVan.Renteria.Simulation
 			{
 				simulatorData.ResultInfoList.AddRange(CheckEcnCellOnOff(instrumentSimulator, CVLinearScan.HEI, ((CVLinearScanAdc164)CVLinearScan).Sampler));
 				simulatorData.ResultInfoList.AddRange(CheckAcrWithBoosterRange(instrumentSimulator, CVLinearScan.HEI, ((CVLinearScanAdc164)CVLinearScan).Options));
-				simulatorData.ResultInfoList.AddRange(CheckModuleSettings(instrumentSimulator, ((CVLinearScanAdc164)CVLinearScan).Sampler, ((CVLinearScanAdc164)CVLinearScan).Options, CVLinearScan.IntervalTime));
+				simulatorData.ResultInfoList.AddRange(CheckModuleSettings(instrumentSimulator, ((CVLinearScanAdc164)CVLinearScan).Sampler, ((CVLinearScanAdc164)CVLinearScan).Options, CVLinearScan.IntervalTime, 0d));
 
 				((CVLinearScanAdc164)CVLinearScan).ConfigureADMeanTimes();
 		        simulatorData.ResultInfoList.AddRange(ValidateSampleTimeWithScanRate(CVLinearScan.IntervalTime, 40 * 1e-6 /*40uSec is selected by E40-264*/, CVLinearScan.ScanRate,
@@ -298,7 +298,7 @@ namespace LanvaVan.Renteria.Simulation
 				{
 					simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Warning, Properties.Resource.Check_ManualCellswitchIsOff, ExecCommand));
 				}
-				simulatorData.ResultInfoList.AddRange(CheckModuleSettings(instrumentSimulator, null, null, CVLinearScan.IntervalTime));
+				simulatorData.ResultInfoList.AddRange(CheckModuleSettings(instrumentSimulator, null, null, CVLinearScan.IntervalTime, 0d));
 			}
 
 			if (!instrumentSimulator.GetSetValue_Check(CVLinearScan.HEI, "E_Scangen", OnOff.On))
@@ -527,7 +527,7 @@ namespace LanvaVan.Renteria.Simulation
 				CVLinearScanAdcHs fh = (CVLinearScanAdcHs)CVLinearScan;
 				// Overload and underload are analysed only when channel 2 is set to the user
 				// channel. Otherwise its data does not carry the measured current.
-				if (fh.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.GainChannel.Channel2User)
+				if (fh.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.Channel2SelectUser.External)
 				{
 					ICommandParameter data = fh.CommandParameters13["Channel2"];
 					var gain = fh.HighSpeedAdcSettings.GetGainChannel2Selector().UserGain;

@@ -51,6 +51,29 @@ namespace LanvaVan.Utils.Collections
 			return List.Contains(item);
 		}
 
+		/// <summary>
+		/// The first item that matches; default(T) when none does.
+		/// </summary>
+		public T Find(Predicate<T> match)
+		{
+			foreach (T item in this)
+			{
+				if (match(item))
+					return item;
+			}
+			return default(T);
+		}
+
+		public bool Contains(Predicate<T> match)
+		{
+			foreach (T item in this)
+			{
+				if (match(item))
+					return true;
+			}
+			return false;
+		}
+
 		public int IndexOf(T item)
 		{
 			return List.IndexOf(item);

@@ -38,7 +38,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
         [NonSerialized]
         private HEI.Monitor<WaveType> _wavetype;
         [NonSerialized]
-        private HEI.Monitor<InputSelection> _inputselectionex;
+        private HEI.Monitor<LanvaVan.Renteria.InputSelection> _inputselectionex;
         private List<IFunction<double, double>> _dsgAmplitudeFunctions = new List<IFunction<double, double>>();
 
 
@@ -351,7 +351,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
             _amplitude = new HEI.Monitor<double>(base.Amplitude);
             _dsg = new HEI.Monitor<bool>(base.Dsg);
             _wavetype = new HEI.Monitor<WaveType>(base.WaveShape);
-            _inputselectionex = new HEI.Monitor<InputSelection>(base.InputSelectionEx);
+            _inputselectionex = new HEI.Monitor<LanvaVan.Renteria.InputSelection>(base.InputSelectionEx);
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// <summary>
         /// Event for changes of the InputSelectionEx property.
         /// </summary>
-        public event ValueChangeEventHandler<InputSelection> InputSelectionExChanged
+        public event ValueChangeEventHandler<LanvaVan.Renteria.InputSelection> InputSelectionExChanged
         {
             add { _inputselectionex.ValueChanged += value; }
             remove { _inputselectionex.ValueChanged -= value; }
@@ -536,7 +536,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// <summary>
         /// Hardware-switch on the FIA-Board for ADC input selection X,Y(BNC), DSG1, DSG2, ...
         /// </summary>
-        public override InputSelection InputSelectionEx
+        public override LanvaVan.Renteria.InputSelection InputSelectionEx
         {
             get
             {

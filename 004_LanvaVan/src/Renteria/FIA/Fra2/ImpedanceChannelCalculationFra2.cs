@@ -114,11 +114,11 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// </summary>
         protected override ImpedanceChannelCalculation.MinMaxRange GetBncBiasedMinMaxRange(ImpedanceChannelCalculation.MinMaxRange adcVoltageMinMaxRange)
         {
-            ImpedanceChannelCalculation.MinMaxRange minMaxRange = Impedance.ConvertToXXX(adcVoltageMinMaxRange, new Impedance.ToXXX(this.GainCorrection.Value));
+            ImpedanceChannelCalculation.MinMaxRange minMaxRange = ImpedanceChannelCalculation.ConvertToXXX(adcVoltageMinMaxRange, new ImpedanceChannelCalculation.ToXXX(this.GainCorrection.Value));
 
             if (this.GainCalibration != null)
             {
-                minMaxRange = Impedance.ConvertToXXX(minMaxRange, new Impedance.ToXXX(this.GainCalibration.Value));
+                minMaxRange = ImpedanceChannelCalculation.ConvertToXXX(minMaxRange, new ImpedanceChannelCalculation.ToXXX(this.GainCalibration.Value));
             }
             return minMaxRange;
         }

@@ -39,12 +39,12 @@ namespace LanvaVan.Renteria.FIA.Fra2
       
       // Each segment spans one mains period, so mains ripple averages out of the offset.
       LanvaVan.Renteria.SampleSegmentAdc164 segment1 =
-        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
+        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((LineFrequency)lineFreq), true);
       segment1.Adc164SegmentItems.Add(this.RawDcOffset1);
       sampler.SampleSegments.Add(segment1);
 
       LanvaVan.Renteria.SampleSegmentAdc164 segment2 =
-        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((HardwareConstants.LineFrequency)lineFreq), true);
+        new LanvaVan.Renteria.SampleSegmentAdc164(TheRenteria.LinePeriodTimeInMicroseconds((LineFrequency)lineFreq), true);
       segment2.Adc164SegmentItems.Add(this.RawDcOffset2);
       sampler.SampleSegments.Add(segment2);
 

@@ -63,6 +63,11 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 		/// Watches the parameter with this name; a name the handler does not have yet is connected
 		/// when it appears.
 		/// </summary>
+		/// <summary>
+		/// Name of the watched parameter that counts the measured points.
+		/// </summary>
+		public string Indexer { get; set; }
+
 		public void AddParameterToWatch(string name)
 		{
 			lock (_lock)
@@ -165,6 +170,11 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 			ConnectWaitingParameters();
 			foreach (CommandHParameter chp in _subscribedParameters.CommandParameters<CommandHParameter>())
 				chp.UpdateIfSubscribed();
+			// The indexer parameter counts the points measured so far: the online buffers are read
+			// up to it.
+			ICommandParameter indexer = Indexer == null ? null : _subscribedParameters[Indexer];
+			if (indexer != null && indexer.Value != null)
+				OnLineReadCalculatedHostBuffers(Convert.ToInt32(indexer.Value));
 			FireUpdateEvent(false);
 		}
 

@@ -131,7 +131,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             {
                 // Lowering gain is suggested first, then a higher current range; only when neither
                 // is possible is the overload not improvable.
-                if (sample.adc164RawSample.Gain > GainChannelSelector.GainSelect.GN01)
+                if (sample.adc164RawSample.Gain > ADCGain.Gain_1)
                 {
                     adcOverload = OverloadStatus.AdcOverloadImprovable;
                 }
