@@ -15,7 +15,7 @@ namespace LanvaVan.Renteria
     /// </summary>
     internal void Sample(ImpedanceAnalyzer fia, ImpedanceChannel channel, double measuredBncOffset)
     {
-      if(fia.Coupling == CouplingMode.AC)
+      if(fia.Coupling == InputCoupling.AC_Coupled)
         CouplingCorrection = measuredBncOffset;
       else
         CouplingCorrection = 0;

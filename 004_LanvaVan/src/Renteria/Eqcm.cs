@@ -50,7 +50,7 @@ namespace LanvaVan.Renteria
             // later GetValue or SetValue call work on an initialised base.
             InitializeIndices(25, 6, 5);
             //Create the embedded object in the APK device
-            _handle = this.CreateEmbeddedObject((short)EMObjectType.EQCM_Module);
+            _handle = this.CreateEmbeddedObject((short)FGH.Eqcm.FunctionId.Create);
         }
 
         /// <summary>

@@ -218,8 +218,8 @@ namespace LanvaVan.Renteria
 				throw new ApkExceptionNotConnected();
 			}
 			AtsSupport atsSupport = new AtsSupport( 
-				RenteriaSubmodule.ADC, 	Index, 
-				AtsSource.Frequency, 			Eqcm.FunctionCallLayer );
+				(int)ATSModuleType.EQCM, 	Index, 
+				2, 			Eqcm.FunctionCallLayer );
 			
 			return atsSupport;
 		}

@@ -97,7 +97,7 @@ namespace LanvaVan.Renteria
             if (!IsConnected)
                 return false;
 
-            AtsSupport ats = new AtsSupport(DeviceType.SC250, Index, 2, Scangen250.FunctionCallLayer);
+            AtsSupport ats = new AtsSupport((int)ATSModuleType.Scan250, Index, 2, Scangen250.FunctionCallLayer);
             return ats.IsAvailable();
         }
 

@@ -42,7 +42,7 @@ namespace LanvaVan.Renteria
             : this(0, fcl)
         {
             _handle = CreateEmbeddedObject(
-                (short)EmbeddedDt.EmbObjType.e_HSMemoryStream);
+                (short)FGH.HighSpeedAdc.FunctionId.HighSpeedMemoryStream_Create);
         }
 
         #endregion // APK: Basic Datatypes
@@ -383,7 +383,7 @@ namespace LanvaVan.Renteria
             
         private UInt32 ReadData(UInt32 count)
         {
-            return GetValue((int)EmbeddedObjCalls.DM_EmbObj.DMHighSpeedMemoryStream.EMHighSpeedMemoryStream.eReadData /* ReadData */, new EmbValue(count)).uint32;
+            return GetValue(ValueId_Read, new EmbValue(count)).uint32;
         }
 
         #endregion // private implementation

@@ -72,6 +72,27 @@ namespace LanvaVan.Renteria.Apk
         }
 
         /// <summary>
+        /// Bytes of memory still free in the embedded application (AST value 9).
+        /// </summary>
+        public uint GetFreeMemory()
+        {
+            return GetValue(ValueIdFreeMemory).uint32;
+        }
+
+        /// <summary>
+        /// Size in bytes of the largest block the embedded application can still allocate at once
+        /// (AST value 10).
+        /// </summary>
+        public uint GetMaxAllocatable()
+        {
+            return GetValue(ValueIdMaxAllocatable).uint32;
+        }
+
+        // AST value ids 2 to 8 are taken by the TimeStamper.
+        private const int ValueIdFreeMemory = 9;
+        private const int ValueIdMaxAllocatable = 10;
+
+        /// <summary>
         /// The time stamper (elapsed time, timers) of the embedded application.
         /// </summary>
         public TimeStamper GetTimeStamper()

@@ -13,7 +13,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // The embedded object is created at construction, so the handle is valid for the whole
             // lifetime of this wrapper.
-            _handle = this.CreateEmbeddedObject((Int16)EcogramGroupIds.Sequence, (Int16)EcogramSequenceMessageKeys.Repeat);
+            _handle = this.CreateEmbeddedObject(FGH.ADK.GroupId, (Int16)FGH.ADK.FunctionId.CreateERepeat);
         }
 
         #region Properties

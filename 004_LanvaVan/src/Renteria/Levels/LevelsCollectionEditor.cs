@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria.Levels
             if (previousParent != null)
             {
                 RecordLevelsContainer recordLevels = LevelBase.FindRootLevel(previousParent) as RecordLevelsContainer;
-                if (recordLevels != null && recordLevels.CommandState == EnumCommandState.Defined)
+                if (recordLevels != null && recordLevels.CommandState == CommandState.NotReady)
                 {
                     recordLevels.SetSampler(recordLevels.Sampler); //reflect duration and poll times
                 }

@@ -230,7 +230,7 @@ namespace LanvaVan.Renteria.Simulation
             {
                 HighspeedLevelsContainer fh = (HighspeedLevelsContainer)RecordLevelsContainer;
             
-                if (fh.HighSpeedAdcSettings.GetGainChannel1Selector().UserChannel == UserChannel.First)
+                if (fh.HighSpeedAdcSettings.GetGainChannel1Selector().UserChannel == GainChannelSelector.Channel1SelectUser.Internal)
                 {
                     ICommandParameter currentValues = fh.CommandParameters13["Channel1"];
                     GainChannelSelector.GainSelectUser gain = fh.HighSpeedAdcSettings.GetGainChannel1Selector().UserGain;
@@ -254,7 +254,7 @@ namespace LanvaVan.Renteria.Simulation
                     simulatorData.ResultInfoList.AddRange(overloadAnalyzer.Analyze(values, channelConverter, gain, fh.HighSpeedAdc.MaxAdWord));
                 }
 
-                if (fh.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == UserChannel.First)
+                if (fh.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.Channel2SelectUser.Internal)
                 {
 
                     ICommandParameter currentValues = fh.CommandParameters13["Channel2"];

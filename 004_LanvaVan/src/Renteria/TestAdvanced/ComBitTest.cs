@@ -128,7 +128,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             {
                 try
                 {
-                    _iif.PlWaitForEvent(testComBitNr == 2 ? plEvents.plCombit2 : plEvents.plCombit3, false);
+                    _iif.PlWaitForEvent(testComBitNr == 2 ? plEvents.MiscEvent : plEvents.FinishEvent, false);
                     _comBitErrors++;
 
                 }

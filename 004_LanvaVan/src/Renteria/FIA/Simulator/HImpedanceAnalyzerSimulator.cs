@@ -326,7 +326,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
             double Offset = Zdc.Modulus * OffsetAmplitude;
            
             // AC coupling removes the DC offset completely.
-            if(analyzer.Coupling == Coupling.AC) {
+            if(analyzer.Coupling == InputCoupling.AC_Coupled) {
                 Offset = 0.0;
             }
 
