@@ -71,7 +71,7 @@ namespace LanvaVan.Renteria.Forms {
         private Panel panelPropertyGridArea;
         private Panel panelPropertyGrid;
         private PropertyGrid propertyGrid1;
-        private PGDisplay pgDisplay1;
+        private PGDisplayLcdHei pgDisplay1;
         private Panel panelMiscLeds;
         private LedCheckBox ledCellStatus;
         private Label labelReadings;
@@ -264,7 +264,7 @@ namespace LanvaVan.Renteria.Forms {
         private void InitializeComponent() { 
             this.components = new System.ComponentModel.Container();
             this.panelPGDisplay = new System.Windows.Forms.Panel();
-            this.pgDisplay1 = new PGDisplay();
+            this.pgDisplay1 = new PGDisplayLcdHei();
             this.panelPropertyGridArea = new System.Windows.Forms.Panel();
             this.panelPropertyGrid = new System.Windows.Forms.Panel();
             this.propertyGrid1 = new System.Windows.Forms.PropertyGrid();
