@@ -16,6 +16,13 @@ namespace LanvaVan.NPlot
 			ShowInLegend = false;
 		}
 
+		public HorizontalLine2D(double ordinateValue, Pen pen)
+		{
+			OrdinateValue = ordinateValue;
+			Pen = pen;
+			ShowInLegend = false;
+		}
+
 		public double OrdinateValue { get; set; }
 
 		public Pen Pen { get; set; }

@@ -66,6 +66,8 @@ namespace LanvaVan.Renteria
 					return new FlushFunctionBlockException(message, embRetVal);
 				case EmbRetVal.E_STATUS_DENIES_ACCESS:
 					return new ModuleStatusDeniesAccessException(message, embRetVal);
+				case EmbRetVal.E_TIMEOUT:
+					return new EmbeddedTimeoutException(message, embRetVal);
 				default:
 					return new ApkException(message, embRetVal);
 			}
@@ -176,6 +178,23 @@ namespace LanvaVan.Renteria
 		}
 
 		protected FlushFunctionBlockException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
+
+	/// <summary>
+	/// The embedded controller ran out of time carrying out a call (E_TIMEOUT).
+	/// </summary>
+	[Serializable]
+	public class EmbeddedTimeoutException : ApkException
+	{
+		public EmbeddedTimeoutException(string message, EmbRetVal embRetVal)
+			: base(message, embRetVal)
+		{
+		}
+
+		protected EmbeddedTimeoutException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
 		}

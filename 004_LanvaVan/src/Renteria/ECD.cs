@@ -78,6 +78,15 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>
+		/// The offset current in amperes (value id 10 of the ECD's descriptor).
+		/// </summary>
+		public double OffsetCurrent
+		{
+			get { return GetValue(Index_GetSet_OffsetCurrent).dblVal; }
+			set { SetValue(Index_GetSet_OffsetCurrent, new EmbValue(value)); }
+		}
+
+		/// <summary>
 		/// Address offset of the module's second control register on the instrument bus.
 		/// </summary>
 		public void SetControlRegisterOffset(byte offset)

@@ -878,7 +878,7 @@ namespace LanvaVan.Renteria
                     }
 
                     dynamicP.SetParent(this);
-                    CommandParameters13.Add(dynamicP);
+                    CommandParameters13.AddRange(dynamicP);
                 }
 
                 // Labels are refreshed because the set of dynamic parameters may have changed.

@@ -58,6 +58,14 @@ namespace LanvaVan.Renteria
 			return GetSetValues()[name];
 		}
 
+		/// <summary>
+		/// A new value with this name on the target, typed; null when the target does not support it.
+		/// </summary>
+		public static GetSetValue<T> CreateGetSetValue<T>(IGetSetValueDescriptor target, string name)
+		{
+			return target.GetGetSetValueDescriptor().CreateGetSetValue(name) as GetSetValue<T>;
+		}
+
 		public bool SupportsValue(string name)
 		{
 			return GetSupportValueNames().Contains(name);

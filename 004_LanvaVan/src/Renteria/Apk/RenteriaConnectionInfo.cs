@@ -61,6 +61,16 @@ namespace LanvaVan.Renteria.Apk
         /// </summary>
         public Ats.EEPromInstrument EEPromInstrument { get; set; }
 
+        /// <summary>
+        /// Name of the application running on the embedded processor; null until read.
+        /// </summary>
+        public string ApplicationName { get; set; }
+
+        /// <summary>
+        /// Version of the application running on the embedded processor; null until read.
+        /// </summary>
+        public Version ApplicationVersion { get; set; }
+
         public override string ToString()
         {
             if (InstrumentId != null)

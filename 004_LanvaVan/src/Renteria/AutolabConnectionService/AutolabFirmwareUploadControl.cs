@@ -8,6 +8,7 @@ using System.Windows.Interop;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Utils;
 using LanvaVan.Renteria.RenteriaConnectionService;
+using LanvaVan.Properties;
 
 
 namespace LanvaVan.Renteria.AutolabConnectionService
@@ -173,7 +174,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
                 // longer raises events into this control. Null is accepted on either side.
                 if (_fwUploadManager != null) 
                 {
-                    _fwUploadManager.AutolabConflictingProcesses -= _fwUploadManager_AutolabConflictingProcesses;
+                    _fwUploadManager.RenteriaConflictingProcesses -= _fwUploadManager_AutolabConflictingProcesses;
                     _fwUploadManager.DeviceConnected             -= _fwUploadManager_DeviceConnected;
                     _fwUploadManager.DeviceException             -= _fwUploadManager_DeviceException;
                     _fwUploadManager.DeviceInitializing          -= _fwUploadManager_DeviceInitializing;
@@ -187,7 +188,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
 
                 if (_fwUploadManager != null) 
                 {
-                    _fwUploadManager.AutolabConflictingProcesses += _fwUploadManager_AutolabConflictingProcesses;
+                    _fwUploadManager.RenteriaConflictingProcesses += _fwUploadManager_AutolabConflictingProcesses;
                     _fwUploadManager.DeviceConnected             += _fwUploadManager_DeviceConnected;
                     _fwUploadManager.DeviceException             += _fwUploadManager_DeviceException;
                     _fwUploadManager.DeviceInitializing          += _fwUploadManager_DeviceInitializing;

@@ -26,7 +26,7 @@ namespace LanvaVan.Renteria.Boot
             WindowsType = LanvaVan.Renteria.WindowsType.Unknown;
             ProcessorType = processorType;
             // Processor177 starts at base address 0x280; every other processor type starts at 0.
-            if (processorType == ProcessorType.Processor177)
+            if (processorType == ProcessorType.ISA_IF020)
             {
                 BaseAddres = 0x280;
             }
@@ -62,7 +62,7 @@ namespace LanvaVan.Renteria.Boot
                 {
                     return _baseAddress;
                 }
-                if (ProcessorType == ProcessorType.Processor177)
+                if (ProcessorType == ProcessorType.ISA_IF020)
                 {
                     return 0x280;
                 }

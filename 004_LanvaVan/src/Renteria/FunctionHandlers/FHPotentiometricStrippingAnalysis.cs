@@ -6,6 +6,7 @@ using LanvaVan.Renteria.Simulation;
 using LanvaVan.Renteria.Apk;
 using System.Collections.Generic;
 using LanvaVan.Utils;
+using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using System.ComponentModel;
@@ -328,8 +329,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// <summary>
         /// Measurement frequency in Hz.
         /// </summary>
-        [TypeConverter(typeof(DoubleToStringConverter))]
-        [Format("g4")]
+        [TypeConverter(typeof(FormattedStringTypeConverter<double>))]
+        [FormattedString("{0:g4}")]
         [Description("Measurement frequentie in Hz")]
         [Category("Data/values")]
         public double MeasurementFrequentie
@@ -344,8 +345,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// <summary>
         /// Loop time in s.
         /// </summary>
-        [TypeConverter(typeof(DoubleToStringConverter))]
-        [Format("g4")]
+        [TypeConverter(typeof(FormattedStringTypeConverter<double>))]
+        [FormattedString("{0:g4}")]
         [Description("Loop time in s")]
         [Category("Data/values")]
         public double LoopTime
@@ -359,8 +360,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
         /// <summary>
         /// Value of one count in the counter array in s/V.
         /// </summary>
-        [TypeConverter(typeof(DoubleToStringConverter))]
-        [Format("g4")]
+        [TypeConverter(typeof(FormattedStringTypeConverter<double>))]
+        [FormattedString("{0:g4}")]
         [Description("Value of one count in the counterarray in s/V")]
         [Category("Data/values")]
         public double CountValue { get; private set; }
@@ -510,6 +511,11 @@ namespace LanvaVan.Renteria.FunctionHandlers
             return true;
         }
 
+        public void Execute()
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
 		/// Method to execute after starting the FunctionHandler.
 		/// </summary>
@@ -529,7 +535,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     calcProp = this._calcPotentialDivX;
                 }
                 List<Adc164RawSample> rawPotential = BuidRawPotentialSignal();
-                List<double> potential = calcProp.GetValues2(calcProp.HRawProperty.CalculateValues(rawPotential));
+                List<double> potential = calcProp.GetValues2(new List<IList<double>> { calcProp.HRawProperty.CalculateValues(rawPotential) });
 
 				// Count value must be found before CalculateDataSignal, which multiplies every
 				// count by it.
@@ -636,7 +642,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 sample.AdWord = i;
                 rawPotential.Add(sample);
             }
-            potential = cp.GetValues2(cp.HRawProperty.CalculateValues(rawPotential));
+            potential = cp.GetValues2(new List<IList<double>> { cp.HRawProperty.CalculateValues(rawPotential) });
 
             bool valuesOscillateDown = potential[1] < potential[0];
             // Seconds per volt for one count, as loop time divided by the volt size of one ADC

@@ -50,7 +50,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             ViewDataID = Name;
 
             CommandParameters13.Add(
-                new CommandParameter("Value", "Value", new ParameterObject2<double>(0.0), IParameterDirection.InOut));
+                new CommandParameter("Value", "Value", new ParameterObject<double>(0.0), IParameterDirection.InOut));
             CommandParameters13.Add(
                 new CommandParameter("Unit", "Unit",
                     new ParameterObject<string>(String.Empty)));

@@ -189,7 +189,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
 				if (item.CreateOrAddRefEmbObject(fcl) == 1)
 				{
 					if (item is IPostCreatable)
-						(item as IPostCreatable).PostCreation();
+						(item as IPostCreatable).PostCreation13();
 				}
 			}
 			base.CreateSubComponents(fcl);

@@ -77,8 +77,8 @@ namespace LanvaVan.Renteria.Simulation
                 string checkString =
                     string.Format(
                         LanvaVan.Properties.Resource.ValidationStringCV_StepTooSmal,
-SI.GetSIString(FHCyclicVoltammetry2.Step, setpointSimulator.Mode.ToUnit(), (ushort)1),
-SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
+SI.GetSIString(FHCyclicVoltammetry2.Step, ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1),
+SI.GetSIString(smallestStep, ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1, 3));
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString, ExecCommand));
             }
 
@@ -115,8 +115,8 @@ SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
                     }
                     string checkString =
                         string.Format(LanvaVan.Properties.Resource.ValidationStringCV_CannotApplyStartValue,
-                SI.GetSIString(startSetpoint.ValueAsDouble, setpointSimulator.Mode.ToUnit(), (ushort)1),
-                SI.GetSIString(minimumSetpoint, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
+                SI.GetSIString(startSetpoint.ValueAsDouble, ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1),
+                SI.GetSIString(minimumSetpoint, ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1, 3));
                     simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString,
                         LSV));
                 }
@@ -154,9 +154,9 @@ SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
                         string checkString =
                             String.Format(LanvaVan.Properties.Resource.ValidationStringCV_CannotApplyStopValue,
                                           SI.GetSIString(stopValue.ValueAsDouble,
-                                                         setpointSimulator.Mode.ToUnit(), (ushort)1),
+                                                         ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1),
                                           SI.GetSIString(minimumStopSetpoint,
-                                                         setpointSimulator.Mode.ToUnit(), (ushort)1,
+                                                         ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1,
                                                          3));
                         simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString,
                                                                         LSV));
@@ -207,11 +207,11 @@ SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
                             string checkString =
                                 String.Format(LanvaVan.Properties.Resource.ValidationStringCV_CannotScanUpToStopValue,
                                               SI.GetSIString(LSV.StopValue,
-                                                             setpointSimulator.Mode.ToUnit(), (ushort)1),
-                                              SI.GetSIString(maxSetpoint, setpointSimulator.Mode.ToUnit(),
+                                                             ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1),
+                                              SI.GetSIString(maxSetpoint, ModeTypeConverter.ToUnit(setpointSimulator.Mode),
                                                              (ushort)1, 3),
                                               SI.GetSIString(difference,
-                                                             setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
+                                                             ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1, 3));
                             simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString,
                                                                             LSV));
                         }
@@ -225,11 +225,11 @@ SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
                             string checkString =
                                 String.Format(LanvaVan.Properties.Resource.ValidationStringCV_CannotScanDownToStopValue,
                                               SI.GetSIString(LSV.StopValue,
-                                                             setpointSimulator.Mode.ToUnit(), (ushort)1),
-                                              SI.GetSIString(minSetpoint, setpointSimulator.Mode.ToUnit(),
+                                                             ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1),
+                                              SI.GetSIString(minSetpoint, ModeTypeConverter.ToUnit(setpointSimulator.Mode),
                                                              (ushort)1, 3),
                                               SI.GetSIString(difference,
-                                                             setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
+                                                             ModeTypeConverter.ToUnit(setpointSimulator.Mode), (ushort)1, 3));
                             simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString,
                                                                             LSV));
                         }
@@ -242,7 +242,7 @@ SI.GetSIString(smallestStep, setpointSimulator.Mode.ToUnit(), (ushort)1, 3));
             if (!validCombination)
             {
                 string checkString = String.Format(LanvaVan.Properties.Resource.ValidationString_SetpointCombination,
-setpointSimulator.VoltageToSetpoint(setpoint.MaxVoltageRange), setpointSimulator.Mode.ToUnit());
+setpointSimulator.VoltageToSetpoint(setpoint.MaxVoltageRange), ModeTypeConverter.ToUnit(setpointSimulator.Mode));
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, checkString, LSV));
             }
             // The key "FHRefDetermination" has to be set in the simulated data by an earlier step

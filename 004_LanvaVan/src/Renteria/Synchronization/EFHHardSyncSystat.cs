@@ -14,7 +14,7 @@ namespace LanvaVan.Renteria.Synchronization
       : base(0, fcl)
     {
       // Handle des embedded Objects anfordern
-      _handle = CreateEmbeddedObject((short)SubSystem.SEQ, (short)EObjCmdType.FHHardSyncSystat);
+      _handle = CreateEmbeddedObject(FGH.ADK.GroupId, (short)FGH.ADK.FunctionId.CreateFHHardSyncSystat);
     }
 
     #endregion

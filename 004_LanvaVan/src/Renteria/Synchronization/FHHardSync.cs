@@ -20,14 +20,14 @@ namespace LanvaVan.Renteria.Synchronization
       // Abortable and AbortAfterTimeOut are stored as longs with 0 meaning false and read back
       // through ValueAsBoolean.
       CommandParameters13.Add(new CommandHParameter(ParameterNames.Abortable, "Abortable",
-                                                    new HLongParameter(0L),
+                                                    new HLongParameter(0),
                                                     IParameterDirection.In));
       // Defaults to 30; no unit is declared on this parameter.
       CommandParameters13.Add(new CommandHParameter(ParameterNames.TimeLimit, "TimeLimit",
-                                                    new HLongParameter(30L),
+                                                    new HLongParameter(30),
                                                     IParameterDirection.In));
       CommandParameters13.Add(new CommandHParameter(ParameterNames.AbortAfterTimeOut, "AbortAfterTimeOut",
-                                                    new HLongParameter(0L),
+                                                    new HLongParameter(0),
                                                     IParameterDirection.In));
       // SetParent runs after all parameters are added, so each added parameter is covered by it.
       CommandParameters13.SetParent(this);

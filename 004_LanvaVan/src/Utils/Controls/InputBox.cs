@@ -7,7 +7,7 @@ namespace LanvaVan.Utils.Controls
 	/// A window that asks for one line of text, with OK and Cancel; it can close itself after
 	/// TimeOut seconds (as a cancel).
 	/// </summary>
-	public class InputBox : TimedDialog
+	public class InputBox : FormThread
 	{
 		private readonly Label _messageLabel;
 		private readonly TextBox _inputTextBox;

@@ -6,7 +6,7 @@ namespace LanvaVan.Utils.Controls
 	/// <summary>
 	/// A window that shows a message with an OK button; it can close itself after TimeOut seconds.
 	/// </summary>
-	public class MessageWindow : TimedDialog
+	public class MessageWindow : FormThread
 	{
 		private readonly TextBox _messageBox;
 

@@ -62,8 +62,8 @@ namespace LanvaVan.Maths.Commands.CorrosionRate
 
 		public CorrosionRateBaseCommand()
 		{
-			CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.InputX, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
-			CommandParameters13.Add(new CommandParameterDataArray<double>(ParameterNames.InputY, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
+			CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.InputX, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
+			CommandParameters13.Add(new CommandParameterDataArray(ParameterNames.InputY, new ParameterObject(new List<Double>()), IParameterDirection.In, ParameterType.Signal));
 
 			CommandParameters13.Add(new CommandParameter(ParameterNames.PCathodic1, "PointCathodic1", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));
 			CommandParameters13.Add(new CommandParameter(ParameterNames.PCathodic2, "PointCathodic2", new ParameterObject(new ResultPoint(XYZPosition.NaN, String.Empty, PointAppearance.ArrowUpText)), IParameterDirection.In, ParameterType.Drawable));

@@ -361,7 +361,7 @@ namespace LanvaVan.Maths.Commands.Generators
 
         private void CreateInstrument()
         {
-            _instrument = AutolabFactory.CreateInstrument(AutolabModule.PGSTAT30,new[] { AutolabModule.ECD });
+            _instrument = RenteriaFactory.CreateInstrument(RenteriaModule.PGSTAT30,new[] { RenteriaModule.ECD });
         }
 
         /// <summary>

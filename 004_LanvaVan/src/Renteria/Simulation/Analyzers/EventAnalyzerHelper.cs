@@ -44,7 +44,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             var scanHs = command as CVLinearScanAdcHs;
             if (scanHs != null)
             {
-                if (scanHs.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.AdcChannelUser.E)
+                if (scanHs.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.Channel2SelectUser.External)
                 {
                     return CreateOverloadParameterCvLinearScan(scanHs);
                 }
@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             var levelContainer = command as HighspeedLevelsContainer;
             if (levelContainer != null)
             {
-                if (levelContainer.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.AdcChannelUser.E)
+                if (levelContainer.HighSpeedAdcSettings.GetGainChannel2Selector().UserChannel == GainChannelSelector.Channel2SelectUser.External)
                 {
                     return CreateOverloadParameterLevelContainer(levelContainer, instrument);
                 }

@@ -7,11 +7,11 @@ namespace LanvaVan.Utils.Controls
 	/// Base of the message and input windows: a fixed dialog that closes itself after TimeOut
 	/// seconds when TimeOut is set.
 	/// </summary>
-	public class TimedDialog : Form
+	public class FormThread : Form
 	{
 		private readonly Timer _timer = new Timer();
 
-		public TimedDialog()
+		public FormThread()
 		{
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			StartPosition = FormStartPosition.CenterParent;
