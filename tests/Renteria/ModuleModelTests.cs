@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Ats;
+using LanvaVan.Renteria.RenteriaHardware;
+using Xunit;
+
+namespace Tests.Renteria
+{
+    /// <summary>The instrument's host module model: factory, named values, calculated signals, error returns, registration tables.</summary>
+    public class ModuleModelTests
+    {
+        private static RenteriaModuleProperties Module(string type, ModuleRole role, bool available)
+        {
+            var module = new RenteriaModuleProperties { RenteriaModuleString = type, ItemRoleAsModuleRole = role };
+            module.Available.BoolValue = available;
+            return module;
+        }
+
+        [Fact]
+        public void TheFactoryBuildsTheAvailableModulesOfASetupFile()
+        {
+            var setup = new RenteriaModules();
+            setup.AddModule(Module("DAC164", ModuleRole.Dac, true));
+            setup.AddModule(Module("ADC164", ModuleRole.Adc, true));
+            setup.AddModule(Module("DIO48", ModuleRole.Dio, false));
+            setup.AddModule(Module("NoSuchModule", ModuleRole.Unknown, true));
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                setup.Save(fileName);
+                RenteriaModules loaded = RenteriaModules.Load(fileName);
+                LanvaVan.Renteria.Instrument instrument = RenteriaFactory.CreateInstrument(loaded);
+
+                Assert.Equal(new[] { "DAC164", "ADC164", "DIO48" }, loaded.Modules.Select(m => m.RenteriaModuleString));
+                Assert.IsType<HDac164>(loaded.FindRenteriaModule(RenteriaModule.DAC164, 0).HRenteriaModule);
+                Assert.IsType<HAdc164>(loaded.FindRenteriaModule(RenteriaModule.ADC164, 0).HRenteriaModule);
+                Assert.Null(loaded.FindRenteriaModule(RenteriaModule.DIO48, 0).HRenteriaModule);
+                Assert.Same(loaded, instrument.RenteriaModules);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void AModuleFindsItsValuesByNameAndRefusesAnUnknownOne()
+        {
+            var dac = (HDac164)RenteriaFactory.CreateHRenteriaModule(RenteriaModule.DAC164, 0);
+            GetSetValueDescriptor descriptor = dac.GetGetSetValueDescriptor();
+            GetSetValues values = descriptor.GetSetValues();
+
+            var setVoltage = (GetSetValueDac)values["SetVoltage"];
+            setVoltage.ValueT = 5.0;
+            Assert.Same(dac, setVoltage.Target);
+            Assert.Equal(1, descriptor.GetValueID("SetVoltage"));
+            Assert.Equal(16384, setVoltage.EmbValue.HighInt32Value);
+            Assert.Equal(3, setVoltage.EmbValue.LowInt32Value);
+            Assert.True(descriptor.SupportsValue(setVoltage));
+
+            Assert.Null(values["NoSuchValue"]);
+            Assert.False(values.Contains("NoSuchValue"));
+            Assert.Equal(-1, descriptor.GetValueID("NoSuchValue"));
+            Assert.False(descriptor.SupportsValue("NoSuchValue"));
+            Assert.Null(GetSetValueDescriptor.CreateGetSetValue<double>(dac, "NoSuchValue"));
+            var otherDac = (HDac164)RenteriaFactory.CreateHRenteriaModule(RenteriaModule.DAC164, 1);
+            Assert.False(otherDac.GetGetSetValueDescriptor().SupportsValue(setVoltage));
+            Assert.Throws<ApkExceptionNotConnected>(() => setVoltage.Execute_SetValue());
+        }
+
+        [Fact]
+        public void AnUnknownModuleIsRefusedByTheFactory()
+        {
+            Assert.Throws<ApkException>(() => RenteriaFactory.CreateHRenteriaModule(RenteriaModule.Error, 0));
+            Assert.False(RenteriaFactory.CanCreateHRenteriaModule(RenteriaModule.Error));
+            Assert.True(RenteriaFactory.CanCreateHRenteriaModule(RenteriaModule.ADC164));
+        }
+
+        [Fact]
+        public void PowerAndResistanceAreCalculatedFromTheirSources()
+        {
+            var potential = new HCalcProperty(null, null, 2.0f, 0.0f, "Potential", "V") { IsUpdateByRealtimeBuffer = true };
+            var current = new HCalcProperty(null, null, 1.0f, 0.5f, "Current", "A") { IsUpdateByRealtimeBuffer = true };
+            var power = new HCalcPowerProperty(null, potential, current);
+            var resistance = new HCalcResistanceProperty(null, potential, current);
+
+            // The realtime buffer updates each source: potential 2 * 1.5 = 3 V, current 1.5 + 0.5 = 2 A.
+            Assert.Equal(new List<double> { 2.0, 3.0 }, potential.GetValues2(new List<IList<double>> { new[] { 1.0, 1.5 } }));
+            current.GetValues2(new List<IList<double>> { new[] { 1.5 } });
+
+            Assert.Equal(6.0, power.Value, 9);
+            Assert.Equal(1.5, resistance.Value, 9);
+            Assert.Equal("W", power.Unit);
+            Assert.Equal(new List<double> { 2.0, 12.0 },
+                power.GetValues2(new List<IList<double>> { new[] { 1.0, 3.0 }, new[] { 2.0, 4.0, 5.0 } }));
+        }
+
+        [Fact]
+        public void AnErrorReturnBecomesTheExceptionOfItsCode()
+        {
+            ApkException plain = ApkException.CreateException("invalid", EmbRetVal.E_INVALIDARG);
+            ApkException flush = ApkException.CreateException("flush", EmbRetVal.E_FLUSH_FUNCTIONBLOCK);
+            ApkException denied = ApkException.CreateException("denied", EmbRetVal.E_STATUS_DENIES_ACCESS);
+            ApkException timeout = ApkException.CreateException("timeout", EmbRetVal.E_TIMEOUT);
+
+            Assert.Equal(typeof(ApkException), plain.GetType());
+            Assert.Equal(EmbRetVal.E_INVALIDARG, plain.EmbRetVal);
+            Assert.Equal(unchecked((int)0x8004F003), plain.HResult);
+            Assert.Equal("invalid", plain.Message);
+            Assert.IsType<FlushFunctionBlockException>(flush);
+            Assert.Equal(EmbRetVal.E_FLUSH_FUNCTIONBLOCK, flush.EmbRetVal);
+            Assert.IsType<ModuleStatusDeniesAccessException>(denied);
+            Assert.IsType<EmbeddedTimeoutException>(timeout);
+            Assert.Equal(EmbRetVal.E_DEFAULT_INIT, new ApkExceptionNotConnected().EmbRetVal);
+        }
+
+        [Fact]
+        public void ARegistrationTableCannotBeReadOrWrittenWithoutTheKeyTable()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string readyFile = Path.Combine(folder, "ready.dat");
+            string registeredFile = Path.Combine(folder, "registered.dat");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllBytes(readyFile, new byte[64]);
+
+                Assert.Throws<CryptographicException>(() => NovaReadyDataTable.Load(readyFile));
+                Assert.Throws<CryptographicException>(() => NovaRegisteredDataTable.Load(registeredFile));
+                Assert.False(File.Exists(registeredFile));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
