@@ -348,13 +348,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 													  NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D()
 																									{
 																										PlotStyle = PlotStyle.LinePlot,
-																										PointStyle = PointStyle.None,
+																										PointStyle = PointStyle.Dot,
 																										PointSize = 8
 																									},
 													  NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D()
 																									{
 																										PlotStyle = PlotStyle.LinePlot,
-																										PointStyle = PointStyle.None,
+																										PointStyle = PointStyle.Dot,
 																										PointSize = 8
 																									},
 													  NPlotSettingsTable2D = new NPlotSettingsTable2D()
@@ -382,13 +382,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 													   NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D()
 																									 {
 																										 PlotStyle = PlotStyle.LinePlot,
-																										 PointStyle = PointStyle.None,
+																										 PointStyle = PointStyle.Dot,
 																										 PointSize = 8
 																									 },
 													   NPlotDatasetSettingsTable3D = new NPlotDatasetSettingsTable3D()
 																									 {
 																										 PlotStyle = PlotStyle.LinePlot,
-																										 PointStyle = PointStyle.None,
+																										 PointStyle = PointStyle.Dot,
 																										 PointSize = 8
 																									 },
 													   NPlotSettingsTable2D = new NPlotSettingsTable2D()

@@ -41,7 +41,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // each of the three impedance plots so that they stay alike.
             if (bLinePlot)
             {
-                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.Dot;
                 ((SignalSetCommand)c).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
@@ -66,7 +66,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             #region remove dots
             if (bLinePlot)
             {
-                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.Dot;
                 ((SignalSetCommand)c2).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
@@ -87,7 +87,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             #region remove dots
             if (bLinePlot)
             {
-                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.None;
+                ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.PointStyle"] = PointStyle.Dot;
                 ((SignalSetCommand)c3).GeneralSettingsTable["Dataset.LineStyle"] = System.Drawing.Drawing2D.DashStyle.Solid;
             }
             #endregion remove dots
