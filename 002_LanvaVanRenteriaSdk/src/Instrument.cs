@@ -533,7 +533,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 var r = new SampleSegmentAdc164(Convert.ToInt32(optimizedTime * 1000 * 1000), true);
 
-                r.Adc164SegmentItems.Add(signal);
+                r.Adc164SegmentItems.Add((HRawPropertyAdc164)signal);
 
                 return r;
             }

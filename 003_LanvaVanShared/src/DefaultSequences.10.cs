@@ -61,7 +61,7 @@ namespace LanvaVan.Shared
                 fhsgsv.GetSetValues.Add(gsvx);
             }
 
-            if ((gsvx = GetAndPrepare<Bandwidth>(gs, "Bandwidth", Bandwidth.Bw2)) != null)
+            if ((gsvx = GetAndPrepare<Bandwidth>(gs, "Bandwidth", Bandwidth.High_Speed)) != null)
             {
                 fhsgsv.GetSetValues.Add(gsvx);
             }

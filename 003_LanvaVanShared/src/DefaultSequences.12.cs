@@ -75,7 +75,7 @@ namespace LanvaVan.Shared
 
             if ((tempValue = GetAndPrepare(getValues, "Mode", Mode.Potentiostatic)) != null)
                 dirGetSetValues.GetSetValues.Add(tempValue);
-            if ((tempValue = GetAndPrepare(getValues, "Bandwidth", Bandwidth.BW_15Hz)) != null)
+            if ((tempValue = GetAndPrepare(getValues, "Bandwidth", Bandwidth.High_Stability)) != null)
                 dirGetSetValues.GetSetValues.Add(tempValue);
             if ((tempValue = GetAndPrepare(getValues, "CurrentRange", CurrentRange.CR13_1uA)) != null)
                 dirGetSetValues.GetSetValues.Add(tempValue);
@@ -124,7 +124,7 @@ namespace LanvaVan.Shared
             var SetMeasurementParameters = new FHGetSetValues();
             var getsetvalues = hei.GetGetSetValueDescriptor().GetSetValues();
 
-            if ((tempvalue = GetAndPrepare(getsetvalues, "Bandwidth", Bandwidth.BW_15Hz)) !=
+            if ((tempvalue = GetAndPrepare(getsetvalues, "Bandwidth", Bandwidth.High_Stability)) !=
                 null)
             {
                 SetMeasurementParameters?.GetSetValues.Add(tempvalue);

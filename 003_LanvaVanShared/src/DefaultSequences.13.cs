@@ -377,7 +377,7 @@ namespace LanvaVan.Shared
             var getSetValues = hd.GetSetValues();
             // GetAndPrepare can return null, for example when the interface has no value of that
             // name, so every value is added only when it is not null.
-            var v = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.F600Hz);
+            var v = GetAndPrepare(getSetValues, "Bandwidth", Bandwidth.High_Stability);
             if (v != null)
             {
                 fh?.GetSetValues.Add(v);
@@ -389,7 +389,7 @@ namespace LanvaVan.Shared
             }
             // This settings command comes before the level command, so bandwidth and current range
             // are applied before sampling starts.
-            seq.Commands.Add(fh as CommandBase);
+            seq.Commands.Add(fh);
 
             var fhLevel = new FHLevel(false);
             // The duration is one year in seconds: 365 × 86400 = 31,536,000. This makes the
@@ -474,7 +474,7 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v);
 			}
-			if ((v = GetAndPrepare(ge, "Bandwidth", Bandwidth.F600Hz)) != null)
+			if ((v = GetAndPrepare(ge, "Bandwidth", Bandwidth.High_Stability)) != null)
 			{
 				fh.GetSetValues.Add(v);
 			}
@@ -486,7 +486,7 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v);
 			}
-			seq.Commands.Add(fh as CommandBase);
+			seq.Commands.Add(fh);
 
 
 
@@ -608,7 +608,7 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v1);
 			}
-			var v4 = GetAndPrepare(ge, "Bandwidth", Bandwidth.F600Hz);
+			var v4 = GetAndPrepare(ge, "Bandwidth", Bandwidth.High_Stability);
 			if (v4 != null)
 			{
 				fh.GetSetValues.Add(v4);
@@ -618,16 +618,16 @@ namespace LanvaVan.Shared
 			{
 				fh.GetSetValues.Add(v5);
 			}
-			seq.Commands.Add(fh as CommandBase);
+			seq.Commands.Add(fh);
 
 			var fhSetE = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
 			var spp = (((fhSetE as ICommand)
 				?.CommandParameters13["Setpoint value"] as CommandHParameter)
 				?.HParameter) as HSetpointParameter;
 			spp.Value = 0.0;
-			// Unlike the EFM sequence, this setpoint uses SetpointReference.Nul, so 0.0 is taken
+			// Unlike the EFM sequence, this setpoint uses SetpointReference.ReferencePotential, so 0.0 is taken
 			// as an absolute value rather than relative to OCV.
-			spp.RelativeTo = SetpointReference.Nul;
+			spp.RelativeTo = SetpointReference.ReferencePotential;
 			seq.Commands.Add(fhSetE as CommandBase);
 
 			var fhSwitchCell = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
@@ -747,7 +747,7 @@ namespace LanvaVan.Shared
 			// The triggered spectrum command is nested inside the sweep, so it runs as part of the
 			// sweep and not as a separate step.
 			lsove.Commands.Add(esst);
-			seq.Commands.Add(lsove as CommandBase);
+			seq.Commands.Add(lsove);
 
 			var fhSwitchCellOff = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
 			(fhSwitchCellOff as ICommand).CommandParameters13["OnOff"].Value = OnOff.Off;

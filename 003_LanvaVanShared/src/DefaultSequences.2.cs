@@ -59,7 +59,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.BW5)) != null)
+            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.High_Stability)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -142,7 +142,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.BW5)) != null)
+            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.High_Stability)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -223,7 +223,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.BW5)) != null)
+            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.High_Stability)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -289,7 +289,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.BW5)) != null)
+            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.High_Stability)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
@@ -368,8 +368,8 @@ namespace LanvaVan.Shared
             // means every staircase step both reads the integrated charge and resets the
             // integrator for the next step.
             HRawPropertyIntegrator integratorRawProp = TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
-            pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.On);
-            pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.Reset);
+            pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.Charge);
+            pieceSampler.Adc164SegmentItems.Add(integratorRawProp, HRawPropertyIntegrator.CalcTypes.IntegratedCurrent);
 
             heiSampler.SampleSegments.Add(pieceSampler);
             // Every Adc164 segment is set to Staircase, both the segment created by the sampler
@@ -394,7 +394,7 @@ namespace LanvaVan.Shared
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.BW5)) != null)
+            if ((val = GetAndPrepare<Bandwidth>(defSet, "Bandwidth", Bandwidth.High_Stability)) != null)
             {
                 fhGetSetValues.GetSetValues.Add(val);
             }

@@ -89,7 +89,7 @@ namespace LanvaVan.Shared
             // the descriptor does not offer is silently left out of the setup step.
             if ((g = GetAndPrepare<Mode>(x1, "Mode", Mode.Potentiostatic)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.BW6)) != null)
+            if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.High_Stability)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
@@ -213,7 +213,7 @@ namespace LanvaVan.Shared
             GetSetValues x3 = gsvd_ba.GetGetSetValueDescriptor().GetSetValues();
             if ((g = GetAndPrepare<Mode>(x1, "Mode", Mode.Potentiostatic)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.BW6)) != null)
+            if ((g = GetAndPrepare<Bandwidth>(x1, "Bandwidth", Bandwidth.High_Stability)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<CurrentRange>(x1, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
@@ -319,7 +319,7 @@ namespace LanvaVan.Shared
             GetSetValues x3 = ei.GetGetSetValueDescriptor().GetSetValues();
             if ((g = GetAndPrepare<Mode>(x3, "Mode", Mode.Potentiostatic)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<Bandwidth>(x3, "Bandwidth", Bandwidth.BW6)) != null)
+            if ((g = GetAndPrepare<Bandwidth>(x3, "Bandwidth", Bandwidth.High_Stability)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR11_100uA)) != null)
                 temp_set_mode.GetSetValues.Add(g);

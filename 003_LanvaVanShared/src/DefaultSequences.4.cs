@@ -59,7 +59,7 @@ namespace LanvaVan.Shared
             if((val = GetAndPrepare<Mode>(values, "Mode", Mode.Potentiostatic)) != null) {
                 gsv.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null) gsv.GetSetValues.Add(val);
             if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null) gsv.GetSetValues.Add(val);
             // The instrument settings come first so the mode and current range are in place before
             // the setpoint is applied and the cell is switched on.
@@ -134,7 +134,7 @@ namespace LanvaVan.Shared
             if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.Galvanostatic)) != null) {
                 gsv.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null) gsv.GetSetValues.Add(val);
             if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.CR10_1mA)) != null) gsv.GetSetValues.Add(val);
             seq.Commands.Add(gsv);
 
@@ -206,7 +206,7 @@ namespace LanvaVan.Shared
             if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.Constant_Power)) != null) {
                 gsv.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null) gsv.GetSetValues.Add(val);
             // Constant power uses the ILIMIT current range, not the 1 mA range used in the
             // potentiostatic and galvanostatic procedures.
             if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.ILIMIT)) != null) gsv.GetSetValues.Add(val);
@@ -269,7 +269,7 @@ namespace LanvaVan.Shared
             if ((val = GetAndPrepare<Mode>(values, "Mode", Mode.Constant_Resistance)) != null) {
                 gsv.GetSetValues.Add(val);
             }
-            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.BW4)) != null) gsv.GetSetValues.Add(val);
+            if ((val = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null) gsv.GetSetValues.Add(val);
             if ((val = GetAndPrepare<CurrentRange>(values, "CurrentRange", CurrentRange.ILIMIT)) != null) gsv.GetSetValues.Add(val);
             seq.Commands.Add(gsv);
 

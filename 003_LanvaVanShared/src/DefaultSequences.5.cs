@@ -231,11 +231,11 @@ namespace LanvaVan.Shared
 			FHGetSetValues mySequence1 = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 			GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();
 			GetSetValue gsv;
-			if ((gsv = GetAndPrepare<Mode>(values, "Mode", Mode.ImmediateCurrentFirstStable)) != null)
+			if ((gsv = GetAndPrepare<Mode>(values, "Mode", Mode.Potentiostatic)) != null)
 			{
 				mySequence1.GetSetValues.Add(gsv);
 			}
-			if ((gsv = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.Voltammetry5)) != null)
+			if ((gsv = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null)
 			{
 				mySequence1.GetSetValues.Add(gsv);
 			}
@@ -339,7 +339,7 @@ namespace LanvaVan.Shared
 			// This looks up the raw integrator by its role URI. The segment records it with the
 			// Regular calculation type.
 			HRawPropertyIntegrator raw = TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
-			adc_16_4.Adc164SegmentItems.Add(raw, HRawPropertyIntegrator.CalcTypes.Regular);
+			adc_16_4.Adc164SegmentItems.Add(raw, HRawPropertyIntegrator.CalcTypes.Charge);
 			heisam.SampleSegments.Add(adc_16_4);
 
 			// All ADC164 segments, including the one just added, are set to sample amperometry and
@@ -365,11 +365,11 @@ namespace LanvaVan.Shared
 			FHGetSetValues mySequence11 = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
 			GetSetValues values = hei.GetGetSetValueDescriptor().GetSetValues();
 			GetSetValue gsv;
-			if ((gsv = GetAndPrepare<Mode>(values, "Mode", Mode.ImmediateCurrentFirstStable)) != null)
+			if ((gsv = GetAndPrepare<Mode>(values, "Mode", Mode.Potentiostatic)) != null)
 			{
 				mySequence11.GetSetValues.Add(gsv);
 			}
-			if ((gsv = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.Voltammetry5)) != null)
+			if ((gsv = GetAndPrepare<Bandwidth>(values, "Bandwidth", Bandwidth.High_Stability)) != null)
 			{
 				mySequence11.GetSetValues.Add(gsv);
 			}

@@ -82,7 +82,7 @@ namespace LanvaVan.Shared
             // below then receives null.
             HRawPropertyIntegrator integratorRaw =
                 TheRenteria.DefaultInstance.FindObjectWithRoleUri("Integrator_0.RawIntegrator") as HRawPropertyIntegrator;
-            ssAdc164.Adc164SegmentItems.Add(integratorRaw, HRawPropertyIntegrator.CalcTypes.ChargeIncrement);
+            ssAdc164.Adc164SegmentItems.Add(integratorRaw, HRawPropertyIntegrator.CalcTypes.Charge);
             sampler.SampleSegments.Add(ssAdc164);
 
             // Overwrite the default sampling parameters and sample the following daq values of the sampler: 
@@ -115,7 +115,7 @@ namespace LanvaVan.Shared
             GetSetValue gsint = null;
             // Each setting is added only when the descriptor provides it, so an instrument lacking
             // one of them still gets a valid init command.
-            if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.PotGalv)) != null)
+            if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.Potentiostatic)) != null)
                 init1.GetSetValues.Add(gsint);
             if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Speed)) != null)
                 init1.GetSetValues.Add(gsint);
@@ -244,7 +244,7 @@ namespace LanvaVan.Shared
             FHGetSetValues init1 = ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues gsv = hei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue gsint = null;
-            if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.PotGalv)) != null)
+            if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.Potentiostatic)) != null)
                 init1.GetSetValues.Add(gsint);
             if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Speed)) != null)
                 init1.GetSetValues.Add(gsint);
@@ -438,7 +438,7 @@ namespace LanvaVan.Shared
             // Bandwidth BW4 is used here instead of the Medium used by the other procedures.
             if ((gsint = GetAndPrepare<Mode>(gsv, "Mode", Mode.Galvanostatic)) != null)
                 init1?.GetSetValues.Add(gsint);
-            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.BW4)) != null)
+            if ((gsint = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Stability)) != null)
                 init1?.GetSetValues.Add(gsint);
             if ((gsint = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 init1?.GetSetValues.Add(gsint);

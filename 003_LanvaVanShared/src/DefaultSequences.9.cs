@@ -91,9 +91,9 @@ namespace LanvaVan.Shared
 
          // Each GetAndPrepare may return null when the module lacks that setting. Only the
          // settings found are sent.
-         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Cell);
+         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Potentiostatic);
          if (gsvDepletion != null) fhGetSetValues.GetSetValues.Add(gsvDepletion);
-         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.b3);
+         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Stability);
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
          GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA);
          if (gsvCurrentRange != null) fhGetSetValues.GetSetValues.Add(gsvCurrentRange);
@@ -290,9 +290,9 @@ namespace LanvaVan.Shared
          FHGetSetValues fhGetSetValues = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
          GetSetValues gsv = eiModule.GetGetSetValueDescriptor().GetSetValues();
 
-         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Cell);
+         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Potentiostatic);
          if (gsvDepletion != null) fhGetSetValues.GetSetValues.Add(gsvDepletion);
-         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.b3);
+         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Stability);
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
          GetSetValue gsvCurrentRange = GetAndPrepare<CurrentRange>(gsv, "CurrentRange", CurrentRange.CR10_1mA);
          if (gsvCurrentRange != null) fhGetSetValues.GetSetValues.Add(gsvCurrentRange);
@@ -374,9 +374,9 @@ namespace LanvaVan.Shared
          FHGetSetValues fhGetSetValues = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
          GetSetValues gsv = eiModule.GetGetSetValueDescriptor().GetSetValues();
 
-         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Cell);
+         GetSetValue gsvDepletion = GetAndPrepare<LanvaVan.Renteria.Mode>(gsv, "Mode", LanvaVan.Renteria.Mode.Potentiostatic);
          if (gsvDepletion != null) fhGetSetValues.GetSetValues.Add(gsvDepletion);
-         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.b3);
+         GetSetValue gsvBandwidth = GetAndPrepare<Bandwidth>(gsv, "Bandwidth", Bandwidth.High_Stability);
          if (gsvBandwidth != null) fhGetSetValues.GetSetValues.Add(gsvBandwidth);
          // Starts one current range above the standard scan (m4 instead of m3), because faster
          // scans draw larger charging currents.

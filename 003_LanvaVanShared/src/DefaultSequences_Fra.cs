@@ -54,7 +54,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.F5)) != null)
+            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -132,7 +132,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.F5)) != null)
+            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -205,7 +205,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.F5)) != null)
+            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
@@ -350,7 +350,7 @@ namespace LanvaVan.Shared
             {
                 setMode.GetSetValues.Add(getSetValue);
             }
-            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.F5)) != null)
+            if ((getSetValue = GetAndPrepare<Bandwidth>(getGetSetValues, "Bandwidth", Bandwidth.High_Speed)) != null)
             {
                 setMode.GetSetValues.Add(getSetValue);
             }

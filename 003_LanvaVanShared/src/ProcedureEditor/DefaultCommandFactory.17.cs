@@ -193,9 +193,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             var step2p1 = DefaultFromFactory(nameof(MathRegression)) as MathRegression;
 
             step2p1.Text = "Determine Eintercept linear";
-            // Regression in Height mode fits potential against time since the interrupt. A
+            // Regression in Automatic mode fits potential against time since the interrupt. A
             // first-order polynomial makes this a straight-line fit.
-            step2p1.RegressionMode = AnalysisMode.Height;
+            step2p1.RegressionMode = AnalysisMode.Automatic;
             step2p1.RegressionMethod = MathRegression.RegressionType.Linear;
             step2p1.PolynomialOrder = 1;
 
@@ -221,7 +221,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             var step2p2 = DefaultFromFactory(nameof(MathRegression)) as MathRegression;
 
             step2p2.Text = "Determine Eintercept exponential";
-            step2p2.RegressionMode = AnalysisMode.Height;
+            step2p2.RegressionMode = AnalysisMode.Automatic;
             step2p2.RegressionMethod = MathRegression.RegressionType.Exponential;
 
             step2p2.RealtimeBehaviorDescriptors.Add(RealtimeBehaviorPlot.Descriptor);

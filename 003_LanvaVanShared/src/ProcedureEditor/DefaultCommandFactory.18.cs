@@ -186,7 +186,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // linear Eintercept
             MathRegression par3_0 = DefaultFromFactory("MathRegression") as MathRegression;
             par3_0.Text = "Determine Eintercept linear";
-            par3_0.RegressionMode = AnalysisMode.Training;
+            par3_0.RegressionMode = AnalysisMode.Automatic;
             par3_0.RegressionMethod = MathRegression.RegressionType.Linear;
             par3_0.PolynomialOrder = 1;
             par3_0.RealtimeBehaviorDescriptors.Add(RealtimeBehaviorPlot.Descriptor);
@@ -205,7 +205,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // exponential Eintercept
             MathRegression par3_1 = DefaultFromFactory("MathRegression") as MathRegression;
             par3_1.Text = "Determine Eintercept exponential";
-            par3_1.RegressionMode = AnalysisMode.Training;
+            par3_1.RegressionMode = AnalysisMode.Automatic;
             par3_1.RegressionMethod = MathRegression.RegressionType.Exponential;
             par3_1.RealtimeBehaviorDescriptors.Add(RealtimeBehaviorPlot.Descriptor);
 
@@ -345,7 +345,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // emptied integrator.
             if ((gs = DefaultSequences.GetAndPrepare(GetGetSetParameters2, "Discharge", OnOff.Off)) != null)
                 getSet2.GetSetValues.Add(gs);
-            if ((gs = DefaultSequences.GetAndPrepare(GetGetSetParameters2, "IntegrationTime", I20.IntegrationTimeDef.Off)) != null)
+            if ((gs = DefaultSequences.GetAndPrepare(GetGetSetParameters2, "IntegrationTime", I20.IntegrationTimeDef.Hold)) != null)
                 getSet2.GetSetValues.Add(gs);
             cAddChargeConst.Commands.Add(getSet2);
 
@@ -369,7 +369,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 var seg = new SampleSegmentAdc164(0, true);
                 sampler3.HTimeProperty = instr.Signals.RawProperties.SearchProperty(SystemSignal.Time) as HRawPropertyTime;
                 HRawPropertyIntegrator rpi3 = signals.GetRawPropertyCollection()[SystemSignal.Potential_Integrator] as HRawPropertyIntegrator;
-                seg.Adc164SegmentItems.Add(rpi3, HRawPropertyIntegrator.CalcTypes.Potential);
+                seg.Adc164SegmentItems.Add(rpi3, HRawPropertyIntegrator.CalcTypes.Charge);
                 sampler3.SampleSegments.Add(seg);
 
                 // Every Adc164 segment is forced to the normal sample technique so each point is a
@@ -391,7 +391,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             command.Commands.Add(cCalculate);
 
             MathRegression command4 = DefaultFromFactory("MathRegression") as MathRegression;
-            command4.RegressionMode = AnalysisMode.Training;
+            command4.RegressionMode = AnalysisMode.Automatic;
             command4.RegressionMethod = MathRegression.RegressionType.Linear;
             command4.PolynomialOrder = 1;
             command4.ViewDataID = "HiddenMathParser";

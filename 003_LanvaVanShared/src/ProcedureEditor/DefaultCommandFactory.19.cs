@@ -49,7 +49,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 100000, 
                 0.1,
                 50,
-                Maths.Generators.RangeGenerator.RangeType.Int,
+                Maths.Generators.RangeGenerator.RangeType.Log,
                 5,
                 0.01,
                 Fra2.WaveType.Sine,
@@ -294,7 +294,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             {
                 NPlotSettingsTable2D = new Graphics.Settings.NPlotSettingsTable2D()
                 {
-                    AxesCoupled = NPlot.AxesCoupling.Lock
+                    AxesCoupled = NPlot.AxesCoupling.IsoMetric
                 },
                 NPlotSettingsTable3D = new Graphics.Settings.NPlotSettingsTable3D()
                 {

@@ -210,12 +210,12 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable = new GeneralSettingsTable();
 
             NPlotSettingsTable2D settingsTable2D = new NPlotSettingsTable2D();
-            settingsTable2D.AxesCoupled = AxesCoupling.Coupled;
+            settingsTable2D.AxesCoupled = AxesCoupling.IsoMetric;
             result.GeneralSettingsTable.NPlotSettingsTable2D = settingsTable2D;
 
             NPlotSettingsTable3D settingsTable3D = new NPlotSettingsTable3D();
             // In 3D the Z axis is treated as an X-type axis.
-            settingsTable3D.Axis_Z.AxisType = AxisType.X;
+            settingsTable3D.Axis_Z.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable3D = settingsTable3D;
 
             // Задаем отображении Nyquist (График Г'' - Г')
@@ -243,11 +243,11 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             // Settings
             NPlotSettingsTable2D settingsTable2D = new NPlotSettingsTable2D();
-            settingsTable2D.AxesCoupled = AxesCoupling.Coupled;
+            settingsTable2D.AxesCoupled = AxesCoupling.IsoMetric;
             result.GeneralSettingsTable.NPlotSettingsTable2D = settingsTable2D;
 
             NPlotSettingsTable3D settingsTable3D = new NPlotSettingsTable3D();
-            settingsTable3D.Axis_Z.AxisType = AxisType.X;
+            settingsTable3D.Axis_Z.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable3D = settingsTable3D;
 
             // Задаем отображении Nyquist (График Г'' - Г')
@@ -443,11 +443,11 @@ namespace LanvaVan.Shared.ProcedureEditor
 
             NPlotSettingsTable2D settingsTable2D = new NPlotSettingsTable2D();
             // The X axis is marked as an X-type axis in both the 2D and the 3D settings.
-            settingsTable2D.Axis_X.AxisType = AxisType.X;
+            settingsTable2D.Axis_X.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable2D = settingsTable2D;
 
             NPlotSettingsTable3D settingsTable3D = new NPlotSettingsTable3D();
-            settingsTable3D.Axis_X.AxisType = AxisType.X;
+            settingsTable3D.Axis_X.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable3D = settingsTable3D;
 
             result.CommandParameters13["X"].AutoLinkNeeded = true;
@@ -469,11 +469,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable = new GeneralSettingsTable();
 
             NPlotSettingsTable2D settingsTable2D = new NPlotSettingsTable2D();
-            settingsTable2D.Axis_X.AxisType = AxisType.X;
+            settingsTable2D.Axis_X.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable2D = settingsTable2D;
 
             NPlotSettingsTable3D settingsTable3D = new NPlotSettingsTable3D();
-            settingsTable3D.Axis_X.AxisType = AxisType.X;
+            settingsTable3D.Axis_X.AxisType = AxisType.Linear;
             result.GeneralSettingsTable.NPlotSettingsTable3D = settingsTable3D;
 
             NPlotDatasetSettingsTable2D datasetSettingsTable2D = new NPlotDatasetSettingsTable2D();

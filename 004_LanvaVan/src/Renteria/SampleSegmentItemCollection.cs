@@ -38,6 +38,15 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>
+		/// Adds a new item that samples the given integrator raw property and gives the calculated
+		/// property chosen by calcIx (charge or integrated current).
+		/// </summary>
+		public int Add(HRawPropertyIntegrator integrator, HRawPropertyIntegrator.CalcTypes calcIx)
+		{
+			return Add(new HSampleSegmentItem(integrator) { CalcIx = calcIx });
+		}
+
+		/// <summary>
 		/// Adds a new item for the given calculated property.
 		/// </summary>
 		public int Add(HCalcProperty calcProperty)

@@ -1298,7 +1298,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Stores the value of EcdOffsetResolution if it isn't OFF.
         /// </summary>
-        private ECD_OffsetCurrentSensitivity _previousEcdOffsetResolution = ECD_OffsetCurrentSensitivity.MODE2;
+        private ECD_OffsetCurrentSensitivity _previousEcdOffsetResolution = ECD_OffsetCurrentSensitivity.H;
 
 
         public bool EcdOffsetOn
@@ -1329,9 +1329,9 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // OFF, or any resolution other than the two below, gives a step of 0. The value
                 // then reads 0 whatever the DAC holds. For example, MODE1 with a DAC value of 2.5
                 // reads 0.25, and MODE2 with 5 reads 0.05.
-                if (EcdOffsetResolution == ECD_OffsetCurrentSensitivity.MODE1)
+                if (EcdOffsetResolution == ECD_OffsetCurrentSensitivity.L)
                     idacStepSize = 1e-1;
-                if (EcdOffsetResolution == ECD_OffsetCurrentSensitivity.MODE2)
+                if (EcdOffsetResolution == ECD_OffsetCurrentSensitivity.H)
                     idacStepSize = 1e-2;
                 return EcdOffsetDac * idacStepSize;
             }
@@ -1346,12 +1346,12 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                     // Resolution is written before the DAC value. Both are separate pending
                     // changes, and each raises EcdOffsetValue and EcdOffsetChanged through its
                     // dependencies.
-                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.MODE1;
+                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.L;
                     EcdOffsetDac = Round.RoundSignificant(value / 0.1, 5);
                 }
                 else
                 {
-                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.MODE2;
+                    EcdOffsetResolution = ECD_OffsetCurrentSensitivity.H;
                     EcdOffsetDac = Round.RoundSignificant(value / 0.01, 5);
                 }
             }
@@ -1451,7 +1451,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             get
             {
                 // F20Filter and FI20Mode are not mutually exclusive, so a check is needed.
-                return F20Filter != RCTime.NoFilter && GetValue<FI20Mode>("FI20Mode") == FI20Mode.FILTER;
+                return F20Filter != RCTime.NoFilter && GetValue<FI20Mode>("FI20Mode") == FI20Mode.ModeFI20_On;
             }
             set
             {
@@ -1462,12 +1462,12 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 if (value)
                 {
                     F20Filter = _previousF20Filter;
-                    SetValue("FI20Mode", FI20Mode.FILTER);
+                    SetValue("FI20Mode", FI20Mode.ModeFI20_On);
                 }
                 else
                 {
                     F20Filter = RCTime.NoFilter;
-                    SetValue("FI20Mode", FI20Mode.NORMAL);
+                    SetValue("FI20Mode", FI20Mode.ModeFI20_Off);
                 }
             }
         }

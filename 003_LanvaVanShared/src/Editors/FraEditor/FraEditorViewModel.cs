@@ -325,12 +325,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return RangeType == RangeGenerator.RangeType.Square;
+				return RangeType == RangeGenerator.RangeType.Sqrt;
 			}
 			set
 			{
 				if(value) {
-					RangeType = RangeGenerator.RangeType.Square;
+					RangeType = RangeGenerator.RangeType.Sqrt;
 				}
 			}
 		}
