@@ -272,7 +272,7 @@ namespace LanvaVan.Shared
             nextCommand.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .FINISH
+                    .Stop
             };
             waitOl.OnAction.Add(nextCommand);
 
@@ -358,7 +358,7 @@ namespace LanvaVan.Shared
             nextCommand.ActionToTake = new HOptionFunctionHandler
             {
                 ActionToTake = HOptionFunctionHandler.FunctionHandlerAction
-                    .FINISH
+                    .Stop
             };
             waitOl.OnAction.Add(nextCommand);
 

@@ -223,7 +223,7 @@ namespace LanvaVan.Shared
             // the end.
             if ((g = GetAndPrepare<double>(x3, "BaSetpoint", 1.0)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            if ((g = GetAndPrepare<BAMode>(x3, "BaMode", BAMode.Normal)) != null)
+            if ((g = GetAndPrepare<BAMode>(x3, "BaMode", BAMode.Bipot)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             com.Commands.Add(temp_set_mode);
             IExecCommand temp_set_pot = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;
@@ -292,11 +292,11 @@ namespace LanvaVan.Shared
 
             FHGetSetValues end_fh_gsv = new FHGetSetValues();
             end_fh_gsv = CreateDefaultEndGetSetValuesEI(ei);
-            // The end state puts OperationMode back to EWE and the current range to 1 mA. The run
-            // itself uses ERE and 100 µA.
+            // The end state puts OperationMode back to Mode_Normal and the current range to 1 mA. The run
+            // itself uses Mode_ECD and 100 µA.
             GetSetValues x2 = ei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValue g;
-            if ((g = GetAndPrepare<OperationMode>(x2, "OperationMode", OperationMode.EWE)) != null)
+            if ((g = GetAndPrepare<OperationMode>(x2, "OperationMode", OperationMode.Mode_Normal)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
             if ((g = GetAndPrepare<CurrentRange>(x2, "CurrentRange", CurrentRange.CR10_1mA)) != null)
                 end_fh_gsv.GetSetValues.Add(g);
@@ -323,9 +323,9 @@ namespace LanvaVan.Shared
                 temp_set_mode.GetSetValues.Add(g);
             if ((g = GetAndPrepare<CurrentRange>(x3, "CurrentRange", CurrentRange.CR11_100uA)) != null)
                 temp_set_mode.GetSetValues.Add(g);
-            // The run switches OperationMode to ERE. The end commands restore EWE, which holds
+            // The run switches OperationMode to Mode_ECD. The end commands restore Mode_Normal, which holds
             // even if the procedure stops partway through, as long as the end commands run.
-            if ((g = GetAndPrepare<OperationMode>(x3, "OperationMode", OperationMode.ERE)) != null)
+            if ((g = GetAndPrepare<OperationMode>(x3, "OperationMode", OperationMode.Mode_ECD)) != null)
                 temp_set_mode.GetSetValues.Add(g);
             com.Commands.Add(temp_set_mode);
             IExecCommand temp_set_pot = DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential") as IExecCommand;

@@ -477,7 +477,7 @@ namespace LanvaVan.Shared
             // acts on the limit 4.2 as configured by ActionConfiguration.
             HOptionCutoffOnCalculatedProperty cutoff = new HOptionCutoffOnCalculatedProperty()
             {
-                ActionToTake = new HOptionFunctionHandler() { ActionToTake = HOptionFunctionHandler.FunctionHandlerAction.WorkerThreadEnd },
+                ActionToTake = new HOptionFunctionHandler() { ActionToTake = HOptionFunctionHandler.FunctionHandlerAction.Stop },
                 ReqdNrOfDetections = 1,
                 ActionWhen = ActionConfiguration.While,
                 LimitValue = 4.2
@@ -521,7 +521,7 @@ namespace LanvaVan.Shared
             // charge cutoff, and likewise ends the level after one detection.
             HOptionCutoffOnCalculatedProperty Discharge_cutoff = new HOptionCutoffOnCalculatedProperty()
             {
-                ActionToTake = new HOptionFunctionHandler() { ActionToTake = HOptionFunctionHandler.FunctionHandlerAction.WorkerThreadEnd },
+                ActionToTake = new HOptionFunctionHandler() { ActionToTake = HOptionFunctionHandler.FunctionHandlerAction.Stop },
                 ReqdNrOfDetections = 1,
                 ActionWhen = ActionConfiguration.WhileNot,
                 LimitValue = 3.0

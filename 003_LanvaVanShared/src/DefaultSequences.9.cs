@@ -105,11 +105,11 @@ namespace LanvaVan.Shared
          {
             GetSetValues gsvBa = baGetSetValueDescriptor.GetGetSetValueDescriptor().GetSetValues();
 
-            // The BA starts disabled in free mode with a 0.6 V setpoint, matching the starting
+            // The BA starts disabled in Bipot mode with a 0.6 V setpoint, matching the starting
             // potential of the sweep.
             GetSetValue gsvBAEnabled = GetAndPrepare(gsvBa, "BAEnabled", BAEnable.Disable);
             if (gsvBAEnabled != null) fhGetSetValues.GetSetValues.Add(gsvBAEnabled);
-            GetSetValue gsvBaMode = GetAndPrepare(gsvBa, "BaMode", BAMode.Free);
+            GetSetValue gsvBaMode = GetAndPrepare(gsvBa, "BaMode", BAMode.Bipot);
             if (gsvBaMode != null) fhGetSetValues.GetSetValues.Add(gsvBaMode);
             GetSetValue gsvBaSetpoint = GetAndPrepare(gsvBa, "BaSetpoint", 0.6);
             if (gsvBaSetpoint != null) fhGetSetValues.GetSetValues.Add(gsvBaSetpoint);
@@ -272,7 +272,7 @@ namespace LanvaVan.Shared
          HSampleSegmentItem segment2efi = sampler.SampleSegments.FindSampleSegmentItem(LanvaVanDataAnalysisUtils.GetScanRecord().Columns[(int)SignalParameter.Voltage].ColumnName);
          if (segment2efi != null)
          {
-           sampler.SampleSegments[1].SampleSegmentItems.Remove(segment2efi);
+           sampler.SampleSegments[1].Items.Remove(segment2efi);
          }
 
          // Every ADC164 segment is switched to optimized sampling for the linear scan.
