@@ -263,7 +263,7 @@ namespace LanvaVan.Shared
                 var instance = TheRenteria.FindInstance(Instrument);
 
 
-                var simulator = instance.Simulator.Clone(StreamingContextStates.Clone, instance);
+                var simulator = SerializeHelper.Clone(instance.Simulator, StreamingContextStates.Clone, instance);
 
                 var data = new SimulatedData();
                 data.Add("Instrument", simulator);

@@ -331,7 +331,7 @@ namespace LanvaVan.Shared.DataPresentation
                         NPlotPoint np = new NPlotPoint(cp.Name, (ResultPoint)cp.Value);
 
                         // no context menu for dynamic points
-                        if (np.PointAppearance == PointAppearance.DynamicPoint)
+                        if (np.PointAppearance == PointAppearance.ArrowTextVisibleText)
                         {
                             ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = null;
                         }
@@ -348,7 +348,7 @@ namespace LanvaVan.Shared.DataPresentation
                             NPlotPoint np = new NPlotPoint(cp.Name, value);
 
                             // no context menu for dynamic points
-                            if (np.PointAppearance == PointAppearance.DynamicPoint)
+                            if (np.PointAppearance == PointAppearance.ArrowTextVisibleText)
                             {
                                 ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = null;
                             }
@@ -554,7 +554,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.Line;
+                Plot2D.InteractionMode = InteractionMode.DataLine;
             }
         }
 
@@ -562,7 +562,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.FreeLineSelect;
+                Plot2D.InteractionMode = InteractionMode.Line;
             }
         }
         
@@ -570,7 +570,7 @@ namespace LanvaVan.Shared.DataPresentation
         {
             if (Plot2D != null)
             {
-                Plot2D.InteractionMode = InteractionMode.MultiLineSelect;
+                Plot2D.InteractionMode = InteractionMode.MultiPointLine;
             }
         }
 

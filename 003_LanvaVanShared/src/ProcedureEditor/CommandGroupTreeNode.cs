@@ -27,8 +27,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             : base(name)
         {
             EcoImagelist imageList = new EcoImagelist();
-            _sortAscending = new ToolStripMenuItem(Resources.ProcedureSortAscending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.SortAscending], SortAscending);
-            _sortDescending = new ToolStripMenuItem(Resources.ProcedureSortDescending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.SortDescending], SortDescending);
+            _sortAscending = new ToolStripMenuItem(Resources.ProcedureSortAscending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.OrderAZ], SortAscending);
+            _sortDescending = new ToolStripMenuItem(Resources.ProcedureSortDescending, imageList.Images16x16[(int)EcoImagelist.Image16x16Name.OrderZA], SortDescending);
             _sortOriginal = new ToolStripMenuItem(Resources.ContextMenuSortOriginal, null, SortOriginal);
             this.ContextMenuStrip = new ContextMenuStrip();
             this.ContextMenuStrip.Opening += ContextMenuStrip_Opening;

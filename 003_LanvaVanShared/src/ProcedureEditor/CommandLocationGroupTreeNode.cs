@@ -24,10 +24,10 @@ namespace LanvaVan.Shared.ProcedureEditor
             ContextMenuStrip = new ContextMenuStrip();
             ContextMenuStrip.Opening += ContextMenuStrip_Opening;
             ContextMenuStrip.Items.Add(Resources.ProcedureSortAscending,
-                                       imagelist.Images16x16[(int) EcoImagelist.Image16x16Name.SortAscending],
+                                       imagelist.Images16x16[(int) EcoImagelist.Image16x16Name.OrderAZ],
                                        OnContextMenuSortAscending);
             ContextMenuStrip.Items.Add(Resources.ProcedureSortDescending,
-                                       imagelist.Images16x16[(int) EcoImagelist.Image16x16Name.SortDescending],
+                                       imagelist.Images16x16[(int) EcoImagelist.Image16x16Name.OrderZA],
                                        OnContextMenuSortDescending);
             ContextMenuStrip.Items.Add(new ToolStripSeparator());
             // The sort items must stay at indexes 0 and 1; the Opening handler reaches them by

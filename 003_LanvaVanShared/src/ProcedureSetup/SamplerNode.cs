@@ -204,7 +204,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                     var hri = item.Property as HRawPropertyIntegrator;
                     switch (item.CalcIx)
                     {
-                        case HRawPropertyIntegrator.CalcTypes.Rpc:
+                        case HRawPropertyIntegrator.CalcTypes.Charge:
                             caption = LanvaVan.Renteria.ResourceText.GetDisplayName(((HRawProperty)hri).CalcProperty);
                             break;
                         case HRawPropertyIntegrator.CalcTypes.IntegratedCurrent:

@@ -1430,14 +1430,14 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         /// <summary>
         /// Stores the value of F20Filter if it isn't OFF.
         /// </summary>
-        private RCTime _previousF20Filter = RCTime.Time1s;
+        private RCTime _previousF20Filter = RCTime.RC100ms;
 
         private RCTime F20Filter
         {
             get
             {
                 // Same rule as for the ECD filter: the last time that is not OFF is remembered on
-                // read, starting from Time1s.
+                // read, starting from RC100ms (1 s).
                 var result = GetValue<RCTime>("F20Filter");
                 if (result != RCTime.NoFilter)
                     _previousF20Filter = result;
@@ -1474,6 +1474,16 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
 
         public bool F20Filter100ms
         {
+            get { return F20Filter == RCTime.RC10ms; }
+            set
+            {
+                if (value)
+                    F20Filter = RCTime.RC10ms;
+            }
+        }
+
+        public bool F20Filter1s
+        {
             get { return F20Filter == RCTime.RC100ms; }
             set
             {
@@ -1482,23 +1492,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             }
         }
 
-        public bool F20Filter1s
-        {
-            get { return F20Filter == RCTime.Time1s; }
-            set
-            {
-                if (value)
-                    F20Filter = RCTime.Time1s;
-            }
-        }
-
         public bool F20Filter5s
         {
-            get { return F20Filter == RCTime.Time5s; }
+            get { return F20Filter == RCTime.RC500ms; }
             set
             {
                 if (value)
-                    F20Filter = RCTime.Time5s;
+                    F20Filter = RCTime.RC500ms;
             }
         }
 

@@ -142,7 +142,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return ElectrodeControl == BAEnable.Independent;
+                return ElectrodeControl == BAEnable.Disable;
             }
             // A false write is ignored, so when this radio button is unchecked because its partner
             // was checked, the value the partner just set is not overwritten.
@@ -150,7 +150,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             {
                 if (value)
                 {
-                    ElectrodeControl = BAEnable.Independent;
+                    ElectrodeControl = BAEnable.Disable;
                 }
             }
         }
@@ -159,13 +159,13 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             get
             {
-                return ElectrodeControl == BAEnable.Linked;
+                return ElectrodeControl == BAEnable.Enable;
             }
             set
             {
                 if (value)
                 {
-                    ElectrodeControl = BAEnable.Linked;
+                    ElectrodeControl = BAEnable.Enable;
                 }
             }
         }

@@ -77,21 +77,21 @@ namespace LanvaVan.Shared.Editors.FraEditor
 
 		public bool Wave1
 		{
-			get { return WaveType == WaveType.Wave1; }
+			get { return WaveType == WaveType.Sine; }
 			// Same rule as the step flags: only the checked button sets WaveType.
-			set { if (value) WaveType = WaveType.Wave1; }
+			set { if (value) WaveType = WaveType.Sine; }
 		}
 
 		public bool Wave5
 		{
-			get { return WaveType == WaveType.Wave5; }
-			set { if (value) WaveType = WaveType.Wave5; }
+			get { return WaveType == WaveType.MultiSine5; }
+			set { if (value) WaveType = WaveType.MultiSine5; }
 		}
 
 		public bool Wave15
 		{
-			get { return WaveType == WaveType.Wave15; }
-			set { if (value) WaveType = WaveType.Wave15; }
+			get { return WaveType == WaveType.MultiSine15; }
+			set { if (value) WaveType = WaveType.MultiSine15; }
 		}
 	}
 }
