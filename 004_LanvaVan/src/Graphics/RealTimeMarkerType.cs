@@ -8,6 +8,8 @@ namespace LanvaVan.Graphics
         Plus = 0,
         PositioningCross = 1,
         PositioningTag = 2,
-        PositioningCrossAndTag = 3
+        PositioningCrossAndTag = 3,
+        // No marker: the plots' marker switches draw nothing for it.
+        None = 4
     }
 }
