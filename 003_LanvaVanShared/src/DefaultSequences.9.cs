@@ -269,7 +269,7 @@ namespace LanvaVan.Shared
          HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
          // Drops the voltage item from segment 1 of the sampler when it is present, so that signal
          // is not sampled in this scan.
-         HSampleSegmentItem segment2efi = sampler.SampleSegments.FindSampleSegmentItem(LanvaVanDataAnalysisUtils.GetScanRecord().Columns[(int)SignalParameter.Voltage].ColumnName);
+         HSampleSegmentItem segment2efi = sampler.SampleSegments.FindSampleSegmentItem(SystemSignal.Potential.ToString());
          if (segment2efi != null)
          {
            sampler.SampleSegments[1].Items.Remove(segment2efi);

@@ -38,7 +38,7 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
       foreach (MAInstrument instrument in Instruments) {
         // Only entries that are selected and in the Ok state are checked further; the other
         // entries never produce a duplicate warning or error.
-        if (instrument.Selected && instrument.State == MAInstrument.MAInstrumentState.Ok) {
+        if (instrument.Selected && instrument.State == MAMeasuringState.Idle) {
           instruments.Add(instrument);
         }
       }

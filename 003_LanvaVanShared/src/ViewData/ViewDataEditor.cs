@@ -87,7 +87,7 @@ namespace LanvaVan.Shared.ViewData {
 		/// entry.
 		/// </summary>
 		private void Initialize() {
-            foreach (ICommand cmd in Novassembly.AllTheAvailableCommands) {
+            foreach (ICommand cmd in Novassembly.TheAvailableCommands) {
                 listBox1.Items.Add(cmd.Name).Tag = cmd;
             }
 		}
@@ -359,7 +359,7 @@ namespace LanvaVan.Shared.ViewData {
 		/// </summary>
 		private void buttonGenerate_Click(object sender, System.EventArgs e) {
             ViewDataElementHelper.Instance.ViewData = new List<ViewDataElement>();
-            foreach (ICommand cmd in Novassembly.AllTheAvailableCommands) {
+            foreach (ICommand cmd in Novassembly.TheAvailableCommands) {
 				ClassViewDataElement vde = new ClassViewDataElement();
                 vde.FullyQualifiedName = cmd.FullyQualifiedName;
                 vde.Key = cmd.Name;

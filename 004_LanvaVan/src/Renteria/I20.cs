@@ -25,6 +25,7 @@ namespace LanvaVan.Renteria
 			I1s,
 			I100ms,
 			I10ms,
+			Time20_48,
 		}
 		public IntegrationTimeDef IntegrationTime
 		{

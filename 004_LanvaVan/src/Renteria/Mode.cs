@@ -14,6 +14,9 @@ namespace LanvaVan.Renteria
 		Potentiostatic = 0,
 		Galvanostatic = 1,
 		Constant_Power=2,
-        Constant_Resistance = 3
+        Constant_Resistance = 3,
+        Cell = 4,
+        Calibration = 5,
+        Zra = 6
     }
 }

@@ -610,7 +610,8 @@ namespace LanvaVan.Renteria
 		/// There is no 0 member, so default(DioGroup) names no group.
 		/// </summary>
 		P1 = 0x1,// Index when SystatDio group P1 is selected.
-		P2 = 0x2	// Index when SystatDio group P2 is selected.
+		P2 = 0x2,	// Index when SystatDio group P2 is selected.
+		P3 = 0x3	// Index when SystatDio group P3 is selected.
 	}
 
 	/// <summary>

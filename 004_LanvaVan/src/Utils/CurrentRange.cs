@@ -45,5 +45,8 @@ namespace LanvaVan.Utils
         CR19_1pA    = -12,
         // Not a range: marks a highest/lowest range that is not known yet.
         Invalid     = 81,
+        AUTO        = 82,
+        ILIMIT      = 83,
+        m15         = -15,
     }
 }

@@ -8,6 +8,7 @@ using LanvaVan.Renteria;
 using LanvaVan.Renteria.Options;
 using LanvaVan.Renteria.Simulation;
 using LanvaVan.Shared.Validation;
+using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 

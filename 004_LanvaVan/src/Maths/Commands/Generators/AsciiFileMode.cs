@@ -6,5 +6,5 @@ namespace LanvaVan.Maths.Commands.Generators
     /// Converter gives display names in the property grid.
     /// </summary>
     [TypeConverter(typeof (AsciiFileModeTypeConverter))]
-    public enum AsciiFileMode { Overwrite, Append, Unique }
+    public enum AsciiFileMode { Overwrite, Append, Unique, Undefined = -1 }
 }
