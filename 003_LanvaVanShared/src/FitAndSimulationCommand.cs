@@ -19,7 +19,7 @@ namespace LanvaVan.Shared
 {
     [MainParameter("InConnection", "InConnection", false)]
     [Serializable()]
-    public class FitAndSimulationCommand : ExecCommandBase, IRerunableExecCommand
+    public class FitAndSimulationCommand : ExecCommandBase, IRerunableExecCommand, IEditable
     {
         #region Parameternamen
 

@@ -13,7 +13,7 @@ namespace LanvaVan.Shared
     /// Class implementing all the methods and properties needed for the KronigKramersAnalysis.
     /// </summary>
 	[System.Serializable()]
-	public class KronigKramersCommand : ExecCommandBase  , IRerunableExecCommand
+	public class KronigKramersCommand : ExecCommandBase  , IRerunableExecCommand, IEditable, IResultInfoSupport
 	{
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace LanvaVan.Shared.Analysis.NoiseAnalysis
     /// It also calculates the noise resistance, skewness, kurtosis and localization index.
     /// </summary>
     [Serializable]
-    public class NoiseAnalysisCommand : ExecCommandBase, IRerunableExecCommand, IResultInfoSupport
+    public class NoiseAnalysisCommand : ExecCommandBase, IRerunableExecCommand, IResultInfoSupport, IEditable
     {
         /// <summary>
         /// Containing all parameter names of the command.

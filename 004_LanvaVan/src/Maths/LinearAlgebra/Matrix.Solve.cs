@@ -79,10 +79,14 @@ namespace LanvaVan.Maths.LinearAlgebra
             if (a.RowCount == a.ColumnCount)
             {
                 var lu = a.LU();
-                double determinant = lu.Determinant;
-                if (determinant == 0.0 || double.IsNaN(determinant))
+                // A zero pivot, not a zero determinant: the determinant of a large system with
+                // small entries underflows to 0 although the system solves well.
+                foreach (double pivot in lu.U.Diagonal().Enumerate())
                 {
-                    throw new SingularMatrixException();
+                    if (pivot == 0.0 || double.IsNaN(pivot))
+                    {
+                        throw new SingularMatrixException();
+                    }
                 }
                 x = lu.Solve(b);
             }
