@@ -8,6 +8,8 @@ using LanvaVan.Shared;
 using LanvaVan.Shared.Analysis.FitAndSimulation;
 using LanvaVan.Shared.Analysis.KronigKramersTest;
 using LanvaVan.Shared.Analysis.NoiseAnalysis;
+using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
@@ -16,12 +18,36 @@ using Xunit;
 namespace Tests.Analysis
 {
     /// <summary>
-    /// The analyses of part 003 as the data tab runs them: the analysis command is added under the
-    /// measurement that holds the data, its inputs are linked to the measurement's signals, and it
-    /// runs through CommandModel.ReRun; its editor is opened through IEditable.
+    /// The analyses of part 003 as the data tab runs them: the command as the catalogue builds it
+    /// is added under the measurement that holds the data, its inputs are auto-linked to the
+    /// measurement's signals, and it runs through CommandModel.ReRun; its editor is opened through
+    /// IEditable.
     /// </summary>
     public class AnalysisTests
     {
+        static AnalysisTests()
+        {
+            // The catalogue creates a command from the class its view data names; the program's
+            // view-data file is not in the repository, so the entries these analyses need are
+            // added where missing.
+            var classes = new Dictionary<string, Type>
+            {
+                { "FitAndSimulationCommand", typeof(FitAndSimulationCommand) },
+                { "KronigKramersCommand", typeof(KronigKramersCommand) },
+                { "NoiseAnalysisCommand", typeof(NoiseAnalysisCommand) },
+            };
+            foreach (string plot in new[] { "PlotsNyquist", "PlotsBodeModulus", "PlotsBodePhase", "PlotsResidualReal", "PlotsResidualImaginary", "PlotsEcnEpsd", "PlotsEcnIpsd", "PlotsEcnImp" })
+                classes.Add(plot, typeof(SignalSetCommand));
+            foreach (var entry in classes)
+                if (ViewDataElementHelper.FindViewDataElement(entry.Key) == null)
+                    ViewDataElementHelper.Instance.ViewData.Add(new ClassViewDataElement { Key = entry.Key, FullyQualifiedName = entry.Value.FullName });
+        }
+
+        private static T FromCatalogue<T>() where T : ICommand
+        {
+            return (T)DefaultCommandFactory.DefaultFromFactory(typeof(T).Name);
+        }
+
         /// <summary>The recorded signals of a measurement in a procedure's results.</summary>
         [Serializable]
         private class Measurement : ExecCommandBase
@@ -43,12 +69,11 @@ namespace Tests.Analysis
                 set => CommandParameters13[signal].Value = value;
             }
 
-            /// <summary>Adds the analysis under this measurement, links its inputs to the signals, reruns it.</summary>
-            public List<ResultInfo> Analyse(ExecCommandBase analysis, params string[] inputToSignal)
+            /// <summary>Adds the analysis under this measurement, auto-links its inputs, reruns it.</summary>
+            public List<ResultInfo> Analyse(IExecCommand analysis)
             {
                 Commands.Add(analysis);
-                for (int i = 0; i < inputToSignal.Length; i += 2)
-                    analysis.CommandParameters13[inputToSignal[i]].LinkTo(CommandParameters13[inputToSignal[i + 1]]);
+                CommandHelper.AutoLinkParameters(analysis, this);
                 return CommandModel.ReRun(analysis, false);
             }
         }
@@ -75,11 +100,6 @@ namespace Tests.Analysis
             return measurement;
         }
 
-        private static List<ResultInfo> AnalyseImpedance(Measurement measurement, ExecCommandBase analysis)
-        {
-            return measurement.Analyse(analysis, "InputFrequency", "Frequency", "InputReal", "H_Real", "InputImaginary", "H_Imaginary");
-        }
-
         private static Connection Circuit(string description)
         {
             return CircuitDescription.Create(description).ResolveCircuit()[0];
@@ -99,9 +119,10 @@ namespace Tests.Analysis
             var rp = circuit.GetElements()[1];
             rp.Name = "Rp";
             rp.FitParameters[0].UseAsOutputParameter = true;
-            var fit = new FitAndSimulationCommand { InConnection = circuit };
+            var fit = FromCatalogue<FitAndSimulationCommand>();
+            fit.InConnection = circuit;
 
-            Assert.Empty(AnalyseImpedance(data, fit));
+            Assert.Empty(data.Analyse(fit));
 
             Assert.True(fit.Convergence);
             Assert.InRange(fit.NumberOfIterations, 1, fit.MaxNumberOfIterations - 1);
@@ -119,27 +140,28 @@ namespace Tests.Analysis
         [Fact]
         public void ASimulationReturnsTheImpedanceOfItsCircuitAtTheGivenFrequencies()
         {
-            // Randles circuit with a CPE double layer: Rs + 1/(Q + 1/(Rct + W)).
-            var circuit = Circuit("[R(Q[RW])]");
+            // Two time constants: Rs, R1 parallel to a CPE, C parallel to Rct in series with a
+            // Warburg element; the first frequency is simulated on the circuit as it was parsed.
+            var circuit = Circuit("[R(RQ)(C[RW])]");
+            var values = new[] { 20, 100, 2e-5, 0.9, 1e-5, 500, 1e-3 }; // Rs, R1, Q: Y0 N, C, Rct, W: Y0
             var p = Parameters(circuit);
-            p[0].StartValue = 20;     // Rs
-            p[1].StartValue = 2e-5;   // Q: Y0
-            p[2].StartValue = 0.9;    // Q: N
-            p[3].StartValue = 500;    // Rct
-            p[4].StartValue = 1e-3;   // W: Y0
-            var simulation = new FitAndSimulationCommand { InConnection = circuit, FitOrSimulation = FitAndSimulationCommand.EnumFitOrSimulation.Simulation };
+            for (int i = 0; i < values.Length; i++)
+                p[i].StartValue = values[i];
+            var simulation = FromCatalogue<FitAndSimulationCommand>();
+            simulation.InConnection = circuit;
+            simulation.FitOrSimulation = FitAndSimulationCommand.EnumFitOrSimulation.Simulation;
             var frequencies = new Measurement("Frequency") { ["Frequency"] = Frequencies };
 
-            Assert.Empty(frequencies.Analyse(simulation, "InputFrequency", "Frequency"));
+            Assert.Empty(frequencies.Analyse(simulation));
 
             Assert.Equal(Frequencies, simulation.Frequency);
-            Assert.Equal("[R(Q[RW])]", simulation.CircuitValues);
+            Assert.Equal("[R(RQ)(C[RW])]", simulation.CircuitValues);
             for (int i = 0; i < Frequencies.Count; i++)
             {
                 double w = Omega(Frequencies[i]);
                 var q = 2e-5 * Math.Pow(w, 0.9) * new Complex(Math.Cos(0.45 * Math.PI), Math.Sin(0.45 * Math.PI));
                 var warburg = 1.0 / (1e-3 * Math.Sqrt(w / 2) * new Complex(1, 1));
-                var z = 20 + 1.0 / (q + 1.0 / (500 + warburg));
+                var z = 20 + 1.0 / (1.0 / 100 + q) + 1.0 / (new Complex(0, w * 1e-5) + 1.0 / (500 + warburg));
                 Assert.Equal(z.Real, simulation.RealPartResponse[i], 1e-9 * z.Modulus);
                 Assert.Equal(-z.Imaginary, simulation.NegativeImaginaryPartResponse[i], 1e-9 * z.Modulus);
                 Assert.Equal(z.Modulus, simulation.Modulus[i], 1e-9 * z.Modulus);
@@ -155,11 +177,11 @@ namespace Tests.Analysis
             Assert.Equal("X", refused.Message);
 
             // A fit without a circuit is flagged when the procedure is validated and leaves no result.
-            var fit = new FitAndSimulationCommand();
+            var fit = FromCatalogue<FitAndSimulationCommand>();
             var data = new SimulatedData();
             fit.GetSimulator().Validate(data, false);
             Assert.Contains(data.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Warning && r.Message == "The Circuit description has no elements.");
-            Assert.Empty(AnalyseImpedance(Impedance(Frequencies.Select(RRC)), fit));
+            Assert.Empty(Impedance(Frequencies.Select(RRC)).Analyse(fit));
             Assert.Empty(fit.RealPartResponse);
             Assert.True(double.IsNaN(fit.ChiSquare));
         }
@@ -170,11 +192,13 @@ namespace Tests.Analysis
         [InlineData(KronigKramersCommand.EnumTestType.Imaginary)]
         public void KronigKramersPassesAnRRCCircuitAndFlagsADriftingOne(KronigKramersCommand.EnumTestType testType)
         {
-            var valid = new KronigKramersCommand { TestType = testType };
-            Assert.Empty(AnalyseImpedance(Impedance(Frequencies.Select(RRC)), valid));
+            var valid = FromCatalogue<KronigKramersCommand>();
+            valid.TestType = testType;
+            Assert.Empty(Impedance(Frequencies.Select(RRC)).Analyse(valid));
             // The real part drifts by 2 ohm a point while the scan runs: no causal system does that.
-            var drifting = new KronigKramersCommand { TestType = testType };
-            Assert.Empty(AnalyseImpedance(Impedance(Frequencies.Select((f, i) => RRC(f) + 2.0 * i)), drifting));
+            var drifting = FromCatalogue<KronigKramersCommand>();
+            drifting.TestType = testType;
+            Assert.Empty(Impedance(Frequencies.Select((f, i) => RRC(f) + 2.0 * i)).Analyse(drifting));
 
             Assert.Equal(Frequencies.Count, valid.RealPartResponse.Count);
             Assert.InRange(Residual(valid, Frequencies.Select(RRC).ToList()), 0, 1e-3);
@@ -193,9 +217,11 @@ namespace Tests.Analysis
         [Fact]
         public void KronigKramersWithMoreCircuitsThanFrequenciesReportsAnError()
         {
-            var test = new KronigKramersCommand { UseDefaultNumberOfCircuits = false, NumberOfCircuits = Frequencies.Count + 1 };
+            var test = FromCatalogue<KronigKramersCommand>();
+            test.UseDefaultNumberOfCircuits = false;
+            test.NumberOfCircuits = Frequencies.Count + 1;
 
-            var results = AnalyseImpedance(Impedance(Frequencies.Select(RRC)), test);
+            var results = Impedance(Frequencies.Select(RRC)).Analyse(test);
 
             Assert.Equal("Number of circuits may not exceed the number of measurements", Assert.Single(results).Message);
             Assert.Empty(test.RealPartResponse);
@@ -208,8 +234,8 @@ namespace Tests.Analysis
             var random = new Random(1);
             Func<double> gauss = () => Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
             var t = Enumerable.Range(0, 1024).Select(i => i * 0.01).ToList();
-            var record = new Measurement("Time", "Potential", "Current");
-            record["Time"] = t;
+            var record = new Measurement("CalcTime", "Potential", "Current");
+            record["CalcTime"] = t;
             record["Potential"] = t.Select(x => 1e-3 * Math.Sin(2 * Math.PI * 12.5 * x) + 1e-4 * gauss()).ToList();
             record["Current"] = t.Select(x => 1e-6 * gauss()).ToList();
             return record;
@@ -217,8 +243,10 @@ namespace Tests.Analysis
 
         private static NoiseAnalysisCommand Noise(Measurement record, WindowFunction window, NoiseAnalysisMethod method = NoiseAnalysisMethod.FFT)
         {
-            var noise = new NoiseAnalysisCommand { WindowFunction = window, NoiseAnalysisMethod = method };
-            Assert.Empty(record.Analyse(noise, "InputT", "Time", "InputE", "Potential", "InputI", "Current"));
+            var noise = FromCatalogue<NoiseAnalysisCommand>();
+            noise.WindowFunction = window;
+            noise.NoiseAnalysisMethod = method;
+            Assert.Empty(record.Analyse(noise));
             return noise;
         }
 
@@ -287,8 +315,9 @@ namespace Tests.Analysis
         [Fact]
         public void TheDataTabOpensTheEditorsAndAChangeThereRerunsTheAnalysis()
         {
-            var fit = new FitAndSimulationCommand { InConnection = Circuit("[R(RC)]") };
-            AnalyseImpedance(Impedance(Frequencies.Select(RRC)), fit);
+            var fit = FromCatalogue<FitAndSimulationCommand>();
+            fit.InConnection = Circuit("[R(RC)]");
+            Impedance(Frequencies.Select(RRC)).Analyse(fit);
             using (var editor = Open(fit))
             {
                 Assert.IsType<FitAndSimulationEditorControl>(editor);
@@ -296,8 +325,8 @@ namespace Tests.Analysis
                 Assert.Equal("300", Find<TextBox>(editor, "textBoxMaxNumberOfIterations").Text);
             }
 
-            var kk = new KronigKramersCommand();
-            AnalyseImpedance(Impedance(Frequencies.Select(RRC)), kk);
+            var kk = FromCatalogue<KronigKramersCommand>();
+            Impedance(Frequencies.Select(RRC)).Analyse(kk);
             using (var editor = Open(kk))
             {
                 var before = kk.RealPartResponse.ToList();

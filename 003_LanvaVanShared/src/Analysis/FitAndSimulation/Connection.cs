@@ -317,13 +317,13 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
         
 
         /// <summary>
-        /// This returns the admittance of the reduced circuit. It calls Reduce only once, so the
-        /// caller relies on the circuit being fully reduced already; otherwise OutElements[0] is
-        /// only part of it. An empty circuit throws on index 0.
+        /// This returns the admittance of the reduced circuit. It reduces the circuit completely
+        /// first; one Reduce step alone leaves OutElements[0] only part of a circuit such as
+        /// R(RC)(RC). An empty circuit throws on index 0.
         /// </summary>
         public Complex GetZAdmittance(double frequency)
         {
-            Reduce();
+            while (Reduce()) ;
             return OutElements[0].GetZ(frequency);            
         }
 
@@ -341,7 +341,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 
         public Complex GetDZImpedance(double frequency, FitParameter parameter)
         {
-            Reduce();
+            while (Reduce()) ;
 
             // Parameters that do not belong to the reduced tree have a derivative of zero.
             if (OutElements[0].IsRelevantDerivative(parameter))
@@ -352,7 +352,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 
         public Complex GetDZAdmittance(double frequency, FitParameter parameter)
         {
-            Reduce();
+            while (Reduce()) ;
 
             if (OutElements[0].IsRelevantDerivative(parameter))
                 return OutElements[0].GetDZAdmittance(parameter, frequency);
