@@ -8,6 +8,7 @@ using LanvaVan.Shared;
 using LanvaVan.Shared.Analysis.FitAndSimulation;
 using LanvaVan.Shared.Analysis.KronigKramersTest;
 using LanvaVan.Shared.Analysis.NoiseAnalysis;
+using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.Sequencer;
@@ -20,8 +21,8 @@ namespace Tests.Analysis
     /// <summary>
     /// The analyses of part 003 as the data tab runs them: the command as the catalogue builds it
     /// is added under the measurement that holds the data, its inputs are auto-linked to the
-    /// measurement's signals, and it runs through CommandModel.ReRun; its editor is opened through
-    /// IEditable.
+    /// measurement's signals, and it runs through CommandModel.ReRun; its editor opens in the data
+    /// tab's display when one of its plots is selected.
     /// </summary>
     public class AnalysisTests
     {
@@ -303,45 +304,46 @@ namespace Tests.Analysis
             return (T)editor.Controls.Find(name, true).Single();
         }
 
-        /// <summary>As the data tab opens an editor: IEditable, GetControl, Initialize.</summary>
-        private static Control Open(IExecCommand command)
+        /// <summary>
+        /// As the data tab opens an editor: the procedure's data tree is built, the analysis's
+        /// first plot is selected, and the editor of the analysis shows in the editor panel.
+        /// </summary>
+        private static Control OpenInDataTab(IExecCommand analysis, DataDisplayControl display)
         {
-            var editor = ((IEditable)command).GetAnalysisEditor();
-            var control = editor.GetControl(null);
-            editor.Initialize();
-            return control;
+            var tree = CommandDataController.BuildCommandData(CommandModel.FindRootOfCommandModel(analysis), null);
+            var plot = CommandDataController.FindCommandData(analysis, tree).CommandDataCollection[0];
+            Assert.IsType<SignalSetCommand>(plot.Command);
+            display.SetSelectedCommandData(plot, false);
+            return display.Controls.Find("analysisEditorPanel", true).Single().Controls.Cast<Control>().Single();
         }
 
         [Fact]
         public void TheDataTabOpensTheEditorsAndAChangeThereRerunsTheAnalysis()
         {
-            var fit = FromCatalogue<FitAndSimulationCommand>();
-            fit.InConnection = Circuit("[R(RC)]");
-            Impedance(Frequencies.Select(RRC)).Analyse(fit);
-            using (var editor = Open(fit))
+            using (var display = new DataDisplayControl())
             {
-                Assert.IsType<FitAndSimulationEditorControl>(editor);
-                Assert.Equal("[R(RC)]", Find<TextBox>(editor, "textBoxCircuit").Text);
-                Assert.Equal("300", Find<TextBox>(editor, "textBoxMaxNumberOfIterations").Text);
-            }
+                var fit = FromCatalogue<FitAndSimulationCommand>();
+                fit.InConnection = Circuit("[R(RC)]");
+                Impedance(Frequencies.Select(RRC)).Analyse(fit);
+                var fitEditor = OpenInDataTab(fit, display);
+                Assert.IsType<FitAndSimulationEditorControl>(fitEditor);
+                Assert.Equal("[R(RC)]", Find<TextBox>(fitEditor, "textBoxCircuit").Text);
+                Assert.Equal("300", Find<TextBox>(fitEditor, "textBoxMaxNumberOfIterations").Text);
 
-            var kk = FromCatalogue<KronigKramersCommand>();
-            Impedance(Frequencies.Select(RRC)).Analyse(kk);
-            using (var editor = Open(kk))
-            {
+                var kk = FromCatalogue<KronigKramersCommand>();
+                Impedance(Frequencies.Select(RRC)).Analyse(kk);
+                var kkEditor = OpenInDataTab(kk, display);
                 var before = kk.RealPartResponse.ToList();
-                var testType = Find<ComboBox>(editor, "comboBoxTestType");
+                var testType = Find<ComboBox>(kkEditor, "comboBoxTestType");
                 Assert.Equal(KronigKramersCommand.EnumTestType.Complex, testType.SelectedItem);
                 testType.SelectedItem = KronigKramersCommand.EnumTestType.Real;
                 Assert.Equal(KronigKramersCommand.EnumTestType.Real, kk.TestType);
                 Assert.NotEqual(before, kk.RealPartResponse);
-            }
 
-            var noise = Noise(NoiseRecord(), WindowFunction.Square);
-            using (var editor = Open(noise))
-            {
-                var before = noise.OutputE.ToList();
-                Find<ComboBox>(editor, "windowComboBox").SelectedItem = WindowFunction.Hanning;
+                var noise = Noise(NoiseRecord(), WindowFunction.Square);
+                var noiseEditor = OpenInDataTab(noise, display);
+                before = noise.OutputE.ToList();
+                Find<ComboBox>(noiseEditor, "windowComboBox").SelectedItem = WindowFunction.Hanning;
                 Assert.Equal(WindowFunction.Hanning, noise.WindowFunction);
                 Assert.NotEqual(before, noise.OutputE);
             }
