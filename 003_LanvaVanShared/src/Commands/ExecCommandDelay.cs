@@ -156,9 +156,9 @@ namespace LanvaVan.Shared.Commands
 				EcoTrace.TraceVerbose("ExecCommandDelay execute...[{0}]", (totalcount - i));
 				Thread.Sleep(duration);
 				InnerElapsedCount++;
-				// Abort is only checked after a full sleep, so stopping can lag by up to one
-				// IntervalTime.
-				if (_abort > 0)
+				// Abort and Stop are only checked after a full sleep, so stopping can lag by up to
+				// one IntervalTime.
+				if (_abort > 0 || CommandState.IsStoppedOrAborted())
 				{
 					break;
 				}

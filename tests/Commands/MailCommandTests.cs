@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using LanvaVan.Shared.Commands;
+using LanvaVan.Utils.Sequencer;
+using LanvaVan.Utils.Sequencer.Simulation;
+using Stubs;
+using Xunit;
+
+namespace Tests.Commands
+{
+    /// <summary>
+    /// The mail command in a procedure, sending through the SMTP stand-in on 127.0.0.1 at SMTP's
+    /// port, which the command's SmtpClient uses when no configuration sets another.
+    /// </summary>
+    public class MailCommandTests : IDisposable
+    {
+        private readonly SmtpStandIn _server = new SmtpStandIn(IPAddress.Loopback);
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        private static SMTPMailCommand Mail(string host, string to)
+        {
+            return new SMTPMailCommand
+            {
+                Host = host,
+                From = "cell@lab.example",
+                To = to,
+                Subject = "Run finished",
+                Body = "The procedure has ended.\r\nResults are saved."
+            };
+        }
+
+        private static Exception Run(IExecCommand command)
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            sequence.Commands.Add(command);
+            Exception error = null;
+            sequence.ExceptionOccured += (s, e) => error = e.Exception;
+            sequence.Start();
+            return error;
+        }
+
+        private static SimulatedData Simulate(IExecCommand command)
+        {
+            var data = new SimulatedData();
+            command.GetSimulator().Simulate(data);
+            return data;
+        }
+
+        [Fact]
+        public void TheMailCommandDeliversItsMessageToTheServer()
+        {
+            var mail = Mail("127.0.0.1", "operator@lab.example");
+
+            Assert.DoesNotContain(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
+            Assert.Null(Run(mail));
+
+            var message = Assert.Single(_server.Messages);
+            Assert.Equal("cell@lab.example", message.From);
+            Assert.Equal(new[] { "operator@lab.example" }, message.To);
+            Assert.Equal("Run finished", message.Subject);
+            Assert.Equal("The procedure has ended.\r\nResults are saved.", message.Body);
+        }
+
+        [Fact]
+        public void AnAddressOfABlockedDomainIsNotSent()
+        {
+            var mail = Mail("127.0.0.1", "someone@Vendor-Two.example");
+
+            Assert.Contains(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error
+                && r.Message.Contains("someone@Vendor-Two.example") && r.Message.Contains("@vendor-two.example"));
+            Assert.Null(Run(mail));
+            Assert.Empty(_server.Messages);
+        }
+
+        [Fact]
+        public void AMailToAServerThatDoesNotAnswerIsReportedAsAnError()
+        {
+            // Nothing listens on 127.0.0.2: the connection is refused.
+            var mail = Mail("127.0.0.2", "operator@lab.example");
+
+            Assert.Contains(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error && r.Message.Contains("127.0.0.2"));
+            Assert.IsType<SmtpException>(Run(mail));
+            Assert.Empty(_server.Messages);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using LanvaVan.Maths.Commands;
+using LanvaVan.Maths.Generators;
+using LanvaVan.Shared.Commands;
+using LanvaVan.Utils.Collections;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Commands
+{
+    /// <summary>
+    /// The procedure's utility commands run as a procedure runs them: put in a sequence, parameters
+    /// linked as the editor links them, the sequence started, then the results read.
+    /// </summary>
+    public class UtilityCommandTests
+    {
+        private static string Run(ExecCommandSequence sequence)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { sequence.Start(); }
+            finally { Console.SetOut(console); }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void AForeachRunsItsInnerCommandOncePerValueWithTheValueLinkedIn()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var values = new ObjectCollectionWithEvents();
+            values.Add(1.5);
+            values.Add(2.5);
+            values.Add(4.0);
+            var foreachCommand = new ExecCommandForeach { Values = new Range(values) };
+            var write = new ExecCommandConsoleWrite { FormatString = "{0};" };
+            write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13[ExecCommandForeach.ParameterNames.ParameterToSet]);
+            foreachCommand.Commands.Add(write);
+            sequence.Commands.Add(foreachCommand);
+
+            Assert.Equal("1.5;2.5;4;", Run(sequence));
+            Assert.Equal(CommandState.Done, sequence.CommandState);
+        }
+
+        [Fact]
+        public void IncrementParameterStepsALinkedValueEachPass()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var repeat = new ExecCommandRepeatCount(3);
+            var write = new ExecCommandConsoleWrite("0") { FormatString = "{0};" };
+            var increment = new ExecCommandIncrementParameter { IncrementValue = 0.5 };
+            increment.CommandParameters13[ExecCommandIncrementParameter.ParameterNames.Parameter1ToIncrement]
+                .LinkTo(write.CommandParameters13["Message"]);
+            repeat.Commands.Add(write);
+            repeat.Commands.Add(increment);
+            sequence.Commands.Add(repeat);
+
+            Assert.Equal("0;0.5;1;", Run(sequence));
+            Assert.Equal("1.5", write.Message);
+        }
+
+        [Fact]
+        public void DelayWaitsAboutItsTimeAndIsEndedByStop()
+        {
+            var timed = new ExecCommandSequence("timed");
+            timed.Commands.Add(new ExecCommandDelay(100, 3));
+            var watch = Stopwatch.StartNew();
+            timed.Start();
+            Assert.InRange(watch.ElapsedMilliseconds, 280, 2000);
+
+            var stopped = new ExecCommandSequence("stopped") { AsyncStart = true };
+            var delay = new ExecCommandDelay(100, 100);
+            stopped.Commands.Add(delay);
+            var finished = new ManualResetEvent(false);
+            stopped.Finished += (s, e) => finished.Set();
+            watch.Restart();
+            stopped.Start();
+            Thread.Sleep(300);
+            stopped.Stop();
+
+            Assert.True(finished.WaitOne(5000));
+            Assert.InRange(watch.ElapsedMilliseconds, 250, 3000);
+            Assert.InRange(delay.ElapsedCount, 1, 20);
+        }
+
+        [Fact]
+        public void TextParserFillsItsFormatWithTheValuesOfItsPlaceholders()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var source = new ExecCommandConsoleWrite("0.25");
+            var parser = new TextParserCommand { Format = "E = {0} V, run {1}" };
+            parser.CommandParameters13["{0}"].LinkTo(source.CommandParameters13["Message"]);
+            parser.CommandParameters13["{1}"].Value = "7";
+            sequence.Commands.Add(source);
+            sequence.Commands.Add(parser);
+
+            Run(sequence);
+
+            Assert.Equal("E = 0.25 V, run 7", parser.CommandParameters13[TextParserCommand.ParameterNames.Value].ValueAsString);
+        }
+    }
+}
