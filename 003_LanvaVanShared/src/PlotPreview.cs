@@ -9,8 +9,11 @@ namespace LanvaVan.Shared
     {
         public int PlotIndex { get; set; }
 
+        // Held and returned as object (a BitmapImage): a field or member of a WPF type would stop
+        // the class (and so every procedure description) from loading and saving where WPF does
+        // not run, e.g. under Mono.
         [NonSerialized]
-        private BitmapImage _image;
+        private object _image;
 
         /// <summary>
         /// Gets or sets the PNG compressed Image. As the Image is a static preview for
@@ -33,7 +36,7 @@ namespace LanvaVan.Shared
         /// Decoded lazily from PngImageBytes and cached. The cache is cleared whenever the bytes
         /// change. Null or empty bytes return null.
         /// </summary>
-        public BitmapImage Image
+        public object Image
         {
             get
             {
