@@ -11,6 +11,8 @@ namespace Tests.Commands
     /// The save command in a running procedure: it writes the procedure with the values of the run
     /// to the file name given to it, here built by a text parser earlier in the procedure.
     /// </summary>
+    // Runs apart from other tests that write to or capture the console.
+    [Collection("Console")]
     public class SaveProcedureTests
     {
         [Fact]

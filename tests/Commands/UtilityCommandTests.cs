@@ -15,6 +15,8 @@ namespace Tests.Commands
     /// The procedure's utility commands run as a procedure runs them: put in a sequence, parameters
     /// linked as the editor links them, the sequence started, then the results read.
     /// </summary>
+    // Runs apart from other tests that write to or capture the console.
+    [Collection("Console")]
     public class UtilityCommandTests
     {
         private static string Run(ExecCommandSequence sequence)

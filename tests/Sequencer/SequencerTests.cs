@@ -10,6 +10,8 @@ using Xunit;
 namespace Tests.Sequencer
 {
     /// <summary>A procedure run by the sequencer: order, events, links, validation, stop and abort.</summary>
+    // Runs apart from other tests that write to or capture the console.
+    [Collection("Console")]
     public class SequencerTests
     {
         /// <summary>Runs until it is stopped or aborted from outside.</summary>
