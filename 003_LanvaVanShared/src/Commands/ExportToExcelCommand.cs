@@ -173,11 +173,14 @@ namespace LanvaVan.Shared.Commands
             CommandParameters13.AddDynamic(this, cmdParameters);
         }
 
+        /// <summary>
+        /// Output, not None: a sequence runs no command of type None (it only expands its children).
+        /// </summary>
         public override EnumCommandType Type
         {
             get
             {
-                return EnumCommandType.None;
+                return EnumCommandType.Output;
             }
         }
 
