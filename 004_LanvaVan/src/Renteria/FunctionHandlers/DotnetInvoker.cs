@@ -62,13 +62,14 @@ namespace LanvaVan.Renteria.FunctionHandlers
         }
 
         /// <summary>
-        /// The type is resolved without running anything: first from the last upstream non-output
-        /// provider, then from that provider's value. With no provider, the local Instance is used.
-        /// Null means the type is unknown.
+        /// The type is resolved without running anything: first from the last output linked to
+        /// Instance (a creator's Instance or an invoker's ReturnValue), then from that output's
+        /// value. With no such output, the local Instance is used. Null means the type is unknown.
+        /// (Taking a non-output here found this invoker's own Instance and recursed without end.)
         /// </summary>
         internal override Type GetTypeOfClass()
         {
-            var parameters = CommandModel.FindAllDataProviderCommandParameters(this, CommandParameters13["Instance"]);
+            var parameters = CommandModel.FindAllReferencingCommandParameters(this, CommandParameters13["Instance"]).FindAll(p => p.Direction == IParameterDirection.Out);
             if (parameters.Count == 0)
             {
                 if (Instance != null)
@@ -80,7 +81,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 try
                 {
-                    ICommandParameter parameter = parameters.LastOrDefault(p => p.Direction != IParameterDirection.Out);
+                    ICommandParameter parameter = parameters.LastOrDefault(p => p.Direction == IParameterDirection.Out);
                     if (parameter == null) return null;
                     if (parameter.Parent != null)
                     {

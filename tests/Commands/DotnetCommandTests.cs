@@ -1,0 +1,40 @@
+using System;
+using System.Text;
+using LanvaVan.Renteria.FunctionHandlers;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Commands
+{
+    /// <summary>
+    /// The .NET commands in a procedure: a creator makes an object of a framework class, an invoker
+    /// linked to it calls one of its methods, and the method's result is the invoker's return value.
+    /// Methods are chosen by the text the editor lists them with.
+    /// </summary>
+    public class DotnetCommandTests
+    {
+        [Fact]
+        public void AnInvokerCallsAMethodOfAFrameworkClassAndReturnsItsResult()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var creator = new DotnetCreator { AssemblyFile = typeof(StringBuilder).Assembly.Location, ClassName = typeof(StringBuilder).FullName };
+            var invoker = new DotnetInvoker();
+            sequence.Commands.Add(creator);
+            sequence.Commands.Add(invoker);
+            invoker.CommandParameters13["Instance"].LinkTo(creator.CommandParameters13["Instance"]);
+            creator.MethodName = typeof(StringBuilder).GetConstructor(new[] { typeof(string) }).ToString();
+            invoker.MethodName = typeof(StringBuilder).GetMethod("ToString", new[] { typeof(int), typeof(int) }).ToString();
+            creator.CommandParameters13["value"].Value = "electrochemistry";
+            invoker.CommandParameters13["startIndex"].Value = 0;
+            invoker.CommandParameters13["length"].Value = 7;
+            Exception error = null;
+            sequence.ExceptionOccured += (s, e) => error = error ?? e.Exception;
+
+            sequence.Start();
+
+            Assert.Null(error);
+            Assert.Equal("electrochemistry", creator.Instance.ToString());
+            Assert.Equal("electro", invoker.CommandParameters13["ReturnValue"].Value);
+        }
+    }
+}
