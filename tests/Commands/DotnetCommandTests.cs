@@ -17,8 +17,10 @@ namespace Tests.Commands
         public void AnInvokerCallsAMethodOfAFrameworkClassAndReturnsItsResult()
         {
             var sequence = new ExecCommandSequence("procedure");
-            var creator = new DotnetCreator { AssemblyFile = typeof(StringBuilder).Assembly.Location, ClassName = typeof(StringBuilder).FullName };
-            var invoker = new DotnetInvoker();
+            var creator = Catalogue.Create<DotnetCreator>("DotnetCreator");
+            creator.AssemblyFile = typeof(StringBuilder).Assembly.Location;
+            creator.ClassName = typeof(StringBuilder).FullName;
+            var invoker = Catalogue.Create<DotnetInvoker>("DotnetInvoker");
             sequence.Commands.Add(creator);
             sequence.Commands.Add(invoker);
             invoker.CommandParameters13["Instance"].LinkTo(creator.CommandParameters13["Instance"]);

@@ -69,7 +69,8 @@ namespace Tests.Commands
         {
             // Potential 0..0.4 V, current 1 mA + 2 mA/V · E.
             var measurement = Generator(0, 0.4, 0.001, 0.002);
-            var correction = new IrDropCorrection { Ru = 50 };
+            var correction = Catalogue.Create<IrDropCorrection>("IrDropCorrection");
+            correction.Ru = 50;
             measurement.Commands.Add(correction);
             Link(correction, "Potential", measurement, "ResultX");
             Link(correction, "Current", measurement, "ResultY");
@@ -90,7 +91,9 @@ namespace Tests.Commands
         public void ExportToExcelWritesTheLinkedColumnsToAWorkbook()
         {
             var data = Generator(0, 0.4, 0.001, 0.002);
-            var export = new ExportToExcelCommand { Foldername = _folder, Filename = "data.xlsx" };
+            var export = Catalogue.Create<ExportToExcelCommand>("ExportToExcelCommand");
+            export.Foldername = _folder;
+            export.Filename = "data.xlsx";
             Link(export, "Column 1", data, "ResultX");
             Link(export, "Column 2", data, "ResultY");
 
@@ -123,7 +126,9 @@ namespace Tests.Commands
             // Frequencies 10..50 Hz, Z' = 100 + 1·f, Z'' = -2·f.
             var real = Generator(10, 50, 100, 1);
             var imaginary = Generator(10, 50, 0, -2);
-            var export = new ExportToZViewCommand { Foldername = _folder, Filename = "fra.z" };
+            var export = Catalogue.Create<ExportToZViewCommand>("ExportToZViewCommand");
+            export.Foldername = _folder;
+            export.Filename = "fra.z";
             Link(export, "Frequency", real, "ResultX");
             Link(export, "H_Real", real, "ResultY");
             Link(export, "H_Imaginary", imaginary, "ResultY");
@@ -149,8 +154,11 @@ namespace Tests.Commands
         {
             var real = Generator(10, 50, 100, 1);
             var imaginary = Generator(10, 50, 0, -2);
-            var temperature = new TextParserCommand { Format = "25" };
-            var export = new ExportToRelaxIS { Foldername = _folder, Filename = "fra.txt" };
+            var temperature = Catalogue.Create<TextParserCommand>("TextParserCommand");
+            temperature.Format = "25";
+            var export = Catalogue.Create<ExportToRelaxIS>("ExportToRelaxIS");
+            export.Foldername = _folder;
+            export.Filename = "fra.txt";
             Link(export, "Frequency", real, "ResultX");
             Link(export, "H_Real", real, "ResultY");
             Link(export, "H_Imaginary", imaginary, "ResultY");

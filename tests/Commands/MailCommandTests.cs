@@ -25,14 +25,13 @@ namespace Tests.Commands
 
         private static SMTPMailCommand Mail(string host, string to)
         {
-            return new SMTPMailCommand
-            {
-                Host = host,
-                From = "cell@lab.example",
-                To = to,
-                Subject = "Run finished",
-                Body = "The procedure has ended.\r\nResults are saved."
-            };
+            var mail = Catalogue.Create<SMTPMailCommand>("SMTPMailCommand");
+            mail.Host = host;
+            mail.From = "cell@lab.example";
+            mail.To = to;
+            mail.Subject = "Run finished";
+            mail.Body = "The procedure has ended.\r\nResults are saved.";
+            return mail;
         }
 
         private static Exception Run(IExecCommand command)

@@ -26,7 +26,8 @@ namespace Tests.Commands
                 var source = new ExecCommandConsoleWrite("0.125");
                 var data = new ExecCommandConsoleWrite { Name = "data" };
                 data.CommandParameters13["Message"].LinkTo(source.CommandParameters13["Message"]);
-                var name = new TextParserCommand { Format = "{0}/run {1}.nox" };
+                var name = Catalogue.Create<TextParserCommand>("TextParserCommand");
+                name.Format = "{0}/run {1}.nox";
                 name.CommandParameters13["{0}"].Value = folder;
                 name.CommandParameters13["{1}"].LinkTo(source.CommandParameters13["Message"]);
                 var save = new ExecCommandSaveProcedure { Automatic = false };

@@ -37,7 +37,8 @@ namespace Tests.Commands
             values.Add(1.5);
             values.Add(2.5);
             values.Add(4.0);
-            var foreachCommand = new ExecCommandForeach { Values = new Range(values) };
+            var foreachCommand = Catalogue.Create<ExecCommandForeach>("ExecCommandForeach");
+            foreachCommand.Values = new Range(values);
             var write = new ExecCommandConsoleWrite { FormatString = "{0};" };
             write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13[ExecCommandForeach.ParameterNames.ParameterToSet]);
             foreachCommand.Commands.Add(write);
@@ -51,9 +52,11 @@ namespace Tests.Commands
         public void IncrementParameterStepsALinkedValueEachPass()
         {
             var sequence = new ExecCommandSequence("procedure");
-            var repeat = new ExecCommandRepeatCount(3);
+            var repeat = Catalogue.Create<ExecCommandRepeatCount>("ExecCommandRepeatCount");
+            repeat.NrOfRepeats = 3;
             var write = new ExecCommandConsoleWrite("0") { FormatString = "{0};" };
-            var increment = new ExecCommandIncrementParameter { IncrementValue = 0.5 };
+            var increment = Catalogue.Create<ExecCommandIncrementParameter>("ExecCommandIncrementParameter");
+            increment.IncrementValue = 0.5;
             increment.CommandParameters13[ExecCommandIncrementParameter.ParameterNames.Parameter1ToIncrement]
                 .LinkTo(write.CommandParameters13["Message"]);
             repeat.Commands.Add(write);
@@ -93,7 +96,8 @@ namespace Tests.Commands
         {
             var sequence = new ExecCommandSequence("procedure");
             var source = new ExecCommandConsoleWrite("0.25");
-            var parser = new TextParserCommand { Format = "E = {0} V, run {1}" };
+            var parser = Catalogue.Create<TextParserCommand>("TextParserCommand");
+            parser.Format = "E = {0} V, run {1}";
             parser.CommandParameters13["{0}"].LinkTo(source.CommandParameters13["Message"]);
             parser.CommandParameters13["{1}"].Value = "7";
             sequence.Commands.Add(source);
