@@ -1,0 +1,132 @@
+using System;
+using LanvaVan.Communication.External;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.External
+{
+    /// <summary>
+    /// The OEM devices as the program drives them: ExternalDeviceRepository lists what the native
+    /// interface (its stand-in, stubs/VelvivelOEMInterface) reports, and a procedure's
+    /// ExternalDeviceCommandSpecial steps, run by the sequencer, call their specials.
+    /// </summary>
+    public class OemDeviceTests : IClassFixture<OemDeviceTests.AttachedDevices>
+    {
+        public const string Dosino = "DU-800-1", Stirrer = "ST-801-1", DigitalIO = "IO-770-1", SampleProcessor = "SP-815-1";
+
+        /// <summary>A 10 mL dosing unit, a stirrer, a digital IO box and a two-tower sample processor.</summary>
+        public sealed class AttachedDevices : IDisposable
+        {
+            public AttachedDevices()
+            {
+                Environment.SetEnvironmentVariable("VELVIVELOEM_DEVICES",
+                    "800:" + Dosino + ":10;801:" + Stirrer + ";770:" + DigitalIO + ";815:" + SampleProcessor + ":12:5");
+                ExternalDeviceRepository.Initialize();
+            }
+
+            public void Dispose() => ExternalDeviceRepository.Release();
+        }
+
+        /// <summary>
+        /// A procedure step calling a special; values fill the Input's placeholders in order. The
+        /// Response's placeholders count from {0} too, so a name in both gets the reply.
+        /// </summary>
+        internal static ExternalDeviceCommandSpecial Special(string device, string special, string input, string response, params object[] values)
+        {
+            var step = new ExternalDeviceCommandSpecial();
+            step.CommandParameters13[ExternalDeviceCommandSpecial.ParameterNames.DeviceName].Value = device;
+            step.CommandParameters13[ExternalDeviceCommandSpecial.ParameterNames.Special].Value = special;
+            step.CommandParameters13[ExternalDeviceCommandSpecial.ParameterNames.Input].Value = input;
+            step.CommandParameters13[ExternalDeviceCommandSpecial.ParameterNames.Response].Value = response;
+            for (int i = 0; i < values.Length; i++)
+                step.CommandParameters13["{" + i + "}"].Value = values[i];
+            return step;
+        }
+
+        internal static void Run(params IExecCommand[] steps)
+        {
+            var procedure = new ExecCommandSequence("procedure");
+            foreach (var step in steps) procedure.Commands.Add(step);
+            Exception error = null;
+            procedure.ExceptionOccured += (s, e) => error = e.Exception;
+            procedure.Start();
+            Assert.Null(error);
+            Assert.Equal(CommandState.Done, procedure.CommandState);
+        }
+
+        private static string Reply(ExternalDeviceCommandSpecial step, string name = "{0}") => step.CommandParameters13[name].ValueAsString;
+
+        [Fact]
+        public void TheDosingUnitFillsDosesAndReportsItsPistonPosition()
+        {
+            var fill = Special(Dosino, "FILL", "", "{0}");
+            var dose = Special(Dosino, "DOSE", "{0};{1}", "{0}", 2.5, 1);
+            var piston = Special(Dosino, "PISTION_GET", "", "{0}");
+            var volume = Special(Dosino, "VOLUME_GET", "", "{0}");
+            var port = Special(Dosino, "PORT_GET", "", "{0}");
+
+            Run(fill, dose, piston, volume, port);
+
+            Assert.Equal("RET_STAT_OK", Reply(fill));
+            Assert.Equal("RET_STAT_OK", Reply(dose));
+            Assert.Equal("7500", Reply(piston));
+            Assert.Equal(2.5.ToString("F2"), Reply(volume));
+            Assert.Equal("1", Reply(port));
+        }
+
+        [Fact]
+        public void TheStirrerIsSwitchedOnAndOff()
+        {
+            var on = Special(Stirrer, "STIRRER", "{0}", "{0}", 8);
+            var speedOn = Special(Stirrer, "STIRRER_GET", "", "{0}");
+            var off = Special(Stirrer, "STIRRER", "{0}", "{0}", 0);
+            var speedOff = Special(Stirrer, "STIRRER_GET", "", "{0}");
+
+            Run(on, speedOn, off, speedOff);
+
+            Assert.Equal("8", Reply(speedOn));
+            Assert.Equal("0", Reply(speedOff));
+            Assert.Equal("RET_STAT_OK", Reply(off));
+        }
+
+        [Fact]
+        public void DigitalOutputsAreSetAndTheInputsRead()
+        {
+            // The stand-in's inputs are wired back from outputs 1 to 8.
+            var set = Special(DigitalIO, "SET", "{0}", "{0}", "10110000000001");
+            var get = Special(DigitalIO, "GET", "", "{0}");
+
+            Run(set, get);
+
+            Assert.Equal("RET_STAT_OK", Reply(set));
+            Assert.Equal("10110000", Reply(get));
+        }
+
+        [Fact]
+        public void TheSampleProcessorMovesToARackPosition()
+        {
+            var move = Special(SampleProcessor, "MOVE", "{0};{1}", "{0}", 2, 7);
+            var rack = Special(SampleProcessor, "RACK_GET", "{0}", "{0}", 2);
+
+            Run(move, rack);
+
+            Assert.Equal("RET_STAT_OK", Reply(move));
+            Assert.Equal("7", Reply(rack));
+            Assert.Equal("101000", ((ExternalVelvivelSampleProcessor)ExternalDeviceRepository.Find(SampleProcessor)).TheRackCode);
+        }
+
+        [Fact]
+        public void ACallTheDeviceRefusesIsReportedInTheStepsResponse()
+        {
+            // A full 10 mL cylinder cannot take in another millilitre.
+            var fill = Special(Dosino, "FILL", "", "{0}");
+            var takeIn = Special(Dosino, "DOSE", "{0};{1}", "{0}", -1.0, 1);
+            var piston = Special(Dosino, "PISTION_GET", "", "{0}");
+
+            Run(fill, takeIn, piston);
+
+            Assert.Equal("RET_STAT_nvAction", Reply(takeIn));
+            Assert.Equal("10000", Reply(piston));
+        }
+    }
+}
