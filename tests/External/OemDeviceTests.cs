@@ -10,8 +10,12 @@ namespace Tests.External
     /// interface (its stand-in, stubs/VelvivelOEMInterface) reports, and a procedure's
     /// ExternalDeviceCommandSpecial steps, run by the sequencer, call their specials.
     /// </summary>
+    [Collection(Collection)]
     public class OemDeviceTests : IClassFixture<OemDeviceTests.AttachedDevices>
     {
+        /// <summary>The tests of the process-wide device repository run one after another.</summary>
+        public const string Collection = "External devices";
+
         public const string Dosino = "DU-800-1", Stirrer = "ST-801-1", DigitalIO = "IO-770-1", SampleProcessor = "SP-815-1";
 
         /// <summary>A 10 mL dosing unit, a stirrer, a digital IO box and a two-tower sample processor.</summary>
