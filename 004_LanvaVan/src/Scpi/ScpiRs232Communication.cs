@@ -143,13 +143,33 @@ namespace LanvaVan.Scpi
         /// </summary>
         private void CommonInit()
         {
+            // Mono's SerialPort has neither DataReceived nor its threshold (the setter throws);
+            // there a reader thread started below hands what arrives to the same handler.
+            bool mono = Type.GetType("Mono.Runtime") != null;
             // DataReceived is raised as soon as a single byte is waiting, so replies may arrive
             // over several events.
-            _serialport.ReceivedBytesThreshold = 1;
+            if (!mono)
+                _serialport.ReceivedBytesThreshold = 1;
             _serialport.RtsEnable = true;
             _serialport.DtrEnable = true;
             // Set only after Open succeeded.
             _isInitialized = true;
+            if (mono)
+            {
+                var port = _serialport;
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (_isInitialized)
+                        {
+                            if (port.BytesToRead > 0) Rs232EventHandler(port, null);
+                            else Thread.Sleep(10);
+                        }
+                    }
+                    catch (Exception) { } // the port was closed under it
+                }) { IsBackground = true }.Start();
+            }
         }
 
         /// <summary>
