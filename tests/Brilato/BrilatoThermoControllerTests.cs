@@ -17,11 +17,14 @@ namespace Tests.Brilato
     /// Modbus RTU reaches the stand-in controller on its other end. One class, so the tests of the
     /// process-wide manager run one after another.
     /// </summary>
+    [Collection(Collection)]
     public class BrilatoThermoControllerTests
     {
+        /// <summary>Tests of the process-wide manager, here and elsewhere, run one after another.</summary>
+        public const string Collection = "Thermo controller";
 
-        private const string Serial = "4711";
-        private const string Name = "Bath 1";
+        internal const string Serial = "4711";
+        internal const string Name = "Bath 1";
 
         [Fact]
         public async Task FindDevices_FindsControllerOnItsPort_LooksItUpBySerialAndName()
@@ -176,7 +179,7 @@ namespace Tests.Brilato
         /// that the kernel32 stand-in opens for the first port name the manager sees, and the
         /// controller's hardware setup file (name "Bath 1", short stability times).
         /// </summary>
-        private sealed class ControllerOnSerialPort : IDisposable
+        internal sealed class ControllerOnSerialPort : IDisposable
         {
             private const string PortsSetting = "KERNEL32SERIAL_PORTS";
             // Only used where the machine shows no serial port at all for the manager to find.
