@@ -23,10 +23,10 @@ namespace Tests.External
                 initialize.CommandParameters13[ExternalDeviceCommandInitialize.ParameterNames.DeviceName].Value = "Meter";
                 var settings = (SettingsTable)initialize.CommandParameters13[ExternalDeviceCommandInitialize.ParameterNames.Settings].Value;
                 settings["PortName"] = standIn.PortPath;
-                var source = Command<ExternalDeviceCommandSend>("SOUR:VOLT {0}");
+                var source = Command<ExternalDeviceCommandSend>("Meter", "SOUR:VOLT {0}");
                 source.CommandParameters13["{0}"].Value = 1.25;
-                var measure = Command<ExternalDeviceCommandSend>("MEAS:VOLT?");
-                var reply = Command<ExternalDeviceCommandReceive>("{0}");
+                var measure = Command<ExternalDeviceCommandSend>("Meter", "MEAS:VOLT?");
+                var reply = Command<ExternalDeviceCommandReceive>("Meter", "{0}");
                 var close = new ExternalDeviceCommandClose();
                 close.CommandParameters13[ExternalDeviceCommandClose.ParameterNames.DeviceName].Value = "Meter";
 
@@ -37,10 +37,10 @@ namespace Tests.External
             }
         }
 
-        private static T Command<T>(string command) where T : ExternalDeviceCommand, new()
+        internal static T Command<T>(string device, string command) where T : ExternalDeviceCommand, new()
         {
             var step = new T();
-            step.CommandParameters13[ExternalDeviceCommand.ParameterNames.DeviceName].Value = "Meter";
+            step.CommandParameters13[ExternalDeviceCommand.ParameterNames.DeviceName].Value = device;
             step.CommandParameters13[ExternalDeviceCommand.ParameterNames.Command].Value = command;
             return step;
         }
