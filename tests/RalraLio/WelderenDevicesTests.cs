@@ -8,8 +8,12 @@ using Xunit;
 namespace Tests.RalraLio
 {
     /// <summary>The spectrometer list, scans and hardware setups, over the AVS5216 stand-in's two devices.</summary>
+    [Collection(Collection)]
     public class WelderenDevicesTests
     {
+        /// <summary>Tests of the process-wide device list, here and elsewhere, run one after another.</summary>
+        public const string Collection = "Spectrometers";
+
         private const string NamedSerial = "1502001U1";   // stored name "ASM80001"
         private const string PlainSerial = "1502002U2";   // no stored name
 

@@ -93,8 +93,8 @@ namespace LanvaVan.Utils.Sequencer
 		Observer = 32,
 		///<summary>A parameter that sets up the command itself.</summary>
 		CommandParameter = 64,
-		///<summary>A parameter that is exported but not shown.</summary>
-		ExportAsHidden = 128,
+		///<summary>A signal that is exported but not shown (so it carries the Signal flag).</summary>
+		ExportAsHidden = Signal | 128,
 		///<summary>A parameter used when programming the device.</summary>
 		Programming = 256,
 		///<summary>A set-up option of the command.</summary>
@@ -103,8 +103,8 @@ namespace LanvaVan.Utils.Sequencer
 		Value = 1024,
 		///<summary>A parameter that is ignored when presenting results.</summary>
 		Ignored = 2048,
-		///<summary>A parameter whose value is a list.</summary>
-		List = 4096,
+		///<summary>A signal whose value is a list (so it carries the Signal flag).</summary>
+		List = Signal | 4096,
 		///<summary>An optional parameter.</summary>
 		Optional = 8192,
 		///<summary>A parameter whose value is a double (also offered as a selector).</summary>
