@@ -119,6 +119,29 @@ namespace Tests.External
             Assert.Equal("101000", ((ExternalVelvivelSampleProcessor)ExternalDeviceRepository.Find(SampleProcessor)).TheRackCode);
         }
 
+        /// <summary>The procedure check (validation) asks the device for its specials and their input checks.</summary>
+        [Fact]
+        public void ValidationReportsAnUnknownSpecialAndASpeedOutOfRange()
+        {
+            var unknown = Special(Stirrer, "DOSE", "{0};{1}", "", 1, 1);
+            var tooFast = Special(Stirrer, "STIRRER", "{0}", "", 20);
+            var fine = Special(Stirrer, "STIRRER", "{0}", "", 5);
+            var procedure = new ExecCommandSequence("procedure");
+            procedure.Commands.Add(unknown);
+            procedure.Commands.Add(tooFast);
+            procedure.Commands.Add(fine);
+            var data = new LanvaVan.Utils.Sequencer.Simulation.SimulatedData();
+
+            new LanvaVan.Shared.Validation.ProcedureSimulator(procedure).ValidateAndSimulate(data);
+
+            var errors = data.ResultInfoList.FindAll(r => r.Level == ResultInfo.ResultLevel.Error);
+            Assert.Equal(2, errors.Count);
+            Assert.Same(unknown, errors[0].Source);
+            Assert.Contains("DOSE", errors[0].Message);
+            Assert.Same(tooFast, errors[1].Source);
+            Assert.Contains("out of range", errors[1].Message);
+        }
+
         [Fact]
         public void ACallTheDeviceRefusesIsReportedInTheStepsResponse()
         {
