@@ -332,6 +332,8 @@ namespace LanvaVan.Shared
 		protected override void OnStart(object[] args)
 		{
 			base.OnStart(args);
+			// Only this run's errors are reported, not those of a run before.
+			ResultInfo.Clear();
 
 			List<double> inputDataReal = new List<double>();
 			List<double> inputDataImaginary = new List<double>();
@@ -513,7 +515,7 @@ namespace LanvaVan.Shared
         private List<ResultInfo> _resultInfo;
 
         /// <summary>
-        /// Created on first access. Holds the errors caught in OnStart.
+        /// Created on first access. Holds the errors caught in the last OnStart.
         /// </summary>
         public List<ResultInfo> ResultInfo
         {

@@ -216,7 +216,7 @@ namespace Tests.Analysis
         }
 
         [Fact]
-        public void KronigKramersWithMoreCircuitsThanFrequenciesReportsAnError()
+        public void KronigKramersWithMoreCircuitsThanFrequenciesReportsAnErrorUntilSetRight()
         {
             var test = FromCatalogue<KronigKramersCommand>();
             test.UseDefaultNumberOfCircuits = false;
@@ -226,6 +226,10 @@ namespace Tests.Analysis
 
             Assert.Equal("Number of circuits may not exceed the number of measurements", Assert.Single(results).Message);
             Assert.Empty(test.RealPartResponse);
+            // Set right again (as the editor does), the rerun reports nothing.
+            test.NumberOfCircuits = Frequencies.Count;
+            Assert.Empty(CommandModel.ReRun(test, false));
+            Assert.Equal(Frequencies.Count, test.RealPartResponse.Count);
         }
 
         // 1024 samples at 100 Hz: 1 mV sine at 12.5 Hz (bin 128) plus 0.1 mV white noise on the
