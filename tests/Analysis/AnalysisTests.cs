@@ -10,7 +10,6 @@ using LanvaVan.Shared.Analysis.KronigKramersTest;
 using LanvaVan.Shared.Analysis.NoiseAnalysis;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
-using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
@@ -28,20 +27,9 @@ namespace Tests.Analysis
     {
         static AnalysisTests()
         {
-            // The catalogue creates a command from the class its view data names; the program's
-            // view-data file is not in the repository, so the entries these analyses need are
-            // added where missing.
-            var classes = new Dictionary<string, Type>
-            {
-                { "FitAndSimulationCommand", typeof(FitAndSimulationCommand) },
-                { "KronigKramersCommand", typeof(KronigKramersCommand) },
-                { "NoiseAnalysisCommand", typeof(NoiseAnalysisCommand) },
-            };
-            foreach (string plot in new[] { "PlotsNyquist", "PlotsBodeModulus", "PlotsBodePhase", "PlotsResidualReal", "PlotsResidualImaginary", "PlotsEcnEpsd", "PlotsEcnIpsd", "PlotsEcnImp" })
-                classes.Add(plot, typeof(SignalSetCommand));
-            foreach (var entry in classes)
-                if (ViewDataElementHelper.FindViewDataElement(entry.Key) == null)
-                    ViewDataElementHelper.Instance.ViewData.Add(new ClassViewDataElement { Key = entry.Key, FullyQualifiedName = entry.Value.FullName });
+            // The catalogue creates each command from the class its view data names; the view data
+            // is the SDK's, which the program loads through ViewDataLoader.
+            Assert.NotNull(LanvaVan.Renteria.Sdk.ViewDataLoader.Instance);
         }
 
         private static T FromCatalogue<T>() where T : ICommand
