@@ -11,7 +11,6 @@ using LanvaVan.Shared.Analysis.NoiseAnalysis;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
 using Xunit;
 
