@@ -10,9 +10,7 @@ using LanvaVan.Shared.Analysis.KronigKramersTest;
 using LanvaVan.Shared.Analysis.NoiseAnalysis;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
-using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Editing;
 using LanvaVan.Utils.Sequencer.Simulation;
 using Xunit;
 
@@ -28,20 +26,9 @@ namespace Tests.Analysis
     {
         static AnalysisTests()
         {
-            // The catalogue creates a command from the class its view data names; the program's
-            // view-data file is not in the repository, so the entries these analyses need are
-            // added where missing.
-            var classes = new Dictionary<string, Type>
-            {
-                { "FitAndSimulationCommand", typeof(FitAndSimulationCommand) },
-                { "KronigKramersCommand", typeof(KronigKramersCommand) },
-                { "NoiseAnalysisCommand", typeof(NoiseAnalysisCommand) },
-            };
-            foreach (string plot in new[] { "PlotsNyquist", "PlotsBodeModulus", "PlotsBodePhase", "PlotsResidualReal", "PlotsResidualImaginary", "PlotsEcnEpsd", "PlotsEcnIpsd", "PlotsEcnImp" })
-                classes.Add(plot, typeof(SignalSetCommand));
-            foreach (var entry in classes)
-                if (ViewDataElementHelper.FindViewDataElement(entry.Key) == null)
-                    ViewDataElementHelper.Instance.ViewData.Add(new ClassViewDataElement { Key = entry.Key, FullyQualifiedName = entry.Value.FullName });
+            // The catalogue creates each command from the class its view data names; the view data
+            // is the SDK's, which the program loads through ViewDataLoader.
+            Assert.NotNull(LanvaVan.Renteria.Sdk.ViewDataLoader.Instance);
         }
 
         private static T FromCatalogue<T>() where T : ICommand
@@ -216,7 +203,7 @@ namespace Tests.Analysis
         }
 
         [Fact]
-        public void KronigKramersWithMoreCircuitsThanFrequenciesReportsAnError()
+        public void KronigKramersWithMoreCircuitsThanFrequenciesReportsAnErrorUntilSetRight()
         {
             var test = FromCatalogue<KronigKramersCommand>();
             test.UseDefaultNumberOfCircuits = false;
@@ -226,6 +213,10 @@ namespace Tests.Analysis
 
             Assert.Equal("Number of circuits may not exceed the number of measurements", Assert.Single(results).Message);
             Assert.Empty(test.RealPartResponse);
+            // Set right again (as the editor does), the rerun reports nothing.
+            test.NumberOfCircuits = Frequencies.Count;
+            Assert.Empty(CommandModel.ReRun(test, false));
+            Assert.Equal(Frequencies.Count, test.RealPartResponse.Count);
         }
 
         // 1024 samples at 100 Hz: 1 mV sine at 12.5 Hz (bin 128) plus 0.1 mV white noise on the
