@@ -9,7 +9,12 @@ using Xunit;
 
 namespace Tests.Sequencer
 {
+    /// <summary>These tests read the process-wide console, so they run alone, after the others.</summary>
+    [CollectionDefinition(nameof(SequencerTests), DisableParallelization = true)]
+    public class ConsoleReadingTests { }
+
     /// <summary>A procedure run by the sequencer: order, events, links, validation, stop and abort.</summary>
+    [Collection(nameof(SequencerTests))]
     public class SequencerTests
     {
         /// <summary>Runs until it is stopped or aborted from outside.</summary>
