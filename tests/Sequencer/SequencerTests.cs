@@ -9,8 +9,11 @@ using Xunit;
 
 namespace Tests.Sequencer
 {
+    /// <summary>Tests that write to or capture the process-wide console run alone, after the others.</summary>
+    [CollectionDefinition("Console", DisableParallelization = true)]
+    public class ConsoleReadingTests { }
+
     /// <summary>A procedure run by the sequencer: order, events, links, validation, stop and abort.</summary>
-    // Runs apart from other tests that write to or capture the console.
     [Collection("Console")]
     public class SequencerTests
     {
