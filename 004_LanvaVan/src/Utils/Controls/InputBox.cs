@@ -19,6 +19,10 @@ namespace LanvaVan.Utils.Controls
 			_inputTextBox = new TextBox { Dock = DockStyle.Bottom };
 			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
 			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+			// Shown modeless, the box is not closed by a button's DialogResult alone; the result is
+			// set before Click, so the closing handlers read it.
+			okButton.Click += (sender, e) => Close();
+			cancelButton.Click += (sender, e) => Close();
 			FlowLayoutPanel buttons = new FlowLayoutPanel
 			{
 				Dock = DockStyle.Bottom,

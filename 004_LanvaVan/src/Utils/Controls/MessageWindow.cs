@@ -24,6 +24,8 @@ namespace LanvaVan.Utils.Controls
 				TabStop = false
 			};
 			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
+			// Shown modeless, the window is not closed by the button's DialogResult alone.
+			okButton.Click += (sender, e) => Close();
 			FlowLayoutPanel buttons = new FlowLayoutPanel
 			{
 				Dock = DockStyle.Bottom,

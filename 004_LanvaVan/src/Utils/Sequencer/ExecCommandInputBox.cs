@@ -118,6 +118,19 @@ namespace LanvaVan.Utils.Sequencer
         }
 
         /// <summary>
+        /// Kept out of OnStart: where WPF does not run (Mono), a method that names WPF types cannot
+        /// be compiled, and OnStart must still run for the WinForms main form.
+        /// </summary>
+        private void ShowOnWpfMainWindow(EventWaitHandle waitHandle)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                var mainWindow = Application.Current.MainWindow;
+                ShowInputBox(null, waitHandle, new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
+            }));
+        }
+
+        /// <summary>
         /// Blocks the sequencer thread until the dialog closes, then continues with the step.
         /// </summary>
         protected override void OnStart(object[] args)
@@ -157,11 +170,7 @@ namespace LanvaVan.Utils.Sequencer
                 {
                     // With no WinForms main form, the WPF main window is the owner, reached
                     // through its window handle.
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
-                    {
-                        var mainWindow = Application.Current.MainWindow;
-                        ShowInputBox(null, waitHandle, new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
-                    }));
+                    ShowOnWpfMainWindow(waitHandle);
                 }
 
                 // Waits with no timeout here; any time limit is left to the box or the provider.

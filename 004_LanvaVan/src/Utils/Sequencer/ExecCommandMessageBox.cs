@@ -107,6 +107,19 @@ namespace LanvaVan.Utils.Sequencer
             _messageWindow.Show(owner);
         }
 
+        /// <summary>
+        /// Kept out of OnStart: where WPF does not run (Mono), a method that names WPF types cannot
+        /// be compiled, and OnStart must still run for the WinForms main form.
+        /// </summary>
+        private void ShowOnWpfMainWindow(EventWaitHandle waitHandle)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                var mainWindow = Application.Current.MainWindow;
+                ShowMessageWindow(null, waitHandle, new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
+            }));
+        }
+
         protected override void OnStart(object[] args)
         {
             base.OnStart(args);
@@ -138,11 +151,7 @@ namespace LanvaVan.Utils.Sequencer
                 {
                     // With no WinForms main form, the WPF main window is the owner, reached
                     // through its handle.
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
-                    {
-                        var mainWindow = Application.Current.MainWindow;
-                        ShowMessageWindow(null, waitHandle, new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
-                    }));
+                    ShowOnWpfMainWindow(waitHandle);
                 }
 
                 waitHandle.WaitOne();
