@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using System.IO;
+using System.Text;
 using System.Threading;
 using LanvaVan.Maths.Commands;
 using LanvaVan.Maths.Generators;
@@ -19,14 +19,17 @@ namespace Tests.Commands
     [Collection("Console")]
     public class UtilityCommandTests
     {
-        private static string Run(ExecCommandSequence sequence)
+        /// <summary>Runs the procedure and gives the message the write command had at each of its runs.</summary>
+        private static string Run(ExecCommandSequence sequence, ExecCommandConsoleWrite write)
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try { sequence.Start(); }
-            finally { Console.SetOut(console); }
-            return output.ToString();
+            var seen = new StringBuilder();
+            write.CommandStateChanged += (s, e) =>
+            {
+                if (e.CommandState == CommandState.Done)
+                    seen.Append(write.Message).Append(';');
+            };
+            sequence.Start();
+            return seen.ToString();
         }
 
         [Fact]
@@ -39,12 +42,12 @@ namespace Tests.Commands
             values.Add(4.0);
             var foreachCommand = Catalogue.Create<ExecCommandForeach>("ExecCommandForeach");
             foreachCommand.Values = new Range(values);
-            var write = new ExecCommandConsoleWrite { FormatString = "{0};" };
+            var write = new ExecCommandConsoleWrite();
             write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13[ExecCommandForeach.ParameterNames.ParameterToSet]);
             foreachCommand.Commands.Add(write);
             sequence.Commands.Add(foreachCommand);
 
-            Assert.Equal("1.5;2.5;4;", Run(sequence));
+            Assert.Equal("1.5;2.5;4;", Run(sequence, write));
             Assert.Equal(CommandState.Done, sequence.CommandState);
         }
 
@@ -54,7 +57,7 @@ namespace Tests.Commands
             var sequence = new ExecCommandSequence("procedure");
             var repeat = Catalogue.Create<ExecCommandRepeatCount>("ExecCommandRepeatCount");
             repeat.NrOfRepeats = 3;
-            var write = new ExecCommandConsoleWrite("0") { FormatString = "{0};" };
+            var write = new ExecCommandConsoleWrite("0");
             var increment = Catalogue.Create<ExecCommandIncrementParameter>("ExecCommandIncrementParameter");
             increment.IncrementValue = 0.5;
             increment.CommandParameters13[ExecCommandIncrementParameter.ParameterNames.Parameter1ToIncrement]
@@ -63,7 +66,7 @@ namespace Tests.Commands
             repeat.Commands.Add(increment);
             sequence.Commands.Add(repeat);
 
-            Assert.Equal("0;0.5;1;", Run(sequence));
+            Assert.Equal("0;0.5;1;", Run(sequence, write));
             Assert.Equal("1.5", write.Message);
         }
 
@@ -103,7 +106,7 @@ namespace Tests.Commands
             sequence.Commands.Add(source);
             sequence.Commands.Add(parser);
 
-            Run(sequence);
+            sequence.Start();
 
             Assert.Equal("E = 0.25 V, run 7", parser.CommandParameters13[TextParserCommand.ParameterNames.Value].ValueAsString);
         }
