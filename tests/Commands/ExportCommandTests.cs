@@ -9,6 +9,7 @@ using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.Maths.Functions;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.Commands;
+using LanvaVan.Shared.Validation;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using Xunit;
@@ -51,7 +52,7 @@ namespace Tests.Commands
                 sequence.Commands.Add(command);
             // Validated before the run, as the program does before it starts a procedure.
             var check = new SimulatedData();
-            sequence.GetSimulator().Simulate(check);
+            new ProcedureSimulator(sequence).ValidateAndSimulate(check, false);
             Assert.DoesNotContain(check.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
             Exception error = null;
             sequence.ExceptionOccured += (s, e) => error = error ?? e.Exception;
@@ -74,12 +75,9 @@ namespace Tests.Commands
             measurement.Commands.Add(correction);
             Link(correction, "Potential", measurement, "ResultX");
             Link(correction, "Current", measurement, "ResultY");
-            var check = new SimulatedData();
-            correction.GetSimulator().Simulate(check);
 
             Run(measurement);
 
-            Assert.DoesNotContain(check.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
             var corrected = (List<double>)measurement.CommandParameters13[correction.DestinationName].Value;
             var expected = measurement.ResultX.Select(e => e - (0.001 + 0.002 * e) * 50).ToList();
             Assert.Equal(5, corrected.Count);

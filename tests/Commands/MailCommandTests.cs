@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using LanvaVan.Shared.Commands;
+using LanvaVan.Shared.Validation;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using Stubs;
@@ -34,30 +36,32 @@ namespace Tests.Commands
             return mail;
         }
 
-        private static Exception Run(IExecCommand command)
+        private static Exception Run(ExecCommandSequence sequence)
         {
-            var sequence = new ExecCommandSequence("procedure");
-            sequence.Commands.Add(command);
             Exception error = null;
             sequence.ExceptionOccured += (s, e) => error = e.Exception;
             sequence.Start();
             return error;
         }
 
-        private static SimulatedData Simulate(IExecCommand command)
+        /// <summary>The procedure holding the command and what its check before the run reports.</summary>
+        private static ExecCommandSequence Procedure(IExecCommand command, out List<ResultInfo> check)
         {
+            var sequence = new ExecCommandSequence("procedure");
+            sequence.Commands.Add(command);
             var data = new SimulatedData();
-            command.GetSimulator().Simulate(data);
-            return data;
+            new ProcedureSimulator(sequence).ValidateAndSimulate(data, false);
+            check = data.ResultInfoList;
+            return sequence;
         }
 
         [Fact]
         public void TheMailCommandDeliversItsMessageToTheServer()
         {
-            var mail = Mail("127.0.0.1", "operator@lab.example");
+            var procedure = Procedure(Mail("127.0.0.1", "operator@lab.example"), out var check);
 
-            Assert.DoesNotContain(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
-            Assert.Null(Run(mail));
+            Assert.DoesNotContain(check, r => r.Level == ResultInfo.ResultLevel.Error);
+            Assert.Null(Run(procedure));
 
             var message = Assert.Single(_server.Messages);
             Assert.Equal("cell@lab.example", message.From);
@@ -69,11 +73,11 @@ namespace Tests.Commands
         [Fact]
         public void AnAddressOfABlockedDomainIsNotSent()
         {
-            var mail = Mail("127.0.0.1", "someone@Vendor-Two.example");
+            var procedure = Procedure(Mail("127.0.0.1", "someone@Vendor-Two.example"), out var check);
 
-            Assert.Contains(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error
+            Assert.Contains(check, r => r.Level == ResultInfo.ResultLevel.Error
                 && r.Message.Contains("someone@Vendor-Two.example") && r.Message.Contains("@vendor-two.example"));
-            Assert.Null(Run(mail));
+            Assert.Null(Run(procedure));
             Assert.Empty(_server.Messages);
         }
 
@@ -81,10 +85,10 @@ namespace Tests.Commands
         public void AMailToAServerThatDoesNotAnswerIsReportedAsAnError()
         {
             // Nothing listens on 127.0.0.2: the connection is refused.
-            var mail = Mail("127.0.0.2", "operator@lab.example");
+            var procedure = Procedure(Mail("127.0.0.2", "operator@lab.example"), out var check);
 
-            Assert.Contains(Simulate(mail).ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error && r.Message.Contains("127.0.0.2"));
-            Assert.IsType<SmtpException>(Run(mail));
+            Assert.Contains(check, r => r.Level == ResultInfo.ResultLevel.Error && r.Message.Contains("127.0.0.2"));
+            Assert.IsType<SmtpException>(Run(procedure));
             Assert.Empty(_server.Messages);
         }
     }
