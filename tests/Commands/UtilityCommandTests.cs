@@ -1,7 +1,10 @@
 using System;
+using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text;
 using System.Threading;
+using LanvaVan;
 using LanvaVan.Maths.Commands;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.Commands;
@@ -109,6 +112,59 @@ namespace Tests.Commands
             sequence.Start();
 
             Assert.Equal("E = 0.25 V, run 7", parser.CommandParameters13[TextParserCommand.ParameterNames.Value].ValueAsString);
+        }
+
+        [Fact]
+        public void AMultiParameterForeachRunsOncePerRowWithTheRowsValuesLinkedIn()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var table = new DataTable();
+            table.Columns.Add("E", typeof(double));
+            table.Columns.Add("Sample", typeof(string));
+            table.Rows.Add(0.1, "A");
+            table.Rows.Add(0.2, "B");
+            var foreachCommand = Catalogue.Create<ExecCommandMultiParamForeach>("ExecCommandMultiParamForeach");
+            foreachCommand.Table = table;
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13["Sample"]);
+            foreachCommand.Commands.Add(write);
+            sequence.Commands.Add(foreachCommand);
+
+            Assert.Equal("A;B;", Run(sequence, write));
+        }
+
+        [Fact]
+        public void ATimedRepeatStartsItsPassesAtItsInterval()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var repeat = Catalogue.Create<ExecCommandTimedRepeat>("ExecCommandTimedRepeat");
+            repeat.Duration = 0.6;
+            repeat.IntervalTime = 0.2;
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].LinkTo(repeat.CommandParameters13[ExecCommandTimedRepeat.ParameterNames.Time]);
+            repeat.Commands.Add(write);
+            sequence.Commands.Add(repeat);
+
+            var times = Run(sequence, write).TrimEnd(';').Split(';');
+
+            Assert.Equal(3, times.Length);
+            for (int i = 0; i < 3; i++)
+                Assert.InRange(double.Parse(times[i], CultureInfo.CurrentCulture), 0.2 * i, 0.2 * i + 0.15);
+        }
+
+        [Fact]
+        public void ProcedureInfoGivesTheProceduresNameAndKeepsTheRemarks()
+        {
+            var procedure = new ExtendedSequence { Text = "Corrosion test" };
+            var info = Catalogue.Create<ProcedureInfoCommand>("ProcedureInfoCommand");
+            info.CommandParameters13[ProcedureInfoCommand.RemarksParameter].Value = "Sample A" + Environment.NewLine + "pH 7";
+            procedure.Commands.Add(info);
+
+            procedure.Start();
+
+            Assert.Equal("Corrosion test", info.CommandParameters13[ProcedureInfoCommand.ProcedureNameParameter].Value);
+            Assert.Equal(DateTime.Now.ToShortDateString(), info.CommandParameters13[ProcedureInfoCommand.DateParameter].Value);
+            Assert.Equal(new[] { "Sample A", "pH 7" }, procedure.Remarks);
         }
     }
 }
