@@ -1,7 +1,10 @@
 using System;
+using System.Data;
 using System.Diagnostics;
-using System.IO;
+using System.Globalization;
+using System.Text;
 using System.Threading;
+using LanvaVan;
 using LanvaVan.Maths.Commands;
 using LanvaVan.Maths.Generators;
 using LanvaVan.Shared.Commands;
@@ -19,14 +22,17 @@ namespace Tests.Commands
     [Collection("Console")]
     public class UtilityCommandTests
     {
-        private static string Run(ExecCommandSequence sequence)
+        /// <summary>Runs the procedure and gives the message the write command had at each of its runs.</summary>
+        private static string Run(ExecCommandSequence sequence, ExecCommandConsoleWrite write)
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try { sequence.Start(); }
-            finally { Console.SetOut(console); }
-            return output.ToString();
+            var seen = new StringBuilder();
+            write.CommandStateChanged += (s, e) =>
+            {
+                if (e.CommandState == CommandState.Done)
+                    seen.Append(write.Message).Append(';');
+            };
+            sequence.Start();
+            return seen.ToString();
         }
 
         [Fact]
@@ -39,12 +45,12 @@ namespace Tests.Commands
             values.Add(4.0);
             var foreachCommand = Catalogue.Create<ExecCommandForeach>("ExecCommandForeach");
             foreachCommand.Values = new Range(values);
-            var write = new ExecCommandConsoleWrite { FormatString = "{0};" };
+            var write = new ExecCommandConsoleWrite();
             write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13[ExecCommandForeach.ParameterNames.ParameterToSet]);
             foreachCommand.Commands.Add(write);
             sequence.Commands.Add(foreachCommand);
 
-            Assert.Equal("1.5;2.5;4;", Run(sequence));
+            Assert.Equal("1.5;2.5;4;", Run(sequence, write));
             Assert.Equal(CommandState.Done, sequence.CommandState);
         }
 
@@ -54,7 +60,7 @@ namespace Tests.Commands
             var sequence = new ExecCommandSequence("procedure");
             var repeat = Catalogue.Create<ExecCommandRepeatCount>("ExecCommandRepeatCount");
             repeat.NrOfRepeats = 3;
-            var write = new ExecCommandConsoleWrite("0") { FormatString = "{0};" };
+            var write = new ExecCommandConsoleWrite("0");
             var increment = Catalogue.Create<ExecCommandIncrementParameter>("ExecCommandIncrementParameter");
             increment.IncrementValue = 0.5;
             increment.CommandParameters13[ExecCommandIncrementParameter.ParameterNames.Parameter1ToIncrement]
@@ -63,7 +69,7 @@ namespace Tests.Commands
             repeat.Commands.Add(increment);
             sequence.Commands.Add(repeat);
 
-            Assert.Equal("0;0.5;1;", Run(sequence));
+            Assert.Equal("0;0.5;1;", Run(sequence, write));
             Assert.Equal("1.5", write.Message);
         }
 
@@ -103,9 +109,62 @@ namespace Tests.Commands
             sequence.Commands.Add(source);
             sequence.Commands.Add(parser);
 
-            Run(sequence);
+            sequence.Start();
 
             Assert.Equal("E = 0.25 V, run 7", parser.CommandParameters13[TextParserCommand.ParameterNames.Value].ValueAsString);
+        }
+
+        [Fact]
+        public void AMultiParameterForeachRunsOncePerRowWithTheRowsValuesLinkedIn()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var table = new DataTable();
+            table.Columns.Add("E", typeof(double));
+            table.Columns.Add("Sample", typeof(string));
+            table.Rows.Add(0.1, "A");
+            table.Rows.Add(0.2, "B");
+            var foreachCommand = Catalogue.Create<ExecCommandMultiParamForeach>("ExecCommandMultiParamForeach");
+            foreachCommand.Table = table;
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13["Sample"]);
+            foreachCommand.Commands.Add(write);
+            sequence.Commands.Add(foreachCommand);
+
+            Assert.Equal("A;B;", Run(sequence, write));
+        }
+
+        [Fact]
+        public void ATimedRepeatStartsItsPassesAtItsInterval()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var repeat = Catalogue.Create<ExecCommandTimedRepeat>("ExecCommandTimedRepeat");
+            repeat.Duration = 0.6;
+            repeat.IntervalTime = 0.2;
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].LinkTo(repeat.CommandParameters13[ExecCommandTimedRepeat.ParameterNames.Time]);
+            repeat.Commands.Add(write);
+            sequence.Commands.Add(repeat);
+
+            var times = Run(sequence, write).TrimEnd(';').Split(';');
+
+            Assert.Equal(3, times.Length);
+            for (int i = 0; i < 3; i++)
+                Assert.InRange(double.Parse(times[i], CultureInfo.CurrentCulture), 0.2 * i, 0.2 * i + 0.15);
+        }
+
+        [Fact]
+        public void ProcedureInfoGivesTheProceduresNameAndKeepsTheRemarks()
+        {
+            var procedure = new ExtendedSequence { Text = "Corrosion test" };
+            var info = Catalogue.Create<ProcedureInfoCommand>("ProcedureInfoCommand");
+            info.CommandParameters13[ProcedureInfoCommand.RemarksParameter].Value = "Sample A" + Environment.NewLine + "pH 7";
+            procedure.Commands.Add(info);
+
+            procedure.Start();
+
+            Assert.Equal("Corrosion test", info.CommandParameters13[ProcedureInfoCommand.ProcedureNameParameter].Value);
+            Assert.Equal(DateTime.Now.ToShortDateString(), info.CommandParameters13[ProcedureInfoCommand.DateParameter].Value);
+            Assert.Equal(new[] { "Sample A", "pH 7" }, procedure.Remarks);
         }
     }
 }
