@@ -333,6 +333,17 @@ namespace LanvaVan.Shared
       vfree = 0;
       vtotal = 0;
       gcused = 0;
+      if (Environment.OSVersion.Platform == PlatformID.Unix)
+      {
+        // Mono has no WMI: the same figures (in kilobytes) come from /proc/meminfo, virtual
+        // memory being memory and swap together.
+        var info = System.IO.File.ReadAllLines("/proc/meminfo").Select(l => l.Split(':'))
+          .ToDictionary(p => p[0], p => ulong.Parse(p[1].Trim().Split(' ')[0]));
+        vfree = info["MemAvailable"] + info["SwapFree"];
+        vtotal = info["MemTotal"] + info["SwapTotal"];
+        gcused = (ulong)GC.GetTotalMemory(false) / 1024;
+        return;
+      }
       ManagementClass mclass = new ManagementClass("Win32_OperatingSystem");
       foreach (ManagementObject mo in mclass.GetInstances())
       {

@@ -9,8 +9,10 @@ namespace LanvaVan.Shared
     {
         public int PlotIndex { get; set; }
 
+        // Held as object so the class loads where WPF's PresentationCore is missing (Mono); only
+        // reading Image needs it.
         [NonSerialized]
-        private BitmapImage _image;
+        private object _image;
 
         /// <summary>
         /// Gets or sets the PNG compressed Image. As the Image is a static preview for
@@ -38,7 +40,7 @@ namespace LanvaVan.Shared
             get
             {
                 if (_image != null || PngImageBytes == null || PngImageBytes.Length == 0)
-                    return _image;
+                    return (BitmapImage)_image;
 
                 var bi = new BitmapImage();
                 using (var ms = new MemoryStream(PngImageBytes))
@@ -56,7 +58,7 @@ namespace LanvaVan.Shared
 
                 bi.Freeze();
                 _image = bi;
-                return _image;
+                return bi;
             }
         }
 

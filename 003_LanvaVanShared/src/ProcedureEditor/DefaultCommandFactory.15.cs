@@ -112,7 +112,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // first member access below throws.
             FHCyclicVoltammetry2 command = DefaultFromViewData(viewdata) as FHCyclicVoltammetry2;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsIvsE") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot0, "Z", command, "ScanNumber");
             command.Commands.Add(plot0);
@@ -185,7 +185,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHCyclicVoltammetry2 command = DefaultFromViewData(viewdata) as FHCyclicVoltammetry2;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsI") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "ScanNumber");
             command.Commands.Add(plot0);
@@ -200,12 +200,12 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHCyclicVoltammetryConstantPower command = DefaultFromViewData(viewdata) as FHCyclicVoltammetryConstantPower;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsP") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "ScanNumber");
             command.Commands.Add(plot0);
             SignalSetCommand plot1 = DefaultFromFactory("PlotsIvsP") as SignalSetCommand;
-            SafeLinkTo(plot1, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot1, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot1, "Y", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot1, "Z", command, "ScanNumber");
             command.Commands.Add(plot1);
@@ -216,12 +216,12 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHCyclicVoltammetryConstantResistance command = DefaultFromViewData(viewdata) as FHCyclicVoltammetryConstantResistance;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsR") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "ScanNumber");
             command.Commands.Add(plot0);
             SignalSetCommand plot1 = DefaultFromFactory("PlotsIvsR") as SignalSetCommand;
-            SafeLinkTo(plot1, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot1, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot1, "Y", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot1, "Z", command, "ScanNumber");
             command.Commands.Add(plot1);
@@ -326,7 +326,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHLinearSweep command = DefaultFromViewData(viewdata) as FHLinearSweep;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsIvsE") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcCurrent");
             // Sweep plots use time as Z, where the cyclic methods use scan number.
             SafeLinkTo(plot0, "Z", command, "CalcTime");
@@ -338,7 +338,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHLinearSweepGalvanostatic command = DefaultFromViewData(viewdata) as FHLinearSweepGalvanostatic;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsI") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "CalcTime");
             command.Commands.Add(plot0);
@@ -349,12 +349,12 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHLinearSweepConstantPower command = DefaultFromViewData(viewdata) as FHLinearSweepConstantPower;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsP") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "CalcTime");
             command.Commands.Add(plot0);
             SignalSetCommand plot1 = DefaultFromFactory("PlotsIvsP") as SignalSetCommand;
-            SafeLinkTo(plot1, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot1, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot1, "Y", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot1, "Z", command, "CalcTime");
             command.Commands.Add(plot1);
@@ -365,12 +365,12 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHLinearSweepConstantResistance command = DefaultFromViewData(viewdata) as FHLinearSweepConstantResistance;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsR") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "CalcTime");
             command.Commands.Add(plot0);
             SignalSetCommand plot1 = DefaultFromFactory("PlotsIvsR") as SignalSetCommand;
-            SafeLinkTo(plot1, "X", command, "Calc" + SystemSignal.Potential);
+            SafeLinkTo(plot1, "X", command, "EI_0.Calc" + SystemSignal.Potential);
             SafeLinkTo(plot1, "Y", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot1, "Z", command, "CalcTime");
             command.Commands.Add(plot1);

@@ -1,0 +1,44 @@
+using System.Linq;
+using System.Windows.Forms;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.FunctionHandlers;
+using LanvaVan.Renteria.Levels;
+using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Shared
+{
+    /// <summary>The command catalogue and the standard procedures the procedure editor builds.</summary>
+    public class ProcedureCatalogueTests
+    {
+        static ProcedureCatalogueTests() => SharedSetup.Ensure();
+
+        [Fact]
+        public void TheFactoryBuildsACyclicVoltammetryStaircaseAndAChronoProcedureWithTheirPlots()
+        {
+            var cv = (FHCyclicVoltammetry2)DefaultCommandFactory.DefaultFromFactory("FHCyclicVoltammetry2");
+            var plot = cv.Commands.OfType<ICommand>().Single();
+            Assert.Equal("FHCyclicVoltammetry2", cv.ViewDataID);
+            Assert.Same(cv.CommandParameters13["EI_0.CalcCurrent"].Parameter, plot.CommandParameters13["Y"].Parameter);
+            Assert.True(cv.CommandParameters13.Contains("Scanrate"));
+            Assert.True(cv.CommandParameters13.Contains("Upper vertex"));
+
+            var chrono = (RecordLevelsContainer)DefaultCommandFactory.DefaultFromFactory("Levels");
+            var chronoPlot = chrono.Commands.OfType<ICommand>().Single();
+            Assert.Same(chrono.CommandParameters13["EI_0.CalcCurrent"].Parameter, chronoPlot.CommandParameters13["Y"].Parameter);
+        }
+
+        [Fact]
+        public void TheCatalogueHoldsTheDeviceAndAnalysisCommandsInTheirGroups()
+        {
+            var tree = new TreeView();
+            DefaultCommandFactory.DefaultCommandsNodes(tree.Nodes);
+
+            var groups = tree.Nodes.Cast<TreeNode>().ToDictionary(g => g.Text, g => g.Nodes.Cast<TreeNode>().Select(n => n.Name.Split('+')[0]).ToList());
+            Assert.Contains("ExecCommandWelderenStart", groups["External devices"]);
+            Assert.Contains("KronigKramersCommand", groups.Values.Single(g => g.Contains("FitAndSimulationCommand")));
+            Assert.Contains("FHCyclicVoltammetry2", groups.Values.Single(g => g.Contains("FHLinearSweep")));
+        }
+    }
+}
