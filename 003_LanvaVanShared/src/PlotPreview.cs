@@ -9,8 +9,8 @@ namespace LanvaVan.Shared
     {
         public int PlotIndex { get; set; }
 
-        // Held as object so the class loads where WPF's PresentationCore is missing (Mono); only
-        // reading Image needs it.
+        // Held and returned as object (a BitmapImage) so the class loads and serializes where WPF's
+        // PresentationCore is missing (Mono); only reading Image needs it.
         [NonSerialized]
         private object _image;
 
@@ -35,12 +35,12 @@ namespace LanvaVan.Shared
         /// Decoded lazily from PngImageBytes and cached. The cache is cleared whenever the bytes
         /// change. Null or empty bytes return null.
         /// </summary>
-        public BitmapImage Image
+        public object Image
         {
             get
             {
                 if (_image != null || PngImageBytes == null || PngImageBytes.Length == 0)
-                    return (BitmapImage)_image;
+                    return _image;
 
                 var bi = new BitmapImage();
                 using (var ms = new MemoryStream(PngImageBytes))
