@@ -59,7 +59,7 @@ namespace LanvaVan.Shared
 
                 bi.Freeze();
                 _image = bi;
-                return _image;
+                return bi;
             }
         }
 
