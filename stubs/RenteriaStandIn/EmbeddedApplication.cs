@@ -28,6 +28,15 @@ namespace RenteriaStandIn
         /// <summary>The bytes of a parameter buffer.</summary>
         public byte[] Buffer = new byte[0];
 
+        /// <summary>Objects added to this one (a sequencer's function handlers, a collection's buffers).</summary>
+        public readonly List<int> Items = new List<int>();
+
+        /// <summary>Parameters of a function handler by index.</summary>
+        public readonly Dictionary<int, int> Parameters = new Dictionary<int, int>();
+
+        /// <summary>The function a function handler runs.</summary>
+        public int FunctionId;
+
         public long IntValue(int index)
         {
             byte[] v;
@@ -68,6 +77,7 @@ namespace RenteriaStandIn
             Eeprom = CreateEeprom(serialNumber);
             AddFrameworkFunctions();
             AddInstrumentFunctions();
+            AddSequencerFunctions();
         }
 
         public int SerialNumber { get; private set; }
@@ -108,8 +118,9 @@ namespace RenteriaStandIn
                     Trace("unknown", group, function, args);
                     return FunctionBlockReader.InvalidGroupOrFunction;
                 }
+                string before = args.ToString();
                 int status = f(args);
-                Trace("", group, function, args);
+                Trace(before + " ->", group, function, args);
                 return status;
             }
         }
@@ -219,6 +230,8 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
+            if (GetSequencerValue(o, index, ref value))
+                return S_OK;
             byte[] stored;
             if (o.Values.TryGetValue(index, out stored))
                 value = (byte[])stored.Clone();
@@ -233,6 +246,7 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
+            SetSequencerValue(o, index, value);
             return S_OK;
         }
 

@@ -133,7 +133,14 @@ namespace RenteriaStandIn
             // first, result last), DAC setpoint (handle in slot 4), parameter of a property
             // (slot 1) and of a setpoint (slot 0), property buffer, buffer collection, segment item.
             AddCreate(8, 0, 0, 1);
-            Add(8, 1, a => { a.SetInt(0, Create(8, 1).Handle); return Result(a, a.Count - 1, S_OK); });
+            Add(8, 1, a =>
+            {
+                EmbeddedObject calc = Create(8, 1);
+                calc.Values[CalcSource] = Pad(BitConverter.GetBytes((int)a.Int(0)));
+                calc.Values[CalcType] = Pad(BitConverter.GetBytes((int)a.Int(4)));
+                a.SetInt(0, calc.Handle);
+                return Result(a, a.Count - 1, S_OK);
+            });
             AddCreate(8, 2, 4);
             AddCreate(8, 3, 1);
             AddCreate(8, 4, 0);
@@ -172,6 +179,7 @@ namespace RenteriaStandIn
             AddRelease(18, 53);
             AddGetSet(18, 54, 55);
             AddGetSet(18, 89, 90);
+            AddRelease(18, 88);
             // The EI's setpoint: get 30 (EI, value, value, result), set 31 (EI, setpoint, value,
             // value applied, result).
             Add(18, 30, a => { a.SetReal(1, ResultingSetpoint()); a.SetReal(2, ResultingSetpoint()); return Result(a, 3, S_OK); });
@@ -181,8 +189,10 @@ namespace RenteriaStandIn
             AddCreate(18, 101, 2);
         }
 
+        // Where a calc property keeps the raw property it was made from and its type (5: time).
+        private const int CalcSource = -1, CalcType = -2, CalcTypeTime = 5;
         private const int RawValue = 3, RawChannel = 0, RawSource = 2, SourceAdc164 = 20;
-        private const int SamplerSampleNow = 3;
+        private const int SamplerSampleNow = 3, CollectionAdd = 0, CollectionRemove = 1;
         private const int AdcPotentialChannel = 0, AdcCurrentChannel = 1;
 
         /// <summary>The current range's full scale in A (1 V at the current follower).</summary>
@@ -332,6 +342,15 @@ namespace RenteriaStandIn
         private bool SetInstrumentValue(EmbeddedObject o, int index, byte[] value, out int rv)
         {
             rv = S_OK;
+            if (o.Group == 8 && o.CreateFunction == 6 && (index == CollectionAdd || index == CollectionRemove))
+            {
+                // A property buffer collection: add 0, remove 1.
+                int handle = BitConverter.ToInt32(value, 0);
+                o.Items.Remove(handle);
+                if (index == CollectionAdd)
+                    o.Items.Add(handle);
+                return true;
+            }
             if (o.Group == 18 && o.CreateFunction == 3 && index == SamplerSampleNow)
             {
                 SampleNow();

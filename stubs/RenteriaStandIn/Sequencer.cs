@@ -1,0 +1,141 @@
+// Stand-in for the embedded sequencer and its function handlers: the sequencer keeps the function
+// handlers added to it and, when started, runs them one after the other and reports itself idle;
+// a function handler keeps its parameters by index and, when run, does its technique on the dummy
+// cell at once and reports itself done (see Techniques.cs).
+using System;
+using System.Collections.Generic;
+
+namespace RenteriaStandIn
+{
+    public partial class EmbeddedApplication
+    {
+        // Sequencer values (ESequencer.index_...) and function handler values (EFunctionHandler.Value_index_...).
+        private const int SequencerState = 1, SequencerAddFunction = 30, SequencerClear = 31, SequencerStart = 32,
+            SequencerActiveFunctionHandler = 37, SequencerActiveBackgroundFunctionHandler = 39;
+        private const int StateIdle = 0;
+        private const int HandlerCommandState = 22, HandlerIsExecuting = 23;
+        private const int CommandStateEmbeddedDone = 4;
+
+        private void AddSequencerFunctions()
+        {
+            // Sequencer (group 6): create (handle, procedure count), release, values set 34/get 35.
+            AddCreate(6, 0, 0);
+            AddRelease(6, 1);
+            AddGetSet(6, 35, 34);
+            // Function handlers: create (function id, handle, result), parameter get (handler,
+            // index, parameter, result) and set, start (handler, result), release, interrupt
+            // (handler, state, result), shut down (handler, result), values set 36/get 37.
+            Add(6, 11, a =>
+            {
+                EmbeddedObject fh = Create(6, 11);
+                fh.FunctionId = (int)a.Int(0);
+                a.SetInt(1, fh.Handle);
+                return Result(a, 2, S_OK);
+            });
+            Add(6, 12, a =>
+            {
+                EmbeddedObject fh = Find(a.Int(0));
+                if (fh == null)
+                    return Result(a, 3, E_NOINTERFACE);
+                int index = (int)a.Int(1);
+                int handle;
+                if (!fh.Parameters.TryGetValue(index, out handle) || Find(handle) == null)
+                {
+                    handle = Create(9, 0).Handle;
+                    fh.Parameters[index] = handle;
+                }
+                a.SetInt(2, handle);
+                return Result(a, 3, S_OK);
+            });
+            Add(6, 13, a =>
+            {
+                EmbeddedObject fh = Find(a.Int(0));
+                if (fh == null)
+                    return Result(a, 3, E_NOINTERFACE);
+                fh.Parameters[(int)a.Int(1)] = (int)a.Int(2);
+                return Result(a, 3, S_OK);
+            });
+            Add(6, 14, a =>
+            {
+                EmbeddedObject fh = Find(a.Int(0));
+                if (fh != null)
+                    RunFunctionHandler(fh);
+                a.SetInt(1, fh == null ? 1 : 0);
+                return 0;
+            });
+            AddRelease(6, 17);
+            Add(6, 5, a => Result(a, 2, S_OK));
+            Add(6, 32, a => { a.SetInt(1, 0); return 0; });
+            AddGetSet(6, 37, 36);
+
+            // Options (group 19): created with (handle) by 1 and 9..14, parameters get 5 and set
+            // 6 as for function handlers, values get 7/set 8; they take no part in the model.
+            foreach (short create in new short[] { 1, 9, 10, 11, 12, 13, 14 })
+                AddCreate(19, create, 0);
+            Add(19, 5, a => { a.SetInt(2, Create(9, 0).Handle); return Result(a, 3, S_OK); });
+            Add(19, 6, a => Result(a, 3, S_OK));
+            AddGetSet(19, 7, 8);
+            // Linked lists of get/set values (group 0: create 22, values get 20/set 21) and
+            // their property elements (group 6: create 38, release 39, values set 40/get 41).
+            AddCreate(0, 22, 0);
+            AddGetSet(0, 20, 21);
+            AddCreate(6, 38, 0);
+            AddRelease(6, 39);
+            AddGetSet(6, 41, 40);
+        }
+
+        private bool GetSequencerValue(EmbeddedObject o, int index, ref byte[] value)
+        {
+            if (o.Group != 6)
+                return false;
+            if (o.CreateFunction == 11 && index == HandlerIsExecuting)
+                value = new byte[8];
+            else if (o.CreateFunction == 11 && index == HandlerCommandState)
+                value = Pad(BitConverter.GetBytes(o.Values.ContainsKey(-HandlerCommandState) ? CommandStateEmbeddedDone : 0));
+            else if (o.CreateFunction == 0 && (index == SequencerActiveFunctionHandler || index == SequencerActiveBackgroundFunctionHandler))
+                value = new byte[8];
+            else if (o.CreateFunction == 0 && index == SequencerClear)
+                o.Items.Clear();
+            else
+                return false;
+            return true;
+        }
+
+        private bool SetSequencerValue(EmbeddedObject o, int index, byte[] value)
+        {
+            if (o.Group != 6 || o.CreateFunction != 0)
+                return false;
+            if (index == SequencerAddFunction)
+            {
+                o.Items.Add(BitConverter.ToInt32(value, 0));
+                return true;
+            }
+            if (index == SequencerStart)
+            {
+                foreach (int handle in o.Items)
+                {
+                    EmbeddedObject fh = Find(handle);
+                    if (fh != null)
+                        RunFunctionHandler(fh);
+                }
+                o.Values[SequencerState] = Pad(BitConverter.GetBytes(StateIdle));
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>Runs a function handler's technique and marks it done.</summary>
+        private void RunFunctionHandler(EmbeddedObject fh)
+        {
+            RunTechnique(fh);
+            fh.Values[-HandlerCommandState] = new byte[8];
+        }
+
+        /// <summary>The parameter object of a function handler's parameter index, or null.</summary>
+        private EmbeddedObject Parameter(EmbeddedObject fh, int index)
+        {
+            int handle;
+            return fh.Parameters.TryGetValue(index, out handle) ? Find(handle) : null;
+        }
+    }
+}
