@@ -161,6 +161,17 @@ namespace LanvaVan.Renteria.Sdk
             renteria.InstrumentType = RenteriaConnection.RenteriaConnection_sdk.RenteriaConnectionInfo.Instrument;
             renteria.InitializeMinimal(RenteriaConnection.RenteriaConnection_sdk);
 
+            // Without a setup file of its own, the instrument's setup file is written once by the
+            // automatic configuration and used from then on.
+            if (string.IsNullOrEmpty(HardwareSetupFile))
+            {
+                var config = new LanvaVan.Renteria.RenteriaHardware.AutoConfigHardware(
+                    LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource(),
+                    RenteriaConnection.RenteriaConnection_sdk.RenteriaConnectionInfo.InstrumentId);
+                config.AutoConfigIfNeeded();
+                HardwareSetupFile = config.Filename;
+            }
+
             RenteriaInstrument = RenteriaFactory.CreateInstrument(HardwareSetupFile);
             renteria.RegisterInstrument(RenteriaInstrument);
 

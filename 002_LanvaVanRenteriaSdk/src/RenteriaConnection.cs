@@ -49,6 +49,9 @@ namespace LanvaVan.Renteria.Sdk
             if (RenteriaConnection_sdk == null)
                 RenteriaConnection_sdk = FindConnection(serial);
             RenteriaConnection_sdk.Connect();
+            // A connection given to the constructor has not read its EEPROM yet; registration
+            // needs the serial number from it.
+            RenteriaConnection_sdk.ReadAndCacheEEProm();
         }
 
         private Apk.RenteriaConnection FindConnection(string serial)

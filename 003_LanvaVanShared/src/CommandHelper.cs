@@ -333,7 +333,17 @@ namespace LanvaVan.Shared
       vfree = 0;
       vtotal = 0;
       gcused = 0;
-      ManagementClass mclass = new ManagementClass("Win32_OperatingSystem");
+      ManagementClass mclass;
+      try
+      {
+        mclass = new ManagementClass("Win32_OperatingSystem");
+      }
+      catch (NotImplementedException)
+      {
+        // No WMI (Mono): the system figures stay 0, only the GC figure is given.
+        gcused = (ulong)GC.GetTotalMemory(false) / 1024;
+        return;
+      }
       foreach (ManagementObject mo in mclass.GetInstances())
       {
         pfree = (ulong)mo.Properties["FreePhysicalMemory"].Value;

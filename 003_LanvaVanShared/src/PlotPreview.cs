@@ -9,8 +9,10 @@ namespace LanvaVan.Shared
     {
         public int PlotIndex { get; set; }
 
+        // Held and returned as object (a BitmapImage), so the class loads and serializes where WPF
+        // is missing (Mono); only reading Image needs WPF.
         [NonSerialized]
-        private BitmapImage _image;
+        private object _image;
 
         /// <summary>
         /// Gets or sets the PNG compressed Image. As the Image is a static preview for
@@ -33,7 +35,7 @@ namespace LanvaVan.Shared
         /// Decoded lazily from PngImageBytes and cached. The cache is cleared whenever the bytes
         /// change. Null or empty bytes return null.
         /// </summary>
-        public BitmapImage Image
+        public object Image
         {
             get
             {
@@ -56,7 +58,7 @@ namespace LanvaVan.Shared
 
                 bi.Freeze();
                 _image = bi;
-                return _image;
+                return bi;
             }
         }
 

@@ -13,7 +13,10 @@ namespace RenteriaStandIn
         private const int SequencerState = 1, SequencerAddFunction = 30, SequencerClear = 31, SequencerStart = 32,
             SequencerActiveFunctionHandler = 37, SequencerActiveBackgroundFunctionHandler = 39;
         private const int StateIdle = 0;
-        private const int HandlerCommandState = 22, HandlerIsExecuting = 23;
+        private const int HandlerCommandState = 22, HandlerIsExecuting = 23, HandlerPreList = 25, HandlerPostList = 26, HandlerOwnList = 3;
+        // Linked lists (LinkedListEmb) and get/set value objects (GetSetValueEmb).
+        private const int ListAddEnd = 1, ListClear = 10;
+        private const int GetSetTarget = 1, GetSetValueId = 4, GetSetValue = 5, GetSetExecute = 6, GetSetExecuteSetValue = 8;
         private const int CommandStateEmbeddedDone = 4;
 
         private void AddSequencerFunctions()
@@ -29,6 +32,9 @@ namespace RenteriaStandIn
             {
                 EmbeddedObject fh = Create(6, 11);
                 fh.FunctionId = (int)a.Int(0);
+                // A get/set values handler brings its own list of get/set values.
+                if (fh.FunctionId == FunctionGetSetValues)
+                    fh.Values[HandlerOwnList] = Pad(BitConverter.GetBytes(Create(0, 22).Handle));
                 a.SetInt(1, fh.Handle);
                 return Result(a, 2, S_OK);
             });
@@ -103,6 +109,19 @@ namespace RenteriaStandIn
 
         private bool SetSequencerValue(EmbeddedObject o, int index, byte[] value)
         {
+            if (o.Group == 0 && o.CreateFunction == 22 && (index == ListAddEnd || index == ListClear))
+            {
+                if (index == ListClear)
+                    o.Items.Clear();
+                else
+                    o.Items.Add(BitConverter.ToInt32(value, 0));
+                return true;
+            }
+            if (o.Group == 0 && o.CreateFunction == 19 && (index == GetSetExecute || index == GetSetExecuteSetValue))
+            {
+                ExecuteGetSetValue(o);
+                return true;
+            }
             if (o.Group != 6 || o.CreateFunction != 0)
                 return false;
             if (index == SequencerAddFunction)
@@ -124,11 +143,36 @@ namespace RenteriaStandIn
             return false;
         }
 
-        /// <summary>Runs a function handler's technique and marks it done.</summary>
+        /// <summary>Runs a function handler: its list of get/set values before, its technique,
+        /// its list after; then marks it done.</summary>
         private void RunFunctionHandler(EmbeddedObject fh)
         {
+            ExecuteList(Find(fh.IntValue(HandlerPreList)));
             RunTechnique(fh);
+            ExecuteList(Find(fh.IntValue(HandlerPostList)));
             fh.Values[-HandlerCommandState] = new byte[8];
+        }
+
+        /// <summary>Sets each get/set value of a linked list on its target.</summary>
+        private void ExecuteList(EmbeddedObject list)
+        {
+            if (list == null)
+                return;
+            foreach (int handle in list.Items.ToArray())
+            {
+                EmbeddedObject getSetValue = Find(handle);
+                if (getSetValue != null)
+                    ExecuteGetSetValue(getSetValue);
+            }
+        }
+
+        /// <summary>A get/set value object sets its value on its target's value id.</summary>
+        private void ExecuteGetSetValue(EmbeddedObject getSetValue)
+        {
+            EmbeddedObject target = Find(getSetValue.IntValue(GetSetTarget));
+            byte[] value;
+            if (target != null && getSetValue.Values.TryGetValue(GetSetValue, out value))
+                SetValue(target, (int)getSetValue.IntValue(GetSetValueId), (byte[])value.Clone());
         }
 
         /// <summary>The parameter object of a function handler's parameter index, or null.</summary>

@@ -12,6 +12,18 @@ namespace RenteriaStandIn
     {
         /// <summary>Cyclic voltammetry (also linear sweeps, which use the same function).</summary>
         public const int FunctionCyclicVoltammetry = 0x30106;
+        /// <summary>Sets a list of get/set values (also switching the cell).</summary>
+        public const int FunctionGetSetValues = 0x10105;
+        /// <summary>Sets a setpoint of the EI.</summary>
+        public const int FunctionSetSetpoint = 0x20201;
+        /// <summary>A level: measures a number of points at an interval (chrono methods, pre current ranging).</summary>
+        public const int FunctionLevel = 0x30301;
+        /// <summary>Samples the signals once.</summary>
+        public const int FunctionSample = 0x30201;
+
+        // Parameter indices of the set setpoint handler and of a level.
+        private const int SetSetpointInput = 1, SetSetpointValue = 2;
+        private const int LevelIntervalTime = 0, LevelTotalPoints = 1, LevelSignalBuffers = 4, LevelNrOfPoints = 5;
 
         // Parameter indices of the cyclic voltammetry handler.
         private const int CvStart = 0, CvUpperVertex = 1, CvLowerVertex = 2, CvStep = 3, CvIntervalTime = 4,
@@ -27,6 +39,20 @@ namespace RenteriaStandIn
             {
                 case FunctionCyclicVoltammetry:
                     RunCyclicVoltammetry(fh);
+                    break;
+                case FunctionGetSetValues:
+                    ExecuteList(Find(fh.IntValue(HandlerOwnList)));
+                    break;
+                case FunctionSetSetpoint:
+                    EmbeddedObject input = Parameter(fh, SetSetpointInput);
+                    if (input != null)
+                        SetSetpoint((long)input.DoubleValue(0), Number(fh, SetSetpointValue));
+                    break;
+                case FunctionLevel:
+                    RunLevel(fh);
+                    break;
+                case FunctionSample:
+                    SampleNow();
                     break;
             }
         }
@@ -98,10 +124,44 @@ namespace RenteriaStandIn
                 SetSetpoint((int)input.DoubleValue(0), staircase[staircase.Count - 1]);
         }
 
-        /// <summary>Writes the applied setpoints and, for each, the samples of the dummy cell.</summary>
-        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval)
+        /// <summary>A level keeps the EI as it is and measures its points.</summary>
+        private void RunLevel(EmbeddedObject fh)
         {
-            EmbeddedObject words = Parameter(fh, setpointBufferIndex);
+            double potential, current;
+            CellState(out potential, out current);
+            int points = (int)Math.Round(Number(fh, LevelTotalPoints));
+            List<double> levels = new List<double>();
+            for (int i = 0; i < Math.Min(points, BufferCapacity(fh, LevelSignalBuffers)); i++)
+                levels.Add(potential);
+            FillBuffers(fh, -1, LevelSignalBuffers, levels, Number(fh, LevelIntervalTime), current);
+            SetNumber(fh, LevelNrOfPoints, levels.Count);
+        }
+
+        /// <summary>The number of points the signal buffers of a handler hold.</summary>
+        private int BufferCapacity(EmbeddedObject fh, int signalBuffersIndex)
+        {
+            EmbeddedObject collectionParameter = Parameter(fh, signalBuffersIndex);
+            EmbeddedObject collection = collectionParameter == null ? null : Find((long)collectionParameter.DoubleValue(0));
+            int capacity = 0;
+            if (collection != null)
+            {
+                foreach (int handle in collection.Items)
+                {
+                    EmbeddedObject propertyBuffer = Find(handle);
+                    EmbeddedObject buffer = propertyBuffer == null ? null : Find(propertyBuffer.IntValue(BufferParameter));
+                    int size = propertyBuffer == null ? 0 : (int)propertyBuffer.IntValue(BufferElementSize);
+                    if (buffer != null && size > 0)
+                        capacity = capacity == 0 ? buffer.Buffer.Length / size : Math.Min(capacity, buffer.Buffer.Length / size);
+                }
+            }
+            return capacity;
+        }
+
+        /// <summary>Writes the applied setpoints and, for each, the samples of the dummy cell.</summary>
+        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval,
+            double? galvanostaticCurrent = null)
+        {
+            EmbeddedObject words = setpointBufferIndex < 0 ? null : Parameter(fh, setpointBufferIndex);
             if (words != null)
             {
                 for (int i = 0; i < setpoints.Count && 2 * i + 1 < words.Buffer.Length; i++)
@@ -126,7 +186,8 @@ namespace RenteriaStandIn
                 for (int i = 0; i < count; i++)
                 {
                     double potential = cellOn ? setpoints[i] : 0;
-                    byte[] element = ElementOf(property, potential, potential / CellResistance, (long)Math.Round(i * interval * 1e6));
+                    double current = galvanostaticCurrent ?? potential / CellResistance;
+                    byte[] element = ElementOf(property, potential, current, (long)Math.Round(i * interval * 1e6));
                     if (element != null)
                         Array.Copy(element, 0, buffer.Buffer, i * size, Math.Min(size, element.Length));
                 }
