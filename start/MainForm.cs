@@ -1,0 +1,367 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using LanvaVan.Communication.External;
+using LanvaVan.Graphics;
+using LanvaVan.Overall.Settings;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Apk;
+using LanvaVan.Renteria.Forms;
+using LanvaVan.Renteria.RenteriaHardware;
+using LanvaVan.Shared;
+using LanvaVan.Shared.Database;
+using LanvaVan.Shared.DataPresentation;
+using LanvaVan.Shared.ElectroChemicalInterface;
+using LanvaVan.Shared.MultiAutolabConfiguration;
+using LanvaVan.Shared.ParameterAssignment;
+using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Shared.Profiles;
+using LanvaVan.Shared.RealtimeParameterUpdates;
+using LanvaVan.Shared.UserLog;
+using LanvaVan.Shared.Validation;
+using LanvaVan.Shared.ViewControllers;
+using LanvaVan.Shared.ViewData;
+using LanvaVan.Utils;
+using LanvaVan.Utils.Sequencer;
+using MadWizard.WinUSBNet;
+using ViewElements = LanvaVan.Shared.ViewControllers.ViewElementTable.ViewElements;
+
+namespace Start
+{
+    /// <summary>
+    /// The main window: the procedure editor, the live views of a run, the data, several
+    /// instruments at once and the user log, one tab each; the menus reach the instrument and the
+    /// settings.
+    /// </summary>
+    public class MainForm : Form
+    {
+        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly NPlot2DPlot[] _plots = Enumerable.Range(0, 4).Select(i => new NPlot2DPlot { Dock = DockStyle.Fill }).ToArray();
+        private readonly ViewElementTable _viewTable = new ViewElementTable();
+        private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
+        private LanvaVan.Renteria.Sdk.Instrument _instrument;
+        private MeasurementEngine2 _engine;
+
+        public ProcedureEditorControl Editor { get; } = new ProcedureEditorControl { Dock = DockStyle.Fill };
+        public DataPresentation Data { get; } = new DataPresentation { Dock = DockStyle.Fill };
+        public static HardwareProfile HardwareProfile { get; } = new HardwareProfile();
+
+        public MainForm()
+        {
+            Text = "LanvaVan";
+            Width = 1200;
+            Height = 800;
+            Editor.FillProcedureBrowserWithFactoryProcedures();
+            Editor.AddLocationToProcedureBrowser(ProcedureDatabase.Instance, "My procedures");
+            Editor.AddLocationToProcedureBrowser(DataDatabase.Instance, "My data");
+            Editor.FillCommandBrowserWithFactoryCommands();
+            Editor.AddLocationToCommandBrowser(CommandDatabase.Instance, "My commands");
+
+            Data.ConvertMethod = Program.Convert;
+            Data.SetActiveProcedure += (s, e) => SetProcedure(new ProcedureDescription(ExecCommandBase.Clone((IExecCommand)((ValueEventArgs)e).Value)));
+            Data.CopyToMeasurementClicked += (s, e) =>
+            {
+                foreach (IDataset dataset in Data.DataDisplayControl.Plot2D.Datasets)
+                    _plots[e.Value - 1].Datasets.Add(dataset);
+                _plots[e.Value - 1].Refresh();
+            };
+            DataDatabase.Instance.NewEventHandler += (s, e) => BeginInvoke((Action)Data.DatabaseViewControl.ShowProcedures);
+
+            var multi = new MAConfigurationControl { Dock = DockStyle.Fill, ProcedureEditorControl = Editor };
+            multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
+            Program.HardwareChanged += () => multi.SetAvailableInstruments(TheRenteria.GetInstances().Select(r => r.GetSerial().SerialUsedInUI).ToList());
+
+            _tabs.TabPages.Add(Page("Procedure editor", Editor));
+            _tabs.TabPages.Add(Page("Measurement", MeasurementView()));
+            _tabs.TabPages.Add(Page("Data", Data));
+            _tabs.TabPages.Add(Page("Multi instrument", multi));
+            _tabs.TabPages.Add(Page("User log", new UserLogListControl { Dock = DockStyle.Fill, Messages = UserLog.Messages }));
+            Controls.Add(_tabs);
+            MainMenuStrip = Menus();
+            Controls.Add(MainMenuStrip);
+
+            MAMeasurementEngine.ViewTable = _viewTable;
+            MAMeasurementEngine.Invoker = this;
+            MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
+            FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
+            FormClosed += (s, e) => Disconnect();
+        }
+
+        private static TabPage Page(string text, Control control)
+        {
+            var page = new TabPage(text);
+            page.Controls.Add(control);
+            return page;
+        }
+
+        /// <summary>The live views a run asks for, in the roles of the view table.</summary>
+        private Control MeasurementView()
+        {
+            var grid = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 2 };
+            grid.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+            grid.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+            grid.RowStyles.Add(new RowStyle(SizeType.Percent, 50));
+            grid.RowStyles.Add(new RowStyle(SizeType.Percent, 50));
+            grid.Controls.AddRange(_plots);
+            var status1 = new Label { Dock = DockStyle.Top };
+            var status2 = new Label { Dock = DockStyle.Top };
+            var pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top };
+            var realtime = new RealtimeDisplay { Dock = DockStyle.Bottom, Height = 120 };
+            var side = new Panel { Dock = DockStyle.Right, Width = 300 };
+            side.Controls.AddRange(new Control[] { realtime, status2, status1, pgDisplay });
+
+            InvokeDelegate invoke = (method, args) => Invoke(method, args);
+            for (int i = 0; i < 4; i++)
+                _viewTable[ViewElements.PeldaDor1 + i] = new PeldaDorController(_plots[i], invoke);
+            _viewTable[ViewElements.ProcedureTreeview] = _procedureTree;
+            _viewTable[ViewElements.PGDisplay] = pgDisplay;
+            _viewTable[ViewElements.ViewElementControl] = realtime;
+            _viewTable[ViewElements.RealtimeDisplay] = realtime;
+            _viewTable[ViewElements.StatusLabel1] = new TextviewControl(status1);
+            _viewTable[ViewElements.StatusLabel2] = new TextviewControl(status2);
+            AddParameterControl(side);
+
+            var view = new Panel { Dock = DockStyle.Fill };
+            view.Controls.AddRange(new Control[] { grid, side, _procedureTree });
+            return view;
+        }
+
+        /// <summary>The realtime parameter control is WPF, which does not run under Mono.</summary>
+        private void AddParameterControl(Control side)
+        {
+            try
+            {
+                var control = new RealtimeParameterUpdateControl();
+                side.Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill, Child = control });
+                _viewTable["RealtimeParameterUpdateControl"] = control;
+            }
+            catch (Exception e)
+            {
+                EcoTrace.TraceError("No realtime parameter control: {0}", e.Message, "MainForm");
+            }
+        }
+
+        private void ClearPlots()
+        {
+            foreach (var plot in _plots)
+                plot.Clear();
+        }
+
+        private MenuStrip Menus()
+        {
+            var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&New", null, (s, e) => SetProcedure(new ProcedureDescription(new LanvaVan.ExtendedSequence("Procedure"))));
+            file.DropDownItems.Add("&Open...", null, (s, e) => Open());
+            file.DropDownItems.Add("&Save", null, (s, e) => Save(Editor.ProcedureDescription.FileName));
+            file.DropDownItems.Add("Save &as...", null, (s, e) => Save(null));
+            file.DropDownItems.Add("Procedure &parameters...", null, (s, e) => new ParametersAssignWindow(Editor.ProcedureDescription.ExecCommand).ShowDialog(this));
+            file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+
+            var measurement = new ToolStripMenuItem("&Measurement");
+            measurement.DropDownItems.Add("&Run", null, (s, e) => Run());
+            measurement.DropDownItems.Add("&Abort", null, (s, e) => _engine?.Abort());
+
+            var instrument = new ToolStripMenuItem("&Instrument");
+            var connect = new ToolStripMenuItem("&Connect");
+            connect.DropDownOpening += (s, e) =>
+            {
+                connect.DropDownItems.Clear();
+                int count = USBDevice.GetDevices(Winusb.DeviceGuid).Length;
+                for (int address = 0; address < count; address++)
+                {
+                    int a = address;
+                    connect.DropDownItems.Add("Instrument " + (address + 1), null, (s2, e2) => Try(() => Connect(a)));
+                }
+            };
+            connect.DropDownItems.Add("(none)");
+            instrument.DropDownItems.Add(connect);
+            instrument.DropDownItems.Add("&Disconnect", null, (s, e) => Disconnect());
+            instrument.DropDownItems.Add("&Hardware setup...", null, (s, e) => Try(EditHardwareSetup));
+            instrument.DropDownItems.Add("&Manual control", null, (s, e) => Try(ShowManualControl));
+            instrument.DropDownItems.Add("&Signals", null, (s, e) => Try(() => new PropertyExplorer(TheRenteria.DefaultInstance.GetInstrument()).Show(this)));
+
+            var tools = new ToolStripMenuItem("&Tools");
+            tools.DropDownItems.Add("&Options...", null, (s, e) => EditOptions());
+            tools.DropDownItems.Add("&External devices...", null, (s, e) => ExternalDeviceSettings());
+            tools.DropDownItems.Add("&View data editor", null, (s, e) => new ViewDataEditor().Show(this));
+
+            return new MenuStrip { Items = { file, measurement, instrument, tools } };
+        }
+
+        private void Try(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(this, e.Message, Text);
+            }
+        }
+
+        private void SetProcedure(ProcedureDescription procedure)
+        {
+            Editor.ProcedureDescription = procedure;
+            _tabs.SelectedIndex = 0;
+        }
+
+        private void Open()
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Procedures (*.nox)|*.nox|All files|*.*" })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    Try(() => SetProcedure(ProcedureDescription.Load(dialog.FileName, true, Program.Convert)));
+        }
+
+        private void Save(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                using (var dialog = new SaveFileDialog { Filter = "Procedures (*.nox)|*.nox", InitialDirectory = ProcedureDatabase.Instance.Location })
+                {
+                    if (dialog.ShowDialog(this) != DialogResult.OK)
+                        return;
+                    fileName = dialog.FileName;
+                }
+            Try(() =>
+            {
+                ProcedureDescriptionDatabase.SaveProcedureDescription(Editor.ProcedureDescription, fileName);
+                Editor.ProcedureDescription.FileName = fileName;
+            });
+        }
+
+        /// <summary>
+        /// Runs a copy of the editor's procedure on the connected instrument with the live views,
+        /// and saves the finished run in the data database.
+        /// </summary>
+        public Task Run()
+        {
+            if (TheRenteria.DefaultInstance == null || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
+                return Task.FromResult(false);
+            var run = new ProcedureDescription(ExecCommandBase.Clone(Editor.ProcedureDescription.ExecCommand));
+            var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
+            instrument.ProcedureDescriptions.Add(run);
+            instrument.RealtimeViewsRequest += (s, e) =>
+            {
+                e.Invoker = this;
+                e.Connect = true;
+                foreach (var key in _viewTable.Keys)
+                    e.ViewTable[key] = _viewTable[key];
+            };
+            _engine = new MeasurementEngine2();
+            _engine.Instruments.Add(instrument);
+            _engine.ValidationEvent += (s, e) => e.Cancel = ShowValidation(e.Results.Values.First());
+            _engine.ExceptionOccured += (s, e) => BeginInvoke((Action)(() => MessageBox.Show(this, e.Value.Message, Text)));
+            ClearPlots();
+            _procedureTree.Procedure = run.ExecCommand;
+            _tabs.SelectedIndex = 1;
+            return _engine.Start().ContinueWith(t =>
+            {
+                run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
+                ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
+            });
+        }
+
+        /// <summary>Errors and warnings of the validation; true when the user cancels the run.</summary>
+        private bool ShowValidation(LanvaVan.Utils.Sequencer.Simulation.SimulatedData data)
+        {
+            using (var form = new ValidationForm(MAMeasurementEngine.ValidationFormTimeOut) { Owner = this })
+            {
+                form.AddValidationResults(Editor.ProcedureDescription.ToString(), data.ResultInfoList, data.MemoryFootPrint);
+                return form.NrOfErrors + form.NrOfWarnings > 0 && form.ShowDialog(this) != DialogResult.OK;
+            }
+        }
+
+        /// <summary>Connects and registers the WinUSB instrument at <paramref name="address"/> through the SDK.</summary>
+        public void Connect(int address)
+        {
+            Disconnect();
+            var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
+            _instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
+            _instrument.Connect();
+            Text = "LanvaVan - " + info.InstrumentId.SerialUsedInUI;
+            HardwareProfile.HardwareSetupChanged();
+            Program.OnHardwareChanged();
+        }
+
+        public void Disconnect()
+        {
+            if (_instrument == null)
+                return;
+            _instrument.Disconnect();
+            _instrument = null;
+            Text = "LanvaVan";
+            Program.OnHardwareChanged();
+        }
+
+        private void EditHardwareSetup()
+        {
+            bool licenseWarning;
+            try
+            {
+                licenseWarning = LanvaVan.Renteria.Ats.NovaRegisteredDataTable.Load().IsUnregisteredOnlyPresent;
+            }
+            catch (Exception)
+            {
+                // The registration table cannot be read: the instrument counts as unregistered.
+                licenseWarning = true;
+            }
+            string file = _instrument?.HardwareSetupFile ?? EcoEnvironment.HardwareSetupFileName();
+            var serial = TheRenteria.DefaultInstance?.Connection.RenteriaConnectionInfo.InstrumentId;
+            using (var setup = new HardwareSetup(file, licenseWarning, serial))
+            {
+                if (setup.ShowDialog(this) != DialogResult.OK || _instrument == null)
+                    return;
+            }
+            var instrument = _instrument;
+            instrument.Disconnect();
+            instrument.Connect();
+            HardwareProfile.HardwareSetupChanged();
+        }
+
+        private void ShowManualControl()
+        {
+            TheRenteria renteria = TheRenteria.DefaultInstance;
+            new BasePgstatWindow((HEI)renteria.GetMainElectrochemicalInterface(), renteria.Connection).Show(this);
+            // The other modules open in the property grid of the signals window.
+            new PropertyExplorer(renteria.GetInstrument()).Show(this);
+        }
+
+        private void EditOptions()
+        {
+            using (var dialog = GeneralSettingsTableEditorHelper.CreateDialog(Settings.GraphicalSettingsOverall))
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                var table = Settings.GraphicalSettingsOverall;
+                GeneralSettingsTableEditorHelper.ApplyGraphicalSettings(table, dialog);
+                Settings.GraphicalSettingsOverall = table;
+            }
+        }
+
+        /// <summary>The settings of the attached external devices, saved under each device's serial.</summary>
+        private void ExternalDeviceSettings()
+        {
+            var devices = new ListBox { Dock = DockStyle.Left, DataSource = ExternalDeviceRepository.Devices.Keys.ToList() };
+            var host = new Panel { Dock = DockStyle.Fill };
+            var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            SettingsControlBase control = null;
+            devices.SelectedIndexChanged += (s, e) => Try(() =>
+            {
+                host.Controls.Clear();
+                IExternalDevice device = ExternalDeviceRepository.Devices[(string)devices.SelectedItem];
+                bool is858 = device is ExternalVelvivelSampleProcessor858;
+                control = device is ExternalVelvivelDosino ? new SettingsControlDosino(device.Settings)
+                    : device is ExternalVelvivelSampleProcessor ? new SettingsControlSampleProcessor(device.Settings, is858, is858)
+                    : (SettingsControlBase)new SettingsControlDefault(device.Settings);
+                control.Dock = DockStyle.Fill;
+                host.Controls.Add(control);
+            });
+            using (var form = new Form { Text = "External devices", Width = 600, Height = 400, AcceptButton = ok, Controls = { host, devices, ok } })
+            {
+                if (form.ShowDialog(this) == DialogResult.OK && control != null)
+                    ExternalDeviceRepository.WriteConfigFile((string)devices.SelectedItem, control.Settings);
+            }
+        }
+    }
+}
