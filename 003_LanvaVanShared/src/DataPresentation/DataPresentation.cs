@@ -1188,8 +1188,10 @@ namespace LanvaVan.Shared.DataPresentation
             else if (e.Control && e.KeyCode == Keys.Y)
                 Redo();
 
-            if (e.KeyCode == Keys.Escape && _popup != null)
-                _popup.Hide();
+            // Hidden through UpdateContextualActionsPopup (no command hides it), so the key
+            // handler itself names no WPF type.
+            if (e.KeyCode == Keys.Escape && _popupWindow != null)
+                UpdateContextualActionsPopup(null, Point.Empty);
 
             if (_dataTreeView.SelectedNode == null)
                 return;
@@ -1420,6 +1422,15 @@ namespace LanvaVan.Shared.DataPresentation
                 return true;
             }
 
+            return AskAndSaveProcedure(pd);
+        }
+
+        /// <summary>
+        /// Asks in a WPF window whether to save the changed procedure. Kept apart so the checks
+        /// above run where WPF is missing (Mono).
+        /// </summary>
+        private bool AskAndSaveProcedure(ProcedureDescription pd)
+        {
             MessageWindowYesNoAll messageWindow = new MessageWindowYesNoAll();
             messageWindow.Question = string.Format("\"{0}\": {1}. {2}", pd.Text, Properties.Resources.DatasetChanged, Properties.Resources.SaveChangesQuestion);
             messageWindow.Title = Properties.Resources.DatasetChanged;
@@ -1937,7 +1948,10 @@ namespace LanvaVan.Shared.DataPresentation
             return null;
         }
 
-        private ContextualActionsPopup _popup;
+        // The popup is a WPF window: held as object so this screen loads where WPF is missing
+        // (Mono); only showing the popup needs it.
+        private object _popupWindow;
+        private ContextualActionsPopup _popup { get => (ContextualActionsPopup)_popupWindow; set => _popupWindow = value; }
         private readonly Stack<UndoRedoAction> _undoStack = new Stack<UndoRedoAction>();
         private readonly Stack<UndoRedoAction> _redoStack = new Stack<UndoRedoAction>();
         private List<ResultInfo> _resultInfoList;
