@@ -9,8 +9,9 @@ namespace LanvaVan.Shared
     {
         public int PlotIndex { get; set; }
 
-        // Held and returned as object (a BitmapImage) so the class loads and serializes where WPF's
-        // PresentationCore is missing (Mono); only reading Image needs it.
+        // Held and returned as object (a BitmapImage): a field or member of a WPF type would stop
+        // the class (and so every procedure description) from loading and saving where WPF does
+        // not run, e.g. under Mono.
         [NonSerialized]
         private object _image;
 
