@@ -120,26 +120,26 @@ namespace Start
             _viewTable[ViewElements.RealtimeDisplay] = realtime;
             _viewTable[ViewElements.StatusLabel1] = new TextviewControl(status1);
             _viewTable[ViewElements.StatusLabel2] = new TextviewControl(status2);
-            AddParameterControl(side);
+            try
+            {
+                AddParameterControl(side);
+            }
+            catch (Exception e)
+            {
+                // The realtime parameter control is WPF, which does not run under Mono.
+                EcoTrace.TraceError("No realtime parameter control: {0}", e.Message, "MainForm");
+            }
 
             var view = new Panel { Dock = DockStyle.Fill };
             view.Controls.AddRange(new Control[] { grid, side, _procedureTree });
             return view;
         }
 
-        /// <summary>The realtime parameter control is WPF, which does not run under Mono.</summary>
         private void AddParameterControl(Control side)
         {
-            try
-            {
-                var control = new RealtimeParameterUpdateControl();
-                side.Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill, Child = control });
-                _viewTable["RealtimeParameterUpdateControl"] = control;
-            }
-            catch (Exception e)
-            {
-                EcoTrace.TraceError("No realtime parameter control: {0}", e.Message, "MainForm");
-            }
+            var control = new RealtimeParameterUpdateControl();
+            side.Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Fill, Child = control });
+            _viewTable["RealtimeParameterUpdateControl"] = control;
         }
 
         private void ClearPlots()
@@ -236,7 +236,7 @@ namespace Start
         /// </summary>
         public Task Run()
         {
-            if (TheRenteria.DefaultInstance == null || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
+            if (_instrument == null || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
                 return Task.FromResult(false);
             var run = new ProcedureDescription(ExecCommandBase.Clone(Editor.ProcedureDescription.ExecCommand));
             var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
@@ -290,6 +290,7 @@ namespace Start
                 return;
             _instrument.Disconnect();
             _instrument = null;
+            TheRenteria.DefaultInstance = Program.Offline;
             Text = "LanvaVan";
             Program.OnHardwareChanged();
         }

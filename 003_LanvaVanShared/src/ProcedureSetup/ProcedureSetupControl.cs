@@ -794,9 +794,8 @@ namespace LanvaVan.Shared.ProcedureSetup
             }
             else if (e.KeyCode == Keys.Escape)
             {
-                if (_popup != null && _popup.IsOpen)
+                if (_popupWindow != null && HidePopup())
                 {
-                    _popup.Hide();
                     e.SuppressKeyPress = true;
                 }
             }
@@ -2984,17 +2983,32 @@ namespace LanvaVan.Shared.ProcedureSetup
 
         #endregion
 
-        private ContextualActionsPopup _popup;
+        // The popup is a WPF window: held as object so this control loads where WPF is missing
+        // (Mono); only showing the popup needs it.
+        private object _popupWindow;
+        private ContextualActionsPopup _popup { get => (ContextualActionsPopup)_popupWindow; set => _popupWindow = value; }
+
+        /// <summary>Hides the open popup; false when it was not open.</summary>
+        private bool HidePopup()
+        {
+            if (!_popup.IsOpen)
+                return false;
+            _popup.Hide();
+            return true;
+        }
+
         protected override void OnSelectionChanged()
         {
-            // The popup is created once and reused. It is shown only for a single selected command
-            // row and is hidden for every other selection.
-            if (_popup == null)
-            {
-                _popup = new ContextualActionsPopup(this, true);
-                _popup.CommandAdded += CommandAdded;
-            }
+            // The selection is reported first, so it reaches the editor also where the WPF popup
+            // cannot be shown.
+            base.OnSelectionChanged();
+            UpdateContextualActionsPopup();
+        }
 
+        private void UpdateContextualActionsPopup()
+        {
+            // The popup is created when first shown and then reused. It is shown only for a single
+            // selected command row and is hidden for every other selection.
             IExecCommand command = null;
             if (SelectedRows.Count == 1 && SelectedRow.Item is ExecCommandNode)
             {
@@ -3002,9 +3016,8 @@ namespace LanvaVan.Shared.ProcedureSetup
             }
             if (command == null)
             {
-
-                _popup.Hide();
-            
+                if (_popupWindow != null)
+                    HidePopup();
             }
             else
             {
@@ -3015,10 +3028,19 @@ namespace LanvaVan.Shared.ProcedureSetup
                     // the top of the selected row.
                     var click = PointToScreen(MouseDownLocation);
                     var location = PointToScreen(rowWidget.Bounds.Location);
-                    _popup.Show(command, click.X, location.Y);
+                    ShowPopup(command, click.X, location.Y);
                 }
             }
-            base.OnSelectionChanged();
+        }
+
+        private void ShowPopup(IExecCommand command, int x, int y)
+        {
+            if (_popup == null)
+            {
+                _popup = new ContextualActionsPopup(this, true);
+                _popup.CommandAdded += CommandAdded;
+            }
+            _popup.Show(command, x, y);
         }
 
         private void CommandAdded(object sender, ValueEventArgs<IExecCommand> e)
