@@ -10,8 +10,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        /// <summary>Cyclic voltammetry (also linear sweeps, which use the same function).</summary>
-        public const int FunctionCyclicVoltammetry = 0x30106;
+        /// <summary>Cyclic voltammetry and linear sweep (a staircase that ends at its first stop crossing).</summary>
+        public const int FunctionCyclicVoltammetry = 0x30106, FunctionLinearSweep = 0x30105;
         /// <summary>Sets a list of get/set values (also switching the cell).</summary>
         public const int FunctionGetSetValues = 0x10105;
         /// <summary>Sets a setpoint of the EI.</summary>
@@ -38,6 +38,7 @@ namespace RenteriaStandIn
             switch (fh.FunctionId)
             {
                 case FunctionCyclicVoltammetry:
+                case FunctionLinearSweep:
                     RunCyclicVoltammetry(fh);
                     break;
                 case FunctionGetSetValues:

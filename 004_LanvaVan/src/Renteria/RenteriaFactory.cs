@@ -445,6 +445,24 @@ namespace LanvaVan.Renteria
             {
                 return new HEcn(index);
             }
+            // The modules the setup code below expects by their types (SetuptIme, SetupMux) and
+            // the integrator and filter modules.
+            else if (module == RenteriaModule.IME663 || module == RenteriaModule.IME303)
+            {
+                return new HIME663(index);
+            }
+            else if (module == RenteriaModule.Mux)
+            {
+                return new HMux(index);
+            }
+            else if (module == RenteriaModule.I20)
+            {
+                return new HI20(index);
+            }
+            else if (module == RenteriaModule.F20)
+            {
+                return new HF20(index);
+            }
 
             // This exception is the signal CanCreateHRenteriaModule relies on to report
             // "unsupported".
