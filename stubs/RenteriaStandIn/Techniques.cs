@@ -73,8 +73,8 @@ namespace RenteriaStandIn
 
         /// <summary>
         /// The staircase from the start value toward the upper vertex (the lower one when the start
-        /// is at or above the upper), turning at each vertex, until it has reached the stop value
-        /// the asked number of times.
+        /// is at or above the upper), turning at each vertex (a step that would pass it ends on
+        /// it), until it has reached the stop value the asked number of times.
         /// </summary>
         public static List<double> CyclicStaircase(double start, double upper, double lower, double step, double stop, int crossings, int maxPoints)
         {
@@ -83,27 +83,28 @@ namespace RenteriaStandIn
             if (step <= 0 || upper <= lower)
                 return points;
             int direction = start < upper ? 1 : -1;
-            long k = (long)Math.Round(start / step);
             double e = start;
             int crossed = 0;
             points.Add(e);
             while (crossed < crossings && points.Count < maxPoints)
             {
-                double next = e + direction * step;
-                if (direction > 0 && next > upper + step / 1000)
+                // A step that would pass a vertex ends on it; the scan turns there.
+                double next = Math.Round((e + direction * step) / step) * step;
+                if (direction > 0 && e >= upper - step / 1000)
                 {
                     direction = -1;
-                    next = e - step;
+                    next = Math.Round((e - step) / step) * step;
                 }
-                else if (direction < 0 && next < lower - step / 1000)
+                else if (direction < 0 && e <= lower + step / 1000)
                 {
                     direction = 1;
-                    next = e + step;
+                    next = Math.Round((e + step) / step) * step;
                 }
+                next = Math.Max(lower, Math.Min(upper, next));
                 // The stop value counts when the step reaches or passes it.
                 if ((e - stop) * (next - stop) < 0 || Math.Abs(next - stop) < step / 1000)
                     crossed++;
-                e = Math.Round(next / step) * step;
+                e = next;
                 points.Add(e);
             }
             return points;
