@@ -209,15 +209,21 @@ namespace RenteriaStandIn
                 potential = current = 0;
                 return;
             }
+            Respond(ResultingSetpoint(), out potential, out current);
+        }
+
+        /// <summary>The dummy cell's potential and current at a setpoint: a potential in
+        /// potentiostatic mode, a current (A) in galvanostatic mode (EI mode 1).</summary>
+        private void Respond(double setpoint, out double potential, out double current)
+        {
             if (Ei(EiMode) == 1)
             {
-                // Galvanostatic: the setpoint is the current in units of the current range.
-                current = ResultingSetpoint() * CurrentRangeAmpere();
+                current = setpoint;
                 potential = current * CellResistance;
             }
             else
             {
-                potential = ResultingSetpoint();
+                potential = setpoint;
                 current = potential / CellResistance;
             }
         }

@@ -129,13 +129,11 @@ namespace RenteriaStandIn
         /// <summary>A level keeps the EI as it is and measures its points.</summary>
         private void RunLevel(EmbeddedObject fh)
         {
-            double potential, current;
-            CellState(out potential, out current);
             int points = (int)Math.Round(Number(fh, LevelTotalPoints));
             List<double> levels = new List<double>();
             for (int i = 0; i < Math.Min(points, BufferCapacity(fh, LevelSignalBuffers)); i++)
-                levels.Add(potential);
-            FillBuffers(fh, -1, LevelSignalBuffers, levels, Number(fh, LevelIntervalTime), current);
+                levels.Add(ResultingSetpoint());
+            FillBuffers(fh, -1, LevelSignalBuffers, levels, Number(fh, LevelIntervalTime));
             SetNumber(fh, LevelNrOfPoints, levels.Count);
         }
 
@@ -160,8 +158,7 @@ namespace RenteriaStandIn
         }
 
         /// <summary>Writes the applied setpoints and, for each, the samples of the dummy cell.</summary>
-        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval,
-            double? galvanostaticCurrent = null)
+        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval)
         {
             EmbeddedObject words = setpointBufferIndex < 0 ? null : Parameter(fh, setpointBufferIndex);
             if (words != null)
@@ -187,8 +184,9 @@ namespace RenteriaStandIn
                 int count = Math.Min(setpoints.Count, buffer.Buffer.Length / size);
                 for (int i = 0; i < count; i++)
                 {
-                    double potential = cellOn ? setpoints[i] : 0;
-                    double current = galvanostaticCurrent ?? potential / CellResistance;
+                    double potential = 0, current = 0;
+                    if (cellOn)
+                        Respond(setpoints[i], out potential, out current);
                     byte[] element = ElementOf(property, potential, current, (long)Math.Round(i * interval * 1e6));
                     if (element != null)
                         Array.Copy(element, 0, buffer.Buffer, i * size, Math.Min(size, element.Length));
