@@ -113,22 +113,19 @@ namespace RenteriaStandIn
             EmbeddedFunction f;
             lock (_objects)
             {
+                bool trace = Environment.GetEnvironmentVariable("RENTERIA_STANDIN_TRACE") == "1";
                 if (!_functions.TryGetValue(Key(group, function), out f))
                 {
-                    Trace("unknown", group, function, args);
+                    if (trace)
+                        Console.Error.WriteLine("standin unknown {0},{1}({2})", group, function, args);
                     return FunctionBlockReader.InvalidGroupOrFunction;
                 }
-                string before = args.ToString();
+                string before = trace ? args.ToString() : null;
                 int status = f(args);
-                Trace(before + " ->", group, function, args);
+                if (trace)
+                    Console.Error.WriteLine("standin {0},{1}({2}) -> ({3})", group, function, before, args);
                 return status;
             }
-        }
-
-        private static void Trace(string what, short group, short function, CallArguments args)
-        {
-            if (Environment.GetEnvironmentVariable("RENTERIA_STANDIN_TRACE") == "1")
-                Console.Error.WriteLine("standin {0} {1},{2}({3})", what, group, function, args);
         }
 
         #region objects

@@ -52,11 +52,14 @@ namespace RenteriaStandIn
         {
             lock (_lock)
             {
-                Array.Clear(buffer, 0, Math.Min(length, buffer.Length));
-                Array.Copy(_reply, buffer, Math.Min(Math.Min(length, buffer.Length), _reply.Length));
-                // A shorter read than the reply still ends with the status byte.
-                if (length > 0 && length < _reply.Length)
+                length = Math.Min(length, buffer.Length);
+                Array.Clear(buffer, 0, length);
+                if (length > 0 && _reply.Length > 0)
+                {
+                    // The reply's bytes, and its status byte last whatever length is read.
+                    Array.Copy(_reply, buffer, Math.Min(length, _reply.Length - 1));
                     buffer[length - 1] = _reply[_reply.Length - 1];
+                }
                 _reply = new byte[0];
             }
         }
