@@ -9,7 +9,12 @@ using Xunit;
 
 namespace Tests.Sequencer
 {
+    /// <summary>Tests that write to or capture the process-wide console run alone, after the others.</summary>
+    [CollectionDefinition("Console", DisableParallelization = true)]
+    public class ConsoleReadingTests { }
+
     /// <summary>A procedure run by the sequencer: order, events, links, validation, stop and abort.</summary>
+    [Collection("Console")]
     public class SequencerTests
     {
         /// <summary>Runs until it is stopped or aborted from outside.</summary>
