@@ -10,8 +10,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        /// <summary>Cyclic voltammetry (also linear sweeps, which use the same function).</summary>
-        public const int FunctionCyclicVoltammetry = 0x30106;
+        /// <summary>Cyclic voltammetry and linear sweep (a staircase that ends at its first stop crossing).</summary>
+        public const int FunctionCyclicVoltammetry = 0x30106, FunctionLinearSweep = 0x30105;
         /// <summary>Sets a list of get/set values (also switching the cell).</summary>
         public const int FunctionGetSetValues = 0x10105;
         /// <summary>Sets a setpoint of the EI.</summary>
@@ -38,6 +38,7 @@ namespace RenteriaStandIn
             switch (fh.FunctionId)
             {
                 case FunctionCyclicVoltammetry:
+                case FunctionLinearSweep:
                     RunCyclicVoltammetry(fh);
                     break;
                 case FunctionGetSetValues:
@@ -72,8 +73,8 @@ namespace RenteriaStandIn
 
         /// <summary>
         /// The staircase from the start value toward the upper vertex (the lower one when the start
-        /// is at or above the upper), turning at each vertex, until it has reached the stop value
-        /// the asked number of times.
+        /// is at or above the upper), turning at each vertex (a step that would pass it ends on
+        /// it), until it has reached the stop value the asked number of times.
         /// </summary>
         public static List<double> CyclicStaircase(double start, double upper, double lower, double step, double stop, int crossings, int maxPoints)
         {
@@ -82,27 +83,28 @@ namespace RenteriaStandIn
             if (step <= 0 || upper <= lower)
                 return points;
             int direction = start < upper ? 1 : -1;
-            long k = (long)Math.Round(start / step);
             double e = start;
             int crossed = 0;
             points.Add(e);
             while (crossed < crossings && points.Count < maxPoints)
             {
-                double next = e + direction * step;
-                if (direction > 0 && next > upper + step / 1000)
+                // A step that would pass a vertex ends on it; the scan turns there.
+                double next = Math.Round((e + direction * step) / step) * step;
+                if (direction > 0 && e >= upper - step / 1000)
                 {
                     direction = -1;
-                    next = e - step;
+                    next = Math.Round((e - step) / step) * step;
                 }
-                else if (direction < 0 && next < lower - step / 1000)
+                else if (direction < 0 && e <= lower + step / 1000)
                 {
                     direction = 1;
-                    next = e + step;
+                    next = Math.Round((e + step) / step) * step;
                 }
+                next = Math.Max(lower, Math.Min(upper, next));
                 // The stop value counts when the step reaches or passes it.
                 if ((e - stop) * (next - stop) < 0 || Math.Abs(next - stop) < step / 1000)
                     crossed++;
-                e = Math.Round(next / step) * step;
+                e = next;
                 points.Add(e);
             }
             return points;
@@ -127,13 +129,11 @@ namespace RenteriaStandIn
         /// <summary>A level keeps the EI as it is and measures its points.</summary>
         private void RunLevel(EmbeddedObject fh)
         {
-            double potential, current;
-            CellState(out potential, out current);
             int points = (int)Math.Round(Number(fh, LevelTotalPoints));
             List<double> levels = new List<double>();
             for (int i = 0; i < Math.Min(points, BufferCapacity(fh, LevelSignalBuffers)); i++)
-                levels.Add(potential);
-            FillBuffers(fh, -1, LevelSignalBuffers, levels, Number(fh, LevelIntervalTime), current);
+                levels.Add(ResultingSetpoint());
+            FillBuffers(fh, -1, LevelSignalBuffers, levels, Number(fh, LevelIntervalTime));
             SetNumber(fh, LevelNrOfPoints, levels.Count);
         }
 
@@ -158,8 +158,7 @@ namespace RenteriaStandIn
         }
 
         /// <summary>Writes the applied setpoints and, for each, the samples of the dummy cell.</summary>
-        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval,
-            double? galvanostaticCurrent = null)
+        private void FillBuffers(EmbeddedObject fh, int setpointBufferIndex, int signalBuffersIndex, List<double> setpoints, double interval)
         {
             EmbeddedObject words = setpointBufferIndex < 0 ? null : Parameter(fh, setpointBufferIndex);
             if (words != null)
@@ -185,8 +184,9 @@ namespace RenteriaStandIn
                 int count = Math.Min(setpoints.Count, buffer.Buffer.Length / size);
                 for (int i = 0; i < count; i++)
                 {
-                    double potential = cellOn ? setpoints[i] : 0;
-                    double current = galvanostaticCurrent ?? potential / CellResistance;
+                    double potential = 0, current = 0;
+                    if (cellOn)
+                        Respond(setpoints[i], out potential, out current);
                     byte[] element = ElementOf(property, potential, current, (long)Math.Round(i * interval * 1e6));
                     if (element != null)
                         Array.Copy(element, 0, buffer.Buffer, i * size, Math.Min(size, element.Length));
