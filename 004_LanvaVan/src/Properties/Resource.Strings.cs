@@ -234,6 +234,7 @@ namespace LanvaVan.Properties
         internal static string I20IntegrationTime_10S => ResourceManager.GetString("I20IntegrationTime_10S", Culture);
         internal static string I20IntegrationTime_10ms => ResourceManager.GetString("I20IntegrationTime_10ms", Culture);
         internal static string I20IntegrationTime_1S => ResourceManager.GetString("I20IntegrationTime_1S", Culture);
+        internal static string I20IntegrationTime_20_48ms => ResourceManager.GetString("I20IntegrationTime_20_48ms", Culture);
         internal static string I20IntegrationTime_Hold => ResourceManager.GetString("I20IntegrationTime_Hold", Culture);
         internal static string ImpedanceErrorTooHigh => ResourceManager.GetString("ImpedanceErrorTooHigh", Culture);
         internal static string ImpedanceFrequency => ResourceManager.GetString("ImpedanceFrequency", Culture);
@@ -291,6 +292,9 @@ namespace LanvaVan.Properties
         internal static string Mode_Constant_Resistance => ResourceManager.GetString("Mode_Constant_Resistance", Culture);
         internal static string Mode_Galvanostatic => ResourceManager.GetString("Mode_Galvanostatic", Culture);
         internal static string Mode_Potentiostatic => ResourceManager.GetString("Mode_Potentiostatic", Culture);
+        internal static string Mode_Cell => ResourceManager.GetString("Mode_Cell", Culture);
+        internal static string Mode_Calibration => ResourceManager.GetString("Mode_Calibration", Culture);
+        internal static string Mode_Zra => ResourceManager.GetString("Mode_Zra", Culture);
         internal static string ModuleNotFoundForSignal => ResourceManager.GetString("ModuleNotFoundForSignal", Culture);
         internal static string MoveItem => ResourceManager.GetString("MoveItem", Culture);
         internal static string MoveLeftBasepoint => ResourceManager.GetString("MoveLeftBasepoint", Culture);

@@ -25,6 +25,7 @@ namespace LanvaVan.Renteria
 
 		private DioConnector _p1;
 		private DioConnector _p2;
+		private DioConnector _p3;
 
 		public Dio(FunctionCallLayer fcl)
 			: base(fcl)
@@ -79,9 +80,19 @@ namespace LanvaVan.Renteria
 			}
 		}
 
+		public DioConnector P3
+		{
+			get
+			{
+				if (_p3 == null)
+					_p3 = new DioConnector(this, DioGroup.P3);
+				return _p3;
+			}
+		}
+
 		public DioConnector GetDioConnector(DioGroup group)
 		{
-			return group == DioGroup.P1 ? P1 : P2;
+			return group == DioGroup.P1 ? P1 : group == DioGroup.P3 ? P3 : P2;
 		}
 
 		public override int PointerToMyGetValueMethod

@@ -5,29 +5,33 @@ namespace LanvaVan.Renteria
         public enum DIO_CONNECTOR
         {
             DIO_P1 = 1,
-            DIO_P2 = 2
+            DIO_P2 = 2,
+            DIO_P3 = 3
         }
         
         /// <summary>
-        /// Any value other than P1 maps to DIO_P2, so a new group added to DioGroup would silently
-        /// go to connector 2.
+        /// Any value other than P1 and P3 maps to DIO_P2.
         /// </summary>
         public static DIO_CONNECTOR ToAdk(DioGroup group)
         {
             if (group == DioGroup.P1)
                 return DIO_CONNECTOR.DIO_P1;
+            else if (group == DioGroup.P3)
+                return DIO_CONNECTOR.DIO_P3;
             else
                 return DIO_CONNECTOR.DIO_P2;
         }
 
         /// <summary>
-        /// The reverse mapping has the same fallback: every connector code other than DIO_P1,
-        /// including undefined ones, becomes P2.
+        /// The reverse mapping has the same fallback: every connector code other than DIO_P1 and
+        /// DIO_P3, including undefined ones, becomes P2.
         /// </summary>
         public static DioGroup ToNet(DIO_CONNECTOR connector)
         {
             if (connector == DIO_CONNECTOR.DIO_P1)
                 return DioGroup.P1;
+            else if (connector == DIO_CONNECTOR.DIO_P3)
+                return DioGroup.P3;
             else
                 return DioGroup.P2;
         }

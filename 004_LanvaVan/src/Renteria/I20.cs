@@ -15,7 +15,7 @@ namespace LanvaVan.Renteria
 
 		/// <summary>
 		/// The firmware takes the ordinal, so Hold must stay 0, I10s 1, I1s 2, I100ms 3 and I10ms
-		/// 4.
+		/// 4; Time20_48 (20.48 ms, the integration procedure's) follows as 5.
 		/// </summary>
 		[TypeConverter(typeof(I20IntegratorTimeTypeConverter))]
 		public enum IntegrationTimeDef : ushort
@@ -114,6 +114,7 @@ namespace LanvaVan.Renteria
             dict.Add(Properties.Resource.I20IntegrationTime_10ms, I20.IntegrationTimeDef.I10ms);
             dict.Add(Properties.Resource.I20IntegrationTime_100ms, I20.IntegrationTimeDef.I100ms);
             dict.Add(Properties.Resource.I20IntegrationTime_1S, I20.IntegrationTimeDef.I1s);
+            dict.Add(Properties.Resource.I20IntegrationTime_20_48ms, I20.IntegrationTimeDef.Time20_48);
             dict.Add(Properties.Resource.I20IntegrationTime_10S, I20.IntegrationTimeDef.I10s);
             dict.Add(Properties.Resource.I20IntegrationTime_Hold, I20.IntegrationTimeDef.Hold);
             return dict;

@@ -5,7 +5,10 @@ using System.Runtime.InteropServices;
 namespace LanvaVan.Renteria
 {
 	/// <summary>
-	/// ComVisible exposes this enum to COM; keep numeric values stable.
+	/// ComVisible exposes this enum to COM; keep numeric values stable. Cell (the reference
+	/// potential is entered), Calibration and Zra follow the first four; the interface's mode
+	/// setter sends the number as it is, and the setpoint calculator treats them as the
+	/// potentiostatic mode (a potential setpoint).
 	/// </summary>
 	[TypeConverter(typeof(ModeTypeConverter))]
     [ComVisible(true)] // Required for Global Application Integration

@@ -94,7 +94,7 @@ namespace LanvaVan.Renteria
         protected override Dictionary<string, Mode> GetDictionary()
         {
             // Unlike the other converters, this starts from an empty dictionary and does not
-            // extend the base one, so only these four names are recognized.
+            // extend the base one, so only these names are recognized.
             Dictionary<String, Mode> dictionary =
                 new Dictionary<string,Mode>();
 
@@ -102,6 +102,9 @@ namespace LanvaVan.Renteria
             dictionary.Add(Properties.Resource.Mode_Galvanostatic, Mode.Galvanostatic);
             dictionary.Add(Properties.Resource.Mode_Constant_Power, Mode.Constant_Power);
             dictionary.Add(Properties.Resource.Mode_Constant_Resistance, Mode.Constant_Resistance);
+            dictionary.Add(Properties.Resource.Mode_Cell, Mode.Cell);
+            dictionary.Add(Properties.Resource.Mode_Calibration, Mode.Calibration);
+            dictionary.Add(Properties.Resource.Mode_Zra, Mode.Zra);
 
             return dictionary;
         }
@@ -115,6 +118,11 @@ namespace LanvaVan.Renteria
             switch (mode)
             {
                 case Mode.Potentiostatic:
+                // Cell (against the reference potential it is given), calibration and ZRA (held
+                // at a potential difference) set a potential as the potentiostatic mode does.
+                case Mode.Cell:
+                case Mode.Calibration:
+                case Mode.Zra:
                     return "V";
                 case Mode.Galvanostatic:
                     return "A";

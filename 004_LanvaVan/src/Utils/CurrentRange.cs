@@ -45,6 +45,12 @@ namespace LanvaVan.Utils
         CR19_1pA    = -12,
         // Not a range: marks a highest/lowest range that is not known yet.
         Invalid     = 81,
+        // The next three are no range of their own either; the constant power and resistance
+        // procedures hold them, and the interface's get/set value resolves them, when it is
+        // written to the instrument or its simulator, to a range the interface offers (the power
+        // booster's where it has one): AUTO, automatic ranging, starts on the highest range;
+        // ILIMIT, the current limit, is the highest range; m15 (10^-15 A, named as the 1 mA range
+        // is m3) is below every range, so the lowest.
         AUTO        = 82,
         ILIMIT      = 83,
         m15         = -15,

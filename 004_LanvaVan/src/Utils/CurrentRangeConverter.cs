@@ -67,6 +67,12 @@ namespace LanvaVan.Utils
                     return "10 pA";
                 case CurrentRange.CR19_1pA:
                     return "1 pA";
+                case CurrentRange.AUTO:
+                    return "Auto";
+                case CurrentRange.ILIMIT:
+                    return "Current limit";
+                case CurrentRange.m15:
+                    return "Lowest";
                 default:
                     return "Unsupported current range";
             }

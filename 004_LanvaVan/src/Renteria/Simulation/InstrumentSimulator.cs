@@ -243,6 +243,10 @@ namespace LanvaVan.Renteria.Simulation
             if (gsValue.ReadWriteMode != GetSetValue.EnumReadWriteMode.Read)
             {
                 gsv.CopyValueFrom(gsValue);
+                // The simulated interface holds the range AUTO, ILIMIT or m15 stand for, as the
+                // instrument does.
+                if (gsv is HEIGetSetValueCurrentRange gsvCurrentRange && gsv.Target is HEI hei)
+                    gsvCurrentRange.ValueT = HEIGetSetValueCurrentRange.Resolve(hei, gsvCurrentRange.ValueT);
             }
             // An explicit write to the offset setpoint fixes the offset for every setpoint
             // simulator that drives it.
