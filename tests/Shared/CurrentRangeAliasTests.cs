@@ -9,9 +9,10 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>The current ranges the constant power and resistance procedures hold that name no range of their own.</summary>
+    [Collection(SharedSetup.Collection)]
     public class CurrentRangeAliasTests
     {
-        static CurrentRangeAliasTests() => SharedSetup.Ensure();
+        public CurrentRangeAliasTests() => SharedSetup.Ensure();
 
         [Fact]
         public void TheSimulatedInterfaceTakesTheHighestRangeForTheLimitAndTheLowestForM15()

@@ -12,9 +12,10 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>A data file of a procedure with results, opened in the data screen.</summary>
+    [Collection(SharedSetup.Collection)]
     public class DataPresentationTests
     {
-        static DataPresentationTests() => SharedSetup.Ensure();
+        public DataPresentationTests() => SharedSetup.Ensure();
 
         private static T Find<T>(Control parent) where T : Control =>
             parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);

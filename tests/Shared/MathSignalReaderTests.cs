@@ -8,9 +8,10 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>The catalogue's signal reader on an ASCII data file.</summary>
+    [Collection(SharedSetup.Collection)]
     public class MathSignalReaderTests
     {
-        static MathSignalReaderTests() => SharedSetup.Ensure();
+        public MathSignalReaderTests() => SharedSetup.Ensure();
 
         [Fact]
         public void TheReaderReadsPotentialAndCurrentFromAnAsciiDataFile()

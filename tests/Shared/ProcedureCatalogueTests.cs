@@ -10,9 +10,10 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>The command catalogue and the standard procedures the procedure editor builds.</summary>
+    [Collection(SharedSetup.Collection)]
     public class ProcedureCatalogueTests
     {
-        static ProcedureCatalogueTests() => SharedSetup.Ensure();
+        public ProcedureCatalogueTests() => SharedSetup.Ensure();
 
         [Fact]
         public void TheFactoryBuildsACyclicVoltammetryStaircaseAndAChronoProcedureWithTheirPlots()

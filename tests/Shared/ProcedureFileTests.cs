@@ -8,9 +8,10 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>A procedure file written and read back as the procedure store does it.</summary>
+    [Collection(SharedSetup.Collection)]
     public class ProcedureFileTests
     {
-        static ProcedureFileTests() => SharedSetup.Ensure();
+        public ProcedureFileTests() => SharedSetup.Ensure();
 
         [Fact]
         public void AProcedureSavedAndLoadedBackKeepsItsCommandsAndValues()

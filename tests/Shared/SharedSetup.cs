@@ -3,19 +3,20 @@ using LanvaVan.Renteria;
 namespace Tests.Shared
 {
     /// <summary>
-    /// What the program sets up before its procedure screens run, once for all tests here: the
-    /// view data the SDK ships (as its Procedure loads it) and the default setup's instrument,
-    /// with no device behind it.
+    /// What the program sets up before its procedure screens run: the view data the SDK ships (as
+    /// its Procedure loads it) and the default setup's instrument, with no device behind it. The
+    /// tests that use the default instance share one collection, since the SDK's tests set it too.
     /// </summary>
     internal static class SharedSetup
     {
-        static SharedSetup()
+        public const string Collection = "TheRenteria.DefaultInstance";
+
+        static SharedSetup() => _ = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
+
+        public static void Ensure()
         {
-            _ = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
             if (TheRenteria.DefaultInstance.GetInstrument() == null)
                 TheRenteria.DefaultInstance.RegisterInstrument(RenteriaFactory.CreateInstrument());
         }
-
-        public static void Ensure() { }
     }
 }
