@@ -39,6 +39,7 @@ namespace Start
         private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly NPlot2DPlot[] _plots = Enumerable.Range(0, 4).Select(i => new NPlot2DPlot { Dock = DockStyle.Fill }).ToArray();
         private readonly ViewElementTable _viewTable = new ViewElementTable();
+        private readonly PGDisplayLcdHei _pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top };
         private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
         private MeasurementEngine2 _engine;
@@ -70,7 +71,7 @@ namespace Start
 
             var multi = new MAConfigurationControl { Dock = DockStyle.Fill, ProcedureEditorControl = Editor };
             multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
-            Program.HardwareChanged += () => multi.SetAvailableInstruments(TheRenteria.GetInstances().Select(r => r.GetSerial().SerialUsedInUI).ToList());
+            Program.HardwareChanged += () => multi.SetAvailableInstruments(TheRenteria.GetInstances().Select(r => r.GetSerial()).Where(id => id != null).Select(id => id.SerialUsedInUI).ToList());
 
             _tabs.TabPages.Add(Page("Procedure editor", Editor));
             _tabs.TabPages.Add(Page("Measurement", MeasurementView()));
@@ -106,16 +107,15 @@ namespace Start
             grid.Controls.AddRange(_plots);
             var status1 = new Label { Dock = DockStyle.Top };
             var status2 = new Label { Dock = DockStyle.Top };
-            var pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top };
             var realtime = new RealtimeDisplay { Dock = DockStyle.Bottom, Height = 120 };
             var side = new Panel { Dock = DockStyle.Right, Width = 300 };
-            side.Controls.AddRange(new Control[] { realtime, status2, status1, pgDisplay });
+            side.Controls.AddRange(new Control[] { realtime, status2, status1, _pgDisplay });
 
             InvokeDelegate invoke = (method, args) => Invoke(method, args);
             for (int i = 0; i < 4; i++)
                 _viewTable[ViewElements.PeldaDor1 + i] = new PeldaDorController(_plots[i], invoke);
             _viewTable[ViewElements.ProcedureTreeview] = _procedureTree;
-            _viewTable[ViewElements.PGDisplay] = pgDisplay;
+            _viewTable[ViewElements.PGDisplay] = _pgDisplay;
             _viewTable[ViewElements.ViewElementControl] = realtime;
             _viewTable[ViewElements.RealtimeDisplay] = realtime;
             _viewTable[ViewElements.StatusLabel1] = new TextviewControl(status1);
@@ -279,6 +279,7 @@ namespace Start
             var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
             _instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
             _instrument.Connect();
+            _pgDisplay.HEI = (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             Text = "LanvaVan - " + info.InstrumentId.SerialUsedInUI;
             HardwareProfile.HardwareSetupChanged();
             Program.OnHardwareChanged();
@@ -288,6 +289,7 @@ namespace Start
         {
             if (_instrument == null)
                 return;
+            _pgDisplay.HEI = null;
             _instrument.Disconnect();
             _instrument = null;
             TheRenteria.DefaultInstance = Program.Offline;

@@ -339,7 +339,15 @@ namespace LanvaVan.Shared.ExperimentMonitor
             if (command is IRealtimeParameterUpdates &&
                 ((ICommand)command).ViewDataID != "HiddenMathParser")
             {
-                command.RealtimeBehaviorDescriptors.Add(RealtimeParameterUpdatesBehavior.Descriptor);
+                try
+                {
+                    command.RealtimeBehaviorDescriptors.Add(RealtimeParameterUpdatesBehavior.Descriptor);
+                }
+                catch (TypeLoadException)
+                {
+                    // Its control is WPF: where WPF is missing (Mono) the behaviour is left out, as
+                    // it is when the view table holds no such control.
+                }
             }
 
             if (command is ExtendedSequence)
