@@ -267,7 +267,7 @@ namespace Start
         {
             using (var form = new ValidationForm(MAMeasurementEngine.ValidationFormTimeOut) { Owner = this })
             {
-                form.AddValidationResults(Editor.ProcedureDescription.ToString(), data.ResultInfoList, data.MemoryFootPrint);
+                form.AddValidationResults(Editor.ProcedureDescription.Text, data.ResultInfoList, data.MemoryFootPrint);
                 return form.NrOfErrors + form.NrOfWarnings > 0 && form.ShowDialog(this) != DialogResult.OK;
             }
         }
