@@ -28,6 +28,7 @@ namespace Tests.Commands
                 main.Shown += (s, e) => shown.Set();
                 Application.Run(main);
             });
+            _ui.IsBackground = true;
             _ui.SetApartmentState(ApartmentState.STA);
             _ui.Start();
             Assert.True(shown.WaitOne(10000));
