@@ -1,4 +1,3 @@
-using LanvaVan.Renteria.Sdk;
 using LanvaVan.Shared.ProcedureEditor;
 
 namespace Tests.Commands
@@ -9,7 +8,7 @@ namespace Tests.Commands
         public static T Create<T>(string key) where T : class
         {
             // The catalogue reads the view data the SDK's loader points the helper at.
-            var loader = ViewDataLoader.Instance;
+            Tests.Shared.SharedSetup.Ensure();
             return (T)DefaultCommandFactory.DefaultFromFactory(key);
         }
     }
