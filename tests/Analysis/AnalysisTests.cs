@@ -22,6 +22,8 @@ namespace Tests.Analysis
     /// measurement's signals, and it runs through CommandModel.ReRun; its editor opens in the data
     /// tab's display when one of its plots is selected.
     /// </summary>
+    // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
+    [Collection(Tests.Commands.WindowTests.Name)]
     public class AnalysisTests
     {
         static AnalysisTests()

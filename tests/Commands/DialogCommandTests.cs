@@ -10,9 +10,20 @@ using Xunit;
 namespace Tests.Commands
 {
     /// <summary>
+    /// Tests that open windows on a thread of their own run alone: Mono's Windows Forms and GDI+
+    /// crash when windows are made on several threads at once.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class WindowTests
+    {
+        public const string Name = "Windows";
+    }
+
+    /// <summary>
     /// The message and input box commands in a running procedure: they show their window on the
     /// main form's thread, the procedure waits, and the operator's OK on the window lets it go on.
     /// </summary>
+    [Collection(WindowTests.Name)]
     public class DialogCommandTests : IDisposable
     {
         private readonly Form _main;

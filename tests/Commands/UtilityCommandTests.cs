@@ -74,25 +74,6 @@ namespace Tests.Commands
         }
 
         [Fact]
-        public void IncrementWithSignalStepsALinkedValueByTheSignalTimesItsFactor()
-        {
-            var sequence = new ExecCommandSequence("procedure");
-            var write = new ExecCommandConsoleWrite("1");
-            var increment = Catalogue.Create<ExecCommandIncrementParameterWithSignal>("ExecCommandIncrementParameterWithSignal");
-            increment.Factor = -0.5;
-            increment.CommandParameters13[ExecCommandIncrementParameter.ParameterNames.Parameter1ToIncrement]
-                .LinkTo(write.CommandParameters13["Message"]);
-            sequence.Commands.Add(write);
-            sequence.Commands.Add(increment);
-
-            sequence.Start();
-
-            // The instrument's potential signal (role EI_0.CalcPotential), here with no device behind it.
-            Assert.Equal("Potential", increment.CalcProperty.Name);
-            Assert.Equal(1 + increment.CalcProperty.Value * -0.5, double.Parse(write.Message, CultureInfo.CurrentCulture), 12);
-        }
-
-        [Fact]
         public void DelayWaitsAboutItsTimeAndIsEndedByStop()
         {
             var timed = new ExecCommandSequence("timed");

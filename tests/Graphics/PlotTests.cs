@@ -17,6 +17,8 @@ namespace Tests.Graphics
     /// The chart the program shows data in (NPlot2DPlot, NPlot3DPlot), driven the way 003's
     /// DataDisplayControl drives it: data sets added and styled, Refresh(true), then painted.
     /// </summary>
+    // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
+    [Collection(Tests.Commands.WindowTests.Name)]
     public class PlotTests
     {
         private static readonly double[] Xs = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };

@@ -12,6 +12,8 @@ using Xunit;
 namespace Tests.Shared
 {
     /// <summary>A data file of a procedure with results, opened in the data screen.</summary>
+    // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
+    [Collection(Tests.Commands.WindowTests.Name)]
     public class DataPresentationTests
     {
         static DataPresentationTests() => SharedSetup.Ensure();
