@@ -8,7 +8,7 @@ namespace Tests.Commands
         public static T Create<T>(string key) where T : class
         {
             // The catalogue reads the view data the SDK's loader points the helper at.
-            Tests.Shared.SharedSetup.Ensure();
+            _ = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
             return (T)DefaultCommandFactory.DefaultFromFactory(key);
         }
     }
