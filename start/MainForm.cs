@@ -86,7 +86,11 @@ namespace Start
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
             FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
-            FormClosed += (s, e) => Disconnect();
+            FormClosed += (s, e) =>
+            {
+                Data.DatabaseViewControl.Close();
+                Disconnect();
+            };
         }
 
         private static TabPage Page(string text, Control control)

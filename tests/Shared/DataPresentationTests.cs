@@ -54,6 +54,9 @@ namespace Tests.Shared
                     Assert.Equal(new[] { 0.1, 0.2, 0.3 }, dataset.X.Values);
                     Assert.Equal(new[] { 1e-6, 2e-6, 3e-6 }, dataset.Y.Values);
                     Assert.Equal(3, Find<DataGridView>(screen.DataDisplayControl).RowCount);
+                    // The database view follows the data database until it is closed, as the
+                    // main window closes it.
+                    screen.DatabaseViewControl.Close();
                 }
             }
             finally
