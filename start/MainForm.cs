@@ -314,7 +314,7 @@ namespace Start
                 licenseWarning = true;
             }
             string file = _instrument?.HardwareSetupFile ?? EcoEnvironment.HardwareSetupFileName();
-            var serial = TheRenteria.DefaultInstance?.Connection.RenteriaConnectionInfo.InstrumentId;
+            var serial = TheRenteria.DefaultInstance.Connection?.RenteriaConnectionInfo.InstrumentId;
             using (var setup = new HardwareSetup(file, licenseWarning, serial))
             {
                 if (setup.ShowDialog(this) != DialogResult.OK || _instrument == null)
