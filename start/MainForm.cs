@@ -43,6 +43,7 @@ namespace Start
         private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
         private MeasurementEngine2 _engine;
+        private readonly MAConfigurationControl _multi;
 
         public ProcedureEditorControl Editor { get; } = new ProcedureEditorControl { Dock = DockStyle.Fill };
         public DataPresentation Data { get; } = new DataPresentation { Dock = DockStyle.Fill };
@@ -50,6 +51,7 @@ namespace Start
 
         public MainForm()
         {
+            _multi = new MAConfigurationControl { Dock = DockStyle.Fill, ProcedureEditorControl = Editor };
             Text = "LanvaVan";
             Width = 1200;
             Height = 800;
@@ -69,14 +71,12 @@ namespace Start
             };
             DataDatabase.Instance.NewEventHandler += (s, e) => BeginInvoke((Action)Data.DatabaseViewControl.ShowProcedures);
 
-            var multi = new MAConfigurationControl { Dock = DockStyle.Fill, ProcedureEditorControl = Editor };
-            multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
-            Program.HardwareChanged += () => multi.SetAvailableInstruments(TheRenteria.GetInstances().Select(r => r.GetSerial()).Where(id => id != null).Select(id => id.SerialUsedInUI).ToList());
+            _multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
 
             _tabs.TabPages.Add(Page("Procedure editor", Editor));
             _tabs.TabPages.Add(Page("Measurement", MeasurementView()));
             _tabs.TabPages.Add(Page("Data", Data));
-            _tabs.TabPages.Add(Page("Multi instrument", multi));
+            _tabs.TabPages.Add(Page("Multi instrument", _multi));
             _tabs.TabPages.Add(Page("User log", new UserLogListControl { Dock = DockStyle.Fill, Messages = UserLog.Messages }));
             Controls.Add(_tabs);
             MainMenuStrip = Menus();
@@ -286,7 +286,7 @@ namespace Start
             _pgDisplay.HEI = (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
             Text = "LanvaVan - " + info.InstrumentId.SerialUsedInUI;
             HardwareProfile.HardwareSetupChanged();
-            Program.OnHardwareChanged();
+            InstrumentsChanged();
         }
 
         public void Disconnect()
@@ -298,7 +298,13 @@ namespace Start
             _instrument = null;
             TheRenteria.DefaultInstance = Program.Offline;
             Text = "LanvaVan";
-            Program.OnHardwareChanged();
+            InstrumentsChanged();
+        }
+
+        /// <summary>The multi-instrument tab offers the instruments now registered.</summary>
+        private void InstrumentsChanged()
+        {
+            _multi.SetAvailableInstruments(TheRenteria.GetInstances().Select(r => r.GetSerial()).Where(id => id != null).Select(id => id.SerialUsedInUI).ToList());
         }
 
         private void EditHardwareSetup()
