@@ -69,7 +69,7 @@ namespace Start
                     _plots[e.Value - 1].Datasets.Add(dataset);
                 _plots[e.Value - 1].Refresh();
             };
-            DataDatabase.Instance.NewEventHandler += (s, e) => BeginInvoke((Action)Data.DatabaseViewControl.ShowProcedures);
+            DataDatabase.Instance.NewEventHandler += DataAdded;
 
             _multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
 
@@ -86,11 +86,18 @@ namespace Start
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
             FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
-            FormClosed += (s, e) =>
+            FormClosed += (s, e) => Disconnect();
+            // The data database is process wide: the window stops following it when it goes.
+            Disposed += (s, e) =>
             {
+                DataDatabase.Instance.NewEventHandler -= DataAdded;
                 Data.DatabaseViewControl.Close();
-                Disconnect();
             };
+        }
+
+        private void DataAdded(object sender, EventArgs e)
+        {
+            BeginInvoke((Action)Data.DatabaseViewControl.ShowProcedures);
         }
 
         private static TabPage Page(string text, Control control)
