@@ -537,6 +537,12 @@ namespace LanvaVan.Shared
                     return EfmMeasurement();
                 case SupportedSequences.SpectroElectrochemistry:
                     return Spectroelectrochemistry();
+                case SupportedSequences.Iinterrupt:
+                    return Iinterrupt(0, CurrentRange.CR07_1A, false, false);
+                case SupportedSequences.IinterruptFast:
+                    return Iinterrupt(0, CurrentRange.CR07_1A, true, false);
+                case SupportedSequences.PositiveFeedback:
+                    return PositiveFeedback();
             }
             // Unhandled sequence types return null; callers that dereference the result, such as
             // GetStandardProcedureDescription, then fail.
