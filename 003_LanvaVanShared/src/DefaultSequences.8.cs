@@ -241,12 +241,12 @@ namespace LanvaVan.Shared
 
             // X/Y/Z link the log plot to the sweep's potential, calculated current and time
             // signals. These links are made after the plot has been added to the sweep's commands.
-            plotlogIvsE.CommandParameters13["X"].LinkTo(pFScan.CommandParameters13[SystemSignal.Potential.ToString()]);
+            plotlogIvsE.CommandParameters13["X"].LinkTo(pFScan.CommandParameters13["EI_0.Calc" + SystemSignal.Potential]);
             plotlogIvsE.CommandParameters13["Y"].LinkTo(pFScan.CommandParameters13["EI_0.CalcCurrent"]);
             plotlogIvsE.CommandParameters13["Z"].LinkTo(pFScan.CommandParameters13["CalcTime"]);
                         
             // The corrosion fit reads the same potential and current signals as the log plot.
-            calcCCPcmd.CommandParameters13["InputX"].LinkTo(pFScan.CommandParameters13[SystemSignal.Potential.ToString()]);
+            calcCCPcmd.CommandParameters13["InputX"].LinkTo(pFScan.CommandParameters13["EI_0.Calc" + SystemSignal.Potential]);
             calcCCPcmd.CommandParameters13["InputY"].LinkTo(pFScan.CommandParameters13["EI_0.CalcCurrent"]);
             
             ApplyGlobalSampler(proc, ecmds);

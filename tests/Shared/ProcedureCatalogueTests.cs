@@ -3,6 +3,8 @@ using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Renteria.Levels;
+using LanvaVan.Shared;
+using LanvaVan.Shared.ProcedureBrowserTreeview;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Utils.Sequencer;
 using Xunit;
@@ -40,6 +42,15 @@ namespace Tests.Shared
             Assert.Contains("ExecCommandWelderenStart", groups["External devices"]);
             Assert.Contains("KronigKramersCommand", groups.Values.Single(g => g.Contains("FitAndSimulationCommand")));
             Assert.Contains("FHCyclicVoltammetry2", groups.Values.Single(g => g.Contains("FHLinearSweep")));
+        }
+
+        [Fact]
+        public void TheProcedureBrowserListsTheStandardProceduresOfModulesTheSetupLacksAndTheLinearPolarization()
+        {
+            var listed = ProcedureBrowserTreenodeFactory.CreateFactoryDefaults("Autolab").Nodes.Cast<DefaultProcedureTreeNode>().Select(n => n.SupportedSequence).ToList();
+            // The browser stops at the first procedure that fails to build: these come after a surrogate module's and the linear polarization.
+            Assert.Contains(DefaultSequences.SupportedSequences.LSVOCP, listed);
+            Assert.Contains(DefaultSequences.SupportedSequences.ChronoPotentiostaticChargeDischarge, listed);
         }
     }
 }

@@ -16,7 +16,12 @@ namespace Tests.Shared
         public static void Ensure()
         {
             if (TheRenteria.DefaultInstance.GetInstrument() == null)
+            {
+                // A fresh instance, as at a program start: the surrogate modules an earlier test left
+                // in an instance without instrument would take the roles of the setup's modules.
+                TheRenteria.DefaultInstance = null;
                 TheRenteria.DefaultInstance.RegisterInstrument(RenteriaFactory.CreateInstrument());
+            }
         }
     }
 }
