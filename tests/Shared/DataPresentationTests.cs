@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LanvaVan;
 using LanvaVan.Maths.Commands.Generators;
@@ -46,7 +47,12 @@ namespace Tests.Shared
 
                     CommandData readerData = screen.CommandDataTreeView.CommandDataCollection[0].CommandDataCollection[0];
                     CommandData plotData = readerData.CommandDataCollection.Cast<CommandData>().Single(d => d.Command is SignalSetCommand);
-                    screen.DataDisplayControl.SetSelectedCommandData(plotData, false);
+                    // A click on the plot's node in the tree, as the user opens it. Where WPF is
+                    // missing (Mono) the tree's popup fails after the selection is reported.
+                    TreeNode plotNode = screen.CommandDataTreeView.Nodes[0].Nodes[0].Nodes.OfType<DataTreeNode>().Single(n => n.CommandData == plotData);
+                    plotNode.EnsureVisible();
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, plotNode.Bounds.X + 1, plotNode.Bounds.Y + 1, 0);
+                    Record.Exception(() => typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen.CommandDataTreeView, new object[] { click }));
                     screen.DataDisplayControl.SelectedViewMode = DataDisplayControl.enumSelectedViewMode.DataGrid;
                     Application.DoEvents();
 

@@ -348,13 +348,15 @@ namespace LanvaVan.Shared.DataPresentation
 			// selection. Clicking empty space clears it.
 			TreeNode n = GetNodeAt( e.X, e.Y ) ;
 			SelectedNode = n ;
-			base.OnMouseDown(e) ;
 
 			// raise corresponding event
+			// The selection is reported before the MouseDown handlers, so it reaches the plots also
+			// where their WPF popup cannot be shown (Mono).
 			if ( n is DataTreeNode )
 				OnCommandDataSelected( EventArgs.Empty ) ;
 			if ( n is ParameterDataTreeNode )
 				OnCommandParameterDataSelected( EventArgs.Empty ) ;
+			base.OnMouseDown(e) ;
 		}
 
 		/// <summary>
