@@ -45,12 +45,12 @@ namespace Tests.Shared
         }
 
         [Fact]
-        public void TheProcedureBrowserListsTheStandardProceduresOfModulesTheSetupLacksAndTheLinearPolarization()
+        public void TheProcedureBrowserListsTheStandardProceduresOfModulesTheSetupLacksToTheLast()
         {
             var listed = ProcedureBrowserTreenodeFactory.CreateFactoryDefaults("Autolab").Nodes.Cast<DefaultProcedureTreeNode>().Select(n => n.SupportedSequence).ToList();
-            // The browser stops at the first procedure that fails to build: these come after a surrogate module's and the linear polarization.
+            // The browser stops at the first procedure that fails to build: the linear polarization and the current interrupt come after a surrogate module's, the stripping analysis last.
             Assert.Contains(DefaultSequences.SupportedSequences.LSVOCP, listed);
-            Assert.Contains(DefaultSequences.SupportedSequences.ChronoPotentiostaticChargeDischarge, listed);
+            Assert.Contains(DefaultSequences.SupportedSequences.CCPotentiometricStrippingAnalysis, listed);
         }
     }
 }

@@ -143,7 +143,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             mImMeas.CommandParameters13["InterruptTime"].Text = "Duration of interrupt (s)";
             mImMeas.CommandParameters13["TimeIInterrupt"].Text = "Time from interrupt";
 			mImMeas.SetSampler(sampler);
-            mImMeas.CommandParameters13["Calc" + SystemSignal.IIReal].ParameterType = ParameterType.Ignored;
+            mImMeas.CommandParameters13["Calc" + SystemSignal.Time].ParameterType = ParameterType.Ignored;
 
             step1.Commands.Add(mImMeas);
 

@@ -54,8 +54,6 @@ namespace LanvaVan.Renteria
         WE2,
         /// <summary>integrator potential raw signal</summary>
         Potential_Integrator,
-        /// <summary>current interrupt real value ("Calc" + IIReal)</summary>
-        IIReal,
         /// <summary>counter electrode signal; fallback of the increment-with-signal command</summary>
         CE,
         /// <summary>charge signal looked for by the charge analysis</summary>
