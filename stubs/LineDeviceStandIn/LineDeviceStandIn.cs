@@ -7,7 +7,6 @@
 // opens the terminal's other end (PortPath).
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
@@ -27,21 +26,9 @@ namespace Stubs
         /// </summary>
         public LineDeviceStandIn()
         {
-            this.master = posix_openpt(O_RDWR | O_NOCTTY);
-            if (this.master < 0 || grantpt(this.master) != 0 || unlockpt(this.master) != 0)
-            {
-                throw new InvalidOperationException("No pseudo-terminal: errno " + Marshal.GetLastWin32Error());
-            }
-
             // No echo and no line editing, so replies are not read back as commands.
-            var termios = new byte[256];
-            tcgetattr(this.master, termios);
-            cfmakeraw(termios);
-            tcsetattr(this.master, 0, termios);
-
-            var name = new StringBuilder(128);
-            ptsname_r(this.master, name, (IntPtr)name.Capacity);
-            this.PortPath = name.ToString();
+            this.master = PseudoTerminal.Open(true, out string path);
+            this.PortPath = path;
 
             this.thread = new Thread(Run) { IsBackground = true, Name = "LineDeviceStandIn" };
             this.thread.Start();
@@ -56,7 +43,7 @@ namespace Stubs
         {
             this.stopping = true;
             this.thread.Join();
-            if (this.master >= 0) { close(this.master); this.master = -1; }
+            if (this.master >= 0) { PseudoTerminal.close(this.master); this.master = -1; }
         }
 
         /// <summary>
@@ -99,17 +86,14 @@ namespace Stubs
         {
             var line = new StringBuilder();
             var buffer = new byte[512];
-            var poll = new PollFd[1];
 
             while (!this.stopping)
             {
-                poll[0] = new PollFd { fd = this.master, events = POLLIN };
-                int ready = Poll(poll, (UIntPtr)1, 20);
-                long n = ready > 0 && (poll[0].revents & POLLIN) != 0 ? (long)read(this.master, buffer, (IntPtr)buffer.Length) : 0;
+                long n = PseudoTerminal.Read(this.master, buffer, 20, out bool ready);
                 if (n <= 0)
                 {
                     // Hang-up (no one has the other end open) or a failed read: nothing to read.
-                    if (ready > 0) { Thread.Sleep(20); }
+                    if (ready) { Thread.Sleep(20); }
                     continue;
                 }
 
@@ -121,55 +105,10 @@ namespace Stubs
                     line.Clear();
                     if (reply != null)
                     {
-                        byte[] bytes = Encoding.ASCII.GetBytes(reply + "\n");
-                        write(this.master, bytes, (IntPtr)bytes.Length);
+                        PseudoTerminal.Write(this.master, Encoding.ASCII.GetBytes(reply + "\n"));
                     }
                 }
             }
         }
-
-        private const int O_RDWR = 2, O_NOCTTY = 0x100;
-        private const short POLLIN = 1;
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct PollFd
-        {
-            public int fd;
-            public short events;
-            public short revents;
-        }
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int posix_openpt(int flags);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int grantpt(int fd);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int unlockpt(int fd);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int ptsname_r(int fd, StringBuilder buf, IntPtr buflen);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int tcgetattr(int fd, byte[] termios);
-
-        [DllImport("libc")]
-        private static extern void cfmakeraw(byte[] termios);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int tcsetattr(int fd, int optionalActions, byte[] termios);
-
-        [DllImport("libc", EntryPoint = "poll", SetLastError = true)]
-        private static extern int Poll([In, Out] PollFd[] fds, UIntPtr nfds, int timeout);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern IntPtr read(int fd, byte[] buf, IntPtr count);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern IntPtr write(int fd, byte[] buf, IntPtr count);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int close(int fd);
     }
 }

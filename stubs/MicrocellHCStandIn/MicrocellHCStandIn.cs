@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Threading;
 
 namespace Stubs
@@ -66,15 +64,8 @@ namespace Stubs
             SetFloat(MaximumIndex, maximum);
             SetFloat(MinimumIndex, minimum);
 
-            this.master = posix_openpt(O_RDWR | O_NOCTTY);
-            if (this.master < 0 || grantpt(this.master) != 0 || unlockpt(this.master) != 0)
-            {
-                throw new InvalidOperationException("No pseudo-terminal: errno " + Marshal.GetLastWin32Error());
-            }
-
-            var name = new StringBuilder(128);
-            ptsname_r(this.master, name, (IntPtr)name.Capacity);
-            this.PortPath = name.ToString();
+            this.master = PseudoTerminal.Open(false, out string path);
+            this.PortPath = path;
 
             this.thread = new Thread(Run) { IsBackground = true, Name = "MicrocellHCStandIn" };
             this.thread.Start();
@@ -102,7 +93,7 @@ namespace Stubs
         {
             this.stopping = true;
             this.thread.Join();
-            if (this.master >= 0) { close(this.master); this.master = -1; }
+            if (this.master >= 0) { PseudoTerminal.close(this.master); this.master = -1; }
         }
 
         /// <summary>
@@ -124,16 +115,13 @@ namespace Stubs
         {
             var frame = new List<byte>();
             var buffer = new byte[512];
-            var poll = new PollFd[1];
             var sinceLastByte = Stopwatch.StartNew();
 
             while (!this.stopping)
             {
                 // poll may also end early, interrupted by a signal (Mono's garbage collector uses
                 // them), so the silence that ends a frame is timed here.
-                poll[0] = new PollFd { fd = this.master, events = POLLIN };
-                int ready = Poll(poll, (UIntPtr)1, FrameGapMilliseconds);
-                long n = ready > 0 && (poll[0].revents & POLLIN) != 0 ? (long)read(this.master, buffer, (IntPtr)buffer.Length) : 0;
+                long n = PseudoTerminal.Read(this.master, buffer, FrameGapMilliseconds, out bool ready);
 
                 if (n > 0)
                 {
@@ -144,9 +132,9 @@ namespace Stubs
                 {
                     byte[] reply = Answer(frame.ToArray());
                     frame.Clear();
-                    if (reply != null) { write(this.master, reply, (IntPtr)reply.Length); }
+                    if (reply != null) { PseudoTerminal.Write(this.master, reply); }
                 }
-                else if (ready > 0)
+                else if (ready)
                 {
                     // Hang-up (no one has the other end open) or a failed read: nothing to read.
                     Thread.Sleep(FrameGapMilliseconds);
@@ -283,40 +271,5 @@ namespace Stubs
             }
             return crc;
         }
-
-        private const int O_RDWR = 0x2, O_NOCTTY = 0x100;
-        private const short POLLIN = 0x1;
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct PollFd
-        {
-            public int fd;
-            public short events;
-            public short revents;
-        }
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int posix_openpt(int flags);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int grantpt(int fd);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int unlockpt(int fd);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int ptsname_r(int fd, StringBuilder buf, IntPtr buflen);
-
-        [DllImport("libc", EntryPoint = "poll", SetLastError = true)]
-        private static extern int Poll([In, Out] PollFd[] fds, UIntPtr nfds, int timeout);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern IntPtr read(int fd, byte[] buf, IntPtr count);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern IntPtr write(int fd, byte[] buf, IntPtr count);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int close(int fd);
     }
 }
