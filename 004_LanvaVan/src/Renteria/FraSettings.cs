@@ -44,6 +44,24 @@ namespace LanvaVan.Renteria
             EventHandler handler = RequestRetrieveData;
             if (handler != null) handler(this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// A value of this setting, after loading the setting from the device.
+        /// </summary>
+        protected T Get<T>(ref T field)
+        {
+            Refresh();
+            return field;
+        }
+
+        /// <summary>
+        /// Sets a value of this setting and writes the setting to the device.
+        /// </summary>
+        protected void Set<T>(ref T field, T value)
+        {
+            field = value;
+            SetEmbeddedValues();
+        }
     }
 
     /// <summary>
@@ -81,16 +99,8 @@ namespace LanvaVan.Renteria
         [Description("PLL variable divider. [32768..65536]")]
         public int Div
         {
-            get
-            {
-                Refresh();
-                return _div;
-            }
-            set
-            {
-                _div = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div); }
+            set { Set(ref _div, value); }
         }
 
         [Description("VCO frequency. [16 MHz..32 MHz]")]
@@ -128,31 +138,15 @@ namespace LanvaVan.Renteria
         [Description("DSG step. [0..10]")]
         public short Step
         {
-            get
-            {
-                Refresh();
-                return _step;
-            }
-            set
-            {
-                _step = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _step); }
+            set { Set(ref _step, value); }
         }
 
         [Description("DSG divider. [0..5]")]
         public short Div
         {
-            get
-            {
-                Refresh();
-                return _div;
-            }
-            set
-            {
-                _div = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div); }
+            set { Set(ref _div, value); }
         }
 
         public override string ToString()
@@ -183,31 +177,15 @@ namespace LanvaVan.Renteria
         [Description("First memory clock divider. [2..65536]")]
         public int Div1
         {
-            get
-            {
-                Refresh();
-                return _div1;
-            }
-            set
-            {
-                _div1 = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div1); }
+            set { Set(ref _div1, value); }
         }
 
         [Description("Second memory clock divider. [2..65536]")]
         public int Div2
         {
-            get
-            {
-                Refresh();
-                return _div2;
-            }
-            set
-            {
-                _div2 = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div2); }
+            set { Set(ref _div2, value); }
         }
 
         public override string ToString()
@@ -244,31 +222,15 @@ namespace LanvaVan.Renteria
         [Description("CIC pre-divider.")]
         public short PreDiv
         {
-            get
-            {
-                Refresh();
-                return _preDiv;
-            }
-            set
-            {
-                _preDiv = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _preDiv); }
+            set { Set(ref _preDiv, value); }
         }
 
         [Description("Decimator divider.")]
         public int Div
         {
-            get
-            {
-                Refresh();
-                return _div;
-            }
-            set
-            {
-                _div = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div); }
+            set { Set(ref _div, value); }
         }
 
         /// <summary>
@@ -318,31 +280,15 @@ namespace LanvaVan.Renteria
         [Description("Low frequency filter pre-divider.")]
         public short PreDiv
         {
-            get
-            {
-                Refresh();
-                return _preDiv;
-            }
-            set
-            {
-                _preDiv = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _preDiv); }
+            set { Set(ref _preDiv, value); }
         }
 
         [Description("Low frequency filter divider.")]
         public int Div
         {
-            get
-            {
-                Refresh();
-                return _div;
-            }
-            set
-            {
-                _div = value;
-                SetEmbeddedValues();
-            }
+            get { return Get(ref _div); }
+            set { Set(ref _div, value); }
         }
 
         public override string ToString()
