@@ -544,6 +544,14 @@ namespace LanvaVan.NPlot
 		/// </summary>
 		public virtual void Draw(System.Drawing.Graphics g, Point physicalMin, Point physicalMax, out Rectangle boundingBox)
 		{
+			DrawAxis(g, physicalMin, physicalMax, out boundingBox, false, null, 0.0, 0.0, 0.0);
+		}
+
+		/// <summary>
+		/// Draw and Draw3D: the axis line, the ticks (2D or 3D ones) and the label.
+		/// </summary>
+		private void DrawAxis(System.Drawing.Graphics g, Point physicalMin, Point physicalMax, out Rectangle boundingBox, bool in3D, ITransform3D transform, double xWorldLocation, double yWorldLocation, double zWorldLocation)
+		{
 			boundingBox = Rectangle.Empty;
 			if (Hidden)
 				return;
@@ -560,7 +568,10 @@ namespace LanvaVan.NPlot
 			object ticksBox = null;
 			if (Utils.IsFinite(WorldMin) && Utils.IsFinite(WorldMax) && WorldMin != WorldMax)
 			{
-				DrawTicks(g, physicalMin, physicalMax, out labelOffset, out ticksBox);
+				if (in3D)
+					DrawTicks3D(g, physicalMin, physicalMax, out labelOffset, out ticksBox, transform, xWorldLocation, yWorldLocation, zWorldLocation);
+				else
+					DrawTicks(g, physicalMin, physicalMax, out labelOffset, out ticksBox);
 			}
 			if (labelOffset == null)
 				labelOffset = getDefaultLabelOffset(physicalMin, physicalMax);
@@ -620,32 +631,7 @@ namespace LanvaVan.NPlot
 		/// </summary>
 		public virtual void Draw3D(System.Drawing.Graphics g, Point physicalMin, Point physicalMax, out Rectangle boundingBox, ITransform3D transform, double xWorldLocation, double yWorldLocation, double zWorldLocation)
 		{
-			boundingBox = Rectangle.Empty;
-			if (Hidden)
-				return;
-
-			using (var pen = new Pen(AxisColor))
-			{
-				Utils.DrawLine(g, pen, physicalMin, physicalMax);
-			}
-			boundingBox = Rectangle.FromLTRB(
-				Math.Min(physicalMin.X, physicalMax.X), Math.Min(physicalMin.Y, physicalMax.Y),
-				Math.Max(physicalMin.X, physicalMax.X) + 1, Math.Max(physicalMin.Y, physicalMax.Y) + 1);
-
-			object labelOffset = null;
-			object ticksBox = null;
-			if (Utils.IsFinite(WorldMin) && Utils.IsFinite(WorldMax) && WorldMin != WorldMax)
-			{
-				DrawTicks3D(g, physicalMin, physicalMax, out labelOffset, out ticksBox, transform, xWorldLocation, yWorldLocation, zWorldLocation);
-			}
-			if (labelOffset == null)
-				labelOffset = getDefaultLabelOffset(physicalMin, physicalMax);
-			if (ticksBox != null)
-				boundingBox = Rectangle.Union(boundingBox, (Rectangle)ticksBox);
-
-			Rectangle labelBox = DrawLabel(g, (Point)labelOffset, physicalMin, physicalMax);
-			if (labelBox != Rectangle.Empty)
-				boundingBox = Rectangle.Union(boundingBox, labelBox);
+			DrawAxis(g, physicalMin, physicalMax, out boundingBox, true, transform, xWorldLocation, yWorldLocation, zWorldLocation);
 		}
 
 		protected virtual void DrawTicks3D(System.Drawing.Graphics g, Point physicalMin, Point physicalMax, out object labelOffset, out object boundingBox, ITransform3D transform, double xWorldLocation, double yWorldLocation, double zWorldLocation)
