@@ -232,6 +232,39 @@ namespace LanvaVan.NPlot
 		/// <returns></returns>
 		public abstract List<object> HitTest( Point p );
 
+		/// <summary>
+		/// HitTest of the surfaces: drawables whose box holds p (topmost first), the legend, the
+		/// title, the first of axes whose box from the last draw (axesBoxes) holds p, and this
+		/// surface when p is in the plot area.
+		/// </summary>
+		protected List<object> HitTest(Point p, Axis[] axes, List<Rectangle> axesBoxes)
+		{
+			var objects = new List<object>();
+			for (int i = Drawables.Count - 1; i >= 0; --i)
+			{
+				var d = Drawables[i] as IDrawable;
+				if (d != null && !(d is IPlot) && d.BoundingBox.Contains(p))
+					objects.Add(d);
+			}
+			if (Legend != null && Legend.Visible && _legendBoundingBoxCache.Contains(p))
+				objects.Add(Legend);
+			if (ChartTitle != null && ChartTitle.Visible && _titleBoundingBoxCache.Contains(p))
+				objects.Add(ChartTitle);
+
+			for (int i = 0; i < axes.Length && i < axesBoxes.Count; ++i)
+			{
+				if (axes[i] != null && axesBoxes[i].Contains(p))
+				{
+					objects.Add(axes[i]);
+					break;
+				}
+			}
+
+			if (_plotAreaBoundingBoxCache.Contains(p))
+				objects.Add(this);
+			return objects;
+		}
+
 
 		private IList _drawables;
 

@@ -207,29 +207,7 @@ namespace LanvaVan.NPlot.P3D
 		/// </summary>
 		public override List<object> HitTest(Point p)
 		{
-			var objects = new List<object>();
-			for (int i = Drawables.Count - 1; i >= 0; --i)
-			{
-				var d = Drawables[i] as IDrawable;
-				if (d != null && !(d is IPlot) && d.BoundingBox.Contains(p))
-					objects.Add(d);
-			}
-			if (Legend != null && Legend.Visible && _legendBoundingBoxCache.Contains(p))
-				objects.Add(Legend);
-			if (ChartTitle != null && ChartTitle.Visible && _titleBoundingBoxCache.Contains(p))
-				objects.Add(ChartTitle);
-			Axis[] axes = { XAxis, YAxis, ZAxis };
-			for (int i = 0; i < axes.Length && i < _axesBoundingBoxes.Count; ++i)
-			{
-				if (axes[i] != null && _axesBoundingBoxes[i].Contains(p))
-				{
-					objects.Add(axes[i]);
-					break;
-				}
-			}
-			if (_plotAreaBoundingBoxCache.Contains(p))
-				objects.Add(this);
-			return objects;
+			return HitTest(p, new Axis[] { XAxis, YAxis, ZAxis }, _axesBoundingBoxes);
 		}
 	}
 }
