@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
+using LanvaVan.Utils.Controls;
 
 namespace LanvaVan.Utils
 {
@@ -36,20 +37,8 @@ namespace LanvaVan.Utils
 			_grid.Columns.Add("Y", "Y");
 			_grid.CellValidating += Grid_CellValidating;
 
-			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel buttons = new FlowLayoutPanel
-			{
-				Dock = DockStyle.Bottom,
-				FlowDirection = FlowDirection.RightToLeft,
-				AutoSize = true
-			};
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
 			Controls.Add(_grid);
-			Controls.Add(buttons);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
+			DialogButtons.AddOkCancel(this, out _, out _);
 		}
 
 		/// <summary>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using LanvaVan.Utils.Controls;
 
 namespace LanvaVan.Utils.ComponentModel
 {
@@ -47,21 +48,8 @@ namespace LanvaVan.Utils.ComponentModel
 			split.Panel1.Controls.Add(listButtons);
 			split.Panel2.Controls.Add(PropertyGrid);
 
-			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel dialogButtons = new FlowLayoutPanel
-			{
-				Dock = DockStyle.Bottom,
-				FlowDirection = FlowDirection.RightToLeft,
-				AutoSize = true
-			};
-			dialogButtons.Controls.Add(cancelButton);
-			dialogButtons.Controls.Add(okButton);
-
 			Controls.Add(split);
-			Controls.Add(dialogButtons);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
+			DialogButtons.AddOkCancel(this, out _, out _);
 		}
 
 		/// <param name="types">The types of item the Add button can make.</param>

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using LanvaVan.Utils.Controls;
 
 namespace LanvaVan.Utils.ComponentModel
 {
@@ -20,21 +21,9 @@ namespace LanvaVan.Utils.ComponentModel
 
             _propertyGrid = new PropertyGrid { Dock = DockStyle.Fill };
 
-            Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
-            Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
-            FlowLayoutPanel buttons = new FlowLayoutPanel
-            {
-                Dock = DockStyle.Bottom,
-                FlowDirection = FlowDirection.RightToLeft,
-                AutoSize = true
-            };
-            buttons.Controls.Add(cancelButton);
-            buttons.Controls.Add(okButton);
-
             Controls.Add(_propertyGrid);
-            Controls.Add(buttons);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
+            DialogButtons.AddOkCancel(this, out Button okButton, out Button cancelButton);
+            okButton.Anchor = cancelButton.Anchor = AnchorStyles.Right | AnchorStyles.Bottom;
         }
 
         public QuickWatch(object dataSource)

@@ -37,20 +37,8 @@ namespace LanvaVan.Utils.Controls
 				form.StartPosition = FormStartPosition.CenterParent;
 				form.ShowInTaskbar = false;
 				DataGridView grid = new DataGridView { Dock = DockStyle.Fill, DataSource = copy };
-				Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-				Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-				FlowLayoutPanel buttons = new FlowLayoutPanel
-				{
-					Dock = DockStyle.Bottom,
-					FlowDirection = FlowDirection.RightToLeft,
-					AutoSize = true
-				};
-				buttons.Controls.Add(cancelButton);
-				buttons.Controls.Add(okButton);
 				form.Controls.Add(grid);
-				form.Controls.Add(buttons);
-				form.AcceptButton = okButton;
-				form.CancelButton = cancelButton;
+				DialogButtons.AddOkCancel(form, out _, out _);
 
 				if (editorService.ShowDialog(form) != DialogResult.OK)
 				{

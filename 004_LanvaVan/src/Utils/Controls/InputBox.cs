@@ -17,25 +17,13 @@ namespace LanvaVan.Utils.Controls
 			ClientSize = new Size(400, 140);
 			_messageLabel = new Label { Dock = DockStyle.Fill, Padding = new Padding(6) };
 			_inputTextBox = new TextBox { Dock = DockStyle.Bottom };
-			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+			Controls.Add(_messageLabel);
+			Controls.Add(_inputTextBox);
+			DialogButtons.AddOkCancel(this, out Button okButton, out Button cancelButton);
 			// Shown modeless, the box is not closed by a button's DialogResult alone; the result is
 			// set before Click, so the closing handlers read it.
 			okButton.Click += (sender, e) => Close();
 			cancelButton.Click += (sender, e) => Close();
-			FlowLayoutPanel buttons = new FlowLayoutPanel
-			{
-				Dock = DockStyle.Bottom,
-				FlowDirection = FlowDirection.RightToLeft,
-				AutoSize = true
-			};
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
-			Controls.Add(_messageLabel);
-			Controls.Add(_inputTextBox);
-			Controls.Add(buttons);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
 		}
 
 		/// <param name="message">The question shown above the text box.</param>

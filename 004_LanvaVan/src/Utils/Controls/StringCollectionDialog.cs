@@ -28,20 +28,11 @@ namespace LanvaVan.Utils.Controls
 				ScrollBars = ScrollBars.Both,
 				WordWrap = false
 			};
-			Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel buttons = new FlowLayoutPanel
-			{
-				Dock = DockStyle.Bottom,
-				FlowDirection = FlowDirection.RightToLeft,
-				AutoSize = true
-			};
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
 			Controls.Add(_textBox);
 			Controls.Add(_promptLabel);
-			Controls.Add(buttons);
-			CancelButton = cancelButton;
+			DialogButtons.AddOkCancel(this, out _, out _);
+			// Enter starts a new line in the text; it does not close the dialog.
+			AcceptButton = null;
 		}
 
 		/// <summary>
