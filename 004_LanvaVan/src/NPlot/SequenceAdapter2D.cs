@@ -49,17 +49,26 @@ namespace LanvaVan.NPlot
 			get { return new PointD(X(i), Y(i)); }
 		}
 
-		private static void MinMax(IEnumerable<double> values, out double min, out double max)
+		/// <summary>
+		/// A linear axis over the range of the finite values (0 to 1 where there are none); a single
+		/// value, or with widen any range, is widened by 8 % at each end.
+		/// </summary>
+		internal static Axis SuggestAxis(IEnumerable<double> values, bool widen)
 		{
-			min = double.NaN;
-			max = double.NaN;
+			double min = double.NaN, max = double.NaN;
 			foreach (double v in values)
 			{
-				if (double.IsNaN(v) || double.IsInfinity(v))
+				if (!Utils.IsFinite(v))
 					continue;
 				if (double.IsNaN(min) || v < min) min = v;
 				if (double.IsNaN(max) || v > max) max = v;
 			}
+			if (double.IsNaN(min))
+				return new LinearAxis(0.0, 1.0);
+			var a = new LinearAxis(min, max);
+			if (widen || min == max)
+				a.IncreaseRange(0.08);
+			return a;
 		}
 
 		private IEnumerable<double> Xs()
@@ -81,14 +90,7 @@ namespace LanvaVan.NPlot
 		/// </summary>
 		public Axis SuggestXAxis()
 		{
-			double min, max;
-			MinMax(Xs(), out min, out max);
-			if (double.IsNaN(min))
-				return new LinearAxis(0.0, 1.0);
-			var a = new LinearAxis(min, max);
-			if (min == max)
-				a.IncreaseRange(0.08);
-			return a;
+			return SuggestAxis(Xs(), false);
 		}
 
 		/// <summary>
@@ -96,13 +98,7 @@ namespace LanvaVan.NPlot
 		/// </summary>
 		public Axis SuggestYAxis()
 		{
-			double min, max;
-			MinMax(Ys(), out min, out max);
-			if (double.IsNaN(min))
-				return new LinearAxis(0.0, 1.0);
-			var a = new LinearAxis(min, max);
-			a.IncreaseRange(0.08);
-			return a;
+			return SuggestAxis(Ys(), true);
 		}
 
 		/// <summary>

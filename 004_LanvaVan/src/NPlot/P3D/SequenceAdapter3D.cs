@@ -50,38 +50,26 @@ namespace LanvaVan.NPlot.P3D
 			get { return new PointD3D(_x[i], _y[i], _z[i]); }
 		}
 
-		private static Axis Suggest(IList<double> values, int count)
+		private IEnumerable<double> Values(IList<double> values)
 		{
-			double min = double.NaN, max = double.NaN;
-			for (int i = 0; i < count; ++i)
-			{
-				double v = values[i];
-				if (!Utils.IsFinite(v))
-					continue;
-				if (double.IsNaN(min) || v < min) min = v;
-				if (double.IsNaN(max) || v > max) max = v;
-			}
-			if (double.IsNaN(min))
-				return new LinearAxis(0.0, 1.0);
-			var a = new LinearAxis(min, max);
-			if (min == max)
-				a.IncreaseRange(0.08);
-			return a;
+			int n = Count;
+			for (int i = 0; i < n; ++i)
+				yield return values[i];
 		}
 
 		public Axis SuggestXAxis()
 		{
-			return Suggest(_x, Count);
+			return SequenceAdapter2D.SuggestAxis(Values(_x), false);
 		}
 
 		public Axis SuggestYAxis()
 		{
-			return Suggest(_y, Count);
+			return SequenceAdapter2D.SuggestAxis(Values(_y), false);
 		}
 
 		public Axis SuggestZAxis()
 		{
-			return Suggest(_z, Count);
+			return SequenceAdapter2D.SuggestAxis(Values(_z), false);
 		}
 
 		/// <summary>
