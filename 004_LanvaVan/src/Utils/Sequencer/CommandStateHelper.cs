@@ -11,17 +11,7 @@ namespace LanvaVan.Utils.Sequencer
 		/// </summary>
 		public static bool IsFinished(this CommandState state)
 		{
-			switch (state)
-			{
-				case CommandState.Done:
-				case CommandState.Stopped:
-				case CommandState.Aborted:
-				case CommandState.TotalAborted:
-				case CommandState.Emergency:
-					return true;
-				default:
-					return false;
-			}
+			return state == CommandState.Done || state.IsStoppedOrAborted();
 		}
 
 		/// <summary>
