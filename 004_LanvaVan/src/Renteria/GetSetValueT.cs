@@ -141,102 +141,67 @@ namespace LanvaVan.Renteria
 	/// Enumerations are exchanged with the embedded object as their integer value.
 	/// </summary>
 	[Serializable]
-	public class GetSetValueCurrentRange : GetSetValue<CurrentRange>
+	public abstract class GetSetValueEnum<T> : GetSetValue<T> where T : struct, Enum
+	{
+		protected GetSetValueEnum(HObjectBase target, int valueId, string name, T value)
+			: base(target, valueId, name)
+		{
+			ValueT = value;
+		}
+
+		protected override T ConvertTo(EmbValue e)
+		{
+			return (T)Enum.ToObject(typeof(T), e.intVal);
+		}
+
+		protected override EmbValue ConvertFrom(T value)
+		{
+			return new EmbValue(Convert.ToInt32(value));
+		}
+	}
+
+	[Serializable]
+	public class GetSetValueCurrentRange : GetSetValueEnum<CurrentRange>
 	{
 		public GetSetValueCurrentRange(HObjectBase target, int valueId, string name, CurrentRange value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override CurrentRange ConvertTo(EmbValue e)
-		{
-			return (CurrentRange)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(CurrentRange value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
 	[Serializable]
-	public class GetSetValueMode : GetSetValue<Mode>
+	public class GetSetValueMode : GetSetValueEnum<Mode>
 	{
 		public GetSetValueMode(HObjectBase target, int valueId, string name, Mode value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override Mode ConvertTo(EmbValue e)
-		{
-			return (Mode)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(Mode value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
 	[Serializable]
-	public class GetSetValueBandwidth : GetSetValue<Bandwidth>
+	public class GetSetValueBandwidth : GetSetValueEnum<Bandwidth>
 	{
 		public GetSetValueBandwidth(HObjectBase target, int valueId, string name, Bandwidth value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override Bandwidth ConvertTo(EmbValue e)
-		{
-			return (Bandwidth)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(Bandwidth value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
 	[Serializable]
-	public class GetSetValueOperationMode : GetSetValue<OperationMode>
+	public class GetSetValueOperationMode : GetSetValueEnum<OperationMode>
 	{
 		public GetSetValueOperationMode(HObjectBase target, int valueId, string name, OperationMode value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override OperationMode ConvertTo(EmbValue e)
-		{
-			return (OperationMode)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(OperationMode value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
 	[Serializable]
-	public class GetSetValueFI20Mode : GetSetValue<FI20Mode>
+	public class GetSetValueFI20Mode : GetSetValueEnum<FI20Mode>
 	{
 		public GetSetValueFI20Mode(HObjectBase target, int valueId, string name, FI20Mode value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override FI20Mode ConvertTo(EmbValue e)
-		{
-			return (FI20Mode)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(FI20Mode value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
