@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LanvaVan.Utils.Collections;
 
 namespace LanvaVan.Renteria
@@ -51,19 +52,7 @@ namespace LanvaVan.Renteria
 		/// </summary>
 		public List<SampleSegmentAdc164> SampleSegmentsAdc164
 		{
-			get
-			{
-				List<SampleSegmentAdc164> segments = new List<SampleSegmentAdc164>();
-				foreach (object segment in InnerList)
-				{
-					SampleSegmentAdc164 adc164 = segment as SampleSegmentAdc164;
-					if (adc164 != null)
-					{
-						segments.Add(adc164);
-					}
-				}
-				return segments;
-			}
+			get { return InnerList.OfType<SampleSegmentAdc164>().ToList(); }
 		}
 
 		/// <summary>
@@ -71,19 +60,7 @@ namespace LanvaVan.Renteria
 		/// </summary>
 		public List<SampleSegmentGetValues> SampleSegmentGetValues
 		{
-			get
-			{
-				List<SampleSegmentGetValues> segments = new List<SampleSegmentGetValues>();
-				foreach (object segment in InnerList)
-				{
-					SampleSegmentGetValues getValues = segment as SampleSegmentGetValues;
-					if (getValues != null)
-					{
-						segments.Add(getValues);
-					}
-				}
-				return segments;
-			}
+			get { return InnerList.OfType<SampleSegmentGetValues>().ToList(); }
 		}
 
 		/// <summary>
