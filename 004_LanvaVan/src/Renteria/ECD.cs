@@ -109,22 +109,11 @@ namespace LanvaVan.Renteria
 	/// The ECD filter, exchanged as its integer value.
 	/// </summary>
 	[Serializable]
-	public class GetSetValueEcdFilterTime : GetSetValue<ECD.ECD_FILTER>
+	public class GetSetValueEcdFilterTime : GetSetValueEnum<ECD.ECD_FILTER>
 	{
 		public GetSetValueEcdFilterTime(HObjectBase target, int valueId, string name, ECD.ECD_FILTER value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override ECD.ECD_FILTER ConvertTo(EmbValue e)
-		{
-			return (ECD.ECD_FILTER)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(ECD.ECD_FILTER value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 
@@ -132,22 +121,11 @@ namespace LanvaVan.Renteria
 	/// The ECD offset current resolution, exchanged as its integer value.
 	/// </summary>
 	[Serializable]
-	public class GetSetValueEcdOffsetCurrentSensitivity : GetSetValue<ECD.ECD_OffsetCurrentSensitivity>
+	public class GetSetValueEcdOffsetCurrentSensitivity : GetSetValueEnum<ECD.ECD_OffsetCurrentSensitivity>
 	{
 		public GetSetValueEcdOffsetCurrentSensitivity(HObjectBase target, int valueId, string name, ECD.ECD_OffsetCurrentSensitivity value)
-			: base(target, valueId, name)
+			: base(target, valueId, name, value)
 		{
-			ValueT = value;
-		}
-
-		protected override ECD.ECD_OffsetCurrentSensitivity ConvertTo(EmbValue e)
-		{
-			return (ECD.ECD_OffsetCurrentSensitivity)e.intVal;
-		}
-
-		protected override EmbValue ConvertFrom(ECD.ECD_OffsetCurrentSensitivity value)
-		{
-			return new EmbValue((int)value);
 		}
 	}
 }
