@@ -15,6 +15,7 @@ using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ElectroChemicalInterface;
 using LanvaVan.Shared.MultiAutolabConfiguration;
 using LanvaVan.Shared.ParameterAssignment;
+using LanvaVan.Shared.ProcedureBrowserTreeview;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Shared.RealtimeParameterUpdates;
@@ -60,6 +61,10 @@ namespace Start
             Editor.AddLocationToProcedureBrowser(DataDatabase.Instance, "My data");
             Editor.FillCommandBrowserWithFactoryCommands();
             Editor.AddLocationToCommandBrowser(CommandDatabase.Instance, "My commands");
+            // A procedure of the browser opens in the editor on a double-click or from its context menu.
+            var browser = Editor.ProcedureBrowserTreeview;
+            browser.NodeMouseDoubleClick += (s, e) => OpenFromBrowser(e.Node);
+            browser.ToolStripMenuItem(ProcedureBrowserTreeview.ToolStripMenuItemKeys.SetAsActiveProcedure).Click += (s, e) => OpenFromBrowser(browser.SelectedNodes[0]);
 
             Data.ConvertMethod = Program.Convert;
             Data.SetActiveProcedure += (s, e) => SetProcedure(new ProcedureDescription(ExecCommandBase.Clone((IExecCommand)((ValueEventArgs)e).Value)));
@@ -216,6 +221,13 @@ namespace Start
         {
             Editor.ProcedureDescription = procedure;
             _tabs.SelectedIndex = 0;
+        }
+
+        private void OpenFromBrowser(TreeNode node)
+        {
+            var procedure = (node as ProcedureTreeNode)?.GetProcedureDescription(true);
+            if (procedure != null)
+                SetProcedure(procedure);
         }
 
         private void Open()
