@@ -255,7 +255,7 @@ namespace Start
 
         /// <summary>
         /// Runs a copy of the editor's procedure on the connected instrument with the live views,
-        /// and saves the finished run in the data database.
+        /// and saves the finished run in the data database (not one cancelled at its validation).
         /// </summary>
         public Task Run()
         {
@@ -273,13 +273,17 @@ namespace Start
             };
             _engine = new MeasurementEngine2();
             _engine.Instruments.Add(instrument);
-            _engine.ValidationEvent += (s, e) => e.Cancel = ShowValidation(e.Results.Values.First());
+            bool cancelled = false;
+            _engine.ValidationEvent += (s, e) => cancelled = e.Cancel = ShowValidation(e.Results.Values.First());
             _engine.ExceptionOccured += (s, e) => BeginInvoke((Action)(() => MessageBox.Show(this, e.Value.Message, Text)));
             ClearPlots();
             _procedureTree.Procedure = run.ExecCommand;
             _tabs.SelectedIndex = 1;
             return _engine.Start().ContinueWith(t =>
             {
+                // A run cancelled at its validation measured nothing: there is no result to save.
+                if (cancelled)
+                    return;
                 run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
                 ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
             });

@@ -41,12 +41,14 @@ namespace LanvaVan.Shared.ProcedureEditor
          ProcedureSetupControl.SelectionChanged += procedureSetupControl1_SelectionChanged;
          ProcedureSetupControl.ProcedureDescriptionChanged += procedureSetupControl1_ProcedureDescriptionChanged;
          // On a profile change, both browsers are rebuilt so they reflect the new profile's
-         // visibility.
-         ProfileStack.Current.ProfileChanged += (sender, e) =>
+         // visibility; the process-wide stack is no longer followed once the control is disposed.
+         EventHandler profileChanged = (sender, e) =>
             {
                UpdateStandardProcedureBrowser();
                FillCommandBrowserWithFactoryCommands();
             };
+         ProfileStack.Current.ProfileChanged += profileChanged;
+         Disposed += (sender, e) => ProfileStack.Current.ProfileChanged -= profileChanged;
       }
 
       private void procedureSetupControl1_SelectionChanged(object sender, EventArgs e)
