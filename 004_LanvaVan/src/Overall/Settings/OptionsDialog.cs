@@ -32,7 +32,8 @@ namespace LanvaVan.Overall.Settings
             _treeView.AfterSelect += (sender, e) => ShowPage(e.Node);
             _propertyGrid = new PropertyGrid { Dock = DockStyle.Fill };
 
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 200 };
+            // The tree keeps its width when the split container is laid out to the dialog's size.
+            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, Size = ClientSize, FixedPanel = FixedPanel.Panel1, SplitterDistance = 200 };
             split.Panel1.Controls.Add(_treeView);
             split.Panel2.Controls.Add(_propertyGrid);
 
