@@ -33,6 +33,15 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheGalvanostaticLinearSweepPlotsThePotentialAgainstTheCurrent()
+        {
+            var sweep = (FHLinearSweepGalvanostatic)DefaultCommandFactory.DefaultFromFactory("FHLinearSweepGalvanostatic");
+            var plot = sweep.Commands.OfType<ICommand>().Single();
+            Assert.Same(sweep.CommandParameters13["EI_0.CalcCurrent"].Parameter, plot.CommandParameters13["X"].Parameter);
+            Assert.Same(sweep.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["Y"].Parameter);
+        }
+
+        [Fact]
         public void TheCatalogueHoldsTheDeviceAndAnalysisCommandsInTheirGroups()
         {
             var tree = new TreeView();

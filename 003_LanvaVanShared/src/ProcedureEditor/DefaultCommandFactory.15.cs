@@ -185,7 +185,8 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHCyclicVoltammetry2 command = DefaultFromViewData(viewdata) as FHCyclicVoltammetry2;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsI") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
+            // The E vs i plot has the current on X.
+            SafeLinkTo(plot0, "X", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "ScanNumber");
             command.Commands.Add(plot0);
@@ -338,7 +339,8 @@ namespace LanvaVan.Shared.ProcedureEditor
         {
             FHLinearSweepGalvanostatic command = DefaultFromViewData(viewdata) as FHLinearSweepGalvanostatic;
             SignalSetCommand plot0 = DefaultFromFactory("PlotsEvsI") as SignalSetCommand;
-            SafeLinkTo(plot0, "X", command, "EI_0.Calc" + SystemSignal.Potential);
+            // The E vs i plot has the current on X.
+            SafeLinkTo(plot0, "X", command, "EI_0.CalcCurrent");
             SafeLinkTo(plot0, "Y", command, "EI_0.CalcPotential");
             SafeLinkTo(plot0, "Z", command, "CalcTime");
             command.Commands.Add(plot0);
