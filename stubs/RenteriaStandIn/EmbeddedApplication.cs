@@ -229,6 +229,12 @@ namespace RenteriaStandIn
                 return rv;
             if (GetSequencerValue(o, index, ref value))
                 return S_OK;
+            if (index == FunctionPointerGetValue || index == FunctionPointerSetValue)
+            {
+                // Any function "address" but 0, which the program uses for "none".
+                value = Pad(BitConverter.GetBytes((long)index));
+                return S_OK;
+            }
             byte[] stored;
             if (o.Values.TryGetValue(index, out stored))
                 value = (byte[])stored.Clone();

@@ -16,7 +16,9 @@ namespace RenteriaStandIn
         private const int HandlerCommandState = 22, HandlerIsExecuting = 23, HandlerPreList = 25, HandlerPostList = 26, HandlerOwnList = 3;
         // Linked lists (LinkedListEmb) and get/set value objects (GetSetValueEmb).
         private const int ListAddEnd = 1, ListClear = 10;
-        private const int GetSetTarget = 1, GetSetValueId = 4, GetSetValue = 5, GetSetExecute = 6, GetSetExecuteSetValue = 8;
+        private const int GetSetTarget = 1, GetSetGetPointer = 2, GetSetSetPointer = 3, GetSetValueId = 4, GetSetValue = 5, GetSetExecute = 6, GetSetExecuteSetValue = 8;
+        // The values by which an object tells its get and set functions (EEI and others).
+        private const int FunctionPointerGetValue = 200, FunctionPointerSetValue = 201;
         private const int CommandStateEmbeddedDone = 4;
 
         private void AddSequencerFunctions()
@@ -166,12 +168,19 @@ namespace RenteriaStandIn
             }
         }
 
-        /// <summary>A get/set value object sets its value on its target's value id.</summary>
+        /// <summary>A get/set value object sets its value on its target's value id; one that may
+        /// only read (the program cleared its set function, not its get function) reads it.</summary>
         private void ExecuteGetSetValue(EmbeddedObject getSetValue)
         {
             EmbeddedObject target = Find(getSetValue.IntValue(GetSetTarget));
             byte[] value;
-            if (target != null && getSetValue.Values.TryGetValue(GetSetValue, out value))
+            if (target != null && getSetValue.IntValue(GetSetGetPointer) != 0 && getSetValue.IntValue(GetSetSetPointer) == 0)
+            {
+                value = new byte[8];
+                GetValue(target, (int)getSetValue.IntValue(GetSetValueId), ref value);
+                getSetValue.Values[GetSetValue] = value;
+            }
+            else if (target != null && getSetValue.Values.TryGetValue(GetSetValue, out value))
                 SetValue(target, (int)getSetValue.IntValue(GetSetValueId), (byte[])value.Clone());
         }
 
