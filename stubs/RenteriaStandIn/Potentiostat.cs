@@ -104,6 +104,8 @@ namespace RenteriaStandIn
             Add(18, 5, a =>
             {
                 _ei = Create(18, 5);
+                // The manual cell switch of the front panel stands where the program switches the cell.
+                SetEi(EiManualCellswitch, 1);
                 _eiControl = Create(18, 36);
                 _setpointControl = Create(18, 62);
                 a.SetInt(1, _ei.Handle);
@@ -275,7 +277,7 @@ namespace RenteriaStandIn
 
         // EI values (EEI.ValueId_...) and the main module's values (BasePgstat Value_Id_...):
         // cell on/off, mode and current range are the EI's, the main module shows cell and mode.
-        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3;
+        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3, EiManualCellswitch = 14;
         private const int MainIsInitialized = 3, MainCellOnOff = 5, MainMode = 6;
 
         private void SetEi(int index, long value)
