@@ -15,6 +15,7 @@ using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ElectroChemicalInterface;
 using LanvaVan.Shared.MultiAutolabConfiguration;
 using LanvaVan.Shared.ParameterAssignment;
+using LanvaVan.Shared.ProcedureBrowserTreeview;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.Profiles;
 using LanvaVan.Shared.RealtimeParameterUpdates;
@@ -60,6 +61,10 @@ namespace Start
             Editor.AddLocationToProcedureBrowser(DataDatabase.Instance, "My data");
             Editor.FillCommandBrowserWithFactoryCommands();
             Editor.AddLocationToCommandBrowser(CommandDatabase.Instance, "My commands");
+            // A procedure of the browser opens in the editor on a double-click or from its context menu.
+            var browser = Editor.ProcedureBrowserTreeview;
+            browser.NodeMouseDoubleClick += (s, e) => OpenFromBrowser(e.Node);
+            browser.ToolStripMenuItem(ProcedureBrowserTreeview.ToolStripMenuItemKeys.SetAsActiveProcedure).Click += (s, e) => OpenFromBrowser(browser.SelectedNodes[0]);
 
             Data.ConvertMethod = Program.Convert;
             Data.SetActiveProcedure += (s, e) => SetProcedure(new ProcedureDescription(ExecCommandBase.Clone((IExecCommand)((ValueEventArgs)e).Value)));
@@ -218,6 +223,13 @@ namespace Start
             _tabs.SelectedIndex = 0;
         }
 
+        private void OpenFromBrowser(TreeNode node)
+        {
+            var procedure = (node as ProcedureTreeNode)?.GetProcedureDescription(true);
+            if (procedure != null)
+                SetProcedure(procedure);
+        }
+
         private void Open()
         {
             using (var dialog = new OpenFileDialog { Filter = "Procedures (*.nox)|*.nox|All files|*.*" })
@@ -243,7 +255,7 @@ namespace Start
 
         /// <summary>
         /// Runs a copy of the editor's procedure on the connected instrument with the live views,
-        /// and saves the finished run in the data database.
+        /// and saves the finished run in the data database (not one cancelled at its validation).
         /// </summary>
         public Task Run()
         {
@@ -261,13 +273,17 @@ namespace Start
             };
             _engine = new MeasurementEngine2();
             _engine.Instruments.Add(instrument);
-            _engine.ValidationEvent += (s, e) => e.Cancel = ShowValidation(e.Results.Values.First());
+            bool cancelled = false;
+            _engine.ValidationEvent += (s, e) => cancelled = e.Cancel = ShowValidation(e.Results.Values.First());
             _engine.ExceptionOccured += (s, e) => BeginInvoke((Action)(() => MessageBox.Show(this, e.Value.Message, Text)));
             ClearPlots();
             _procedureTree.Procedure = run.ExecCommand;
             _tabs.SelectedIndex = 1;
             return _engine.Start().ContinueWith(t =>
             {
+                // A run cancelled at its validation measured nothing: there is no result to save.
+                if (cancelled)
+                    return;
                 run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
                 ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
             });
