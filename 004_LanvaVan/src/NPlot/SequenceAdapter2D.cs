@@ -51,7 +51,9 @@ namespace LanvaVan.NPlot
 
 		/// <summary>
 		/// A linear axis over the range of the finite values (0 to 1 where there are none); a single
-		/// value, or with widen any range, is widened by 8 % at each end.
+		/// value, or with widen any range, is widened by 8 % at each end. Values all 0 give no scale:
+		/// they stay 0..0 (the surface widens an axis still that short when it draws), so a flat curve
+		/// at 0 does not stretch the axis it shares with other curves to -1..1.
 		/// </summary>
 		internal static Axis SuggestAxis(IEnumerable<double> values, bool widen)
 		{
@@ -66,7 +68,7 @@ namespace LanvaVan.NPlot
 			if (double.IsNaN(min))
 				return new LinearAxis(0.0, 1.0);
 			var a = new LinearAxis(min, max);
-			if (widen || min == max)
+			if ((widen || min == max) && (min != 0.0 || max != 0.0))
 				a.IncreaseRange(0.08);
 			return a;
 		}
