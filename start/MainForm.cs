@@ -40,7 +40,7 @@ namespace Start
         private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly NPlot2DPlot[] _plots = Enumerable.Range(0, 4).Select(i => new NPlot2DPlot { Dock = DockStyle.Fill }).ToArray();
         private readonly ViewElementTable _viewTable = new ViewElementTable();
-        private readonly PGDisplayLcdHei _pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top };
+        private readonly PGDisplayLcdHei _pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top, AutoUpdate = true };
         private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
         private MeasurementEngine2 _engine;

@@ -126,6 +126,15 @@ namespace LanvaVan.Renteria
 			ValueT = OnOff.Off;
 		}
 
+		/// <summary>
+		/// Setting also accepts a bool (true: On), as the monitors of the EI's bool properties give.
+		/// </summary>
+		public override object Value
+		{
+			get { return base.Value; }
+			set { base.Value = value is bool on ? (on ? OnOff.On : OnOff.Off) : value; }
+		}
+
 		protected override OnOff ConvertTo(EmbValue e)
 		{
 			return e.intVal == 0 ? OnOff.Off : OnOff.On;

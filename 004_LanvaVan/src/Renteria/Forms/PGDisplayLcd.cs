@@ -465,6 +465,7 @@ namespace LanvaVan.Renteria.Forms
                 if (_hei != null)
                 {
                     UnsubscribeHEI(_hei);
+                    this.EIUpdater = null;
                 }
                 _hei = value;
                 CheckSupportForMainModule(value);
