@@ -509,6 +509,13 @@ namespace LanvaVan.Renteria.Forms
                         IList<HCalcProperty> calcProperties = _eiUpdater.EISampler.CollectCalcProperties();
                         SetReadingProperties(FindCalcProperty(calcProperties, SystemSignal.Potential),
                                              FindCalcProperty(calcProperties, SystemSignal.Current));
+                        // The updater samples only a connected sampler and reads only its own calc
+                        // properties, whose ValueChanged feeds the readouts.
+                        if (!_eiUpdater.EISampler.IsConnected)
+                            _eiUpdater.EISampler.CreateOrAddRefEmbObject(_hei.EEI.FunctionCallLayer);
+                        foreach (HCalcProperty reading in new[] { _potentialProperty, _currentProperty })
+                            if (reading != null && !_eiUpdater.CalcProperties.Contains(reading))
+                                _eiUpdater.CalcProperties.Add(reading);
                         _eiUpdater.UseSampler = true;
                     }
                     if (_autoUpdate)
