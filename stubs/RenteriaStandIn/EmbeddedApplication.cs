@@ -1,8 +1,8 @@
 // Stand-in for the embedded application running on the instrument: its objects (created on
 // request, each with the next handle, kept until released), their values kept per object and
-// index, the parameter buffers, the instrument EEPROM, and the instrument itself (see
-// Potentiostat.cs). Calls the model does not know are answered with -8 (invalid group or
-// function), as the application does.
+// index, the parameter buffers and the heap they take, the instrument EEPROM, and the
+// instrument itself (see Potentiostat.cs). Calls the model does not know are answered with -8
+// (invalid group or function), as the application does.
 using System;
 using System.Collections.Generic;
 
@@ -60,6 +60,13 @@ namespace RenteriaStandIn
 
         public const string AppName = "AST";
         public const string AppVersion = "13.0.0.0";
+
+        /// <summary>AST values: bytes free in the heap, and the largest block it can allocate.</summary>
+        private const int AstFreeMemory = 9, AstMaxAllocatable = 10;
+
+        /// <summary>Heap bytes: the 61.4 MB the program allows an IF040's buffers (the processor this
+        /// instrument reports, see UsbInterface).</summary>
+        private const long HeapSize = 61400000;
 
         private const int S_OK = 0;
         private const int E_INVALIDARG = unchecked((int)0x8004F003);
@@ -229,6 +236,16 @@ namespace RenteriaStandIn
                 return rv;
             if (GetSequencerValue(o, index, ref value))
                 return S_OK;
+            if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
+            {
+                // The heap holds the parameter buffers; it does not fragment, so the largest block
+                // it can allocate is all that is free.
+                long used = 0;
+                foreach (EmbeddedObject e in _objects.Values)
+                    used += e.Buffer.Length;
+                value = Pad(BitConverter.GetBytes(Math.Max(0, HeapSize - used)));
+                return S_OK;
+            }
             if (index == FunctionPointerGetValue || index == FunctionPointerSetValue)
             {
                 // Any function "address" but 0, which the program uses for "none".

@@ -44,5 +44,23 @@ namespace Tests.Shared
                 sdkInstrument.Disconnect();
             }
         }
+
+        [Fact]
+        public void TheStandardChronoAmperometryFastFitsTheInstrumentsMemory()
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+            var connection = new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = 0 });
+            var sdkInstrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(connection));
+            sdkInstrument.Connect();
+            try
+            {
+                // Its levels' memory is checked against the free memory the connected instrument tells.
+                Assert.Empty(Errors(DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoAmpFast)));
+            }
+            finally
+            {
+                sdkInstrument.Disconnect();
+            }
+        }
     }
 }
