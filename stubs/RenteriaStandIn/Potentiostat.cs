@@ -77,11 +77,24 @@ namespace RenteriaStandIn
                     return Result(a, 5, E_NOINTERFACE);
                 o.Values[MainIsInitialized] = BitConverter.GetBytes(1L);
                 SetEi(EiMode, a.Int(1));
+                SetEi(EiBandwidth, a.Int(2));
                 SetEi(EiCurrentRange, a.Int(3));
                 SetEi(EiCellOnOff, a.Int(4));
                 return Result(a, 5, S_OK);
             });
             Add(17, 25, a => { a.SetInt(1, 0); return Result(a, 2, S_OK); });
+            // Bandwidth (set 6, get 7), current range (set 0x11, get 0x12) and cell status (14)
+            // of the main module (handle, value, result): the EI's.
+            Add(17, 6, a => { SetEi(EiBandwidth, a.Int(1)); return Result(a, 2, S_OK); });
+            Add(17, 7, a => { a.SetInt(1, Ei(EiBandwidth)); return Result(a, 2, S_OK); });
+            Add(17, 0x11, a => { SetEi(EiCurrentRange, a.Int(1)); return Result(a, 2, S_OK); });
+            Add(17, 0x12, a => { a.SetInt(1, Ei(EiCurrentRange)); return Result(a, 2, S_OK); });
+            Add(17, 14, a => { a.SetInt(1, Ei(EiCellOnOff)); return Result(a, 2, S_OK); });
+            // Cell relay (set 10, get 11): the cell's; feedback relay (set 12, get 13): kept.
+            Add(17, 10, a => { SetEi(EiCellOnOff, a.Int(1)); return Result(a, 2, S_OK); });
+            Add(17, 11, a => { a.SetInt(1, Ei(EiCellOnOff)); return Result(a, 2, S_OK); });
+            Add(17, 12, a => { EmbeddedObject o = Find(a.Int(0)); if (o != null) o.Values[MainFeedbackRelay] = BitConverter.GetBytes(a.Int(1)); return Result(a, 2, S_OK); });
+            Add(17, 13, a => { a.SetInt(1, Find(a.Int(0))?.IntValue(MainFeedbackRelay) ?? 0); return Result(a, 2, S_OK); });
             AddCreate(17, 0, 0, 2);
             // ADC164 (group 14): create (handle, result), delete, initialize.
             AddCreate(14, 9, 0, 1);
@@ -277,8 +290,8 @@ namespace RenteriaStandIn
 
         // EI values (EEI.ValueId_...) and the main module's values (BasePgstat Value_Id_...):
         // cell on/off, mode and current range are the EI's, the main module shows cell and mode.
-        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3, EiManualCellswitch = 14;
-        private const int MainIsInitialized = 3, MainCellOnOff = 5, MainMode = 6;
+        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3, EiBandwidth = 4, EiManualCellswitch = 14;
+        private const int MainIsInitialized = 3, MainCellOnOff = 5, MainMode = 6, MainFeedbackRelay = -100;
 
         private void SetEi(int index, long value)
         {

@@ -178,7 +178,10 @@ namespace LanvaVan.Renteria.Forms {
         /// </summary>
         private void SetupControlsEIControl() {
             propertyGrid1.SelectedObject = HEI;
-            propertyGrid1.CollapseAllGridItems();
+            // The categories are collapsed one by one: Mono's CollapseAllGridItems walks into every
+            // expandable value of the EI's object graph and never ends; new entries start collapsed.
+            foreach (GridItem item in DevFunctions.GetRootGridItem(propertyGrid1).GridItems)
+                item.Expanded = false;
             // Now the displaycontrols
             pgDisplay1.AutoActivate = true;
             pgDisplay1.Datasource = HEI;
