@@ -314,10 +314,31 @@ namespace LanvaVan.Renteria.Forms
             set { this.CallMethod(delegate { this.potentialDisplay.Value = value; }); }
         }
 
+        /// <summary>
+        /// The current in A; the readout shows it in the first of its units (A, mA, µA, nA) in which
+        /// it reaches 1, and lights that unit.
+        /// </summary>
         public double Current
         {
-            get { return this.currentDisplay.Value; }
-            set { this.CallMethod(delegate { this.currentDisplay.Value = value; }); }
+            get { return _current; }
+            set
+            {
+                _current = value;
+                var units = new[] { currentDisplay.LedUnit1, currentDisplay.LedUnit2, currentDisplay.LedUnit3, currentDisplay.LedUnit4 };
+                int unit = 0;
+                double shown = value;
+                while (unit < units.Length - 1 && shown != 0 && Math.Abs(shown) < 1)
+                {
+                    shown *= 1000;
+                    unit++;
+                }
+                this.CallMethod(delegate
+                {
+                    this.currentDisplay.Value = shown;
+                    if (!double.IsNaN(shown))
+                        units[unit].Checked = true;
+                });
+            }
         }
 
         public BoxedDVMDisplay PotentialDisplay
@@ -431,6 +452,7 @@ namespace LanvaVan.Renteria.Forms
         private bool _autoUpdate;
         private HCalcProperty _potentialProperty;
         private HCalcProperty _currentProperty;
+        private double _current;
 
         /// <summary>
         /// The device shown: an HEI or an IBasePgstat; anything else detaches the display.
