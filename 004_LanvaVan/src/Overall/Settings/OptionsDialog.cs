@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LanvaVan.Graphics.Settings;
+using LanvaVan.Utils.Controls;
 
 namespace LanvaVan.Overall.Settings
 {
@@ -37,24 +38,11 @@ namespace LanvaVan.Overall.Settings
             split.Panel1.Controls.Add(_treeView);
             split.Panel2.Controls.Add(_propertyGrid);
 
-            Button okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            Button cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             _applyButton = new Button { Text = "Apply" };
             _applyButton.Click += (sender, e) => OnApplyClick(e);
-            FlowLayoutPanel buttons = new FlowLayoutPanel
-            {
-                Dock = DockStyle.Bottom,
-                FlowDirection = FlowDirection.RightToLeft,
-                AutoSize = true
-            };
-            buttons.Controls.Add(_applyButton);
-            buttons.Controls.Add(cancelButton);
-            buttons.Controls.Add(okButton);
 
             Controls.Add(split);
-            Controls.Add(buttons);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
+            DialogButtons.AddOkCancel(this, out _, out _, _applyButton);
         }
 
         /// <summary>
