@@ -63,7 +63,7 @@ namespace LanvaVan.Utils.Controls
 
 		private void OnDrawNode(object sender, DrawTreeNodeEventArgs e)
 		{
-			Rectangle bounds = new Rectangle(e.Bounds.X + 1, e.Bounds.Y, e.Bounds.Width - 3, e.Bounds.Height);
+			Rectangle bounds = e.Bounds;
 			Color foreColor = this.SelectedNodes.Contains(e.Node) ? SystemColors.HighlightText : (e.Node.ForeColor != Color.Empty) ? e.Node.ForeColor : e.Node.TreeView.ForeColor;
 			// The tracking colour wins over the selection highlight for the background, but a
 			// selected node keeps the highlight text colour.
@@ -78,7 +78,7 @@ namespace LanvaVan.Utils.Controls
 					ControlPaint.DrawFocusRectangle(e.Graphics, bounds, foreColor, backColor);
 
 				bounds.Y += 1;
-				TextRenderer.DrawText(e.Graphics, e.Node.Text, e.Node.NodeFont ?? e.Node.TreeView.Font, bounds, foreColor, TextFormatFlags.NoPrefix);
+				TextRenderer.DrawText(e.Graphics, e.Node.Text, e.Node.NodeFont ?? e.Node.TreeView.Font, bounds, foreColor, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine);
 			}
 		}
 
