@@ -766,7 +766,7 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
 				step.Setpoint = Setpoint;
 
 				var setpoint = (HSetpointParameter)( (CommandHParameter)step.CommandParameters13[ "Setpoint" ] ).HParameter;
-				setpoint.RelativeTo = SetpointRelativeToRef ? WBSetPoint.ReferencePotential : WBSetPoint.ReferencePotential;
+				setpoint.RelativeTo = SetpointRelativeToRef ? WBSetPoint.ReferencePotential : WBSetPoint.OpenCircuitPotential;
 			}
 
 			var loop = Model as LevelsContainer;

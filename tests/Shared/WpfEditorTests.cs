@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Levels;
+using LanvaVan.Renteria.Parameters;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Shared
+{
+    /// <summary>The WPF editors of LanvaVan.Shared, read without WPF (which does not run under Mono).</summary>
+    [Collection(SharedSetup.Collection)]
+    public class WpfEditorTests
+    {
+        public WpfEditorTests() => SharedSetup.Ensure();
+
+        private static readonly Assembly Shared = typeof(LanvaVan.Shared.ProcedureDescription).Assembly;
+
+        private static string SourceOf(string xaml, [CallerFilePath] string here = "") =>
+            Path.Combine(Path.GetDirectoryName(here), "..", "..", "003_LanvaVanShared", "src", xaml);
+
+        /// <summary>The first name of each data binding path of the XAML (bindings to elements or other sources left aside).</summary>
+        private static IEnumerable<string> BindingPaths(string xaml)
+        {
+            var values = XDocument.Load(SourceOf(xaml)).Descendants().SelectMany(e => e.Attributes()).Select(a => a.Value)
+                .Where(v => v.StartsWith("{Binding") && !Regex.IsMatch(v, @"ElementName=|RelativeSource=|Source="));
+            foreach (var value in values)
+            {
+                var path = Regex.Match(value, @"^\{Binding\s*(?:Path=)?([^,}=\s]*)").Groups[1].Value;
+                if (path.Length > 0)
+                    yield return Regex.Match(path, @"^[^.\[(]+").Value;
+            }
+        }
+
+        [Theory]
+        [InlineData("Editors/ChronoMethodsEditor/ChronoMethodsEditor.xaml", "Editors.ChronoMethodsEditor.LevelViewModel")]
+        public void EveryBindingOfAnEditorNamesAPropertyItsViewModelsOffer(string xaml, params string[] viewModels)
+        {
+            var names = viewModels.Select(name => Shared.GetType("LanvaVan.Shared." + name, true))
+                .SelectMany(type => type.GetProperties(BindingFlags.Public | BindingFlags.Instance)).Select(p => p.Name).ToList();
+            if (xaml.EndsWith("FraEditor.xaml"))
+                names.AddRange(new FIAScan().Table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+
+            var paths = BindingPaths(xaml).ToList();
+            Assert.NotEmpty(paths);
+            Assert.Empty(paths.Except(names));
+        }
+
+        [Fact]
+        public void TheChronoEditorKeepsTheSetpointReferenceOfEachStep()
+        {
+            var levels = new LevelsContainer();
+            var steps = new[] { SetpointReference.ReferencePotential, SetpointReference.OpenCircuitPotential }.Select(reference =>
+            {
+                var step = new LevelShortSetpoint(0.1);
+                ((HSetpointParameter)((CommandHParameter)step.CommandParameters13["Setpoint"]).HParameter).RelativeTo = reference;
+                levels.Commands.Add(step);
+                return step;
+            }).ToList();
+
+            // As the editor's OK applies the levels it opened with.
+            var viewModel = Activator.CreateInstance(Shared.GetType("LanvaVan.Shared.Editors.ChronoMethodsEditor.LevelViewModel", true),
+                BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { levels }, null);
+            viewModel.GetType().GetMethod("Apply").Invoke(viewModel, null);
+
+            Assert.Equal("ReferencePotential OpenCircuitPotential",
+                string.Join(" ", steps.Select(step => ((HSetpointParameter)((CommandHParameter)step.CommandParameters13["Setpoint"]).HParameter).RelativeTo)));
+        }
+    }
+}
