@@ -72,5 +72,15 @@ namespace Tests.Shared
             Assert.Equal("ReferencePotential OpenCircuitPotential",
                 string.Join(" ", steps.Select(step => ((HSetpointParameter)((CommandHParameter)step.CommandParameters13["Setpoint"]).HParameter).RelativeTo)));
         }
+
+        [Fact]
+        public void TheImagesTheContextualActionsPopupLoadsAreEmbedded()
+        {
+            var loaded = Regex.Matches(File.ReadAllText(SourceOf("ContextualActions/ContextualActionsPopup.xaml.cs")), @"CreateImage\(""([^""]+)""\)")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+
+            Assert.Equal(8, loaded.Count);
+            Assert.Empty(loaded.Except(Shared.GetManifestResourceNames()));
+        }
     }
 }
