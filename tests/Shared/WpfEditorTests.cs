@@ -42,8 +42,10 @@ namespace Tests.Shared
         [InlineData("Editors/ChronoMethodsEditor/ChronoMethodsEditor.xaml", "Editors.ChronoMethodsEditor.LevelViewModel")]
         public void EveryBindingOfAnEditorNamesAPropertyItsViewModelsOffer(string xaml, params string[] viewModels)
         {
-            var names = viewModels.Select(name => Shared.GetType("LanvaVan.Shared." + name, true))
-                .SelectMany(type => type.GetProperties(BindingFlags.Public | BindingFlags.Instance)).Select(p => p.Name).ToList();
+            // A window is its own view model; its type does not load without WPF, so its code is read.
+            var names = viewModels.SelectMany(name => name.EndsWith(".cs")
+                ? Regex.Matches(File.ReadAllText(SourceOf(name)), @"public [\w.]+ (\w+)\s*(\{|$)", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value)
+                : Shared.GetType("LanvaVan.Shared." + name, true).GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name)).ToList();
             if (xaml.EndsWith("FraEditor.xaml"))
                 names.AddRange(new FIAScan().Table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
 
@@ -71,6 +73,25 @@ namespace Tests.Shared
 
             Assert.Equal("ReferencePotential OpenCircuitPotential",
                 string.Join(" ", steps.Select(step => ((HSetpointParameter)((CommandHParameter)step.CommandParameters13["Setpoint"]).HParameter).RelativeTo)));
+        }
+
+        [Fact]
+        public void TheFraEditorsLowestBandwidthOptionsSetTheirOwnBandwidth()
+        {
+            var fra = (IExecCommand)LanvaVan.Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("FIAMeasPotentiostatic");
+            var measurement = ((ICommand)fra).Commands.OfType<FIAScan>().Single().Commands.OfType<FIAMeasurement>().Single();
+            var options = new[] { "LowestBandwidthHighStability", "LowestBandwidthHighSpeed", "LowestBandwidthUltraHighSpeed" };
+
+            var applied = options.Select(option =>
+            {
+                // As the editor's OK applies the option a radio button set.
+                var viewModel = Activator.CreateInstance(Shared.GetType("LanvaVan.Shared.Editors.FraEditor.FraEditorViewModel", true), fra);
+                viewModel.GetType().GetProperty(option).SetValue(viewModel, true);
+                viewModel.GetType().GetMethod("Apply").Invoke(viewModel, null);
+                return measurement.LowestBandwidth;
+            });
+
+            Assert.Equal("High_Stability High_Speed UltraHigh_Speed", string.Join(" ", applied));
         }
 
         [Fact]

@@ -571,12 +571,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return LowestBandwidth == Bandwidth.High_Stability;
+				return LowestBandwidth == Bandwidth.High_Speed;
 			}
 			set
 			{
 				if(value) {
-					LowestBandwidth = Bandwidth.High_Stability;
+					LowestBandwidth = Bandwidth.High_Speed;
 				}
 			}
 		}
@@ -585,12 +585,12 @@ namespace LanvaVan.Shared.Editors.FraEditor
 		{
 			get
 			{
-				return LowestBandwidth == Bandwidth.High_Speed;
+				return LowestBandwidth == Bandwidth.UltraHigh_Speed;
 			}
 			set
 			{
 				if(value) {
-					LowestBandwidth = Bandwidth.High_Speed;
+					LowestBandwidth = Bandwidth.UltraHigh_Speed;
 				}
 			}
 		}
