@@ -40,6 +40,9 @@ namespace Tests.Shared
 
         [Theory]
         [InlineData("Editors/ChronoMethodsEditor/ChronoMethodsEditor.xaml", "Editors.ChronoMethodsEditor.LevelViewModel")]
+        [InlineData("Editors/FraEditor/FraEditor.xaml", "Editors.FraEditor.FraEditorViewModel")]
+        [InlineData("Editors/FraEditor/FrequencyScanControl.xaml", "Editors.FraEditor.FraEditorViewModel")]
+        [InlineData("Editors/FraEditor/FrequencyScanControl.xaml", "Editors/FraEditor/AddRangeDialog.xaml.cs")]
         public void EveryBindingOfAnEditorNamesAPropertyItsViewModelsOffer(string xaml, params string[] viewModels)
         {
             // A window is its own view model; its type does not load without WPF, so its code is read.
