@@ -41,6 +41,13 @@ namespace Tests.Shared
         [Theory]
         [InlineData("Editors/ChronoMethodsEditor/ChronoMethodsEditor.xaml", "Editors.ChronoMethodsEditor.LevelViewModel")]
         [InlineData("Editors/FraEditor/FraEditor.xaml", "Editors.FraEditor.FraEditorViewModel")]
+        [InlineData("Editors/AutolabControlEditor/AutolabControlEditor.xaml", "Editors.AutolabControlEditor.AutolabControlViewModel",
+            "Editors.AutolabControlEditor.AutolabControlViewModel+SummaryItem", "Editors.AutolabControlEditor.BAViewModel")]
+        [InlineData("Editors/AutolabControlEditor/BAControl.xaml", "Editors.AutolabControlEditor.BAViewModel")]
+        [InlineData("Editors/AutolabControlEditor/EqcmControl.xaml", "Editors.AutolabControlEditor.EqcmViewModel")]
+        [InlineData("Editors/AutolabControlEditor/FraControl.xaml", "Editors.AutolabControlEditor.FraViewModel")]
+        [InlineData("Editors/AutolabControlEditor/MdeControl.xaml", "Editors.AutolabControlEditor.MdeViewModel")]
+        [InlineData("Editors/AutolabControlEditor/PXControl.xaml", "Editors.AutolabControlEditor.PXViewModel")]
         [InlineData("Editors/FraEditor/FrequencyScanControl.xaml", "Editors.FraEditor.FraEditorViewModel")]
         [InlineData("Editors/FraEditor/FrequencyScanControl.xaml", "Editors/FraEditor/AddRangeDialog.xaml.cs")]
         public void EveryBindingOfAnEditorNamesAPropertyItsViewModelsOffer(string xaml, params string[] viewModels)

@@ -4,8 +4,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Threading;
+using LanvaVan.Renteria;
 
 namespace LanvaVan.Shared.Editors.AutolabControlEditor
 {
@@ -86,6 +88,23 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
         {
             // Any validation error anywhere in the logical tree blocks OK.
             return System.Windows.Controls.Validation.GetHasError(element) || LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().Any(child => HasErrors(child));
+        }
+    }
+
+    /// <summary>
+    /// Shows an on/off value of the view models on a switch: On is checked.
+    /// </summary>
+    [ValueConversion(typeof(OnOff), typeof(bool))]
+    internal class OnOffToBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value is OnOff && (OnOff)value == OnOff.On;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return true.Equals(value) ? OnOff.On : OnOff.Off;
         }
     }
 }
