@@ -500,8 +500,18 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
       var processes = new List<Process>(Process.GetProcesses());
       for (int i = 0; i < processes.Count; i++)
       {
-        string procName = processes[i].ProcessName;
-        string winName = processes[i].MainWindowTitle;
+        string procName;
+        string winName;
+        try
+        {
+          procName = processes[i].ProcessName;
+          winName = processes[i].MainWindowTitle;
+        }
+        catch (InvalidOperationException)
+        {
+          // The process ended after the listing: it conflicts with nothing.
+          continue;
+        }
         bool takeProcName;
         if (!ConflictingProcesses.Contains(procName))
         {
