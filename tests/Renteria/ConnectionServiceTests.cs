@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Apk;
+using LanvaVan.Renteria.RenteriaConnectionService;
+using Xunit;
+
+namespace Tests.Renteria
+{
+    /// <summary>
+    /// The connection service (issue 27): the firmware upload manager finds the instruments through
+    /// WMI (stubs/System.Management), which lists the stand-in instruments of stubs/RenteriaStandIn.
+    /// </summary>
+    [Collection("Console")]
+    public class ConnectionServiceTests
+    {
+        [Fact]
+        public void TheManagerReportsTheStandInInstrumentsConnectedAndOneRemovedDisconnected()
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "2");
+            var connected = new List<RenteriaConnectionInfo>();
+            var disconnected = new List<RenteriaConnectionInfo>();
+            var removed = new ManualResetEventSlim();
+            using (var manager = new FirmwareUploadManager { AutomaticUpload = false })
+            {
+                manager.DeviceConnected += (s, e) => connected.Add(e.Value);
+                manager.DeviceDisconnected += (s, e) => { disconnected.Add(e.Value); removed.Set(); };
+                try
+                {
+                    manager.Start();
+
+                    Assert.Equal(new short[] { 0, 1 }, connected.Select(i => i.Address).OrderBy(a => a).ToArray());
+                    Assert.All(connected, i => Assert.Equal(ProcessorType.USB_IF040, i.Processor));
+                    Assert.Equal(connected, manager.ConnectedDevices);
+
+                    Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1"); // the second one unplugged
+                    Assert.True(removed.Wait(15000));
+                    Assert.Equal(new[] { connected.Single(i => i.Address == 1) }, disconnected);
+                    Assert.Equal(new[] { connected.Single(i => i.Address == 0) }, manager.ConnectedDevices);
+                }
+                finally
+                {
+                    manager.Stop();
+                    Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+                }
+            }
+        }
+    }
+}
