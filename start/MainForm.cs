@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -7,7 +8,9 @@ using LanvaVan.Graphics;
 using LanvaVan.Overall.Settings;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
+using LanvaVan.Renteria.AutolabConnectionService;
 using LanvaVan.Renteria.Forms;
+using LanvaVan.Renteria.RenteriaConnectionService;
 using LanvaVan.Renteria.RenteriaHardware;
 using LanvaVan.Shared;
 using LanvaVan.Shared.Database;
@@ -25,7 +28,6 @@ using LanvaVan.Shared.ViewControllers;
 using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using MadWizard.WinUSBNet;
 using ViewElements = LanvaVan.Shared.ViewControllers.ViewElementTable.ViewElements;
 
 namespace Start
@@ -45,6 +47,7 @@ namespace Start
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
         private MeasurementEngine2 _engine;
         private readonly MAConfigurationControl _multi;
+        private readonly AutolabFirmwareUploadControl _connectionService = new AutolabFirmwareUploadControl();
 
         public ProcedureEditorControl Editor { get; } = new ProcedureEditorControl { Dock = DockStyle.Fill };
         public DataPresentation Data { get; } = new DataPresentation { Dock = DockStyle.Fill };
@@ -92,12 +95,35 @@ namespace Start
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
             FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
             FormClosed += (s, e) => Disconnect();
+            StartConnectionService();
             // The data database is process wide: the window stops following it when it goes.
             Disposed += (s, e) =>
             {
                 DataDatabase.Instance.NewEventHandler -= DataAdded;
                 Data.DatabaseViewControl.Close();
+                _connectionService.Dispose();
             };
+        }
+
+        /// <summary>
+        /// The connection service finds the attached instruments and prepares them (the program's
+        /// embedded application, AST, from beside the program; reset) while the window runs.
+        /// </summary>
+        private void StartConnectionService()
+        {
+            var settings = FirmwareUploadSettings.CreateFirmwareUploadSettings(true, "AST", _connectionService.FirmwareUploadSettings.RequiredVersion, true);
+            foreach (var processor in settings.EmbeddedExefiles.Keys.ToList())
+                settings.EmbeddedExefiles[processor] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RenteriaConnection.DetermineExeFilename("AST", processor));
+            _connectionService.FirmwareUploadSettings = settings;
+            // The instruments found at the start are prepared before the window shows, so a
+            // connection from the menu does not meet their reset.
+            _connectionService.FirmwareUploadManager.AsyncUpload = false;
+            Load += (s, e) =>
+            {
+                _connectionService.Owner = this;
+                _connectionService.Start();
+            };
+            FormClosed += (s, e) => _connectionService.Stop();
         }
 
         private void DataAdded(object sender, EventArgs e)
@@ -183,11 +209,13 @@ namespace Start
             connect.DropDownOpening += (s, e) =>
             {
                 connect.DropDownItems.Clear();
-                int count = USBDevice.GetDevices(Winusb.DeviceGuid).Length;
-                for (int address = 0; address < count; address++)
+                // The instruments the connection service reports, prepared.
+                var devices = _connectionService.FirmwareUploadManager.ConnectedDevices.ToList().Where(i => i.InstrumentId != null).ToList();
+                devices.Sort(new RenteriaConnectionInfoComparer());
+                foreach (var device in devices)
                 {
-                    int a = address;
-                    connect.DropDownItems.Add("Instrument " + (address + 1), null, (s2, e2) => Try(() => Connect(a)));
+                    int a = device.Address;
+                    connect.DropDownItems.Add(device.InstrumentId.SerialUsedInUI, null, (s2, e2) => Try(() => Connect(a)));
                 }
             };
             connect.DropDownItems.Add("(none)");

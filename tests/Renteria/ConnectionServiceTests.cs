@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.RenteriaConnectionService;
+using Start;
 using Xunit;
 
 namespace Tests.Renteria
@@ -45,6 +47,39 @@ namespace Tests.Renteria
                     manager.Stop();
                     Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
                 }
+            }
+        }
+    
+        [Fact]
+        public void TheMainWindowListsTheInstrumentsOfItsConnectionServiceAndConnectsTheOneChosen()
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "2");
+            TheRenteria before = TheRenteria.DefaultInstance;
+            TheRenteria.DefaultInstance = null; // as at a program start
+            Program.SetUpEnvironment();
+            try
+            {
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    var instrument = (ToolStripMenuItem)form.MainMenuStrip.Items[2];
+                    var connect = (ToolStripMenuItem)instrument.DropDownItems[0];
+                    instrument.ShowDropDown();
+                    connect.ShowDropDown();
+
+                    Assert.Equal(new[] { "AUT81000", "AUT81001" }, connect.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+                    connect.DropDownItems[1].PerformClick();
+                    Assert.Equal("LanvaVan - AUT81001", form.Text);
+                    form.Disconnect();
+                }
+            }
+            finally
+            {
+                // The start's profiles and default instance are process wide: put back for the other tests.
+                LanvaVan.Shared.Profiles.ProfileStack.Current.RemoveProfile(MainForm.HardwareProfile);
+                LanvaVan.Shared.Profiles.ProfileStack.Current.RemoveProfile(LanvaVan.Shared.Profiles.Profile.Manual);
+                TheRenteria.DefaultInstance = before;
+                Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
             }
         }
     }

@@ -19,6 +19,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
 
         public AutolabFirmwareUploadControl()
         {
+            ShowInPopup(null, () => _popupWindow = new PopupWindow());
             // Order matters: this creates notifyIcon, which InitializeMyStuff needs when it sets
             // the icon. InitializeFirmwareUpload must run before anything reads
             // FirmwareUploadSettings.
@@ -70,7 +71,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
         {
             // This message uses a duration value of 5, against 2 for every other message here.
             string msg = string.Format("{0} {1}\nSerial no.: {2}", Properties.Resource.Version, e.Value.ApplicationVersion, e.Value.InstrumentId.SerialUsedInUI);
-            _popup.ShowMessage(e.Value, msg, 5);
+            ShowInPopup(msg, () => _popup.ShowMessage(e.Value, msg, 5));
             NotifyIconKey = IconKeys.AutolabConnected;
             SetConnectedDevices();
         }
@@ -89,7 +90,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
                 strMsg = String.Format(strMsg, ConvertDriver(e.Value));
             }
 
-            _popup.ShowMessage(e.Value, strMsg, 2);
+            ShowInPopup(strMsg, () => _popup.ShowMessage(e.Value, strMsg, 2));
             SetConnectedDevices();
             // The tray icon reverts only after the last device is gone. With two connected and one
             // removed, it stays on the connected icon.
@@ -110,7 +111,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
                 string title = string.Format("{0} - {1}", ConvertDriver(e.Value.ConnectionInfo), Properties.Resource.UploadingFirmware);
                 // A fractional percentage is rounded to the nearest integer, with ties going to
                 // the even number. For example, 99.6 shows as 100 and 2.5 shows as 2.
-                _popup.ShowProgress(e.Value.ConnectionInfo, title, Convert.ToInt32(e.Value.Percentage), 2);
+                ShowInPopup(title, () => _popup.ShowProgress(e.Value.ConnectionInfo, title, Convert.ToInt32(e.Value.Percentage), 2));
             }
         }
 
@@ -119,7 +120,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             if (this.ShowUploadProgress == true)
             {
                 string title = string.Format("{0} - {1}", ConvertDriver(e.Value), Properties.Resource.Reset);
-                _popup.ShowMessage(e.Value, title, 2);
+                ShowInPopup(title, () => _popup.ShowMessage(e.Value, title, 2));
             }
         }
 
@@ -136,10 +137,13 @@ namespace LanvaVan.Renteria.AutolabConnectionService
         {
             // Popup only when hidden, so repeated mouse-move events over the tray icon do not
             // reopen it.
-            if (_popup.IsVisible == false)
+            ShowInPopup(null, () =>
             {
-                _popup.Popup();
-            }
+                if (_popup.IsVisible == false)
+                {
+                    _popup.Popup();
+                }
+            });
         }
 
         /// <summary>
@@ -151,12 +155,30 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             {
                 // Makes the WPF popup an owned window of the WinForms form via its handle. A null
                 // form throws here, since Handle is read unconditionally.
-                WindowInteropHelper iOwner = new WindowInteropHelper(_popup);
-                iOwner.Owner = value.Handle;
+                ShowInPopup(null, () =>
+                {
+                    WindowInteropHelper iOwner = new WindowInteropHelper(_popup);
+                    iOwner.Owner = value.Handle;
+                });
             }
         }
 
-        private readonly PopupWindow _popup = new PopupWindow();
+        // The popup is a WPF window: held as object so this component loads where WPF is missing
+        // (Mono); there what it would show is only traced.
+        private object _popupWindow;
+        private PopupWindow _popup { get { return (PopupWindow)_popupWindow; } }
+
+        private void ShowInPopup(string text, Action show)
+        {
+            try
+            {
+                show();
+            }
+            catch (Exception e) when (e is TypeLoadException || e is System.IO.FileNotFoundException)
+            {
+                EcoTrace.TraceInfo("Connection service (no popup: {0}): {1}", e.Message, text, "AutolabFirmwareUploadControl");
+            }
+        }
 
         private FirmwareUploadManager _fwUploadManager;
         /// <summary>
@@ -229,7 +251,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             // This counts only the devices known right after Start returns. Devices that appear
             // later do not retract the message.
             if (FirmwareUploadManager.ConnectedDevices.Count == 0)
-                _popup.ShowMessage(Properties.Resource.NotConnected, 2);
+                ShowInPopup(Properties.Resource.NotConnected, () => _popup.ShowMessage(Properties.Resource.NotConnected, 2));
         }
 
         public void Stop()
@@ -280,25 +302,25 @@ namespace LanvaVan.Renteria.AutolabConnectionService
         private void SetUsbInitializing(RenteriaConnectionInfo info)
         {
               string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.InitializingUsb);
-              _popup.ShowMessage(info, title, 2);
+              ShowInPopup(title, () => _popup.ShowMessage(info, title, 2));
         }
 
         private void SetAutolabInitializing(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.InitializingInterface);
-            _popup.ShowMessage(info, title, 2);
+            ShowInPopup(title, () => _popup.ShowMessage(info, title, 2));
         }
 
         private void SetAutolabError(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.ErrorInConnection);
-            _popup.ShowMessage(info, title, 2);
+            ShowInPopup(title, () => _popup.ShowMessage(info, title, 2));
         }
 
         private void SetAutolabReset(RenteriaConnectionInfo info)
         {
             string title = string.Format("{0} - {1}", ConvertDriver(info), Properties.Resource.ResetInterface);
-            _popup.ShowMessage(info, title, 2);
+            ShowInPopup(title, () => _popup.ShowMessage(info, title, 2));
         }
 
         private void SetConnectedDevices()
@@ -307,7 +329,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             // the list order independent of connection order.
             List<RenteriaConnectionInfo> list = _fwUploadManager.ConnectedDevices.Where(i => i.InstrumentId != null).ToList();
             list.Sort(new RenteriaConnectionInfoComparer());
-            _popup.SetConnectedDevices(list);
+            ShowInPopup(string.Join(", ", list.Select(i => i.InstrumentId.SerialUsedInUI)), () => _popup.SetConnectedDevices(list));
         }
 
         private string ConvertDriver(RenteriaConnectionInfo info)
@@ -321,7 +343,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
 
         public void NewVersionAvailable(VersionData data)
         {
-            _popup.NewVersionAvailable(data);
+            ShowInPopup(null, () => _popup.NewVersionAvailable(data));
         }
 
         protected override void Dispose(bool disposing)
@@ -330,6 +352,8 @@ namespace LanvaVan.Renteria.AutolabConnectionService
             {
                 // Disposing the container also disposes notifyIcon, which removes the tray icon.
                 components.Dispose();
+                // The manager this component made goes with it (its USB watchers).
+                FirmwareUploadManager.Dispose();
             }
             base.Dispose(disposing);
         }
