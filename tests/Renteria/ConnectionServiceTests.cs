@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.Apk;
 using LanvaVan.Renteria.RenteriaConnectionService;
+using LanvaVan.Renteria.Sdk.MultiRenteria;
 using Start;
 using Xunit;
 
@@ -79,6 +80,24 @@ namespace Tests.Renteria
                 LanvaVan.Shared.Profiles.ProfileStack.Current.RemoveProfile(MainForm.HardwareProfile);
                 LanvaVan.Shared.Profiles.ProfileStack.Current.RemoveProfile(LanvaVan.Shared.Profiles.Profile.Manual);
                 TheRenteria.DefaultInstance = before;
+                Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+            }
+        }
+    
+        [Fact]
+        public void TheSdksConnectToInstrumentsConnectsEveryStandInInstrument()
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "2");
+            var serials = new[] { "AUT81000", "AUT81001" };
+            var instruments = MultiRenteria.ConnectToInstruments(serials.Select(s => new RenteriaConnectionData { SerialNr = s }), "AST", AppDomain.CurrentDomain.BaseDirectory);
+            try
+            {
+                Assert.Equal(serials, instruments.Select(i => i.GetSerialNumber()).OrderBy(s => s).ToArray());
+                Assert.All(instruments, i => Assert.True(i.RenteriaConnection.IsConnected));
+            }
+            finally
+            {
+                instruments.ForEach(i => i.Disconnect());
                 Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
             }
         }
