@@ -3002,7 +3002,15 @@ namespace LanvaVan.Shared.ProcedureSetup
             // The selection is reported first, so it reaches the editor also where the WPF popup
             // cannot be shown.
             base.OnSelectionChanged();
-            UpdateContextualActionsPopup();
+            try
+            {
+                UpdateContextualActionsPopup();
+            }
+            catch (TypeLoadException)
+            {
+                // Where WPF is missing (Mono) the popup is left out, and the click that selected
+                // the row goes on to open the cell's editor.
+            }
         }
 
         private void UpdateContextualActionsPopup()

@@ -1,0 +1,59 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infralution.Controls.VirtualTree;
+using LanvaVan.Renteria.FunctionHandlers;
+using LanvaVan.Shared;
+using LanvaVan.Shared.ProcedureSetup;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Shared
+{
+    /// <summary>The procedure editor's tree: a step's value cell and the undo of a link.</summary>
+    // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
+    [Collection(Tests.Commands.WindowTests.Name)]
+    public class ProcedureEditorTests
+    {
+        public ProcedureEditorTests() => SharedSetup.Ensure();
+
+        [Fact]
+        public void AClickOnAStepsValueCellOpensItsEditor()
+        {
+            InEditor(editor =>
+            {
+                var switchCell = CommandModel.CollectCommands<FHSwitchCell>(editor.ExecCommand, null, null).First();
+                Row row = RowOf(editor, r => editor.GetItemNodeExecCommand(r) == switchCell);
+                var cell = (CellWidget)typeof(VirtualTree).GetMethod("GetCellWidget", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(editor, new object[] { row, editor.Columns["_colValues"] });
+
+                // The click selects the step's row, whose contextual actions popup (WPF) cannot
+                // open under Mono, and then opens the cell's editor.
+                var click = new MouseEventArgs(MouseButtons.Left, 1, cell.Bounds.X + 5, cell.Bounds.Y + 5, 0);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { click });
+
+                Assert.True(row.Editing);
+            });
+        }
+
+        private static Row RowOf(ProcedureSetupControl editor, System.Func<Row, bool> match)
+        {
+            return Enumerable.Range(0, editor.LastRowIndex + 1).Select(editor.GetRow).First(r => r != null && match(r));
+        }
+
+        /// <summary>The editor in a shown window, with the standard cyclic voltammetry's steps in view.</summary>
+        private static void InEditor(System.Action<ProcedureSetupControl> test)
+        {
+            using (var form = new Form { Width = 800, Height = 600 })
+            {
+                var editor = new ProcedureSetupControl { Dock = DockStyle.Fill };
+                form.Controls.Add(editor);
+                form.Show();
+                editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.CyclicVoltammetry);
+                editor.Expand(2);
+                Application.DoEvents();
+                test(editor);
+            }
+        }
+    }
+}
