@@ -145,8 +145,13 @@ namespace LanvaVan.Shared.ProcedureSetup
             host.Padding = Padding.Empty;
             host.AutoSize = false;
             host.Size = new Size(Math.Max(Width, control.Width), control.Height);
-            _dropDown = new ToolStripDropDown();
-            _dropDown.Padding = Padding.Empty;
+            // One drop down serves every edit and is not disposed: under Mono a closed drop down
+            // keeps the keyboard capture until the next click outside it, which reaches it.
+            if (_dropDown == null)
+            {
+                _dropDown = new ToolStripDropDown();
+                _dropDown.Padding = Padding.Empty;
+            }
             _dropDown.Items.Add(host);
             _dropDown.Show(this, new Point(0, Height));
             control.Focus();
@@ -158,8 +163,6 @@ namespace LanvaVan.Shared.ProcedureSetup
                 System.Threading.Thread.Sleep(1);
             }
             _dropDown.Items.Remove(host);
-            _dropDown.Dispose();
-            _dropDown = null;
         }
 
         DialogResult IWindowsFormsEditorService.ShowDialog(Form dialog)
