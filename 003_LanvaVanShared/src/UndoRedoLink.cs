@@ -12,6 +12,8 @@ namespace LanvaVan.Shared
 
         readonly Dictionary<ICommandParameter, List<ICommandParameter>> _before;
 
+        readonly Dictionary<ICommandParameter, object> _values = new Dictionary<ICommandParameter, object>();
+
         public UndoRedoLink(ParameterLinkWatcher watcher, IEnumerable<ICommandParameter> before)
         {
             this._watcher = watcher;
@@ -22,6 +24,10 @@ namespace LanvaVan.Shared
                     parameter,
                     new List<ICommandParameter>(
                         this._watcher.GetCommandParameters(parameter).OfType<ICommandParameter>()));
+            }
+            foreach (var parameter in this._before.Values.SelectMany(group => group))
+            {
+                this._values[parameter] = parameter.Value;
             }
         }
 
@@ -38,7 +44,9 @@ namespace LanvaVan.Shared
             {
                 if (parameter != source)
                 {
+                    // Unlinked, the parameter keeps a copy of the linked value; it gets back its own.
                     this._watcher.UnlinkParameter(parameter);
+                    parameter.Value = this._values[parameter];
                 }
             }
             foreach (var group in this._before.Values)

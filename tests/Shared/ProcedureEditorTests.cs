@@ -36,6 +36,27 @@ namespace Tests.Shared
             });
         }
 
+        [Fact]
+        public void UndoOfALinkRestoresTheValueBeforeTheLink()
+        {
+            InEditor(editor =>
+            {
+                var cv = CommandModel.CollectCommands<FHCyclicVoltammetry2>(editor.ExecCommand, null, null).Single();
+                ICommandParameter scanrate = cv.CommandParameters13["Scanrate"], step = cv.CommandParameters13["Step"];
+                object before = step.Value;
+                editor.Expand(3);
+                RowOf(editor, r => editor.GetItemNodeCommandParameter(r) == scanrate).Selected = true;
+                RowOf(editor, r => editor.GetItemNodeCommandParameter(r) == step).Selected = true;
+                editor.LinkSelectedRows();
+                Assert.Equal(scanrate.Value, step.Value);
+
+                editor.Undo();
+
+                Assert.NotSame(scanrate.Parameter, step.Parameter);
+                Assert.Equal(before, step.Value);
+            });
+        }
+
         private static Row RowOf(ProcedureSetupControl editor, System.Func<Row, bool> match)
         {
             return Enumerable.Range(0, editor.LastRowIndex + 1).Select(editor.GetRow).First(r => r != null && match(r));
