@@ -248,6 +248,9 @@ namespace Start
                 }
             Try(() =>
             {
+                // The procedure browser lists a saved procedure by its modification time.
+                if (Editor.ProcedureDescription.ExecCommand is LanvaVan.ExtendedSequence sequence)
+                    sequence.ModifiedTimeStamp = DateTime.Now;
                 ProcedureDescriptionDatabase.SaveProcedureDescription(Editor.ProcedureDescription, fileName);
                 Editor.ProcedureDescription.FileName = fileName;
             });
