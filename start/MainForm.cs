@@ -200,7 +200,7 @@ namespace Start
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Options...", null, (s, e) => EditOptions());
             tools.DropDownItems.Add("&External devices...", null, (s, e) => ExternalDeviceSettings());
-            tools.DropDownItems.Add("&View data editor", null, (s, e) => new ViewDataEditor().Show(this));
+            tools.DropDownItems.Add("&View data editor", null, (s, e) => { using (var editor = new ViewDataEditor()) editor.ShowDialog(this); });
 
             return new MenuStrip { Items = { file, measurement, instrument, tools } };
         }
