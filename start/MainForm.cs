@@ -228,7 +228,7 @@ namespace Start
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Options...", null, (s, e) => EditOptions());
             tools.DropDownItems.Add("&External devices...", null, (s, e) => ExternalDeviceSettings());
-            tools.DropDownItems.Add("&View data editor", null, (s, e) => new ViewDataEditor().Show(this));
+            tools.DropDownItems.Add("&View data editor", null, (s, e) => { using (var editor = new ViewDataEditor()) editor.ShowDialog(this); });
 
             return new MenuStrip { Items = { file, measurement, instrument, tools } };
         }
@@ -276,6 +276,9 @@ namespace Start
                 }
             Try(() =>
             {
+                // The procedure browser lists a saved procedure by its modification time.
+                if (Editor.ProcedureDescription.ExecCommand is LanvaVan.ExtendedSequence sequence)
+                    sequence.ModifiedTimeStamp = DateTime.Now;
                 ProcedureDescriptionDatabase.SaveProcedureDescription(Editor.ProcedureDescription, fileName);
                 Editor.ProcedureDescription.FileName = fileName;
             });
