@@ -150,7 +150,10 @@ namespace RenteriaStandIn
         private void RunFunctionHandler(EmbeddedObject fh)
         {
             ExecuteList(Find(fh.IntValue(HandlerPreList)));
-            RunTechnique(fh);
+            if (IsLevel(fh))
+                RunLevels(fh);
+            else
+                RunTechnique(fh);
             ExecuteList(Find(fh.IntValue(HandlerPostList)));
             fh.Values[-HandlerCommandState] = new byte[8];
         }
