@@ -86,6 +86,7 @@ namespace RenteriaStandIn
             AddInstrumentFunctions();
             AddSequencerFunctions();
             AddLevelFunctions();
+            AddPulseFunctions();
         }
 
         public int SerialNumber { get; private set; }
@@ -235,7 +236,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {
@@ -267,8 +268,8 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
-            if (!SetSequencerValue(o, index, value))
-                SetLevelValue(o, index, value);
+            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value))
+                SetPulseValue(o, index, value);
             return S_OK;
         }
 

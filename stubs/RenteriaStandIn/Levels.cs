@@ -149,7 +149,13 @@ namespace RenteriaStandIn
         private void Monitor(EmbeddedObject monitor, double time)
         {
             monitor.Values[MonitorNrOfPoints] = Pad(BitConverter.GetBytes(monitor.IntValue(MonitorNrOfPoints) + 1));
-            EmbeddedObject collection = Find(monitor.IntValue(MonitorBuffer));
+            AppendSample(Find(monitor.IntValue(MonitorBuffer)), time);
+        }
+
+        /// <summary>One sample of the dummy cell as the EI drives it now into each property buffer
+        /// of a collection, after the points there.</summary>
+        private void AppendSample(EmbeddedObject collection, double time)
+        {
             if (collection == null)
                 return;
             double potential, current;

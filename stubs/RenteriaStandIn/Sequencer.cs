@@ -152,6 +152,8 @@ namespace RenteriaStandIn
             ExecuteList(Find(fh.IntValue(HandlerPreList)));
             if (IsLevel(fh))
                 RunLevels(fh);
+            else if (IsPulseMeasurement(fh))
+                RunPulseMeasurement(fh);
             else
                 RunTechnique(fh);
             ExecuteList(Find(fh.IntValue(HandlerPostList)));

@@ -141,7 +141,12 @@ namespace RenteriaStandIn
         private int BufferCapacity(EmbeddedObject fh, int signalBuffersIndex)
         {
             EmbeddedObject collectionParameter = Parameter(fh, signalBuffersIndex);
-            EmbeddedObject collection = collectionParameter == null ? null : Find((long)collectionParameter.DoubleValue(0));
+            return BufferCapacity(collectionParameter == null ? null : Find((long)collectionParameter.DoubleValue(0)));
+        }
+
+        /// <summary>The number of points the property buffers of a collection hold.</summary>
+        private int BufferCapacity(EmbeddedObject collection)
+        {
             int capacity = 0;
             if (collection != null)
             {

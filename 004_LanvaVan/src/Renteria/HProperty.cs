@@ -11,9 +11,9 @@ namespace LanvaVan.Renteria
 	/// <summary>
 	/// A signal of the instrument: raw (<see cref="HRawProperty"/>, read from a module channel) or
 	/// calculated (<see cref="HCalcProperty"/>, computed from source properties). The value is the
-	/// source values passed through <see cref="Functions"/>: the first function takes all source
-	/// values, each further function the result of the one before it. Without functions the value
-	/// is the first source value.
+	/// source values passed through <see cref="Functions"/>: each function but the last maps each
+	/// source value, the last takes all of them. Without functions the value is the first source
+	/// value.
 	/// </summary>
 	[Serializable]
 	public abstract class HProperty : HEIObjectBase
@@ -178,10 +178,14 @@ namespace LanvaVan.Renteria
 					return double.NaN;
 				return sourceValues[0];
 			}
-			double result = _functions[0].Value(sourceValues);
-			for (int i = 1; i < _functions.Count; i++)
-				result = _functions[i].Value(result);
-			return result;
+			// Each function but the last maps every value on its own (e.g. a calibration
+			// polynomial), the last takes them all (e.g. the difference of two sources).
+			double[] values = (double[])sourceValues.Clone();
+			for (int i = 0; i < _functions.Count - 1; i++)
+				for (int v = 0; v < values.Length; v++)
+					values[v] = _functions[i].Value(values[v]);
+			IFunction<double, double> last = _functions[_functions.Count - 1];
+			return values.Length == 1 ? last.Value(values[0]) : last.Value(values);
 		}
 
 		/// <summary>
