@@ -219,8 +219,9 @@ namespace RenteriaStandIn
         /// <summary>Potential (V) and current (A) of the dummy cell as the EI drives it now.</summary>
         public void CellState(out double potential, out double current)
         {
-            if (Ei(EiCellOnOff) == 0)
+            if (Ei(EiCellOnOff) == 0 || Ei(EiIInterrupt) != 0)
             {
+                // Off or interrupted: no current through the resistor, so no potential over it.
                 potential = current = 0;
                 return;
             }
@@ -290,7 +291,7 @@ namespace RenteriaStandIn
 
         // EI values (EEI.ValueId_...) and the main module's values (BasePgstat Value_Id_...):
         // cell on/off, mode and current range are the EI's, the main module shows cell and mode.
-        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3, EiBandwidth = 4, EiManualCellswitch = 14;
+        private const int EiCellOnOff = 0, EiMode = 1, EiCurrentRange = 3, EiBandwidth = 4, EiIInterrupt = 11, EiManualCellswitch = 14;
         private const int MainIsInitialized = 3, MainCellOnOff = 5, MainMode = 6, MainFeedbackRelay = -100;
 
         private void SetEi(int index, long value)
