@@ -202,6 +202,9 @@ namespace RenteriaStandIn
             // Power and resistance of two calc properties (first, second, handle).
             AddCreate(18, 100, 2);
             AddCreate(18, 101, 2);
+            // The derivative of one calc property to another (y, x, handle): its samples stay 0,
+            // as the dummy cell's values do not change while the EI holds them.
+            AddCreate(18, 103, 2);
         }
 
         // Where a calc property keeps the raw property it was made from and its type (5: time).

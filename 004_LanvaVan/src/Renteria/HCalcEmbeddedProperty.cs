@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using LanvaVan.Renteria.Apk;
 
@@ -45,6 +47,23 @@ namespace LanvaVan.Renteria
 					source.CreateOrAddRefEmbObject(fcl);
 			}
 			base.CreateSubComponents(fcl);
+		}
+
+		/// <summary>
+		/// A buffer of it holds the values the controller calculated (floats): they are taken as
+		/// they are, not calculated again from the sources.
+		/// </summary>
+		public override List<IList<double>> CalculateAllHostBuffers(List<IList> inputBufferValues)
+		{
+			List<IList<double>> values = new List<IList<double>>();
+			foreach (IList entry in inputBufferValues)
+			{
+				List<double> doubles = new List<double>(entry.Count);
+				foreach (object value in entry)
+					doubles.Add(Convert.ToDouble(value));
+				values.Add(doubles);
+			}
+			return values;
 		}
 
 		/// <summary>
