@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
@@ -6,6 +8,7 @@ using LanvaVan.Renteria.Levels;
 using LanvaVan.Shared;
 using LanvaVan.Shared.ProcedureBrowserTreeview;
 using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Shared.ViewData;
 using LanvaVan.Utils.Sequencer;
 using Xunit;
 
@@ -52,6 +55,42 @@ namespace Tests.Shared
             Assert.Contains("KronigKramersCommand", groups.Values.Single(g => g.Contains("FitAndSimulationCommand")));
             Assert.Contains("FHCyclicVoltammetry2", groups.Values.Single(g => g.Contains("FHLinearSweep")));
         }
+
+        /// <summary>
+        /// The editor shows a command's parameters only where its view data lists them (signals and
+        /// dynamic parameters aside): a command lists what the entry of its class lists, and one
+        /// whose class has no such entry lists its class's parameters, as the view data editor's
+        /// Generate gives them.
+        /// </summary>
+        [Fact]
+        public void TheViewDataListsTheParametersOfEachRegisteredCommand()
+        {
+            var tree = new TreeView();
+            DefaultCommandFactory.DefaultCommandsNodes(tree.Nodes);
+            var missing = new List<string>();
+            foreach (var node in tree.Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<DefaultCommandTreeNode>()))
+            {
+                var vde = node.ClassViewDataElement;
+                var type = ExecCommandBase.GetTypeFromFullyQualifiedName(vde.FullyQualifiedName);
+                var command = (ICommand)Activator.CreateInstance(type);
+                var listed = vde.SubViewDataElements.Select(Listed).ToList();
+                var classEntry = ViewDataElementHelper.Instance.ViewData.OfType<ClassViewDataElement>()
+                    .Where(e => e.FullyQualifiedName == vde.FullyQualifiedName && e.SubViewDataElements.Count > 0)
+                    .OrderBy(e => e.Key != type.Name).FirstOrDefault();
+                foreach (ICommandParameter cp in command.CommandParameters13)
+                {
+                    if ((cp.ParameterType & (ParameterType.Signal | ParameterType.Dynamic)) != 0)
+                        continue;
+                    bool expected = classEntry == null || classEntry.SubViewDataElements.Select(Listed).Any(l => l == "Par:" + cp.Name || l == "Pro:" + cp.PropertyName);
+                    if (expected && !listed.Contains("Par:" + cp.Name) && !listed.Contains("Pro:" + cp.PropertyName))
+                        missing.Add(vde.Key + "." + cp.Name);
+                }
+            }
+            Assert.Empty(missing);
+        }
+
+        private static string Listed(ViewDataElement e) =>
+            e is PropertyViewDataElement p ? "Pro:" + p.PropertyName : "Par:" + ((ParameterViewDataElement)e).ParameterName;
 
         [Fact]
         public void TheProcedureBrowserListsTheStandardProceduresOfModulesTheSetupLacksToTheLast()
