@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using BRILATO;
 using LanvaVan.Shared.Commands;
 using Tests.Brilato;
+using Tests.Commands;
 using Xunit;
 
 namespace Tests.External
@@ -19,8 +20,11 @@ namespace Tests.External
             using (var rig = new BrilatoThermoControllerTests.ControllerOnSerialPort(1, 10))
             {
                 await BrilatoDeviceManager.Instance.Refresh();
-                var set = new BrilatoSetTemperatureCommand { DeviceName = BrilatoThermoControllerTests.Name, Temperature = 31 };
-                var get = new BrilatoGetTemperatureCommand { DeviceName = BrilatoThermoControllerTests.Name };
+                // The steps as the editor's Commands tree makes them.
+                var set = Catalogue.Create<BrilatoSetTemperatureCommand>("BrilatoSetTemperatureCommand");
+                var get = Catalogue.Create<BrilatoGetTemperatureCommand>("BrilatoGetTemperatureCommand");
+                set.DeviceName = get.DeviceName = BrilatoThermoControllerTests.Name;
+                set.Temperature = 31;
 
                 OemDeviceTests.Run(set, get);
 

@@ -52,6 +52,7 @@ namespace Tests.Shared
 
             var groups = tree.Nodes.Cast<TreeNode>().ToDictionary(g => g.Text, g => g.Nodes.Cast<TreeNode>().Select(n => n.Name.Split('+')[0]).ToList());
             Assert.Contains("ExecCommandWelderenStart", groups["External devices"]);
+            Assert.Contains("BrilatoSetTemperatureCommand", groups["External devices"]);
             Assert.Contains("KronigKramersCommand", groups.Values.Single(g => g.Contains("FitAndSimulationCommand")));
             Assert.Contains("FHCyclicVoltammetry2", groups.Values.Single(g => g.Contains("FHLinearSweep")));
         }

@@ -191,6 +191,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             DefaultCommands.Add(@"ExternalDeviceCommandSend", DefaultFromViewData);
             DefaultCommands.Add(@"ExternalDeviceCommandReceive", DefaultFromViewData);
             DefaultCommands.Add(@"ExternalDeviceCommandSpecial", DefaultFromViewData);
+            DefaultCommands.Add(@"BrilatoSetTemperatureCommand", DefaultFromViewData);
+            DefaultCommands.Add(@"BrilatoGetTemperatureCommand", DefaultFromViewData);
 
             DefaultCommands.Add("AutolabRDE", AutolabRDE);
             DefaultCommands.Add("AutolabRDEoff", AutolabRDEoff);
