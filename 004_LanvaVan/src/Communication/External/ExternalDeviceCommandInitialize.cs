@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Drawing.Design;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Controls;
 using LanvaVan.Utils.Sequencer;
@@ -66,7 +68,8 @@ namespace LanvaVan.Communication.External
             get { return (ExternalDeviceRepository.DeviceType)CommandParameters13[ParameterNames.DeviceType].Value; }
         }
 
-        protected SettingsTable Settings
+        [Editor(typeof(SettingsControlEditor), typeof(UITypeEditor))]
+        public SettingsTable Settings
         {
             get
             {
