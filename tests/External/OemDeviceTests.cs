@@ -78,6 +78,24 @@ namespace Tests.External
             Assert.Equal("1", Reply(port));
         }
 
+        /// <summary>The dosing and stirrer steps as the editor's Commands tree makes them name the attached devices.</summary>
+        [Fact]
+        public void StepsFromTheCatalogueReachTheAttachedDevices()
+        {
+            var fill = Tests.Commands.Catalogue.Create<ExternalDeviceCommandSpecial>("DosinoFill");
+            var dose = Tests.Commands.Catalogue.Create<ExternalDeviceCommandSpecial>("DosinoDose");
+            dose.CommandParameters13["{0}"].Value = 2.5f;
+            var stir = Tests.Commands.Catalogue.Create<ExternalDeviceCommandSpecial>("StirrerSpeed");
+            stir.CommandParameters13["{0}"].Value = 8;
+            var volume = Special(Dosino, "VOLUME_GET", "", "{0}");
+            var speed = Special(Stirrer, "STIRRER_GET", "", "{0}");
+
+            Run(fill, dose, stir, volume, speed);
+
+            Assert.Equal(2.5.ToString("F2"), Reply(volume));
+            Assert.Equal("8", Reply(speed));
+        }
+
         [Fact]
         public void TheStirrerIsSwitchedOnAndOff()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Communication.External;
@@ -502,27 +503,37 @@ namespace LanvaVan.Shared.ProcedureEditor
 
         #region ExternalDeviceCommands/Dosimos
 
+        /// <summary>
+        /// The name of the first attached device of the kind, as the repository names it (an OEM
+        /// device by its serial, or by the name saved in its settings), so a step made in the editor
+        /// reaches it; the fallback when none is attached.
+        /// </summary>
+        static string DeviceName<T>(string fallback) where T : IExternalDevice
+        {
+            return ExternalDeviceRepository.Devices.Values.OfType<T>().Select(d => d.Name).FirstOrDefault() ?? fallback;
+        }
+
         static ICommand DosinoInitialize(string viewdata)
         {
             ExternalDeviceCommandInitialize retval = DefaultFromViewData(viewdata) as ExternalDeviceCommandInitialize;
-            // Initialize, Close, Dose and Empty all use the device name Dosino_1; they must match
-            // for the later commands to address the initialized device.
+            // Initialize, Close, Dose and Empty all name the attached dosing unit (Dosino_1 when none
+            // is attached); they must match for the later commands to address the same device.
             retval.CommandParameters13["DeviceType"].Value = ExternalDeviceRepository.DeviceType.VelvivelDosino;
-            retval.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            retval.CommandParameters13["DeviceName"].Value = DeviceName<ExternalVelvivelDosino>("Dosino_1");
             return retval;
         }
 
         static ICommand DosinoClose(string viewdata)
         {
             ExternalDeviceCommandClose retval = DefaultFromViewData(viewdata) as ExternalDeviceCommandClose;
-            retval.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            retval.CommandParameters13["DeviceName"].Value = DeviceName<ExternalVelvivelDosino>("Dosino_1");
             return retval;
         }
 
         static ICommand DosinoDose(string viewdata)
         {
             ExternalDeviceCommandSpecial retval = DefaultFromViewData(viewdata) as ExternalDeviceCommandSpecial;
-            retval.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            retval.CommandParameters13["DeviceName"].Value = DeviceName<ExternalVelvivelDosino>("Dosino_1");
             retval.CommandParameters13["Special"].Value = "DOSE";
             // The input template "{0};{1}" is filled from the parameters named {0} and {1}; {0} is
             // a float defaulting to 0.0 and {1} an int defaulting to 1.
@@ -535,7 +546,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         static ICommand DosinoEmpty(string viewdata)
         {
             ExternalDeviceCommandSpecial retval = DefaultFromViewData(viewdata) as ExternalDeviceCommandSpecial;
-            retval.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            retval.CommandParameters13["DeviceName"].Value = DeviceName<ExternalVelvivelDosino>("Dosino_1");
             retval.CommandParameters13["Special"].Value = "EMPTY";
             return retval;
         }

@@ -15,7 +15,7 @@ namespace LanvaVan.Shared.ProcedureEditor
     public static partial class DefaultCommandFactory
     {
         /// <summary>
-        /// Builds a dosing-unit exchange step for the device named "Dosino_1". The view data must
+        /// Builds a dosing-unit exchange step for the attached dosing unit. The view data must
         /// produce an ExternalDeviceCommandSpecial. Otherwise the "as" cast gives null and the
         /// first parameter assignment throws a NullReferenceException. The same precondition
         /// applies to every special-command builder below.
@@ -26,7 +26,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDosino>("Dosino_1");
             c.CommandParameters13["Special"].Value = "EXCHANGE";
             return c;
         }
@@ -37,7 +38,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDosino>("Dosino_1");
             c.CommandParameters13["Special"].Value = "FILL";
             return c;
         }
@@ -48,7 +50,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDosino>("Dosino_1");
             c.CommandParameters13["Special"].Value = "PREPARE";
             // "Input" is a template, and each "{n}" placeholder in it must have a matching
             // parameter key of exactly the same text. If the template and the keys disagree, the
@@ -66,7 +69,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Dosino_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDosino>("Dosino_1");
             c.CommandParameters13["Special"].Value = "TOEND";
             c.CommandParameters13["Input"].Value = "{0}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -88,7 +92,8 @@ namespace LanvaVan.Shared.ProcedureEditor
                 LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.VelvivelSampleProcessor;
             // This device name must match the name used by the close and special sample processor
             // steps below, so that a default procedure addresses one device.
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             return c;
         }
 
@@ -101,7 +106,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandClose c = 
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as 
             LanvaVan.Communication.External.ExternalDeviceCommandClose;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             return c;
         }
 
@@ -112,7 +118,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "LIFT";
             // The template has two placeholders separated by ";". The parameter keys "{0}" and
             // "{1}" below must both exist, or the indexer assignment fails.
@@ -129,7 +136,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "MOVE";
             c.CommandParameters13["Input"].Value = "{0};{1}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -144,7 +152,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "INJECT";
             c.CommandParameters13["Input"].Value = "{0}";
             // The single placeholder defaults to 0 here, while the dosing steps default theirs to
@@ -160,7 +169,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "PERPUMP";
             c.CommandParameters13["Input"].Value = "{0}";
             c.CommandParameters13["{0}"].Value = 0;
@@ -174,7 +184,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "VALVE";
             c.CommandParameters13["Input"].Value = "{0};{1}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -189,7 +200,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "PUMP";
             c.CommandParameters13["Input"].Value = "{0};{1}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -204,7 +216,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "SWING";
             c.CommandParameters13["Input"].Value = "{0};{1}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -221,7 +234,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "SampleProcessor_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelSampleProcessor>("SampleProcessor_1");
             c.CommandParameters13["Special"].Value = "STIR";
             c.CommandParameters13["Input"].Value = "{0};{1}";
             c.CommandParameters13["{0}"].Value = 1;
@@ -238,7 +252,8 @@ namespace LanvaVan.Shared.ProcedureEditor
                 LanvaVan.Communication.External.ExternalDeviceCommandInitialize;
             c.CommandParameters13["DeviceType"].Value =
                 LanvaVan.Communication.External.ExternalDeviceRepository.DeviceType.VelvivelStirrer;
-            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelStirrer>("Stirrer_1");
             return c;
         }
 
@@ -249,7 +264,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandClose c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandClose;
-            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelStirrer>("Stirrer_1");
             return c;
         }
 
@@ -260,7 +276,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelStirrer>("Stirrer_1");
             // The special name is "STIRRER", not "SPEED". The name of this method does not appear
             // in the command text.
             c.CommandParameters13["Special"].Value = "STIRRER";
@@ -276,7 +293,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "Stirrer_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelStirrer>("Stirrer_1");
             c.CommandParameters13["Special"].Value = "STIRRER_GET";
             // An empty Input means this step sends no placeholder values. The reading comes back
             // through the Response template instead.
@@ -294,7 +312,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "DigitalIO_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDigitalIO>("DigitalIO_1");
             c.CommandParameters13["Special"].Value = "GET";
             c.CommandParameters13["Input"].Value = "";
             c.CommandParameters13["Response"].Value = "{0}";
@@ -308,7 +327,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             LanvaVan.Communication.External.ExternalDeviceCommandSpecial c =
                 DefaultCommandFactory.DefaultFromViewData(viewdata) as
                 LanvaVan.Communication.External.ExternalDeviceCommandSpecial;
-            c.CommandParameters13["DeviceName"].Value = "DigitalIO_1";
+            c.CommandParameters13["DeviceName"].Value =
+                DefaultCommandFactory.DeviceName<LanvaVan.Communication.External.ExternalVelvivelDigitalIO>("DigitalIO_1");
             c.CommandParameters13["Special"].Value = "SET";
             // The default output pattern is a 13-character string of '0' characters, passed
             // directly as Input with no placeholders.
