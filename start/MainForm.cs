@@ -375,28 +375,53 @@ namespace Start
             }
         }
 
-        /// <summary>The settings of the attached external devices, saved under each device's serial.</summary>
+        /// <summary>
+        /// The settings of the attached external devices, saved under each device's serial. A
+        /// device's page is made on its first selection and kept, so edits survive selecting
+        /// another device; OK saves every page shown and keeps the dialog open while a page reports
+        /// invalid fields.
+        /// </summary>
         private void ExternalDeviceSettings()
         {
             var devices = new ListBox { Dock = DockStyle.Left, DataSource = ExternalDeviceRepository.Devices.Keys.ToList() };
-            var host = new Panel { Dock = DockStyle.Fill };
+            var host = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
             var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
-            SettingsControlBase control = null;
+            var pages = new System.Collections.Generic.Dictionary<string, SettingsControlBase>();
             devices.SelectedIndexChanged += (s, e) => Try(() =>
             {
                 host.Controls.Clear();
-                IExternalDevice device = ExternalDeviceRepository.Devices[(string)devices.SelectedItem];
-                bool is858 = device is ExternalVelvivelSampleProcessor858;
-                control = device is ExternalVelvivelDosino ? new SettingsControlDosino(device.Settings)
-                    : device is ExternalVelvivelSampleProcessor ? new SettingsControlSampleProcessor(device.Settings, is858, is858)
-                    : (SettingsControlBase)new SettingsControlDefault(device.Settings);
-                control.Dock = DockStyle.Fill;
+                string serial = (string)devices.SelectedItem;
+                SettingsControlBase control;
+                if (!pages.TryGetValue(serial, out control))
+                {
+                    IExternalDevice device = ExternalDeviceRepository.Devices[serial];
+                    bool is858 = device is ExternalVelvivelSampleProcessor858;
+                    control = device is ExternalVelvivelDosino ? new SettingsControlDosino(device.Settings)
+                        : device is ExternalVelvivelSampleProcessor ? new SettingsControlSampleProcessor(device.Settings, is858, is858)
+                        : (SettingsControlBase)new SettingsControlDefault(device.Settings);
+                    pages.Add(serial, control);
+                }
                 host.Controls.Add(control);
             });
-            using (var form = new Form { Text = "External devices", Width = 600, Height = 400, AcceptButton = ok, Controls = { host, devices, ok } })
+            // Wide and high enough for the dosing unit's four ports and the sample processor's two towers.
+            using (var form = new Form { Text = "External devices", ClientSize = new System.Drawing.Size(640, 490), AcceptButton = ok, Controls = { host, devices, ok } })
             {
-                if (form.ShowDialog(this) == DialogResult.OK && control != null)
-                    ExternalDeviceRepository.WriteConfigFile((string)devices.SelectedItem, control.Settings);
+                form.FormClosing += (s, e) =>
+                {
+                    string invalid = form.DialogResult == DialogResult.OK ? string.Concat(pages.Values.Select(page => page.ValidateSettings())) : string.Empty;
+                    if (invalid.Length > 0)
+                    {
+                        MessageBox.Show(form, invalid.Trim(), form.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        e.Cancel = true;
+                    }
+                };
+                if (form.ShowDialog(this) == DialogResult.OK)
+                {
+                    foreach (var page in pages)
+                        ExternalDeviceRepository.WriteConfigFile(page.Key, page.Value.Settings);
+                }
+                foreach (var page in pages.Values)
+                    page.Dispose();
             }
         }
     }
