@@ -38,11 +38,12 @@ namespace LanvaVan.Communication.External
 			}
 			using (Form form = new Form { Text = "Settings", FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, StartPosition = FormStartPosition.CenterParent })
 			{
-				SettingsControlDefault control = new SettingsControlDefault(copy) { Dock = DockStyle.Fill };
+				SettingsControlDefault control = new SettingsControlDefault(copy);
+				form.ClientSize = new System.Drawing.Size(control.Width, control.Height + 40);
+				control.Dock = DockStyle.Fill;
 				form.Controls.Add(control);
 				Button ok, cancel;
 				DialogButtons.AddOkCancel(form, out ok, out cancel);
-				form.ClientSize = new System.Drawing.Size(control.Width, control.Height + 40);
 				form.FormClosing += (sender, e) =>
 				{
 					string invalid = form.DialogResult == DialogResult.OK ? control.ValidateSettings() : string.Empty;
