@@ -384,7 +384,7 @@ namespace Start
         private void ExternalDeviceSettings()
         {
             var devices = new ListBox { Dock = DockStyle.Left, DataSource = ExternalDeviceRepository.Devices.Keys.ToList() };
-            var host = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+            var host = new Panel { Dock = DockStyle.Fill };
             var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
             var pages = new System.Collections.Generic.Dictionary<string, SettingsControlBase>();
             devices.SelectedIndexChanged += (s, e) => Try(() =>
@@ -399,12 +399,15 @@ namespace Start
                     control = device is ExternalVelvivelDosino ? new SettingsControlDosino(device.Settings)
                         : device is ExternalVelvivelSampleProcessor ? new SettingsControlSampleProcessor(device.Settings, is858, is858)
                         : (SettingsControlBase)new SettingsControlDefault(device.Settings);
+                    control.Dock = DockStyle.Fill;
+                    control.AutoScroll = true;
                     pages.Add(serial, control);
                 }
                 host.Controls.Add(control);
             });
-            // Wide and high enough for the dosing unit's four ports and the sample processor's two towers.
-            using (var form = new Form { Text = "External devices", ClientSize = new System.Drawing.Size(640, 490), AcceptButton = ok, Controls = { host, devices, ok } })
+            // Wide and high enough for the dosing unit's four ports and the sample processor's two towers;
+            // a larger page scrolls.
+            using (var form = new Form { Text = "External devices", ClientSize = new System.Drawing.Size(800, 640), AcceptButton = ok, Controls = { host, devices, ok } })
             {
                 form.FormClosing += (s, e) =>
                 {
