@@ -176,7 +176,14 @@ namespace Start
 
             var measurement = new ToolStripMenuItem("&Measurement");
             measurement.DropDownItems.Add("&Run", null, (s, e) => Run());
-            measurement.DropDownItems.Add("&Abort", null, (s, e) => _engine?.Abort());
+            // The engine's abort waits for each instrument's abort, whose state changes wait on
+            // this (UI) thread: it runs on another thread.
+            measurement.DropDownItems.Add("&Abort", null, (s, e) =>
+            {
+                var engine = _engine;
+                if (engine != null)
+                    Task.Run(() => engine.Abort());
+            });
 
             var instrument = new ToolStripMenuItem("&Instrument");
             var connect = new ToolStripMenuItem("&Connect");

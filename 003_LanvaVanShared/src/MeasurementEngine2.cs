@@ -164,8 +164,8 @@ namespace LanvaVan.Shared
         }
 
         /// <summary>
-        /// Abort only signals. It returns without waiting; completion is still reported through the
-        /// task returned by Start.
+        /// Aborts every instrument's run and returns when each abort has been made; the end of
+        /// the runs is reported through the task returned by Start.
         /// </summary>
         public void Abort()
         {

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using LanvaVan.Renteria.FunctionHandlers;
+using LanvaVan.Shared;
+using LanvaVan.Shared.Database;
+using LanvaVan.Utils.Sequencer;
+using Start;
+using Xunit;
+using static Tests.Start.MainWindowTests;
+
+namespace Tests.Start
+{
+    /// <summary>
+    /// Runs from the main window (issue 22): abort, the galvanostatic cyclic voltammetry, the
+    /// potentiometric stripping, two instruments.
+    /// </summary>
+    [Collection("Console")]
+    public class MainWindowRunTests
+    {
+        [Fact]
+        public void AnAbortedRunEndsAndKeepsWhatItMeasured()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoGalvanostaticChargeDischarge);
+                CommandModel.CollectCommands<ExecCommandRepeatCount>(form.Editor.ProcedureDescription.ExecCommand, null, null).Single().CommandParameters13["NrOfRepeats"].Value = 500;
+                var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
+
+                var run = form.Run();
+                var until = DateTime.Now.AddSeconds(5);
+                while (DateTime.Now < until)
+                    Application.DoEvents();
+                Assert.False(run.IsCompleted);
+                // Measurement > Abort
+                ((ToolStripMenuItem)form.MainMenuStrip.Items[1]).DropDownItems[1].PerformClick();
+                Complete(run);
+
+                string saved = Directory.GetFiles(DataDatabase.Instance.Location).Single(f => !earlier.Contains(f));
+                var result = ProcedureDescription.Load(saved, true, Program.Convert);
+                var charge = CommandModel.CollectCommands<FHLevel>(result.ExecCommand, null, null).First();
+                Assert.NotEmpty((IList<double>)charge.CommandParameters13["EI_0.CalcPotential"].Value);
+            });
+        }
+    }
+}
