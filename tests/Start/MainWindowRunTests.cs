@@ -44,5 +44,30 @@ namespace Tests.Start
                 Assert.NotEmpty((IList<double>)charge.CommandParameters13["EI_0.CalcPotential"].Value);
             });
         }
+
+        [Fact]
+        public void TheStandardGalvanostaticCyclicVoltammetryGivesTheCellsPotential()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.CyclicVoltGalv);
+                var galv = CommandModel.CollectCommands<FHCyclicVoltammetryGalvanostatic>(form.Editor.ProcedureDescription.ExecCommand, null, null).Single();
+                galv.CommandParameters13["Upper vertex"].Value = 2e-4;
+                galv.CommandParameters13["Lower vertex"].Value = -2e-4;
+                galv.CommandParameters13["Step"].Value = 5e-5;
+                var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
+
+                Complete(form.Run());
+
+                // Saved: its validation found no errors.
+                string saved = Directory.GetFiles(DataDatabase.Instance.Location).Single(f => !earlier.Contains(f));
+                var measured = CommandModel.CollectCommands<FHCyclicVoltammetryGalvanostatic>(ProcedureDescription.Load(saved, true, Program.Convert).ExecCommand, null, null).Single();
+                var potentials = (IList<double>)measured.CommandParameters13["EI_0.CalcPotential"].Value;
+                var currents = (IList<double>)measured.CommandParameters13["EI_0.CalcCurrent"].Value;
+                Assert.Contains(currents, i => i > 1.9e-4);
+                // The stand-in's 1 kOhm cell: E = I R.
+                Assert.Equal(currents.Select(i => Math.Round(i * 1000, 3)), potentials.Select(e => Math.Round(e, 3)));
+            });
+        }
     }
 }
