@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
 using LanvaVan.Shared.Database;
@@ -67,6 +68,20 @@ namespace Tests.Start
                 Assert.Contains(currents, i => i > 1.9e-4);
                 // The stand-in's 1 kOhm cell: E = I R.
                 Assert.Equal(currents.Select(i => Math.Round(i * 1000, 3)), potentials.Select(e => Math.Round(e, 3)));
+            });
+        }
+
+        [Fact]
+        public void TheStandardPotentiometricStrippingAnalysesValidate()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                foreach (var sequence in new[] { DefaultSequences.SupportedSequences.PotentiometricStrippingAnalysis, DefaultSequences.SupportedSequences.CCPotentiometricStrippingAnalysis })
+                {
+                    var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
+                    instrument.ProcedureDescriptions.Add(DefaultSequences.GetStandardProcedureDescription(sequence));
+                    Assert.DoesNotContain(instrument.Validate().ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
+                }
             });
         }
     }
