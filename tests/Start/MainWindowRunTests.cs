@@ -84,5 +84,26 @@ namespace Tests.Start
                 }
             });
         }
+
+        [Fact]
+        public void TheStandardHydrodynamicLinearSweepPlotsLevichAtItsRotationRates()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.HydrodymamicLSV);
+                foreach (var wait in CommandModel.CollectCommands<FHWait>(form.Editor.ProcedureDescription.ExecCommand, null, null))
+                    wait.CommandParameters13["Time"].Value = 0.1;
+                var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
+
+                Complete(form.Run());
+
+                string saved = Directory.GetFiles(DataDatabase.Instance.Location).Single(f => !earlier.Contains(f));
+                var result = ProcedureDescription.Load(saved, true, Program.Convert).ExecCommand;
+                var levich = CommandModel.CollectCommands<SignalSetCommand>(result, null, null).Single(c => c.ViewDataID == "PlotsLevich");
+                // √ω of the standard rotation rates (RPM), one point each.
+                var expected = new[] { 500, 831.92, 1247.9, 1747.9, 2331.9, 3000 }.Select(rpm => Math.Round(Math.Sqrt(2 * Math.PI * rpm / 60), 3));
+                Assert.Equal(expected, ((IList<double>)levich.CommandParameters13["X"].Value).Select(x => Math.Round(x, 3)));
+            });
+        }
     }
 }
