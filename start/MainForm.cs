@@ -43,6 +43,8 @@ namespace Start
         private readonly PGDisplayLcdHei _pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top, AutoUpdate = true };
         private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
+        /// <summary>The instruments connected, by WinUSB address, with the serial each is registered under.</summary>
+        private readonly System.Collections.Generic.List<(int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial)> _instruments = new System.Collections.Generic.List<(int, LanvaVan.Renteria.Sdk.Instrument, string)>();
         private MeasurementEngine2 _engine;
         private readonly MAConfigurationControl _multi;
 
@@ -91,7 +93,11 @@ namespace Start
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
             FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
-            FormClosed += (s, e) => Disconnect();
+            FormClosed += (s, e) =>
+            {
+                while (_instrument != null)
+                    Disconnect();
+            };
             // The data database is process wide: the window stops following it when it goes.
             Disposed += (s, e) =>
             {
@@ -306,29 +312,44 @@ namespace Start
             }
         }
 
-        /// <summary>Connects and registers the WinUSB instrument at <paramref name="address"/> through the SDK.</summary>
+        /// <summary>
+        /// Connects and registers the WinUSB instrument at <paramref name="address"/> through the
+        /// SDK, beside those already connected, and makes it the active one (the one the run, the
+        /// PG display and the instrument menu work on); one already connected becomes active.
+        /// </summary>
         public void Connect(int address)
         {
-            Disconnect();
-            var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
-            _instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
-            _instrument.Connect();
-            _pgDisplay.HEI = (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
-            Text = "LanvaVan - " + info.InstrumentId.SerialUsedInUI;
-            HardwareProfile.HardwareSetupChanged();
+            var connected = _instruments.FirstOrDefault(i => i.Address == address);
+            if (connected.Instrument == null)
+            {
+                var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
+                var instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
+                instrument.Connect();
+                _instruments.Add(connected = (address, instrument, info.InstrumentId.SerialUsedInUI));
+            }
+            Activate(connected);
             InstrumentsChanged();
         }
 
+        /// <summary>Disconnects the active instrument; the last one connected before it becomes active.</summary>
         public void Disconnect()
         {
             if (_instrument == null)
                 return;
             _pgDisplay.HEI = null;
             _instrument.Disconnect();
-            _instrument = null;
-            TheRenteria.DefaultInstance = Program.Offline;
-            Text = "LanvaVan";
+            _instruments.RemoveAll(i => i.Instrument == _instrument);
+            Activate(_instruments.LastOrDefault());
             InstrumentsChanged();
+        }
+
+        private void Activate((int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial) connected)
+        {
+            _instrument = connected.Instrument;
+            TheRenteria.DefaultInstance = _instrument == null ? Program.Offline : TheRenteria.GetInstance(connected.Serial);
+            _pgDisplay.HEI = _instrument == null ? null : (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
+            Text = _instrument == null ? "LanvaVan" : "LanvaVan - " + connected.Serial;
+            HardwareProfile.HardwareSetupChanged();
         }
 
         /// <summary>The multi-instrument tab offers the instruments now registered.</summary>

@@ -7,6 +7,7 @@ using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
 using LanvaVan.Shared.Database;
+using LanvaVan.Shared.MultiAutolabConfiguration;
 using LanvaVan.Utils.Sequencer;
 using Start;
 using Xunit;
@@ -103,6 +104,46 @@ namespace Tests.Start
                 // √ω of the standard rotation rates (RPM), one point each.
                 var expected = new[] { 500, 831.92, 1247.9, 1747.9, 2331.9, 3000 }.Select(rpm => Math.Round(Math.Sqrt(2 * Math.PI * rpm / 60), 3));
                 Assert.Equal(expected, ((IList<double>)levich.CommandParameters13["X"].Value).Select(x => Math.Round(x, 3)));
+            });
+        }
+
+        [Fact]
+        public void AProcedureRunsOnTwoInstrumentsFromTheMultiInstrumentTab()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "2");
+                form.Connect(1);
+                try
+                {
+                    cv.CommandParameters13["Upper vertex"].Value = 0.2;
+                    cv.CommandParameters13["Lower vertex"].Value = -0.2;
+                    cv.CommandParameters13["Step"].Value = 0.1;
+                    var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
+                    var multi = Descendants(form).OfType<MAConfigurationControl>().Single();
+                    form.Controls.OfType<TabControl>().Single().SelectedIndex = 3;
+                    bool finished = false;
+                    multi.MAMeasurementEngineFinished += (s, e) => finished = true;
+
+                    // The engine shows its validation over the program's main window.
+                    LanvaVan.Utils.EcoEnvironment.MainForm = form;
+                    Descendants(multi).OfType<Button>().Single(b => b.Text == "Generate default configuration").PerformClick();
+                    Descendants(multi).OfType<TextBox>().Single(t => t.Name == "nameTextBox").Text = "Two stand-ins";
+                    Descendants(multi).OfType<Button>().Single(b => b.Text == "Start").PerformClick();
+                    var until = DateTime.Now.AddMinutes(1);
+                    while (!finished && DateTime.Now < until)
+                        Application.DoEvents();
+
+                    var saved = Directory.GetFiles(DataDatabase.Instance.Location).Where(f => !earlier.Contains(f));
+                    var instruments = saved.Select(f => ((LanvaVan.ExtendedSequence)ProcedureDescription.Load(f, true, Program.Convert).ExecCommand).Instrument);
+                    Assert.Equal(new[] { "AUT81000", "AUT81001" }, instruments.OrderBy(i => i));
+                }
+                finally
+                {
+                    LanvaVan.Utils.EcoEnvironment.MainForm = null;
+                    form.Disconnect();
+                    Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+                }
             });
         }
     }
