@@ -202,6 +202,8 @@ namespace Start
                     int a = address;
                     connect.DropDownItems.Add("Instrument " + (address + 1), null, (s2, e2) => Try(() => Connect(a)));
                 }
+                if (count == 0)
+                    connect.DropDownItems.Add("(none)");
             };
             connect.DropDownItems.Add("(none)");
             instrument.DropDownItems.Add(connect);
@@ -272,7 +274,7 @@ namespace Start
         /// </summary>
         public Task Run()
         {
-            if (_instrument == null || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
+            if (!CheckConnected() || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
                 return Task.FromResult(false);
             var run = new ProcedureDescription(ExecCommandBase.Clone(Editor.ProcedureDescription.ExecCommand));
             var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
@@ -383,8 +385,18 @@ namespace Start
             HardwareProfile.HardwareSetupChanged();
         }
 
+        /// <summary>True when an instrument is connected; otherwise says so in the validation's text.</summary>
+        private bool CheckConnected()
+        {
+            if (_instrument == null)
+                MessageBox.Show(this, ResourceText.GetValidationStringGeneral_NoRenteriaConnection(), Text);
+            return _instrument != null;
+        }
+
         private void ShowManualControl()
         {
+            if (!CheckConnected())
+                return;
             TheRenteria renteria = TheRenteria.DefaultInstance;
             new BasePgstatWindow((HEI)renteria.GetMainElectrochemicalInterface(), renteria.Connection).Show(this);
             // The other modules open in the property grid of the signals window.
