@@ -288,20 +288,20 @@ namespace Start
             };
             _engine = new MeasurementEngine2();
             _engine.Instruments.Add(instrument);
-            bool cancelled = false;
-            _engine.ValidationEvent += (s, e) => cancelled = e.Cancel = ShowValidation(e.Results.Values.First());
+            _engine.ValidationEvent += (s, e) => e.Cancel = ShowValidation(e.Results.Values.First());
             _engine.ExceptionOccured += (s, e) => BeginInvoke((Action)(() => MessageBox.Show(this, e.Value.Message, Text)));
+            // As the multi-instrument engine saves its runs: a run that finished (done, stopped
+            // or aborted) is saved under a new name; one cancelled at its validation or that
+            // could not start measured nothing.
+            ((ExecCommandSequence)run.ExecCommand).Finished += (s, e) =>
+            {
+                run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
+                ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
+            };
             ClearPlots();
             _procedureTree.Procedure = run.ExecCommand;
             _tabs.SelectedIndex = 1;
-            return _engine.Start().ContinueWith(t =>
-            {
-                // A run cancelled at its validation measured nothing: there is no result to save.
-                if (cancelled)
-                    return;
-                run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
-                ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
-            });
+            return _engine.Start();
         }
 
         /// <summary>Errors and warnings of the validation; true when the user cancels the run.</summary>
