@@ -146,5 +146,19 @@ namespace Tests.Start
                 }
             });
         }
+
+        [Fact]
+        public void ZZExplorePlot()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoGalvanostaticChargeDischarge);
+                Complete(form.Run());
+                var plot = Descendants(form.Controls.OfType<TabControl>().Single().TabPages[1]).OfType<LanvaVan.Graphics.NPlot2DPlot>().First();
+                Console.Error.WriteLine("DS " + plot.Datasets.Count + " vis " + plot.Visible + " size " + plot.Size);
+                try { using (var bmp = new System.Drawing.Bitmap(400, 300)) plot.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, 400, 300)); Console.Error.WriteLine("DRAW OK"); }
+                catch (Exception e) { Console.Error.WriteLine("DRAW EX " + e); }
+            });
+        }
     }
 }

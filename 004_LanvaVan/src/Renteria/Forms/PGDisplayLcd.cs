@@ -335,8 +335,10 @@ namespace LanvaVan.Renteria.Forms
                 this.CallMethod(delegate
                 {
                     this.currentDisplay.Value = shown;
+                    // The LEDs do not check each other off: the other units go dark here.
                     if (!double.IsNaN(shown))
-                        units[unit].Checked = true;
+                        for (int i = 0; i < units.Length; i++)
+                            units[i].Checked = i == unit;
                 });
             }
         }
