@@ -148,16 +148,22 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void ZZExplorePlot()
+        public void TheSignalsWindowShowsTheCalculatedPropertyOfACalculatedSignal()
         {
             InConnectedWindow((form, cv) =>
             {
-                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoGalvanostaticChargeDischarge);
-                Complete(form.Run());
-                var plot = Descendants(form.Controls.OfType<TabControl>().Single().TabPages[1]).OfType<LanvaVan.Graphics.NPlot2DPlot>().First();
-                Console.Error.WriteLine("DS " + plot.Datasets.Count + " vis " + plot.Visible + " size " + plot.Size);
-                try { using (var bmp = new System.Drawing.Bitmap(400, 300)) plot.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, 400, 300)); Console.Error.WriteLine("DRAW OK"); }
-                catch (Exception e) { Console.Error.WriteLine("DRAW EX " + e); }
+                // Instrument > Signals
+                ((ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items[2]).DropDownItems[4]).PerformClick();
+                using (var explorer = form.OwnedForms.OfType<LanvaVan.Shared.ElectroChemicalInterface.PropertyExplorer>().Single())
+                {
+                    var tree = Descendants(explorer).OfType<LanvaVan.Shared.ElectroChemicalInterface.EIsoTreeview>().Single();
+                    var node = tree.Nodes.OfType<LanvaVan.Shared.ElectroChemicalInterface.PropertyTreenode>().First(n => n.HCalcProperty != null);
+                    tree.SelectedNode = node;
+
+                    var grid = Descendants(explorer).OfType<PropertyGrid>().Single(g => g.Name == "propertyGridCalcProperty");
+                    Assert.IsAssignableFrom<HCalcProperty>(grid.SelectedObject);
+                    Assert.Equal(node.Text, ((HCalcProperty)grid.SelectedObject).Name);
+                }
             });
         }
     }

@@ -90,9 +90,11 @@ namespace LanvaVan.Shared.ElectroChemicalInterface
                 {
                     this.Nodes.Add(new PropertyTreenode(property));
                 }
-                foreach (HProperty calculatedProperty in Instrument.Signals.CalcProperties)
+                // A calculated property's node carries it for the calculated grid and its raw
+                // property for the raw grid.
+                foreach (HCalcProperty calculatedProperty in Instrument.Signals.CalcProperties)
                 {
-                    this.Nodes.Add(new PropertyTreenode(calculatedProperty));
+                    this.Nodes.Add(new PropertyTreenode(calculatedProperty) { HProperty = calculatedProperty.HRawProperty, HCalcProperty = calculatedProperty });
                 }
             }
         }
