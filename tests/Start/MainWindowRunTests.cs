@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using LanvaVan.Graphics;
 using LanvaVan.Renteria;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
@@ -164,6 +165,21 @@ namespace Tests.Start
                     Assert.IsAssignableFrom<HCalcProperty>(grid.SelectedObject);
                     Assert.Equal(node.Text, ((HCalcProperty)grid.SelectedObject).Name);
                 }
+            });
+        }
+
+        [Fact]
+        public void TheTopLeftLivePlotShowsTheLevelsOfARepeatedChargeDischarge()
+        {
+            InConnectedWindow((form, cv) =>
+            {
+                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoGalvanostaticChargeDischarge);
+                CommandModel.CollectCommands<ExecCommandRepeatCount>(form.Editor.ProcedureDescription.ExecCommand, null, null).Single().CommandParameters13["NrOfRepeats"].Value = 2;
+
+                Complete(form.Run());
+
+                var plot = Descendants(form.Controls.OfType<TabControl>().Single().TabPages[1]).OfType<NPlot2DPlot>().First();
+                Assert.NotEmpty(plot.Datasets.Cast<IDataset>().Where(d => d.X.Values.Count > 0));
             });
         }
     }

@@ -431,8 +431,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
                 xdata = xdata.Cast<double>().Take(n).Skip(_count).ToList();
                 ydata = ydata.Cast<double>().Take(n).Skip(_count).ToList();
                 _plotDataSet.AddDataPoints(xdata, ydata);
-                // _count is never reset in the shown code, so the next run's data is also skipped
-                // up to this value.
+                // _count goes back to 0 when the command runs again (a repeat, the next scan).
                 _count = n;
             }
          }
@@ -508,6 +507,8 @@ namespace LanvaVan.Shared.ExperimentMonitor
                     lock (this)
                     {
                         _updated = false;
+                        // A run starts its signals from their first point again.
+                        _count = 0;
                         // On each new run the current realtime dataset is frozen as a normal
                         // dataset, and a fresh realtime one is created. That way every run gets
                         // its own curve.
