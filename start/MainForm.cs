@@ -45,6 +45,8 @@ namespace Start
         private readonly PGDisplayLcdHei _pgDisplay = new PGDisplayLcdHei { Dock = DockStyle.Top, AutoUpdate = true };
         private readonly ProcedureIEcoTreeview _procedureTree = new ProcedureIEcoTreeview { Dock = DockStyle.Left, Width = 250 };
         private LanvaVan.Renteria.Sdk.Instrument _instrument;
+        /// <summary>The instruments connected, by WinUSB address, with the serial each is registered under.</summary>
+        private readonly System.Collections.Generic.List<(int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial)> _instruments = new System.Collections.Generic.List<(int, LanvaVan.Renteria.Sdk.Instrument, string)>();
         private MeasurementEngine2 _engine;
         private readonly MAConfigurationControl _multi;
         private readonly AutolabFirmwareUploadControl _connectionService = new AutolabFirmwareUploadControl();
@@ -94,7 +96,11 @@ namespace Start
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
             FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
-            FormClosed += (s, e) => Disconnect();
+            FormClosed += (s, e) =>
+            {
+                while (_instrument != null)
+                    Disconnect();
+            };
             StartConnectionService();
             // The data database is process wide: the window stops following it when it goes.
             Disposed += (s, e) =>
@@ -202,7 +208,14 @@ namespace Start
 
             var measurement = new ToolStripMenuItem("&Measurement");
             measurement.DropDownItems.Add("&Run", null, (s, e) => Run());
-            measurement.DropDownItems.Add("&Abort", null, (s, e) => _engine?.Abort());
+            // The engine's abort waits for each instrument's abort, whose state changes wait on
+            // this (UI) thread: it runs on another thread.
+            measurement.DropDownItems.Add("&Abort", null, (s, e) =>
+            {
+                var engine = _engine;
+                if (engine != null)
+                    Task.Run(() => engine.Abort());
+            });
 
             var instrument = new ToolStripMenuItem("&Instrument");
             var connect = new ToolStripMenuItem("&Connect");
@@ -217,6 +230,8 @@ namespace Start
                     int a = device.Address;
                     connect.DropDownItems.Add(device.InstrumentId.SerialUsedInUI, null, (s2, e2) => Try(() => Connect(a)));
                 }
+                if (devices.Count == 0)
+                    connect.DropDownItems.Add("(none)");
             };
             connect.DropDownItems.Add("(none)");
             instrument.DropDownItems.Add(connect);
@@ -290,7 +305,7 @@ namespace Start
         /// </summary>
         public Task Run()
         {
-            if (_instrument == null || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
+            if (!CheckConnected() || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
                 return Task.FromResult(false);
             var run = new ProcedureDescription(ExecCommandBase.Clone(Editor.ProcedureDescription.ExecCommand));
             var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
@@ -304,20 +319,20 @@ namespace Start
             };
             _engine = new MeasurementEngine2();
             _engine.Instruments.Add(instrument);
-            bool cancelled = false;
-            _engine.ValidationEvent += (s, e) => cancelled = e.Cancel = ShowValidation(e.Results.Values.First());
+            _engine.ValidationEvent += (s, e) => e.Cancel = ShowValidation(e.Results.Values.First());
             _engine.ExceptionOccured += (s, e) => BeginInvoke((Action)(() => MessageBox.Show(this, e.Value.Message, Text)));
+            // As the multi-instrument engine saves its runs: a run that finished (done, stopped
+            // or aborted) is saved under a new name; one cancelled at its validation or that
+            // could not start measured nothing.
+            ((ExecCommandSequence)run.ExecCommand).Finished += (s, e) =>
+            {
+                run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
+                ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
+            };
             ClearPlots();
             _procedureTree.Procedure = run.ExecCommand;
             _tabs.SelectedIndex = 1;
-            return _engine.Start().ContinueWith(t =>
-            {
-                // A run cancelled at its validation measured nothing: there is no result to save.
-                if (cancelled)
-                    return;
-                run.FileName = DataDatabase.Instance.CreateUniqueFileName(run);
-                ProcedureDescriptionDatabase.SaveProcedureDescription(run, run.FileName);
-            });
+            return _engine.Start();
         }
 
         /// <summary>Errors and warnings of the validation; true when the user cancels the run.</summary>
@@ -330,29 +345,44 @@ namespace Start
             }
         }
 
-        /// <summary>Connects and registers the WinUSB instrument at <paramref name="address"/> through the SDK.</summary>
+        /// <summary>
+        /// Connects and registers the WinUSB instrument at <paramref name="address"/> through the
+        /// SDK, beside those already connected, and makes it the active one (the one the run, the
+        /// PG display and the instrument menu work on); one already connected becomes active.
+        /// </summary>
         public void Connect(int address)
         {
-            Disconnect();
-            var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
-            _instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
-            _instrument.Connect();
-            _pgDisplay.HEI = (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
-            Text = "LanvaVan - " + info.InstrumentId.SerialUsedInUI;
-            HardwareProfile.HardwareSetupChanged();
+            var connected = _instruments.FirstOrDefault(i => i.Address == address);
+            if (connected.Instrument == null)
+            {
+                var info = new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = (short)address };
+                var instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(new RenteriaConnection(info)));
+                instrument.Connect();
+                _instruments.Add(connected = (address, instrument, info.InstrumentId.SerialUsedInUI));
+            }
+            Activate(connected);
             InstrumentsChanged();
         }
 
+        /// <summary>Disconnects the active instrument; the last one connected before it becomes active.</summary>
         public void Disconnect()
         {
             if (_instrument == null)
                 return;
             _pgDisplay.HEI = null;
             _instrument.Disconnect();
-            _instrument = null;
-            TheRenteria.DefaultInstance = Program.Offline;
-            Text = "LanvaVan";
+            _instruments.RemoveAll(i => i.Instrument == _instrument);
+            Activate(_instruments.LastOrDefault());
             InstrumentsChanged();
+        }
+
+        private void Activate((int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial) connected)
+        {
+            _instrument = connected.Instrument;
+            TheRenteria.DefaultInstance = _instrument == null ? Program.Offline : TheRenteria.GetInstance(connected.Serial);
+            _pgDisplay.HEI = _instrument == null ? null : (HEI)TheRenteria.DefaultInstance.GetMainElectrochemicalInterface();
+            Text = _instrument == null ? "LanvaVan" : "LanvaVan - " + connected.Serial;
+            HardwareProfile.HardwareSetupChanged();
         }
 
         /// <summary>The multi-instrument tab offers the instruments now registered.</summary>
@@ -386,8 +416,18 @@ namespace Start
             HardwareProfile.HardwareSetupChanged();
         }
 
+        /// <summary>True when an instrument is connected; otherwise says so in the validation's text.</summary>
+        private bool CheckConnected()
+        {
+            if (_instrument == null)
+                MessageBox.Show(this, ResourceText.GetValidationStringGeneral_NoRenteriaConnection(), Text);
+            return _instrument != null;
+        }
+
         private void ShowManualControl()
         {
+            if (!CheckConnected())
+                return;
             TheRenteria renteria = TheRenteria.DefaultInstance;
             new BasePgstatWindow((HEI)renteria.GetMainElectrochemicalInterface(), renteria.Connection).Show(this);
             // The other modules open in the property grid of the signals window.
