@@ -289,10 +289,17 @@ namespace LanvaVan.Utils.Sequencer
 		}
 
 		/// <summary>
-		/// From now on this slot shares the value object of the source.
+		/// From now on this slot shares the value object of the source. An output linked to a slot
+		/// the value flows into links the way the data flows: that slot takes this output's value
+		/// (so one output feeds each input linked to it).
 		/// </summary>
 		public virtual void LinkTo(ICommandParameter sourceParameter)
 		{
+			if (_direction == IParameterDirection.Out && sourceParameter.Direction != IParameterDirection.Out)
+			{
+				sourceParameter.LinkTo(this);
+				return;
+			}
 			if (CopyUnitWhenLinking)
 				Unit = sourceParameter.Unit;
 			SetNewIParameter(sourceParameter.Parameter);
