@@ -46,6 +46,28 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheStandardDifferentialPulseVoltammetryStartsOnACurrentRangeTheInstrumentHas()
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+            var connection = new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = 0 });
+            var sdkInstrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(connection));
+            sdkInstrument.Connect();
+            try
+            {
+                // Without the steps of the drop electrode, which the instrument does not have.
+                ProcedureDescription procedure = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.DifferentialPulseVoltammetry);
+                foreach (var sequence in CommandModel.CollectCommands<ExecCommandSequence>(procedure.ExecCommand).Where(c => c.Text == "Electrode preconditioning" || c.Text == "Equilibration").ToList())
+                    sequence.Parent.Commands.Remove(sequence);
+
+                Assert.Empty(Errors(procedure));
+            }
+            finally
+            {
+                sdkInstrument.Disconnect();
+            }
+        }
+
+        [Fact]
         public void TheStandardChronoAmperometryFastFitsTheInstrumentsMemory()
         {
             Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");

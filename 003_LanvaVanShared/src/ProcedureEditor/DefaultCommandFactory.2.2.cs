@@ -25,8 +25,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             GetSetValues basicSettings = hei.GetGetSetValueDescriptor().GetSetValues();
             AddGetSetValue(basicSettings["Mode"] as GetSetValue<Mode>, Mode.Potentiostatic, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
             // Starting at the maximum current range avoids overload before the ranging step picks
-            // a suitable range.
-            AddGetSetValue(basicSettings["CurrentRange"] as GetSetValue<CurrentRange>, CurrentRange.CR00_1000A, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
+            // a suitable range: ILIMIT, the interface's highest range.
+            AddGetSetValue(basicSettings["CurrentRange"] as GetSetValue<CurrentRange>, CurrentRange.ILIMIT, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
             AddGetSetValue(basicSettings["Bandwidth"] as GetSetValue<Bandwidth>, Bandwidth.High_Speed, GetSetValue.EnumReadWriteMode.ReadWrite, Part1_SetConditionings.GetSetValues);
 
             RootCommand.Commands.Add(Part1_SetConditionings);
