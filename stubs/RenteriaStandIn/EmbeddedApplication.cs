@@ -28,6 +28,16 @@ namespace RenteriaStandIn
         /// <summary>The bytes of a parameter buffer.</summary>
         public byte[] Buffer = new byte[0];
 
+        /// <summary>The bytes of the buffer written so far (by the host or the instrument): a read
+        /// gives no more, so a buffer larger than its data reads back its data.</summary>
+        public int Written;
+
+        /// <summary>Counts the bytes up to this end as written.</summary>
+        public void MarkWritten(int end)
+        {
+            Written = Math.Min(Buffer.Length, Math.Max(Written, end));
+        }
+
         /// <summary>Objects added to this one (a sequencer's function handlers, a collection's buffers).</summary>
         public readonly List<int> Items = new List<int>();
 
@@ -311,7 +321,7 @@ namespace RenteriaStandIn
             Add(6, 26, a => ParameterTransfer(a, true));
             Add(6, 27, a => ParameterTransfer(a, false));
             Add(6, 28, a => { Release(a.Int(0)); return 0; });
-            Add(6, 29, a => ParameterSet(a, p => Array.Resize(ref p.Buffer, (int)a.Int(1))));
+            Add(6, 29, a => ParameterSet(a, p => { Array.Resize(ref p.Buffer, (int)a.Int(1)); p.Written = Math.Min(p.Written, p.Buffer.Length); }));
             Add(6, 30, a => ParameterGet(a, p => a.SetInt(1, p.Buffer.Length)));
 
             // Local device drivers and ATS (group 0): create 34 and 33, values 31/32.
@@ -344,7 +354,7 @@ namespace RenteriaStandIn
             int count = (int)Math.Min(a.Int(3), a.Length(2));
             if (read)
             {
-                count = Math.Max(0, Math.Min(count, p.Buffer.Length - offset));
+                count = Math.Max(0, Math.Min(count, p.Written - offset));
                 byte[] bytes = new byte[a.Length(2)];
                 Array.Copy(p.Buffer, offset, bytes, 0, count);
                 a.SetBytes(2, bytes);
@@ -354,6 +364,7 @@ namespace RenteriaStandIn
                 if (p.Buffer.Length < offset + count)
                     Array.Resize(ref p.Buffer, offset + count);
                 Array.Copy(a.Bytes(2), 0, p.Buffer, offset, count);
+                p.MarkWritten(offset + count);
             }
             a.SetInt(4, count);
             return Result(a, 5, S_OK);

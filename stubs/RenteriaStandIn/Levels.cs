@@ -174,6 +174,7 @@ namespace RenteriaStandIn
                 byte[] element = ElementOf(property, potential, current, (long)Math.Round(time * 1e6));
                 if (element != null)
                     Array.Copy(element, 0, buffer.Buffer, count * size, Math.Min(size, element.Length));
+                buffer.MarkWritten((count + 1) * size);
                 propertyBuffer.Values[BufferCount] = Pad(BitConverter.GetBytes(count + 1));
             }
         }

@@ -353,6 +353,7 @@ namespace RenteriaStandIn
                     if (buffer.Buffer.Length < length)
                         Array.Resize(ref buffer.Buffer, length);
                     Array.Copy(Eeprom, buffer.Buffer, length);
+                    buffer.MarkWritten(length);
                 }
                 else
                 {

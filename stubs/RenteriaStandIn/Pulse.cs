@@ -88,7 +88,10 @@ namespace RenteriaStandIn
                         AppendSample(Find(pulse.IntValue(PulseBuffer)), time);
                         EmbeddedObject words = Find(pulse.IntValue(PulseSetpointBuffer));
                         if (words != null && 2 * k + 1 < words.Buffer.Length)
+                        {
                             BitConverter.GetBytes((short)Math.Round(value * 3276.8)).CopyTo(words.Buffer, 2 * k);
+                            words.MarkWritten(2 * k + 2);
+                        }
                     }
             }
             SetNumber(fh, PulseNrOfPoints, points);

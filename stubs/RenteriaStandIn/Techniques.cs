@@ -169,7 +169,10 @@ namespace RenteriaStandIn
             if (words != null)
             {
                 for (int i = 0; i < setpoints.Count && 2 * i + 1 < words.Buffer.Length; i++)
+                {
                     BitConverter.GetBytes((short)Math.Round(setpoints[i] * 3276.8)).CopyTo(words.Buffer, 2 * i);
+                    words.MarkWritten(2 * i + 2);
+                }
             }
             EmbeddedObject collectionParameter = Parameter(fh, signalBuffersIndex);
             EmbeddedObject collection = collectionParameter == null ? null : Find((long)collectionParameter.DoubleValue(0));
@@ -196,6 +199,7 @@ namespace RenteriaStandIn
                     if (element != null)
                         Array.Copy(element, 0, buffer.Buffer, i * size, Math.Min(size, element.Length));
                 }
+                buffer.MarkWritten(count * size);
                 propertyBuffer.Values[BufferCount] = Pad(BitConverter.GetBytes(count));
             }
         }
