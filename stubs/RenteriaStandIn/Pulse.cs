@@ -3,7 +3,8 @@
 // setpoint, start and stop value and its pulses in order. Each cycle every pulse sets the setpoint
 // to its start value plus the cycle's steps, waits its time and samples the dummy cell with its
 // sampler into its property buffers, and writes the applied setpoint to its setpoint buffer; the
-// cycles go on while the stop pulse has not passed the stop value.
+// cycles go on while the stop pulse has not passed the stop value. With automatic current ranging
+// among its options each sample is taken on the range that holds the current.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +17,7 @@ namespace RenteriaStandIn
         // Pulse measurement values (EPulseMeasurement, group 6 like a function handler): EI setpoint,
         // a pulse (handle and its index), the stop pulse; its parameters: stop value, number of
         // points, start value.
-        private const int PulseMeasurementSetpoint = 51, PulseMeasurementPulse = 53, PulseMeasurementStopPulse = 54;
+        private const int PulseMeasurementSetpoint = 51, PulseMeasurementOption = 52, PulseMeasurementPulse = 53, PulseMeasurementStopPulse = 54;
         private const int PulseStopValue = 0, PulseNrOfPoints = 1, PulseStartValue = 2;
         // Pulse values (EVAPulse, group 25: get 16/set 17): step, sampler, buffer collection, wait
         // time, setpoint buffer, start value parameter.
@@ -67,6 +68,7 @@ namespace RenteriaStandIn
             EmbeddedObject stopPulse = Find(fh.IntValue(PulseMeasurementStopPulse)) ?? (pulses.Count > 0 ? pulses[0] : null);
             EmbeddedObject setpoint = Find(fh.IntValue(PulseMeasurementSetpoint));
             double start = Number(fh, PulseStartValue), stop = Number(fh, PulseStopValue);
+            EmbeddedObject acr = FindAutomaticCurrentRanging(fh, PulseMeasurementOption);
             int points = 0;
             if (stopPulse != null && setpoint != null)
             {
@@ -85,6 +87,7 @@ namespace RenteriaStandIn
                         double value = (startParameter == null ? 0 : startParameter.DoubleValue(0)) + direction * k * Math.Abs(pulse.DoubleValue(PulseStep));
                         SetSetpoint(setpoint.Handle, value);
                         time += pulse.DoubleValue(PulseWaitTime);
+                        RangeCurrent(acr);
                         AppendSample(Find(pulse.IntValue(PulseBuffer)), time);
                         EmbeddedObject words = Find(pulse.IntValue(PulseSetpointBuffer));
                         if (words != null && 2 * k + 1 < words.Buffer.Length)

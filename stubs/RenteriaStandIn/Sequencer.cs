@@ -77,11 +77,12 @@ namespace RenteriaStandIn
             AddGetSet(6, 37, 36);
 
             // Options (group 19): created with (handle) by 1 and 9..14, parameters get 5 and set
-            // 6 as for function handlers, values get 7/set 8; they take no part in the model.
+            // 6 as for function handlers, values get 7/set 8; the automatic current ranging
+            // takes part in the pulse measurement (see Options.cs), the others in none.
             foreach (short create in new short[] { 1, 9, 10, 11, 12, 13, 14 })
                 AddCreate(19, create, 0);
-            Add(19, 5, a => { a.SetInt(2, Create(9, 0).Handle); return Result(a, 3, S_OK); });
-            Add(19, 6, a => Result(a, 3, S_OK));
+            Add(19, 5, _functions[Key(6, 12)]);
+            Add(19, 6, _functions[Key(6, 13)]);
             AddGetSet(19, 7, 8);
             // Linked lists of get/set values (group 0: create 22, values get 20/set 21) and
             // their property elements (group 6: create 38, release 39, values set 40/get 41).
