@@ -26,6 +26,7 @@ namespace RenteriaStandIn
         private void AddPulseFunctions()
         {
             AddCreate(12, PulseMeasurementCreate, 0);
+            AddCreate(12, StrippingCreate, 0);
             AddCreate(25, VaPulseCreate, 0);
             AddGetSet(25, 16, 17);
         }
@@ -35,10 +36,10 @@ namespace RenteriaStandIn
             return o.Group == 12 && o.CreateFunction == PulseMeasurementCreate;
         }
 
-        /// <summary>A pulse measurement's command state: done once run.</summary>
+        /// <summary>A pulse measurement's (or stripping analysis') command state: done once run.</summary>
         private bool GetPulseValue(EmbeddedObject o, int index, ref byte[] value)
         {
-            if (!IsPulseMeasurement(o) || (index != HandlerCommandState && index != HandlerIsExecuting))
+            if (!(IsPulseMeasurement(o) || IsStripping(o)) || (index != HandlerCommandState && index != HandlerIsExecuting))
                 return false;
             value = Pad(BitConverter.GetBytes(index == HandlerCommandState && o.Values.ContainsKey(-HandlerCommandState) ? CommandStateEmbeddedDone : 0));
             return true;

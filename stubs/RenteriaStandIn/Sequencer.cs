@@ -155,6 +155,8 @@ namespace RenteriaStandIn
                 RunLevels(fh);
             else if (IsPulseMeasurement(fh))
                 RunPulseMeasurement(fh);
+            else if (IsStripping(fh))
+                RunStripping(fh);
             else
                 RunTechnique(fh);
             ExecuteList(Find(fh.IntValue(HandlerPostList)));
