@@ -17,7 +17,7 @@ using LanvaVan.Utils.Sequencer.Editing;
 namespace LanvaVan.Maths.Commands.CorrosionRate
 {
 	[Serializable]
-	public abstract class CorrosionRateBaseCommand : ExecCommandBase, IEditable
+	public abstract class CorrosionRateBaseCommand : ExecCommandBase, IRerunableExecCommand, IEditable
 	{
 		#region ParameterNames
 

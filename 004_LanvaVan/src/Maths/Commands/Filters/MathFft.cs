@@ -13,7 +13,7 @@ namespace LanvaVan.Maths.Commands.Filters
   /// Computes the FFT of InputY and gives the frequency axis from the spacing of InputX.
   /// </summary>
   [Serializable]
-  public class MathFft : LanvaVan.Utils.Sequencer.ExecCommandBase
+  public class MathFft : LanvaVan.Utils.Sequencer.ExecCommandBase, IRerunableExecCommand
   {
     public MathFft()
     {

@@ -14,7 +14,7 @@ namespace LanvaVan.Maths.Commands.Filters
   /// if you want to interpolate X values.
   /// </summary>
   [Serializable]
-  public class MathInterpolateLinear : ExecCommandBase
+  public class MathInterpolateLinear : ExecCommandBase, IRerunableExecCommand
   {
     /// <summary>
     /// Interpolation mode defaults to FindY.

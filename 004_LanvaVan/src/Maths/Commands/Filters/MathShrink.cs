@@ -12,7 +12,7 @@ namespace LanvaVan.Maths.Commands.Filters
     /// Shrink signal as lower sample frequency.
     /// </summary>
     [Serializable]
-    public class MathShrink : ExecCommandBase
+    public class MathShrink : ExecCommandBase, IRerunableExecCommand
     {
         #region constructors
         /// <summary>

@@ -17,7 +17,7 @@ namespace LanvaVan.Maths.Commands.Filters
     /// Savitzky Golay smooth a signal.
     /// </summary>
     [Serializable]
-    public class MathSmoothSavitzkyGolay : ExecCommandBase, IEditable, IResultInfoSupport
+    public class MathSmoothSavitzkyGolay : ExecCommandBase, IRerunableExecCommand, IEditable, IResultInfoSupport
     {
         private List<ResultInfo> _resultInfo;
 

@@ -22,7 +22,7 @@ namespace LanvaVan.Maths.Commands.Fit
     /// parameter per coefficient are published.
     /// </summary>
     [Serializable]
-    public abstract class BaselineFitBaseCommand : ExecCommandBase
+    public abstract class BaselineFitBaseCommand : ExecCommandBase, IRerunableExecCommand
     {
         /// <summary>
         /// Points manually selected in the monitor control or "SelectedPoints" command parameter 

@@ -16,7 +16,7 @@ namespace LanvaVan.Maths.Commands.Functions
     /// a is the intercept and b the slope).
     /// </summary>
     [Serializable]
-    public class MathRegression : ExecCommandBase, IEditable
+    public class MathRegression : ExecCommandBase, IRerunableExecCommand, IEditable
     {
         public class ParameterNames
         {

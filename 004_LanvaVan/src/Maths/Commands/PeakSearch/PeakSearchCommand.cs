@@ -12,7 +12,7 @@ namespace LanvaVan.Maths.Commands.PeakSearch
   /// Applies Peak search on the signal.
   /// </summary>
   [Serializable]
-  public class PeakSearchCommand : ExecCommandBase, IEditable
+  public class PeakSearchCommand : ExecCommandBase, IRerunableExecCommand, IEditable
   {
     public class ParameterNames
     {

@@ -1,0 +1,152 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LanvaVan;
+using LanvaVan.Maths.Commands.CorrosionRate;
+using LanvaVan.Maths.Commands.Filters;
+using LanvaVan.Maths.Commands.Functions;
+using LanvaVan.Maths.Commands.Generators;
+using LanvaVan.Maths.Commands.PeakSearch;
+using LanvaVan.Shared;
+using LanvaVan.Shared.DataPresentation;
+using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Shared
+{
+    /// <summary>
+    /// The analyses of the data screen's menu (right-click on a plot, Context add analysis), added
+    /// to a result opened in the screen: each computes where it is added.
+    /// </summary>
+    // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
+    [Collection(Tests.Commands.WindowTests.Name)]
+    public class DataAnalysisTests
+    {
+        public DataAnalysisTests() => SharedSetup.Ensure();
+
+        /// <summary>A result of the given points opened in the data screen, its plot's node selected.</summary>
+        private static void WithPlot(double[] x, double[] y, Action<DataPresentation, CommandData> job)
+        {
+            string dataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ocw");
+            string noxFile = Path.ChangeExtension(dataFile, ".nox");
+            File.WriteAllLines(dataFile, new[] { "data", "E/V i/A" }.Concat(x.Select((v, i) => FormattableString.Invariant($"{v:R} {y[i]:R}"))));
+            try
+            {
+                var reader = (MathSignalReader)DefaultCommandFactory.DefaultFromFactory("MathSignalReader");
+                reader.Filename = dataFile;
+                var sequence = new ExtendedSequence();
+                sequence.Commands.Add(reader);
+                sequence.Start();
+                ProcedureDescription.UnsafeLoader.Save(new ProcedureDescription(sequence), noxFile);
+                ProcedureDescription loaded = ProcedureDescription.Load(noxFile, true, o => throw new ApplicationException("No converter available"));
+                using (var form = new Form())
+                {
+                    var screen = new DataPresentation { Dock = DockStyle.Fill };
+                    form.Controls.Add(screen);
+                    form.Show();
+                    screen.OpenProcedure(loaded);
+                    CommandData readerData = screen.CommandDataTreeView.CommandDataCollection[0].CommandDataCollection[0];
+                    CommandData plotData = readerData.CommandDataCollection.Cast<CommandData>().Single(d => d.Command is SignalSetCommand);
+                    screen.CommandDataTreeView.SelectedNode = screen.CommandDataTreeView.Nodes[0].Nodes[0].Nodes.OfType<DataTreeNode>().Single(n => n.CommandData == plotData);
+                    try
+                    {
+                        job(screen, plotData);
+                    }
+                    finally
+                    {
+                        screen.DatabaseViewControl.Close();
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(dataFile);
+                File.Delete(noxFile);
+            }
+        }
+
+        /// <summary>The screen's context menu of the selected node, as a right-click opens it.</summary>
+        internal static ContextMenuStrip ContextMenu(DataPresentation screen, CommandData data) =>
+            (ContextMenuStrip)typeof(DataPresentation).GetMethod("CreateContextMenu", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(CommandData) }, null)
+                .Invoke(screen, new object[] { data });
+
+        private static ToolStripItem FindItem(ToolStripItemCollection items, Func<ToolStripItem, bool> match) =>
+            items.Cast<ToolStripItem>().FirstOrDefault(match)
+            ?? items.OfType<ToolStripMenuItem>().Select(i => FindItem(i.DropDownItems, match)).FirstOrDefault(i => i != null);
+
+        /// <summary>Clicks the analysis menu's entry of the command T and gives the command added.</summary>
+        private static T AddAnalysis<T>(DataPresentation screen, CommandData plotData) where T : IExecCommand
+        {
+            FindItem(ContextMenu(screen, plotData).Items, i => i.Tag is T).PerformClick();
+            return plotData.ExecCommand.Parent.Commands.OfType<T>().Single();
+        }
+
+        private static double[] Range(double from, double step, int count) => Enumerable.Range(0, count).Select(i => from + i * step).ToArray();
+
+        private static double[] Peak(double[] x) => x.Select(v => 1e-3 * Math.Exp(-(v - 0.4) * (v - 0.4) / 0.005) + 1e-5 * v).ToArray();
+
+        [Fact]
+        public void RegressionOfACvOnAOneKiloOhmResistorHasItsSlope()
+        {
+            // 0 -> 0.8 -> -0.3 -> 0 V in steps of 20 mV, i = E / 1 kOhm.
+            double[] e = Range(0, 0.02, 41).Concat(Range(0.78, -0.02, 55)).Concat(Range(-0.28, 0.02, 15)).ToArray();
+            WithPlot(e, e.Select(v => v / 1000).ToArray(), (screen, plot) =>
+            {
+                var regression = AddAnalysis<MathRegression>(screen, plot);
+                Assert.Equal(0.001, regression.CommandParameters13["b"].ValueAsDouble, 9);
+                Assert.Equal(1, regression.CommandParameters13["CorrelationCoefficient"].ValueAsDouble, 6);
+            });
+        }
+
+        [Fact]
+        public void SmoothingGivesACurveOfTheData()
+        {
+            double[] x = Range(0, 0.01, 81);
+            WithPlot(x, Peak(x), (screen, plot) =>
+            {
+                var smooth = AddAnalysis<MathSmoothSavitzkyGolay>(screen, plot);
+                var y = ((IList)smooth.CommandParameters13["SmoothResultY"].Value).Cast<double>().ToArray();
+                Assert.Equal(81, y.Length);
+                Assert.Equal(Peak(x).Max(), y.Max(), 4);
+            });
+        }
+
+        [Fact]
+        public void PeakSearchFindsThePeak()
+        {
+            double[] x = Range(0, 0.01, 81);
+            WithPlot(x, Peak(x), (screen, plot) =>
+            {
+                var search = AddAnalysis<PeakSearchCommand>(screen, plot);
+                Assert.Equal(0.4, Assert.Single(search.PeakCollection).Position, 2);
+            });
+        }
+
+        [Fact]
+        public void FftGivesTheSpectrum()
+        {
+            double[] t = Range(0, 0.01, 64);
+            WithPlot(t, t.Select(v => Math.Sin(2 * Math.PI * 10 * v)).ToArray(), (screen, plot) =>
+            {
+                var fft = AddAnalysis<MathFft>(screen, plot);
+                Assert.NotEmpty((IList)fft.CommandParameters13["FftResultX"].Value);
+            });
+        }
+
+        [Fact]
+        public void CorrosionRateFindsTheCorrosionPotentialOfTafelData()
+        {
+            // i = i0 (exp((E - Ecorr) / 0.05) - exp(-(E - Ecorr) / 0.05)), i0 = 1 uA, Ecorr = -0.053 V.
+            double[] e = Range(-0.3, 0.005, 101);
+            WithPlot(e, e.Select(v => 1e-6 * (Math.Exp((v + 0.053) / 0.05) - Math.Exp(-(v + 0.053) / 0.05))).ToArray(), (screen, plot) =>
+            {
+                var rate = AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
+                Assert.Equal(-0.053, rate.CommandParameters13["ECorrosionObs"].ValueAsDouble, 3);
+            });
+        }
+    }
+}
