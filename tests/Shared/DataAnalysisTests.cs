@@ -13,6 +13,7 @@ using LanvaVan.Maths.Commands.PeakSearch;
 using LanvaVan.Shared;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
+using LanvaVan.Shared.Windower;
 using LanvaVan.Utils.Sequencer;
 using Xunit;
 
@@ -146,6 +147,25 @@ namespace Tests.Shared
             {
                 var rate = AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
                 Assert.Equal(-0.053, rate.CommandParameters13["ECorrosionObs"].ValueAsDouble, 3);
+            });
+        }
+    
+        private static string Resource(string name) =>
+            (string)typeof(DataPresentation).Assembly.GetType("LanvaVan.Shared.Properties.Resources").GetProperty(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+
+        [Fact]
+        public void WindowerFromXAxisWindowsThePlotsDataToTheAxis()
+        {
+            double[] x = Range(0, 0.1, 11);
+            WithPlot(x, x, (screen, plot) =>
+            {
+                var axis = screen.DataDisplayControl.Plot2D.InnerPlotSurface2D.XAxis;
+                axis.WorldMin = 0.25;
+                axis.WorldMax = 0.55;
+                FindItem(ContextMenu(screen, plot).Items, i => i.Text == Resource("WindowerFromXAxis")).PerformClick();
+                var windower = plot.ExecCommand.Parent.Commands.OfType<SignalWindowerCommand>().Single();
+                var windowed = windower.CommandParameters13.OfType<WindowedSignalCommandParameter>().Select(p => ((IList)p.Value).Cast<double>().ToArray());
+                Assert.Contains(new[] { 0.3, 0.4, 0.5 }, windowed.Select(v => v.Select(d => Math.Round(d, 6)).ToArray()));
             });
         }
     }

@@ -796,15 +796,11 @@ namespace LanvaVan.Shared.DataPresentation
 
             SignalSetCommand signalSet = (SignalSetCommand)clickedItem.Command;
 
-            ICommandParameter clParameter = signalSet.CommandParameters13["X"];
+            // The windower windows the signal of the plot's parent that the plot's X shows.
+            ICommandParameter clParameter = CommandModel.FindAllReferencingCommandParameters(signalSet, signalSet.CommandParameters13["X"])
+                .FirstOrDefault(p => signalSet.Parent.CommandParameters13.Contains(p));
 
-            List<ICommandParameter> foundSignals = CommandModel.FindAllDataProviderCommandParameters(clickedItem.Command as IExecCommand, clParameter);
-            if (foundSignals != null && foundSignals.Count > 0)
-            {
-                clParameter = foundSignals[0];
-            }
-
-            if (!signalSet.Parent.CommandParameters13.Contains(clParameter))
+            if (clParameter == null)
                 return;
 
             double xMin = dataDisplayControl.Plot2D.InnerPlotSurface2D.XAxis.WorldMin;
