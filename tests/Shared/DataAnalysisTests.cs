@@ -168,5 +168,20 @@ namespace Tests.Shared
                 Assert.Contains(new[] { 0.3, 0.4, 0.5 }, windowed.Select(v => v.Select(d => Math.Round(d, 6)).ToArray()));
             });
         }
+    
+        [Fact]
+        public void DeleteRemovesAnAddedAnalysis()
+        {
+            double[] x = Range(0, 0.1, 11);
+            WithPlot(x, x, (screen, plot) =>
+            {
+                var regression = AddAnalysis<MathRegression>(screen, plot);
+                CommandData regressionData = screen.CommandDataTreeView.SelectedCommandData;
+                Assert.Same(regression, regressionData.Command);
+                FindItem(ContextMenu(screen, regressionData).Items, i => i.Text == Resource("Delete")).PerformClick();
+                Assert.DoesNotContain(regression, plot.ExecCommand.Parent.Commands.Cast<object>());
+                Assert.DoesNotContain(regressionData, plot.Parent.CommandDataCollection.Cast<CommandData>());
+            });
+        }
     }
 }

@@ -1323,7 +1323,8 @@ namespace LanvaVan.Shared.DataPresentation
                 command.Parent.Commands.Remove(command);
                 node.CommandData.Parent.CommandDataCollection.Remove(node.CommandData);
 
-                UpdateContextualActionsPopup(_dataTreeView.SelectedCommandData, _dataTreeView.SelectedNode.Bounds.Location);
+                // Mono's tree selects no other node in place of the removed one.
+                UpdateContextualActionsPopup(_dataTreeView.SelectedCommandData, _dataTreeView.SelectedNode == null ? Point.Empty : _dataTreeView.SelectedNode.Bounds.Location);
             }
         }
 
@@ -1961,12 +1962,6 @@ namespace LanvaVan.Shared.DataPresentation
 
         private void UpdateContextualActionsPopup(CommandData commandData, Point mouse)
         {
-            if (_popup == null)
-            {
-                _popup = new ContextualActionsPopup(_dataTreeView, false);
-                _popup.CommandAdded += ContextualCommandAdded;
-            }
-
             IExecCommand command = null;
 
             if (commandData != null && commandData.ExecCommand != null)
@@ -1974,16 +1969,34 @@ namespace LanvaVan.Shared.DataPresentation
                 command = commandData.ExecCommand;
             }
 
+            // The popup is created when first shown and only its own methods name WPF types, so
+            // a selection without command runs also where WPF is missing (Mono).
             if (command == null)
             {
-                _popup.Hide();
+                if (_popupWindow != null)
+                    HidePopup();
                 return;
             }
 
             Point point = _dataTreeView.PointToScreen(mouse);
             Point alignment = _dataTreeView.PointToScreen(_dataTreeView.SelectedNode.Bounds.Location);
 
-            _popup.Show(command, point.X, alignment.Y);
+            ShowPopup(command, point.X, alignment.Y);
+        }
+
+        private void HidePopup()
+        {
+            _popup.Hide();
+        }
+
+        private void ShowPopup(IExecCommand command, int x, int y)
+        {
+            if (_popup == null)
+            {
+                _popup = new ContextualActionsPopup(_dataTreeView, false);
+                _popup.CommandAdded += ContextualCommandAdded;
+            }
+            _popup.Show(command, x, y);
         }
 
         private void ContextualCommandAdded(object sender, ValueEventArgs<IExecCommand> e)
