@@ -183,5 +183,23 @@ namespace Tests.Shared
                 Assert.DoesNotContain(regressionData, plot.Parent.CommandDataCollection.Cast<CommandData>());
             });
         }
+    
+        [Fact]
+        public void UndoAndRedoOfAnAddedAnalysis()
+        {
+            double[] x = Range(0, 0.1, 11);
+            WithPlot(x, x, (screen, plot) =>
+            {
+                var regression = AddAnalysis<MathRegression>(screen, plot);
+                var commands = plot.ExecCommand.Parent.Commands;
+                // Where WPF is missing (Mono) the popup for the new selection fails after each step.
+                Record.Exception(() => screen.Undo());
+                Assert.DoesNotContain(regression, commands.Cast<object>());
+                Record.Exception(() => screen.Redo());
+                Assert.Contains(regression, commands.Cast<object>());
+                Record.Exception(() => screen.Undo());
+                Assert.DoesNotContain(regression, commands.Cast<object>());
+            });
+        }
     }
 }

@@ -2028,6 +2028,9 @@ namespace LanvaVan.Shared.DataPresentation
             {
                 UndoRedoAction undo = _undoStack.Pop();
                 IEnumerable<IExecCommand> deleted = undo.Undo();
+                // Pushed before the tree follows, so it is kept also where the WPF popup shown for
+                // the new selection fails (Mono).
+                _redoStack.Push(undo);
 
                 if (undo is UndoRedoDelete)
                 {
@@ -2043,7 +2046,6 @@ namespace LanvaVan.Shared.DataPresentation
                         RemoveCommandData(command);
                     }
                 }
-                _redoStack.Push(undo);
             }
         }
 
@@ -2053,6 +2055,7 @@ namespace LanvaVan.Shared.DataPresentation
             {
                 UndoRedoAction redo = _redoStack.Pop();
                 IEnumerable<IExecCommand> deleted = redo.Redo();
+                _undoStack.Push(redo);
                 if (redo is UndoRedoDelete)
                 {
                     foreach (IExecCommand command in deleted)
@@ -2067,7 +2070,6 @@ namespace LanvaVan.Shared.DataPresentation
                         AddCommandData(command);
                     }
                 }
-                _undoStack.Push(redo);
             }
         }
 
