@@ -201,5 +201,17 @@ namespace Tests.Shared
                 Assert.DoesNotContain(regression, commands.Cast<object>());
             });
         }
+    
+        [Fact]
+        public void ChangedDataDoesNotHoldTheWindowOpenWhereTheSaveQuestionCannotShow()
+        {
+            double[] x = Range(0, 0.1, 11);
+            WithPlot(x, x, (screen, plot) =>
+            {
+                AddAnalysis<MathRegression>(screen, plot);
+                // The main window closes when this is true; the question is a WPF window (Mono).
+                Assert.True(screen.CheckAndSaveLoadedProcedures());
+            });
+        }
     }
 }

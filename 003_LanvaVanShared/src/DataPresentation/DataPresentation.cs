@@ -1419,7 +1419,17 @@ namespace LanvaVan.Shared.DataPresentation
                 return true;
             }
 
-            return AskAndSaveProcedure(pd);
+            // Where WPF is missing (Mono) the question cannot be asked: that is only traced and
+            // the data stays unsaved, so closing goes on.
+            try
+            {
+                return AskAndSaveProcedure(pd);
+            }
+            catch (Exception exception) when (exception is TypeLoadException || exception is FileNotFoundException)
+            {
+                EcoTrace.TraceError("{0}", exception, "CheckAndSaveProcedure");
+                return true;
+            }
         }
 
         /// <summary>
