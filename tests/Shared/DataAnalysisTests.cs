@@ -14,7 +14,9 @@ using LanvaVan.Shared;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.Windower;
+using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
+using LanvaVan.Utils.Sequencer.Editing;
 using Xunit;
 
 namespace Tests.Shared
@@ -211,6 +213,20 @@ namespace Tests.Shared
                 AddAnalysis<MathRegression>(screen, plot);
                 // The main window closes when this is true; the question is a WPF window (Mono).
                 Assert.True(screen.CheckAndSaveLoadedProcedures());
+            });
+        }
+    
+        [Fact]
+        public void CorrosionRateFromFourPointsPickedOnTheTafelData()
+        {
+            double[] e = Range(-0.3, 0.005, 101);
+            WithPlot(e, e.Select(v => 1e-6 * (Math.Exp((v + 0.053) / 0.05) - Math.Exp(-(v + 0.053) / 0.05))).ToArray(), (screen, plot) =>
+            {
+                var rate = AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
+                // Picked on the plot, which gives them to the analysis editor shown.
+                var editor = (IAnalysisEditor)typeof(DataDisplayControl).GetField("_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.DataDisplayControl);
+                editor.ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 0), new XYPosition(-1, 0.15, 0), new XYPosition(-1, -0.2, 0), new XYPosition(-1, -0.25, 0) }));
+                Assert.InRange(rate.iCorrosion, 0.97e-6, 1.03e-6);
             });
         }
     }

@@ -259,7 +259,10 @@ namespace LanvaVan.Overall
 					XYPosition actualPoint = Trigonometry.FindCoordinatesClosestToX(this.CorrosionRateBaseCommand.InputX, this.CorrosionRateBaseCommand.InputY, xy);
 					if (XYZPosition.IsNaN(this.CorrosionRateBaseCommand.PointAnodic1.Point)) {
 						this.CorrosionRateBaseCommand.PointAnodic1.Point = actualPoint.XYZPosition;
+						// The command reads its points back from the "X n"/"Y n" parameters when it runs, so
+						// they follow each change of the points.
 						this.CorrosionRateBaseCommand.SelectedPoints.Add(actualPoint);
+						this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 						this.OnValueChangedEvent(new ValueChangeEventArgs(this.CorrosionRateBaseCommand.PointAnodic1), false);
 
 						_state = State.Point1Selected;
@@ -272,6 +275,7 @@ namespace LanvaVan.Overall
 
 						this.CorrosionRateBaseCommand.PointAnodic2.Point = actualPoint.XYZPosition;
 						this.CorrosionRateBaseCommand.SelectedPoints.Add(actualPoint);
+						this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 						this.OnValueChangedEvent(new ValueChangeEventArgs(this.CorrosionRateBaseCommand.PointAnodic2), true);
 
 						_state = State.Point2Selected;
@@ -285,6 +289,7 @@ namespace LanvaVan.Overall
 
 						this.CorrosionRateBaseCommand.PointCathodic1.Point = actualPoint.XYZPosition;
 						this.CorrosionRateBaseCommand.SelectedPoints.Add(actualPoint);
+						this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 						this.OnValueChangedEvent(new ValueChangeEventArgs(this.CorrosionRateBaseCommand.PointCathodic1), false);
 
 						_state = State.Point3Selected;
@@ -301,6 +306,7 @@ namespace LanvaVan.Overall
 
 						this.CorrosionRateBaseCommand.PointCathodic2.Point = actualPoint.XYZPosition;
 						this.CorrosionRateBaseCommand.SelectedPoints.Add(actualPoint);
+						this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 						this.OnValueChangedEvent(new ValueChangeEventArgs(this.CorrosionRateBaseCommand.PointCathodic2), true);
 
 						_state = State.Point4Selected;
@@ -325,6 +331,7 @@ namespace LanvaVan.Overall
 		private void btnReset_Click(object sender, EventArgs e)
 		{
 			this.CorrosionRateBaseCommand.SelectedPoints.Clear();
+			this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 			this.CorrosionRateBaseCommand.PointAnodic1.Point = XYZPosition.NaN;
 			this.CorrosionRateBaseCommand.PointAnodic2.Point = XYZPosition.NaN;
 			this.CorrosionRateBaseCommand.PointCathodic1.Point = XYZPosition.NaN;
@@ -403,6 +410,7 @@ namespace LanvaVan.Overall
 			this.CorrosionRateBaseCommand.EditPosition = pos;
 			// Replaces the list entry at the index found when the move started.
 			this.CorrosionRateBaseCommand.SelectedPoints[_pointIndex] = pos;
+			this.CorrosionRateBaseCommand.UpdateXandYCommandParameters();
 			OnValueChangedEvent(new ValueChangeEventArgs(null), true);
 		}
 
