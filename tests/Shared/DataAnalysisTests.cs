@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using LanvaVan;
 using LanvaVan.Maths.Commands.CorrosionRate;
 using LanvaVan.Maths.Commands.Filters;
+using LanvaVan.Maths.Commands.Fit;
 using LanvaVan.Maths.Commands.Functions;
 using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.Maths.Commands.PeakSearch;
@@ -87,6 +88,10 @@ namespace Tests.Shared
             FindItem(ContextMenu(screen, plotData).Items, i => i.Tag is T).PerformClick();
             return plotData.ExecCommand.Parent.Commands.OfType<T>().Single();
         }
+
+        /// <summary>The analysis editor shown, to which the plot gives the points picked on it.</summary>
+        private static IAnalysisEditor Editor(DataPresentation screen) =>
+            (IAnalysisEditor)typeof(DataDisplayControl).GetField("_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.DataDisplayControl);
 
         private static double[] Range(double from, double step, int count) => Enumerable.Range(0, count).Select(i => from + i * step).ToArray();
 
@@ -223,10 +228,20 @@ namespace Tests.Shared
             WithPlot(e, e.Select(v => 1e-6 * (Math.Exp((v + 0.053) / 0.05) - Math.Exp(-(v + 0.053) / 0.05))).ToArray(), (screen, plot) =>
             {
                 var rate = AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
-                // Picked on the plot, which gives them to the analysis editor shown.
-                var editor = (IAnalysisEditor)typeof(DataDisplayControl).GetField("_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.DataDisplayControl);
-                editor.ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 0), new XYPosition(-1, 0.15, 0), new XYPosition(-1, -0.2, 0), new XYPosition(-1, -0.25, 0) }));
+                Editor(screen).ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 0), new XYPosition(-1, 0.15, 0), new XYPosition(-1, -0.2, 0), new XYPosition(-1, -0.25, 0) }));
                 Assert.InRange(rate.iCorrosion, 0.97e-6, 1.03e-6);
+            });
+        }
+    
+        [Fact]
+        public void BaselineFitThroughTwoPointsPickedOnTheData()
+        {
+            double[] x = Range(0, 0.01, 81);
+            WithPlot(x, x.Select(v => 2e-3 * v + 1e-4).ToArray(), (screen, plot) =>
+            {
+                var fit = AddAnalysis<PolynomialFixedOrderFitCommand>(screen, plot);
+                Editor(screen).ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 3e-4), new XYPosition(-1, 0.7, 1.5e-3) }));
+                Assert.Equal(2e-3, fit.CommandParameters13["b"].ValueAsDouble, 9);
             });
         }
     }

@@ -57,6 +57,14 @@ namespace LanvaVan.Overall
             {
                 // Points are appended in the order received, and duplicates are not filtered here.
                 BaselineFitBaseCommand.SelectedPoints.AddRange((XYPosition[])args.Value);
+                // The command runs on its selections and reads the points back from its "X n"/"Y n"
+                // parameters, so both follow each change of the points.
+                foreach (XYPosition point in (XYPosition[])args.Value)
+                {
+                    if (!BaselineFitBaseCommand.PointSelections.ContainsKey(point))
+                        BaselineFitBaseCommand.PointSelections.Add(point, BaselineFitBaseCommand.PointSelectionStyle);
+                }
+                BaselineFitBaseCommand.UpdateXandYCommandParameters(BaselineFitBaseCommand.SelectedPoints);
 
                 OnValueChangedEvent(new ValueChangeEventArgs(BaselineFitBaseCommand.SelectedPoints), true);
             }
@@ -94,6 +102,7 @@ namespace LanvaVan.Overall
 
                 BaselineFitBaseCommand.SelectedPoints.Clear();
                 BaselineFitBaseCommand.PointSelections.Clear();
+                BaselineFitBaseCommand.UpdateXandYCommandParameters(BaselineFitBaseCommand.SelectedPoints);
                 BaselineFitBaseCommand.Reset();
 
                 if (ValueProvider != null)
@@ -152,6 +161,7 @@ namespace LanvaVan.Overall
             // step.
             BaselineFitBaseCommand.SelectedPoints.Remove(movingPoint);
             BaselineFitBaseCommand.PointSelections.Remove(movingPoint);
+            BaselineFitBaseCommand.UpdateXandYCommandParameters(BaselineFitBaseCommand.SelectedPoints);
 
 
             OnValueChangedEvent(new ValueChangeEventArgs(null), true);
@@ -209,6 +219,7 @@ namespace LanvaVan.Overall
             // The map is keyed by position, so the entry is re-added under the new position with
             // the same selection mode.
             BaselineFitBaseCommand.PointSelections.Add(e.Value, currentSelectionPoint);
+            BaselineFitBaseCommand.UpdateXandYCommandParameters(BaselineFitBaseCommand.SelectedPoints);
 
 
             // MovingPoint follows the latest position so the next update finds it in both the list
