@@ -796,15 +796,11 @@ namespace LanvaVan.Shared.DataPresentation
 
             SignalSetCommand signalSet = (SignalSetCommand)clickedItem.Command;
 
-            ICommandParameter clParameter = signalSet.CommandParameters13["X"];
+            // The windower windows the signal of the plot's parent that the plot's X shows.
+            ICommandParameter clParameter = CommandModel.FindAllReferencingCommandParameters(signalSet, signalSet.CommandParameters13["X"])
+                .FirstOrDefault(p => signalSet.Parent.CommandParameters13.Contains(p));
 
-            List<ICommandParameter> foundSignals = CommandModel.FindAllDataProviderCommandParameters(clickedItem.Command as IExecCommand, clParameter);
-            if (foundSignals != null && foundSignals.Count > 0)
-            {
-                clParameter = foundSignals[0];
-            }
-
-            if (!signalSet.Parent.CommandParameters13.Contains(clParameter))
+            if (clParameter == null)
                 return;
 
             double xMin = dataDisplayControl.Plot2D.InnerPlotSurface2D.XAxis.WorldMin;
@@ -1327,7 +1323,8 @@ namespace LanvaVan.Shared.DataPresentation
                 command.Parent.Commands.Remove(command);
                 node.CommandData.Parent.CommandDataCollection.Remove(node.CommandData);
 
-                UpdateContextualActionsPopup(_dataTreeView.SelectedCommandData, _dataTreeView.SelectedNode.Bounds.Location);
+                // Mono's tree selects no other node in place of the removed one.
+                UpdateContextualActionsPopup(_dataTreeView.SelectedCommandData, _dataTreeView.SelectedNode == null ? Point.Empty : _dataTreeView.SelectedNode.Bounds.Location);
             }
         }
 
@@ -1422,7 +1419,17 @@ namespace LanvaVan.Shared.DataPresentation
                 return true;
             }
 
-            return AskAndSaveProcedure(pd);
+            // Where WPF is missing (Mono) the question cannot be asked: that is only traced and
+            // the data stays unsaved, so closing goes on.
+            try
+            {
+                return AskAndSaveProcedure(pd);
+            }
+            catch (Exception exception) when (exception is TypeLoadException || exception is FileNotFoundException)
+            {
+                EcoTrace.TraceError("{0}", exception, "CheckAndSaveProcedure");
+                return true;
+            }
         }
 
         /// <summary>
@@ -1965,12 +1972,6 @@ namespace LanvaVan.Shared.DataPresentation
 
         private void UpdateContextualActionsPopup(CommandData commandData, Point mouse)
         {
-            if (_popup == null)
-            {
-                _popup = new ContextualActionsPopup(_dataTreeView, false);
-                _popup.CommandAdded += ContextualCommandAdded;
-            }
-
             IExecCommand command = null;
 
             if (commandData != null && commandData.ExecCommand != null)
@@ -1978,16 +1979,34 @@ namespace LanvaVan.Shared.DataPresentation
                 command = commandData.ExecCommand;
             }
 
+            // The popup is created when first shown and only its own methods name WPF types, so
+            // a selection without command runs also where WPF is missing (Mono).
             if (command == null)
             {
-                _popup.Hide();
+                if (_popupWindow != null)
+                    HidePopup();
                 return;
             }
 
             Point point = _dataTreeView.PointToScreen(mouse);
             Point alignment = _dataTreeView.PointToScreen(_dataTreeView.SelectedNode.Bounds.Location);
 
-            _popup.Show(command, point.X, alignment.Y);
+            ShowPopup(command, point.X, alignment.Y);
+        }
+
+        private void HidePopup()
+        {
+            _popup.Hide();
+        }
+
+        private void ShowPopup(IExecCommand command, int x, int y)
+        {
+            if (_popup == null)
+            {
+                _popup = new ContextualActionsPopup(_dataTreeView, false);
+                _popup.CommandAdded += ContextualCommandAdded;
+            }
+            _popup.Show(command, x, y);
         }
 
         private void ContextualCommandAdded(object sender, ValueEventArgs<IExecCommand> e)
@@ -2019,6 +2038,9 @@ namespace LanvaVan.Shared.DataPresentation
             {
                 UndoRedoAction undo = _undoStack.Pop();
                 IEnumerable<IExecCommand> deleted = undo.Undo();
+                // Pushed before the tree follows, so it is kept also where the WPF popup shown for
+                // the new selection fails (Mono).
+                _redoStack.Push(undo);
 
                 if (undo is UndoRedoDelete)
                 {
@@ -2034,7 +2056,6 @@ namespace LanvaVan.Shared.DataPresentation
                         RemoveCommandData(command);
                     }
                 }
-                _redoStack.Push(undo);
             }
         }
 
@@ -2044,6 +2065,7 @@ namespace LanvaVan.Shared.DataPresentation
             {
                 UndoRedoAction redo = _redoStack.Pop();
                 IEnumerable<IExecCommand> deleted = redo.Redo();
+                _undoStack.Push(redo);
                 if (redo is UndoRedoDelete)
                 {
                     foreach (IExecCommand command in deleted)
@@ -2058,7 +2080,6 @@ namespace LanvaVan.Shared.DataPresentation
                         AddCommandData(command);
                     }
                 }
-                _undoStack.Push(redo);
             }
         }
 
