@@ -63,8 +63,8 @@ namespace LanvaVan.Shared.ProcedureEditor
             integrate.Text = "Integrate to potential";
             integrate.ViewDataID = "HiddenMathParser";
             command.Commands.Add(integrate);
-            SafeLinkTo(integrate, "InputX", command, "Potential");
-            SafeLinkTo(integrate, "InputY", command, "δt/δE");
+            SafeLinkTo(command, "Potential", integrate, "InputX");
+            SafeLinkTo(command, "δt/δE", integrate, "InputY");
 
             ExpressionParserArray parserArray2 = new ExpressionParserArray();
             MathParser time = DefaultFromFactory("MathParser") as MathParser;
@@ -78,7 +78,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             command.Commands.Add(time);
             // "rowTime" is fed from the integrated result. The integral of δt/δE over potential is
             // a time, so this step gives the elapsed-time axis used by the second plot.
-            SafeLinkTo(time, "rowTime", integrate, "IntegratedResultY");
+            SafeLinkTo(integrate, "IntegratedResultY", time, "rowTime");
 
             // The integration comes with a default plot of its own. It is taken out here and
             // replaced below by a plot with labelled axes in window 2. If no plot is present,
@@ -94,9 +94,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             // matches what the instrument reports.
             nplotsettings.Axis_Y.Label = String.Format("{0} ({1})", command.CommandParameters13["Potential"].Text, command.CommandParameters13["Potential"].Unit);
             plot2.GeneralSettingsTable.NPlotSettingsTable2D = nplotsettings;
-            SafeLinkTo(plot2, "X", command, "Time");
-            SafeLinkTo(plot2, "Y", command, "Potential");
-            SafeLinkTo(plot2, "Z", command, "Potential");
+            SafeLinkTo(command, "Time", plot2, "X");
+            SafeLinkTo(command, "Potential", plot2, "Y");
+            SafeLinkTo(command, "Potential", plot2, "Z");
             plot2.RealtimePlot = 2;
             plot2.Text = "E vs t";
             command.Commands.Add(plot2);

@@ -292,7 +292,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			calcSquareRootOmega.SetKeys(expressionParserArray.Variables(calcSquareRootOmega.Function));
 			calcSquareRootOmega.AddOrRenameDestination(calcSquareRootOmega.DestinationName, calcSquareRootOmega.DestinationUnit);
 			ecs.Commands.Add(calcSquareRootOmega);
-			SafeLinkTo(calcSquareRootOmega, Symbols.OmegaSmall, ecs, Symbols.OmegaSmall);
+			SafeLinkTo(ecs, Symbols.OmegaSmall, calcSquareRootOmega, Symbols.OmegaSmall);
 
 			MathParser calcSquareRootOmegaReciprocal = new MathParser();
 			calcSquareRootOmegaReciprocal.ViewDataID = "HiddenMathParser";
@@ -307,7 +307,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			// The function text names its variable "omega" while the sequence signal is the omega
 			// symbol, so the link maps the symbol onto that key. Renaming either side breaks the
 			// link.
-			SafeLinkTo(calcSquareRootOmegaReciprocal, "omega", ecs, Symbols.OmegaSmall);
+			SafeLinkTo(ecs, Symbols.OmegaSmall, calcSquareRootOmegaReciprocal, "omega");
 
 			MathParser calcCurrentReciprocal = new MathParser();
 			calcCurrentReciprocal.ViewDataID = "HiddenMathParser";
@@ -319,7 +319,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ecs.Commands.Add(calcCurrentReciprocal);
 			// The function variable "current" is bound to the EI_0.CalcCurrent signal. A zero
 			// current makes 1/current undefined for that point.
-			SafeLinkTo(calcCurrentReciprocal, "current", ecs, idCalcCurrent);
+			SafeLinkTo(ecs, idCalcCurrent, calcCurrentReciprocal, "current");
 
 			SignalSetCommand plotLevich = DefaultFromFactory("PlotsLevich") as SignalSetCommand;
 			// Levich plot: current against √ω, with ω as Z so that each point keeps its rotation
@@ -422,7 +422,7 @@ namespace LanvaVan.Shared.ProcedureEditor
 			ecs.Commands.Add(iLimParser);
 			// The intercept is taken from the "a" output of the second regression, so it must link
 			// to the fit over the Koutecky-Levich plot and never to the Levich fit.
-			SafeLinkTo(iLimParser, "intercept", regression2, "a");
+			SafeLinkTo(regression2, "a", iLimParser, "intercept");
 
 			return ecs;
 		}

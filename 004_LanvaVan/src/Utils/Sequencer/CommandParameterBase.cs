@@ -289,13 +289,13 @@ namespace LanvaVan.Utils.Sequencer
 		}
 
 		/// <summary>
-		/// From now on this slot shares the value object of the source. An output linked to a slot
-		/// the value flows into links the way the data flows: that slot takes this output's value
-		/// (so one output feeds each input linked to it).
+		/// From now on this slot shares the value object of the source. An output linked to an input
+		/// links the way the data flows: the input takes this output's value (so one output feeds
+		/// each input linked to it, whichever end the caller names first).
 		/// </summary>
 		public virtual void LinkTo(ICommandParameter sourceParameter)
 		{
-			if (_direction == IParameterDirection.Out && sourceParameter.Direction != IParameterDirection.Out)
+			if (_direction == IParameterDirection.Out && sourceParameter.Direction == IParameterDirection.In)
 			{
 				sourceParameter.LinkTo(this);
 				return;
