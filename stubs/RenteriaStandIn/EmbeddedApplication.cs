@@ -85,6 +85,7 @@ namespace RenteriaStandIn
             AddFrameworkFunctions();
             AddInstrumentFunctions();
             AddSequencerFunctions();
+            AddFra2Functions();
         }
 
         public int SerialNumber { get; private set; }
@@ -234,7 +235,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetFra2Value(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {
@@ -266,7 +267,8 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
-            SetSequencerValue(o, index, value);
+            if (!SetSequencerValue(o, index, value))
+                SetFra2Value(o, index, value);
             return S_OK;
         }
 

@@ -19,7 +19,8 @@ namespace RenteriaStandIn
 
         /// <summary>An EEPROM image: header (checksum, revision, memory type, vendor, module type 0,
         /// batch, version 1.0, 24-bit serial) and the instrument part (instrument 0, layout
-        /// version 2, PGSTAT302 type in casing 2, i.e. a PGSTAT302N).</summary>
+        /// version 4, PGSTAT302 type in casing 2, i.e. a PGSTAT302N, and the modules on its
+        /// board, see Modules.cs).</summary>
         private static byte[] CreateEeprom(int serialNumber)
         {
             byte[] e = new byte[128];
@@ -35,10 +36,11 @@ namespace RenteriaStandIn
             e[11] = (byte)(serialNumber >> 8);
             e[12] = (byte)(serialNumber >> 16);
             e[13 + 0] = 0;
-            e[13 + 1] = 0x81;
+            e[13 + 1] = 0x97;
             e[13 + 2] = 0x07;
             e[13 + 3] = 0x04;
             e[13 + 4] = 0;
+            SetNonAtsModules(e, 13 + 5);
             SetChecksum(e);
             return e;
         }
@@ -257,6 +259,8 @@ namespace RenteriaStandIn
                     raw.Values[RawValue] = AdcSample(current / CurrentRangeAmpere(), (short)Ei(EiCurrentRange));
                 else if (raw.IntValue(RawChannel) == AdcPotentialChannel)
                     raw.Values[RawValue] = AdcSample(potential, 0);
+                else
+                    raw.Values[RawValue] = ModuleAdcSample(raw.IntValue(RawChannel), potential, current);
             }
         }
 
@@ -330,8 +334,8 @@ namespace RenteriaStandIn
             }
             if (o.Group == 0 && o.CreateFunction == 33 && index == AtsIsAvailable)
             {
-                // Only the main instrument answers on the ATS bus.
-                value = BitConverter.GetBytes((long)(o.IntValue(AtsModuleType) == 0 && o.IntValue(AtsModuleIndex) == 0 ? 1 : 0));
+                // The main instrument and its ATS modules answer on the ATS bus.
+                value = BitConverter.GetBytes((long)(IsAtsModuleFitted(o.IntValue(AtsModuleType), o.IntValue(AtsModuleIndex)) ? 1 : 0));
                 return true;
             }
             if (o.Group == 0 && o.CreateFunction == 34 && (index == LddRead || index == LddWrite))

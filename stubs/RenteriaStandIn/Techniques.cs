@@ -207,6 +207,7 @@ namespace RenteriaStandIn
                     return AdcSample(current / CurrentRangeAmpere(), (short)Ei(EiCurrentRange));
                 if (property.IntValue(RawChannel) == AdcPotentialChannel)
                     return AdcSample(potential, 0);
+                return ModuleAdcSample(property.IntValue(RawChannel), potential, current);
             }
             return null;
         }
