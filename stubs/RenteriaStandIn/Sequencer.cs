@@ -16,7 +16,7 @@ namespace RenteriaStandIn
         private const int HandlerCommandState = 22, HandlerIsExecuting = 23, HandlerPreList = 25, HandlerPostList = 26, HandlerOwnList = 3;
         // Linked lists (LinkedListEmb) and get/set value objects (GetSetValueEmb).
         private const int ListAddEnd = 1, ListClear = 10;
-        private const int GetSetTarget = 1, GetSetGetPointer = 2, GetSetSetPointer = 3, GetSetValueId = 4, GetSetValue = 5, GetSetExecute = 6, GetSetExecuteSetValue = 8;
+        private const int GetSetTarget = 1, GetSetGetPointer = 2, GetSetSetPointer = 3, GetSetValueId = 4, GetSetValue = 5, GetSetExecute = 6, GetSetExecuteGetValue = 7, GetSetExecuteSetValue = 8;
         // The values by which an object tells its get and set functions (EEI and others).
         private const int FunctionPointerGetValue = 200, FunctionPointerSetValue = 201;
         private const int CommandStateEmbeddedDone = 4;
@@ -94,6 +94,16 @@ namespace RenteriaStandIn
 
         private bool GetSequencerValue(EmbeddedObject o, int index, ref byte[] value)
         {
+            if (o.Group == 0 && o.CreateFunction == 19 && index == GetSetExecuteGetValue)
+            {
+                // "Execute get value": the target's value of the value id, kept as the object's value.
+                EmbeddedObject target = Find(o.IntValue(GetSetTarget));
+                value = new byte[8];
+                if (target != null)
+                    GetValue(target, (int)o.IntValue(GetSetValueId), ref value);
+                o.Values[GetSetValue] = (byte[])value.Clone();
+                return true;
+            }
             if (o.Group != 6)
                 return false;
             if (o.CreateFunction == 11 && index == HandlerIsExecuting)

@@ -261,6 +261,10 @@ namespace LanvaVan.Renteria
 			{
 				_hProperty.CreateOrAddRefEmbObject(true, fcl);
 			}
+			// The get/set values a get-value property is read with are given to the embedded item
+			// by handle, so they are connected with it.
+			GetSetValueObject?.CreateOrAddRefEmbObject(true, fcl);
+			GetSetValueEcdMode?.CreateOrAddRefEmbObject(true, fcl);
 			SyncHostToEmbedded();
 			return 1;
 		}
@@ -282,6 +286,8 @@ namespace LanvaVan.Renteria
 			{
 				_hProperty.ReleaseConnection();
 			}
+			GetSetValueObject?.ReleaseConnection();
+			GetSetValueEcdMode?.ReleaseConnection();
 			base.ReleaseSubComponents();
 		}
 

@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using LanvaVan.Renteria;
+using LanvaVan.Renteria.Apk;
+using LanvaVan.Shared;
+using LanvaVan.Utils.Sequencer;
+using Xunit;
+
+namespace Tests.Renteria
+{
+    /// <summary>
+    /// The standard procedures of the stand-in instrument's modules (issue 25), run through the SDK
+    /// and the measurement engine on its 1 kOhm dummy cell.
+    /// </summary>
+    [Collection("Console")]
+    public class ModuleStandInTests
+    {
+        /// <summary>Connects the stand-in with the default setup, runs the standard procedure and gives its description.</summary>
+        private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence)
+        {
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+            TheRenteria defaultInstance = TheRenteria.DefaultInstance;
+            var instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(
+                new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = 0 })));
+            // A setup file of its own: the all-users one is written once, by whichever build connects first.
+            string setup = System.IO.Path.GetTempFileName();
+            LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource().Save(setup, true);
+            instrument.HardwareSetupFile = setup;
+            instrument.Connect();
+            try
+            {
+                var viewData = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
+                ProcedureDescription description = DefaultSequences.GetStandardProcedureDescription(sequence);
+                new LanvaVan.Renteria.Sdk.Procedure(description, instrument.RenteriaConnection).MeasureAsync().Wait();
+                return description;
+            }
+            finally
+            {
+                instrument.Disconnect();
+                TheRenteria.DefaultInstance = defaultInstance;
+                System.IO.File.Delete(setup);
+            }
+        }
+
+        [Fact]
+        public void TheStandardImpedanceMeasuresTheDummyCellsOneKiloOhmAtPhaseZeroOverTheScan()
+        {
+            var measurements = CommandModel.CollectCommands<FIAMeasurement>(Run(DefaultSequences.SupportedSequences.FRAImpedancePStat).ExecCommand, null, null);
+
+            // 100 kHz down to 0.1 Hz, ten frequencies.
+            Assert.Equal(10, measurements.Count);
+            Assert.All(measurements, m => Assert.Equal(1000, m.H_Modulus.Single(), 0));
+            Assert.All(measurements, m => Assert.Equal(0, m.H_Phase.Single(), 3));
+        }
+    }
+}
