@@ -97,6 +97,7 @@ namespace RenteriaStandIn
             AddSequencerFunctions();
             AddLevelFunctions();
             AddPulseFunctions();
+            AddFra2Functions();
         }
 
         public int SerialNumber { get; private set; }
@@ -246,7 +247,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {
@@ -278,8 +279,8 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
-            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value))
-                SetPulseValue(o, index, value);
+            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value) && !SetPulseValue(o, index, value))
+                SetFra2Value(o, index, value);
             return S_OK;
         }
 
