@@ -115,6 +115,7 @@ namespace RenteriaStandIn
                     double volt = Math.Max(-2.5, Math.Min(2.5, peaks[c] * Math.Sin(2 * Math.PI * cycles * i / points)));
                     BitConverter.GetBytes((int)Math.Round(-volt * 4096 / 5 * sums)).CopyTo(buffers[c].Buffer, 4 * i);
                 }
+                buffers[c].MarkWritten(4 * points);
             }
         }
     }
