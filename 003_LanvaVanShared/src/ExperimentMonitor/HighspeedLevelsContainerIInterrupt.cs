@@ -107,7 +107,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
                 int IInterruptSample = differenceOfNeigboring.IndexOf(differenceOfNeigboring.Max());
 
                 // get the IStable time where IInterrupt took place.
-                List<double> TimeOfSample = this.CommandParameters13["Raw" + SystemSignal.IInterrupt].Value as List<double>;
+                List<double> TimeOfSample = this.CommandParameters13["Raw" + SystemSignal.Time].Value as List<double>;
 
                 // add 2 samples to set the IInterupt to the end of IInterrupt exponentional settling
                 if (TimeOfSample.Count > IInterruptSample + 2)
@@ -137,12 +137,12 @@ namespace LanvaVan.Shared.ExperimentMonitor
             }
 
             // IInterrupt data is converted into seconds
-            if (IsRootLevel && CommandParameters13.Contains("Raw" + SystemSignal.IInterrupt))
+            if (IsRootLevel && CommandParameters13.Contains("Raw" + SystemSignal.Time))
             {
                 // The interrupt time is read before the loop because the property scans the whole
                 // Channel2 list on every access.
                 double startSampleTime = this.IInterruptTime;
-                List<double> IInterruptSampleTimes = CommandParameters13["Raw" + SystemSignal.IInterrupt].Value as List<double>;
+                List<double> IInterruptSampleTimes = CommandParameters13["Raw" + SystemSignal.Time].Value as List<double>;
                 if (IInterruptSampleTimes != null)
                 {
                     foreach (double IInterruptSampleTime in IInterruptSampleTimes)

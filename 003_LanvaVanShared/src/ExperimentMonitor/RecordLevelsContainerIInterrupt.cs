@@ -181,9 +181,9 @@ namespace LanvaVan.Shared.ExperimentMonitor
             double pulsesStart = levels[0].TimeStampEmbedded + IInterruptDelay;
 
             // IInterrupt data is converted into seconds
-            if (IsRootLevel && CommandParameters13.Contains("Raw" + SystemSignal.IInterrupt))
+            if (IsRootLevel && CommandParameters13.Contains("Raw" + SystemSignal.Time))
             {
-                foreach (Int64 pulseTime in (CommandParameters13["Raw" + SystemSignal.IInterrupt].Value as long[]))
+                foreach (Int64 pulseTime in (CommandParameters13["Raw" + SystemSignal.Time].Value as long[]))
                 {                   
                     // Raw stamps are in microseconds, so the 0.000001 factor gives seconds. The
                     // +25 offsets the later ISTABLE sampling; e.g. pulseTime 1000, pulsesStart 400

@@ -46,8 +46,6 @@ namespace LanvaVan.Renteria
         None,
         /// <summary>cycle position signal, first auto-link choice of the cycle plots</summary>
         Controller_Enum_CyclePosition,
-        /// <summary>current interrupt sample times ("Raw" + IInterrupt)</summary>
-        IInterrupt,
         /// <summary>tau values of the Q+/Q- analysis</summary>
         TauArray,
         /// <summary>second working electrode (BA module) raw signal</summary>
