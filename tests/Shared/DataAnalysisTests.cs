@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LanvaVan;
+using LanvaVan.Graphics;
 using LanvaVan.Maths.Commands.CorrosionRate;
 using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.Maths.Commands.Fit;
@@ -17,7 +18,6 @@ using LanvaVan.Shared.ProcedureEditor;
 using LanvaVan.Shared.Windower;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Sequencer;
-using LanvaVan.Utils.Sequencer.Editing;
 using Xunit;
 
 namespace Tests.Shared
@@ -89,9 +89,9 @@ namespace Tests.Shared
             return plotData.ExecCommand.Parent.Commands.OfType<T>().Single();
         }
 
-        /// <summary>The analysis editor shown, to which the plot gives the points picked on it.</summary>
-        private static IAnalysisEditor Editor(DataPresentation screen) =>
-            (IAnalysisEditor)typeof(DataDisplayControl).GetField("_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen.DataDisplayControl);
+        /// <summary>Picks the points on the screen's plot, as its point interaction reports a click.</summary>
+        private static void Pick(DataPresentation screen, params XYPosition[] points) =>
+            screen.DataDisplayControl.Plot2D.OnPointSelect(new SelectPointsEventArgs(points.ToList(), points.ToList()));
 
         private static double[] Range(double from, double step, int count) => Enumerable.Range(0, count).Select(i => from + i * step).ToArray();
 
@@ -228,7 +228,7 @@ namespace Tests.Shared
             WithPlot(e, e.Select(v => 1e-6 * (Math.Exp((v + 0.053) / 0.05) - Math.Exp(-(v + 0.053) / 0.05))).ToArray(), (screen, plot) =>
             {
                 var rate = AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
-                Editor(screen).ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 0), new XYPosition(-1, 0.15, 0), new XYPosition(-1, -0.2, 0), new XYPosition(-1, -0.25, 0) }));
+                Pick(screen, new XYPosition(-1, 0.1, 0), new XYPosition(-1, 0.15, 0), new XYPosition(-1, -0.2, 0), new XYPosition(-1, -0.25, 0));
                 Assert.InRange(rate.iCorrosion, 0.97e-6, 1.03e-6);
             });
         }
@@ -240,7 +240,7 @@ namespace Tests.Shared
             WithPlot(x, x.Select(v => 2e-3 * v + 1e-4).ToArray(), (screen, plot) =>
             {
                 var fit = AddAnalysis<PolynomialFixedOrderFitCommand>(screen, plot);
-                Editor(screen).ValueChanged(new ValueChangeEventArgs(new[] { new XYPosition(-1, 0.1, 3e-4), new XYPosition(-1, 0.7, 1.5e-3) }));
+                Pick(screen, new XYPosition(-1, 0.1, 3e-4), new XYPosition(-1, 0.7, 1.5e-3));
                 Assert.Equal(2e-3, fit.CommandParameters13["b"].ValueAsDouble, 9);
             });
         }

@@ -231,6 +231,7 @@ namespace LanvaVan.Shared.DataPresentation {
 
 						data.SettingsChangedEvent += controller_SettingsChangedEvent;
 						data.SignalChangedEvent += controller_SignalChangedEvent;
+						data.ValueChangedEvent += controller_ValueChangedEvent;
 
 						VisibleCommandDataDictionary.Add(commandData, data);
 						changed = true;
@@ -315,6 +316,7 @@ namespace LanvaVan.Shared.DataPresentation {
 
 					data.SettingsChangedEvent += controller_SettingsChangedEvent;
 					data.SignalChangedEvent += controller_SignalChangedEvent;
+					data.ValueChangedEvent += controller_ValueChangedEvent;
 
 					VisibleCommandDataDictionary.Add(commandData, data);
 					changed = true;
@@ -502,6 +504,17 @@ namespace LanvaVan.Shared.DataPresentation {
 			// A signal change reinitializes the plot data.
 			RefreshPlots(true);
 			OnCommandDataChanged(new ValueChangeEventArgs<CommandData>(SelectedAnalysisCommandData));
+		}
+
+		/// <summary>
+		/// The points picked on the plot go to the analysis editor shown.
+		/// </summary>
+		/// <param name="sender">The sender.</param>
+		/// <param name="e">The picked positions.</param>
+		private void controller_ValueChangedEvent(object sender, ValueChangeEventArgs e) {
+			if (Editor != null) {
+				Editor.ValueChanged(e);
+			}
 		}
 
 		/// <summary>
