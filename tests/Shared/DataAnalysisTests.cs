@@ -234,6 +234,17 @@ namespace Tests.Shared
         }
     
         [Fact]
+        public void CorrosionRatePlotOfACurrentThroughZeroHasItsLogarithmicAxis()
+        {
+            double[] e = Range(-0.3, 0.01, 61);
+            WithPlot(e, e.Select(v => Math.Round(v, 6) / 1000).ToArray(), (screen, plot) =>
+            {
+                AddAnalysis<CorrosionRateTafelSlopeCommand>(screen, plot);
+                Assert.InRange(screen.DataDisplayControl.Plot2D.InnerPlotSurface2D.YAxis.WorldMin, 1e-6, 1e-5);
+            });
+        }
+    
+        [Fact]
         public void BaselineFitThroughTwoPointsPickedOnTheData()
         {
             double[] x = Range(0, 0.01, 81);

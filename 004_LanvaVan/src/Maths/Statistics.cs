@@ -1188,7 +1188,8 @@ namespace LanvaVan.Maths
         }
 
         /// <summary>
-        /// Retrieves the maximum and minimum as well as the maximum and minimum absolute values in a list of doubles, NaN for an empty list
+        /// Retrieves the maximum and minimum as well as the maximum and minimum absolute values in a list of doubles, NaN for an empty list;
+        /// the minimum absolute value is the least other than zero, as a logarithmic axis starts there
         /// </summary>
         public static void GetMinMaxAndAbsMinMax(IList<double> array, out double min, out double max, out double minabs, out double maxabs)
         {
@@ -1198,7 +1199,7 @@ namespace LanvaVan.Maths
                 return;
             }
             // All four results start from values that any finite element replaces. Every element
-            // is tested against all four.
+            // is tested against all four, a zero not against the minimum absolute value.
             max = Double.MinValue;
             min = Double.MaxValue;
             maxabs = Double.MinValue;
@@ -1218,7 +1219,7 @@ namespace LanvaVan.Maths
                 {
                     maxabs = val;
                 }
-                if (val < minabs)
+                if (val < minabs && val != 0)
                 {
                     minabs = val;
                 }
