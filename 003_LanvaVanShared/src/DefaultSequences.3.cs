@@ -80,7 +80,7 @@ namespace LanvaVan.Shared
             sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
             #endregion
             #region Command
-            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("HSequence") as IExecCommand;
+            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("ExecCommandSequence") as IExecCommand;
             FHGetSetValues temp_set_mode = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues x1 = ei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValues x3 = eqcm.GetGetSetValueDescriptor().GetSetValues();
@@ -133,7 +133,7 @@ namespace LanvaVan.Shared
             // The scan's stop value follows the setpoint, so by default the scan ends where it
             // started.
             temp_cv.CommandParameters13["Stop value"].LinkTo(temp_set_pot.CommandParameters13["Setpoint value"]);
-            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.Potential.ToString()]);
+            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13["EI_0.Calc" + SystemSignal.Potential]);
             // The global sampler and options are applied before the Y link below. The link depends
             // on the CV command exposing the sampled EQCM parameter name.
             ApplyGlobalSampler(sequence, localCommandList);
@@ -207,7 +207,7 @@ namespace LanvaVan.Shared
             sequence.SetOption(global);
             #endregion
             #region Command
-            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("HSequence") as IExecCommand;
+            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("ExecCommandSequence") as IExecCommand;
             FHGetSetValues temp_set_mode = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues x1 = ei.GetGetSetValueDescriptor().GetSetValues();
             GetSetValues x3 = gsvd_ba.GetGetSetValueDescriptor().GetSetValues();
@@ -264,7 +264,7 @@ namespace LanvaVan.Shared
             #region link
             temp_set_pot.CommandParameters13["Setpoint value"].LinkTo(temp_cv.CommandParameters13["Start value"]);
             temp_cv.CommandParameters13["Stop value"].LinkTo(temp_set_pot.CommandParameters13["Setpoint value"]);
-            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13[SystemSignal.Potential.ToString()]);
+            com_plot.CommandParameters13["X"].LinkTo(temp_cv.CommandParameters13["EI_0.Calc" + SystemSignal.Potential]);
             ApplyGlobalSampler(sequence, localCommandList);
             ApplyGlobalOptions(sequence, localOptionList);
 
@@ -314,7 +314,7 @@ namespace LanvaVan.Shared
             sequence.SetOption(CreateDefaultGlobalOptionList(ei, CurrentRange.CR11_100uA, CurrentRange.CR14_100nA));
             #endregion
             #region Command
-            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("HSequence") as IExecCommand;
+            IExecCommand com = DefaultCommandFactory.DefaultFromFactory("ExecCommandSequence") as IExecCommand;
             FHGetSetValues temp_set_mode = DefaultCommandFactory.DefaultFromFactory("FHGetSetValues") as FHGetSetValues;
             GetSetValues x3 = ei.GetGetSetValueDescriptor().GetSetValues();
             if ((g = GetAndPrepare<Mode>(x3, "Mode", Mode.Potentiostatic)) != null)

@@ -101,5 +101,12 @@ namespace Tests.Shared
             Assert.Contains(DefaultSequences.SupportedSequences.LSVOCP, listed);
             Assert.Contains(DefaultSequences.SupportedSequences.CCPotentiometricStrippingAnalysis, listed);
         }
+
+        [Fact]
+        public void TheModuleStandardProceduresBuild()
+        {
+            foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD })
+                Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
+        }
     }
 }
