@@ -508,17 +508,17 @@ namespace LanvaVan.Shared
 			// A value of 0.0 relative to OCV holds the cell at the measured open circuit
 			// potential, not at 0 V.
 			spp.RelativeTo = SetpointReference.OpenCircuitPotential;
-			seq.Commands.Add(sp as CommandBase);
+			seq.Commands.Add(sp);
 
 			// The order is fixed: the setpoint is applied before the cell is switched on, and then
 			// a 5-second wait comes before the EFM measurement.
 			var fhSwitch = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
 			(fhSwitch as ICommand).CommandParameters13["OnOff"].Value = OnOff.On;
-			seq.Commands.Add(fhSwitch as CommandBase);
+			seq.Commands.Add(fhSwitch);
 
 			var fhWait = DefaultCommandFactory.DefaultFromFactory("FHWait") as IExecCommand;
 			(fhWait as ICommand).CommandParameters13["Time"].Value = 5.0;
-			seq.Commands.Add(fhWait as CommandBase);
+			seq.Commands.Add(fhWait);
 
 			var fhEfm = DefaultCommandFactory.DefaultFromFactory("EfmMeasurement") as IExecCommand;
 			seq.Commands.Add(fhEfm as CommandBase);
@@ -527,7 +527,7 @@ namespace LanvaVan.Shared
 			// instance would also change its On value.
 			fhSwitch = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
 			(fhSwitch as ICommand).CommandParameters13["OnOff"].Value = OnOff.Off;
-			seq.Commands.Add(fhSwitch as CommandBase);
+			seq.Commands.Add(fhSwitch);
 
 
 			ApplyGlobalSampler(seq, allSetPreviewCommands);
@@ -628,15 +628,15 @@ namespace LanvaVan.Shared
 			// Unlike the EFM sequence, this setpoint uses SetpointReference.ReferencePotential, so 0.0 is taken
 			// as an absolute value rather than relative to OCV.
 			spp.RelativeTo = SetpointReference.ReferencePotential;
-			seq.Commands.Add(fhSetE as CommandBase);
+			seq.Commands.Add(fhSetE);
 
 			var fhSwitchCell = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
 			(fhSwitchCell as ICommand).CommandParameters13["OnOff"].Value = OnOff.On;
-			seq.Commands.Add(fhSwitchCell as CommandBase);
+			seq.Commands.Add(fhSwitchCell);
 
 			var fhWait = DefaultCommandFactory.DefaultFromFactory("FHWait") as IExecCommand;
 			(fhWait as ICommand).CommandParameters13["Time"].Value = 5.0;
-			seq.Commands.Add(fhWait as CommandBase);
+			seq.Commands.Add(fhWait);
 
 
 			// The dark spectrum is taken with the shutter enabled and closed. Its Values are
@@ -687,7 +687,7 @@ namespace LanvaVan.Shared
 
 			var polcv = DefaultCommandFactory.DefaultFromFactory("FHPreCurrentRangingCV") as IExecCommand;
 			(polcv as ICommand).CommandParameters13["Total Number of points to measure"].Value = 5;
-			seq.Commands.Add(polcv as CommandBase);
+			seq.Commands.Add(polcv);
 
 			var lsove = DefaultCommandFactory.DefaultFromFactory("FHLinearSweep") as FHLinearSweep;
 			// Only the first signal set with ViewDataID "PlotsIvsE" gets plot 3. If there is none,
@@ -751,7 +751,7 @@ namespace LanvaVan.Shared
 
 			var fhSwitchCellOff = DefaultCommandFactory.DefaultFromFactory("FHSwitchCell") as IExecCommand;
 			(fhSwitchCellOff as ICommand).CommandParameters13["OnOff"].Value = OnOff.Off;
-			seq.Commands.Add(fhSwitchCellOff as CommandBase);
+			seq.Commands.Add(fhSwitchCellOff);
 
 			ApplyGlobalSampler(seq, allSetPreviewCommands);
 			ApplyGlobalOptions(seq, globalCommandOption);

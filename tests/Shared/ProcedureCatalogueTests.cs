@@ -103,9 +103,9 @@ namespace Tests.Shared
         }
 
         [Fact]
-        public void TheModuleStandardProceduresBuild()
+        public void TheModuleEfmAndSpectroStandardProceduresBuild()
         {
-            foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD })
+            foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
                 Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
         }
     }
