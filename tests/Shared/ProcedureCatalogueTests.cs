@@ -101,5 +101,12 @@ namespace Tests.Shared
             Assert.Contains(DefaultSequences.SupportedSequences.LSVOCP, listed);
             Assert.Contains(DefaultSequences.SupportedSequences.CCPotentiometricStrippingAnalysis, listed);
         }
+
+        [Fact]
+        public void TheModuleEfmAndSpectroStandardProceduresBuild()
+        {
+            foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
+                Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
+        }
     }
 }
