@@ -4,7 +4,8 @@
 // also the EI and the setpoint it sets at its start; a monitor of an item samples the EI sampler's
 // properties at the item's interval into its property buffer container, after the points already
 // there (the levels of a container share one container). Monitors of a scan generator or of a
-// buffer store only keep their values.
+// buffer store only keep their values. A high-speed levels container runs its levels as a levels
+// container does while its ADC750 converts (Adc750.cs).
 using System;
 using System.Collections.Generic;
 
@@ -42,7 +43,12 @@ namespace RenteriaStandIn
         private static bool IsLevel(EmbeddedObject o)
         {
             return (o.Group == 0 && (o.CreateFunction == LevelsContainerCreate || o.CreateFunction == LevelItemCreate || o.CreateFunction == LevelShortCreate))
-                || (o.Group == 12 && o.CreateFunction == LevelShortSetpointCreate);
+                || (o.Group == 12 && (o.CreateFunction == LevelShortSetpointCreate || o.CreateFunction == HighSpeedLevelsCreate));
+        }
+
+        private static bool IsLevelsContainer(EmbeddedObject o)
+        {
+            return (o.Group == 0 && o.CreateFunction == LevelsContainerCreate) || (o.Group == 12 && o.CreateFunction == HighSpeedLevelsCreate);
         }
 
         private static bool IsMonitor(EmbeddedObject o)
@@ -111,8 +117,10 @@ namespace RenteriaStandIn
         /// its setpoint (a setpoint level) and lets its monitor sample for its duration.</summary>
         private void RunLevel(EmbeddedObject level, ref double time)
         {
-            if (level.Group == 0 && level.CreateFunction == LevelsContainerCreate)
+            if (IsLevelsContainer(level))
             {
+                if (level.Group == 12)
+                    HighSpeedStart(level);
                 long repeats = Math.Max(1, level.IntValue(LevelRepeats));
                 for (long r = 0; r < repeats; r++)
                     foreach (int handle in level.Items.ToArray())
@@ -121,6 +129,8 @@ namespace RenteriaStandIn
                         if (child != null)
                             RunNestedLevel(child, ref time);
                     }
+                if (level.Group == 12)
+                    _highSpeedAdc = null;
             }
             else
             {
@@ -140,6 +150,7 @@ namespace RenteriaStandIn
                     for (int i = 1; i <= points; i++)
                         Monitor(monitor, time + i * interval);
                 }
+                HighSpeedConvert(duration);
                 time += duration;
             }
             level.Values[-HandlerCommandState] = new byte[8];

@@ -1,5 +1,5 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument only), which the instrument EEPROM lists on its board (the FRA2,
+// ATS bus (the main instrument and the ADC750, see Adc750.cs), which the instrument EEPROM lists on its board (the FRA2,
 // see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets). Each
 // answers from the same dummy cell as the main module.
 using System;
@@ -9,8 +9,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument.
-        private static readonly long[] AtsModulesFitted = { 0 };
+        // ATS module types (ATSModuleType) that answer: the main instrument and the ADC750 (r5, 3).
+        private static readonly long[] AtsModulesFitted = { 0, 3 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,

@@ -52,5 +52,23 @@ namespace Tests.Renteria
             Assert.All(measurements, m => Assert.Equal(1000, m.H_Modulus.Single(), 0));
             Assert.All(measurements, m => Assert.Equal(0, m.H_Phase.Single(), 3));
         }
+
+        [Fact]
+        public void TheHighSpeedChronoAmperometryConvertsEachLevelsPotentialAndCurrentOfTheDummyCell()
+        {
+            var container = CommandModel.CollectCommands<LanvaVan.Renteria.Levels.HighspeedLevelsContainer>(Run(DefaultSequences.SupportedSequences.ChronoAmpHighSpeed).ExecCommand, null, null).Single();
+            var potential = (System.Collections.Generic.List<double>)container.CommandParameters13["Channel1"].Value;
+            var current = (System.Collections.Generic.List<double>)container.CommandParameters13["Channel2"].Value;
+
+            // Four levels of 10 ms (0, 0.3, -0.3, 0 V) at 10 us a point; channel 2 is the current
+            // follower's output on the 1 mA range: I = E / 1 kOhm, 1 V a mA.
+            Assert.Equal(4000, potential.Count);
+            double[] levels = { 0, 0.3, -0.3, 0 };
+            for (int k = 0; k < 4; k++)
+            {
+                Assert.Equal(levels[k], potential[1000 * k + 500], 2);
+                Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
+            }
+        }
     }
 }
