@@ -119,8 +119,10 @@ namespace LanvaVan.Shared.ProcedureSetup
 			InitializeVirtualTree();
 			InitializeParameterLinks();
 
-			ProfileStack.Current.ProfileChanged +=
-				delegate { UpdateRefresh();};
+			EventHandler profileChanged = delegate { UpdateRefresh();};
+			ProfileStack.Current.ProfileChanged += profileChanged;
+			// A disposed editor stops following the process-wide profile stack.
+			Disposed += (sender, e) => ProfileStack.Current.ProfileChanged -= profileChanged;
 
 			HOptionGetSetValuesUITypeEditor.Editor =
 				new OptionsAutolabControlUITypeEditor();
