@@ -33,7 +33,15 @@ namespace Tests.Shared
         public DataAnalysisTests() => SharedSetup.Ensure();
 
         /// <summary>A result of the given points opened in the data screen, its plot's node selected.</summary>
-        private static void WithPlot(double[] x, double[] y, Action<DataPresentation, CommandData> job)
+        private static void WithPlot(double[] x, double[] y, Action<DataPresentation, CommandData> job) =>
+            WithResult(x, y, (screen, plotData, plotNode) =>
+            {
+                screen.CommandDataTreeView.SelectedNode = plotNode;
+                job(screen, plotData);
+            });
+
+        /// <summary>A result of the given points opened in the data screen: its plot's data and tree node.</summary>
+        internal static void WithResult(double[] x, double[] y, Action<DataPresentation, CommandData, TreeNode> job)
         {
             string dataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ocw");
             string noxFile = Path.ChangeExtension(dataFile, ".nox");
@@ -55,10 +63,10 @@ namespace Tests.Shared
                     screen.OpenProcedure(loaded);
                     CommandData readerData = screen.CommandDataTreeView.CommandDataCollection[0].CommandDataCollection[0];
                     CommandData plotData = readerData.CommandDataCollection.Cast<CommandData>().Single(d => d.Command is SignalSetCommand);
-                    screen.CommandDataTreeView.SelectedNode = screen.CommandDataTreeView.Nodes[0].Nodes[0].Nodes.OfType<DataTreeNode>().Single(n => n.CommandData == plotData);
+                    TreeNode plotNode = screen.CommandDataTreeView.Nodes[0].Nodes[0].Nodes.OfType<DataTreeNode>().Single(n => n.CommandData == plotData);
                     try
                     {
-                        job(screen, plotData);
+                        job(screen, plotData, plotNode);
                     }
                     finally
                     {
