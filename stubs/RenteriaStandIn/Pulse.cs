@@ -3,8 +3,9 @@
 // setpoint, start and stop value and its pulses in order. Each cycle every pulse sets the setpoint
 // to its start value plus the cycle's steps, waits its time and samples the dummy cell with its
 // sampler into its property buffers, and writes the applied setpoint to its setpoint buffer; the
-// cycles go on while the stop pulse has not passed the stop value. With automatic current ranging
-// among its options each sample is taken on the range that holds the current.
+// cycles go on while the stop pulse has not passed the stop value. Its options act before each
+// sample (Options.cs): with automatic current ranging among them each sample is taken on the range
+// that holds the current.
 using System;
 using System.Collections.Generic;
 
@@ -69,7 +70,7 @@ namespace RenteriaStandIn
             EmbeddedObject stopPulse = Find(fh.IntValue(PulseMeasurementStopPulse)) ?? (pulses.Count > 0 ? pulses[0] : null);
             EmbeddedObject setpoint = Find(fh.IntValue(PulseMeasurementSetpoint));
             double start = Number(fh, PulseStartValue), stop = Number(fh, PulseStopValue);
-            EmbeddedObject acr = FindAutomaticCurrentRanging(fh, PulseMeasurementOption);
+            EmbeddedObject options = Find(fh.IntValue(PulseMeasurementOption));
             int points = 0;
             if (stopPulse != null && setpoint != null)
             {
@@ -88,7 +89,7 @@ namespace RenteriaStandIn
                         double value = (startParameter == null ? 0 : startParameter.DoubleValue(0)) + direction * k * Math.Abs(pulse.DoubleValue(PulseStep));
                         SetSetpoint(setpoint.Handle, value);
                         time += pulse.DoubleValue(PulseWaitTime);
-                        RangeCurrent(acr);
+                        ActOption(options);
                         AppendSample(Find(pulse.IntValue(PulseBuffer)), time);
                         EmbeddedObject words = Find(pulse.IntValue(PulseSetpointBuffer));
                         if (words != null && 2 * k + 1 < words.Buffer.Length)

@@ -70,5 +70,19 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheStandardSampledDCPolarographyRunsWithItsDropElectrodeAndGivesTheDummyCellsCurrentAtEachStep()
+        {
+            var sampledDC = CommandModel.CollectCommands<LanvaVan.Renteria.PulseMeasurement.SampledDC>(Run(DefaultSequences.SupportedSequences.SampledDCPolarography).ExecCommand, null, null).Single();
+            var potentials = (System.Collections.Generic.IList<double>)sampledDC.CommandParameters13["CalcSetpointApplied"].Value;
+            var currents = (System.Collections.Generic.IList<double>)sampledDC.CommandParameters13["EI_0.CalcCurrent"].Value;
+
+            // After the IME663's purge, new drops and stirrer, from -1.2 V to 0.05 V in 5 mV steps,
+            // a new drop at each (the resistor stays as it is): I = E / 1 kOhm, on the range the
+            // automatic current ranging picks.
+            Assert.Equal(Enumerable.Range(0, 251).Select(k => Math.Round(-1.2 + 0.005 * k, 3)).ToArray(), potentials.Select(e => Math.Round(e, 3)).ToArray());
+            Assert.All(Enumerable.Range(0, 251), k => Assert.Equal(potentials[k] / 1000, currents[k], 1e-6));
+        }
     }
 }
