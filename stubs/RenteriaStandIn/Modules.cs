@@ -1,5 +1,5 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument and the ADC750, see Adc750.cs), which the instrument EEPROM lists on its board (the FRA2,
+// ATS bus (the main instrument, the ADC750 and the SCAN250, see Adc750.cs and Scan250.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
 // see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets). Each
 // answers from the same dummy cell as the main module.
 using System;
@@ -9,8 +9,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument and the ADC750 (r5, 3).
-        private static readonly long[] AtsModulesFitted = { 0, 3 };
+        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3) and the SCAN250 (4).
+        private static readonly long[] AtsModulesFitted = { 0, 3, 4 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
@@ -37,6 +37,14 @@ namespace RenteriaStandIn
             if (channel == AdcFraOffset2Channel)
                 return AdcSample(current / CurrentRangeAmpere(), 0);
             return AdcSample(0, 0);
+        }
+
+        /// <summary>The EEPROM of an ATS module: the main instrument's, the SCAN250's (see Scan250.cs); null for none.</summary>
+        private byte[] AtsEeprom(long type, long index)
+        {
+            if (index != 0)
+                return null;
+            return type == 0 ? Eeprom : type == 4 ? Scan250Eeprom : null;
         }
 
         private static bool IsAtsModuleFitted(long type, long index)

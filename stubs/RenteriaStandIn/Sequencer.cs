@@ -167,6 +167,8 @@ namespace RenteriaStandIn
                 RunPulseMeasurement(fh);
             else if (IsStripping(fh))
                 RunStripping(fh);
+            else if (IsLinearScan(fh))
+                RunLinearScan(fh);
             else
                 RunTechnique(fh);
             ExecuteList(Find(fh.IntValue(HandlerPostList)));

@@ -70,5 +70,38 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheLinearScansRampTheDummyCellsPotentialAtTheScanRateBetweenTheVertices()
+        {
+            // The scan generator goes 0 -> 1 -> -1 -> 1 V (three vertices); E along that path at
+            // distance s = scan rate x time.
+            Func<double, double> path = s => s <= 1 ? s : s <= 3 ? 2 - s : s - 4;
+
+            // ADC164 at 0.1 V/s, a point each 24.4 ms: I = E / 1 kOhm.
+            var adc164 = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.CVLinearScanAdc164>(Run(DefaultSequences.SupportedSequences.LinearScanAdc164).ExecCommand, null, null).Single();
+            var time = (System.Collections.Generic.List<double>)adc164.CommandParameters13["CalcTime"].Value;
+            var potential = (System.Collections.Generic.List<double>)adc164.CommandParameters13["EI_0.CalcPotential"].Value;
+            var current = (System.Collections.Generic.List<double>)adc164.CommandParameters13["EI_0.CalcCurrent"].Value;
+            Assert.Equal(2049, potential.Count);
+            for (int i = 0; i < potential.Count; i += 50)
+            {
+                Assert.Equal(path(0.1 * time[i]), potential[i], 0.001);
+                Assert.Equal(potential[i] / 1000, current[i], 1e-6);
+            }
+
+            // ADC750 at 100 V/s, a point each 5.33 us: channel 1 E, channel 2 the current follower's
+            // output on 100 uA (1 V a 100 uA, 10 V at 1 V).
+            var highSpeed = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.CVLinearScanAdcHs>(Run(DefaultSequences.SupportedSequences.LinearScanHighSpeed).ExecCommand, null, null).Single();
+            time = (System.Collections.Generic.List<double>)highSpeed.CommandParameters13["CalcTime"].Value;
+            potential = (System.Collections.Generic.List<double>)highSpeed.CommandParameters13["Channel1"].Value;
+            current = (System.Collections.Generic.List<double>)highSpeed.CommandParameters13["Channel2"].Value;
+            Assert.Equal(9374, potential.Count);
+            for (int i = 0; i < potential.Count; i += 50)
+            {
+                Assert.Equal(path(100 * time[i]), potential[i], 0.01);
+                Assert.Equal(potential[i] / 1000 / 1e-4, current[i], 0.05);
+            }
+        }
     }
 }
