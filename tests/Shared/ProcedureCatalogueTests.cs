@@ -108,5 +108,29 @@ namespace Tests.Shared
             foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
                 Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
         }
+
+        [Fact]
+        public void TheHardwareProfileListsTheLinearScansWithAScanGeneratorAndTheDropElectrodeProceduresOnlyWithTheDropElectrode()
+        {
+            TheRenteria defaultInstance = TheRenteria.DefaultInstance;
+            try
+            {
+                // The default setup's scan generator (SCAN250), no bipotentiostat, no drop electrode.
+                var modules = LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource();
+                modules.FindRenteriaModule(RenteriaModule.BA, 0).Available.BoolValue = false;
+                modules.FindRenteriaModule(RenteriaModule.IME663, 0).Available.BoolValue = false;
+                TheRenteria.DefaultInstance = null;
+                TheRenteria.DefaultInstance.RegisterInstrument(RenteriaFactory.CreateInstrument(modules));
+                var profile = new LanvaVan.Shared.Profiles.HardwareProfile();
+
+                Assert.Null(profile.IsVisible("[LinearScanAdc164]"));
+                Assert.Null(profile.IsVisible("[LinearScanHighSpeed]"));
+                Assert.False(profile.IsVisible("[SampledDCPolarography]"));
+            }
+            finally
+            {
+                TheRenteria.DefaultInstance = defaultInstance;
+            }
+        }
     }
 }

@@ -25,9 +25,9 @@ namespace LanvaVan.Shared.Profiles
 
         public HardwareProfile()
         {
-            _requiredModuleRoles.Add("[DifferentialPulseVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("[SquareWaveVoltammetry]", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("[SampledDCPolarography]", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("[DifferentialPulseVoltammetry]", new List<ModuleRole> { ModuleRole.Mde });
+            _requiredModuleRoles.Add("[SquareWaveVoltammetry]", new List<ModuleRole> { ModuleRole.Mde });
+            _requiredModuleRoles.Add("[SampledDCPolarography]", new List<ModuleRole> { ModuleRole.Mde });
             _requiredModuleRoles.Add("[CyclicCurrentInt]", new List<ModuleRole> { ModuleRole.Integrator });
             _requiredModuleRoles.Add("[CyclicVoltEQCM]", new List<ModuleRole> { ModuleRole.Eqcm });
             _requiredModuleRoles.Add("[CyclicVoltBA]", new List<ModuleRole> { ModuleRole.BipotArray });
@@ -38,8 +38,8 @@ namespace LanvaVan.Shared.Profiles
             _requiredModuleRoles.Add("[FRAImpedancePStat]", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("[FRAImpedanceGStat]", new List<ModuleRole> { ModuleRole.Fra });
             // Every listed role must be present; one missing role hides the item.
-            _requiredModuleRoles.Add("[LinearScanHighSpeed]", new List<ModuleRole> { ModuleRole.BipotArray, ModuleRole.HighSpeedAdc });
-            _requiredModuleRoles.Add("[LinearScanAdc164]", new List<ModuleRole> { ModuleRole.BipotArray });
+            _requiredModuleRoles.Add("[LinearScanHighSpeed]", new List<ModuleRole> { ModuleRole.ScanGen, ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("[LinearScanAdc164]", new List<ModuleRole> { ModuleRole.ScanGen });
             _requiredModuleRoles.Add("[FRAPotentialscan]", new List<ModuleRole> { ModuleRole.Fra });
             _requiredModuleRoles.Add("[IinterruptFast]", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
 
@@ -57,13 +57,13 @@ namespace LanvaVan.Shared.Profiles
             _requiredModuleRoles.Add("PotentialBIPOT", new List<ModuleRole> { ModuleRole.BipotArray });
             _requiredModuleRoles.Add("PxMeasTemp", new List<ModuleRole> { ModuleRole.pX1000 });
             _requiredModuleRoles.Add("FHEqcmOffset", new List<ModuleRole> { ModuleRole.Eqcm });
-            _requiredModuleRoles.Add("FHPurgeWait", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("GetSetValuesStirrer", new List<ModuleRole> { ModuleRole.ScanGen });
-            _requiredModuleRoles.Add("GetSetValuesNewDrop", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("FHPurgeWait", new List<ModuleRole> { ModuleRole.Mde });
+            _requiredModuleRoles.Add("GetSetValuesStirrer", new List<ModuleRole> { ModuleRole.Mde });
+            _requiredModuleRoles.Add("GetSetValuesNewDrop", new List<ModuleRole> { ModuleRole.Mde });
             _requiredModuleRoles.Add("DetermineIntegratorDrift", new List<ModuleRole> { ModuleRole.Integrator });
-            _requiredModuleRoles.Add("CVLinearScanAdc164", new List<ModuleRole> { ModuleRole.BipotArray });
-            _requiredModuleRoles.Add("CVLinearScanAdcHs", new List<ModuleRole> { ModuleRole.BipotArray, ModuleRole.HighSpeedAdc });
-            _requiredModuleRoles.Add("HSequenceBasicPStatVA", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("CVLinearScanAdc164", new List<ModuleRole> { ModuleRole.ScanGen });
+            _requiredModuleRoles.Add("CVLinearScanAdcHs", new List<ModuleRole> { ModuleRole.ScanGen, ModuleRole.HighSpeedAdc });
+            _requiredModuleRoles.Add("HSequenceBasicPStatVA", new List<ModuleRole> { ModuleRole.Mde });
             _requiredModuleRoles.Add("HighspeedLevelsContainer", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("HighspeedLevelsContainerGalv", new List<ModuleRole> { ModuleRole.HighSpeedAdc });
             _requiredModuleRoles.Add("FIAMeasPotentiostatic", new List<ModuleRole> { ModuleRole.Fra });
