@@ -114,8 +114,11 @@ namespace RenteriaStandIn
         {
             EmbeddedObject setpointBuffer = Parameter(fh, CvSetpointBuffer);
             int capacity = setpointBuffer == null ? 0 : setpointBuffer.Buffer.Length / 2;
-            List<double> staircase = CyclicStaircase(Number(fh, CvStart), Number(fh, CvUpperVertex), Number(fh, CvLowerVertex),
-                Number(fh, CvStep), Number(fh, CvStopValue), (int)Math.Round(Number(fh, CvStopCrossings)), capacity);
+            double start = Number(fh, CvStart), stop = Number(fh, CvStopValue);
+            // A linear sweep runs from its start straight to its stop value (its vertices stay the CV's).
+            bool linear = fh.FunctionId == FunctionLinearSweep;
+            List<double> staircase = CyclicStaircase(start, linear ? Math.Max(start, stop) : Number(fh, CvUpperVertex), linear ? Math.Min(start, stop) : Number(fh, CvLowerVertex),
+                Number(fh, CvStep), stop, (int)Math.Round(Number(fh, CvStopCrossings)), capacity);
             double interval = Number(fh, CvIntervalTime);
             FillBuffers(fh, CvSetpointBuffer, CvSignalBuffers, staircase, interval);
             SetNumber(fh, CvNrOfPoints, staircase.Count);
