@@ -1,6 +1,6 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument and the ADC750, see Adc750.cs), which the instrument EEPROM lists on its board (the FRA2,
-// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets). Each
+// ATS bus (the main instrument, the ADC750, see Adc750.cs, and the BA, see BipotArray.cs), which the instrument EEPROM lists on its board (the FRA2,
+// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current). Each
 // answers from the same dummy cell as the main module.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument and the ADC750 (r5, 3).
-        private static readonly long[] AtsModulesFitted = { 0, 3 };
+        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3) and the BA (6).
+        private static readonly long[] AtsModulesFitted = { 0, 3, 6 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
@@ -27,6 +27,8 @@ namespace RenteriaStandIn
         // ADC164 channels beyond potential (0) and current (1): the FRA2's DC offsets of its
         // potential and current channels.
         private const int AdcFraOffset1Channel = 2, AdcFraOffset2Channel = 3;
+        // ADC164 channel of the BA's current output (BipotArray.cs).
+        private const int AdcBipotCurrentChannel = 4;
 
         /// <summary>An ADC164 sample of a module's signal on a channel beyond potential and current
         /// (0 V on a channel nothing drives).</summary>
@@ -36,6 +38,8 @@ namespace RenteriaStandIn
                 return AdcSample(potential, 0);
             if (channel == AdcFraOffset2Channel)
                 return AdcSample(current / CurrentRangeAmpere(), 0);
+            if (channel == AdcBipotCurrentChannel)
+                return BipotCurrentSample(potential);
             return AdcSample(0, 0);
         }
 

@@ -346,22 +346,23 @@ namespace RenteriaStandIn
             {
                 EmbeddedObject ats = Find(o.IntValue(LddAts));
                 EmbeddedObject buffer = Find(o.IntValue(LddBuffer));
-                if (ats == null || buffer == null || ats.IntValue(AtsModuleType) != 0 || ats.IntValue(AtsModuleIndex) != 0)
+                byte[] eeprom = ats == null ? null : AtsEeprom(ats);
+                if (eeprom == null || buffer == null)
                 {
                     rv = E_INVALIDARG;
                     return true;
                 }
-                int length = Math.Min(BitConverter.ToInt32(value, 0), Eeprom.Length);
+                int length = Math.Min(BitConverter.ToInt32(value, 0), eeprom.Length);
                 if (index == LddRead)
                 {
                     if (buffer.Buffer.Length < length)
                         Array.Resize(ref buffer.Buffer, length);
-                    Array.Copy(Eeprom, buffer.Buffer, length);
+                    Array.Copy(eeprom, buffer.Buffer, length);
                     buffer.MarkWritten(length);
                 }
                 else
                 {
-                    Array.Copy(buffer.Buffer, Eeprom, Math.Min(length, buffer.Buffer.Length));
+                    Array.Copy(buffer.Buffer, eeprom, Math.Min(length, buffer.Buffer.Length));
                 }
                 value = BitConverter.GetBytes((long)length);
                 return true;
