@@ -182,13 +182,13 @@ namespace LanvaVan.Shared
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, false, true);
             #region BA Signals
             ModuleSignals mod = instrument.Signals.CollectModuleSignals(ba);
-            // b is set only when the BA module exposes a WE2 raw signal, which is then sampled
-            // through its own ADC segment.
+            // b is set only when the BA module exposes its raw current (WE2's), which is then
+            // sampled through its own ADC segment.
             bool b = false;
-            if (mod.GetRawPropertyCollection().Contains(SystemSignal.WE2.ToString()))
+            if (mod.GetRawPropertyCollection().Contains(SystemSignal.Current.ToString()))
             {
                 SampleSegmentAdc164 segment = new SampleSegmentAdc164();
-                HRawPropertyAdc164 property_WE2 = mod.GetRawPropertyCollection()[SystemSignal.WE2] as HRawPropertyAdc164;
+                HRawPropertyAdc164 property_WE2 = mod.GetRawPropertyCollection()[SystemSignal.Current] as HRawPropertyAdc164;
                 segment.Adc164SegmentItems.Add(property_WE2);
                 sampler.SampleSegments.Add(segment);
                 b = true;

@@ -70,5 +70,16 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheCyclicVoltammetryWithTheBipotentiostatMeasuresTheSecondWorkingElectrodeOnItsOwnResistor()
+        {
+            var cv = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetry2>(Run(DefaultSequences.SupportedSequences.CyclicVoltBA).ExecCommand, null, null).Single();
+            var we2 = (System.Collections.Generic.List<double>)cv.CommandParameters13["BipotArray_0.CalcCurrent"].Value;
+
+            // WE(2) in bipotentiostat mode at its setpoint of 1 V while WE(1) scans: 1 mA through 1 kOhm.
+            Assert.Equal(1641, we2.Count);
+            Assert.All(we2, i => Assert.Equal(1e-3, i, 5));
+        }
     }
 }
