@@ -235,7 +235,7 @@ namespace LanvaVan.Shared
 
          // The per-sweep plot shows ring current against potential. The links are made after the
          // sweep is added to the loop, once its signals exist.
-         DefaultCommandFactory.SafeLinkTo(plotsCommand, "X", fhLinearSweep, SystemSignal.Potential.ToString());
+         DefaultCommandFactory.SafeLinkTo(plotsCommand, "X", fhLinearSweep, "EI_0.Calc" + SystemSignal.Potential);
          DefaultCommandFactory.SafeLinkTo(plotsCommand, "Y", fhLinearSweep, "BipotArray_0.CalcCurrent");
          DefaultCommandFactory.SafeLinkTo(plotsCommand, "Z", fhLinearSweep, "CalcTime");
          return returnSequence;

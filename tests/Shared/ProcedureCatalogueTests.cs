@@ -108,5 +108,14 @@ namespace Tests.Shared
             foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
                 Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
         }
+
+        [Fact]
+        public void TheRingCurrentPlotOfTheHydrodynamicLsvRrdeIsAgainstTheSweepsPotential()
+        {
+            IExecCommand rrde = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.HydrodynamicLsvRrde).ExecCommand;
+            var plot = CommandModel.CollectCommands<SignalSetCommand>(rrde, null, null).Single(p => p.ViewDataID == "PlotsIWE2vsE");
+
+            Assert.Same(plot.Parent.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["X"].Parameter);
+        }
     }
 }
