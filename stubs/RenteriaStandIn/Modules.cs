@@ -1,6 +1,6 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument, the ADC750 and the SCAN250, see Adc750.cs and Scan250.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
-// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets). Each
+// ATS bus (the main instrument, the ADC750, the SCAN250 and the BA, see Adc750.cs, Scan250.cs and BipotArray.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
+// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current). Each
 // answers from the same dummy cell as the main module.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,8 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3) and the SCAN250 (4).
-        private static readonly long[] AtsModulesFitted = { 0, 3, 4 };
+        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3), the SCAN250 (4) and the BA (6).
+        private static readonly long[] AtsModulesFitted = { 0, 3, 4, 6 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
@@ -27,6 +27,8 @@ namespace RenteriaStandIn
         // ADC164 channels beyond potential (0) and current (1): the FRA2's DC offsets of its
         // potential and current channels.
         private const int AdcFraOffset1Channel = 2, AdcFraOffset2Channel = 3;
+        // ADC164 channel of the BA's current output (BipotArray.cs).
+        private const int AdcBipotCurrentChannel = 4;
 
         /// <summary>An ADC164 sample of a module's signal on a channel beyond potential and current
         /// (0 V on a channel nothing drives).</summary>
@@ -36,15 +38,19 @@ namespace RenteriaStandIn
                 return AdcSample(potential, 0);
             if (channel == AdcFraOffset2Channel)
                 return AdcSample(current / CurrentRangeAmpere(), 0);
+            if (channel == AdcBipotCurrentChannel)
+                return BipotCurrentSample(potential);
             return AdcSample(0, 0);
         }
 
-        /// <summary>The EEPROM of an ATS module: the main instrument's, the SCAN250's (see Scan250.cs); null for none.</summary>
-        private byte[] AtsEeprom(long type, long index)
+        /// <summary>The EEPROM of an ATS module: the main instrument's, the SCAN250's (see Scan250.cs),
+        /// the BA's (see BipotArray.cs); null for none.</summary>
+        private byte[] AtsEeprom(EmbeddedObject ats)
         {
-            if (index != 0)
+            if (ats.IntValue(AtsModuleIndex) != 0)
                 return null;
-            return type == 0 ? Eeprom : type == 4 ? Scan250Eeprom : null;
+            long type = ats.IntValue(AtsModuleType);
+            return type == 0 ? Eeprom : type == 4 ? Scan250Eeprom : type == BipotAtsType ? BipotEeprom(ats) : null;
         }
 
         private static bool IsAtsModuleFitted(long type, long index)

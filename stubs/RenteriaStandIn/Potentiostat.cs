@@ -346,8 +346,8 @@ namespace RenteriaStandIn
             {
                 EmbeddedObject ats = Find(o.IntValue(LddAts));
                 EmbeddedObject buffer = Find(o.IntValue(LddBuffer));
-                byte[] eeprom = ats == null ? null : AtsEeprom(ats.IntValue(AtsModuleType), ats.IntValue(AtsModuleIndex));
-                if (buffer == null || eeprom == null)
+                byte[] eeprom = ats == null ? null : AtsEeprom(ats);
+                if (eeprom == null || buffer == null)
                 {
                     rv = E_INVALIDARG;
                     return true;

@@ -132,5 +132,14 @@ namespace Tests.Shared
                 TheRenteria.DefaultInstance = defaultInstance;
             }
         }
+
+        [Fact]
+        public void TheRingCurrentPlotOfTheHydrodynamicLsvRrdeIsAgainstTheSweepsPotential()
+        {
+            IExecCommand rrde = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.HydrodynamicLsvRrde).ExecCommand;
+            var plot = CommandModel.CollectCommands<SignalSetCommand>(rrde, null, null).Single(p => p.ViewDataID == "PlotsIWE2vsE");
+
+            Assert.Same(plot.Parent.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["X"].Parameter);
+        }
     }
 }
