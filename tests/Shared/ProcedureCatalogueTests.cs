@@ -103,6 +103,13 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheProcedureBrowserOffersTheEcdCyclicVoltammetryItsProfileRuleIsFor()
+        {
+            var listed = ProcedureBrowserTreenodeFactory.CreateFactoryDefaults("Autolab").Nodes.Cast<DefaultProcedureTreeNode>().Select(n => n.ProfileItemID);
+            Assert.Contains("[CyclicVoltECD]", listed);
+        }
+
+        [Fact]
         public void TheModuleEfmAndSpectroStandardProceduresBuild()
         {
             foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
