@@ -305,7 +305,7 @@ namespace LanvaVan.Shared
             sequence.EndCommands.Add(new LanvaVan.Renteria.Commands.EndStatusCommand());
             #endregion
             #region Global Sampler
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, false, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
             sequence.Sampler = sampler;
             #endregion
             #region Global Options

@@ -110,6 +110,14 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheEcdCyclicVoltammetrySamplesThePotentialItsPlotsXIsLinkedTo()
+        {
+            var cv = CommandModel.CollectCommands<FHCyclicVoltammetry2>(DefaultSequences.CyclicVoltECD(), null, null).Single();
+            var plot = cv.Commands.OfType<ICommand>().Single();
+            Assert.Same(cv.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["X"].Parameter);
+        }
+
+        [Fact]
         public void TheModuleEfmAndSpectroStandardProceduresBuild()
         {
             foreach (var sequence in new[] { DefaultSequences.SupportedSequences.CyclicVoltEQCM, DefaultSequences.SupportedSequences.CyclicVoltBA, DefaultSequences.SupportedSequences.CyclicVoltECD, DefaultSequences.SupportedSequences.EfmMeasurement, DefaultSequences.SupportedSequences.SpectroElectrochemistry })
