@@ -15,13 +15,15 @@ namespace RenteriaStandIn
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
         // FI20, FRA2, MUX, ...
-        private const int NonAtsFra2 = 9;
+        private const int NonAtsFra2 = 9, NonAtsEcd = 6;
 
-        /// <summary>The modules on the board: an FRA2 of revision 8.1 (its offset DACs +-10 V).</summary>
+        /// <summary>The modules on the board: an FRA2 of revision 8.1 (its offset DACs +-10 V) and
+        /// an ECD of revision 1.0 (see Ecd.cs).</summary>
         private static void SetNonAtsModules(byte[] e, int offset)
         {
             e[offset + 2 * NonAtsFra2] = 8;
             e[offset + 2 * NonAtsFra2 + 1] = 1;
+            e[offset + 2 * NonAtsEcd] = 1;
         }
 
         // ADC164 channels beyond potential (0) and current (1): the FRA2's DC offsets of its

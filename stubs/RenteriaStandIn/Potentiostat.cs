@@ -260,7 +260,7 @@ namespace RenteriaStandIn
                 if (raw.Group != 8 || raw.CreateFunction != 0 || raw.IntValue(RawSource) != SourceAdc164)
                     continue;
                 if (raw.IntValue(RawChannel) == AdcCurrentChannel)
-                    raw.Values[RawValue] = AdcSample(current / CurrentRangeAmpere(), (short)Ei(EiCurrentRange));
+                    raw.Values[RawValue] = CurrentSample(current);
                 else if (raw.IntValue(RawChannel) == AdcPotentialChannel)
                     raw.Values[RawValue] = AdcSample(potential, 0);
                 else

@@ -213,7 +213,7 @@ namespace RenteriaStandIn
             if (property.Group == 8 && property.CreateFunction == 0 && property.IntValue(RawSource) == SourceAdc164)
             {
                 if (property.IntValue(RawChannel) == AdcCurrentChannel)
-                    return AdcSample(current / CurrentRangeAmpere(), (short)Ei(EiCurrentRange));
+                    return CurrentSample(current);
                 if (property.IntValue(RawChannel) == AdcPotentialChannel)
                     return AdcSample(potential, 0);
                 return ModuleAdcSample(property.IntValue(RawChannel), potential, current);

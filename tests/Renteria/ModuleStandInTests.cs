@@ -70,5 +70,22 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheEcdCyclicVoltammetryMeasuresTheDummyCellsCurrentThroughTheEcd()
+        {
+            var cv = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetry2>(Run(DefaultSequences.SupportedSequences.CyclicVoltECD).ExecCommand, null, null).Single();
+            var raw = (Adc164RawCrSample[])cv.CommandParameters13["EI_0.RawCurrent"].Value;
+            var potential = (System.Collections.Generic.List<double>)cv.CommandParameters13["EI_0.CalcPotential"].Value;
+            var current = (System.Collections.Generic.List<double>)cv.CommandParameters13["EI_0.CalcCurrent"].Value;
+
+            // In the EI's ECD mode each current is the ECD's, on its 100 uA range, over the scan
+            // from 0 V to the 1 V and -1 V vertices: I = E / 1 kOhm.
+            Assert.All(raw, r => Assert.True(r.adc164RawSample.EcdOn && r.CurrentRange == LanvaVan.Utils.CurrentRange.CR11_100uA));
+            Assert.Equal(1, potential.Max(), 3);
+            Assert.Equal(-1, potential.Min(), 3);
+            for (int i = 0; i < potential.Count; i++)
+                Assert.Equal(potential[i] / 1000, current[i], 1e-7);
+        }
     }
 }
