@@ -103,10 +103,11 @@ namespace Tests.Shared
         }
 
         [Fact]
-        public void TheProcedureBrowserOffersTheEcdCyclicVoltammetryItsProfileRuleIsFor()
+        public void TheProcedureBrowserOffersTheModuleCyclicVoltammetriesTheProfileHasRulesFor()
         {
             var listed = ProcedureBrowserTreenodeFactory.CreateFactoryDefaults("Autolab").Nodes.Cast<DefaultProcedureTreeNode>().Select(n => n.ProfileItemID);
             Assert.Contains("[CyclicVoltECD]", listed);
+            Assert.Contains("[CyclicVoltBA]", listed);
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
                 }
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicCurrentInt, SupportedSequences.CyclicCurrentInt));
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltammetry + " ECD", SupportedSequences.CyclicVoltECD));
+                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltammetry + " BA", SupportedSequences.CyclicVoltBA));
 
                 // linear scan and linear sweep
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceLinearScanAdc164, SupportedSequences.LinearScanAdc164));
