@@ -99,6 +99,8 @@ namespace RenteriaStandIn
             AddPulseFunctions();
             AddFra2Functions();
             AddAdc750Functions();
+            AddEqcmFunctions();
+            AddPx1000Functions();
         }
 
         public int SerialNumber { get; private set; }
@@ -248,7 +250,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value) || GetEqcmValue(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {

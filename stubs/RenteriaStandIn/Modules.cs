@@ -1,6 +1,6 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument and the ADC750, see Adc750.cs), which the instrument EEPROM lists on its board (the FRA2,
-// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets). Each
+// ATS bus (the main instrument, the ADC750, see Adc750.cs, the EQCM, see Eqcm.cs, and the pX1000, see PX1000.cs), which the instrument EEPROM lists on its board (the FRA2,
+// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the pX1000's pH and temperature). Each
 // answers from the same dummy cell as the main module.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,9 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument and the ADC750 (r5, 3).
-        private static readonly long[] AtsModulesFitted = { 0, 3 };
+        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3), the
+        // EQCM (5, see Eqcm.cs) and the pX1000 (8, see PX1000.cs).
+        private static readonly long[] AtsModulesFitted = { 0, 3, 5, 8 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
@@ -36,6 +37,10 @@ namespace RenteriaStandIn
                 return AdcSample(potential, 0);
             if (channel == AdcFraOffset2Channel)
                 return AdcSample(current / CurrentRangeAmpere(), 0);
+            if (channel == AdcPx1000PhChannel)
+                return AdcSample(Px1000PhPotential(), 0);
+            if (channel == AdcPx1000TemperatureChannel)
+                return AdcSample(Px1000TemperatureOutput(), 0);
             return AdcSample(0, 0);
         }
 

@@ -255,6 +255,7 @@ namespace RenteriaStandIn
         {
             double potential, current;
             CellState(out potential, out current);
+            SampleEqcmValues();
             foreach (EmbeddedObject raw in _objects.Values)
             {
                 if (raw.Group != 8 || raw.CreateFunction != 0 || raw.IntValue(RawSource) != SourceAdc164)
@@ -346,22 +347,24 @@ namespace RenteriaStandIn
             {
                 EmbeddedObject ats = Find(o.IntValue(LddAts));
                 EmbeddedObject buffer = Find(o.IntValue(LddBuffer));
-                if (ats == null || buffer == null || ats.IntValue(AtsModuleType) != 0 || ats.IntValue(AtsModuleIndex) != 0)
+                byte[] eeprom = ats == null || ats.IntValue(AtsModuleIndex) != 0 ? null
+                    : ats.IntValue(AtsModuleType) == 0 ? Eeprom : ats.IntValue(AtsModuleType) == AtsPx1000 ? Px1000Eeprom() : null;
+                if (eeprom == null || buffer == null)
                 {
                     rv = E_INVALIDARG;
                     return true;
                 }
-                int length = Math.Min(BitConverter.ToInt32(value, 0), Eeprom.Length);
+                int length = Math.Min(BitConverter.ToInt32(value, 0), eeprom.Length);
                 if (index == LddRead)
                 {
                     if (buffer.Buffer.Length < length)
                         Array.Resize(ref buffer.Buffer, length);
-                    Array.Copy(Eeprom, buffer.Buffer, length);
+                    Array.Copy(eeprom, buffer.Buffer, length);
                     buffer.MarkWritten(length);
                 }
                 else
                 {
-                    Array.Copy(buffer.Buffer, Eeprom, Math.Min(length, buffer.Buffer.Length));
+                    Array.Copy(buffer.Buffer, eeprom, Math.Min(length, buffer.Buffer.Length));
                 }
                 value = BitConverter.GetBytes((long)length);
                 return true;

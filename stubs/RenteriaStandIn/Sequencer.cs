@@ -1,7 +1,7 @@
 // Stand-in for the embedded sequencer and its function handlers: the sequencer keeps the function
 // handlers added to it and, when started, runs them one after the other and reports itself idle;
 // a function handler keeps its parameters by index and, when run, does its technique on the dummy
-// cell at once and reports itself done (see Techniques.cs).
+// cell at once and reports itself done (see Techniques.cs); a hold stops it (see Hold.cs).
 using System;
 using System.Collections.Generic;
 
@@ -91,10 +91,13 @@ namespace RenteriaStandIn
             AddCreate(6, 38, 0);
             AddRelease(6, 39);
             AddGetSet(6, 41, 40);
+            AddHoldFunctions();
         }
 
         private bool GetSequencerValue(EmbeddedObject o, int index, ref byte[] value)
         {
+            if (GetHoldValue(o, index, ref value))
+                return true;
             if (o.Group == 0 && o.CreateFunction == 19 && index == GetSetExecuteGetValue)
             {
                 // "Execute get value": the target's value of the value id, kept as the object's value.
@@ -122,6 +125,8 @@ namespace RenteriaStandIn
 
         private bool SetSequencerValue(EmbeddedObject o, int index, byte[] value)
         {
+            if (SetHoldValue(o, index))
+                return true;
             if (o.Group == 0 && o.CreateFunction == 22 && (index == ListAddEnd || index == ListClear))
             {
                 if (index == ListClear)
@@ -144,13 +149,7 @@ namespace RenteriaStandIn
             }
             if (index == SequencerStart)
             {
-                foreach (int handle in o.Items)
-                {
-                    EmbeddedObject fh = Find(handle);
-                    if (fh != null)
-                        RunFunctionHandler(fh);
-                }
-                o.Values[SequencerState] = Pad(BitConverter.GetBytes(StateIdle));
+                RunSequencerFrom(o, 0);
                 return true;
             }
             return false;

@@ -218,7 +218,7 @@ namespace RenteriaStandIn
                     return AdcSample(potential, 0);
                 return ModuleAdcSample(property.IntValue(RawChannel), potential, current);
             }
-            return null;
+            return EqcmSample(property);
         }
     }
 }
