@@ -70,5 +70,63 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheEqcmCyclicVoltammetryRecordsTheSteadyCrystalZeroedAtItsOffsetStep()
+        {
+            // The offset step shows its dialog on the main form; the operator zeroes the frequency
+            // change and presses OK.
+            var shown = new System.Threading.ManualResetEvent(false);
+            System.Windows.Forms.Form main = null;
+            var ui = new System.Threading.Thread(() =>
+            {
+                main = new System.Windows.Forms.Form();
+                main.Shown += (s, e) => shown.Set();
+                System.Windows.Forms.Application.Run(main);
+            }) { IsBackground = true };
+            ui.SetApartmentState(System.Threading.ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.WaitOne(10000));
+            LanvaVan.Utils.EcoEnvironment.MainForm = main;
+            var zeroedOffset = System.Threading.Tasks.Task.Run(() =>
+            {
+                EqcmOffsetDialog dialog = null;
+                for (int i = 0; i < 600 && dialog == null; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    main.Invoke(new Action(() => dialog = System.Windows.Forms.Application.OpenForms.OfType<EqcmOffsetDialog>().FirstOrDefault()));
+                }
+                Func<string, System.Windows.Forms.Button> button = name => (System.Windows.Forms.Button)dialog.Controls.Find(name, true).Single();
+                System.Threading.Thread.Sleep(2000);
+                dialog.Invoke(new Action(() => button("btnZeroDeltaFreq").PerformClick()));
+                for (int i = 0; i < 100 && !(bool)dialog.Invoke(new Func<bool>(() => button("btnZeroDeltaFreq").Enabled)); i++)
+                    System.Threading.Thread.Sleep(100);
+                dialog.Invoke(new Action(() => button("btnOK").PerformClick()));
+            });
+            ProcedureDescription description;
+            try
+            {
+                description = Run(DefaultSequences.SupportedSequences.CyclicVoltEQCM);
+                Assert.True(zeroedOffset.Wait(10000));
+            }
+            finally
+            {
+                LanvaVan.Utils.EcoEnvironment.MainForm = null;
+                main.Invoke(new Action(main.Close));
+                ui.Join(5000);
+            }
+
+            var cv = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetry2>(description.ExecCommand, null, null).Single();
+            Func<string, System.Collections.Generic.List<double>> signal = name => (System.Collections.Generic.List<double>)cv.CommandParameters13[name].Value;
+            // The scan 0 -> 1 -> -1 -> 0 V: I = E / 1 kOhm, +-1 mA at its vertices.
+            var currents = signal("EI_0.CalcCurrent");
+            Assert.Equal(1641, currents.Count);
+            Assert.Equal(0.001, currents.Max(), 6);
+            Assert.Equal(-0.001, currents.Min(), 6);
+            // The crystal stays at the frequency it was zeroed at, driven at 1.5 V, at 25 degC.
+            Assert.All(signal("Eqcm_0.CalcDeltaFrequency"), f => Assert.Equal(0, f, 3));
+            Assert.All(signal("Eqcm_0.CalcDrivingForce"), d => Assert.Equal(1.5, d, 3));
+            Assert.All(signal("Eqcm_0.CalcTemperature"), t => Assert.Equal(25, t, 3));
+        }
     }
 }

@@ -134,13 +134,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             }
             else
             {
-                System.Windows.Application.Current.Dispatcher.Invoke(
-                    new Action(
-                        () =>
-                        {
-                            System.Windows.Window mainWindow = System.Windows.Application.Current.MainWindow;
-                            _eqcmOffsetDialog.Show(new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
-                        }));
+                ShowOnWpfMainWindow();
             }
 
             // Outside a sequence, this call blocks until the dialog's close handler moves the step
@@ -152,6 +146,21 @@ namespace LanvaVan.Renteria.FunctionHandlers
                     System.Threading.Thread.Sleep(100);
                 }
             }
+        }
+
+        /// <summary>
+        /// Shows the dialog over the WPF main window; a method of its own, so the step runs where
+        /// WPF cannot load (compiling it loads PresentationFramework).
+        /// </summary>
+        private void ShowOnWpfMainWindow()
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke(
+                new Action(
+                    () =>
+                    {
+                        System.Windows.Window mainWindow = System.Windows.Application.Current.MainWindow;
+                        _eqcmOffsetDialog.Show(new WpfWindowWrapper(new WindowInteropHelper(mainWindow).Handle));
+                    }));
         }
 
         protected override void OnCommandStateChange(CommandStateEventArgs e)
