@@ -40,6 +40,7 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
                     node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltCR, SupportedSequences.CyclicVoltCR));
                 }
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicCurrentInt, SupportedSequences.CyclicCurrentInt));
+                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltEQCM, SupportedSequences.CyclicVoltEQCM));
 
                 // linear scan and linear sweep
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceLinearScanAdc164, SupportedSequences.LinearScanAdc164));

@@ -66,6 +66,7 @@ namespace LanvaVan.Shared.Properties
         internal static string DefaultSequenceCyclicCurrentInt => ResourceManager.GetString("DefaultSequenceCyclicCurrentInt", Culture);
         internal static string DefaultSequenceCyclicVoltCP => ResourceManager.GetString("DefaultSequenceCyclicVoltCP", Culture);
         internal static string DefaultSequenceCyclicVoltCR => ResourceManager.GetString("DefaultSequenceCyclicVoltCR", Culture);
+        internal static string DefaultSequenceCyclicVoltEQCM => ResourceManager.GetString("DefaultSequenceCyclicVoltEQCM", Culture);
         internal static string DefaultSequenceCyclicVoltGalv => ResourceManager.GetString("DefaultSequenceCyclicVoltGalv", Culture);
         internal static string DefaultSequenceCyclicVoltammetry => ResourceManager.GetString("DefaultSequenceCyclicVoltammetry", Culture);
         internal static string DefaultSequenceDifferentialPulse => ResourceManager.GetString("DefaultSequenceDifferentialPulse", Culture);
