@@ -38,7 +38,7 @@ namespace LanvaVan.Shared
             sequence.EndCommands.Add(new LanvaVan.Renteria.Commands.EndStatusCommand());
             #endregion
             #region Global Sampler
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, false, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
             #region Eqcm signals
             SampleSegmentGetValues sampleSegmentEqcm = new SampleSegmentGetValues();
             // Each of the three EQCM signals is looked up on its own. Any missing one clears b,
@@ -179,7 +179,7 @@ namespace LanvaVan.Shared
             sequence.EndCommands.Add(new LanvaVan.Renteria.Commands.EndStatusCommand());
             #endregion
             #region Global Sampler
-            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, false, true);
+            HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, true, true, true);
             #region BA Signals
             ModuleSignals mod = instrument.Signals.CollectModuleSignals(ba);
             // b is set only when the BA module exposes its raw current (WE2's), which is then

@@ -1,6 +1,6 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
-// ATS bus (the main instrument, the ADC750, the SCAN250 and the BA, see Adc750.cs, Scan250.cs and BipotArray.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
-// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current). Each
+// ATS bus (the main instrument, the ADC750, the SCAN250, the BA, the EQCM and the pX1000, see Adc750.cs, Scan250.cs, BipotArray.cs, Eqcm.cs and PX1000.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
+// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current, the pX1000's pH and temperature). Each
 // answers from the same dummy cell as the main module.
 using System;
 using System.Collections.Generic;
@@ -9,8 +9,9 @@ namespace RenteriaStandIn
 {
     public partial class EmbeddedApplication
     {
-        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3), the SCAN250 (4) and the BA (6).
-        private static readonly long[] AtsModulesFitted = { 0, 3, 4, 6 };
+        // ATS module types (ATSModuleType) that answer: the main instrument, the ADC750 (r5, 3), the SCAN250 (4),
+        // the EQCM (5), the BA (6) and the pX1000 (8).
+        private static readonly long[] AtsModulesFitted = { 0, 3, 4, 5, 6, 8 };
 
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
@@ -42,17 +43,21 @@ namespace RenteriaStandIn
                 return AdcSample(current / CurrentRangeAmpere(), 0);
             if (channel == AdcBipotCurrentChannel)
                 return BipotCurrentSample(potential);
+            if (channel == AdcPx1000PhChannel)
+                return AdcSample(Px1000PhPotential(), 0);
+            if (channel == AdcPx1000TemperatureChannel)
+                return AdcSample(Px1000TemperatureOutput(), 0);
             return AdcSample(0, 0);
         }
 
         /// <summary>The EEPROM of an ATS module: the main instrument's, the SCAN250's (see Scan250.cs),
-        /// the BA's (see BipotArray.cs); null for none.</summary>
+        /// the BA's (see BipotArray.cs), the pX1000's (see PX1000.cs); null for none.</summary>
         private byte[] AtsEeprom(EmbeddedObject ats)
         {
             if (ats.IntValue(AtsModuleIndex) != 0)
                 return null;
             long type = ats.IntValue(AtsModuleType);
-            return type == 0 ? Eeprom : type == 4 ? Scan250Eeprom : type == BipotAtsType ? BipotEeprom(ats) : null;
+            return type == 0 ? Eeprom : type == 4 ? Scan250Eeprom : type == BipotAtsType ? BipotEeprom(ats) : type == AtsPx1000 ? Px1000Eeprom() : null;
         }
 
         private static bool IsAtsModuleFitted(long type, long index)

@@ -255,6 +255,7 @@ namespace RenteriaStandIn
         {
             double potential, current;
             CellState(out potential, out current);
+            SampleEqcmValues();
             foreach (EmbeddedObject raw in _objects.Values)
             {
                 if (raw.Group != 8 || raw.CreateFunction != 0 || raw.IntValue(RawSource) != SourceAdc164)

@@ -108,14 +108,17 @@ namespace Tests.Shared
             var listed = ProcedureBrowserTreenodeFactory.CreateFactoryDefaults("Autolab").Nodes.Cast<DefaultProcedureTreeNode>().Select(n => n.ProfileItemID);
             Assert.Contains("[CyclicVoltECD]", listed);
             Assert.Contains("[CyclicVoltBA]", listed);
+            Assert.Contains("[CyclicVoltEQCM]", listed);
         }
 
         [Fact]
-        public void TheEcdCyclicVoltammetrySamplesThePotentialItsPlotsXIsLinkedTo()
+        public void TheModuleCyclicVoltammetriesSampleThePotentialTheirPlotsXIsLinkedTo()
         {
-            var cv = CommandModel.CollectCommands<FHCyclicVoltammetry2>(DefaultSequences.CyclicVoltECD(), null, null).Single();
-            var plot = cv.Commands.OfType<ICommand>().Single();
-            Assert.Same(cv.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["X"].Parameter);
+            foreach (var sequence in new[] { DefaultSequences.CyclicVoltECD(), DefaultSequences.CyclicVoltBA(false), DefaultSequences.CyclicVoltEQCM(false) })
+            {
+                var cv = CommandModel.CollectCommands<FHCyclicVoltammetry2>(sequence, null, null).Single();
+                Assert.All(cv.Commands.OfType<ICommand>(), plot => Assert.Same(cv.CommandParameters13["EI_0.CalcPotential"].Parameter, plot.CommandParameters13["X"].Parameter));
+            }
         }
 
         [Fact]

@@ -40,8 +40,9 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
                     node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltCR, SupportedSequences.CyclicVoltCR));
                 }
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicCurrentInt, SupportedSequences.CyclicCurrentInt));
-                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltammetry + " ECD", SupportedSequences.CyclicVoltECD));
-                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltammetry + " BA", SupportedSequences.CyclicVoltBA));
+                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltEQCM, SupportedSequences.CyclicVoltEQCM));
+                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltECD, SupportedSequences.CyclicVoltECD));
+                node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceCyclicVoltBA, SupportedSequences.CyclicVoltBA));
 
                 // linear scan and linear sweep
                 node.Nodes.Add(new DefaultProcedureTreeNode(Properties.Resources.DefaultSequenceLinearScanAdc164, SupportedSequences.LinearScanAdc164));
