@@ -11,9 +11,9 @@ namespace LanvaVan.Renteria
 	/// <summary>
 	/// A signal of the instrument: raw (<see cref="HRawProperty"/>, read from a module channel) or
 	/// calculated (<see cref="HCalcProperty"/>, computed from source properties). The value is the
-	/// source values passed through <see cref="Functions"/>: each function but the last maps each
-	/// source value, the last takes all of them. Without functions the value is the first source
-	/// value.
+	/// source values passed through <see cref="Functions"/> in order: while there are several, a
+	/// polynomial maps each of them and any other function takes them all; a single value each
+	/// function maps. Without functions the value is the first source value.
 	/// </summary>
 	[Serializable]
 	public abstract class HProperty : HEIObjectBase
@@ -178,14 +178,22 @@ namespace LanvaVan.Renteria
 					return double.NaN;
 				return sourceValues[0];
 			}
-			// Each function but the last maps every value on its own (e.g. a calibration
-			// polynomial), the last takes them all (e.g. the difference of two sources).
+			// A polynomial (the multiplier and offset a calculated property starts with) maps every
+			// value on its own; another function takes them all (e.g. the difference of two
+			// sources, the phase of a real and an imaginary part), and the functions after it map
+			// its result (e.g. the phase times -1).
 			double[] values = (double[])sourceValues.Clone();
-			for (int i = 0; i < _functions.Count - 1; i++)
-				for (int v = 0; v < values.Length; v++)
-					values[v] = _functions[i].Value(values[v]);
-			IFunction<double, double> last = _functions[_functions.Count - 1];
-			return values.Length == 1 ? last.Value(values[0]) : last.Value(values);
+			foreach (IFunction<double, double> function in _functions)
+			{
+				if (values.Length == 1)
+					values[0] = function.Value(values[0]);
+				else if (function is Polynomial<double>)
+					for (int v = 0; v < values.Length; v++)
+						values[v] = function.Value(values[v]);
+				else
+					values = new[] { function.Value(values) };
+			}
+			return values[0];
 		}
 
 		/// <summary>
