@@ -108,11 +108,14 @@ namespace LanvaVan.Renteria
         public static TheRenteria CreateInstance(InstrumentId serial)
         {
             // Returns null when the serial is already registered, so callers must check the result
-            // before using it.
-            if (_theRenterias.ContainsKey(serial)) return null;
-            TheRenteria theRenteria = new TheRenteria();
-            _theRenterias.Add(serial, theRenteria);
-            return theRenteria;
+            // before using it. Instruments register in parallel (the SDK's ConnectToInstruments).
+            lock (_theRenterias)
+            {
+                if (_theRenterias.ContainsKey(serial)) return null;
+                TheRenteria theRenteria = new TheRenteria();
+                _theRenterias.Add(serial, theRenteria);
+                return theRenteria;
+            }
         }
         public static void RemoveInstance(InstrumentId serial)
         {
