@@ -99,6 +99,7 @@ namespace RenteriaStandIn
             AddPulseFunctions();
             AddFra2Functions();
             AddAdc750Functions();
+            AddAcPulseFunctions();
         }
 
         public int SerialNumber { get; private set; }
@@ -248,7 +249,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value) || GetAcPulseValue(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {

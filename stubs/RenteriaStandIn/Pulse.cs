@@ -79,11 +79,17 @@ namespace RenteriaStandIn
                 double step = Math.Abs(stopPulse.DoubleValue(PulseStep));
                 points = step > 0 ? (int)Math.Floor(Math.Abs(stop - start) / step + 1e-9) + 1 : 1;
                 foreach (EmbeddedObject pulse in pulses)
-                    points = Math.Min(points, BufferCapacity(Find(pulse.IntValue(PulseBuffer))));
+                    if (!IsAcPulse(pulse))
+                        points = Math.Min(points, BufferCapacity(Find(pulse.IntValue(PulseBuffer))));
                 double time = 0;
                 for (int k = 0; k < points; k++)
                     foreach (EmbeddedObject pulse in pulses)
                     {
+                        if (IsAcPulse(pulse))
+                        {
+                            RunAcPulse(pulse, k);
+                            continue;
+                        }
                         EmbeddedObject startParameter = Find(pulse.IntValue(PulseStartParameter));
                         double value = (startParameter == null ? 0 : startParameter.DoubleValue(0)) + direction * k * Math.Abs(pulse.DoubleValue(PulseStep));
                         SetSetpoint(setpoint.Handle, value);

@@ -16,7 +16,7 @@ namespace Tests.Renteria
     public class ModuleStandInTests
     {
         /// <summary>Connects the stand-in with the default setup, runs the standard procedure and gives its description.</summary>
-        private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence)
+        private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence, Action<ProcedureDescription> change = null)
         {
             Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
             TheRenteria defaultInstance = TheRenteria.DefaultInstance;
@@ -31,6 +31,7 @@ namespace Tests.Renteria
             {
                 var viewData = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
                 ProcedureDescription description = DefaultSequences.GetStandardProcedureDescription(sequence);
+                change?.Invoke(description);
                 new LanvaVan.Renteria.Sdk.Procedure(description, instrument.RenteriaConnection).MeasureAsync().Wait();
                 return description;
             }
@@ -69,6 +70,31 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k], potential[1000 * k + 500], 2);
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
+        }
+
+        [Fact]
+        public void TheStandardAcVoltammetryValidatesAndMeasuresTheDummyCellsOneKiloOhmAtPhaseZeroOnItsDcCurrent()
+        {
+            // Without the electrode preconditioning and equilibration, which work the drop
+            // electrode (IME663).
+            var description = Run(DefaultSequences.SupportedSequences.ACVoltammetry, d =>
+            {
+                foreach (var sequence in CommandModel.CollectCommands<ExecCommandSequence>(d.ExecCommand).Where(c => c.Text == "Electrode preconditioning" || c.Text == "Equilibration").ToList())
+                    sequence.Parent.Commands.Remove(sequence);
+                var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
+                instrument.ProcedureDescriptions.Add(d);
+                Assert.DoesNotContain(instrument.Validate().ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
+            });
+
+            // From -1.2 V to 0.05 V in 5 mV steps, each its DC current E / R and, under 25 mV (rms) at
+            // 37 Hz, 25 uA AC.
+            var acv = CommandModel.CollectCommands<LanvaVan.Renteria.PulseMeasurement.FHACVoltammetry>(description.ExecCommand, null, null).Single();
+            var currents = (System.Collections.Generic.List<double>)acv.CommandParameters13["EI_0.Calcacvpulse0.Current"].Value;
+            Assert.Equal(251, acv.NrOfDataPoints);
+            Assert.Equal(Enumerable.Range(0, 251).Select(k => Math.Round((-1.2 + 0.005 * k) / 1000, 6)), currents.Select(i => Math.Round(i, 6)));
+            Assert.All((System.Collections.Generic.List<double>)acv.CommandParameters13["Calcacvpulse1.ZModulus"].Value, z => Assert.Equal(1000, z, 3));
+            Assert.All((System.Collections.Generic.List<double>)acv.CommandParameters13["Calcacvpulse1.Phase"].Value, p => Assert.Equal(0, p, 6));
+            Assert.All((System.Collections.Generic.List<double>)acv.CommandParameters13["Calcacvpulse1.IModulus"].Value, i => Assert.Equal(0.025 / 1000, i, 9));
         }
     }
 }
