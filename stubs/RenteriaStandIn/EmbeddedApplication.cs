@@ -105,6 +105,7 @@ namespace RenteriaStandIn
             AddEcdFunctions();
             AddEqcmFunctions();
             AddPx1000Functions();
+            AddAcPulseFunctions();
         }
 
         public int SerialNumber { get; private set; }
@@ -254,7 +255,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value) || GetIme663Value(o, index, ref value) || GetScan250Value(o, index, ref value) || GetBipotValue(o, index, ref value) || GetEcdValue(o, index, ref value) || GetEqcmValue(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value) || GetIme663Value(o, index, ref value) || GetScan250Value(o, index, ref value) || GetBipotValue(o, index, ref value) || GetEcdValue(o, index, ref value) || GetEqcmValue(o, index, ref value) || GetAcPulseValue(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {
