@@ -144,12 +144,17 @@ namespace RenteriaStandIn
                 double duration = level.DoubleValue(LevelDuration);
                 double interval = (uint)level.IntValue(LevelPolltime) * 1e-6;
                 EmbeddedObject monitor = Find(level.IntValue(LevelMonitor));
+                double sampled = 0;
                 if (monitor != null && monitor.Group == 12 && monitor.CreateFunction == MonitorAdc164Create && interval > 0)
                 {
                     int points = (int)Math.Floor(duration / interval + 1e-9);
-                    for (int i = 1; i <= points; i++)
+                    for (int i = 1; i <= points; i++, sampled += interval)
+                    {
+                        IntegrateCell(interval);
                         Monitor(monitor, time + i * interval);
+                    }
                 }
+                IntegrateCell(duration - sampled);
                 HighSpeedConvert(duration);
                 time += duration;
             }
@@ -182,7 +187,7 @@ namespace RenteriaStandIn
                 int count = (int)propertyBuffer.IntValue(BufferCount);
                 if ((count + 1) * size > buffer.Buffer.Length)
                     continue;
-                byte[] element = ElementOf(property, potential, current, (long)Math.Round(time * 1e6));
+                byte[] element = IntegratorElement(property, -1) ?? ElementOf(property, potential, current, (long)Math.Round(time * 1e6));
                 if (element != null)
                     Array.Copy(element, 0, buffer.Buffer, count * size, Math.Min(size, element.Length));
                 buffer.MarkWritten((count + 1) * size);

@@ -174,6 +174,7 @@ namespace RenteriaStandIn
                     words.MarkWritten(2 * i + 2);
                 }
             }
+            IntegratePoints(fh, setpoints, interval);
             EmbeddedObject collectionParameter = Parameter(fh, signalBuffersIndex);
             EmbeddedObject collection = collectionParameter == null ? null : Find((long)collectionParameter.DoubleValue(0));
             if (collection == null)
@@ -195,7 +196,7 @@ namespace RenteriaStandIn
                     double potential = 0, current = 0;
                     if (cellOn)
                         Respond(setpoints[i], out potential, out current);
-                    byte[] element = ElementOf(property, potential, current, (long)Math.Round(i * interval * 1e6));
+                    byte[] element = IntegratorElement(property, i) ?? ElementOf(property, potential, current, (long)Math.Round(i * interval * 1e6));
                     if (element != null)
                         Array.Copy(element, 0, buffer.Buffer, i * size, Math.Min(size, element.Length));
                 }

@@ -70,5 +70,23 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
         }
+
+        [Fact]
+        public void TheStandardChronoCoulometryIntegratesTheDummyCellsCurrentSinceTheIntegratorsReset()
+        {
+            var charges = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHLevel>(Run(DefaultSequences.SupportedSequences.ChronoCoul).ExecCommand, null, null)
+                .Select(level => (System.Collections.Generic.List<double>)level.CommandParameters13["Integrator_0.CalcIntegrator"].Value).ToList();
+
+            // Three levels of 5 s at 10 ms a point (0, 0.5, -0.5 V): no charge at 0 V, then
+            // Q = E t / 1 kOhm, then back down at -0.5 mA.
+            Assert.Equal(3, charges.Count);
+            Assert.All(charges, q => Assert.Equal(500, q.Count));
+            Assert.Equal(0, charges[0][499], 9);
+            for (int i = 0; i < 500; i += 50)
+            {
+                Assert.Equal(0.5 * i * 0.01 / 1000, charges[1][i], 8);
+                Assert.Equal(2.5e-3 - 0.5 * i * 0.01 / 1000, charges[2][i], 8);
+            }
+        }
     }
 }
