@@ -88,5 +88,23 @@ namespace Tests.Renteria
                 Assert.Equal(2.5e-3 - 0.5 * i * 0.01 / 1000, charges[2][i], 8);
             }
         }
+
+        [Fact]
+        public void TheCurrentIntegrationCvPlotsEachStepsIntegratedCurrentAgainstItsAppliedSetpoint()
+        {
+            var plot = CommandModel.CollectCommands<SignalSetCommand>(Run(DefaultSequences.SupportedSequences.CyclicCurrentInt).ExecCommand, null, null).Single();
+            var setpoints = (System.Collections.Generic.List<double>)plot.CommandParameters13["X"].Value;
+            var currents = (System.Collections.Generic.List<double>)plot.CommandParameters13["Y"].Value;
+
+            // The CV's applied setpoints (the plot's X) were calculated only while the command
+            // updater refreshed them during the run, so a CV done before that left them empty.
+            Assert.Equal(1641, setpoints.Count);
+            Assert.Equal(1641, currents.Count);
+            // On its 1 uA range the resistor stays in range up to 7.3 mV: each step's integrated
+            // current is E / 1 kOhm.
+            var inRange = Enumerable.Range(0, 1641).Where(k => Math.Abs(setpoints[k]) < 0.008).ToList();
+            Assert.NotEmpty(inRange);
+            Assert.All(inRange, k => Assert.Equal(setpoints[k] / 1000, currents[k], 8));
+        }
     }
 }

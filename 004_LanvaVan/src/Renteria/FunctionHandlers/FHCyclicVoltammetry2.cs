@@ -1335,7 +1335,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                     if (CalculatedSetpointBuffer != null)
                     {
-                        CalculatedSetpointBuffer.TrimBuffer();
+                        if (CalculatedSetpointBuffer.ValueAsArray.Count < CalculatedSetpointBuffer.ElementsAvailable)
+                            CalculatedSetpointBuffer.Calculate();
+                        else
+                            CalculatedSetpointBuffer.TrimBuffer();
                     }
                 }
 
