@@ -1,6 +1,6 @@
 // Stand-in for the modules fitted to the instrument beside its main module: which answer on the
 // ATS bus (the main instrument, the ADC750, the SCAN250, the BA, the EQCM and the pX1000, see Adc750.cs, Scan250.cs, BipotArray.cs, Eqcm.cs and PX1000.cs, with their EEPROMs), which the instrument EEPROM lists on its board (the FRA2,
-// see Fra.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current, the pX1000's pH and temperature). Each
+// see Fra.cs; the ECD, see Ecd.cs; the FI20, see I20.cs), and the ADC164 channels their signals are wired to (the FRA2's DC offsets, the BA's current, the pX1000's pH and temperature). Each
 // answers from the same dummy cell as the main module.
 using System;
 using System.Collections.Generic;
@@ -16,15 +16,16 @@ namespace RenteriaStandIn
         // Non-ATS module list of the instrument EEPROM: two bytes (major, minor) each, in the
         // order ADC164, analog bus, analog card, control amplifier, DAC164, digital bus, ECD, ECN,
         // FI20, FRA2, MUX, ...
-        private const int NonAtsFra2 = 9, NonAtsEcd = 6;
+        private const int NonAtsFra2 = 9, NonAtsEcd = 6, NonAtsFi20 = 8;
 
-        /// <summary>The modules on the board: an FRA2 of revision 8.1 (its offset DACs +-10 V) and
-        /// an ECD of revision 1.0 (see Ecd.cs).</summary>
+        /// <summary>The modules on the board: an FRA2 of revision 8.1 (its offset DACs +-10 V), an
+        /// ECD of revision 1.0 (see Ecd.cs) and an FI20 of revision 1.0 (its integrator, see I20.cs).</summary>
         private static void SetNonAtsModules(byte[] e, int offset)
         {
             e[offset + 2 * NonAtsFra2] = 8;
             e[offset + 2 * NonAtsFra2 + 1] = 1;
             e[offset + 2 * NonAtsEcd] = 1;
+            e[offset + 2 * NonAtsFi20] = 1;
         }
 
         // ADC164 channels beyond potential (0) and current (1): the FRA2's DC offsets of its

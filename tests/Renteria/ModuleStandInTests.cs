@@ -225,5 +225,41 @@ namespace Tests.Renteria
             Assert.All((System.Collections.Generic.List<double>)acv.CommandParameters13["Calcacvpulse1.Phase"].Value, p => Assert.Equal(0, p, 6));
             Assert.All((System.Collections.Generic.List<double>)acv.CommandParameters13["Calcacvpulse1.IModulus"].Value, i => Assert.Equal(0.025 / 1000, i, 9));
         }
+
+        [Fact]
+        public void TheStandardChronoCoulometryIntegratesTheDummyCellsCurrentSinceTheIntegratorsReset()
+        {
+            var charges = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHLevel>(Run(DefaultSequences.SupportedSequences.ChronoCoul).ExecCommand, null, null)
+                .Select(level => (System.Collections.Generic.List<double>)level.CommandParameters13["Integrator_0.CalcIntegrator"].Value).ToList();
+
+            // Three levels of 5 s at 10 ms a point (0, 0.5, -0.5 V): no charge at 0 V, then
+            // Q = E t / 1 kOhm, then back down at -0.5 mA.
+            Assert.Equal(3, charges.Count);
+            Assert.All(charges, q => Assert.Equal(500, q.Count));
+            Assert.Equal(0, charges[0][499], 9);
+            for (int i = 0; i < 500; i += 50)
+            {
+                Assert.Equal(0.5 * i * 0.01 / 1000, charges[1][i], 8);
+                Assert.Equal(2.5e-3 - 0.5 * i * 0.01 / 1000, charges[2][i], 8);
+            }
+        }
+
+        [Fact]
+        public void TheCurrentIntegrationCvPlotsEachStepsIntegratedCurrentAgainstItsAppliedSetpoint()
+        {
+            var plot = CommandModel.CollectCommands<SignalSetCommand>(Run(DefaultSequences.SupportedSequences.CyclicCurrentInt).ExecCommand, null, null).Single();
+            var setpoints = (System.Collections.Generic.List<double>)plot.CommandParameters13["X"].Value;
+            var currents = (System.Collections.Generic.List<double>)plot.CommandParameters13["Y"].Value;
+
+            // The CV's applied setpoints (the plot's X) were calculated only while the command
+            // updater refreshed them during the run, so a CV done before that left them empty.
+            Assert.Equal(1641, setpoints.Count);
+            Assert.Equal(1641, currents.Count);
+            // On its 1 uA range the resistor stays in range up to 7.3 mV: each step's integrated
+            // current is E / 1 kOhm.
+            var inRange = Enumerable.Range(0, 1641).Where(k => Math.Abs(setpoints[k]) < 0.008).ToList();
+            Assert.NotEmpty(inRange);
+            Assert.All(inRange, k => Assert.Equal(setpoints[k] / 1000, currents[k], 8));
+        }
     }
 }
