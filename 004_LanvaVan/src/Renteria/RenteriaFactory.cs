@@ -463,6 +463,10 @@ namespace LanvaVan.Renteria
             {
                 return new HF20(index);
             }
+            else if (module == RenteriaModule.IA)
+            {
+                return new HIA(index);
+            }
 
             // This exception is the signal CanCreateHRenteriaModule relies on to report
             // "unsupported".
