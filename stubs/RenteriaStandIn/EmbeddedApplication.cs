@@ -99,6 +99,7 @@ namespace RenteriaStandIn
             AddPulseFunctions();
             AddFra2Functions();
             AddAdc750Functions();
+            AddFra32mFunctions();
         }
 
         public int SerialNumber { get; private set; }
@@ -248,7 +249,7 @@ namespace RenteriaStandIn
             int rv;
             if (GetInstrumentValue(o, index, ref value, out rv))
                 return rv;
-            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value))
+            if (GetSequencerValue(o, index, ref value) || GetLevelValue(o, index, ref value) || GetPulseValue(o, index, ref value) || GetFra2Value(o, index, ref value) || GetAdc750Value(o, index, ref value) || GetFra32mValue(o, index, ref value))
                 return S_OK;
             if ((o.Handle == 0 || o.Handle == FrameworkHandle) && (index == AstFreeMemory || index == AstMaxAllocatable))
             {
@@ -280,7 +281,7 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
-            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value) && !SetPulseValue(o, index, value) && !SetFra2Value(o, index, value))
+            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value) && !SetPulseValue(o, index, value) && !SetFra2Value(o, index, value) && !SetFra32mValue(o, index, value))
                 SetAdc750Value(o, index, value);
             return S_OK;
         }

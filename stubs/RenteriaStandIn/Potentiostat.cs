@@ -40,7 +40,7 @@ namespace RenteriaStandIn
             e[13 + 2] = 0x07;
             e[13 + 3] = 0x04;
             e[13 + 4] = 0;
-            SetNonAtsModules(e, 13 + 5);
+            SetNonAtsModules(e, 13 + 5, serialNumber);
             SetChecksum(e);
             return e;
         }

@@ -15,16 +15,18 @@ namespace Tests.Renteria
     [Collection("Console")]
     public class ModuleStandInTests
     {
-        /// <summary>Connects the stand-in with the default setup, runs the standard procedure and gives its description.</summary>
-        private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence)
+        /// <summary>Connects the stand-in (at an address, with the default setup or as changed), runs the standard procedure and gives its description.</summary>
+        private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence, short address = 0, Action<LanvaVan.Renteria.RenteriaHardware.RenteriaModules> change = null)
         {
-            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
+            Environment.SetEnvironmentVariable("RENTERIA_STANDIN", (address + 1).ToString());
             TheRenteria defaultInstance = TheRenteria.DefaultInstance;
             var instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(
-                new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = 0 })));
+                new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = address })));
             // A setup file of its own: the all-users one is written once, by whichever build connects first.
             string setup = System.IO.Path.GetTempFileName();
-            LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource().Save(setup, true);
+            var modules = LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource();
+            change?.Invoke(modules);
+            modules.Save(setup, true);
             instrument.HardwareSetupFile = setup;
             instrument.Connect();
             try
@@ -69,6 +71,27 @@ namespace Tests.Renteria
                 Assert.Equal(levels[k], potential[1000 * k + 500], 2);
                 Assert.Equal(levels[k] / 1000 / 1e-3, current[1000 * k + 500], 2);
             }
+        }
+
+        [Fact]
+        public void TheEfmOnTheSecondInstrumentsFra32mGivesTheDummyCellsCurrentAtItsTwoFrequenciesAndNoHarmonics()
+        {
+            // The second instrument has the FRA32M in place of the FRA2 (its setup as the automatic
+            // configuration makes it).
+            var efm = CommandModel.CollectCommands<EfmMeasurement>(Run(DefaultSequences.SupportedSequences.EfmMeasurement, 1, modules =>
+            {
+                modules.FindRenteriaModule(RenteriaModule.FRA2, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(false) { Override = true };
+                modules.FindRenteriaModule(RenteriaModule.IA, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(true) { Override = true };
+            }).ExecCommand, null, null).Single();
+
+            // 0.1 Hz base, 0.2 and 0.5 Hz applied at 10 mV each on 1 kOhm: 10 uA (1 cm2) there,
+            // nothing but the ADC's rounding at the harmonics and intermodulation frequencies.
+            var density = efm.RawFrequencies.Zip(efm.CurrentDensity, (f, j) => (f, j)).ToDictionary(p => Math.Round(p.f, 3), p => p.j);
+            Assert.Equal(1e-5, density[0.2], 7);
+            Assert.Equal(1e-5, density[0.5], 7);
+            Assert.All(new[] { 0.3, 0.4, 0.7, 1.0 }, f => Assert.True(density[f] < 1e-8));
+            // The program's analysis finds the resistor as the polarization resistance.
+            Assert.Equal(1000, efm.PolarizationResistance, 0);
         }
     }
 }
