@@ -6,7 +6,8 @@
 // the DSG frequency; a tenth of the DSG amplitude is the AC setpoint): channel 1 the current
 // follower output (the AC current over the current range), channel 2 the cell's AC potential, each
 // at its gain over its attenuator as ADC counts (8192 a volt, inverted), over the cycles of the
-// DSG frequency in the averaged data, with their minimum, maximum and mean. Command memory
+// DSG frequency in the averaged data, with their minimum, maximum and mean, and its DC levels (the
+// cell's current over the range, its potential). Command memory
 // streams read back the averaged data, their discrete Fourier transform (the whole half spectrum,
 // or DC and the DSG's frequencies) and the EEPROM.
 using System;
@@ -76,7 +77,12 @@ namespace RenteriaStandIn
                 else if (index == IaEepromChecksum)
                     value = Pad(BitConverter.GetBytes((int)Crc16(_iaEeprom, BitConverter.ToInt32(value, 4), BitConverter.ToInt32(value, 0))));
                 else if (index == IaAdcBias1 || index == IaAdcBias2)
-                    value = BitConverter.GetBytes(0.0); // no DC on the cell's AC channels: the setpoint is the OCP
+                {
+                    // The DC level of a channel: the cell's current over the range, or its potential.
+                    double potential, current;
+                    CellState(out potential, out current);
+                    value = BitConverter.GetBytes(index == IaAdcBias1 ? current / CurrentRangeAmpere() : potential);
+                }
                 else if ((index == IaAttenuator1 || index == IaAttenuator2) && !o.Values.ContainsKey(index))
                     value = Pad(BitConverter.GetBytes(1));
                 else if (index >= IaRawStatistics && index < IaAveragedStatistics + 6)
@@ -203,7 +209,7 @@ namespace RenteriaStandIn
             for (int i = 0; i < count; i++)
             {
                 if (command == IaEepromRead)
-                    values[0][i] = BitConverter.ToSingle(BitConverter.GetBytes((int)_iaEeprom[i & 0x1FFF]), 0);
+                    values[0][i] = BitConverter.ToSingle(BitConverter.GetBytes((int)_iaEeprom[i & 0x1FFF]), 0); // an int32 a byte
                 else if (command == IaAveragedChannel1 || command == IaAveragedChannel2)
                     values[0][i] = i < data.Length ? data[i] : 0;
                 else
