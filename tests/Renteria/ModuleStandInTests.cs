@@ -76,12 +76,14 @@ namespace Tests.Renteria
         [Fact]
         public void TheEfmOnTheSecondInstrumentsFra32mGivesTheDummyCellsCurrentAtItsTwoFrequenciesAndNoHarmonics()
         {
-            // The second instrument has the FRA32M in place of the FRA2 (its setup as the automatic
-            // configuration makes it).
+            // The second instrument's setup has its FRA32M in place of the FRA2 (one module for the role Fra).
             var efm = CommandModel.CollectCommands<EfmMeasurement>(Run(DefaultSequences.SupportedSequences.EfmMeasurement, 1, modules =>
             {
                 modules.FindRenteriaModule(RenteriaModule.FRA2, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(false) { Override = true };
-                modules.FindRenteriaModule(RenteriaModule.IA, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(true) { Override = true };
+                modules.AddModule(new LanvaVan.Renteria.RenteriaHardware.RenteriaModuleProperties
+                {
+                    ItemRole = "Fra", RenteriaModuleString = "IA", Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(true) { Override = true }
+                });
             }).ExecCommand, null, null).Single();
 
             // 0.1 Hz base, 0.2 and 0.5 Hz applied at 10 mV each on 1 kOhm: 10 uA (1 cm2) there,
