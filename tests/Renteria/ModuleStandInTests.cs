@@ -101,6 +101,8 @@ namespace Tests.Renteria
             var potential = (System.Collections.Generic.List<double>)adc164.CommandParameters13["EI_0.CalcPotential"].Value;
             var current = (System.Collections.Generic.List<double>)adc164.CommandParameters13["EI_0.CalcCurrent"].Value;
             Assert.Equal(2049, potential.Count);
+            // Its sampler has WE(1)'s raw potential, so it keeps its scan numbers.
+            Assert.True(adc164.CommandParameters13.Contains("ScanNumber"));
             for (int i = 0; i < potential.Count; i += 50)
             {
                 Assert.Equal(path(0.1 * time[i]), potential[i], 0.001);
