@@ -138,5 +138,18 @@ namespace Tests.Renteria
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void TheDioTakesThePulseOptionsPortWritesWhateverTheirName()
+        {
+            // The shutter control's writes (named "WriteByte", not "P1.A:Write") were left out of
+            // the values the option sends to the instrument, so only its wait reached it.
+            var shutter = new LanvaVan.Renteria.Options.HOptionShutterControl(new HDio()) { ShutterOpen = true };
+
+            var sent = GetSetValue.GetSetValuesSupportedByTarget(shutter.GetSetValues).ToList();
+
+            Assert.Equal(3, sent.Count);
+            Assert.Equal(new byte[] { 2, 2 }, sent.OfType<GetSetValueDioByte>().Select(v => v.ValueT));
+        }
     }
 }

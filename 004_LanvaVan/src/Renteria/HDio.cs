@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using LanvaVan.Renteria.Apk;
 
@@ -172,6 +173,18 @@ namespace LanvaVan.Renteria
 			}
 
 			/// <summary>
+			/// A port value is supported by its connector, port and function, whatever its name (the
+			/// pulse options name their writes "WriteByte").
+			/// </summary>
+			public override bool SupportsValue(GetSetValue gsv)
+			{
+				GetSetValueDioByte dioByte = gsv as GetSetValueDioByte;
+				if (dioByte == null || !Equals(gsv.Target, HDio))
+					return base.SupportsValue(gsv);
+				return HDio.SupportedValues().Contains(Tuple.Create(dioByte.ConnectorName, dioByte.PortName, dioByte.Function));
+			}
+
+			/// <summary>
 			/// Directions are applied before the values written to the ports.
 			/// </summary>
 			public override int GetExecutionRanking(GetSetValue gsv)
@@ -245,6 +258,11 @@ namespace LanvaVan.Renteria
 			_connectorName = connector;
 			_portName = port;
 			_function = function & 0x0F;
+		}
+
+		internal int Function
+		{
+			get { return _function; }
 		}
 
 		public DioGroup ConnectorName
