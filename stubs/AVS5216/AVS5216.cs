@@ -3,7 +3,11 @@
 // number, a pixel count, a rising wavelength table, version strings, a stored device name and a
 // detector type. A measurement produces one smooth spectrum per scan once the scan's time (the
 // integration time times the number of averages) has passed; the stand-in has no trigger input, so
-// every trigger mode starts at once. It posts no window messages.
+// every trigger mode starts at once. It posts no window messages. The light reaching it passes the
+// light source's shutter, wired to the instrument's DIO connector P1 (port A, bit 1, open while
+// high): while the instrument's stand-in in the same process holds that line low (see
+// stubs/RenteriaStandIn/SpectrometerLines.cs) a measurement sees only the dark offset; with no
+// instrument writing it the light passes.
 namespace RalraLio.Welderen
 {
     using System;
@@ -111,6 +115,7 @@ namespace RalraLio.Welderen
             public Stopwatch Clock = new Stopwatch();
             public short NrOfScans;
             public long ScansRead;
+            public bool Dark;
 
             public Spectrometer(string serialNumber, string storedName, SENS_TYPE sensor, int pixels, double lambda0, double lambda1, double lambda2)
             {
@@ -144,12 +149,13 @@ namespace RalraLio.Welderen
             }
 
             /// <summary>
-            /// Counts at a wavelength: a dark offset and a broad peak, the whole within the ADC range.
+            /// Counts at a wavelength: a dark offset and, unless the shutter was closed, a broad
+            /// peak, the whole within the ADC range.
             /// </summary>
             public double Counts(double lambda)
             {
                 double fullScale = HighResAdc ? 65535d : 16383d;
-                double peak = Math.Exp(-Math.Pow((lambda - 560d) / 150d, 2d));
+                double peak = Dark ? 0d : Math.Exp(-Math.Pow((lambda - 560d) / 150d, 2d));
                 return 0.02d * fullScale + 0.7d * fullScale * peak;
             }
         }
@@ -359,6 +365,8 @@ namespace RalraLio.Welderen
             }
             spectrometer.NrOfScans = a_Nmsr;
             spectrometer.ScansRead = 0;
+            object shutterLine = AppDomain.CurrentDomain.GetData("RenteriaStandIn.DioP1PortA");
+            spectrometer.Dark = shutterLine is byte && ((byte)shutterLine & 2) == 0;
             spectrometer.Clock.Restart();
             return SUCCESS;
         }

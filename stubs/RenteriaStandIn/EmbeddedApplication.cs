@@ -289,7 +289,7 @@ namespace RenteriaStandIn
             int rv;
             if (SetInstrumentValue(o, index, value, out rv))
                 return rv;
-            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value) && !SetPulseValue(o, index, value) && !SetFra2Value(o, index, value) && !SetAdc750Value(o, index, value) && !SetIme663Value(o, index, value) && !SetScan250Value(o, index, value) && !SetEcdValue(o, index, value) && !SetI20Value(o, index, value) && !SetFra32mValue(o, index, value))
+            if (!SetSequencerValue(o, index, value) && !SetLevelValue(o, index, value) && !SetPulseValue(o, index, value) && !SetFra2Value(o, index, value) && !SetAdc750Value(o, index, value) && !SetIme663Value(o, index, value) && !SetScan250Value(o, index, value) && !SetEcdValue(o, index, value) && !SetI20Value(o, index, value) && !SetFra32mValue(o, index, value) && !SetDioLineValue(o, index, value))
                 SetOptionValue(o, index, value);
             return S_OK;
         }

@@ -2,7 +2,8 @@
 // list) acts before each sample with the options advised on its action, each in turn: an automatic
 // current ranging keeps the EI's current range, between its highest and lowest range, on the
 // range that holds the dummy cell's current; a get/set values option sets its list of get/set
-// values (the sampled DC's new drop).
+// values (the sampled DC's new drop). An option the host executes acts at once (the spectrometer's
+// shutter control).
 using System;
 
 namespace RenteriaStandIn
@@ -14,12 +15,14 @@ namespace RenteriaStandIn
         // added); the ranging's parameters: its highest and lowest current range; the get/set
         // values' list (value 20).
         private const short OptionListCreate = 1, OptionAutomaticCurrentRangingCreate = 11, OptionGetSetValuesCreate = 9;
-        private const int OptionAdviceOnAction = 2, OptionGetSetValueList = 20;
+        private const int OptionAdviceOnAction = 2, OptionExecute = 4, OptionGetSetValueList = 20;
         private const int AcrHighest = 0, AcrLowest = 1;
 
         /// <summary>An option advised on another's action is added to the options it acts with.</summary>
         private bool SetOptionValue(EmbeddedObject o, int index, byte[] value)
         {
+            if (o.Group == 19 && index == OptionExecute)
+                ActOption(o);
             if (o.Group != 19 || index != OptionAdviceOnAction)
                 return false;
             o.Items.Add(BitConverter.ToInt32(value, 0));

@@ -286,5 +286,28 @@ namespace Tests.Renteria
             // The program's analysis finds the resistor as the polarization resistance.
             Assert.Equal(1000, efm.PolarizationResistance, 0);
         }
+
+        [Fact]
+        public void TheSpectroelectrochemistryTakesItsDarkSpectrumBehindTheClosedShutterAndSweepsTheDummyCell()
+        {
+            var description = Run(DefaultSequences.SupportedSequences.SpectroElectrochemistry);
+
+            // The shutter control closes the light source's shutter (DIO P1, port A, bit 1) for the
+            // dark spectrum and opens it for the reference: 200 to 800 nm, the spectrometer's dark
+            // offset alone, then its lamp.
+            var spectra = CommandModel.CollectCommands<LanvaVan.Shared.Commands.ExecCommandSpectroSingleShot>(description.ExecCommand, null, null);
+            Assert.Equal(spectra[0].Lambda, spectra[1].Lambda);
+            Assert.InRange(spectra[0].Lambda.Min(), 200, 201);
+            Assert.InRange(spectra[0].Lambda.Max(), 799, 800);
+            Assert.All(spectra[0].Values, v => Assert.Equal(spectra[0].Values[0], v));
+            Assert.True(spectra[1].Values.Max() > 10 * spectra[0].Values[0]);
+            // The sweep from 0 to 1 V: I = E / 1 kOhm.
+            var sweep = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHLinearSweep>(description.ExecCommand, null, null).Single();
+            var potential = (System.Collections.Generic.List<double>)sweep.CommandParameters13["EI_0.CalcPotential"].Value;
+            var current = (System.Collections.Generic.List<double>)sweep.CommandParameters13["EI_0.CalcCurrent"].Value;
+            Assert.Equal(411, potential.Count);
+            Assert.Equal(1, potential.Max(), 2);
+            Assert.All(Enumerable.Range(0, potential.Count), k => Assert.Equal(potential[k] / 1000, current[k], 1e-7));
+        }
     }
 }
