@@ -62,14 +62,9 @@ namespace RenteriaStandIn
         {
             if (IsLevel(o))
             {
-                if (index == HandlerCommandState)
-                    value = Pad(BitConverter.GetBytes(o.Values.ContainsKey(-HandlerCommandState) ? CommandStateEmbeddedDone : 0));
-                else if (index == HandlerIsExecuting || index == LevelNrOfTimestamps || index == LevelTimestampPointer)
-                    value = new byte[8];
-                else if (index == LevelRelease)
-                    Release(o.Handle);
-                else
-                    return false;
+                if (index != LevelNrOfTimestamps && index != LevelTimestampPointer)
+                    return GetRunStateValue(o, index, ref value);
+                value = new byte[8];
                 return true;
             }
             if (IsMonitor(o))
@@ -81,6 +76,21 @@ namespace RenteriaStandIn
                 return true;
             }
             return false;
+        }
+
+        /// <summary>An embedded object run as a function handler: its command state (done once run),
+        /// not executing, its release.</summary>
+        private bool GetRunStateValue(EmbeddedObject o, int index, ref byte[] value)
+        {
+            if (index == HandlerCommandState)
+                value = Pad(BitConverter.GetBytes(o.Values.ContainsKey(-HandlerCommandState) ? CommandStateEmbeddedDone : 0));
+            else if (index == HandlerIsExecuting)
+                value = new byte[8];
+            else if (index == LevelRelease)
+                Release(o.Handle);
+            else
+                return false;
+            return true;
         }
 
         private bool SetLevelValue(EmbeddedObject o, int index, byte[] value)

@@ -71,17 +71,7 @@ namespace RenteriaStandIn
         /// <summary>A linear scan's command state (done once run) and release.</summary>
         private bool GetScan250Value(EmbeddedObject o, int index, ref byte[] value)
         {
-            if (!IsLinearScan(o))
-                return false;
-            if (index == HandlerCommandState)
-                value = Pad(BitConverter.GetBytes(o.Values.ContainsKey(-HandlerCommandState) ? CommandStateEmbeddedDone : 0));
-            else if (index == HandlerIsExecuting)
-                value = new byte[8];
-            else if (index == LevelRelease)
-                Release(o.Handle);
-            else
-                return false;
-            return true;
+            return IsLinearScan(o) && GetRunStateValue(o, index, ref value);
         }
 
         /// <summary>A settings list applied to the scan generator.</summary>
