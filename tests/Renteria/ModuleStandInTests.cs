@@ -15,20 +15,27 @@ namespace Tests.Renteria
     [Collection("Console")]
     public class ModuleStandInTests
     {
-        /// <summary>Connects the stand-in (at an address, with the default setup or as changed), runs the standard procedure (as changed) and gives its description.</summary>
+        /// <summary>Connects the stand-in (at an address, with the setup its automatic configuration wrote or as changed), runs the standard procedure (as changed) and gives its description.</summary>
         private static ProcedureDescription Run(DefaultSequences.SupportedSequences sequence, Action<ProcedureDescription> change = null, short address = 0, Action<LanvaVan.Renteria.RenteriaHardware.RenteriaModules> changeSetup = null)
         {
             Environment.SetEnvironmentVariable("RENTERIA_STANDIN", (address + 1).ToString());
             TheRenteria defaultInstance = TheRenteria.DefaultInstance;
             var instrument = new LanvaVan.Renteria.Sdk.Instrument(new LanvaVan.Renteria.Sdk.RenteriaConnection(
                 new RenteriaConnection(new RenteriaConnectionInfo { Driver = UsbDriverType.WINUSB, Address = address })));
-            // A setup file of its own: the all-users one is written once, by whichever build connects first.
-            string setup = System.IO.Path.GetTempFileName();
-            var modules = LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource();
-            changeSetup?.Invoke(modules);
-            modules.Save(setup, true);
-            instrument.HardwareSetupFile = setup;
+            // The setup the automatic configuration wrote; a module it cannot detect is ticked in a
+            // copy of it, and the instrument reconnected, as after the hardware setup's OK.
             instrument.Connect();
+            string setup = null;
+            if (changeSetup != null)
+            {
+                setup = System.IO.Path.GetTempFileName();
+                var modules = RenteriaFactory.LoadDefaultRenteriaModuleData(instrument.HardwareSetupFile);
+                changeSetup(modules);
+                modules.Save(setup, true);
+                instrument.Disconnect();
+                instrument.HardwareSetupFile = setup;
+                instrument.Connect();
+            }
             try
             {
                 var viewData = LanvaVan.Renteria.Sdk.ViewDataLoader.Instance;
@@ -41,9 +48,14 @@ namespace Tests.Renteria
             {
                 instrument.Disconnect();
                 TheRenteria.DefaultInstance = defaultInstance;
-                System.IO.File.Delete(setup);
+                if (setup != null)
+                    System.IO.File.Delete(setup);
             }
         }
+
+        /// <summary>Ticks the drop electrode (IME663), which the automatic configuration does not probe on the DIO bus.</summary>
+        private static readonly Action<LanvaVan.Renteria.RenteriaHardware.RenteriaModules> DropElectrode = modules =>
+            modules.FindRenteriaModule(RenteriaModule.IME663, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(true) { Override = true };
 
         [Fact]
         public void TheStandardImpedanceMeasuresTheDummyCellsOneKiloOhmAtPhaseZeroOverTheScan()
@@ -77,7 +89,7 @@ namespace Tests.Renteria
         [Fact]
         public void TheStandardSampledDCPolarographyRunsWithItsDropElectrodeAndGivesTheDummyCellsCurrentAtEachStep()
         {
-            var sampledDC = CommandModel.CollectCommands<LanvaVan.Renteria.PulseMeasurement.SampledDC>(Run(DefaultSequences.SupportedSequences.SampledDCPolarography).ExecCommand, null, null).Single();
+            var sampledDC = CommandModel.CollectCommands<LanvaVan.Renteria.PulseMeasurement.SampledDC>(Run(DefaultSequences.SupportedSequences.SampledDCPolarography, null, 0, DropElectrode).ExecCommand, null, null).Single();
             var potentials = (System.Collections.Generic.IList<double>)sampledDC.CommandParameters13["CalcSetpointApplied"].Value;
             var currents = (System.Collections.Generic.IList<double>)sampledDC.CommandParameters13["EI_0.CalcCurrent"].Value;
 
@@ -217,7 +229,7 @@ namespace Tests.Renteria
                 var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
                 instrument.ProcedureDescriptions.Add(d);
                 Assert.DoesNotContain(instrument.Validate().ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
-            });
+            }, 0, DropElectrode);
 
             // From -1.2 V to 0.05 V in 5 mV steps, each its DC current E / R and, under 25 mV (rms) at
             // 37 Hz, 25 uA AC.
@@ -269,15 +281,9 @@ namespace Tests.Renteria
         [Fact]
         public void TheEfmOnTheSecondInstrumentsFra32mGivesTheDummyCellsCurrentAtItsTwoFrequenciesAndNoHarmonics()
         {
-            // The second instrument's setup has its FRA32M in place of the FRA2 (one module for the role Fra).
-            var efm = CommandModel.CollectCommands<EfmMeasurement>(Run(DefaultSequences.SupportedSequences.EfmMeasurement, null, 1, modules =>
-            {
-                modules.FindRenteriaModule(RenteriaModule.FRA2, 0).Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(false) { Override = true };
-                modules.AddModule(new LanvaVan.Renteria.RenteriaHardware.RenteriaModuleProperties
-                {
-                    ItemRole = "Fra", RenteriaModuleString = "IA", Available = new LanvaVan.Renteria.RenteriaHardware.BooleanSpecValue(true) { Override = true }
-                });
-            }).ExecCommand, null, null).Single();
+            // The second instrument has its FRA32M in place of the FRA2 (one module for the role Fra),
+            // which the automatic configuration finds on the ATS bus.
+            var efm = CommandModel.CollectCommands<EfmMeasurement>(Run(DefaultSequences.SupportedSequences.EfmMeasurement, null, 1).ExecCommand, null, null).Single();
 
             // 0.1 Hz base, 0.2 and 0.5 Hz applied at 10 mV each on 1 kOhm: 10 uA (1 cm2) there,
             // nothing but the ADC's rounding at the harmonics and intermodulation frequencies.

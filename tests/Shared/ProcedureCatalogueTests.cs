@@ -134,10 +134,10 @@ namespace Tests.Shared
             TheRenteria defaultInstance = TheRenteria.DefaultInstance;
             try
             {
-                // The default setup's scan generator (SCAN250), no bipotentiostat, no drop electrode.
+                // The default setup with the scan generator (SCAN250) and the ADC750 ticked: no bipotentiostat, no drop electrode.
                 var modules = LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource();
-                modules.FindRenteriaModule(RenteriaModule.BA, 0).Available.BoolValue = false;
-                modules.FindRenteriaModule(RenteriaModule.IME663, 0).Available.BoolValue = false;
+                modules.FindRenteriaModule(RenteriaModule.SCAN250, 0).Available.BoolValue = true;
+                modules.FindRenteriaModule(RenteriaModule.ADC750, 0).Available.BoolValue = true;
                 TheRenteria.DefaultInstance = null;
                 TheRenteria.DefaultInstance.RegisterInstrument(RenteriaFactory.CreateInstrument(modules));
                 var profile = new LanvaVan.Shared.Profiles.HardwareProfile();
