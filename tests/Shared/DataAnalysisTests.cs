@@ -86,7 +86,7 @@ namespace Tests.Shared
             (ContextMenuStrip)typeof(DataPresentation).GetMethod("CreateContextMenu", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(CommandData) }, null)
                 .Invoke(screen, new object[] { data });
 
-        private static ToolStripItem FindItem(ToolStripItemCollection items, Func<ToolStripItem, bool> match) =>
+        internal static ToolStripItem FindItem(ToolStripItemCollection items, Func<ToolStripItem, bool> match) =>
             items.Cast<ToolStripItem>().FirstOrDefault(match)
             ?? items.OfType<ToolStripMenuItem>().Select(i => FindItem(i.DropDownItems, match)).FirstOrDefault(i => i != null);
 

@@ -2,8 +2,13 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using LanvaVan;
 using LanvaVan.Shared;
 using LanvaVan.Shared.DataPresentation;
+using LanvaVan.Shared.DataPresentation.Expressions;
+using LanvaVan.Shared.FilterAndSelect;
+using LanvaVan.Shared.FilterAndSelect.Filters;
+using LanvaVan.Utils.Sequencer;
 using Xunit;
 
 namespace Tests.Shared
@@ -17,6 +22,47 @@ namespace Tests.Shared
 
         private static T Find<T>(Control parent) where T : Control =>
             parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+
+        private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+        private static void Raise(Control control, string method, EventArgs e) =>
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+
+        /// <summary>Opens the dialog T by open and does the job on it once its modal loop shows it.</summary>
+        private static void InDialog<T>(Action open, Action<T> job) where T : Form
+        {
+            bool shown = false;
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo failure = null;
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                Application.Idle -= idle;
+                shown = true;
+                try
+                {
+                    job(dialog);
+                }
+                catch (Exception ex)
+                {
+                    failure = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex);
+                    dialog.Close();
+                }
+            };
+            Application.Idle += idle;
+            try
+            {
+                open();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+            failure?.Throw();
+            Assert.True(shown);
+        }
 
         [Fact]
         public void ANoxDataFileOpensWithItsPointsInTheDataGridAndThePlot()
@@ -36,6 +82,63 @@ namespace Tests.Shared
                 Assert.Equal(new[] { 1e-6, 2e-6, 3e-6 }, dataset.Y.Values);
                 Assert.Equal(3, Find<DataGridView>(screen.DataDisplayControl).RowCount);
             });
+        }
+
+        [Fact]
+        public void ACalculatedSignalAddedFromAPlotIsComputedAndPlotted()
+        {
+            DataAnalysisTests.WithResult(new[] { 0.1, 0.2, 0.3 }, new[] { 1e-6, 2e-6, 3e-6 }, (screen, plotData, plotNode) =>
+            {
+                // A click on the plot's node (its WPF popup fails where WPF is missing).
+                Record.Exception(() => Raise(screen.CommandDataTreeView, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, plotNode.Bounds.X + 1, plotNode.Bounds.Y + 1, 0)));
+                // The calculated signals' Add... opens the expression editor: E2 = E * 2, its E
+                // linked (a double-click) to the result's potential.
+                var add = Find<ExpressionColumnEditor>(screen.DataDisplayControl).Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First();
+                InDialog<MathParserEditorEnhanced>(add.PerformClick, editor =>
+                {
+                    editor.DestinationName = "E2";
+                    editor.Expression = "E*2";
+                    Raise(Find<TextBox>(editor, "txtExpression"), "OnLeave", EventArgs.Empty);
+                    Find<ListBox>(editor, "listBoxParameters").SelectedItem = "E";
+                    var signals = Find<TreeView>(editor, "treeSignals");
+                    signals.SelectedNode = signals.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Calc potential");
+                    Raise(signals, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+                    Find<Button>(editor, "cmdOK").PerformClick();
+                });
+
+                // The plot's Y takes the new signal from its node's menu.
+                var yNode = plotNode.Nodes.OfType<ParameterDataTreeNode>().Single(n => n.Text.StartsWith("Y = "));
+                screen.CommandDataTreeView.SelectedNode = yNode;
+                var menu = (ContextMenuStrip)typeof(DataPresentation).GetMethod("CreateContextMenu", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(CommandParameterData) }, null)
+                    .Invoke(screen, new object[] { yNode.ParameterData });
+                DataAnalysisTests.FindItem(menu.Items, i => i.Text == "E2").PerformClick();
+                Application.DoEvents();
+
+                Assert.Equal(new[] { 0.2, 0.4, 0.6 }, screen.DataDisplayControl.Plot2D.Datasets[0].Y.Values.Cast<double>().Select(v => Math.Round(v, 12)));
+            });
+        }
+
+        [Fact]
+        public void TheBuildSignalActionAddsTheSignalBuilderItsDialogSetsUp()
+        {
+            var reader = (IExecCommand)LanvaVan.Shared.ProcedureEditor.DefaultCommandFactory.DefaultFromFactory("MathSignalReader");
+            new ExtendedSequence().Commands.Add(reader);
+            var filter = new CommandTypeFilter("Math signal reader", reader.GetType());
+            SignalBuilderCommand added = null;
+
+            // As the contextual actions popup's build-signal button: a filter chosen (as a
+            // double-click in the dialog's tree chooses it), two levels up, OK.
+            InDialog<SignalBuilderDialog>(() => added = (SignalBuilderCommand)typeof(SignalBuilderDialog).Assembly
+                .GetType("LanvaVan.Shared.ContextualActions.ContextualActions").GetMethod("AddBuildSignal").Invoke(null, new object[] { reader }), dialog =>
+            {
+                dialog.Filter = filter;
+                dialog.SearchDepth = 2;
+                Find<Button>(dialog, "cmdOK").PerformClick();
+            });
+
+            Assert.Same(added, reader.Commands.OfType<SignalBuilderCommand>().Single());
+            Assert.Same(filter, added.Filter);
+            Assert.Equal(2, added.SearchDepth);
         }
     }
 }

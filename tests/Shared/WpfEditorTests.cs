@@ -113,5 +113,18 @@ namespace Tests.Shared
             Assert.Equal(8, loaded.Count);
             Assert.Empty(loaded.Except(Shared.GetManifestResourceNames()));
         }
+
+        [Fact]
+        public void TheImagesTheCircuitEditorsMenusLoadAreEmbedded()
+        {
+            // The circuit editor's drawing is a WPF control in its form, so the form does not open
+            // without WPF; its designer's resources are read as the form reads them.
+            var keys = Regex.Matches(File.ReadAllText(SourceOf("Analysis/EquivalentCircuitEditor/CircuitEditorForm.Designer.cs")), @"resources\.GetObject\(""([^""]+)""\)")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(LanvaVan.Shared.Analysis.EquivalentCircuitEditor.CircuitEditorForm));
+
+            Assert.Equal(4, keys.Count);
+            Assert.All(keys, key => Assert.IsAssignableFrom<System.Drawing.Image>(resources.GetObject(key)));
+        }
     }
 }
