@@ -148,7 +148,11 @@ namespace Infralution.Controls.VirtualTree
             }
             MemberInfo member = FindMember(item.GetType(), name);
             if (member is PropertyInfo)
+            {
                 cellData.Value = ((PropertyInfo)member).GetValue(item, null);
+                // The property's type editor (its Editor attribute, else its type's) edits the cell.
+                cellData.TypeEditor = System.ComponentModel.TypeDescriptor.GetProperties(item)[name]?.GetEditor(typeof(System.Drawing.Design.UITypeEditor)) as System.Drawing.Design.UITypeEditor;
+            }
             else if (member is FieldInfo)
                 cellData.Value = ((FieldInfo)member).GetValue(item);
         }

@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Infralution.Controls.VirtualTree;
 using LanvaVan;
+using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.Shared;
 using LanvaVan.Shared.DataPresentation;
 using LanvaVan.Shared.DataPresentation.Expressions;
@@ -139,6 +141,37 @@ namespace Tests.Shared
             Assert.Same(added, reader.Commands.OfType<SignalBuilderCommand>().Single());
             Assert.Same(filter, added.Filter);
             Assert.Equal(2, added.SearchDepth);
+        }
+
+        [Fact]
+        public void TheSegmentEditorOfASelectorInTheBuildSignalDialogSetsItsIndices()
+        {
+            var selector = new IndexedCommandParameterSegmentSelector("Calc potential", "CalcPotential") { Segment = new IndexedCommandParameterSegment { StartIndex = 1, EndIndex = 1 } };
+            var filter = new CommandTypeFilter("Math signal reader", typeof(MathSignalReader));
+            filter.Selectors.Add(selector);
+            using (var dialog = new SignalBuilderDialog { Filter = filter })
+            {
+                dialog.Show();
+                Application.DoEvents();
+                var tree = Find<VirtualTree>(dialog, "filterSetupControl");
+                var cell = (CellWidget)typeof(VirtualTree).GetMethod("GetCellWidget", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(tree, new object[] { tree.FindRow(selector), tree.Columns[1] });
+                cell.StartEdit();
+
+                // The segment cell's editor button opens the segment editor: from 2 to 5.
+                InDialog<SegmentEditorDialog>(() => Raise(cell.EditorControl.Controls.OfType<Button>().Single(), "OnClick", EventArgs.Empty), editor =>
+                {
+                    Find<RadioButton>(editor, "radioSegment").PerformClick();
+                    Find<TextBox>(editor, "txtFrom").Text = "2";
+                    Raise(Find<TextBox>(editor, "txtFrom"), "OnValidated", EventArgs.Empty);
+                    Find<TextBox>(editor, "txtTo").Text = "5";
+                    Raise(Find<TextBox>(editor, "txtTo"), "OnValidated", EventArgs.Empty);
+                    Find<Button>(editor, "cmdOK").PerformClick();
+                });
+                tree.CompleteEdit();
+
+                Assert.Equal("2 5", selector.Segment.StartIndex + " " + selector.Segment.EndIndex);
+            }
         }
     }
 }
