@@ -316,8 +316,8 @@ namespace LanvaVan.Shared
             this.checkBoxFull.Text = "Full";
             this.checkBoxFull.UseVisualStyleBackColor = true;
             this.checkBoxFull.CheckedChanged += new System.EventHandler(this.checkBoxFull_CheckedChanged);
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.ClientSize = new System.Drawing.Size(620, 602);
+            // The base's scale dimensions and client size are not set again: Mono scales every control
+            // anew at each such setting, so the base's OK and Cancel fell outside the window.
             this.Controls.Add(this.checkBoxFull);
             this.Controls.Add(this.treeSignals);
             this.Controls.Add(this.labelTableColumns);
