@@ -995,7 +995,9 @@ namespace LanvaVan.Shared.DataPresentation
         private void CommandParameterData_ContextMenuClick(object sender, EventArgs e)
         {
             ToolStripSplitButton splitButton = sender as ToolStripSplitButton;
-            if (splitButton == null || splitButton.ButtonSelected)
+            // A click on the arrow opens the apply choices; a click on the signal links it (Mono
+            // raises the click while the menu still shows the button selected).
+            if (splitButton == null || splitButton.DropDownButtonPressed)
                 return;
 
             SignalCommandParameter parameter = (_dataTreeView.SelectedNode as ParameterDataTreeNode).ParameterData.Parameter as SignalCommandParameter;
