@@ -153,7 +153,7 @@ public static partial class DefaultCommandFactory
 		SafeLinkTo(plot4, "Y", windower, destImag);
 		SafeLinkTo(plot4, "Z", windower, "Frequency");
 
-		SafeLinkTo(windower, "ChannelXDC", plot5, "X");
+		SafeLinkTo(plot5, "X", windower, "ChannelXDC");
 		SafeLinkTo(plot5, "Y", windower, destRes);
 		SafeLinkTo(plot5, "Z", windower, "Frequency");
 

@@ -290,13 +290,17 @@ namespace LanvaVan.Utils.Sequencer
 			return result;
 		}
 
+        /// <summary>
+        /// The parameters that provide the value cp shares: the outputs (and InOut slots) holding
+        /// it, not the inputs linked to it.
+        /// </summary>
         public static List<ICommandParameter> FindAllDataProviderCommandParameters(IExecCommand command, ICommandParameter cp)
         {
             List<ICommandParameter> result = FindAllReferencingCommandParameters(command, cp);
 
             result = result.FindAll(delegate(ICommandParameter cp1)
             {
-                return cp1.Direction != IParameterDirection.Out;
+                return cp1.Direction != IParameterDirection.In;
             });
 
             return result;

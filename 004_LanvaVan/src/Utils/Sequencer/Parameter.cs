@@ -123,8 +123,8 @@ namespace LanvaVan.Utils.Sequencer
 		DoubleArray = 1048576,
 		///<summary>A dynamic parameter that is left out when dynamic parameters are reloaded.</summary>
 		Opposite = 2097152,
-		///<summary>A parameter created by the signal builder.</summary>
-		SignalBuilder = 4194304,
+		///<summary>A signal created by the signal builder (so it carries the Signal flag).</summary>
+		SignalBuilder = Signal | 4194304,
 		///<summary>A parameter whose value is a string.</summary>
 		String = 8388608,
 		///<summary>A temperature parameter.</summary>
