@@ -45,6 +45,20 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheBodePlotsOfTheImpedanceMeasurementHaveTheFrequencyOnALogarithmicX()
+        {
+            var measurement = (ExecCommandSequence)DefaultCommandFactory.DefaultFromFactory("FIAMeasPotentiostatic");
+            var plots = CommandModel.CollectCommands<SignalSetCommand>(measurement, p => p.ViewDataID.StartsWith("PlotsBode"));
+            Assert.Equal(2, plots.Count);
+            foreach (var plot in plots)
+            {
+                // The signal the data screen and the live plot label the X axis with.
+                Assert.Equal("Frequency", CommandModel.FindAllDataProviderCommandParameters(plot, plot.CommandParameters13["X"]).First().Name);
+                Assert.Equal(LanvaVan.Graphics.AxisType.LogarithmicAbsolute, ((LanvaVan.Graphics.Settings.NPlotSettingsTable2D)plot.GeneralSettingsTable.NPlotSettingsTable2D).Axis_X.AxisType);
+            }
+        }
+
+        [Fact]
         public void TheCatalogueHoldsTheDeviceAndAnalysisCommandsInTheirGroups()
         {
             var tree = new TreeView();

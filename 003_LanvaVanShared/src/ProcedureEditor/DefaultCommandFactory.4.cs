@@ -112,8 +112,14 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
 
             // Scales
-            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
-            result.GeneralSettingsTable.Add("YAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
+            var plot2D = new NPlotSettingsTable2D();
+            plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+            plot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
+            result.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
+            var plot3D = new NPlotSettingsTable3D();
+            plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+            plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
+            result.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
             result.GeneralSettingsTable.Add("YAxis.Color", "#FFFF0000");
 
             // Задаем отображении График Bode для | Z + | (Модуля)
@@ -146,12 +152,17 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.LineStyle", (int)System.Drawing.Drawing2D.DashStyle.Solid);
             result.GeneralSettingsTable.Add("Dataset.LineColor", "#FF0070C0");
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
-            // Y axis index 1 puts the phase on a second Y axis, so it can share a chart with the
-            // modulus plot that uses the default axis.
-            result.GeneralSettingsTable.Add("Dataset.YAxisIndex", 1);
+            // The second Y axis takes the phase, so it can share a chart with the modulus plot
+            // that uses the default axis.
+            result.GeneralSettingsTable.NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { UseDefaultYAxis = false };
 
             // Scales
-            result.GeneralSettingsTable.Add("XAxis.ScaleType", (int)AxisType.LogarithmicAbsolute);
+            var plot2D = new NPlotSettingsTable2D();
+            plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+            result.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
+            var plot3D = new NPlotSettingsTable3D();
+            plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+            result.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
             result.GeneralSettingsTable.Add("YAxis.Color", "#FF0070C0");
 
             result.CommandParameters13["X"].AutoLinkNeeded = true;
