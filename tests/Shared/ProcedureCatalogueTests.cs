@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using LanvaVan.Renteria;
@@ -102,6 +104,36 @@ namespace Tests.Shared
                 }
             }
             Assert.Empty(missing);
+        }
+
+        /// <summary>
+        /// The factory's links, those of each command of the catalogue and of each standard
+        /// procedure, name parameters both commands have and give the value the way it flows (the
+        /// link helper traces one it cannot make or makes the wrong way round).
+        /// </summary>
+        [Fact]
+        public void EveryLinkOfTheCatalogueAndTheStandardProceduresNamesParametersThatExistTheRightWayRound()
+        {
+            var tree = new TreeView();
+            DefaultCommandFactory.DefaultCommandsNodes(tree.Nodes);
+            var trace = new StringWriter();
+            var listener = new TextWriterTraceListener(trace);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                // The scan selector's plot links to its windower's outputs, which it has only once
+                // its source is linked in a procedure.
+                foreach (var node in tree.Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<DefaultCommandTreeNode>()).Where(n => n.ViewData != "ScanSelector"))
+                    Assert.NotNull(node.Command);
+                // The CP and CR procedures are built only with hidden modules.
+                foreach (var sequence in Enum.GetValues(typeof(DefaultSequences.SupportedSequences)).Cast<DefaultSequences.SupportedSequences>().Where(s => !s.ToString().EndsWith("CP") && !s.ToString().EndsWith("CR")))
+                    Assert.NotNull(DefaultSequences.GetStandardProcedureDescription(sequence));
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            Assert.Empty(trace.ToString().Split('\n').Where(line => line.Contains("Link ")));
         }
 
         private static string Listed(ViewDataElement e) =>

@@ -364,11 +364,11 @@ namespace LanvaVan.Shared.ProcedureEditor
             // The integrator potential segment is added only if the module exposes that raw
             // signal; otherwise the sampler has no segments and the regression gets no integrator
             // data.
-            if (signals.GetRawPropertyCollection().Contains(SystemSignal.Potential_Integrator.ToString()))
+            if (signals.GetRawPropertyCollection().Contains(SystemSignal.Integrator.ToString()))
             {
                 var seg = new SampleSegmentAdc164(0, true);
                 sampler3.HTimeProperty = instr.Signals.RawProperties.SearchProperty(SystemSignal.Time) as HRawPropertyTime;
-                HRawPropertyIntegrator rpi3 = signals.GetRawPropertyCollection()[SystemSignal.Potential_Integrator] as HRawPropertyIntegrator;
+                HRawPropertyIntegrator rpi3 = signals.GetRawPropertyCollection()[SystemSignal.Integrator] as HRawPropertyIntegrator;
                 seg.Adc164SegmentItems.Add(rpi3, HRawPropertyIntegrator.CalcTypes.Charge);
                 sampler3.SampleSegments.Add(seg);
 

@@ -84,7 +84,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             // derived names must match the DestinationName values set above.
             SafeLinkTo(cmd, "X", result, "Power");
             SafeLinkTo(cmd, "Y", result, "Energy");
-            SafeLinkTo(cmd, "Z", result, "Time");
+            SafeLinkTo(cmd, "Z", result, signalTime);
             result.Commands.Add(cmd);
             return result;
         }

@@ -342,13 +342,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 
         /// <summary>
         /// Links parameter p1 of command c1 to parameter p2 of command c2, but only when
-        /// both commands exist and both hold the named parameters.
+        /// both commands exist and both hold the named parameters; a link not made for a missing
+        /// name, or one that gives a value the wrong way round, is traced as a warning.
         /// </summary>
         internal static void SafeLinkTo(ICommand c1, string p1, ICommand c2, string p2)
         {
             // A null command or a null or empty name quietly does nothing, so callers can pass
-            // steps that may not have been created without checking them first. The call never
-            // reports whether a link was made.
+            // steps that may not have been created without checking them first.
             if (c1 == null || string.IsNullOrEmpty(p1) || c2 == null || string.IsNullOrEmpty(p2))
                 return;
 
@@ -360,11 +360,22 @@ namespace LanvaVan.Shared.ProcedureEditor
             // Both names must be present before indexing. The indexer below is then only used with
             // names that Contains has just confirmed.
             if (!c1.CommandParameters13.Contains(p1) || !c2.CommandParameters13.Contains(p2))
+            {
+                EcoTrace.TraceWarning("Link not made: '{0}' has no {1} or '{2}' has no {3}", c1.Text, p1, c2.Text, p2);
                 return;
+            }
 
             // The direction is fixed: the parameter of c1 is the one whose LinkTo is called, with
-            // the parameter of c2 as its argument. Swapping the argument pairs gives a different
-            // link.
+            // the parameter of c2 as its argument (LinkTo itself turns an output named first toward
+            // an input). The parameter that takes the value is to be one the value flows into.
+            ICommandParameter taker = c1.CommandParameters13[p1], giver = c2.CommandParameters13[p2];
+            if (taker.Direction == IParameterDirection.Out && giver.Direction == IParameterDirection.In)
+            {
+                taker = giver;
+                giver = c1.CommandParameters13[p1];
+            }
+            if (taker.Direction == IParameterDirection.Out || (taker.Direction == IParameterDirection.InOut && giver.Direction == IParameterDirection.In))
+                EcoTrace.TraceWarning("Link the wrong way round: {0} of '{1}' to {2} of '{3}'", p1, c1.Text, p2, c2.Text);
             c1.CommandParameters13[p1].LinkTo(c2.CommandParameters13[p2]);
         }
     }

@@ -116,8 +116,6 @@ namespace LanvaVan.Shared.ProcedureEditor
             SafeLinkTo(fRAScan, "IntegrationCycles", fiaMeasurement, "IntegrationCycles");
             SafeLinkTo(fRAScan, "AmplitudeUnit", fiaMeasurement, "AmplitudeUnit");
             SafeLinkTo(fRAScan, "AmplitudeRms", fiaMeasurement, "AmplitudeRms");
-            SafeLinkTo(fRAScan, "PointsInAverageData", fiaMeasurement, "PointsInAverageData");
-            SafeLinkTo(fRAScan, "CyclesInAverageData", fiaMeasurement, "CyclesInAverageData");
 
             return fRAScan;
         }

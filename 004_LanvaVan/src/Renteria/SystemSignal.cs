@@ -48,8 +48,6 @@ namespace LanvaVan.Renteria
         Controller_Enum_CyclePosition,
         /// <summary>tau values of the Q+/Q- analysis</summary>
         TauArray,
-        /// <summary>integrator potential raw signal</summary>
-        Potential_Integrator,
         /// <summary>counter electrode signal; fallback of the increment-with-signal command</summary>
         CE,
         /// <summary>charge signal looked for by the charge analysis</summary>
