@@ -131,7 +131,8 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 
 		/// <summary>
 		/// Reads every online buffer from where the previous read ended up to
-		/// <paramref name="endIndex"/> and appends the new values to its parameter.
+		/// <paramref name="endIndex"/>; the buffer puts the new values into its list, which is the
+		/// value of its parameter.
 		/// </summary>
 		protected void OnLineReadCalculatedHostBuffers(int endIndex)
 		{
@@ -140,12 +141,6 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 				if (endIndex <= o.LastIndex)
 					continue;
 				o.OnLineRead(endIndex);
-				IList<double> values = o.CommandParameterDataArray.Value as IList<double>;
-				if (values != null && o.OnlineReadData.NewValues != null)
-				{
-					foreach (double value in o.OnlineReadData.NewValues)
-						values.Add(value);
-				}
 				o.LastIndex = o.OnlineReadData.EndIndex;
 			}
 		}
@@ -197,11 +192,18 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 		}
 
 		/// <summary>
-		/// Polls while the handler runs; stops when it pauses or ends.
+		/// Polls while the handler runs; stops when it pauses or ends. When its embedded part is
+		/// done, the points measured since the last poll (all of them, where it ended before the
+		/// first poll) are read, before the handler acts on them.
 		/// </summary>
 		private void FunctionHandler_CommandStateChanged(object sender, CommandStateEventArgs e)
 		{
 			Enabled = e.CommandState == CommandState.Running;
+			if (e.CommandState == CommandState.EmbeddedDone)
+			{
+				OnStart();
+				OnUpdateEx();
+			}
 		}
 
 		protected override void Dispose(bool disposing)
