@@ -114,6 +114,13 @@ namespace Tests.Shared
         [Fact]
         public void EveryLinkOfTheCatalogueAndTheStandardProceduresNamesParametersThatExistTheRightWayRound()
         {
+            TheRenteria defaultInstance = TheRenteria.DefaultInstance;
+            // The default setup with the I20 ticked: the integrator drift step samples and links
+            // the integrator only where the setup has it.
+            var modules = LanvaVan.Renteria.RenteriaHardware.RenteriaModules.LoadFromEmbeddedResource();
+            modules.FindRenteriaModule(RenteriaModule.I20, 0).Available.BoolValue = true;
+            TheRenteria.DefaultInstance = null;
+            TheRenteria.DefaultInstance.RegisterInstrument(RenteriaFactory.CreateInstrument(modules));
             var tree = new TreeView();
             DefaultCommandFactory.DefaultCommandsNodes(tree.Nodes);
             var trace = new StringWriter();
@@ -132,6 +139,7 @@ namespace Tests.Shared
             finally
             {
                 Trace.Listeners.Remove(listener);
+                TheRenteria.DefaultInstance = defaultInstance;
             }
             Assert.Empty(trace.ToString().Split('\n').Where(line => line.Contains("Link ")));
         }
