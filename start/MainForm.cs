@@ -364,11 +364,25 @@ namespace Start
             InstrumentsChanged();
         }
 
-        /// <summary>Disconnects the active instrument; the last one connected before it becomes active.</summary>
+        /// <summary>
+        /// Disconnects the active instrument; the last one connected before it becomes active. A
+        /// run on it ends first, aborted as Measurement > Abort ends it (and saved).
+        /// </summary>
         public void Disconnect()
         {
             if (_instrument == null)
                 return;
+            var engine = _engine;
+            var instrument = _instrument;
+            if (engine?.State == MeasurementEngine2.MeasurementEngineState.Busy && engine.Instruments.Any(i => i.Instrument == TheRenteria.DefaultInstance.GetInstrument()))
+            {
+                // The end of the run waits on this (UI) thread, which meanwhile may disconnect it.
+                Task.Run(() => engine.Abort());
+                while (engine.State == MeasurementEngine2.MeasurementEngineState.Busy)
+                    Application.DoEvents();
+                if (_instrument != instrument)
+                    return;
+            }
             _pgDisplay.HEI = null;
             _instrument.Disconnect();
             _instruments.RemoveAll(i => i.Instrument == _instrument);
