@@ -150,7 +150,10 @@ namespace LanvaVan.Shared.Database
             List<T> deleted = new List<T>();
             lock (_lock)
             {
-                Collection.Keys.Where(key => key.StartsWith(e.FullPath)).ToList().ForEach(key =>
+                // A file saved again is deleted and moved back in at once; Mono raises the watcher's
+                // events on thread-pool threads, so the move may come before the delete: a file that
+                // is there again stays.
+                Collection.Keys.Where(key => key.StartsWith(e.FullPath) && !File.Exists(key)).ToList().ForEach(key =>
                     {
                         var value = Collection[key];
                         Collection.Remove(key);
