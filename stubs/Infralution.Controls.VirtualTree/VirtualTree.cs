@@ -926,7 +926,8 @@ namespace Infralution.Controls.VirtualTree
             catch (Exception e)
             {
                 EndEdit(false);
-                MessageBox.Show(this, e.Message, Text);
+                // The editor's value property throws through reflection: its own error is the inner one.
+                MessageBox.Show(this, (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message, Text);
                 return false;
             }
             EndEdit(false);
