@@ -24,7 +24,16 @@ namespace Tests.Start
     public class MainWindowRunTests
     {
         [Fact]
-        public void AnAbortedRunEndsAndKeepsWhatItMeasured()
+        public void AnAbortedRunEndsAndKeepsWhatItMeasured() =>
+            // Measurement > Abort
+            AssertARunEndedByTheMenuKeepsWhatItMeasured(1, 1);
+
+        [Fact]
+        public void ADisconnectDuringARunEndsAndKeepsTheRun() =>
+            // Instrument > Disconnect
+            AssertARunEndedByTheMenuKeepsWhatItMeasured(2, 1);
+
+        private static void AssertARunEndedByTheMenuKeepsWhatItMeasured(int menu, int item)
         {
             InConnectedWindow((form, cv) =>
             {
@@ -37,37 +46,12 @@ namespace Tests.Start
                 while (DateTime.Now < until)
                     Application.DoEvents();
                 Assert.False(run.IsCompleted);
-                // Measurement > Abort
-                ((ToolStripMenuItem)form.MainMenuStrip.Items[1]).DropDownItems[1].PerformClick();
+                ((ToolStripMenuItem)form.MainMenuStrip.Items[menu]).DropDownItems[item].PerformClick();
                 Complete(run);
 
                 string saved = Directory.GetFiles(DataDatabase.Instance.Location).Single(f => !earlier.Contains(f));
                 var result = ProcedureDescription.Load(saved, true, Program.Convert);
                 var charge = CommandModel.CollectCommands<FHLevel>(result.ExecCommand, null, null).First();
-                Assert.NotEmpty((IList<double>)charge.CommandParameters13["EI_0.CalcPotential"].Value);
-            });
-        }
-
-        [Fact]
-        public void ADisconnectDuringARunEndsAndKeepsTheRun()
-        {
-            InConnectedWindow((form, cv) =>
-            {
-                form.Editor.ProcedureDescription = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.ChronoGalvanostaticChargeDischarge);
-                CommandModel.CollectCommands<ExecCommandRepeatCount>(form.Editor.ProcedureDescription.ExecCommand, null, null).Single().CommandParameters13["NrOfRepeats"].Value = 500;
-                var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
-
-                var run = form.Run();
-                var until = DateTime.Now.AddSeconds(5);
-                while (DateTime.Now < until)
-                    Application.DoEvents();
-                Assert.False(run.IsCompleted);
-                // Instrument > Disconnect
-                ((ToolStripMenuItem)form.MainMenuStrip.Items[2]).DropDownItems[1].PerformClick();
-                Complete(run);
-
-                string saved = Directory.GetFiles(DataDatabase.Instance.Location).Single(f => !earlier.Contains(f));
-                var charge = CommandModel.CollectCommands<FHLevel>(ProcedureDescription.Load(saved, true, Program.Convert).ExecCommand, null, null).First();
                 Assert.NotEmpty((IList<double>)charge.CommandParameters13["EI_0.CalcPotential"].Value);
             });
         }
