@@ -79,8 +79,7 @@ namespace RenteriaStandIn
             dsgs.Values[DsgsAdcGain] = Pad(new[] { (byte)(gain << 6) });
             if (adc != null)
             {
-                if (adc.Buffer.Length < 4 * points)
-                    Array.Resize(ref adc.Buffer, 4 * points);
+                adc.Grow(4 * points);
                 for (int i = 0; i < points; i++)
                     BitConverter.GetBytes((int)Math.Round(Math.Max(0, loops - stab) * volts[i] / DsgsFullScale(gain) * 65536)).CopyTo(adc.Buffer, 4 * i);
                 adc.MarkWritten(4 * points);

@@ -123,8 +123,7 @@ namespace RenteriaStandIn
             {
                 if (buffers[c] == null)
                     continue;
-                if (buffers[c].Buffer.Length < 2 * points)
-                    Array.Resize(ref buffers[c].Buffer, 2 * points);
+                buffers[c].Grow(2 * points);
                 for (int i = 0; i < points; i++)
                     BitConverter.GetBytes((ushort)(memory[pointer + i] >> (16 * c))).CopyTo(buffers[c].Buffer, 2 * i);
                 buffers[c].MarkWritten(2 * points);

@@ -32,6 +32,13 @@ namespace RenteriaStandIn
         /// gives no more, so a buffer larger than its data reads back its data.</summary>
         public int Written;
 
+        /// <summary>Makes the buffer at least this long.</summary>
+        public void Grow(int length)
+        {
+            if (Buffer.Length < length)
+                Array.Resize(ref Buffer, length);
+        }
+
         /// <summary>Counts the bytes up to this end as written.</summary>
         public void MarkWritten(int end)
         {
@@ -372,8 +379,7 @@ namespace RenteriaStandIn
             }
             else
             {
-                if (p.Buffer.Length < offset + count)
-                    Array.Resize(ref p.Buffer, offset + count);
+                p.Grow(offset + count);
                 Array.Copy(a.Bytes(2), 0, p.Buffer, offset, count);
                 p.MarkWritten(offset + count);
             }

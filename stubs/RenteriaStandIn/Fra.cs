@@ -107,8 +107,7 @@ namespace RenteriaStandIn
             {
                 if (buffers[c] == null)
                     continue;
-                if (buffers[c].Buffer.Length < 4 * points)
-                    Array.Resize(ref buffers[c].Buffer, 4 * points);
+                buffers[c].Grow(4 * points);
                 for (int i = 0; i < points; i++)
                 {
                     // The ADC holds +-2.5 V; its sums count 4096 / 5 V, inverted.

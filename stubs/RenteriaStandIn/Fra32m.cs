@@ -225,8 +225,7 @@ namespace RenteriaStandIn
                 EmbeddedObject buffer = Find(stream.IntValue(b == 0 ? IaStreamBuffer1 : IaStreamBuffer2));
                 if (buffer == null)
                     continue;
-                if (buffer.Buffer.Length < 4 * count)
-                    Array.Resize(ref buffer.Buffer, 4 * count);
+                buffer.Grow(4 * count);
                 for (int i = 0; i < count; i++)
                     BitConverter.GetBytes(values[b][i]).CopyTo(buffer.Buffer, 4 * i);
                 buffer.MarkWritten(4 * count);

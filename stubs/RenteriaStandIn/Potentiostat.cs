@@ -356,8 +356,7 @@ namespace RenteriaStandIn
                 int length = Math.Min(BitConverter.ToInt32(value, 0), eeprom.Length);
                 if (index == LddRead)
                 {
-                    if (buffer.Buffer.Length < length)
-                        Array.Resize(ref buffer.Buffer, length);
+                    buffer.Grow(length);
                     Array.Copy(eeprom, buffer.Buffer, length);
                     buffer.MarkWritten(length);
                 }
