@@ -112,14 +112,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.Add("Dataset.LineSize", 1.0);
 
             // Scales
-            var plot2D = new NPlotSettingsTable2D();
-            plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
-            plot2D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
-            result.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
-            var plot3D = new NPlotSettingsTable3D();
-            plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
-            plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
-            result.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
+            SetLogarithmicAxes(result.GeneralSettingsTable, true);
             result.GeneralSettingsTable.Add("YAxis.Color", "#FFFF0000");
 
             // Задаем отображении График Bode для | Z + | (Модуля)
@@ -131,6 +124,21 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.CommandParameters13["Z"].AutoLink.Add("H_Phase");
 
             return result;
+        }
+
+        /// <summary>
+        /// Gives the 2D and 3D plot settings a logarithmic X axis, and a logarithmic Y axis where
+        /// asked.
+        /// </summary>
+        private static void SetLogarithmicAxes(GeneralSettingsTable settings, bool logarithmicY)
+        {
+            var plot2D = new NPlotSettingsTable2D();
+            var plot3D = new NPlotSettingsTable3D();
+            plot2D.Axis_X.AxisType = plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
+            if (logarithmicY)
+                plot2D.Axis_Y.AxisType = plot3D.Axis_Y.AxisType = AxisType.LogarithmicAbsolute;
+            settings.NPlotSettingsTable2D = plot2D;
+            settings.NPlotSettingsTable3D = plot3D;
         }
 
         /// <summary>
@@ -157,12 +165,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.GeneralSettingsTable.NPlotDatasetSettingsTable2D = new NPlotDatasetSettingsTable2D { UseDefaultYAxis = false };
 
             // Scales
-            var plot2D = new NPlotSettingsTable2D();
-            plot2D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
-            result.GeneralSettingsTable.NPlotSettingsTable2D = plot2D;
-            var plot3D = new NPlotSettingsTable3D();
-            plot3D.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
-            result.GeneralSettingsTable.NPlotSettingsTable3D = plot3D;
+            SetLogarithmicAxes(result.GeneralSettingsTable, false);
             result.GeneralSettingsTable.Add("YAxis.Color", "#FF0070C0");
 
             result.CommandParameters13["X"].AutoLinkNeeded = true;
