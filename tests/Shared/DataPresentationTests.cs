@@ -31,7 +31,7 @@ namespace Tests.Shared
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
 
         /// <summary>Opens the dialog T by open and does the job on it once its modal loop shows it.</summary>
-        private static void InDialog<T>(Action open, Action<T> job) where T : Form
+        internal static void InDialog<T>(Action open, Action<T> job) where T : Form
         {
             bool shown = false;
             System.Runtime.ExceptionServices.ExceptionDispatchInfo failure = null;
