@@ -132,8 +132,11 @@ namespace LanvaVan.Shared.Database
 
         private void DeleteNodeFromTree(T value)
         {
+            // A file saved again is deleted and moved back in at once, and the watcher's events come
+            // on thread-pool threads: a delete event may come after the new event of the same
+            // value, which the collection holds again; its node stays.
             TreeNode node = FindMatchingTreeNode(Nodes, value);
-            if (node != null)
+            if (node != null && !Manager.CollectionContainsValue(value))
             {
                 TreeNode parent = node.Parent;
                 while (parent != null)
