@@ -144,6 +144,29 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheBuildSignalDialogListsTheMeasurementsOfAStandardProcedureWithTheirSignals()
+        {
+            var rrde = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.HydrodynamicLsvRrde).ExecCommand;
+            using (var dialog = new SignalBuilderDialog())
+            {
+                dialog.Commands.Add(rrde);
+                dialog.Show();
+                Application.DoEvents();
+                var tree = Find<FilterBrowserTreeview>(dialog);
+                var sweep = tree.Nodes["GroupMeasCV"].Nodes["FHLinearSweep"];
+                Assert.Equal("FH linear sweep", sweep.Text);
+
+                // Two of its signals double-clicked: the sweep's filter with their selectors.
+                foreach (string signal in new[] { "EI_0.CalcPotential", "EI_0.CalcCurrent" })
+                    typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(sweep.Nodes[signal], MouseButtons.Left, 2, 0, 0) });
+
+                Assert.Equal(typeof(LanvaVan.Renteria.FunctionHandlers.FHLinearSweep).FullName, ((CommandTypeFilter)dialog.Filter).CommandFullName);
+                Assert.Equal(new[] { "EI_0.CalcPotential", "EI_0.CalcCurrent" }, dialog.Filter.Selectors.Cast<CommandParameterSelector>().Select(s => s.ParameterName));
+            }
+        }
+
+        [Fact]
         public void TheSegmentEditorOfASelectorInTheBuildSignalDialogSetsItsIndices()
         {
             var selector = new IndexedCommandParameterSegmentSelector("Calc potential", "CalcPotential") { Segment = new IndexedCommandParameterSegment { StartIndex = 1, EndIndex = 1 } };
