@@ -48,6 +48,8 @@ namespace Start
         /// <summary>The instruments connected, by WinUSB address, with the serial each is registered under.</summary>
         private readonly System.Collections.Generic.List<(int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial)> _instruments = new System.Collections.Generic.List<(int, LanvaVan.Renteria.Sdk.Instrument, string)>();
         private MeasurementEngine2 _engine;
+        /// <summary>The Multi instrument tab's last run.</summary>
+        private MeasurementEngine2 _multiEngine;
         private readonly MAConfigurationControl _multi;
         private readonly AutolabFirmwareUploadControl _connectionService = new AutolabFirmwareUploadControl();
 
@@ -81,7 +83,11 @@ namespace Start
             };
             DataDatabase.Instance.NewEventHandler += DataAdded;
 
-            _multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
+            _multi.MAMeasurementEngineStarted += (s, e) =>
+            {
+                _multiEngine = e.Value;
+                BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
+            };
 
             _tabs.TabPages.Add(Page("Procedure editor", Editor));
             _tabs.TabPages.Add(Page("Measurement", MeasurementView()));
@@ -366,19 +372,23 @@ namespace Start
 
         /// <summary>
         /// Disconnects the active instrument; the last one connected before it becomes active. A
-        /// run on it ends first, aborted as Measurement > Abort ends it (and saved).
+        /// run on it, of the Measurement menu or of the Multi instrument tab, ends first, aborted as
+        /// Measurement > Abort ends it (and saved); the tab's runs on other instruments go on.
         /// </summary>
         public void Disconnect()
         {
             if (_instrument == null)
                 return;
-            var engine = _engine;
             var instrument = _instrument;
-            if (engine?.State == MeasurementEngine2.MeasurementEngineState.Busy && engine.Instruments.Any(i => i.Instrument == TheRenteria.DefaultInstance.GetInstrument()))
+            var renteria = TheRenteria.DefaultInstance;
+            foreach (var engine in new[] { _engine, _multiEngine })
             {
+                var run = engine?.State == MeasurementEngine2.MeasurementEngineState.Busy ? engine.Instruments.FirstOrDefault(i => i.Instrument == renteria.GetInstrument()) : null;
+                if (run == null)
+                    continue;
                 // The end of the run waits on this (UI) thread, which meanwhile may disconnect it.
-                Task.Run(() => engine.Abort());
-                while (engine.State == MeasurementEngine2.MeasurementEngineState.Busy)
+                Task.Run(() => run.AbortTotal());
+                while (engine.State == MeasurementEngine2.MeasurementEngineState.Busy && renteria.IsMeasuring)
                     Application.DoEvents();
                 if (_instrument != instrument)
                     return;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using LanvaVan.Graphics;
 using LanvaVan.Renteria;
@@ -33,7 +34,12 @@ namespace Tests.Start
             // Instrument > Disconnect
             AssertARunEndedByTheMenuKeepsWhatItMeasured(2, 1);
 
-        private static void AssertARunEndedByTheMenuKeepsWhatItMeasured(int menu, int item)
+        [Fact]
+        public void ADisconnectDuringAMultiInstrumentRunEndsAndKeepsTheRun() =>
+            // Instrument > Disconnect
+            AssertARunEndedByTheMenuKeepsWhatItMeasured(2, 1, StartInTheMultiInstrumentTab);
+
+        private static void AssertARunEndedByTheMenuKeepsWhatItMeasured(int menu, int item, Func<MainForm, Task> start = null)
         {
             InConnectedWindow((form, cv) =>
             {
@@ -41,7 +47,7 @@ namespace Tests.Start
                 CommandModel.CollectCommands<ExecCommandRepeatCount>(form.Editor.ProcedureDescription.ExecCommand, null, null).Single().CommandParameters13["NrOfRepeats"].Value = 500;
                 var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
 
-                var run = form.Run();
+                var run = start == null ? form.Run() : start(form);
                 var until = DateTime.Now.AddSeconds(5);
                 while (DateTime.Now < until)
                     Application.DoEvents();
@@ -129,19 +135,8 @@ namespace Tests.Start
                     cv.CommandParameters13["Lower vertex"].Value = -0.2;
                     cv.CommandParameters13["Step"].Value = 0.1;
                     var earlier = new HashSet<string>(Directory.GetFiles(DataDatabase.Instance.Location));
-                    var multi = Descendants(form).OfType<MAConfigurationControl>().Single();
-                    form.Controls.OfType<TabControl>().Single().SelectedIndex = 3;
-                    bool finished = false;
-                    multi.MAMeasurementEngineFinished += (s, e) => finished = true;
 
-                    // The engine shows its validation over the program's main window.
-                    LanvaVan.Utils.EcoEnvironment.MainForm = form;
-                    Descendants(multi).OfType<Button>().Single(b => b.Text == "Generate default configuration").PerformClick();
-                    Descendants(multi).OfType<TextBox>().Single(t => t.Name == "nameTextBox").Text = "Two stand-ins";
-                    Descendants(multi).OfType<Button>().Single(b => b.Text == "Start").PerformClick();
-                    var until = DateTime.Now.AddMinutes(1);
-                    while (!finished && DateTime.Now < until)
-                        Application.DoEvents();
+                    Complete(StartInTheMultiInstrumentTab(form));
 
                     var saved = Directory.GetFiles(DataDatabase.Instance.Location).Where(f => !earlier.Contains(f));
                     var instruments = saved.Select(f => ((LanvaVan.ExtendedSequence)ProcedureDescription.Load(f, true, Program.Convert).ExecCommand).Instrument);
@@ -154,6 +149,28 @@ namespace Tests.Start
                     Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "1");
                 }
             });
+        }
+
+        /// <summary>
+        /// The Multi instrument tab's Start on its default configuration (each instrument connected
+        /// runs the editor's procedure); the task ends with the tab's engine.
+        /// </summary>
+        private static Task StartInTheMultiInstrumentTab(MainForm form)
+        {
+            var multi = Descendants(form).OfType<MAConfigurationControl>().Single();
+            form.Controls.OfType<TabControl>().Single().SelectedIndex = 3;
+            var finished = new TaskCompletionSource<bool>();
+            // The engine shows its validation over the program's main window.
+            LanvaVan.Utils.EcoEnvironment.MainForm = form;
+            multi.MAMeasurementEngineFinished += (s, e) =>
+            {
+                LanvaVan.Utils.EcoEnvironment.MainForm = null;
+                finished.TrySetResult(true);
+            };
+            Descendants(multi).OfType<Button>().Single(b => b.Text == "Generate default configuration").PerformClick();
+            Descendants(multi).OfType<TextBox>().Single(t => t.Name == "nameTextBox").Text = "Stand-ins";
+            Descendants(multi).OfType<Button>().Single(b => b.Text == "Start").PerformClick();
+            return finished.Task;
         }
 
         [Fact]
