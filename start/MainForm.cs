@@ -101,7 +101,7 @@ namespace Start
             MAMeasurementEngine.ViewTable = _viewTable;
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
-            FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
+            FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures() || !CheckSaved();
             FormClosed += (s, e) =>
             {
                 while (_instrument != null)
@@ -268,8 +268,33 @@ namespace Start
 
         private void SetProcedure(ProcedureDescription procedure)
         {
+            if (!CheckSaved())
+                return;
             Editor.ProcedureDescription = procedure;
             _tabs.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// True when the editor's procedure may be replaced or closed: it has no changes, or the
+        /// user saves them as File > Save does (Yes) or drops them (No); Cancel keeps them.
+        /// </summary>
+        private bool CheckSaved()
+        {
+            if (!Editor.IsChanged)
+                return true;
+            switch (MessageBox.Show(this, ProcedureEditorControl.SaveChangesQuestion, Editor.ProcedureDescription.Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+            {
+                case DialogResult.Yes:
+                    Save(Editor.ProcedureDescription.FileName);
+                    return !Editor.IsChanged;
+                case DialogResult.No:
+                    // A procedure of My procedures is changed in place: it loads again from its file.
+                    if (ProcedureDatabase.Instance.CollectionContainsValue(Editor.ProcedureDescription))
+                        Editor.ProcedureDescription.Deactivate();
+                    return true;
+                default:
+                    return false;
+            }
         }
 
         private void OpenFromBrowser(TreeNode node)
@@ -302,6 +327,7 @@ namespace Start
                     sequence.ModifiedTimeStamp = DateTime.Now;
                 ProcedureDescriptionDatabase.SaveProcedureDescription(Editor.ProcedureDescription, fileName);
                 Editor.ProcedureDescription.FileName = fileName;
+                Editor.IsChanged = false;
             });
         }
 

@@ -297,6 +297,9 @@ namespace LanvaVan.Shared.ProcedureEditor
          }
       }
 
+      /// <summary>The question asked before a changed procedure is replaced or closed.</summary>
+      public static string SaveChangesQuestion => Properties.Resources.SaveChangesQuestion;
+
       public int SplitterDistanceMain
       {
          get
