@@ -48,6 +48,8 @@ namespace Start
         /// <summary>The instruments connected, by WinUSB address, with the serial each is registered under.</summary>
         private readonly System.Collections.Generic.List<(int Address, LanvaVan.Renteria.Sdk.Instrument Instrument, string Serial)> _instruments = new System.Collections.Generic.List<(int, LanvaVan.Renteria.Sdk.Instrument, string)>();
         private MeasurementEngine2 _engine;
+        /// <summary>The Multi instrument tab's last run.</summary>
+        private MeasurementEngine2 _multiEngine;
         private readonly MAConfigurationControl _multi;
         private readonly AutolabFirmwareUploadControl _connectionService = new AutolabFirmwareUploadControl();
 
@@ -81,7 +83,11 @@ namespace Start
             };
             DataDatabase.Instance.NewEventHandler += DataAdded;
 
-            _multi.MAMeasurementEngineStarted += (s, e) => BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
+            _multi.MAMeasurementEngineStarted += (s, e) =>
+            {
+                _multiEngine = e.Value;
+                BeginInvoke((Action)(() => _tabs.SelectedIndex = 1));
+            };
 
             _tabs.TabPages.Add(Page("Procedure editor", Editor));
             _tabs.TabPages.Add(Page("Measurement", MeasurementView()));
@@ -95,7 +101,7 @@ namespace Start
             MAMeasurementEngine.ViewTable = _viewTable;
             MAMeasurementEngine.Invoker = this;
             MAMeasurementEngine.ClearMeasurementPlots = () => Invoke((Action)ClearPlots);
-            FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures();
+            FormClosing += (s, e) => e.Cancel = !Data.CheckAndSaveLoadedProcedures() || !CheckSaved();
             FormClosed += (s, e) =>
             {
                 while (_instrument != null)
@@ -262,8 +268,33 @@ namespace Start
 
         private void SetProcedure(ProcedureDescription procedure)
         {
+            if (!CheckSaved())
+                return;
             Editor.ProcedureDescription = procedure;
             _tabs.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// True when the editor's procedure may be replaced or closed: it has no changes, or the
+        /// user saves them as File > Save does (Yes) or drops them (No); Cancel keeps them.
+        /// </summary>
+        private bool CheckSaved()
+        {
+            if (!Editor.IsChanged)
+                return true;
+            switch (MessageBox.Show(this, ProcedureEditorControl.SaveChangesQuestion, Editor.ProcedureDescription.Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+            {
+                case DialogResult.Yes:
+                    Save(Editor.ProcedureDescription.FileName);
+                    return !Editor.IsChanged;
+                case DialogResult.No:
+                    // A procedure of My procedures is changed in place: it loads again from its file.
+                    if (ProcedureDatabase.Instance.CollectionContainsValue(Editor.ProcedureDescription))
+                        Editor.ProcedureDescription.Deactivate();
+                    return true;
+                default:
+                    return false;
+            }
         }
 
         private void OpenFromBrowser(TreeNode node)
@@ -296,6 +327,7 @@ namespace Start
                     sequence.ModifiedTimeStamp = DateTime.Now;
                 ProcedureDescriptionDatabase.SaveProcedureDescription(Editor.ProcedureDescription, fileName);
                 Editor.ProcedureDescription.FileName = fileName;
+                Editor.IsChanged = false;
             });
         }
 
@@ -366,19 +398,23 @@ namespace Start
 
         /// <summary>
         /// Disconnects the active instrument; the last one connected before it becomes active. A
-        /// run on it ends first, aborted as Measurement > Abort ends it (and saved).
+        /// run on it, of the Measurement menu or of the Multi instrument tab, ends first, aborted as
+        /// Measurement > Abort ends it (and saved); the tab's runs on other instruments go on.
         /// </summary>
         public void Disconnect()
         {
             if (_instrument == null)
                 return;
-            var engine = _engine;
             var instrument = _instrument;
-            if (engine?.State == MeasurementEngine2.MeasurementEngineState.Busy && engine.Instruments.Any(i => i.Instrument == TheRenteria.DefaultInstance.GetInstrument()))
+            var renteria = TheRenteria.DefaultInstance;
+            foreach (var engine in new[] { _engine, _multiEngine })
             {
+                var run = engine?.State == MeasurementEngine2.MeasurementEngineState.Busy ? engine.Instruments.FirstOrDefault(i => i.Instrument == renteria.GetInstrument()) : null;
+                if (run == null)
+                    continue;
                 // The end of the run waits on this (UI) thread, which meanwhile may disconnect it.
-                Task.Run(() => engine.Abort());
-                while (engine.State == MeasurementEngine2.MeasurementEngineState.Busy)
+                Task.Run(() => run.AbortTotal());
+                while (engine.State == MeasurementEngine2.MeasurementEngineState.Busy && renteria.IsMeasuring)
                     Application.DoEvents();
                 if (_instrument != instrument)
                     return;
