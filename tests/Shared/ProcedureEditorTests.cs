@@ -1,6 +1,11 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing.Design;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Infralution.Controls.VirtualTree;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
@@ -10,7 +15,7 @@ using Xunit;
 
 namespace Tests.Shared
 {
-    /// <summary>The procedure editor's tree: a step's value cell and the undo of a link.</summary>
+    /// <summary>The procedure editor's tree: a step's value cell and the undo of a link; the table editor of its property grid.</summary>
     // Builds windows and controls: runs alone (see Tests.Commands.WindowTests).
     [Collection(Tests.Commands.WindowTests.Name)]
     public class ProcedureEditorTests
@@ -55,6 +60,46 @@ namespace Tests.Shared
                 Assert.NotSame(scanrate.Parameter, step.Parameter);
                 Assert.Equal(before, step.Value);
             });
+        }
+
+        [Fact]
+        public void RowsTypedIntoTheNewRowOfTheTableEditorAreKeptInTheTable()
+        {
+            var scan = CommandModel.CollectCommands<ExecCommandMultiParamForeach>(
+                DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.FRAPotentialscan).ExecCommand, null, null).First();
+            var editor = (UITypeEditor)TypeDescriptor.GetProperties(scan)["Table"].GetEditor(typeof(UITypeEditor));
+
+            // As the property grid's "..." opens it: one row typed and ended with Enter, one typed and left to OK.
+            scan.Table = (DataTable)editor.EditValue(null, new TableDialog(grid =>
+            {
+                foreach (string potential in new[] { "0.05", "0.02" })
+                {
+                    grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = potential;
+                    if (potential == "0.05")
+                        typeof(DataGridView).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { Keys.Enter });
+                }
+            }), scan.Table);
+
+            Assert.Equal(14, scan.NrOfRepeats);
+            Assert.Equal(new[] { 0.05, 0.02 }, scan.Table.Rows.Cast<DataRow>().Skip(12).Select(r => (double)r[0]));
+        }
+
+        /// <summary>The editor service of a property grid: shows the dialog, lets the user's part act on its grid and presses OK.</summary>
+        private sealed class TableDialog : IServiceProvider, IWindowsFormsEditorService
+        {
+            private readonly Action<DataGridView> _user;
+            public TableDialog(Action<DataGridView> user) { _user = user; }
+            public object GetService(Type serviceType) => this;
+            public DialogResult ShowDialog(Form dialog)
+            {
+                dialog.Show();
+                _user(dialog.Controls.OfType<DataGridView>().Single());
+                return DialogResult.OK;
+            }
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control) { }
         }
 
         private static Row RowOf(ProcedureSetupControl editor, System.Func<Row, bool> match)
