@@ -76,6 +76,8 @@ namespace LanvaVan.Shared.ProcedureEditor
 
       private void propertyGrid1_PropertyValueChanged( object s, PropertyValueChangedEventArgs e )
       {
+         // An edit here changes the procedure as one in the tree does.
+         IsChanged = true;
          // Only command edits refresh the tree; parameter edits don't trigger a re-query here.
          if( (s as PropertyGrid).SelectedObject is IExecCommand )
          {
