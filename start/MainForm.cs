@@ -337,7 +337,8 @@ namespace Start
         /// </summary>
         public Task Run()
         {
-            if (!CheckConnected() || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
+            // With no procedure in the editor nothing runs, as the Multi instrument tab's Start.
+            if (Editor.ProcedureDescription == null || !CheckConnected() || _engine?.State == MeasurementEngine2.MeasurementEngineState.Busy)
                 return Task.FromResult(false);
             var run = new ProcedureDescription(ExecCommandBase.Clone(Editor.ProcedureDescription.ExecCommand));
             var instrument = new MeasurementEngine2.MeasurementEngineInstrument { Instrument = TheRenteria.DefaultInstance.GetInstrument() };
