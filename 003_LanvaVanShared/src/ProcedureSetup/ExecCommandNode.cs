@@ -69,7 +69,8 @@ namespace LanvaVan.Shared.ProcedureSetup
         /// <summary>
         /// Children come in a fixed order: base children, declared parameters, dynamic parameters,
         /// signal parameters, then sub-commands. Dynamic and signal reloads check the declared list
-        /// through FindParameter, so the declared list has to be reloaded first.
+        /// through FindParameter, so the declared list has to be reloaded first; the signal reload
+        /// also checks the dynamic list, so that one comes before it.
         /// </summary>
         internal override List<ItemNodeBase> GetChildren(bool reload)
         {
@@ -271,7 +272,9 @@ namespace LanvaVan.Shared.ProcedureSetup
             List<ICommandParameter> tempList = new List<ICommandParameter>();
             foreach (ICommandParameter signalParameter in parameter)
             {
-                if (FindParameter(signalParameter) == null)
+                // A dynamic signal (a signal builder's output) is listed once, with the dynamic
+                // parameters.
+                if (FindParameter(signalParameter) == null && _dynamicParameterNodes.GetNodeForItem(signalParameter) == null)
                 {
                     // A signal parameter already described in the view data is not shown here,
                     // even if it has no node, so it never appears twice.
