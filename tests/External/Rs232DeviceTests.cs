@@ -1,9 +1,7 @@
-using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using LanvaVan.Communication.External;
 using Stubs;
 using Tests.Commands;
@@ -30,7 +28,11 @@ namespace Tests.External
                 // The port typed into the Settings row's editor, as the editor's cell opens it.
                 var settings = initialize.CommandParameters13[ExternalDeviceCommandInitialize.ParameterNames.Settings];
                 var editor = (UITypeEditor)TypeDescriptor.GetProperties(initialize)[settings.Name].GetEditor(typeof(UITypeEditor));
-                settings.Value = editor.EditValue(null, new SettingsDialog("PortName", standIn.PortPath), settings.Value);
+                settings.Value = editor.EditValue(null, new Tests.Shared.ProcedureEditorTests.EditorDialog(dialog =>
+                {
+                    var boxes = dialog.Controls.OfType<SettingsControlBase>().Single().Controls[0].Controls.OfType<TextBox>();
+                    boxes.Single(b => (b.Tag as Label)?.Text == "PortName").Text = standIn.PortPath;
+                }), settings.Value);
                 var source = Command<ExternalDeviceCommandSend>("Meter", "SOUR:VOLT {0}");
                 source.CommandParameters13["{0}"].Value = 1.25;
                 var measure = Command<ExternalDeviceCommandSend>("Meter", "MEAS:VOLT?");
@@ -43,22 +45,6 @@ namespace Tests.External
                 Assert.Equal("1.25", reply.CommandParameters13["{0}"].ValueAsString);
                 Assert.Null(ExternalDeviceRepository.Find("Meter"));
             }
-        }
-
-        /// <summary>The user's part in a settings dialog: types text into one setting's box and presses OK.</summary>
-        private sealed class SettingsDialog : IServiceProvider, IWindowsFormsEditorService
-        {
-            private readonly string _setting, _text;
-            public SettingsDialog(string setting, string text) { _setting = setting; _text = text; }
-            public object GetService(Type serviceType) => this;
-            public DialogResult ShowDialog(Form dialog)
-            {
-                var boxes = dialog.Controls.OfType<SettingsControlBase>().Single().Controls[0].Controls.OfType<TextBox>();
-                boxes.Single(b => (b.Tag as Label)?.Text == _setting).Text = _text;
-                return DialogResult.OK;
-            }
-            public void CloseDropDown() { }
-            public void DropDownControl(Control control) { }
         }
 
         internal static T Command<T>(string device, string command) where T : ExternalDeviceCommand, new()

@@ -70,8 +70,10 @@ namespace Tests.Shared
             var editor = (UITypeEditor)TypeDescriptor.GetProperties(scan)["Table"].GetEditor(typeof(UITypeEditor));
 
             // As the property grid's "..." opens it: one row typed and ended with Enter, one typed and left to OK.
-            scan.Table = (DataTable)editor.EditValue(null, new TableDialog(grid =>
+            scan.Table = (DataTable)editor.EditValue(null, new EditorDialog(dialog =>
             {
+                dialog.Show();
+                var grid = dialog.Controls.OfType<DataGridView>().Single();
                 foreach (string potential in new[] { "0.05", "0.02" })
                 {
                     grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
@@ -86,16 +88,15 @@ namespace Tests.Shared
             Assert.Equal(new[] { 0.05, 0.02 }, scan.Table.Rows.Cast<DataRow>().Skip(12).Select(r => (double)r[0]));
         }
 
-        /// <summary>The editor service of a property grid: shows the dialog, lets the user's part act on its grid and presses OK.</summary>
-        private sealed class TableDialog : IServiceProvider, IWindowsFormsEditorService
+        /// <summary>The editor service of a property grid or an editor cell: the user's part on the dialog it opens, then OK.</summary>
+        internal sealed class EditorDialog : IServiceProvider, IWindowsFormsEditorService
         {
-            private readonly Action<DataGridView> _user;
-            public TableDialog(Action<DataGridView> user) { _user = user; }
+            private readonly Action<Form> _user;
+            public EditorDialog(Action<Form> user) { _user = user; }
             public object GetService(Type serviceType) => this;
             public DialogResult ShowDialog(Form dialog)
             {
-                dialog.Show();
-                _user(dialog.Controls.OfType<DataGridView>().Single());
+                _user(dialog);
                 return DialogResult.OK;
             }
             public void CloseDropDown() { }
