@@ -210,6 +210,9 @@ namespace LanvaVan.Renteria.Sdk
                 MessageBox.Show("Fra Calibration file not found");
 
             RenteriaConnection.RenteriaConnection_sdk.Ast.PopPollTime();
+
+            if (exceptions.Count > 0)
+                throw new AggregateException("Instrument initialization failed.", exceptions);
         }
 
         /// <summary>
