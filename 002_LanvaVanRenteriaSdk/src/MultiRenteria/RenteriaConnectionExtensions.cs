@@ -130,9 +130,16 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
                 var currentDefInstance = TheRenteria.DefaultInstance;
             
                 TheRenteria.DefaultInstance = TheRenteria.GetInstance(serial);            
-                // If the load throws, the previous default instance is not restored.
-                var procDescC = instrument.LoadProcedure(procedureFileName);           
-                TheRenteria.DefaultInstance = currentDefInstance;
+                // The previous default instance is restored even if the load throws.
+                IProcedure procDescC;
+                try
+                {
+                    procDescC = instrument.LoadProcedure(procedureFileName);
+                }
+                finally
+                {
+                    TheRenteria.DefaultInstance = currentDefInstance;
+                }
 
                 return procDescC;
             }
