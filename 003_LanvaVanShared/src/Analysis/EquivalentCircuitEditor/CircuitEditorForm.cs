@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -435,7 +436,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
                 {
                     try
                     { 
-                        var version = double.Parse(ReadFraValue(reader, "Version"));
+                        var version = double.Parse(ReadFraValue(reader, "Version"), CultureInfo.InvariantCulture);
                         string cdc = ReadFraValue(reader, "ECCStr");
                         if(version <= 1)
                         {
@@ -458,10 +459,10 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
                                 throw new ArgumentException("Not enough values for fit parameter.");
                             }
 
-                            fitParameter.StartValue = double.Parse(values[0]);
-                            fitParameter.Fixed = int.Parse(values[1]) == 0; // 1 = Free, 0 = Fixed
-                            fitParameter.LowerLimit = double.Parse(values[2]);
-                            fitParameter.UpperLimit = double.Parse(values[3]);
+                            fitParameter.StartValue = double.Parse(values[0], CultureInfo.InvariantCulture);
+                            fitParameter.Fixed = int.Parse(values[1], CultureInfo.InvariantCulture) == 0; // 1 = Free, 0 = Fixed
+                            fitParameter.LowerLimit = double.Parse(values[2], CultureInfo.InvariantCulture);
+                            fitParameter.UpperLimit = double.Parse(values[3], CultureInfo.InvariantCulture);
                         }
 
                         // FRA CDCs:
