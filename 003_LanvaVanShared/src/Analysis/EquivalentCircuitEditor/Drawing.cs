@@ -470,7 +470,8 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
                 if (shape.IsSelected)
                     newSelection.Union(shape.Bounds);
             }
-            newSelection.Inflate(2.0, 2.0);
+            if (newSelection != Rect.Empty)
+                newSelection.Inflate(2.0, 2.0);
             _selection.Rect = newSelection;
 
             OnSelectionChanged();
