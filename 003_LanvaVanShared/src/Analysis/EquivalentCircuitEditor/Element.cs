@@ -353,6 +353,8 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
     /// </summary>
     private xElement GetUniqueParallelElement()
     {
+      if (Model.InConnection == null || Model.OutConnection == null)
+        return null;
       var l1 = Model.InConnection.OutElements;
       var l2 = Model.OutConnection.InElements;
 
@@ -386,13 +388,19 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
       xElement o = Model;
       CreateModel();
 
-      // The old model's connections must be non-null here, otherwise the list updates below fail.
+      // The old model's connections may be null on an unwired element; only existing ones are updated.
       Model.InConnection = o.InConnection;
       Model.OutConnection = o.OutConnection;
-      Model.InConnection.OutElements.Remove(o);
-      Model.InConnection.OutElements.Add(Model);
-      Model.OutConnection.InElements.Remove(o);
-      Model.OutConnection.InElements.Add(Model);
+      if (Model.InConnection != null)
+      {
+        Model.InConnection.OutElements.Remove(o);
+        Model.InConnection.OutElements.Add(Model);
+      }
+      if (Model.OutConnection != null)
+      {
+        Model.OutConnection.InElements.Remove(o);
+        Model.OutConnection.InElements.Add(Model);
+      }
     }
 
     /// <summary>
