@@ -80,10 +80,19 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 		private string _location;
 		private Dictionary<string, string> _nameCdc = new Dictionary<string, string>();
 		private Dictionary<string, string> _nameFilename = new Dictionary<string, string>();
+		private Thread _loadThread;
 
 		public Dictionary<string, string> UserdefinedCircuits
 		{
-			get { return _nameCdc; }
+			get { WaitForLoad(); return _nameCdc; }
+		}
+
+		private void WaitForLoad()
+		{
+			if (_loadThread != null && _loadThread != Thread.CurrentThread)
+			{
+				_loadThread.Join();
+			}
 		}
 
 		private void InitializeUserdefinedCircuits()
@@ -93,8 +102,8 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 			_location = settings.CircuitsLocation;
 			FilePath.CreateFolderIfNotExists(_location, false);
 
-			Thread thread = new Thread(LoadUserdefinedCircuits);
-			thread.Start();
+			_loadThread = new Thread(LoadUserdefinedCircuits);
+			_loadThread.Start();
 		}
 
 		private void LoadUserdefinedCircuits()
@@ -115,6 +124,10 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 					nameCdc.Add(name, cdc);
 					nameFilename.Add(name, file.FullName);
 				}
+				catch (Exception ex)
+				{
+					Debug.WriteLine(ex.Message);
+				}
 				finally
 				{
 					fileStream.Close();
@@ -127,6 +140,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
 		public ICollection<Shape> LoadUserdefinedCircuit(string name)
 		{
+			WaitForLoad();
 			if (!_nameFilename.ContainsKey(name))
 			{
 				throw new ArgumentException("The library doesn't contain a circuit with the given name.");
@@ -153,6 +167,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
 		public void StoreUserdefinedCircuit(string name, string cdc, ICollection<Shape> shapes)
 		{
+			WaitForLoad();
 			if (string.IsNullOrEmpty(name))
 			{
 				throw new ArgumentException("A circuit cannot be stored without a name.");
@@ -163,7 +178,10 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 				if (TopMostMessageBox.Show("A circuit with the given name already exists in the library." + Environment.NewLine +
 				                           "Would you like to overwrite it?", "Library", MessageBoxButtons.OKCancel) == DialogResult.OK)
 				{
-					DeleteUserdefinedCircuit(name);
+					if (!DeleteUserdefinedCircuit(name))
+					{
+						throw new ArgumentException("The circuit with the given name could not be overwritten.");
+					}
 				}
 				else
 				{
@@ -195,6 +213,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
 		public bool DeleteUserdefinedCircuit(string name)
 		{
+			WaitForLoad();
 			if (!_nameFilename.ContainsKey(name))
 			{
 				throw new ArgumentException("The library doesn't contain a circuit with the given name.");
@@ -215,6 +234,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
 		public void RenameUserdefinedCircuit(string oldName, string newName)
 		{
+			WaitForLoad();
 			if (!_nameCdc.ContainsKey(oldName))
 			{
 				throw new ArgumentException("The library doesn't contain a circuit with the given name.");
@@ -234,7 +254,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 			{
 				SerializeHelper.Deserialize<string>(fs);
 				SerializeHelper.Deserialize<string>(fs);
-				shapes = SerializeHelper.Deserialize<ICollection<Shape>>(fs);
+				shapes = SerializeHelper.Deserialize<ICollection<Shape>>(fs, new UpgradeSerializationBinder(Assembly.GetExecutingAssembly(), null));
 			}
 
 			using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write))
@@ -253,6 +273,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
 		public void ShowInWindowExplorer(string name)
 		{
+			WaitForLoad();
 			if (!_nameFilename.ContainsKey(name))
 			{
 				throw new ArgumentException("The library doesn't contain a circuit with the given name.");
