@@ -436,8 +436,8 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                         // finite; outside them fixed limiting values are used.
                         if (arg > limit)
                         {
-                            real = 1;
-                            imaginary = -1;
+                            real = 0;
+                            imaginary = 0;
                         }
                         else if (arg < (-limit))
                         {
