@@ -125,12 +125,12 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             else
             {
                 // The derivative with respect to B uses squared denominators. When |a| exceeds the
-                // limit, it substitutes 1 for both terms.
+                // limit, it substitutes 0 for both terms.
                 dY = (-1.0) * (2.0 * Y0.Value * angularFrequency);
                 if (Math.Abs(argument) > maxLogArgument)
                 {
-                    cosArgument = 1.0;
-                    sinArgument = 1.0;
+                    cosArgument = 0.0;
+                    sinArgument = 0.0;
                 }
                 else
                 {
@@ -185,13 +185,13 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                     double dZ = 2.0 / Y0.Value;
                     if (argument > maxLogArgument)
                     {
-                        cosArgument = 1.0;
-                        sinArgument = -1.0;
+                        cosArgument = 0.0;
+                        sinArgument = 0.0;
                     }
                     else if (argument < (-maxLogArgument))
                     {
-                        cosArgument = -1.0;
-                        sinArgument = 1.0;
+                        cosArgument = 0.0;
+                        sinArgument = 0.0;
                     }
                     else
                     {
