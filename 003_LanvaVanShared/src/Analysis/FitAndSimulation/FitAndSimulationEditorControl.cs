@@ -162,21 +162,36 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 
 			bool shouldRunCommand = false;
 
-			if (FitAndSimulationCommand.MaxNumberOfIterations != Convert.ToInt32(textBoxMaxNumberOfIterations.Text))
+			int maxIterations;
+			if (!Int32.TryParse(textBoxMaxNumberOfIterations.Text, out maxIterations))
 			{
-				FitAndSimulationCommand.MaxNumberOfIterations = Convert.ToInt32(textBoxMaxNumberOfIterations.Text);
+				textBoxMaxNumberOfIterations.Text = FitAndSimulationCommand.MaxNumberOfIterations.ToString();
+			}
+			else if (FitAndSimulationCommand.MaxNumberOfIterations != maxIterations)
+			{
+				FitAndSimulationCommand.MaxNumberOfIterations = maxIterations;
 				shouldRunCommand = true;
 			}
 
-			if (FitAndSimulationCommand.MaxChangeChiSquare != Convert.ToDouble(textBoxMaxChangeChiSquare.Text))
+			double maxChangeChiSquare;
+			if (!Double.TryParse(textBoxMaxChangeChiSquare.Text, out maxChangeChiSquare))
 			{
-				FitAndSimulationCommand.MaxChangeChiSquare = Convert.ToDouble(textBoxMaxChangeChiSquare.Text);
+				textBoxMaxChangeChiSquare.Text = FitAndSimulationCommand.MaxChangeChiSquare.ToString();
+			}
+			else if (FitAndSimulationCommand.MaxChangeChiSquare != maxChangeChiSquare)
+			{
+				FitAndSimulationCommand.MaxChangeChiSquare = maxChangeChiSquare;
 				shouldRunCommand = true;
 			}
 
-			if (FitAndSimulationCommand.MaxNumberOfIterationNoImprovement != Convert.ToInt32(textBoxMaxIterationsNoImprovement.Text))
+			int maxIterationsNoImprovement;
+			if (!Int32.TryParse(textBoxMaxIterationsNoImprovement.Text, out maxIterationsNoImprovement))
 			{
-				FitAndSimulationCommand.MaxNumberOfIterationNoImprovement = Convert.ToInt32(textBoxMaxIterationsNoImprovement.Text);
+				textBoxMaxIterationsNoImprovement.Text = FitAndSimulationCommand.MaxNumberOfIterationNoImprovement.ToString();
+			}
+			else if (FitAndSimulationCommand.MaxNumberOfIterationNoImprovement != maxIterationsNoImprovement)
+			{
+				FitAndSimulationCommand.MaxNumberOfIterationNoImprovement = maxIterationsNoImprovement;
 				shouldRunCommand = true;
 			}
 
@@ -204,9 +219,14 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 				shouldRunCommand = true;
 			}
 
-			if (FitAndSimulationCommand.NrOfSignificants != Convert.ToInt32(textBoxSigDigits.Text))
+			int nrOfSignificants;
+			if (!Int32.TryParse(textBoxSigDigits.Text, out nrOfSignificants))
 			{
-				FitAndSimulationCommand.NrOfSignificants = Convert.ToInt32(textBoxSigDigits.Text);
+				textBoxSigDigits.Text = FitAndSimulationCommand.NrOfSignificants.ToString();
+			}
+			else if (FitAndSimulationCommand.NrOfSignificants != nrOfSignificants)
+			{
+				FitAndSimulationCommand.NrOfSignificants = nrOfSignificants;
 				shouldRunCommand = true;
 			}
 
@@ -236,9 +256,10 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 				FitAndSimulationCommand.Abort();
 			};
 
-			// A new handler is added on every run. Every tenth iteration (0, 10, 20, …) refreshes
-			// the results, and Invoke waits until the UI thread has redrawn them.
-			FitAndSimulationCommand.NextIteration += delegate(object sender, ValueEventArgs<int> e)
+			// The handler is attached for this run and detached when it completes. Every tenth
+			// iteration (0, 10, 20, …) refreshes the results, and Invoke waits until the UI thread
+			// has redrawn them.
+			ValueEventHandler<int> nextIteration = delegate(object sender, ValueEventArgs<int> e)
 			{
 				progressWindow.SetProgress(e.Value);
 
@@ -250,6 +271,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 					Invoke(new Action(() => OnValueChangedEvent(new ValueChangeEventArgs(null), throwEvent:false)));
 				}
 			};
+			FitAndSimulationCommand.NextIteration += nextIteration;
 
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.DoWork += delegate(object sender, DoWorkEventArgs e)
@@ -258,6 +280,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 			};
 			worker.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
 			{
+				FitAndSimulationCommand.NextIteration -= nextIteration;
 				progressWindow.Finish();
 
 				// Check for errors
