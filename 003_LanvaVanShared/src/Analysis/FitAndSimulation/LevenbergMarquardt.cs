@@ -336,7 +336,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                         // chi-square of 50, a change below 0.05 counts as converged.
                         if (Math.Abs(chiSquarePrevious - chiSquareCurrent) < _maxChangeChiSquare * chiSquarePrevious)
                         {
-                            if (chiSquarePrevious <= chiSquareCurrent)
+                            if (chiSquareCurrent <= chiSquarePrevious)
                                 iterate = false;
 
                             Matrix invAlpha;
@@ -383,11 +383,12 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 }
                 else
                 {
-                    // Once the limits are exceeded, the last computed step is still applied before
-                    // stopping, even if it was rejected.
+                    // Once the limits are exceeded, the last computed step is applied before
+                    // stopping only if it did not raise chi-square.
                     iterate = false;
                     NoConvergence = true;
-                    SetParameters(deltaParameter, CircuitConnection);
+                    if (chiSquareCurrent <= chiSquarePrevious)
+                        SetParameters(deltaParameter, CircuitConnection);
                 }
             }
             ChiSquareFinal = ChiSquare(CircuitConnection);
