@@ -75,6 +75,10 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 }
             }
             result[0] = inConnection;
+            if (SubElements.Count == 1)
+            {
+                result[1] = outConnection;
+            }
             return result;
         }
     }
