@@ -158,11 +158,15 @@ namespace LanvaVan.Shared.Analysis.KronigKramersTest
                 changed = true;
             }
 
-            if (this.KronigKramersCommand.NumberOfCircuits
-                != Convert.ToInt32(textBoxNrOfCircuits.Text))
+            int nrOfCircuits;
+            if (!int.TryParse(textBoxNrOfCircuits.Text, out nrOfCircuits))
             {
-                this.KronigKramersCommand.NumberOfCircuits =
-                    Convert.ToInt32(textBoxNrOfCircuits.Text);
+                textBoxNrOfCircuits.Text =
+                    this.KronigKramersCommand.NumberOfCircuits.ToString();
+            }
+            else if (this.KronigKramersCommand.NumberOfCircuits != nrOfCircuits)
+            {
+                this.KronigKramersCommand.NumberOfCircuits = nrOfCircuits;
                 changed = true;
             }
 
@@ -176,11 +180,15 @@ namespace LanvaVan.Shared.Analysis.KronigKramersTest
                 changed = true;
             }
 
-            if (this.KronigKramersCommand.Fext
-                != Convert.ToInt32(textBoxFrequencyPerDecade.Text))
+            int fext;
+            if (!int.TryParse(textBoxFrequencyPerDecade.Text, out fext))
             {
-                this.KronigKramersCommand.Fext =
-                    Convert.ToInt32(textBoxFrequencyPerDecade.Text);
+                textBoxFrequencyPerDecade.Text =
+                    this.KronigKramersCommand.Fext.ToString();
+            }
+            else if (this.KronigKramersCommand.Fext != fext)
+            {
+                this.KronigKramersCommand.Fext = fext;
                 changed = true;
             }
 
