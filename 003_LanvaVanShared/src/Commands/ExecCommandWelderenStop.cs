@@ -583,6 +583,11 @@ namespace LanvaVan.Shared.Commands
                 // The destinations are rebuilt from the restored Scan list.
                 FillDestinationParameters(this.Scan);
             }
+            else if (newSignal != null)
+            {
+                newSignal.ValueChanged -= ReferenceInChanged;
+                newSignal.ValueChanged += ReferenceInChanged;
+            }
 
             // Index was missing in projects stored before it existed. It is added so that
             // DataCommand filling finds it.
