@@ -71,7 +71,7 @@ namespace LanvaVan.Shared.Commands
                 {
                     // GetFullPath resolves a relative name against the current directory before
                     // the folder is tested, so "data.txt" is checked in the working folder.
-                    if(!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(ExportToZViewCommand.Filename))))
+                    if(!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filepath))))
                         simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resources.ValidationString_InvalidDirectory, this.ExportToZViewCommand));
 
                 }
