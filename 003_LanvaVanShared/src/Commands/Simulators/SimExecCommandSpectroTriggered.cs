@@ -63,7 +63,7 @@ namespace LanvaVan.Shared.Commands.Simulators
                     int measureTime = Convert.ToInt32(Math.Ceiling(intTime / measuringInstrument.GetIntervalTime()));
                     // Largest average count that fits one spectrum period, never below 1, e.g. 1 s
                     // / 300 ms gives 3.
-                    int calcStep = Convert.ToInt32( Math.Max(Math.Floor(spectrumTime / execCommand.StartCommand.IntegrationTime * 1000), 1));
+                    int calcStep = execCommand.StartCommand.IntegrationTime > 0 ? Convert.ToInt32( Math.Max(Math.Floor(spectrumTime / execCommand.StartCommand.IntegrationTime * 1000), 1)) : 1;
                     // Hack: Check if Average = 1, if so, check differently
                     if (intTime > spectrumTime && execCommand.StartCommand.NrAverages != 1)
                     {
