@@ -166,6 +166,7 @@ namespace LanvaVan.Shared.Commands
             // Lambda and Values.
             StopMeasurement(welderenDevice);            
             _cancellationSource.Dispose();
+            _cancellationSource = null;
             #endregion
         }
 
@@ -174,12 +175,14 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         protected override void OnStop()
         {
-            _cancellationSource.Cancel();
+            var source = _cancellationSource;
+            if (source != null) try { source.Cancel(); } catch (ObjectDisposedException) { }
             base.OnStop();
         }
         protected override void OnAbortTotal()
         {
-            _cancellationSource.Cancel();
+            var source = _cancellationSource;
+            if (source != null) try { source.Cancel(); } catch (ObjectDisposedException) { }
             base.OnAbortTotal();
         }
         #endregion
