@@ -74,11 +74,12 @@ namespace LanvaVan.Shared.ContextualActions
         private static Image CreateImage(string location)
         {
             var bitmap = new BitmapImage();
-            // The stream is disposed once EndInit returns; with the default cache option the image
+            // The stream is disposed once EndInit returns; with the OnLoad cache option the image
             // has loaded by then.
             using (var stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(location))
             {
                 bitmap.BeginInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
                 bitmap.StreamSource = stream;
                 bitmap.EndInit();
             }
