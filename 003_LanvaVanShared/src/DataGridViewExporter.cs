@@ -28,10 +28,10 @@ namespace LanvaVan.Shared
                 }
                 catch (DuplicateNameException)
                 {
-                    // A duplicate name is skipped after the message box, which leaves fewer table
-                    // columns than grid cells. Indexing a row by cell position then runs past the
-                    // end.
+                    // A duplicate name gets a default column name after the message box, so the
+                    // table keeps one column per grid cell.
                     MessageBox.Show(Properties.Resources.DuplicateNameMakeUnique);
+                    table.Columns.Add();
                 }
             }
             table.EndInit();
@@ -52,8 +52,8 @@ namespace LanvaVan.Shared
                         try
                         {
                             // Numeric text is stored as a double; anything that does not convert
-                            // keeps its original value. A null value converts to 0.
-                            rw[i] = Convert.ToDouble(q.ElementAt(i).Value);
+                            // keeps its original value. A null value stays empty.
+                            rw[i] = q.ElementAt(i).Value == null ? (object)DBNull.Value : Convert.ToDouble(q.ElementAt(i).Value);
                         }
                         catch
                         {
