@@ -56,8 +56,10 @@ namespace LanvaVan.Shared.DataPresentation
             foreach (ICommand cmd in command.Commands)
             {
                 // The recursive call returns null when a child was repositioned or flattened into
-                // this node, so the collection can receive null entries here.
-                data.CommandDataCollection.Add(BuildCommandData(cmd, data));
+                // this node, so such null results are not added here.
+                CommandData child = BuildCommandData(cmd, data);
+                if (child != null)
+                    data.CommandDataCollection.Add(child);
             }
 
             // A flattened command must not be returned, or the caller would add parent to its own
@@ -325,9 +327,11 @@ namespace LanvaVan.Shared.DataPresentation
                 throw new ArgumentNullException("commandData", "GetFullName(CommandData commandData==null)");
 
             String fullName = commandData.Text;
-            // Unlike the parameter overload, the node's own text is already the start, so on the
-            // first pass it appears twice, for example "CV" under "Measurement" gives
-            // "Measurement_CV_CV".
+            // Unlike the parameter overload, the node's own text is already the start, so the
+            // walk begins at its parent, for example "CV" under "Measurement" gives
+            // "Measurement_CV".
+            if (commandData.Parent != null && !(commandData.Command is ExtendedSequence))
+                commandData = commandData.Parent;
             while (commandData.Parent != null)
             {
                 // extended sequences are top nodes for configurator tree view
