@@ -298,6 +298,19 @@ namespace LanvaVan.Shared.DataPresentation
 		}
 
 		/// <summary>
+		/// Detaches the collection change handlers from the data and all of its children.
+		/// </summary>
+		private void DetachCommandData( CommandData data )
+		{
+			data.CommandDataCollection.InsertComplete -= CommandDataCollection_InsertComplete ;
+			data.CommandDataCollection.RemoveComplete -= CommandDataCollection_RemoveComplete ;
+			data.ParameterDataCollection.InsertComplete -= ParameterDataCollection_InsertComplete ;
+			data.ParameterDataCollection.RemoveComplete -= ParameterDataCollection_RemoveComplete ;
+			foreach ( CommandData child in data.CommandDataCollection )
+				DetachCommandData( child ) ;
+		}
+
+		/// <summary>
 		/// raise CommandDataSelected-event
 		/// </summary>
 		/// <param name="e">parameters</param>
@@ -474,6 +487,8 @@ namespace LanvaVan.Shared.DataPresentation
 		private void _commandData_Cleared( object sender, GenericCollectionEventArgs<CommandData> e)
 		{
 			// remove all nodes ; hash table should be cleared ; alternative use the foreach-loop
+			foreach ( CommandData root in _commandDataHashTable.Keys )
+				DetachCommandData( root ) ;
 			Nodes.Clear() ;
 			// The hash table must be cleared together with the nodes. Otherwise the root data
 			// stays referenced and a later Remove would try to remove nodes that are already gone.
@@ -503,6 +518,7 @@ namespace LanvaVan.Shared.DataPresentation
 
 			// remove from hash
 			_commandDataHashTable.Remove( data ) ;
+			DetachCommandData( data ) ;
 		}
 
 
@@ -558,7 +574,14 @@ namespace LanvaVan.Shared.DataPresentation
 				return ;
 
 			// insert the node
-			parentNode.Nodes.Insert( ( (CommandDataCollection) sender ).IndexOf( inserted ), node ) ;
+			int treeIndex = 0 ;
+			foreach ( TreeNode sibling in parentNode.Nodes )
+			{
+				DataTreeNode siblingNode = sibling as DataTreeNode ;
+				if ( siblingNode != null && ( (CommandDataCollection) sender ).IndexOf( siblingNode.CommandData ) < ( (CommandDataCollection) sender ).IndexOf( inserted ) )
+					treeIndex++ ;
+			}
+			parentNode.Nodes.Insert( treeIndex, node ) ;
 
 			// raise event
 			OnCommandDataInserted( inserted ) ;
@@ -575,6 +598,7 @@ namespace LanvaVan.Shared.DataPresentation
 			CommandData removed = e.Value as CommandData ;
 			if ( removed == null )
 				return ;
+			DetachCommandData( removed ) ;
 
 			// get the parent node
 			DataTreeNode parentNode = FindDataTreeNode( removed, Nodes ) ;
