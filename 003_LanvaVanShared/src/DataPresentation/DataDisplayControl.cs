@@ -76,6 +76,7 @@ namespace LanvaVan.Shared.DataPresentation {
 			panel2DGraph.Dock = DockStyle.Fill;
 			panel3DGraph.Dock = DockStyle.Fill;
 			panelDataGrid.Dock = DockStyle.Fill;
+			SelectedViewMode = _selectedViewMode;
 
 			// These handlers link the dictionary to the plots. An insert draws the controller, and
 			// a remove or clear takes its drawing off the plots before the entry goes.
@@ -762,7 +763,8 @@ namespace LanvaVan.Shared.DataPresentation {
 			}
 			plot2D.Axes[0].Enabled = VisibleCommandDataDictionary.Count > 0;
 			foreach (CommandData data in VisibleCommandDataDictionary.Keys) {
-				if (VisibleCommandDataDictionary[data].DataSettingsTable2D.UseDefaultYAxis) {
+				if (VisibleCommandDataDictionary[data].DataSettingsTable2D == null ||
+					VisibleCommandDataDictionary[data].DataSettingsTable2D.UseDefaultYAxis) {
 					plot2D.Axes[1].Enabled = true;
 				} else {
 					plot2D.Axes[2].Enabled = true;
