@@ -1481,6 +1481,9 @@ namespace LanvaVan.Shared.DataPresentation
             try
             {
                 ProcedureDescriptionDatabase.SaveProcedureDescription(pd);
+
+                if (checkChanged || LoadedProcedures.ContainsKey(pd))
+                    LoadedProcedures[pd] = false;
             }
             catch (UnauthorizedAccessException exception)
             {
@@ -1488,9 +1491,6 @@ namespace LanvaVan.Shared.DataPresentation
             }
             finally
             {
-                if (checkChanged || LoadedProcedures.ContainsKey(pd))
-                    LoadedProcedures[pd] = false;
-
                 DatabaseViewControl.ShowProcedures();
                 Cursor = Cursors.Default;
             }
@@ -1825,7 +1825,8 @@ namespace LanvaVan.Shared.DataPresentation
                         Remarks = dlg.RemarksArray,
                     });
                     string instrument = DatabaseViewControl.SelectedProcedures.First().Instrument;
-                    string instrumentDescription = DatabaseViewControl.SelectedProcedures.First().Instrument;
+                    ExtendedSequence firstSequence = DatabaseViewControl.SelectedProcedures.First().ExecCommand as ExtendedSequence;
+                    string instrumentDescription = firstSequence != null ? firstSequence.InstrumentDescription : string.Empty;
                     DateTime now = DateTime.Now;
                     (merged.ExecCommand as ExtendedSequence).SetTimeStamp(now);
                     (merged.ExecCommand as ExtendedSequence).ModifiedTimeStamp = now;
