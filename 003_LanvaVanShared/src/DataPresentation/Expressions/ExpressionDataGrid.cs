@@ -288,6 +288,8 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
           }
         } catch(InvalidCastException) {
           e.Value = plist[rowIndex];
+        } catch(FormatException) {
+          e.Value = plist[rowIndex];
         }
       }
     }
@@ -323,6 +325,9 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
     }
     private void nrSignificantsMenuItem_Click(object sender, System.EventArgs e) {
       int column = GetColumnOfContextMenu();
+      if(_numberFormatters == null || _numberFormatters.Count == 0) {
+        return;
+      }
       // Without a target column, the highest digit count across all columns is offered as the
       // starting value.
       int oldDigits = column < 0 ? _numberFormatters.Max(nf => nf.NumberSignificantDigits) : _numberFormatters[column].NumberSignificantDigits;
