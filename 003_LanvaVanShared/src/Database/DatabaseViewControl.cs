@@ -350,14 +350,14 @@ namespace LanvaVan.Shared.Database
             set
             {
                 int index = value;
-                // Values past the end are clamped to the last row. The -1 check tests the original
-                // value, so -1 (what the getter returns with no selection) leaves the selection
-                // untouched.
+                // Values past the end are clamped to the last row. The -1 check tests the clamped
+                // index, so -1 (what the getter returns with no selection) or an empty list leaves
+                // the selection untouched.
                 if (value > this._treeProcedures.LastRowIndex)
                 {
                     index = this._treeProcedures.LastRowIndex;
                 }
-                if (value == -1)
+                if (index == -1)
                 {
                     return;
                 }
