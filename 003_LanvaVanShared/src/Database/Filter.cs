@@ -56,7 +56,7 @@ namespace LanvaVan.Shared.Database
                 return false;
             }
             // Fits only when the stored value sorts before the target's field value.
-            return _value.CompareTo(other) == -1;
+            return _value.CompareTo(other) < 0;
         }
     }
 
@@ -84,7 +84,7 @@ namespace LanvaVan.Shared.Database
                 return false;
             }
             // Fits only when the stored value sorts after the target's field value.
-            return _value.CompareTo(other) == 1;
+            return _value.CompareTo(other) > 0;
         }
     }
 
