@@ -183,7 +183,7 @@ namespace LanvaVan.Shared
                 ViewDataID = "FHSetSetpointCurrent"
             });
             repeat.Commands.Add(new FHSwitchCell(OnOff.On));
-            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "ChargeCC", SystemSignal.Current));
+            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "ChargeCC", SystemSignal.Potential));
 
             repeat.Commands.Add(new FHSwitchCell(OnOff.Off));
             repeat.Commands.Add(CreateAutoLabControlNovaBattery(hei, Mode.Potentiostatic));
@@ -193,9 +193,9 @@ namespace LanvaVan.Shared
                 ViewDataID = "FHSetSetpointPotential"
             });
             repeat.Commands.Add(new FHSwitchCell(OnOff.On));
-            // The constant-voltage phase finishes on the potential signal and lets automatic
+            // The constant-voltage phase finishes on the current signal and lets automatic
             // current ranging follow the decaying current.
-            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "ChargeCV", SystemSignal.Potential, true));
+            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "ChargeCV", SystemSignal.Current, true));
             return repeat;
         }
 
@@ -214,7 +214,7 @@ namespace LanvaVan.Shared
                 ViewDataID = "FHSetSetpointCurrent"
             });
             repeat.Commands.Add(new FHSwitchCell(OnOff.On));
-            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "DischargeCC", SystemSignal.Current));
+            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "DischargeCC", SystemSignal.Potential));
 
             repeat.Commands.Add(new FHSwitchCell(OnOff.Off));
             repeat.Commands.Add(CreateAutoLabControlNovaBattery(hei, Mode.Potentiostatic));
@@ -226,7 +226,7 @@ namespace LanvaVan.Shared
                 ViewDataID = "FHSetSetpointPotential"
             });
             repeat.Commands.Add(new FHSwitchCell(OnOff.On));
-            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "DischargeCV", SystemSignal.Potential, true));
+            repeat.Commands.Add(WaitWithCutoff(hei, newprocedure, "DischargeCV", SystemSignal.Current, true));
             return repeat;
         }
 
