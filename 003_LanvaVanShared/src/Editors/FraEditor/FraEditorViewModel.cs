@@ -1066,10 +1066,11 @@ namespace LanvaVan.Shared.Editors.FraEditor
 
 			GenerateSummary();
 			// Index is a column only this editor uses, so it is dropped before the table is handed
-			// over. The scan receives this table instance itself, not a copy.
-			_summary.Columns.Remove("Index");
+			// over. The scan receives a copy, so later edits stay in the editor until Apply.
+			DataTable scanTable = _summary.Copy();
+			scanTable.Columns.Remove("Index");
 
-			((ExecCommandMultiParamForeach)_scan).Table = _summary;
+			((ExecCommandMultiParamForeach)_scan).Table = scanTable;
 
 			_scan.AmplitudeUnit = AmplitudeUnit;
 			_scan.AmplitudeRms = AmplitudeRms;
