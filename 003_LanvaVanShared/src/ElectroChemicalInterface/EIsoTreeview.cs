@@ -114,7 +114,10 @@ namespace LanvaVan.Shared.ElectroChemicalInterface
 
         public void RefreshTree()
         {
-            this.Treeview_RebuildEi(this._ei);
+            if (this._ei == null && this._instruments != null)
+                this.Instrument = this._instruments;
+            else
+                this.Treeview_RebuildEi(this._ei);
         }
 
         private void HRawPropertyCollection_Changed(object sender, CollectionEventArgs e)
