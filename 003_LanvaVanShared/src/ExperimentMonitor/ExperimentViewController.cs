@@ -189,7 +189,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             {
                 var display = ViewTable[ViewElementTable.ViewElements.RealtimeDisplay] as IRealtimeDisplay;
 
-                if (display != null)
+                if (display != null && Controls != null)
                 {
                     Controls.ForEach(control =>
                     {
@@ -198,13 +198,27 @@ namespace LanvaVan.Shared.ExperimentMonitor
                         if (control.Tag is bool && ((bool)control.Tag == false))
                         {
                             display.RemoveControl(control);
+                            RemoveFromViewTable(control);
                         }
                     });
                 }
             }
-            Controls.Clear();
+            if (Controls != null)
+                Controls.Clear();
             Controls = null;
             ExtendedSequence = null;
+        }
+
+        private void RemoveFromViewTable(Control control)
+        {
+            foreach (var command in CommandModel.CollectCommands<IExecCommand>(ExtendedSequence, null, null))
+                foreach (RealtimeBehaviorDescriptor descriptor in command.RealtimeBehaviorDescriptors)
+                    foreach (RealtimeBehaviorControl realtimeBehaviorControl in descriptor.RealtimeBehaviorControls)
+                    {
+                        var role = ViewElementTable.MapRole(realtimeBehaviorControl.Role);
+                        if (ViewTable.ContainsKey(role) && ViewTable[role] == (object)control)
+                            ViewTable.Remove(role);
+                    }
         }
 
         private void AddRealtimeBehaviorDescriptor(IExecCommand command)
