@@ -162,6 +162,17 @@ namespace LanvaVan.Shared.ExperimentMonitor
         }
         index++;
       }
+
+      //a final point whose value differs from the previous one forms its own run
+      if (tmpIndexStart < tauValues.Count)
+      {
+        double[] lastResults = QCalculator.CalcQ(tmpIndexStart, tauValues.Count);
+        for (int i = tmpIndexStart; i < tauValues.Count; i++)
+        {
+          QPlusList.Add(lastResults[0]);
+          QMinList.Add(lastResults[1]);
+        }
+      }
     }
 
     /// <summary>
