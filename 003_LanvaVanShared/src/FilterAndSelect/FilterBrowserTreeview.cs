@@ -49,7 +49,7 @@ namespace LanvaVan.Shared.FilterAndSelect
         {
             if (e.Modifiers == Keys.Shift)
             {
-                if (e.KeyCode == Keys.F9)
+                if (e.KeyCode == Keys.F9 && this.SelectedNode != null)
                 {
                     // Shift+F9 opens a non-modal inspector on the selected node.
                     Utils.ComponentModel.QuickWatch watch = new Utils.ComponentModel.QuickWatch();
