@@ -168,7 +168,7 @@ namespace LanvaVan.Shared.FilterAndSelect
 				list.AddRange((IEnumerable<object>)result);
 				return;
 			}
-			if(result is System.Collections.IEnumerable)
+			if(result is System.Collections.IEnumerable && !(result is string))
 			{
 				foreach (var o in ((System.Collections.IEnumerable)result))
 				{
