@@ -454,6 +454,7 @@ namespace LanvaVan.Shared
 			// Reversed in place on the calculation's own list so that Weight[i] pairs with input
 			// point i in the chi-square loops.
 			calcKk.Weight.Reverse();
+			ComplexResults.Reverse();
 			Modulus.Reverse();
 			Phase.Reverse();
 
