@@ -513,6 +513,8 @@ namespace LanvaVan.Shared
 
                         if (args.Connect)
                         {
+                            if (expController != null)
+                                expController.ReleaseControllers();
                             expController = new ExperimentViewController(args.Invoker, args.Dispatcher, args.ViewTable);
                             expController.CreateControllers(seq as ExtendedSequence);
                         }
@@ -543,14 +545,24 @@ namespace LanvaVan.Shared
                             throw;
                         }
 
-                        seq.Start();
-
-                        // Shutdown is skipped when Start throws. The exception then goes to the
-                        // outer catch, and the handler for this sequence stays attached.
-                        if (seq is ISetupShutdown)
-                            (seq as ISetupShutdown).Shutdown();
-
-                        exceptionSequencer.ExceptionOccured -= OnSequenceExceptionOccured;
+                        try
+                        {
+                            seq.Start();
+                        }
+                        finally
+                        {
+                            // Shutdown and detaching the handler also run when Start throws. The
+                            // exception then goes to the outer catch.
+                            try
+                            {
+                                if (seq is ISetupShutdown)
+                                    (seq as ISetupShutdown).Shutdown();
+                            }
+                            finally
+                            {
+                                exceptionSequencer.ExceptionOccured -= OnSequenceExceptionOccured;
+                            }
+                        }
 
                         var extsequence = pd.ExecCommand as ExtendedSequence;
                         if (extsequence != null)
