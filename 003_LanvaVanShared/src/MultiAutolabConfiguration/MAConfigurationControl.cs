@@ -145,10 +145,11 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
             Parent.Cursor = Cursors.WaitCursor;
             Enabled = false;
 
+            var configuration = GetConfiguration();
+            var procedureDescription = ProcedureEditorControl.ProcedureDescription;
             Task.Factory.StartNew(() =>
             {
-                var configuration = GetConfiguration();
-                var maEngine = new MAMeasurementEngine(ProcedureEditorControl.ProcedureDescription);
+                var maEngine = new MAMeasurementEngine(procedureDescription);
                 // StateChanged is handled on the thread that raises it, so listeners of the
                 // Started and Finished events may be called off the UI thread.
                 maEngine.StateChanged += (s, se) =>
@@ -167,6 +168,9 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                 {
                     Parent.Cursor = Cursors.Default;
                     Enabled = true;
+                    if (t.IsFaulted)
+                        MessageBox.Show(t.Exception.GetBaseException().Message, string.Empty,
+                            MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
