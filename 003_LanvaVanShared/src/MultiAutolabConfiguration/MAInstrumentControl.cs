@@ -541,10 +541,10 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
         /// <param name="textbox">The textbox to trim.</param>
         private void TrimTextBox(TextBox textbox)
         {
-            // Empty text returns before the Tag is touched, so any earlier Tag value stays in
-            // place.
+            // Empty text clears the Tag and returns, so no earlier full path stays in place.
             if (string.IsNullOrEmpty(textbox.Text))
             {
+                textbox.Tag = null;
                 return;
             }
             //Store the current filename in the tag to later restore when focusing the textbox.
@@ -554,7 +554,12 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
                 string fileName = Path.GetFileName(textbox.Text);
                 // Path.GetFileName and Path.GetDirectoryName throw ArgumentException on invalid
                 // path characters. The catch below then leaves the text untrimmed.
-                string pathName = Path.GetDirectoryName(textbox.Text).TrimEnd(Path.DirectorySeparatorChar);
+                string directoryName = Path.GetDirectoryName(textbox.Text);
+                if (directoryName == null)
+                {
+                    return;
+                }
+                string pathName = directoryName.TrimEnd(Path.DirectorySeparatorChar);
                 string trimmedPath = pathName + Path.DirectorySeparatorChar + fileName;
                 var g = textbox.CreateGraphics();
                 // Each pass cuts one character from the end of the directory part and inserts
