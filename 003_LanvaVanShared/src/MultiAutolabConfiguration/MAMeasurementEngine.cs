@@ -266,6 +266,10 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
 
                         Instruments.Add(measurementEngineInstrument);
                     }
+                    else
+                    {
+                        _barrier.RemoveParticipant();
+                    }
                 }
             }
             finally
