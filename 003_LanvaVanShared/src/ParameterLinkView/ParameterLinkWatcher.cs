@@ -68,7 +68,8 @@ namespace LanvaVan.Shared.ParameterLinkView
 			if (_hashTable.Contains(cp.Parameter))
 			{
 				CommandParameterCollection cpc = _hashTable[cp.Parameter] as CommandParameterCollection;
-				if (!cpc.Contains(cp)) cpc.Add(cp);
+				if (cpc.Contains(cp)) return;
+				cpc.Add(cp);
 				// Fires only when a group reaches exactly two members, i.e. when a link first
 				// appears; a third or later member raises no further event.
 				if (cpc.Count == 2)
