@@ -79,12 +79,17 @@ namespace LanvaVan.Shared
                                 pd.Repository = null;
                                 pd.Events = null;
 
-                                bf.Serialize(fs, pd);
-
-                                pd.ExecCommand = exeCommand;
-                                pd.OriginalExecCommand = origCommand;
-                                pd.Repository = repository;
-                                pd.Events = events;
+                                try
+                                {
+                                    bf.Serialize(fs, pd);
+                                }
+                                finally
+                                {
+                                    pd.ExecCommand = exeCommand;
+                                    pd.OriginalExecCommand = origCommand;
+                                    pd.Repository = repository;
+                                    pd.Events = events;
+                                }
 
                                 bf.Serialize(fs, pd);
                             }
@@ -666,6 +671,11 @@ namespace LanvaVan.Shared
                 if (NeedsActivation)
                 {
                     var pd = Load(FileName, true, ConvertMethod, binder);
+
+                    if (pd == null)
+                    {
+                        return;
+                    }
 
                     ExecCommand = pd.ExecCommand;
                     OriginalExecCommand = pd.OriginalExecCommand;
