@@ -96,7 +96,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         private void HideAll(object sender, EventArgs e)
         {
             var keys = Nodes
-                .Cast<DefaultCommandTreeNode>()
+                .OfType<DefaultCommandTreeNode>()
                 .Select(node => new { node, id = node.ClassViewDataElement.Key })
                 .Where(c => ProfileStack.Current.IsVisible(c.id))
                 .Select(c => c.id);
@@ -106,7 +106,7 @@ namespace LanvaVan.Shared.ProcedureEditor
         private void UnhideAll(object sender, EventArgs e)
         {
             var keys = Nodes
-                .Cast<DefaultCommandTreeNode>()
+                .OfType<DefaultCommandTreeNode>()
                 .Select(node => new { node, id = node.ClassViewDataElement.Key })
                 .Where(c => !ProfileStack.Current.IsVisible(c.id))
                 .Select(c => c.id);
