@@ -68,7 +68,8 @@ namespace LanvaVan.Shared.ProcedureEditor
                     overwrite =
                         MessageBox.Show(Resources.OverwriteCommandQuestion, Path.GetFileNameWithoutExtension(cmdpath),
                                         MessageBoxButtons.OKCancel) == DialogResult.OK;
-                if (overwrite)
+                if (overwrite && !string.Equals(Path.GetFullPath(dlg.FileName), Path.GetFullPath(cmdpath),
+                                                System.StringComparison.OrdinalIgnoreCase))
                     File.Copy(dlg.FileName, cmdpath, true);
             }
         }
