@@ -53,9 +53,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             table2.Axis_X.AxisType = AxisType.LogarithmicAbsolute;
             command.GeneralSettingsTable.NPlotSettingsTable3D = table2;
             command.CommandParameters13["X"].AutoLinkNeeded = true;
-            // The X candidates mix the system potential name with current signals, so the first
-            // one present decides whether the axis carries potential or current.
-            command.CommandParameters13["X"].AutoLink.Add(SystemSignal.Potential.ToString());
+            // The X candidates list the system current name and then other current signals, so
+            // the first one present decides which current the axis carries.
+            command.CommandParameters13["X"].AutoLink.Add(SystemSignal.Current.ToString());
             command.CommandParameters13["X"].AutoLink.Add("EI_0.CalcCurrent");
             command.CommandParameters13["X"].AutoLink.Add("Channel2");
             command.CommandParameters13["X"].AutoLink.Add("ImportResultX");
