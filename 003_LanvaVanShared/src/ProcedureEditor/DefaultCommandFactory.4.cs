@@ -501,9 +501,9 @@ namespace LanvaVan.Shared.ProcedureEditor
             result.CommandParameters13["X"].AutoLinkNeeded = true;
             result.CommandParameters13["X"].AutoLink.Add("Frequency");
             result.CommandParameters13["Y"].AutoLinkNeeded = true;
-            result.CommandParameters13["Y"].AutoLink.Add("H_RealError");
+            result.CommandParameters13["Y"].AutoLink.Add("H_ImaginaryError");
             result.CommandParameters13["Z"].AutoLinkNeeded = true;
-            result.CommandParameters13["Z"].AutoLink.Add("H_ImaginaryError");
+            result.CommandParameters13["Z"].AutoLink.Add("H_RealError");
             return result;
         }
 
