@@ -121,7 +121,11 @@ namespace LanvaVan.Shared.ProcedureEditor
         public override string FavoritesKey
         {
             // Default commands are stored in favourites by ViewData key, not by file path.
-            get { return ClassViewDataElement.Key; }
+            get
+            {
+                var element = ClassViewDataElement;
+                return element != null ? element.Key : null;
+            }
         }
         #endregion
 
