@@ -216,7 +216,10 @@ namespace LanvaVan.Shared.ProcedureSetup
                 if (!string.IsNullOrEmpty(ViewDataElement.FormatString))
                 {
                     cellData.Format = ViewDataElement.FormatString;
-                    cellData.TypeConverter = new FormattedTypeConverter(TypeDescriptor.GetConverter(Value), ViewDataElement.FormatString);
+                    if (Value != null)
+                    {
+                        cellData.TypeConverter = new FormattedTypeConverter(TypeDescriptor.GetConverter(Value), ViewDataElement.FormatString);
+                    }
                 }
 
                 if (!ReadOnly)
