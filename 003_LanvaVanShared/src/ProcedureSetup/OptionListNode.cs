@@ -67,7 +67,7 @@ namespace LanvaVan.Shared.ProcedureSetup
         /// </summary>
         internal override bool SetValue(Row row, object oldValue, object newValue)
         {
-            if (newValue == null)
+            if (newValue == null && Debugger.IsAttached)
             {
                 Debugger.Break();
             }
