@@ -52,7 +52,7 @@ namespace LanvaVan.Shared.ProcedureTreeviewExt
 
 		protected override void OnDataSourceBeforeChange(object dataSource)
 		{
-			// Children are disposed here but not removed from EcoTreeNodes.
+			// Children are disposed here and removed from EcoTreeNodes.
 			DisposeChildParameterNodes();
 			base.OnDataSourceBeforeChange(dataSource);
 		}
@@ -63,6 +63,7 @@ namespace LanvaVan.Shared.ProcedureTreeviewExt
 			{
 				childNode.Dispose();
 			}
+			EcoTreeNodes.Clear();
 		}
 
 		/// <summary>
