@@ -61,9 +61,9 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
             if (Command != null)
             {
                 Command.CommandStateChanged -= Command_CommandStateChanged;
-                // UpdateControl is dereferenced here without the null check that the state handler
-                // uses.
-                UpdateControl.RemoveCommand(Command as IRealtimeParameterUpdates);
+                // UpdateControl is checked for null here, as in the state handler.
+                if (UpdateControl != null)
+                    UpdateControl.RemoveCommand(Command as IRealtimeParameterUpdates);
             }
         }
 
