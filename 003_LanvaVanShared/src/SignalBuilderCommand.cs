@@ -359,7 +359,8 @@ namespace LanvaVan.Shared
         /// </summary>
         private void CreateDestinations()
         {
-            if (Parent == null)
+            if (Parent == null ||
+                Parent.CommandParameters13 == null)
             {
                 return;
             }
@@ -593,7 +594,8 @@ namespace LanvaVan.Shared
             }
             else
             {
-                foreach (Selector s in SignalBuilderCommand.Filter.Selectors)
+                for (FilterBase f = SignalBuilderCommand.Filter; f != null; f = f.SubFilter)
+                foreach (Selector s in f.Selectors)
                 {
                     String cpName = SignalBuilderCommand.GetCommandParameterName(s);
                     // A selected name that collides with a parent parameter owned by another
