@@ -283,7 +283,7 @@ namespace LanvaVan.Shared.UserLog
 
 				// Without a handle BeginInvoke cannot post, and the messages are replayed later in
 				// OnHandleCreated.
-				if(!IsHandleCreated)
+				if(!IsHandleCreated || _messages == null)
 				{
 					return;
 				}
