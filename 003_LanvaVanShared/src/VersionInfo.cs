@@ -104,6 +104,7 @@ namespace LanvaVan.Shared
     public Hashtable ReadFile()
     {
       // TimeOut, 10000 ms by default, applies to getting the response only.
+      httpWebRequest = (HttpWebRequest)WebRequest.Create(httpWebRequest.RequestUri);
       httpWebRequest.Timeout = TimeOut;
       HttpWebResponse webResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 
