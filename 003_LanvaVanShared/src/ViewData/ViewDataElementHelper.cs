@@ -100,16 +100,14 @@ namespace LanvaVan.Shared.ViewData
 			XmlSerialize.Save(FileNameGroup, _viewDataGroup);
 		}
 		/// <summary>
-		/// Always reads from disk, ignoring Assembly, and does not replace a null result with an
-		/// empty list.
+		/// Reads again the same way as the first load, from disk or from Assembly, and replaces a
+		/// null result with an empty list.
 		/// </summary>
 		public void ReloadViewData()
 		{
-			_viewData = LanvaVan.Utils.XmlSerialize.Load(_fileName,
-				typeof(List<ViewDataElement>)) as List<ViewDataElement>;
-			_viewDataGroup = LanvaVan.Utils.XmlSerialize.Load(FileNameGroup,
-				typeof(List<ViewDataGroup>)) as List<ViewDataGroup>;
-			_viewDataGroup.Sort(LanvaVan.Shared.ViewData.ViewDataGroup.CompareByOrder);
+			_viewData = null;
+			_viewDataGroup = null;
+			LoadOrCreateCollections();
 		}
 		/// <summary>
 		/// Unknown keys create a new ClassViewDataGroup that stays in the shared list; it is only
