@@ -7,11 +7,12 @@ using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Utils.Datastore;
+using System.Runtime.Serialization;
 
 namespace LanvaVan.Communication.External
 {
     [Serializable]
-    public class ExternalDeviceCommandInitialize : FHHold, ISimulatable
+    public class ExternalDeviceCommandInitialize : FHHold, ISimulatable, IDeserializationCallback
     {
         #region Constructor
 
