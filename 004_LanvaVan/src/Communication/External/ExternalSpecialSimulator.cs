@@ -71,7 +71,7 @@ namespace LanvaVan.Communication.External
                     simulatorData.ResultInfoList.Add(
                         new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Properties.Resource.ExternalDeviceNotSupportSpecial, ExternalDeviceCommandSpecial.DeviceName, ExternalDeviceCommandSpecial.Special), ExternalDeviceCommandSpecial));
                 }
-                else
+                else if (foundCommand == null)
                 {
                     // not initialized
                     simulatorData.ResultInfoList.Add(
