@@ -26,8 +26,9 @@ namespace LanvaVan.Communication.External
         private string Set (string input)
         {
           
-            // Set writes straight to the device and does not update _output, so Output can differ
-            // from the hardware state.
+            // Set writes straight to the device and records the value in _output, so Output matches
+            // the hardware state.
+            _output = input;
             return ExternalVelvivelOEM.SetDigitalOutputs(Device, new StringBuilder(input)).ToString ();
         
         
