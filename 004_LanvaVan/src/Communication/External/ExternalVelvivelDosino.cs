@@ -35,8 +35,8 @@ namespace LanvaVan.Communication.External
         private int _cockPosition = 2;
 
         /// <summary>
-        /// Event delegates marked NonSerialized are not carried through serialisation. The piston
-        /// handler field below has no such mark.
+        /// Event delegates marked NonSerialized are not carried through serialisation. Each
+        /// handler field below has this mark.
         /// </summary>
         [NonSerialized]
         private LanvaVan.Utils.ValueChangeEventHandler<float> _dosedVolumeValueChangedEvent; 
@@ -44,6 +44,7 @@ namespace LanvaVan.Communication.External
         [NonSerialized]
         private LanvaVan.Utils.ValueChangeEventHandler<int> _cockPositionValueChangedEvent; 
 
+        [NonSerialized]
         private LanvaVan.Utils.ValueChangeEventHandler<int> _pistonPositionValueChangedEvent;
 
         public ExternalVelvivelDosino()
