@@ -587,10 +587,11 @@ namespace LanvaVan.Communication.External
             // Set even when the Continue or Stop call fails, so code polling StopRequested still
             // sees that a stop was asked for.
             StopRequested = true;
-            // Skipped if the state query or Continue failed, so the error code from that call is
+            // Always sent; if the state query or Continue failed, the error code from that call is
             // kept rather than overwritten.
+            eReturnstate stopState = Stop(Device);
             if (LastReturnState == eReturnstate.RET_STAT_OK)
-                LastReturnState = Stop(Device);
+                LastReturnState = stopState;
         }
 
         public void Hold()
