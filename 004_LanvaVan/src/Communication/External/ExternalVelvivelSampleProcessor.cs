@@ -655,6 +655,7 @@ namespace LanvaVan.Communication.External
                 LastReturnState = Lift(Device, tower - 1, 0, LiftRate(tower));
                 if (LastReturnState == eReturnstate.RET_STAT_OK)
                 {
+                    _liftDestination[tower - 1] = 0;
                     // The 250 ms pause gives the device time to leave the idle state before the
                     // loop starts polling for it.
                     Thread.Sleep(250);
@@ -668,6 +669,7 @@ namespace LanvaVan.Communication.External
                     if (LastReturnState == eReturnstate.RET_STAT_OK && !StopRequested)
                     {
                         LastReturnState = Move(Device, tower - 1, 1, ShiftRate(tower), 2, SwingRate(tower));
+                        _rackDestination[tower - 1] = 1;
                     }
                 }
             }
