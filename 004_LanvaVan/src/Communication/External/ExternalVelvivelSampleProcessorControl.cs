@@ -269,6 +269,8 @@ namespace LanvaVan.Communication.External
                         this.tableLayoutPanelTop.RowStyles[1].Height = 112;
                         newHeight += 112;
                     }
+                    else
+                        this.tableLayoutPanelTop.RowStyles[1].Height = 0;
                 }
 
                 // MinimumSize is set before Size. If Size came first, a smaller height would be
@@ -397,7 +399,7 @@ namespace LanvaVan.Communication.External
                     state == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE
                     && SampleProcessor858 != null;
 
-                this.btnHoldContinue.Enabled = false;
+                this.btnHoldContinue.Enabled = !(state == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE);
                 this.btnStop.Enabled = !(state == ExternalVelvivelOEM.eDeviceState.CHG_STAT_IDLE);
 
                 // A HOLD state shows "PAUSED" and offers Continue. Any other non-idle state shows
