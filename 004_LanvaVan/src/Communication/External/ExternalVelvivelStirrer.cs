@@ -105,9 +105,9 @@ namespace LanvaVan.Communication.External
                 if (old != val)
                 {
                     _speed = val;
-                    // The return code is ignored and LastReturnState is not updated, so _speed and
-                    // the change event move on even if the device refused the speed.
-                    Stirrer(Device, val);
+                    // The return code is kept in LastReturnState, but _speed and the change event
+                    // move on even if the device refused the speed.
+                    LastReturnState = Stirrer(Device, val);
                     OnSpeedValueChanged(old, val);
                 }
             }
