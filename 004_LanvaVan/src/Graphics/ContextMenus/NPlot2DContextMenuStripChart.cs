@@ -37,6 +37,7 @@ namespace LanvaVan.Graphics.ContextMenus {
 
     private readonly IPeldaDor _nplot;
     private InteractionMode _storedInteractionMode;
+    private InteractionMode _storedZoomInteractionMode;
 
     #endregion
 
@@ -201,6 +202,7 @@ namespace LanvaVan.Graphics.ContextMenus {
       _ignoreMouseModeChange = false;
 
       _drawingMode = DrawingMode.FixedText;
+      _nplot.SinglePointEvent -= PointToDrawEvent;
       _nplot.SinglePointEvent += PointToDrawEvent;
     }
 
@@ -233,6 +235,7 @@ namespace LanvaVan.Graphics.ContextMenus {
       }
       _drawingMode = DrawingMode.None;
       _adding = false;
+      _nplot.SinglePointEvent -= PointToDrawEvent;
       // This removes every child control of the plot, not only the pending text box.
       _nplot.Controls.Clear();
     }
@@ -257,6 +260,7 @@ namespace LanvaVan.Graphics.ContextMenus {
 
       // Keys other than Return and Escape leave the box open and the mode unchanged.
       if (!_adding) {
+        _nplot.SinglePointEvent -= PointToDrawEvent;
         _nplot.InteractionMode = _storedInteractionMode;
       }
     }
@@ -269,14 +273,14 @@ namespace LanvaVan.Graphics.ContextMenus {
     }
 
     private void zoomEnableCallback(object sender, EventArgs e) {
-      // Turning zoom off restores the mode saved when zoom was turned on. This shares
-      // _storedInteractionMode with the label mode. ZoomEnableChangedEvent is raised only when
+      // Turning zoom off restores the mode saved when zoom was turned on. This uses its own
+      // stored mode, separate from the label mode. ZoomEnableChangedEvent is raised only when
       // zoom is enabled.
       if (_nplot.InteractionMode == InteractionMode.ZoomOrRotate) {
-        _nplot.InteractionMode = _storedInteractionMode;
+        _nplot.InteractionMode = _storedZoomInteractionMode;
       }
       else {
-        _storedInteractionMode = _nplot.InteractionMode;
+        _storedZoomInteractionMode = _nplot.InteractionMode;
         _nplot.InteractionMode = InteractionMode.ZoomOrRotate;
 
         OnZoomEnableChanged(new ZoomEnabledEventArgs(true));
