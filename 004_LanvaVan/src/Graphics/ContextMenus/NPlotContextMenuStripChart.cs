@@ -581,7 +581,7 @@ namespace LanvaVan.Graphics.ContextMenus
       control.Location = new Point(ps.PlotAreaBoundingBoxCache.Left + _controlPadding, ps.PlotAreaBoundingBoxCache.Top + _controlPadding);
       control.KeyUp += control_KeyUpPointSize;
       control.LabelText = Resource.StringPlotStyleChangePointSize;
-      control.Text = (_nplot.DefaultPointSize + 1).ToString();
+      control.Text = _nplot.DefaultPointSize.ToString();
 
       _nplot.Controls.Add(control);
 
