@@ -134,9 +134,12 @@ namespace LanvaVan.Graphics.ContextMenus
         {
             if (_nplot != null)
             {
-                _nplot.Controls.Remove(_control);
-                _control.KeyUp -= control_KeyUp;
-                _control = null;
+                if (_control != null)
+                {
+                    _nplot.Controls.Remove(_control);
+                    _control.KeyUp -= control_KeyUp;
+                    _control = null;
+                }
 
                 _nplot = null;
             }
