@@ -67,11 +67,14 @@ namespace LanvaVan.Graphics
     /// </summary>
     public void AddFromTable(DataTable table, string columnName)
     {
-      Clear();
-
-      foreach (DataRow row in table.Rows)
+      lock (LockObject)
       {
-        Add(ValidateValues(row[columnName]));
+        Clear();
+
+        foreach (DataRow row in table.Rows)
+        {
+          Add(ValidateValues(row[columnName]));
+        }
       }
     }
 
