@@ -987,7 +987,7 @@ namespace LanvaVan.Graphics
 			{
 				NPlotAxis nAxis = (NPlotAxis)axis;
 				nAxis.ScaleMinValueExpand = nAxis.ScaleMinValue;
-				nAxis.ScaleMinValueExpand = nAxis.ScaleMaxValue;
+				nAxis.ScaleMaxValueExpand = nAxis.ScaleMaxValue;
 			}
 
 			_xAxisZoomHistoryQueue.Clear();
@@ -1248,13 +1248,13 @@ namespace LanvaVan.Graphics
 								// The X axis is dependent from the Y-axis
 								if (xWidth > yWidth)
 								{
-									xMin -= diff;
-									xMax += diff;
+									xMin += diff;
+									xMax -= diff;
 								}
 								else
 								{
-									xMin += diff;
-									xMax -= diff;
+									xMin -= diff;
+									xMax += diff;
 								}
 								break;
 
