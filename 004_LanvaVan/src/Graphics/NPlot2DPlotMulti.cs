@@ -192,10 +192,10 @@ namespace LanvaVan.Graphics
 
         // determine the row and column values
         this._nrOfColumns = Convert.ToInt32(Math.Sqrt(value));
-        // Rows are value / columns rounded half up, so with at most 9 plots the grid always has a
-        // cell for each. Example: 5 gives 2 columns and round(2.5 + 0.5) = 3 rows; 7 gives 3
+        // Rows are value / columns rounded up, so with at most 9 plots the grid always has a
+        // cell for each. Example: 5 gives 2 columns and ceiling(2.5) = 3 rows; 7 gives 3
         // columns and 3 rows.
-        this._nrOfRows = Convert.ToInt32((value / (double)this._nrOfColumns) + 0.5);
+        this._nrOfRows = Convert.ToInt32(Math.Ceiling(value / (double)this._nrOfColumns));
 
         // save the   count
         this._count = value;
