@@ -1323,7 +1323,7 @@ namespace LanvaVan.Graphics
                     Title = _title;
                 }
                 else
-                    Title = string.Empty;
+                    _ps.ChartTitle.Text = string.Empty;
                 OnSettingChanged(new KeyValueEventArgs("ShowTitle", value ));
             }
         }
