@@ -59,6 +59,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 					_item = item;
 					// InnerAxes[2] is the Z axis in 3D. In 2D it is the second X axis, which maps
 					// to Axes[2] only when more than two axes exist.
+					_axisCount = -1;
 					if (axis == ((NPlotSurface)_nplot).InnerAxes[0])
 					{
 						_axisCount = 0;
@@ -86,7 +87,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 					}
 					// An enabled axis keeps scanning so that a title or text item found later can
 					// take over _item; a disabled axis aborts the edit.
-					if (_nplot.Axes[_axisCount].Enabled)
+					if (_axisCount != -1 && _nplot.Axes[_axisCount].Enabled)
 					{
 						continue;
 					}
