@@ -318,10 +318,10 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
             {
                 if (plot.Axes[0].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    // On logarithmic axes, speedFactor becomes the multiplier itself. For example,
-                    // with Shift, 3 × 1.05 = 3.15, so the limits are multiplied by 3.15 in a
-                    // single step.
-                    speedFactor *= maxRatio;
+                    // On logarithmic axes, speedFactor becomes the exponent of the per-step ratio.
+                    // For example, with Shift, 1.05³ ≈ 1.16, so the limits are multiplied by
+                    // about 1.16 in a single step.
+                    speedFactor = Math.Pow(maxRatio, speedFactor);
 
                     // calculate difference and compare with limitation
                     if (ps2D.XAxis != null)
@@ -362,7 +362,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
             {
                 if (plot.Axes[0].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    speedFactor *= maxRatio;
+                    speedFactor = Math.Pow(maxRatio, speedFactor);
 
                     // calculate difference and compare with limitation
                     if (ps2D.XAxis != null)
@@ -400,7 +400,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                 // calculate difference and compare with limitation
                 if (plot.Axes[1].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    double logFactor = maxRatio * speedFactor;
+                    double logFactor = Math.Pow(maxRatio, speedFactor);
                 
                     if (ps2D.YAxis != null)
                     {
@@ -428,7 +428,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                 // calculate difference and compare with limitation
                 if (plot.Axes[nextY].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    double logFactor = maxRatio * speedFactor;
+                    double logFactor = Math.Pow(maxRatio, speedFactor);
 
                     if (ps2D.YAxis2 != null)
                     {
@@ -456,7 +456,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                 // calculate difference and compare with limitation
                 if (plot.Axes[1].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    double logFactor = maxRatio * speedFactor;
+                    double logFactor = Math.Pow(maxRatio, speedFactor);
 
                     if (ps2D.YAxis != null)
                     {
@@ -482,7 +482,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                 // calculate difference and compare with limitation
                 if (plot.Axes[nextY].AxisType == AxisType.LogarithmicAbsolute)
                 {
-                    double logFactor = maxRatio * speedFactor;
+                    double logFactor = Math.Pow(maxRatio, speedFactor);
 
                     if (ps2D.YAxis2 != null)
                     {
