@@ -28,6 +28,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
          if( here.Equals( _previousHere ) ) return;
          _previousHere = here;
 
+         if( _control != null ) _control.Paint -= _control_Paint;
          _control = ctr;
          // Any repaint wipes the XOR lines, so the Paint handler resets the stored points;
          // otherwise redrawing them would paint new lines instead of erasing.
@@ -72,6 +73,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 
       private void _control_Paint( object sender, PaintEventArgs e )
       {
+         _minHorizontalPoint = _unset;
          Reset();
       }
 
