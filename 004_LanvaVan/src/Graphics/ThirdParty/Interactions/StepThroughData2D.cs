@@ -280,6 +280,10 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                         // is visible the loop returns to the start dataset. The index is clamped
                         // so it stays valid in a shorter dataset.
                         case Keys.PageUp:
+                            if (_index < 0)
+                            {
+                                _index = 0;
+                            }
                             if (_plot.Datasets.Count > 1)
                             {
                                 int startDS = _datasetIndex;
@@ -303,6 +307,10 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                             }
                             break;
                         case Keys.PageDown:
+                            if (_index < 0)
+                            {
+                                _index = 0;
+                            }
                             if (_plot.Datasets.Count > 1)
                             {
                                 int startDS = _datasetIndex;
@@ -400,6 +408,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
             int i = this._datasetIndex;
             if (i == -1)
             {
+                _drawable = null;
                 foreach (Dataset ds in _plot.Datasets)
                 {
                     ds.DrawableItemsAdditional.Clear(TagName);
@@ -493,7 +502,9 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
         {
             bool forceRefesh = false;
             _drawable = null;
-            if (_plot != null)
+            _index = -1;
+            _datasetIndex = -1;
+            if (_plot != null && _plot.Datasets != null)
             {
                 foreach (Dataset ds in _plot.Datasets)
                 {
