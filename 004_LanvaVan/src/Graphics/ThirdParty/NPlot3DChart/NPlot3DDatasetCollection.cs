@@ -58,7 +58,7 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
             // has been added through Add or Insert.
             foreach (NPlot3DDataset ds in List)
             {
-                if (ds.Visible)
+                if (ds.Visible && ds.X != null && ds.Y != null && ds.Z != null)
                 {
                     double dMinX, dMinY, dMinZ;
                     double dMaxX, dMaxY, dMaxZ;
