@@ -1194,11 +1194,22 @@ namespace LanvaVan.Graphics.ThirdParty.NPlotChart
 
 			clone.LatestPoint = new XYPosition(dataset.LatestPoint);
 
-            // The clone always gets plain DataArrays, so a real-time source becomes a
-            // non-real-time clone with the same values.
-            clone.X = new DataArray(dataset.X.Values);
-            clone.Y = new DataArray(dataset.Y.Values);
-            clone.Z = new DataArray(dataset.Z.Values);
+            // The clone gets arrays of the same kind as the source, with the same values.
+            if (dataset._maxNrPoints > 0)
+            {
+                clone.X = new DataArrayRT(dataset._maxNrPoints);
+                clone.X.AddRange(dataset.X.Values, dataset.X.Values.Count);
+                clone.Y = new DataArrayRT(dataset._maxNrPoints);
+                clone.Y.AddRange(dataset.Y.Values, dataset.Y.Values.Count);
+                clone.Z = new DataArrayRT(dataset._maxNrPoints);
+                clone.Z.AddRange(dataset.Z.Values, dataset.Z.Values.Count);
+            }
+            else
+            {
+                clone.X = new DataArray(dataset.X.Values);
+                clone.Y = new DataArray(dataset.Y.Values);
+                clone.Z = new DataArray(dataset.Z.Values);
+            }
 
 			return clone;
 		}
