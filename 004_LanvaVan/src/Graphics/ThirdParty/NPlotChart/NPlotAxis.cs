@@ -46,11 +46,12 @@ namespace LanvaVan.Graphics.ThirdParty.NPlotChart
     #region Constructor
 
     /// <summary>
-    /// Parameterless constructor leaves _nplot null and skips Init, so fonts and the formatter stay
-    /// null and OnSettingChanged would throw; it exists for XML serialization.
+    /// Parameterless constructor leaves _nplot null, so OnSettingChanged would throw; it exists for
+    /// XML serialization.
     /// </summary>
     public NPlotAxis()
     {
+      Init();
     }
 
     /// <summary>
