@@ -57,11 +57,11 @@ namespace LanvaVan.Maths
             // peak lies before the line.
             var signPeak = Maths.GetSign(Left.Y - Right.Y);
             var autoPeakindices = PeakCalculator.GetAutoPeakIndices(functionY, functionX, 5, signPeak);
-            // The last detected peak before the right base point is kept, as the rear line lies
+            // The last detected peak before the left base point is kept, as the rear line lies
             // after the peak.
             foreach (var index in autoPeakindices)
             {
-                if (index >= Right.Index)
+                if (index >= Left.Index)
                 {
                     break;
                 }
