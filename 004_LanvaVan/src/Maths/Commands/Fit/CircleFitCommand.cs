@@ -50,9 +50,9 @@ namespace LanvaVan.Maths.Commands.Fit
       {
         this.CentreX = Round.RoundSignificant(this.Fitting.Function.Coefficients[1], this.NrOfSignificants);
         this.CentreY = Round.RoundSignificant(this.Fitting.Function.Coefficients[2], this.NrOfSignificants);
-        // Math.Atan of Y/X gives an angle in radians in the range -pi/2 to pi/2. A centre at (-2,
-        // 2) and one at (2, -2) both give -pi/4, and X equal to 0 gives plus or minus pi/2.
-        this.CentreAngle = Round.RoundSignificant(Math.Atan(this.Fitting.Function.Coefficients[2] / this.Fitting.Function.Coefficients[1]), this.NrOfSignificants);
+        // Math.Atan2 of Y and X gives an angle in radians in the range -pi to pi. A centre at (-2,
+        // 2) gives 3pi/4 and one at (2, -2) gives -pi/4, and X equal to 0 gives plus or minus pi/2.
+        this.CentreAngle = Round.RoundSignificant(Math.Atan2(this.Fitting.Function.Coefficients[2], this.Fitting.Function.Coefficients[1]), this.NrOfSignificants);
       }
       catch
       {
