@@ -401,12 +401,12 @@ namespace LanvaVan.Maths.Commands.Fit
             for (var i = 1; i < this.InputY.Count; i++)
             {
                 // Point i uses the segment ending at average k; k is capped so points past the
-                // last average keep the final slope. With one average only, k is 0 and averages[k
-                // - 1] is out of range.
+                // last average keep the final slope. With one average only, k is 0 and the curve
+                // stays flat.
                 var k = Math.Min((i - 1) / this.WindowSize + 1, averages.Count - 1);
                 // The slope is per point, assuming WindowSize points per segment; for averages 10
                 // and 14 with WindowSize 4 each step adds 1.
-                var slope = (averages[k] - averages[k - 1]) / this.WindowSize;
+                var slope = (k > 0) ? (averages[k] - averages[k - 1]) / this.WindowSize : 0.0;
                 fittedY.Add(fittedY[i - 1] + slope);
             }
 
