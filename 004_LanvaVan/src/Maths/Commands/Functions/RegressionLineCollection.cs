@@ -103,8 +103,8 @@ namespace LanvaVan.Maths.Commands.Functions
                     results_data[7] = slope.ToString();
 					results_data[8] = reciprocalSlope.ToString();
 					
-					double sigma1 = Round.RoundSignificant(line.SigmaSlope, nrOfSignificantDigits);
-                    double sigma2 = Round.RoundSignificant(line.SigmaIntercept, nrOfSignificantDigits);
+					double sigma1 = Round.RoundSignificant(line.SigmaIntercept, nrOfSignificantDigits);
+                    double sigma2 = Round.RoundSignificant(line.SigmaSlope, nrOfSignificantDigits);
                     double chiSquare = Round.RoundSignificant(line.ChiSquare, nrOfSignificantDigits);
                     results_data[9] = sigma1.ToString();
                     results_data[10] = sigma2.ToString();
@@ -123,7 +123,7 @@ namespace LanvaVan.Maths.Commands.Functions
                         
 						// The test runs after rounding, so a coefficient that is tiny relative to
 						// the chosen digits also counts as zero here.
-						if (rounded_coefficient == 0.000000)
+						if (rounded_coefficient == 0.000000 && line.PlotFunction.Function.Coefficients.Count <= 2)
 						{
 							i=i+1;
 							results_data[6] = "0";
