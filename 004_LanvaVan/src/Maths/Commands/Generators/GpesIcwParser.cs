@@ -613,8 +613,8 @@ namespace LanvaVan.Maths.Commands.Generators
 		/// <param name="filename">name of the file.</param>
 		public void Read(string filename)
 		{
-			// A missing file is only traced; ReadAllLines then throws, and the catch below handles
-			// it as an IOException.
+			// A missing file is only traced; ReadAllLines then throws, and the catch below traces
+			// it as an IOException and rethrows it.
 			if (!File.Exists(filename))
 			{
 				EcoTrace.TraceError("File {0} not found.", filename);
@@ -632,6 +632,7 @@ namespace LanvaVan.Maths.Commands.Generators
 			catch (IOException e)
 			{
 				EcoTrace.TraceWarning(e.Message);
+				throw;
 			}
 		}
 		#endregion
