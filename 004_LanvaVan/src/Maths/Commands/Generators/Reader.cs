@@ -417,10 +417,14 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 var scanNr = new List<int>();
                 // Scans are numbered in order starting from the header's minimum scan number.
-                // Samples before the first start code get no scan number.
+                // Samples outside any scan get scan number -1 so indices stay aligned.
                 int count = (int)_header._minScanNr;
                 foreach (Tuple<int, int> sse in _scanStartEnd)
                 {
+                    while (scanNr.Count < sse.Item1)
+                    {
+                        scanNr.Add(-1);
+                    }
                     for (int i = 0; i < sse.Item2 - sse.Item1 + 1; i++)
                     {
                         scanNr.Add(count);
