@@ -80,7 +80,7 @@ namespace LanvaVan.Maths.CurveFitting
                 // CPE = 1 / (Rp * wMax). For example, Rp = 8 and wMax = 2π·100 give about 1.99e-4.
                 _CPE = 1 / (_Rp * _wMax);
 
-                FittingSucceed = true;
+                FittingSucceed = !double.IsNaN(_Rs) && !double.IsNaN(_Rp) && !double.IsNaN(_n) && !double.IsNaN(_CPE);
             }
         }
 
