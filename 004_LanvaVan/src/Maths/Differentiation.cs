@@ -216,8 +216,8 @@ namespace LanvaVan.Maths
             // position 1 it becomes 2, at position 0 it becomes 0 and the call returns NaN.
             if (nrOfPoints > position * 2)
                 nrOfPoints = position * 2;
-            if (nrOfPoints > (valList.Count - position) * 2)
-                nrOfPoints = (valList.Count - position) * 2;
+            if (nrOfPoints > (valList.Count - 1 - position) * 2)
+                nrOfPoints = (valList.Count - 1 - position) * 2;
 
             // After clamping, a result under 2 means no two-point window fits, so no slope can be
             // formed.
@@ -235,8 +235,8 @@ namespace LanvaVan.Maths
         {
             if (nrOfPoints > position * 2)
                 nrOfPoints = position * 2;
-            if (nrOfPoints > (valList.Count - position) * 2)
-                nrOfPoints = (valList.Count - position) * 2;
+            if (nrOfPoints > (valList.Count - 1 - position) * 2)
+                nrOfPoints = (valList.Count - 1 - position) * 2;
 
             if (nrOfPoints < 2)
                 return double.NaN;
@@ -380,7 +380,7 @@ namespace LanvaVan.Maths
                 case 10:
                 case 11:
                     g = new double[11];
-                    h_ = 105 * h;
+                    h_ = 110 * h;
 
                     for (int i = 0; i < g.Length; i++)
                         g[i] = (i - 5) / h_;
@@ -389,7 +389,7 @@ namespace LanvaVan.Maths
                 case 12:
                 case 13:
                     g = new double[13];
-                    h_ = 159 * h;
+                    h_ = 182 * h;
 
                     for (int i = 0; i < g.Length; i++)
                         g[i] = (i - 6) / h_;
@@ -398,7 +398,7 @@ namespace LanvaVan.Maths
                 case 14:
                 case 15:
                     g = new double[15];
-                    h_ = 222 * h;
+                    h_ = 280 * h;
 
                     for (int i = 0; i < g.Length; i++)
                         g[i] = (i - 7) / h_;
@@ -420,12 +420,12 @@ namespace LanvaVan.Maths
                     case 3:
                         g = new double[3];
                         h_ = 2 * h;
-                        // The coefficients are stored in reverse sample order: index 0 multiplies
-                        // the newest sample. For example, 3 points give (y[i+1] - y[i-1]) / 2h
-                        // once the order is flipped.
-                        g[0] = 1 / h_;
+                        // The coefficients are stored in sample order: index 0 multiplies
+                        // the oldest sample. For example, 3 points give (y[i+1] - y[i-1]) / 2h
+                        // directly.
+                        g[0] = -1 / h_;
                         g[1] = 0;
-                        g[2] = -1 / h_;
+                        g[2] = 1 / h_;
                         break;
                     default:
                         g = new double[5];
@@ -501,14 +501,13 @@ namespace LanvaVan.Maths
             {
                 switch (n)
                 {
-                    // With 3 points, index 0 is 0, so only two samples are used. This gives a
-                    // one-sided first difference over 2h.
+                    // With 3 points, this is the one-sided stencil -3 4 -1 over 2h.
                     case 3:
                         g = new double[3];
                         h_ = 2 * h;
-                        g[0] = 0;
-                        g[1] = -1 / h_;
-                        g[2] = 1 / h_;
+                        g[0] = -3 / h_;
+                        g[1] = 4 / h_;
+                        g[2] = -1 / h_;
                         break;
                     case 4:
                         g = new double[4];
