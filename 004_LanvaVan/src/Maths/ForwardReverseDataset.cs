@@ -71,6 +71,7 @@ namespace LanvaVan.Maths
 	        set.Abscissa.Add ( Convert.ToDouble (abscissaList [1]));
 	        set.Ordinate.Add ( Convert.ToDouble (ordinateList [1]) );
 	        double lastAbscissaValue = Convert.ToDouble(abscissaList[1]);
+	        int lastIndex = 1;
 
 	        for (int i = 2; i < count; i++) 
 	        {
@@ -102,10 +103,10 @@ namespace LanvaVan.Maths
 				        // Each new section starts with the turning point, so neighbouring sections
 				        // share it. For x = 0,1,2,3,2,1,0 this gives [0,1,2,3] and [3,2,1,0], the
 				        // latter returned as [0,1,2,3].
-				        set.StartIndex = i-1;
+				        set.StartIndex = lastIndex;
 				        // Insert end value from previous set
                         set.Abscissa.Add (lastAbscissaValue);
-                        set.Ordinate.Add (Convert.ToDouble(ordinateList[i-1]));
+                        set.Ordinate.Add (Convert.ToDouble(ordinateList[lastIndex]));
 				        set.Abscissa.Add (abscissaValue);
 				        set.Ordinate.Add (Convert.ToDouble(ordinateList[i]));
 			        }
@@ -130,15 +131,16 @@ namespace LanvaVan.Maths
 				        }
 				        set = new ForwardReverseDataset (Direction.Forward);
 			            set.Index = setIndex;
-				        set.StartIndex = i-1;
+				        set.StartIndex = lastIndex;
      				        // Insert end value from previous set
                         set.Abscissa.Add (lastAbscissaValue);
-                        set.Ordinate.Add (Convert.ToDouble(ordinateList[i-1]));
+                        set.Ordinate.Add (Convert.ToDouble(ordinateList[lastIndex]));
 				        set.Abscissa.Add (abscissaValue);
 				        set.Ordinate.Add (Convert.ToDouble(ordinateList[i]));
 			        }
 		        }
 		        lastAbscissaValue = abscissaValue;
+		        lastIndex = i;
 	        }
 	        // The final section is never closed by a turn, so it is checked and sorted here.
 	        if (set.Abscissa.Count > MINIMUM_SET_SIZE) 
