@@ -36,8 +36,8 @@ namespace LanvaVan.Maths.Functions
 
         public Domain(Domain<Tin> domain)
         {
-            // The wrapped domain is added with operator None, which IsElementOf ignores and which
-            // the Inverse setter rejects.
+            // The wrapped domain is added with operator None, which IsElementOf treats as a union
+            // and which the Inverse setter rejects.
             this.SubDomains.Add(domain);
         } 
 
@@ -321,6 +321,7 @@ namespace LanvaVan.Maths.Functions
                 bool isSubMember = this.SubDomains[j].IsElementOf(value);
                 switch (this.SubDomains[j].Operator)
                 {
+                    case (DomainOperator.None):
                     case (DomainOperator.Union):
                         {
                             isMember = isMember || (isSubMember);
@@ -562,10 +563,10 @@ namespace LanvaVan.Maths.Functions
         /// <returns></returns>
         public override Domain<Tin> Clone()
         {
-            // The subdomain list is copied, but its items are shared with the original and are not
-            // cloned.
+            // The subdomain list and its items are cloned, so the copy shares no nodes with the
+            // original.
             return new DomainRange<Tin>(this._start, this._end, StartInclusive, EndInclusive, this.Inverse, this.Operator) 
-                      { SubDomains = new List<Domain<Tin>>(this.SubDomains) };
+                      { SubDomains = this.SubDomains.Select(subDomain => subDomain.Clone()).ToList() };
         } //   Clone
 
         // returns the members of the (sub)domain
@@ -626,9 +627,12 @@ namespace LanvaVan.Maths.Functions
 
               if (returnDomain.Start.CompareTo(domainB.Start) <= 0)
               {
-                  // If A covers B, A is returned unchanged.
+                  // If A covers B, A is returned, with a shared endpoint included when either
+                  // range includes it.
                   if (returnDomain.End.CompareTo(domainB.End) >= 0)
                   {
+                      if (returnDomain.Start.CompareTo(domainB.Start) == 0) returnDomain.StartInclusive |= domainB.StartInclusive;
+                      if (returnDomain.End.CompareTo(domainB.End) == 0) returnDomain.EndInclusive |= domainB.EndInclusive;
                       return returnDomain;
                   }
               }
@@ -640,6 +644,8 @@ namespace LanvaVan.Maths.Functions
               {
                   if (domainB.End.CompareTo(returnDomain.End) >= 0) //equal start as there should be no gap
                   {
+                      returnDomain.StartInclusive = domainB.StartInclusive || (returnDomain.Start.CompareTo(domainB.Start) == 0 && returnDomain.StartInclusive);
+                      returnDomain.EndInclusive = domainB.EndInclusive || (returnDomain.End.CompareTo(domainB.End) == 0 && returnDomain.EndInclusive);
                       returnDomain.Start = domainB.Start;
                       returnDomain.End = domainB.End;
                       return returnDomain;
@@ -649,13 +655,15 @@ namespace LanvaVan.Maths.Functions
               //    domainA  |---|
               //    domainB      |-----|
               //    return   |---------|
-              if (returnDomain.End.CompareTo(domainB.Start) >= 0)
+              if (returnDomain.End.CompareTo(domainB.Start) > 0
+                  || (returnDomain.End.CompareTo(domainB.Start) == 0 && (returnDomain.EndInclusive || domainB.StartInclusive)))
               {
                   // For overlap on the right, A's end is extended. For A = [1,3] and B = [2,5] the
                   // result is [1,5].
                   if (returnDomain.End.CompareTo(domainB.End) <= 0)
                   {
                       returnDomain.End = domainB.End;
+                      returnDomain.EndInclusive = domainB.EndInclusive;
                       return returnDomain;
                   }
               }
@@ -663,13 +671,15 @@ namespace LanvaVan.Maths.Functions
               //    domainA    |---|
               //    domainB  |-----|
               //    return   |-----|
-              if (domainB.End.CompareTo(returnDomain.Start) >= 0)
+              if (domainB.End.CompareTo(returnDomain.Start) > 0
+                  || (domainB.End.CompareTo(returnDomain.Start) == 0 && (domainB.EndInclusive || returnDomain.StartInclusive)))
               {
                   if (domainB.End.CompareTo(returnDomain.End) <= 0)
                   {
                       // For overlap on the left, the start moves to B's. For A = [2,5] and B =
                       // [1,3] the result is [1,5].
                       returnDomain.Start = domainB.Start;
+                      returnDomain.StartInclusive = domainB.StartInclusive;
                       return returnDomain;
                   }
               }
@@ -729,7 +739,10 @@ namespace LanvaVan.Maths.Functions
                  {
                      if (returnDomain.End.CompareTo(domainB.End) >= 0)
                      {
-                         // If A covers B, the intersection is B.
+                         // If A covers B, the intersection is B; a shared endpoint is
+                         // included only when both ranges include it.
+                         returnDomain.StartInclusive = domainB.StartInclusive && (returnDomain.StartInclusive || returnDomain.Start.CompareTo(domainB.Start) < 0);
+                         returnDomain.EndInclusive = domainB.EndInclusive && (returnDomain.EndInclusive || returnDomain.End.CompareTo(domainB.End) > 0);
                          returnDomain.Start = domainB.Start;
                          returnDomain.End = domainB.End;
                          return returnDomain;
@@ -743,6 +756,8 @@ namespace LanvaVan.Maths.Functions
                 {
                     if (domainB.End.CompareTo(returnDomain.End) >= 0) 
                     {
+                        returnDomain.StartInclusive &= domainB.StartInclusive || domainB.Start.CompareTo(returnDomain.Start) < 0;
+                        returnDomain.EndInclusive &= domainB.EndInclusive || domainB.End.CompareTo(returnDomain.End) > 0;
                         return returnDomain;
                     }
                 }
@@ -757,6 +772,7 @@ namespace LanvaVan.Maths.Functions
                         // For partial overlap, the later start is kept. For A = [1,3] and B =
                         // [2,5] the result is [2,3].
                         returnDomain.Start = domainB.Start;
+                        returnDomain.StartInclusive = domainB.StartInclusive;
                         return returnDomain;
                     }
                 }
@@ -769,6 +785,7 @@ namespace LanvaVan.Maths.Functions
                     if (domainB.End.CompareTo(returnDomain.End) <= 0)
                     {
                       returnDomain.End = domainB.End;
+                      returnDomain.EndInclusive = domainB.EndInclusive;
                       return returnDomain;
                     }
                 }
@@ -793,13 +810,13 @@ namespace LanvaVan.Maths.Functions
                 if (returnDomain.Start.CompareTo(domainB.Start) <= 0)
                 {
                     // These nested conditions cut the overlapped end off A, and the new end's
-                    // inclusive flag is flipped from A's end.
+                    // inclusive flag is flipped from B's start.
                     if (returnDomain.End.CompareTo(domainB.Start) >= 0)
                     {
                         if (returnDomain.End.CompareTo(domainB.End) <= 0)
                         {
+                            returnDomain.EndInclusive = !domainB.StartInclusive && (returnDomain.EndInclusive || returnDomain.End.CompareTo(domainB.Start) > 0);
                             returnDomain.End = domainB.Start;
-                            returnDomain.EndInclusive = !returnDomain.EndInclusive;
                         }
                     }
                 }
@@ -813,10 +830,10 @@ namespace LanvaVan.Maths.Functions
                     {
                         if (returnDomain.End.CompareTo(domainB.Start) >= 0)
                         {
-                            returnDomain.Start = domainB.End;
                             // The start is moved past B's end and its inclusive flag is flipped
-                            // from A's start.
-                            returnDomain.StartInclusive = !returnDomain.StartInclusive;
+                            // from B's end.
+                            returnDomain.StartInclusive = !domainB.EndInclusive && (returnDomain.StartInclusive || returnDomain.Start.CompareTo(domainB.End) < 0);
+                            returnDomain.Start = domainB.End;
                         }
                     }
                 }
@@ -848,6 +865,12 @@ namespace LanvaVan.Maths.Functions
                     {
                         returnDomain.IsEmpty = true;
                     }
+                }
+                // B lies strictly inside A, which one range cannot hold, so B is kept as an
+                // exclusive subdomain of A.
+                if (returnDomain.Start.CompareTo(domainB.Start) < 0 && returnDomain.End.CompareTo(domainB.End) > 0)
+                {
+                    return (DomainRange<Tin>)((Domain<Tin>)domainA - (Domain<Tin>)domainB);
                 }
                return returnDomain;
             }
