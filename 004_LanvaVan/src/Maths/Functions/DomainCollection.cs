@@ -233,13 +233,13 @@ namespace LanvaVan.Maths.Functions
             // by the subtraction fast path, which needs only B's members.
             if (!domainA.Inverse && domainB.Inverse && domainA.SubDomains.Count == 0 && domainB.SubDomains.Count == 0)
             {
-                return domainA - domainB;
+                return domainA - domainB.Members.ToArray();
             }
 
             // The mirrored case: NOT A AND B is B minus A's members.
             if (domainA.Inverse && !domainB.Inverse && domainA.SubDomains.Count == 0 && domainB.SubDomains.Count == 0)
             {
-                return domainB - domainA;
+                return domainB - domainA.Members.ToArray();
             }
 
             return (DomainCollection<Tin>)(domainA & (Domain<Tin>)domainB);
