@@ -24,9 +24,9 @@ namespace LanvaVan.Maths.Functions
                 }
 
                 // Compares the magnitude with the rounded integer, so a negative whole number such
-                // as -3 gives 3 == -3 and is rejected; huge values outside the long range make
-                // Convert.ToInt64 throw.
-                if (Math.Abs(Convert.ToDouble(value)) == Convert.ToInt64(value))
+                // as -3 gives 3 == -3 and is rejected; infinite or huge values outside the long
+                // range are rejected.
+                if (Math.Abs(Convert.ToDouble(value)) < long.MaxValue && Math.Abs(Convert.ToDouble(value)) == Convert.ToInt64(value))
                 {
                     return true;
                 }
@@ -57,7 +57,7 @@ namespace LanvaVan.Maths.Functions
             // Signed integers count only when non-negative.
             if (value is sbyte || value is short || value is int || value is long)
             {
-                return value.CompareTo(0) >= 0;
+                return Convert.ToInt64(value) >= 0;
             }
 
             if (value is byte || value is ushort || value is uint || value is ulong)
@@ -147,7 +147,7 @@ namespace LanvaVan.Maths.Functions
 
             if (value is sbyte || value is short || value is int || value is long)
             {
-                return ((IComparable)value).CompareTo(0) >= 0;
+                return Convert.ToInt64(value) >= 0;
             }
 
             if (value is byte || value is ushort || value is uint || value is ulong)
