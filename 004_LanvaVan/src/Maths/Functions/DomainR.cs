@@ -75,9 +75,9 @@ namespace LanvaVan.Maths.Functions
                     return false;
                 }
 
-                // A complex value is accepted only when it is real and also whole, e.g. 2.5+0i
-                // returns false.
-                if (complex.Im == 0 && complex.Re == (long)complex.Re)
+                // A complex value is accepted only when it is real, e.g. 2.5+0i
+                // returns true.
+                if (complex.Im == 0)
                 {
                     return true;
                 }
