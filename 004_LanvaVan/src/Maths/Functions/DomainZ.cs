@@ -24,8 +24,8 @@ namespace LanvaVan.Maths.Functions
                 }
 
                 // Convert.ToInt64 rounds, so equality holds only for whole values, e.g. 2.5
-                // becomes 2 and fails; infinity makes the conversion throw.
-                if (Convert.ToDouble(value) == Convert.ToInt64(value))
+                // becomes 2 and fails; values outside the long range, infinity included, are rejected.
+                if (Convert.ToDouble(value) >= long.MinValue && Convert.ToDouble(value) < long.MaxValue && Convert.ToDouble(value) == Convert.ToInt64(value))
                 {
                     return true;
                 }
@@ -48,10 +48,10 @@ namespace LanvaVan.Maths.Functions
                 return false;
             }
 
-            // In the generic variant every Fraction is accepted without a whole-value check.
+            // A Fraction is accepted only when it has a whole value.
             if (value is Fraction)
             {
-                return true;
+                return !Fraction.IsNaN((Fraction)(object)value) && ((Fraction)(object)value).Value == Convert.ToInt64(value);
             }
 
             if (value is sbyte || value is short || value is int || value is long)
@@ -103,7 +103,7 @@ namespace LanvaVan.Maths.Functions
                     return false;
                 }
 
-                if ((double)value == Convert.ToInt64(value))
+                if ((double)value >= long.MinValue && (double)value < long.MaxValue && (double)value == Convert.ToInt64(value))
                 {
                     return true;
                 }
