@@ -399,8 +399,8 @@ namespace LanvaVan.Maths.Functions
                 return pf;
             }
 
-            // A lone constant returns the zero constant here rather than c*x.
-            if (Coefficients.Count == 1)
+            // A lone zero constant returns the zero constant here.
+            if (Coefficients.Count == 1 && Coefficients[0] == 0)
             {
                 pf.Coefficients[0] = 0;
                 return pf;
