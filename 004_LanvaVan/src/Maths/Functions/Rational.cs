@@ -33,7 +33,7 @@ namespace LanvaVan.Maths.Functions
         public Rational(Rational<Tin> rational)
             : base(rational.Coefficients)
         {
-            this.Denominator = rational.Denominator;
+            this.Denominator = rational.Denominator.Clone();
             Normalize();
         }
         
