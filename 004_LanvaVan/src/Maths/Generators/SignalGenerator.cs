@@ -490,12 +490,13 @@ namespace LanvaVan.Maths.Generators
 					    continue;
 
 				    inputLine = inputLine.Trim();
-				    // With a space delimiter, double spaces and tabs are replaced by one space, so
+				    // With a space delimiter, runs of spaces and tabs are collapsed to one space, so
 				    // columns padded with spaces or tabs still split.
 				    if (delimiter == (char) 32)
 				    {
-				        inputLine = inputLine.Replace("  ", empty);
 				        inputLine = inputLine.Replace("\t", empty);
+				        while (inputLine.Contains("  "))
+				            inputLine = inputLine.Replace("  ", empty);
 				    }
 				    char[] inputSeps_local1 = {delimiter};
 				    string[] oneLine = inputLine.Split(inputSeps_local1);
