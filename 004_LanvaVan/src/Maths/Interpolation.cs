@@ -74,9 +74,9 @@ namespace LanvaVan.Maths
           double lastCorrection = 0.0;
           
           double distance;
-          // Starting at 1 means that when xa[0] is the closest point, index 1 is used as the
+          // Starting at 0 means that when xa[0] is the closest point, index 0 is used as the
           // starting estimate.
-          int nearestIndex = 1;
+          int nearestIndex = 0;
           double[] c = new double[count];
           double[] d = new double[count];
           double minDistance = Math.Abs((double) (x - Convert.ToDouble(xa[0])));
@@ -133,7 +133,7 @@ namespace LanvaVan.Maths
            double lastCorrection = 0.0;
            
            double distance;
-           int nearestIndex = 1;
+           int nearestIndex = 0;
            double[] c = new double[count];
            double[] d = new double[count];
            double minDistance = Math.Abs((double) (x - xa[0]));
