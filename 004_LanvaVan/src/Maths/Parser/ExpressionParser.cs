@@ -518,8 +518,6 @@ namespace LanvaVan.Maths.Parser
                     if (_operator.Equals("+") || _operator.Equals("-"))
                         node = new NodeArray(1, 0, "0");
                     else throw new ParseException(LanvaVan.Properties.Resource.WrongNrArguments + _operator);
-
-                    index += right.Length + _operator.Length;
                 }
 
                 // New operators wrap the tree built so far as their left argument, so chained
