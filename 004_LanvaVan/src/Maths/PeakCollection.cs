@@ -301,8 +301,8 @@ namespace LanvaVan.Maths
 				}
 			}
 
-			// Runs over every stored peak, including earlier ones. It does not recompute Top, and
-			// SetPeakProperties skips peaks whose Top is NaN.
+			// Runs over every stored peak, including earlier ones. Top is computed only for peaks
+			// whose Top is still NaN.
 			FindProperties();
 
 			return result;
@@ -392,6 +392,10 @@ namespace LanvaVan.Maths
 		{
 			foreach (Peak peak in this)
 			{
+			    if (XYPosition.IsNaN(peak.Top))
+			    {
+			        peak.Top = peak.BaseLine.GetTopPoint(this._functionCollection[peak.DatasetIndex].Ordinate, this._functionCollection[peak.DatasetIndex].Abscissa, peak);
+			    }
 			    peak.SetPeakProperties(this._functionCollection[peak.DatasetIndex].Ordinate, this._functionCollection[peak.DatasetIndex].Abscissa);
 			}
 		}
