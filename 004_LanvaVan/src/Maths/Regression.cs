@@ -607,8 +607,8 @@ namespace LanvaVan.Maths
                     chiSquare += smallChisqr * smallChisqr;
                 }
 
-                deviationSlope = Math.Sqrt((1 + (sumX * sumX / (lpX.Count * sumXmXaver))) / lpX.Count);
-                deviationIntercept = Math.Sqrt(1.0 / sumXmXaver);
+                deviationIntercept = Math.Sqrt((1 + (sumX * sumX / (lpX.Count * sumXmXaver))) / lpX.Count);
+                deviationSlope = Math.Sqrt(1.0 / sumXmXaver);
                 // Both deviations are scaled by sigma = sqrt(chi²/(n - 2)). With two points the
                 // divisor is zero, and sigma becomes NaN for a perfect fit and infinity otherwise.
                 double sigma = Math.Sqrt(chiSquare / (lpX.Count - 2));
@@ -782,8 +782,8 @@ namespace LanvaVan.Maths
                     chiSquare += smallChisqr * smallChisqr;
                 }
 
-                deviationSlope = Math.Sqrt((1 + (sumX * sumX / (lpX.Count * sumXmXaver))) / lpX.Count);
-                deviationIntercept = Math.Sqrt(1.0 / sumXmXaver);
+                deviationIntercept = Math.Sqrt((1 + (sumX * sumX / (lpX.Count * sumXmXaver))) / lpX.Count);
+                deviationSlope = Math.Sqrt(1.0 / sumXmXaver);
                 double sigma = Math.Sqrt(chiSquare / (lpX.Count - 2));
                 deviationSlope *= sigma;
                 deviationIntercept *= sigma;
@@ -1005,8 +1005,8 @@ namespace LanvaVan.Maths
 
             // Estimations of standard deviations:
             // Please refer to Numerical Recipes in Pascal, D.4
-            deviationSlope = Math.Sqrt((1 + (sumX * sumX / (nrOfPoints * sumXmXaver))) / nrOfPoints);
-            deviationIntercept = Math.Sqrt(1.0 / sumXmXaver);
+            deviationIntercept = Math.Sqrt((1 + (sumX * sumX / (nrOfPoints * sumXmXaver))) / nrOfPoints);
+            deviationSlope = Math.Sqrt(1.0 / sumXmXaver);
             // As in the other overloads, two points make the divisor zero.
             double sigma = Math.Sqrt(chiSquare / (nrOfPoints - 2));
             deviationSlope *= sigma;
