@@ -105,6 +105,7 @@ namespace LanvaVan.Maths
             IList differential = Differentiation.Differentiate(listY, 2, 3);
             double[] sortedDifferential = new Double[differential.Count];
             differential.CopyTo(sortedDifferential, 0);
+            sortedDifferential = sortedDifferential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
             // The limit is the maxNewSize/2-th largest value, so about that many points pass on
             // curvature. Example: 1000 derivatives and maxNewSize 100 give index 950.
@@ -209,11 +210,11 @@ namespace LanvaVan.Maths
                 return listAbscissa;
             }
             List<double> differential = Differentiation.Differentiate(listY, listAbscissa, 2, 3);
-            Double[] sortedDifferential = differential.ToArray();
+            Double[] sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             List<double> differentialZ = Differentiation.Differentiate(listZ, listAbscissa, 2, 3);
-            Double[] sortedDifferentialZ = differentialZ.ToArray();
+            Double[] sortedDifferentialZ = differentialZ.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferentialZ);
 
             // The same index is used for both sorted arrays. This is valid only because the length
@@ -276,11 +277,11 @@ namespace LanvaVan.Maths
             }
             List<double> differential = Differentiation.Differentiate(listY, 2, 3);
             Double[] sortedDifferential = new Double[differential.Count];
-            sortedDifferential = differential.ToArray();
+            sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             List<double> differentialZ = Differentiation.Differentiate(listZ, 2, 3);
-            Double[] sortedDifferentialZ = differentialZ.ToArray();
+            Double[] sortedDifferentialZ = differentialZ.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferentialZ);
 
             int index = sortedDifferential.Length - maxNewSize / 3;
@@ -327,7 +328,7 @@ namespace LanvaVan.Maths
                 return;
             }
             List<double> differential = Differentiation.Differentiate(listY, 2, 3);
-            double[] sortedDifferential = differential.ToArray();
+            double[] sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             int index = sortedDifferential.Length - maxNewSize / 2;
@@ -370,7 +371,7 @@ namespace LanvaVan.Maths
                 return new List<double>(listAbscissa);
             }
             List<double> differential = Differentiation.Differentiate(listY, listAbscissa, 2, 3);
-            double[] sortedDifferential = differential.ToArray();
+            double[] sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             int index = sortedDifferential.Length - maxNewSize / 2;
@@ -422,11 +423,11 @@ namespace LanvaVan.Maths
                 return new List<double>(listAbscissa);
             }
             List<double> differential = Differentiation.Differentiate(listY, listAbscissa, 2, 3);
-            double[] sortedDifferential = differential.ToArray();
+            double[] sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             List<double> differentialZ = Differentiation.Differentiate(listZ, listAbscissa, 2, 3);
-            double[] sortedDifferentialZ = differentialZ.ToArray();
+            double[] sortedDifferentialZ = differentialZ.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferentialZ);
 
             // A third of the budget goes to each series' curvature; the counter spacing covers the
@@ -487,11 +488,11 @@ namespace LanvaVan.Maths
                 return;
             }
             List<double> differential = Differentiation.Differentiate(listY, 2, 3);
-            double[] sortedDifferential = differential.ToArray();
+            double[] sortedDifferential = differential.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferential);
 
             List<double> differentialZ = Differentiation.Differentiate(listZ, 2, 3);
-            double[] sortedDifferentialZ = differentialZ.ToArray();
+            double[] sortedDifferentialZ = differentialZ.Select(d => Math.Abs(d)).ToArray();
             Array.Sort(sortedDifferentialZ);
 
             int index = sortedDifferential.Length - maxNewSize / 3;
