@@ -47,9 +47,8 @@ namespace LanvaVan.Maths
          // Scale FFT-filtered data to match original data more properly.
 
          double fftMeanValue = Statistics.MeanAbs(fftSamples);
-         // If filtering removes everything, fftMeanValue is zero and the factor becomes infinite
-         // or NaN.
-         double factor = originalMeanValue / fftMeanValue;
+         // If filtering removes everything, fftMeanValue is zero and the output is left unscaled.
+         double factor = fftMeanValue != 0 ? originalMeanValue / fftMeanValue : 1.0;
 
          IList result = new List<double>();
          for (i = 0; i < fftSamples.Length; i++)
@@ -88,7 +87,7 @@ namespace LanvaVan.Maths
 			// Scale FFT-filtered data to match original data more properly.
 
 			double fftMeanValue = Statistics.MeanAbs(fftSamples);
-			double factor = originalMeanValue / fftMeanValue;
+			double factor = fftMeanValue != 0 ? originalMeanValue / fftMeanValue : 1.0;
 
 			for( i = 0; i < fftSamples.Length; i ++ )
 				fftSamples[ i ] *= factor;
@@ -349,11 +348,12 @@ namespace LanvaVan.Maths
             throw new ArgumentOutOfRangeException("List is too small for requested number of points.");
 
          List<double> result = GetSavitzkyGolayFilter(nrPointsLeft, nrPointsRight, derivativeOrder, polynomialOrder).ProcessSamples(valList);
-         // For a first derivative each output is rescaled by index / abscissa at the same index.
+         // For a first derivative each output is divided by the mean abscissa spacing.
          if (derivativeOrder == 1)
          {
+            double spacing = (abscissaValList[abscissaValList.Count - 1] - abscissaValList[0]) / (abscissaValList.Count - 1);
             for (int i = 0; i < result.Count; i++)
-               result[i] *= i / abscissaValList[i];
+               result[i] /= spacing;
          }
          return result;
       }
