@@ -32,7 +32,7 @@ namespace LanvaVan.Maths
 		/// <param name="array"></param>
 		static public void QuickSort(ref IList array)
 		{
-			if (array != null)
+			if (array != null && array.Count > 0)
 				Qsort(ref array, 0, array.Count-1);
 		}
 		/// <summary>
@@ -73,7 +73,7 @@ namespace LanvaVan.Maths
 		{
 			// Returns without sorting when either list is null or the coupled list is shorter than
 			// array, so the caller gets no error when lengths do not match.
-			if (array == null || arrayCoupled == null || arrayCoupled.Count < array.Count)
+			if (array == null || arrayCoupled == null || arrayCoupled.Count < array.Count || array.Count == 0)
 				return;
 			Qsort(ref array, ref arrayCoupled, 0, array.Count - 1);
 		}
@@ -85,7 +85,7 @@ namespace LanvaVan.Maths
 		}
 		static public void QuickSort(ref double[] array, ref double[] arrayCoupled)
 		{
-			if (array == null || arrayCoupled == null || arrayCoupled.Length < array.Length)
+			if (array == null || arrayCoupled == null || arrayCoupled.Length < array.Length || array.Length == 0)
 				return;
 			Qsort(ref array, ref arrayCoupled, 0, array.Length - 1);
 		}
@@ -164,10 +164,11 @@ namespace LanvaVan.Maths
 			// array.Count are never touched.
 			int l_hold = left;
 			int r_hold = right;
-			double pivot = Convert.ToDouble(array[left]);
+			object pivotItem = array[left];
+			double pivot = Convert.ToDouble(pivotItem);
 			// The coupled pivot must be saved too, because its slot is overwritten by the first
 			// move just like the pivot's.
-			double pivotCoupled = Convert.ToDouble(arrayCoupled[left]);
+			object pivotCoupled = arrayCoupled[left];
 
 			while (left < right)		// walking pointers towards each other
 			{
@@ -180,7 +181,7 @@ namespace LanvaVan.Maths
 				if (left != right)		// move the number (large one) to the right and increment right.
 				{ array[right] = array[left]; arrayCoupled[right] = arrayCoupled[left]; right--; }
 			}
-			array[left] = pivot;		// fill the value of the pivot into the middle's position
+			array[left] = pivotItem;		// fill the value of the pivot into the middle's position
 			// Puts the coupled partner into the pivot's final slot so the pair stays together.
 			arrayCoupled[left] = pivotCoupled;
 			int nouveau = left;			// store new middle
