@@ -171,7 +171,7 @@ namespace LanvaVan.Maths
             foreach (var v in arg)
             {
                 // Entries equal to ignore never become the result.
-                if (v.CompareTo(res) < 0 && v.CompareTo(ignore) != 0)
+                if (v.CompareTo(ignore) != 0 && (res.CompareTo(ignore) == 0 || v.CompareTo(res) < 0))
                 {
                     res = v;
                 }
