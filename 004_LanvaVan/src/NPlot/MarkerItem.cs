@@ -143,7 +143,7 @@ namespace LanvaVan.NPlot
         /// </summary>
         public MarkerItem Clone()
         {
-            return new MarkerItem(_marker, _position)
+            return new MarkerItem(_marker, _position, _marker.Color, _marker.Size)
             {
                 TextFont = TextFont,
                 TextBrush = TextBrush
