@@ -181,28 +181,29 @@ namespace LanvaVan.NPlot
         #region Implementation
 
         /// <summary>
-        /// Builds a label from the TimeSpan components. Only the Hours component is shown, so whole
-        /// days drop out: 27 h labels as "3h". Leading zero units are stripped: 65 s goes from
+        /// Builds a label from the TimeSpan components. In every time layout whole days are counted
+        /// into the hours: 27 h labels as "27h". Leading zero units are stripped: 65 s goes from
         /// "0h01m05s" to "1m05s".
         /// </summary>
         private string LargeTickLabel(TimeSpan tickSpan)
         {
             string tickLabel = string.Empty;
+            int hours = tickSpan.Days * 24 + tickSpan.Hours;
             if (_largeTickLabelType == LargeTickLabelType.Hour)
             {
-                tickLabel = string.Format("{0}h", tickSpan.Hours);
+                tickLabel = string.Format("{0}h", hours);
             }
             else if (_largeTickLabelType == LargeTickLabelType.HourMinute)
             {
                 // Each TimeSpan component carries the span's sign. The sign is therefore written
                 // once and the parts are printed with Math.Abs: -5400 s gives "-1h30m".
-                if (tickSpan.Minutes < 0 || tickSpan.Hours < 0)
+                if (tickSpan.Minutes < 0 || hours < 0)
                 {
-                    tickLabel = string.Format("-{0}h{1:00}m", Math.Abs(tickSpan.Hours), Math.Abs(tickSpan.Minutes));
+                    tickLabel = string.Format("-{0}h{1:00}m", Math.Abs(hours), Math.Abs(tickSpan.Minutes));
                 }
                 else
                 {
-                    tickLabel = string.Format("{0}h{1:00}m", tickSpan.Hours, tickSpan.Minutes);
+                    tickLabel = string.Format("{0}h{1:00}m", hours, tickSpan.Minutes);
                 }
                 // Drop a zero hour: 1800 s gives "30m" and -1800 s gives "-30m".
                 if (tickLabel.StartsWith("-0h"))
@@ -217,15 +218,15 @@ namespace LanvaVan.NPlot
             else if (_largeTickLabelType == LargeTickLabelType.HourMinuteSecond)
             {
                 // Same sign handling as above. Milliseconds are shown only when they are non-zero.
-                if (tickSpan.Seconds < 0 || tickSpan.Minutes < 0 || tickSpan.Hours < 0 || tickSpan.Milliseconds < 0)
+                if (tickSpan.Seconds < 0 || tickSpan.Minutes < 0 || hours < 0 || tickSpan.Milliseconds < 0)
                 {
                     if (tickSpan.Milliseconds != 0)
                     {
-                        tickLabel = string.Format("-{0}h{1:00}m{2:00}.{3:000}s", Math.Abs(tickSpan.Hours), Math.Abs(tickSpan.Minutes), Math.Abs(tickSpan.Seconds), Math.Abs(tickSpan.Milliseconds));
+                        tickLabel = string.Format("-{0}h{1:00}m{2:00}.{3:000}s", Math.Abs(hours), Math.Abs(tickSpan.Minutes), Math.Abs(tickSpan.Seconds), Math.Abs(tickSpan.Milliseconds));
                     }
                     else
                     {
-                        tickLabel = string.Format("-{0}h{1:00}m{2:00}s", Math.Abs(tickSpan.Hours), Math.Abs(tickSpan.Minutes), Math.Abs(tickSpan.Seconds));
+                        tickLabel = string.Format("-{0}h{1:00}m{2:00}s", Math.Abs(hours), Math.Abs(tickSpan.Minutes), Math.Abs(tickSpan.Seconds));
                     }
                     if (tickLabel.StartsWith("-0h"))
                     {
@@ -246,11 +247,11 @@ namespace LanvaVan.NPlot
                 {
                     if (tickSpan.Milliseconds != 0)
                     {
-                        tickLabel = string.Format("{0}h{1:00}m{2:00}.{3:000}s", tickSpan.Hours, tickSpan.Minutes, tickSpan.Seconds, tickSpan.Milliseconds);
+                        tickLabel = string.Format("{0}h{1:00}m{2:00}.{3:000}s", hours, tickSpan.Minutes, tickSpan.Seconds, tickSpan.Milliseconds);
                     }
                     else
                     {
-                        tickLabel = string.Format("{0}h{1:00}m{2:00}s", tickSpan.Hours, tickSpan.Minutes, tickSpan.Seconds);
+                        tickLabel = string.Format("{0}h{1:00}m{2:00}s", hours, tickSpan.Minutes, tickSpan.Seconds);
                     }
                     if (tickLabel.StartsWith("0h"))
                     {
@@ -270,9 +271,9 @@ namespace LanvaVan.NPlot
             }
             else
             {
-                // Reached with type None, which happens on the 3D path. Only the Seconds and
-                // Milliseconds components are used, so 75.5 s labels as "15.500s".
-                tickLabel = string.Format("{0}.{1:000}s", tickSpan.Seconds, tickSpan.Milliseconds);
+                // Reached with type None, which happens on the 3D path. The whole span is shown in
+                // seconds, so 75.5 s labels as "75.500s".
+                tickLabel = string.Format("{0:0.000}s", tickSpan.TotalSeconds);
             }
             return tickLabel;
         }
@@ -296,9 +297,10 @@ namespace LanvaVan.NPlot
             // Zero, the default, selects automatic spacing. Any other step is used as given.
             if (this.LargeTickSpanStep == TimeSpan.Zero)
             {
-                // The label type is left unchanged in this case.
+                // The label type returns to None in this case.
                 if (axisSpan < new TimeSpan(0, 1, 0))
                 {
+                    this._largeTickLabelType = LargeTickLabelType.None;
                     base.WorldTickPositions_FirstPass(physicalMin, physicalMax, out largeTickPositions, out smallTickPositions);
                     return;
                 }
