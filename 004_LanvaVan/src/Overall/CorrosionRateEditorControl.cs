@@ -186,6 +186,14 @@ namespace LanvaVan.Overall
 			// Notify only when at least one value actually differs, so leaving an unchanged box
 			// raises nothing.
 			bool changed = false;
+			double parsedDouble;
+			int parsedInt;
+			if (!Double.TryParse(this.textBoxDensity.Text, out parsedDouble)
+				|| !Double.TryParse(this.textBoxEquivalentWeight.Text, out parsedDouble)
+				|| !Double.TryParse(this.textBoxSurfaceArea.Text, out parsedDouble)
+				|| !Int32.TryParse(this.textBoxSigDigits.Text, out parsedInt)) {
+				return;
+			}
 			double val = Convert.ToDouble(this.textBoxDensity.Text);
 			if (this.CorrosionRateBaseCommand.Density != val) {
 				this.CorrosionRateBaseCommand.Density = val;
@@ -364,7 +372,7 @@ namespace LanvaVan.Overall
 
 		private void PeldaDor_OnMenuItemMoveClick(object sender, EventArgs e)
 		{
-			// Only one move at a time; the flag is cleared only in ResetMove.
+			// Only one move at a time; the flag is cleared in ResetMove, or at once when no point is found.
 			if (_editPoint)
 				return;
 
@@ -384,6 +392,7 @@ namespace LanvaVan.Overall
 				}
 			}
 
+			_editPoint = _pointIndex >= 0;
 			if (_pointIndex >= 0) {
 				XYPosition xyPos = position;
 				double xMaxVal = Double.NaN;
