@@ -123,7 +123,7 @@ namespace LanvaVan.Overall
             double newFrequency;
             // Text that does not parse under the current culture is ignored, and UpdateControl
             // then restores the stored value.
-            if (double.TryParse(frequencyTextBox1.Text, out newFrequency) && _smoothCommand.Frequency1 != newFrequency)
+            if (frequencyTextBox1.Text != _smoothCommand.Frequency1.ToString("G6") && double.TryParse(frequencyTextBox1.Text, out newFrequency) && _smoothCommand.Frequency1 != newFrequency)
             {
                 _smoothCommand.Frequency1 = newFrequency;
 
@@ -136,7 +136,7 @@ namespace LanvaVan.Overall
         private void frequencyTextBox2_Leave(object sender, EventArgs e)
         {
             double newFrequency;
-            if (double.TryParse(frequencyTextBox2.Text, out newFrequency) && _smoothCommand.Frequency2 != newFrequency)
+            if (frequencyTextBox2.Text != _smoothCommand.Frequency2.ToString("G6") && double.TryParse(frequencyTextBox2.Text, out newFrequency) && _smoothCommand.Frequency2 != newFrequency)
             {
                 _smoothCommand.Frequency2 = newFrequency;
 
