@@ -146,6 +146,15 @@ namespace LanvaVan.Overall {
 			}
 		}
 
+		private static int ParseOrKeep(TextBox box, int current) {
+			int value;
+			if (int.TryParse(box.Text, out value)) {
+				return value;
+			}
+			box.Text = current.ToString();
+			return current;
+		}
+
 		private void value_Changed(object sender, EventArgs e) {
 			if (SuspendEvents) {
 				return;
@@ -154,12 +163,12 @@ namespace LanvaVan.Overall {
 			bool changed = false;
 			// Text boxes are committed on Leave, not on each key. A field sets changed only when
 			// it differs, so one event covers all edits.
-			if (MathSmoothSavitzkyGolay.PolynomialOrder != System.Convert.ToInt32(textBoxPolynomialOrder.Text)) {
-				MathSmoothSavitzkyGolay.PolynomialOrder = System.Convert.ToInt32(textBoxPolynomialOrder.Text);
+			if (MathSmoothSavitzkyGolay.PolynomialOrder != ParseOrKeep(textBoxPolynomialOrder, MathSmoothSavitzkyGolay.PolynomialOrder)) {
+				MathSmoothSavitzkyGolay.PolynomialOrder = ParseOrKeep(textBoxPolynomialOrder, MathSmoothSavitzkyGolay.PolynomialOrder);
 				changed = true;
 			}
 
-			int ableitOrd = System.Convert.ToInt32(textBoxDerivativeOrder.Text);
+			int ableitOrd = ParseOrKeep(textBoxDerivativeOrder, MathSmoothSavitzkyGolay.DerivativeOrder);
 
 			// The derivative order is capped at 1 in both the box and the command.
 			if (ableitOrd > 1 ) {
@@ -178,12 +187,12 @@ namespace LanvaVan.Overall {
 				MathSmoothSavitzkyGolay.DerivativeOrder = MathSmoothSavitzkyGolay.PolynomialOrder;
 			}
 
-			if (MathSmoothSavitzkyGolay.NrPointsLeft != System.Convert.ToInt32(textBoxLeft.Text)) {
-				MathSmoothSavitzkyGolay.NrPointsLeft = System.Convert.ToInt32(textBoxLeft.Text);
+			if (MathSmoothSavitzkyGolay.NrPointsLeft != ParseOrKeep(textBoxLeft, MathSmoothSavitzkyGolay.NrPointsLeft)) {
+				MathSmoothSavitzkyGolay.NrPointsLeft = ParseOrKeep(textBoxLeft, MathSmoothSavitzkyGolay.NrPointsLeft);
 				changed = true;
 			}
-			if (MathSmoothSavitzkyGolay.NrPointsRight != System.Convert.ToInt32(textBoxRight.Text)) {
-				MathSmoothSavitzkyGolay.NrPointsRight = System.Convert.ToInt32(textBoxRight.Text);
+			if (MathSmoothSavitzkyGolay.NrPointsRight != ParseOrKeep(textBoxRight, MathSmoothSavitzkyGolay.NrPointsRight)) {
+				MathSmoothSavitzkyGolay.NrPointsRight = ParseOrKeep(textBoxRight, MathSmoothSavitzkyGolay.NrPointsRight);
 				changed = true;
 			}
 
