@@ -142,13 +142,14 @@ namespace LanvaVan.Overall {
 			}
 
 			// The same order value goes to whichever command type is present.
-			int order = System.Convert.ToInt32(textBoxOrder.Text);
-			if (this.PolynomialFixedOrderFitCommand != null) {
+			bool hasOrder = !string.IsNullOrEmpty(textBoxOrder.Text);
+			int order = hasOrder ? System.Convert.ToInt32(textBoxOrder.Text) : 0;
+			if (hasOrder && this.PolynomialFixedOrderFitCommand != null) {
 				if (this.PolynomialFixedOrderFitCommand.PolynomialFixedOrder != order) {
 					this.PolynomialFixedOrderFitCommand.PolynomialFixedOrder = order;
 					changed = true;
 				}
-			} else if (this.PolynomialMaxOrderFitCommand != null) {
+			} else if (hasOrder && this.PolynomialMaxOrderFitCommand != null) {
 				if (this.PolynomialMaxOrderFitCommand.PolynomialMaximumOrder != order) {
 					this.PolynomialMaxOrderFitCommand.PolynomialMaximumOrder = order;
 					changed = true;
