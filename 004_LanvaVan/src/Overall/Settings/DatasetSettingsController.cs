@@ -186,16 +186,16 @@ namespace LanvaVan.Overall.Settings
 		{
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(DatasetSettings2D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(DatasetSettings2D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(DatasetSettings2D);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(DatasetSettings3D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(DatasetSettings3D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(DatasetSettings3D);
                 }
             }
         }
