@@ -97,16 +97,16 @@ namespace LanvaVan.Overall.Settings
         {
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(DrawableSettings2D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(DrawableSettings2D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(DrawableSettings2D);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(DrawableSettings3D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(DrawableSettings3D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(DrawableSettings3D);
                 }
             }
         }
