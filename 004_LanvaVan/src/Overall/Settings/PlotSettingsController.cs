@@ -493,37 +493,37 @@ namespace LanvaVan.Overall.Settings
 		{
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings2D.Axis_X))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings2D.Axis_X))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings2D.Axis_X);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings2D.Axis_Y))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings2D.Axis_Y))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings2D.Axis_Y);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_X))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_X))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_X);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_Y))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_Y))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_Y);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_Z))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_Z))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_Z);
                 }
             }
         }
@@ -532,51 +532,51 @@ namespace LanvaVan.Overall.Settings
         {
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings2D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings2D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings2D);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings2D.Axis_X))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings2D.Axis_X))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings2D.Axis_X);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings2D.Axis_Y))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings2D.Axis_Y))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings2D.Axis_Y);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_X))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_X))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_X);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_Y))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_Y))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_Y);
                 }
             }
             foreach (PropertyDescriptor d in TypeDescriptor.GetProperties(PlotSettings3D.Axis_Z))
             {
-                if (d.CanResetValue(null))
+                if (d.CanResetValue(PlotSettings3D.Axis_Z))
                 {
-                    d.ResetValue(null);
+                    d.ResetValue(PlotSettings3D.Axis_Z);
                 }
             }
         }
