@@ -112,10 +112,9 @@ namespace LanvaVan.Renteria
 
             if (frequency > 1.0E6)
             {
-                // HighDiv is still truncated here. A request above 30 MHz gives a divider below 1,
-                // and one above 60 MHz gives a negative value; neither is limited to
-                // MIN_HIGH_DIV..MAX_HIGH_DIV.
-                r.HighDiv = (byte)((refHighFreq / frequency) - 1);
+                // HighDiv is still truncated here, but never below MIN_HIGH_DIV, so a request
+                // above 10 MHz gives 10 MHz.
+                r.HighDiv = (byte)Math.Max((refHighFreq / frequency) - 1, MIN_HIGH_DIV);
                 r.LowDiv = MIN_LOW_DIV_R5;
                 r.HighFreq = true;
             }
