@@ -115,7 +115,7 @@ namespace LanvaVan.Renteria
 
         public object ToRawValue(object realValue)
         {
-            return ToRawValue(Convert.ToDouble(realValue));
+            throw new ApkException("ADC750Convert.ToRawValue(object realValue): Interface function is not supported");
         }
 
         /// <summary>
