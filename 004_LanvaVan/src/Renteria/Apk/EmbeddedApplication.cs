@@ -115,7 +115,6 @@ namespace LanvaVan.Renteria.Apk
                     break;
                 case ProcessorType.USB_IF041:
                     result = GetMinRequiredAppLoaderIf041;
-                    result = new Version("3.1.8300.22139");
                     break;
                 // For any other processor type the result is version 0.0. Every AppLoader version
                 // compares as meeting that minimum.
