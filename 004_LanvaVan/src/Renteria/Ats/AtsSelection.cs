@@ -225,7 +225,8 @@ namespace LanvaVan.Renteria.Ats
             var cloned_obj = (AtsSelectionData)MemberwiseClone();
             cloned_obj._fcl = null;
             cloned_obj.Fcl = Fcl;
-            cloned_obj.Fcl.AddRef();
+            if (cloned_obj.Fcl != null)
+                cloned_obj.Fcl.AddRef();
 
             return cloned_obj;
         }
