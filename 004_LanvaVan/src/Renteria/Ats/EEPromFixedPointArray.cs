@@ -126,6 +126,10 @@ namespace LanvaVan.Renteria.Ats
 					{
 						_exponent = oldExponent;
 						_fixedPointBase = Math.Pow(10, Convert.ToDouble(_exponent));
+						for (int j = 0; j < i; j++)
+						{
+							SetContentsAtIndex(j, CalculateIntPattern(_shadowData[j]));
+						}
 						return false;
 					}
 					SetContentsAtIndex(i, CalculateIntPattern(_shadowData[i]));
