@@ -47,7 +47,7 @@ namespace LanvaVan.Renteria.Ats
 
 		public EEPromMainNonAtsRevision(EEPromMainNonAtsRevision value)
 		{
-			_itemName = value.Name;
+			_itemName = value.ItemName;
 			_offset = value.Offset;
 			// The buffer is shared with the source, not copied, so later setters write into the
 			// same bytes.
@@ -144,15 +144,16 @@ namespace LanvaVan.Renteria.Ats
 			get { return ((Major != 0 && Major != 0xFF) || (Minor != 0 && Minor != 0xFF)); }
 			set
 			{
-				// Clearing sets 0.0. Setting from empty writes minor 1, which keeps major 0 and
+				// Clearing sets 0.0. Setting from empty writes major 0 and minor 1, which
 				// gives the 0.1 "unknown" marker.
-				if (Available)
+				if (Available && !value)
 				{
 					Major = 0x00;
 					Minor = 0x00;
 				}
-				else
+				else if (!Available && value)
 				{
+					Major = 0x00;
 					Minor = 0x01;
 				}
 			}
@@ -176,6 +177,8 @@ namespace LanvaVan.Renteria.Ats
 			_itemName = original.ItemName;
 			_offset = original.Offset;
 			_bytes = original.Bytes;
+			_major = original.Major;
+			_minor = original.Minor;
 			Major = major;
 			Minor = minor;
 		}
