@@ -97,11 +97,17 @@ namespace LanvaVan.Renteria.Ats
         protected override void CreateSubComponents(FunctionCallLayer fcl)
         {
             // create functors for reading and writing
-            WriteF.CreateOrAddRefEmbObject(true, fcl);
-            ELocalDeviceDriver.WriteHandle = WriteF.Handle;
+            if (null != WriteF)
+            {
+                WriteF.CreateOrAddRefEmbObject(true, fcl);
+                ELocalDeviceDriver.WriteHandle = WriteF.Handle;
+            }
 
-            ReadF.CreateOrAddRefEmbObject(true, fcl);
-            ELocalDeviceDriver.ReadHandle = ReadF.Handle;
+            if (null != ReadF)
+            {
+                ReadF.CreateOrAddRefEmbObject(true, fcl);
+                ELocalDeviceDriver.ReadHandle = ReadF.Handle;
+            }
 
             base.CreateSubComponents(fcl);
         }
@@ -113,9 +119,15 @@ namespace LanvaVan.Renteria.Ats
                 IRWAts.Release();
             }
 
-            WriteF.ReleaseConnection();
+            if (null != WriteF)
+            {
+                WriteF.ReleaseConnection();
+            }
 
-            ReadF.ReleaseConnection();
+            if (null != ReadF)
+            {
+                ReadF.ReleaseConnection();
+            }
 
             base.ReleaseSubComponents();
         }
