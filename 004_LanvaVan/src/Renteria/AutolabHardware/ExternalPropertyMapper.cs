@@ -45,6 +45,7 @@ namespace LanvaVan.Renteria.AutolabHardware
                     control.Unit = properties1.Unit;
                     control.Multiplier = properties1.Multiplier.DblValue;
                     control.Offset = properties1.Offset.DblValue;
+                    control.Function = properties1.Function.IntValue;
                     _outputmap.Add(control, properties1);
                     control.ExternalPropertiesChanged += (sender2, e) =>
                         {
@@ -75,9 +76,8 @@ namespace LanvaVan.Renteria.AutolabHardware
                                         _outputmap[_control].Unit = _control.Unit;
                                         _outputmap[_control].Name.StringValue = _control.SignalName;
                                         _outputmap[_control].Name.Override = true;
-                                        // Function is compared and written here, but the control
-                                        // is never seeded from it, so its first value comes from
-                                        // the control itself.
+                                        // Function is compared and written here, and the control
+                                        // is seeded from the stored value.
                                         _outputmap[_control].Function.IntValue = _control.Function;
                                         _outputmap[_control].Function.Override = true;
                                         SetDirty();
