@@ -464,11 +464,11 @@ namespace LanvaVan.Renteria.Boot
 		/// <summary>
 		/// m_BootItem must be non-null. Checking a radio button raises its CheckedChanged event,
 		/// which shows the matching combo box. The other buttons in the same group box are
-		/// unchecked automatically and their boxes are hidden. Unknown types fall through to IF030.
+		/// unchecked automatically and their boxes are hidden. Unknown types are shown as IF030;
+		/// the item keeps its type, which is set after the handler has run.
 		/// </summary>
 		private void SetProcessorType( ProcessorType p )
 		{
-			m_BootItem.ProcessorType = p;
 			switch ( p )
 			{
 				case ProcessorType.USB_IF040:
@@ -486,6 +486,7 @@ namespace LanvaVan.Renteria.Boot
 					break;
 
 			}
+			m_BootItem.ProcessorType = p;
 		}
 
 		#region Properties
@@ -674,6 +675,8 @@ namespace LanvaVan.Renteria.Boot
 			else
 			{
 				cmbType030.Visible = true;
+				if (m_BootItem != null)
+					m_BootItem.ProcessorType = ProcessorType.USB_IF030;
 			}
 		}
 
@@ -686,6 +689,8 @@ namespace LanvaVan.Renteria.Boot
 			else
 			{
 				cmbType040.Visible = true;
+				if (m_BootItem != null)
+					m_BootItem.ProcessorType = ProcessorType.USB_IF040;
 			}
 		}
 
@@ -698,6 +703,8 @@ namespace LanvaVan.Renteria.Boot
 			else
 			{
 				cmbType041.Visible = true;
+				if (m_BootItem != null)
+					m_BootItem.ProcessorType = ProcessorType.USB_IF041;
 			}
 		}
 
@@ -735,6 +742,8 @@ namespace LanvaVan.Renteria.Boot
 			else
 			{
 				cmbType050.Visible = true;
+				if (m_BootItem != null)
+					m_BootItem.ProcessorType = ProcessorType.USB_IF050;
 			}
         }
     }
