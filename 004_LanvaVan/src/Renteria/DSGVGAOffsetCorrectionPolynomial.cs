@@ -34,10 +34,11 @@ namespace LanvaVan.Renteria
             // The five coefficients sit back to back as 4-byte floats. They fill EEPROM addresses
             // 54, 58, 62, 66 and 70.
             int address = EEAddress;
+            Coefficients.Clear();
             for (int i =0 ; i < 5; i++)
             {
-                // Each call appends to the list. Reading a second time without clearing leaves ten
-                // entries, and only the first five are written back.
+                // Each call appends to the list. The list is cleared first, so reading a second time
+                // replaces the old entries with the current five.
                 Coefficients.Add(_ia.EEPROMReadFloat(address));
                 address += 4;
             }
