@@ -19,6 +19,10 @@ namespace LanvaVan.Renteria.EI.EISampler
         {
             // get optional sampler
             HEISampler sampler = procedure.Sampler;
+            if (sampler == null)
+            {
+                return;
+            }
 
             Instrument ic = TheRenteria.DefaultInstance.GetInstrument();
             HRenteriaModuleBase autolabModule = ic.FindModuleWithRole(moduleRole);
@@ -360,16 +364,14 @@ namespace LanvaVan.Renteria.EI.EISampler
         {
             string rx = x.RoleUri; ;
             string ry = y.RoleUri;
-            // Unequal roles never return 0, and a current role that is not EI_0 returns -1 when
-            // compared with another current role. The result is not symmetric, so it is not a
-            // consistent comparer for sorting.
+            // Unequal roles never return 0; roles of the same kind are ordered by ordinal
+            // string comparison.
             if (rx == ry) return 0;
-            if (rx.Contains("Current"))
-            {
-                if (!ry.Contains("Current")) return 1; // current last
-                if (rx.Contains("EI_0")) return 1; // I 0 last
-            }
-            return -1;
+            bool cx = rx.Contains("Current"), cy = ry.Contains("Current");
+            if (cx != cy) return cx ? 1 : -1; // current last
+            bool ix = cx && rx.Contains("EI_0"), iy = cy && ry.Contains("EI_0");
+            if (ix != iy) return ix ? 1 : -1; // I 0 last
+            return string.CompareOrdinal(rx, ry);
         }
     }
 }
