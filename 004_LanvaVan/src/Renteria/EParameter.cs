@@ -184,6 +184,8 @@ namespace LanvaVan.Renteria
 				else
 				{
 					buffer = internalBuffer;
+					needsCopy = true;
+					internalBuffer = new byte[ApkBufferSize];
 				}
 				// Offsets advance by the bytes actually transferred, not by the requested chunk
 				// size.
@@ -250,9 +252,14 @@ namespace LanvaVan.Renteria
 				{
 					System.Array.Copy(buffer, inputOffset, internalBuffer, 0, count);
 				}
-				else
+				else if (inputOffset == 0)
 				{
 					internalBuffer = buffer;
+				}
+				else
+				{
+					internalBuffer = new byte[count];
+					System.Array.Copy(buffer, inputOffset, internalBuffer, 0, count);
 				}
 
 				intermediateWrittenBytes = this.WritePrivate(destOffset, internalBuffer, count);
