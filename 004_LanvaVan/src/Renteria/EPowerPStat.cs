@@ -579,10 +579,10 @@ public class EPowerPStat : ERenteriaModuleBase
 		set 
 		{
 	
-			_statusPsuFault=false;
+			_statusPsuFault=true;
 			_statusCabinetTempOverload=false;
 			_statusHeatsinkTempOverload=false;
-			_statusAutolabOff=false;
+			_statusAutolabOff=true;
 			_statusHeatsinkDissOverload=false;
 			_statusLoopError=false;
 			_statusCellSwitchPressed=false;
@@ -597,9 +597,9 @@ public class EPowerPStat : ERenteriaModuleBase
 	}
 
 	/// <summary>
-	/// Each latched getter below works this way. In cached mode a flag that has been read as true
-	/// is kept without another device read until ResetFlags runs. Reads while the flag is false
-	/// still consume the hardware latch.
+	/// Each latched getter below works this way. In cached mode a flag that has been read in its
+	/// not OK state (true; false for this flag and Flag_Autolab_OFF) is kept without another device
+	/// read until ResetFlags runs. Reads while the flag is OK still consume the hardware latch.
 	/// </summary>
 	[Description("Destructive read, cached by DeveloperTool.\nFalse means a not OK status was detected since last destructive read.")]
 	[Category(FLAGS)]
@@ -608,14 +608,14 @@ public class EPowerPStat : ERenteriaModuleBase
 	{
 		get
 		{
-			// The hardware read happens only when caching is off or the cached value is false.
-			// Once true, it stays true and sticky.
-			if(!_cachedMode || !_statusPsuFault)
+			// The hardware read happens only when caching is off or the cached value is true.
+			// Once false, it stays false and sticky.
+			if(!_cachedMode || _statusPsuFault)
 				_statusPsuFault=GetValue((int) ValueId.EPowerPStat_Get_PSU_FAULT).boolVal;
 			return _statusPsuFault;
 		}
 	}
-	private bool _statusPsuFault = false;
+	private bool _statusPsuFault = true;
 
 	[Description("Destructive read, cached by DeveloperTool.\nTrue means cabinet temperature exceeded limit since least destructive read.")]
 	[Category(FLAGS)]
@@ -646,8 +646,8 @@ public class EPowerPStat : ERenteriaModuleBase
 	private bool _statusHeatsinkTempOverload=false;
 
 	/// <summary>
-	/// The cached value sticks when true, while the description calls false the "not OK" state. The
-	/// latch therefore holds the OK reading, not the fault.
+	/// The cached value sticks when false, which the description calls the "not OK" state. The
+	/// latch therefore holds the fault, not the OK reading.
 	/// </summary>
 	[Description("Destructive read, cached by DeveloperTool.\nFalse means Autolab was switched OFF since last destructive read.")]
 	[Category(FLAGS)]
@@ -656,12 +656,12 @@ public class EPowerPStat : ERenteriaModuleBase
 	{
 		get
 		{
-			if(!_cachedMode || !_statusAutolabOff)
+			if(!_cachedMode || _statusAutolabOff)
 				_statusAutolabOff=GetValue((int) ValueId.EPowerPStat_Get_AUTOLAB_OFF).boolVal;
 			return _statusAutolabOff;
 		}
 	}
-	private bool _statusAutolabOff=false;
+	private bool _statusAutolabOff=true;
 
 	[Description("Destructive read, cached by DeveloperTool.\nTrue means heatsink dissipation has exceeded limit since last destructive read.")]
 	[Category(FLAGS)]
