@@ -368,7 +368,7 @@ namespace LanvaVan.Renteria
             Icorrosion = Jcorrosion * SurfaceArea;
 
             // polarization resistance
-            double resemTafel = SlopeAnodic * SlopeCathodic / (Math.Log(10) * (SlopeAnodic + SlopeCathodic));
+            double resemTafel = 1.0 / (Math.Log(10) * (1.0 / SlopeAnodic + 1.0 / SlopeCathodic));
             // A zero Icorrosion (zero SurfaceArea or zero Jcorrosion) makes this infinite.
             PolarizationResistance = resemTafel / Icorrosion;
         }
