@@ -79,9 +79,9 @@ namespace LanvaVan.Renteria
 
     public DateTime TimeToWindowsEx(long timeStamp)
     {
-      long timestampdiff = TimeSpanEmbedded_msec(timeStamp);
-      // Divides the already-reduced difference by 1000 again; for a 5,000,000-tick difference this
-      // adds 5 ms, not 5000 ms.
+      long timestampdiff = timeStamp - EmbeddedRefTimestamp2;
+      // Divides the raw difference by 1000 once; for a 5,000,000-tick difference this adds
+      // 5000 ms (AddMilliseconds rounds to the nearest millisecond).
       return this._windowsRefTimestamp.AddMilliseconds(Convert.ToDouble(timestampdiff)/1000.0);
     }
 
