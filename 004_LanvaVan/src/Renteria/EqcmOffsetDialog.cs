@@ -154,6 +154,13 @@ namespace LanvaVan.Renteria
             // Polling stops before the properties are released, since each tick reads them.
             systemtimer.Stop();
             systemtimer.Elapsed -= systemtimer_Elapsed;
+            if (systemtimer2 != null)
+            {
+                systemtimer2.Stop();
+                systemtimer2.Elapsed -= systemtimer2_Elapsed;
+                systemtimer2.Dispose();
+                systemtimer2 = null;
+            }
             foreach (SupportedProps value in Enum.GetValues(typeof(SupportedProps))) {
                 if(Props.ContainsKey(value))
                 {
@@ -446,6 +453,7 @@ namespace LanvaVan.Renteria
             //we want to have this delay only once so create here
             systemtimer2 = new System.Timers.Timer();
             systemtimer2.Interval = 500;
+            systemtimer2.SynchronizingObject = this;
             systemtimer2.Elapsed += systemtimer2_Elapsed;
             systemtimer2.Start();
         }
@@ -460,6 +468,7 @@ namespace LanvaVan.Renteria
         {
             // Stopping first keeps a slow zeroing step from overlapping the next tick; the timer
             // restarts below only if the sequence continues.
+            if (systemtimer2 == null) return;
             systemtimer2.Stop();
             // Pre-decrementing from 5 means four zeroing steps run, 500 ms apart, and the fifth
             // tick only ends the sequence. Each step corrects what remained after the previous
@@ -467,8 +476,7 @@ namespace LanvaVan.Renteria
             if (--_zeroEventCountDown <= 0) {
                 // Reset so the next click again runs the full sequence.
                 _zeroEventCountDown = 5;
-                // This handler runs on a timer thread, so the button is re-enabled through the
-                // thread-safe helper.
+                // The button is re-enabled through the thread-safe helper.
                 Threadsafe.SetControlEnable(btnZeroDeltaFreq, true);
                 systemtimer2.Elapsed -= systemtimer2_Elapsed;
                 systemtimer2.Dispose();
