@@ -17,7 +17,13 @@ namespace LanvaVan.Renteria.External
 		/// refreshes it.
 		/// </summary>
 		[NonSerialized]
-		private readonly HEI.Monitor<double> _value = new HEI.Monitor<double>(0);
+		private HEI.Monitor<double> _value = new HEI.Monitor<double>(0);
+
+		[System.Runtime.Serialization.OnDeserialized]
+		private void InitValueAfterLoad(System.Runtime.Serialization.StreamingContext context)
+		{
+			_value = new HEI.Monitor<double>(0);
+		}
 
 		public class ExternalPropertyGetSetValueDescriptor : GetSetValueDescriptor
 		{
