@@ -158,7 +158,7 @@ namespace LanvaVan.Renteria
                 {
                     list.Add(item);
                 }
-                SetNewCollection(list);
+                ReplaceGetSetValues(list);
             }
         }
 
@@ -577,8 +577,18 @@ namespace LanvaVan.Renteria
             }
 
             fh.SetFcl(fcl);
-            // Runs at 5000 Hz and blocks until it finishes.
-            fh.Start(5000);
+            try
+            {
+                // Runs at 5000 Hz and blocks until it finishes.
+                fh.Start(5000);
+            }
+            finally
+            {
+                foreach (var gsv in gsValues)
+                {
+                    fh.GetSetValues.Remove(gsv);
+                }
+            }
         }
         /// <summary>
         /// same as <see cref="ExecuteGetSetValueList"/>
@@ -595,11 +605,15 @@ namespace LanvaVan.Renteria
             List<GetSetValue> validgsValues = new List<GetSetValue>();
             foreach (GetSetValue gsv in gsValues)
             {
-                // Unconnected targets are left out silently. If none are left, nothing runs and no
-                // exception is thrown.
+                // Unconnected targets are left out when removeNotConnectedTargets is set, otherwise
+                // an exception is thrown. If none are left, nothing runs.
                 if (gsv.Target.IsConnected)
                 {
                     validgsValues.Add(gsv);
+                }
+                else if (!removeNotConnectedTargets)
+                {
+                    throw new ApkExceptionEObjectNotConnected();
                 }
             }
             if (validgsValues.Count > 0)
