@@ -434,7 +434,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
         /// </summary>
         public override double Amplitude
         {
-            // The read path applies Reverse in list order, not reverse order. A round trip returns
+            // The read path applies Reverse in reverse list order. A round trip returns
             // the set value only when the chained functions allow that.
             get
             {
@@ -442,9 +442,9 @@ namespace LanvaVan.Renteria.FIA.Fra2
                 double amplitudeValueFromHardware = base.Amplitude;
 
                 // map actual value via functions onto physical value
-                foreach(var function in DsgAmplitudeFunctions)
+                for (int i = DsgAmplitudeFunctions.Count - 1; i >= 0; i--)
                 {
-                    amplitudeValueFromHardware = function.Reverse(amplitudeValueFromHardware);
+                    amplitudeValueFromHardware = DsgAmplitudeFunctions[i].Reverse(amplitudeValueFromHardware);
                 }
 
                 // return physical value
