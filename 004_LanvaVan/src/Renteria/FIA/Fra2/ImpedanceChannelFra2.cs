@@ -184,7 +184,7 @@ namespace LanvaVan.Renteria.FIA.Fra2
       double newGain = GainConvert(0.05 * preferedResolution / expectedBncVoltage);
       // Steps down until below the last overload gain; stops if both limits are equal, which would
       // otherwise not terminate.
-      while (newGain >= this.GainLastOverload && this.GainLastOverload != this.GainLastUnderload)
+      while (newGain >= this.GainLastOverload && this.GainLastOverload != this.GainLastUnderload && newGain > this.GainMinimum)
       {
         newGain = this.GainDown(newGain);
       }
