@@ -173,7 +173,8 @@ namespace LanvaVan.Renteria.FIA.IA
 		}
 
 		/// <summary>
-		/// Cr must be a multiple of Ca. Ca is moved up to the next divisor of Cr, or to Cr itself.
+		/// Cr must be a multiple of Ca. Ca is moved up to the next divisor of Cr that keeps Cr/Ca
+		/// within the maximum, or to Cr itself.
 		/// NC changes only if Pa/Ca stays at or above the minimum points per cycle; otherwise the
 		/// old Cr/Ca is returned, which ends the caller's loop.
 		/// </summary>
@@ -190,7 +191,7 @@ namespace LanvaVan.Renteria.FIA.IA
 			do {
 				Ca++;
 			}
-			while (((Cr % Ca) != 0) && (Ca < Cr));
+			while ((((Cr % Ca) != 0) || ((Cr / Ca) > _maxNC)) && (Ca < Cr));
 
 			if ((Convert.ToDouble(Pa) / Convert.ToDouble(Ca)) >= PCa_minimum) {
 				NC = Math.Min(_maxNC, Math.Max(1, Cr / Ca));
@@ -402,9 +403,12 @@ namespace LanvaVan.Renteria.FIA.IA
 				samplingIndex2++;
 				// Finds the smallest multiple of the step that lands on the given index modulo the
 				// point count. Example: step 3, 10 points, index 1 gives 7, since 21 mod 10 = 1.
-				// If no such multiple exists this loop never ends.
+				// If no such multiple exists an ArgumentException is thrown.
 				indexResult = (samplingIndex2 * samplingStep) % pointsInAveragedData;
-			} while (indexResult != samplingIndex);
+			} while (indexResult != samplingIndex && samplingIndex2 < pointsInAveragedData);
+
+			if (indexResult != samplingIndex)
+				throw new ArgumentException(string.Format(nameof(FIASettingsIA) + "." + nameof(DetermineCycleIndex) + ": sampling step (={0}) has no interleave", samplingStep));
 
 			return samplingIndex2;
 		}
