@@ -109,16 +109,16 @@ namespace LanvaVan.Renteria.FIA.IA
     /// <summary>
     /// The value seen by callers is the hardware amplitude mapped through DsgAmplitudeFunctions;
     /// the setter applies each function forward in list order and the getter applies Reverse in the
-    /// same order.
+    /// opposite order.
     /// </summary>
     public override double Amplitude
     {
       get
       {
         double amplitude = base.Amplitude;
-        foreach (LanvaVan.Maths.Functions.IFunction<double, double> f in DsgAmplitudeFunctions)
+        for (int i = DsgAmplitudeFunctions.Count - 1; i >= 0; i--)
         {
-          amplitude = f.Reverse(amplitude);
+          amplitude = DsgAmplitudeFunctions[i].Reverse(amplitude);
         }
         // Reading reports the corrected amplitude to the monitor, so a read may raise
         // AmplitudeChanged.
