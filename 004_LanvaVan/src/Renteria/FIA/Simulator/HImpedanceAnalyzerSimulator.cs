@@ -321,9 +321,13 @@ namespace LanvaVan.Renteria.FIA.Simulator
             }
 
             // add offset
-            Complex Zdc = InConnection.GetZAdmittance(0.0);
-            // InConnection is dereferenced here outside the null check above.
-            double Offset = Zdc.Modulus * OffsetAmplitude;
+            double Offset = OffsetAmplitude;
+            if(InConnection != null)
+            {
+                Complex Zdc = InConnection.GetZAdmittance(0.0);
+                // The DC offset is scaled by the connection's admittance at zero frequency.
+                Offset = Zdc.Modulus * OffsetAmplitude;
+            }
            
             // AC coupling removes the DC offset completely.
             if(analyzer.Coupling == InputCoupling.AC_Coupled) {
@@ -362,6 +366,7 @@ namespace LanvaVan.Renteria.FIA.Simulator
                 // Integer points per cycle; example: 1024 points over 4 cycles gives 256.
                 int PointsPerPartialPeriod = (int)System.Convert.ToDouble(analyzer.PointInRawData) / analyzer.CyclesInRawData;
                 int sampleWidth = PointsPerPartialPeriod * analyzer.SamplingStep;
+                List<double> SourceValues = new List<double>(RawValues);
                 for(int index = 0; index < analyzer.PointInRawData; index++)
                 {
                     int blockIndex = index / sampleWidth;
@@ -369,9 +374,9 @@ namespace LanvaVan.Renteria.FIA.Simulator
                     // in reverse rotating order, mimicking interleaved acquisition.
                     int blockOffsetIndex = ((analyzer.SamplingStep - (index % analyzer.SamplingStep)) % analyzer.SamplingStep) * PointsPerPartialPeriod;
 
-                    // Values are overwritten in place, so later indices can read samples already
+                    // Values are read from an unmodified copy, so no sample is read after being
                     // rearranged.
-                    RawValues[index] = RawValues[blockIndex * sampleWidth + blockOffsetIndex + index % PointsPerPartialPeriod];
+                    RawValues[index] = SourceValues[blockIndex * sampleWidth + blockOffsetIndex + index % PointsPerPartialPeriod];
                 }
             }
 
