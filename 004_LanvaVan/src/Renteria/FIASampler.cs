@@ -287,16 +287,15 @@ namespace LanvaVan.Renteria
                 HCalcProperty hCalcProperty = new HCalcProperty(hei, null, 0, 0, SystemSignal.Potential.ToString(), "V");
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXCalculators.Add("POTENTIAL", new PropertyFunction(hCalcProperty));
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXCalculators.Add("POTENTIALFFT", new ImpedanceChannelCalculation.ModulusFunction(new PropertyFunction(hCalcProperty)));
-                // The amplitude factors pass true here, while the constructor passes false for the
-                // same keys.
-                FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXCalculators.Add("POTENTIALAMPLITUDE", new FunctionFactor(2, true));
+                // The amplitude factors pass false here, as the constructor does for the same keys.
+                FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXCalculators.Add("POTENTIALAMPLITUDE", new FunctionFactor(2, false));
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelXCalculators.Add("VoltageFollower", new ECI10MVoltageFollowerCalibration());
                 PropertyFunction externalChannelCalculator = new CurrentPropertyFunction(
                     new HCalcCurrentProperty(hei, null, 0, 0, SystemSignal.Current.ToString(), "A"),
                     CurrentRange.CR10_1mA, false);
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYCalculators.Add("CURRENT", externalChannelCalculator);
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYCalculators.Add("CURRENTFFT", new ImpedanceChannelCalculation.ModulusFunction(externalChannelCalculator));
-                FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYCalculators.Add("CURRENTAMPLITUDE", new FunctionFactor(2, true));
+                FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYCalculators.Add("CURRENTAMPLITUDE", new FunctionFactor(2, false));
                 FIAInputSelectionProperties[InputSelection.ECI10M].ChannelYCalculators.Add("CurrentFollower", new ECI10MCurrentFollowerCalibration());
                 FIAInputSelectionProperties[InputSelection.ECI10M].TransferCalculators.Add("Z", new FunctionDivide(new Complex(1, 0)));
                 FIAInputSelectionProperties[InputSelection.ECI10M].TransferCalculators.Add("C1C2", new CfCalibrationFra2(hei));
