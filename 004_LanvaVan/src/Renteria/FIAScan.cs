@@ -219,9 +219,10 @@ namespace LanvaVan.Renteria
             // Rebuilds a missing table with the same layout as the constructor.
             if (Table == null)
             {
-                Table = new DataTable();
-                Table.ExtendedProperties.Add(ParameterNames.AmplitudeUnit, AmplitudeUnit);
-                Table.ExtendedProperties.Add(ParameterNames.AmplitudeRms, AmplitudeRms);
+                var newTable = new DataTable();
+                newTable.ExtendedProperties.Add(ParameterNames.AmplitudeUnit, AmplitudeUnit);
+                newTable.ExtendedProperties.Add(ParameterNames.AmplitudeRms, AmplitudeRms);
+                Table = newTable;
                 Table.Columns.Clear();
                 Table.Columns.Add(ParameterNames.Frequency, typeof(double));
                 Table.Columns.Add(ParameterNames.Amplitude, typeof(double));
