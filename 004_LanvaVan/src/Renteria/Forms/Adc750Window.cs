@@ -126,10 +126,8 @@ namespace LanvaVan.Renteria.Forms
                 _hAdc750 = new HAdc750();
             _hAdc750.CreateOrAddRefEmbObject(_fcl);
 
-            // The device number is applied only when a handle was passed in; a newly created
-            // handle keeps its own default.
-            if (hAdc750 != null)
-                _hAdc750.HighSpeedAdc.DeviceNr = deviceNum;
+            // The requested device number is applied to the handle, whether passed in or newly created.
+            _hAdc750.HighSpeedAdc.DeviceNr = deviceNum;
             
             try
             {
@@ -805,7 +803,7 @@ namespace LanvaVan.Renteria.Forms
         {
             if (_hAdc750.HighSpeedAdc.ScanGenControl)
             {
-                if (_hScangen == null)
+                if (_hScangen == null && _instrument != null)
                 _hScangen = (HScangen) _instrument.FindModuleWithRole(ModuleRole.ScanGen);
                 if (_hScangen != null && _scangenStarted == false)
                 {
