@@ -134,8 +134,28 @@ namespace LanvaVan.Renteria.Forms {
                 pgDisplay1.CurrentRangeClicked -= new
                     LanvaVan.Utils.Controls.CurrentRangeClickEventHandler(pgDisplay1_UserChangedCurrentRange);
                 _pgstat.CurrentRangeChanged -= new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
+                _pgstat.CurrentRangeChanged -= new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
                 pgDisplay1.BandwidthClicked -= new EventHandler(pgDisplay1_HighStabillityClicked);
                 _pgstat.BandwidthChanged -= new ValueChangeEventHandler(_pgstat_BandwidthChanged);
+                _pgstat.CellStatusChanged -= new OnOffChangeEventHandler(basePGStat_CellStatusChanged);
+                _pgstat.CurrentOverloadChanged -= new OnOffChangeEventHandler(basePGStat_CurrentOverloadChanged);
+                if (_pgstat is BasePGStat) {
+                    BasePGStat basePGStat = (BasePGStat)_pgstat;
+                    pgDisplay1.ECDClicked -= new EventHandler(pgDisplay1_ECDClicked);
+                    basePGStat.EcdModeChanged -= new ValueChangeEventHandler(basePGStat_EcdModeChanged);
+                    pgDisplay1.iRCompensationClicked -= new EventHandler(pgDisplay1_IRCompensationClicked);
+                    basePGStat.Enable_IRcompensationChanged -= new
+                        ValueChangeEventHandler(basePGStat_Enable_IRcompensationChanged);
+                    basePGStat.ManualCellSwitchChanged -=
+                        new ValueChangeEventHandler(basePGStat_ManualCellSwitchChanged);
+                    basePGStat.ManualCellSwitchChanged -=
+                        new ValueChangeEventHandler(basePGStat_ManualCellSwitchChanged);
+                    basePGStat.OscillationChanged -= new ValueChangeEventHandler(basePGStat_OscillationChanged);
+                    basePGStat.TemperatureOverloadChanged -=
+                        new ValueChangeEventHandler(basePGStat_TemperatureOverloadChanged);
+                    basePGStat.VoltageOverloadChanged -=
+                        new OnOffChangeEventHandler(basePGStat_VoltageOverloadChanged);
+                }
                 // Released only after every handler above is detached, so the instrument raises no
                 // more events into this window once its reference count drops.
                 _pgstat.Release();
@@ -239,10 +259,6 @@ namespace LanvaVan.Renteria.Forms {
             _pgstat.BandwidthChanged += new ValueChangeEventHandler(_pgstat_BandwidthChanged);
             Cellstatus();
             ManualCellSwitch();
-            Console.WriteLine("Using the BasePgstatWindow with _pgstat still needs to be adapted");
-            Console.WriteLine("In the functions below (Oscillation, ..)");
-            Console.WriteLine("Subscription to events are done which are not unsubscribed");
-            Console.WriteLine("Needs to be changed!");
             Oscillation();
             CurrentOverload();
             TemperatureOverload();
@@ -1015,6 +1031,8 @@ namespace LanvaVan.Renteria.Forms {
         /// connection; without a connection it throws ApkExceptionNotConnected.
         /// </summary>
         private void connectToolStripMenuItem_Click(object sender, EventArgs e) {
+            if (_hEI == null)
+                return;
             if (!_hEI.IsConnected) {
                 if (_connection != null) {
 
