@@ -66,7 +66,9 @@ namespace LanvaVan.Renteria.Forms
             // Setting Checked here raises the CheckedChanged handlers, which write the same values
             // back to the device.
             radioButton1.Checked = _baseStat.Mode == Mode.Potentiostatic;
+            radioButton2.Checked = _baseStat.Mode == Mode.Galvanostatic;
             radioButton3.Checked = _baseStat.Bandwidth == Bandwidth.High_Stability;
+            radioButton4.Checked = _baseStat.Bandwidth == Bandwidth.High_Speed;
             // The relay boxes react to Click, not CheckedChanged. Assigning them here therefore
             // reads state without driving the relays.
             checkBox1.Checked = _baseStat.CellRelayClosed;
