@@ -1587,12 +1587,16 @@ namespace LanvaVan.Renteria
         {
             List<double> frequencies = new List<double>();
 
-            // Only MultiSine5 (5 entries), MultiSine15 (15) and CustomMultiSine (2) give more than
-            // one entry. Every other wave type gives just the base frequency.
+            // Only MultiSine5 (5 entries), MultiSine10 (10), MultiSine15 (15) and CustomMultiSine
+            // (2) give more than one entry. Every other wave type gives just the base frequency.
             int nrFrequencies = 1;
             if (waveType == WaveType.MultiSine5)
             {
                 nrFrequencies = 5;
+            }
+            if (waveType == WaveType.MultiSine10)
+            {
+                nrFrequencies = 10;
             }
             if (waveType == WaveType.MultiSine15)
             {
