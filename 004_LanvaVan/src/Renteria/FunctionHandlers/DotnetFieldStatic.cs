@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 			get { return CommandParameters13["ReturnValue"].Value; }
 			set
 			{
-				(FieldValue as IDisposable)?.Dispose();
+				if (!ReferenceEquals(FieldValue, value)) (FieldValue as IDisposable)?.Dispose();
 				if (!CommandParameters13.Contains("ReturnValue"))
 				{
 					throw new InvalidOperationException("Cannot set instance property with no commandparameter");
@@ -165,7 +165,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 				if (Direction == DotnetFieldDirection.FieldGet)
 				{
 					// Static fields take no instance, so null is passed. Assigning FieldValue
-					// first disposes the previous value if it is IDisposable.
+					// first disposes the previous value if it is IDisposable and not the same object.
 					FieldValue = field.GetValue(instance);
 				}
 				else
