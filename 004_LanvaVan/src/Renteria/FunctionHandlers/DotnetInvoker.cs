@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using LanvaVan.Utils.Sequencer;
 
 namespace LanvaVan.Renteria.FunctionHandlers
@@ -132,9 +133,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         protected override void InvokeMethod(object instance)
         {
-            // The second argument true allows a non-public parameterless constructor. The new
+            // The object is allocated without running any constructor. The new
             // object is assigned before the base call, so the base invoke runs on it.
-            Instance = Activator.CreateInstance(GetTypeOfClass(), true);
+            Instance = FormatterServices.GetUninitializedObject(GetTypeOfClass());
             base.InvokeMethod(Instance);
         }
     }
