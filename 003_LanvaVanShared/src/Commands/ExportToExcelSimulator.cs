@@ -43,7 +43,7 @@ namespace LanvaVan.Shared.Commands
                 {
                     // Path.GetFullPath throws ArgumentException or NotSupportedException on
                     // malformed names; these are shown as warnings instead of aborting validation.
-                    if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(ExportToExcelCommand.Filename))))
+                    if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filepath))))
                     {
                         simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Warning,
                                                                         Resources.ValidationString_InvalidDirectory, ExportToExcelCommand));
