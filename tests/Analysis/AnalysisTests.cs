@@ -128,6 +128,28 @@ namespace Tests.Analysis
         }
 
         [Fact]
+        public void AFitOfTwoTimeConstantsStopsOnceChiSquareNoLongerChanges()
+        {
+            // R(RC)(RC): Rs, R1 parallel to C1 (time constant 10 ms), R2 parallel to C2 (50 us),
+            // with +-0.1 % scatter; the fit starts from the elements' defaults.
+            Func<double, Complex> z = f => 100 + 1.0 / new Complex(1.0 / 1000, Omega(f) * 1e-5)
+                                              + 1.0 / new Complex(1.0 / 500, Omega(f) * 1e-7);
+            var data = Impedance(Frequencies.Select((f, i) => z(f) * (i % 2 == 0 ? 1.001 : 0.999)));
+            var fit = FromCatalogue<FitAndSimulationCommand>();
+            fit.InConnection = Circuit("[R(RC)(RC)]");
+            // As the editor's box of iterations without improvement sets it.
+            fit.MaxNumberOfIterationNoImprovement = 5;
+
+            Assert.Empty(data.Analyse(fit));
+
+            // A step that lowers chi-square by less than the set fraction ends the fit.
+            Assert.True(fit.Convergence);
+            Assert.InRange(fit.NumberOfIterations, 1, fit.MaxNumberOfIterations - 1);
+            Assert.All(fit.RealPartResponseError, e => Assert.InRange(e, -0.2, 0.2));
+            Assert.All(fit.ImaginaryPartResponseError, e => Assert.InRange(e, -0.5, 0.5));
+        }
+
+        [Fact]
         public void ASimulationReturnsTheImpedanceOfItsCircuitAtTheGivenFrequencies()
         {
             // Two time constants: Rs, R1 parallel to a CPE, C parallel to Rct in series with a
@@ -157,6 +179,26 @@ namespace Tests.Analysis
                 Assert.Equal(z.Modulus, simulation.Modulus[i], 1e-9 * z.Modulus);
             }
             Assert.True(double.IsNaN(simulation.ChiSquare));
+        }
+
+        [Fact]
+        public void AGroupOfOneElementIsSimulatedAsThatElement()
+        {
+            // "[C]" is a serial group of one capacitor: the circuit is the same as R(RC).
+            var grouped = FromCatalogue<FitAndSimulationCommand>();
+            grouped.InConnection = Circuit("[R(R[C])]");
+            grouped.FitOrSimulation = FitAndSimulationCommand.EnumFitOrSimulation.Simulation;
+            var plain = FromCatalogue<FitAndSimulationCommand>();
+            plain.InConnection = Circuit("[R(RC)]");
+            plain.FitOrSimulation = FitAndSimulationCommand.EnumFitOrSimulation.Simulation;
+
+            Assert.Empty(new Measurement("Frequency") { ["Frequency"] = Frequencies }.Analyse(grouped));
+            Assert.Empty(new Measurement("Frequency") { ["Frequency"] = Frequencies }.Analyse(plain));
+
+            Assert.Equal("[R(RC)]", grouped.CircuitValues);
+            Assert.Equal(plain.RealPartResponse, grouped.RealPartResponse);
+            Assert.Equal(plain.NegativeImaginaryPartResponse, grouped.NegativeImaginaryPartResponse);
+            Assert.True(plain.NegativeImaginaryPartResponse.Max() > 1);
         }
 
         [Fact]
