@@ -87,6 +87,33 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void TheDataGridsCsvExportLeavesTheCellsPastAShorterSignalBlank()
+        {
+            // As the data grid shows a 3-point and a 2-point signal: the shorter column's last
+            // cell has no value.
+            using (var grid = new DataGridView { Name = "gridSignals", AllowUserToAddRows = false })
+            {
+                grid.Columns.Add("E", "E");
+                grid.Columns.Add("i", "i");
+                grid.Rows.Add("0.1", "1E-06");
+                grid.Rows.Add("0.2", "2E-06");
+                grid.Rows.Add("0.3", null);
+                string file = System.IO.Path.GetTempFileName();
+                try
+                {
+                    new DataGridViewExporter().Export(grid, DataTableExporter.ExportFormat.CSV, file, 5);
+
+                    var lines = System.IO.File.ReadAllLines(file).Where(l => l.Length > 0).ToArray();
+                    Assert.Equal(new[] { "\"E\",\"i\"", "\"0.1\",\"1E-06\"", "\"0.2\",\"2E-06\"", "\"0.3\",\"\"" }, lines);
+                }
+                finally
+                {
+                    System.IO.File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
         public void ACalculatedSignalAddedFromAPlotIsComputedAndPlotted()
         {
             DataAnalysisTests.WithResult(new[] { 0.1, 0.2, 0.3 }, new[] { 1e-6, 2e-6, 3e-6 }, (screen, plotData, plotNode) =>
