@@ -148,6 +148,34 @@ namespace Tests.Commands
         }
 
         [Fact]
+        public void ValidationFlagsAnExportIntoAFolderThatDoesNotExist()
+        {
+            // Both exports name a file in a folder that is not there; the file name alone has no
+            // folder of its own.
+            var real = Generator(10, 50, 100, 1);
+            var zview = Catalogue.Create<ExportToZViewCommand>("ExportToZViewCommand");
+            zview.Foldername = Path.Combine(_folder, "missing");
+            zview.Filename = "fra.z";
+            Link(zview, "Frequency", real, "ResultX");
+            Link(zview, "H_Real", real, "ResultY");
+            Link(zview, "H_Imaginary", real, "ResultY");
+            var excel = Catalogue.Create<ExportToExcelCommand>("ExportToExcelCommand");
+            excel.Foldername = Path.Combine(_folder, "missing");
+            excel.Filename = "data.xlsx";
+            Link(excel, "Column 1", real, "ResultX");
+            var sequence = new ExecCommandSequence("procedure");
+            foreach (var command in new IExecCommand[] { real, zview, excel })
+                sequence.Commands.Add(command);
+
+            var check = new SimulatedData();
+            new ProcedureSimulator(sequence).ValidateAndSimulate(check, false);
+
+            const string invalid = "Invalid directory";
+            Assert.Contains(check.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error && r.Message == invalid && r.Source == zview);
+            Assert.Contains(check.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Warning && r.Message == invalid && r.Source == excel);
+        }
+
+        [Fact]
         public void ExportToRelaxISWritesLinkedMetadataAndTheImpedance()
         {
             var real = Generator(10, 50, 100, 1);
