@@ -239,6 +239,19 @@ namespace Tests.Analysis
             Assert.True(drifting.ChiSquareComplex > 1e-4);
         }
 
+        [Fact]
+        public void KronigKramersGivesItsComplexResultsInTheOrderOfTheFrequencies()
+        {
+            var test = FromCatalogue<KronigKramersCommand>();
+            var z = Frequencies.Select(RRC).ToList();
+            Assert.Empty(Impedance(z).Analyse(test));
+
+            // Point i of the results is the fit at frequency i, as its modulus and -Z'' are.
+            Assert.Equal(Frequencies.Count, test.ComplexResults.Count);
+            Assert.InRange(z.Select((v, i) => (test.ComplexResults[i] - v).Modulus / v.Modulus).Max(), 0, 1e-3);
+            Assert.Equal(test.Modulus, test.ComplexResults.Select(c => c.Modulus));
+        }
+
         /// <summary>The largest difference between the test's fit and the data, relative to |Z|.</summary>
         private static double Residual(KronigKramersCommand test, List<Complex> z)
         {
