@@ -416,8 +416,8 @@ namespace LanvaVan.Shared
 
         /// <summary>
         /// Builds a constant-current pre-charge step: cell off, galvanostatic mode, fitted current
-        /// range, setpoint, cell on, then a wait. The wait stops on cutoffLimit or on the emergency
-        /// current limits.
+        /// range, setpoint, cell on, then a wait. The wait stops when the potential passes
+        /// cutoffLimit or on the emergency current limits.
         /// </summary>
         public static List<IExecCommand> CreateConstantCurrentChargeList(HEI hei, ExtendedSequence seq,
             double current, double emergencyLowValue, double emergencyHighValue, ActionConfiguration cutoffAction,
@@ -457,7 +457,7 @@ namespace LanvaVan.Shared
                 ViewDataID = "FHSetSetpointCurrent"
             });
             procedures.Add(new FHSwitchCell(OnOff.On));
-            procedures.Add(WaitWithCutoffParameters(hei, seq, "PreconditionCharge", SystemSignal.Current,
+            procedures.Add(WaitWithCutoffParameters(hei, seq, "PreconditionCharge", SystemSignal.Potential,
                 emergencyLowValue, emergencyHighValue, cutoffAction, cutoffLimit));
             return procedures;
         }
