@@ -487,7 +487,7 @@ namespace LanvaVan.Shared
             // CalculatedProperty stays unset and the loop stops at the first match.
             foreach (HCalcProperty calcprop in sequence.Sampler.CollectProperties<HCalcProperty>())
             {
-                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Current, StringComparison.Ordinal))
+                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Potential, StringComparison.Ordinal))
                 {
                     cutoff.CalculatedProperty = calcprop;
                     break;
@@ -531,7 +531,7 @@ namespace LanvaVan.Shared
             // same calculated property.
             foreach (HCalcProperty calcprop in sequence.Sampler.CollectProperties<HCalcProperty>())
             {
-                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Current, StringComparison.Ordinal))
+                if (calcprop.RoleUri.Equals("EI_0.Calc" + SystemSignal.Potential, StringComparison.Ordinal))
                 {
                     Discharge_cutoff.CalculatedProperty = calcprop;
                     break;
