@@ -108,10 +108,9 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            if (e.Modifiers == Keys.Shift && e.KeyCode == Keys.F9)
+            if (e.Modifiers == Keys.Shift && e.KeyCode == Keys.F9 && SelectedNode != null)
             {
-                // Shift+F9 opens a QuickWatch on the selected node; with no selected node the
-                // ToString call throws.
+                // Shift+F9 opens a QuickWatch on the selected node.
                 new QuickWatch { DataSource = SelectedNode, Text = SelectedNode.ToString() }.Show();
             }
             base.OnKeyDown(e);

@@ -834,7 +834,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                     e.Handled = true;
                 }
             }
-            else if (e.Modifiers == Keys.Shift && e.KeyCode == Keys.F9)
+            else if (e.Modifiers == Keys.Shift && e.KeyCode == Keys.F9 && SelectedRow != null)
             {
                 var qw = new QuickWatch() { DataSource = SelectedRow.Item, Text = SelectedRow.Item.ToString() };
                 qw.Show();
