@@ -63,11 +63,12 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
         }
         private void DisposeChildParameterNodes()
         {
-            // Children are disposed but left in EcoTreeNodes.
+            // Children are disposed and removed from EcoTreeNodes.
             foreach (EcoTreeNode node in EcoTreeNodes)
             {
                 node.Dispose();
             }
+            EcoTreeNodes.Clear();
         }
         protected override string GetNodeText()
         {
