@@ -69,7 +69,7 @@ namespace LanvaVan.Shared.ProcedureEditor
                 .Where(groupNode => groupNode != this)
                 .SelectMany(groupNode => groupNode.Nodes.OfType<CommandTreeNode>(), (groupNode, node) => (new { groupNode, node }))
                 .Select(c => new { c, key = c.node.FavoritesKey })
-                .Where(c => this._favorites.ContainsKey(c.key))
+                .Where(c => c.key != null && this._favorites.ContainsKey(c.key))
                 .OrderByDescending(c => this._favorites[c.key])
                 .Select(c => c.c.node);
 
