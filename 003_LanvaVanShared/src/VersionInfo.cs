@@ -76,6 +76,7 @@ namespace LanvaVan.Shared
       Stream readStream = null;
       try
       {
+        httpWebRequest = (HttpWebRequest)WebRequest.Create(httpWebRequest.RequestUri);
         httpWebRequest.Timeout = timeOut;
         // Any exception, a timeout or an HTTP error status, is swallowed below and reported as
         // false.
