@@ -542,6 +542,7 @@ namespace LanvaVan.Shared
                             catch
                             {
                             }
+                            exceptionSequencer.ExceptionOccured -= OnSequenceExceptionOccured;
                             throw;
                         }
 
