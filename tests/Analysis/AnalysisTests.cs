@@ -33,9 +33,9 @@ namespace Tests.Analysis
             Assert.NotNull(LanvaVan.Renteria.Sdk.ViewDataLoader.Instance);
         }
 
-        private static T FromCatalogue<T>() where T : ICommand
+        private static T FromCatalogue<T>(string key = null) where T : ICommand
         {
-            return (T)DefaultCommandFactory.DefaultFromFactory(typeof(T).Name);
+            return (T)DefaultCommandFactory.DefaultFromFactory(key ?? typeof(T).Name);
         }
 
         /// <summary>The recorded signals of a measurement in a procedure's results.</summary>
@@ -363,6 +363,24 @@ namespace Tests.Analysis
             Assert.IsType<SignalSetCommand>(plot.Command);
             display.SetSelectedCommandData(plot, false);
             return display.Controls.Find("analysisEditorPanel", true).Single().Controls.Cast<Control>().Single();
+        }
+
+        /// <summary>
+        /// As the data tab's plot menu adds the E vs log i plot of the catalogue under a record
+        /// (its axes auto-linked to the record's signals): the current goes on the logarithmic X,
+        /// the potential on Y.
+        /// </summary>
+        [Fact]
+        public void TheELogIPlotAddedUnderARecordPlotsThePotentialAgainstTheCurrent()
+        {
+            var record = NoiseRecord();
+            var plot = FromCatalogue<SignalSetCommand>("PlotsEvsLogi");
+            Assert.True(CommandHelper.CanAutoLinkParameters(plot, record));
+            CommandHelper.AutoLinkParameters(plot, record);
+            record.Commands.Add(plot);
+
+            Assert.Same(record.CommandParameters13["Current"].Parameter, plot.CommandParameters13["X"].Parameter);
+            Assert.Same(record.CommandParameters13["Potential"].Parameter, plot.CommandParameters13["Y"].Parameter);
         }
 
         [Fact]
