@@ -60,12 +60,12 @@ namespace LanvaVan.Maths.Functions
 
         public override Domain<Tin> Clone()
         {
-            // Members are copied into a new array, so editing the clone's list leaves this one
-            // untouched; sub-domain objects themselves are shared, only the list is new.
+            // Members are copied into a new array and sub-domains are cloned, so the copy shares
+            // no nodes with this one.
             DomainCollection<Tin> clone = new DomainCollection<Tin>(Inverse, Operator, Members.ToArray())
                                               {
                                                   SubDomains =
-                                                      new List<Domain<Tin>>(SubDomains)
+                                                      SubDomains.ConvertAll(subDomain => subDomain.Clone())
                                               };
             return clone;
         }
