@@ -107,7 +107,7 @@ namespace LanvaVan.Maths.Functions
                     return false;
                 }
 
-                if (Math.Abs((double)value) == Convert.ToInt64(value))
+                if (Math.Abs((double)value) < long.MaxValue && Math.Abs((double)value) == Convert.ToInt64(value))
                 {
                     return true;
                 }
