@@ -46,7 +46,9 @@ namespace LanvaVan.Utils.ComponentModel
                 }
                 if (delimiter == ' ')
                 {
-                    inputLine = inputLine.Replace("  ", " ").Replace("\t", " ");
+                    inputLine = inputLine.Replace("\t", " ");
+                    while (inputLine.Contains("  "))
+                        inputLine = inputLine.Replace("  ", " ");
                 }
                 return inputLine.Split(delimiter).Length;
             }

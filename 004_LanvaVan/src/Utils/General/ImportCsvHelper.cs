@@ -9,16 +9,16 @@ namespace LanvaVan.Utils.General
     public class ImportCsvHelper
     {
         /// <summary>
-        /// When space is the delimiter, double spaces and tabs collapse into single spaces. Only
-        /// one pass is made, so three spaces still give an empty field.
+        /// When space is the delimiter, runs of spaces and tabs collapse into single spaces.
         /// </summary>
         private static List<string> SplitLine(string input, char delimiter)
         {
             input = input.Trim();
             if (delimiter == ' ')
             {
-                input = input.Replace("  ", delimiter.ToString());
                 input = input.Replace("\t", delimiter.ToString());
+                while (input.Contains("  "))
+                    input = input.Replace("  ", delimiter.ToString());
             }
 
             return input.Split(delimiter).ToList();
