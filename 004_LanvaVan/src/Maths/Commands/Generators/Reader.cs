@@ -602,9 +602,13 @@ namespace LanvaVan.Maths.Commands.Generators
             {
                 int index = 0;
                 // Each per-scan RPM is repeated once per sample in that scan so the output lines
-                // up with the other signals.
+                // up with the other signals; samples outside any scan get NaN.
                 foreach (Tuple<int, int> sse in _scanStartEnd)
                 {
+                    while (scanRPM.Count < sse.Item1)
+                    {
+                        scanRPM.Add(double.NaN);
+                    }
                     for (int j = 0; j < sse.Item2 - sse.Item1 + 1; j++)
                     {
                         scanRPM.Add(signalCV5[index]);
