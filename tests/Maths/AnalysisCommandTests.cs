@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using LanvaVan.Maths;
 using LanvaVan.Maths.Commands.CorrosionRate;
 using LanvaVan.Maths.Commands.Filters;
 using LanvaVan.Maths.Commands.Fit;
+using LanvaVan.Maths.Commands.Functions;
 using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.Maths.Commands.PeakSearch;
 using LanvaVan.Maths.CurveFitting;
@@ -149,6 +151,52 @@ namespace Tests.Maths
             Assert.Equal(x, differentiate.DerivativeResultX);
             for (int i = 2; i < x.Count - 2; i++)
                 Assert.Equal(Math.Cos(x[i]), differentiate.DerivativeResultY[i], 0.0001);
+        }
+
+        [Fact]
+        public void AShortLineDifferentiatesToItsSlopeAndAWideMovingAverageToItsMean()
+        {
+            // Fewer than 9 samples take the 3-point stencils; a line's derivative is its slope
+            // everywhere, at the edges as well as inside.
+            var x = Range(0.0, 0.5, 7);
+            var differentiate = new MathDifferentiation { InputX = x, InputY = x.Select(v => 1 + 2 * v).ToList() };
+            differentiate.Start();
+            Assert.Empty(differentiate.ResultInfo);
+            Assert.All(differentiate.DerivativeResultY, d => Assert.Equal(2.0, d, 9));
+
+            // A window wider than the signal gives one average: the fit is that mean, flat.
+            var average = new MovingAverageFitCommand { InputX = Range(0, 1, 5), InputY = new List<double> { 1, 2, 3, 4, 5 }, WindowSize = 10 };
+            average.Start();
+            Assert.Equal(new[] { 3.0, 3.0, 3.0, 3.0, 3.0 }, average.FittedY);
+            Assert.Equal(new[] { -2.0, -1.0, 0.0, 1.0, 2.0 }, average.CorrectedY);
+        }
+
+        [Fact]
+        public void ALinearRegressionTableShowsEachSigmaUnderItsOwnCoefficient()
+        {
+            // y = 1 + 2x with +-0.1 noise on x = 0..9: the intercept is less certain than the slope.
+            var x = Range(0, 1, 10);
+            var regression = new MathRegression { InputX = x, InputY = x.Select((v, i) => 1 + 2 * v + (i % 2 == 0 ? 0.1 : -0.1)).ToList(), RegressionMethod = MathRegression.RegressionType.Linear };
+            regression.Start();
+
+            var lines = new RegressionLineCollection();
+            lines.Add(regression.Result);
+            var row = RegressionLineCollection.GetResultDataTable(lines, regression.NrOfSignificants).Rows[0];
+            // Sum of squared residuals over n - 2, and Sxx = 82.5 for x = 0..9 with mean 4.5.
+            double chiSquare = regression.Result.ChiSquare;
+            double sigma = Math.Sqrt(chiSquare / 8);
+            Assert.Equal(sigma * Math.Sqrt(0.1 + 4.5 * 4.5 / 82.5), double.Parse((string)row[LanvaVan.Utils.Symbols.Sigma + " of Intercept"]), 3);
+            Assert.Equal(sigma / Math.Sqrt(82.5), double.Parse((string)row[LanvaVan.Utils.Symbols.Sigma + " of Slope"]), 3);
+        }
+
+        [Fact]
+        public void TheParserKeepsTheTermsAfterASignInParentheses()
+        {
+            // As the MathParser command evaluates its function: a group that starts with a sign
+            // and has more terms after it.
+            var parser = new ExpressionParserArray();
+            Assert.Equal(new[] { 6.0 }, parser.Parse("(-2+5)*2", new Dictionary<string, object>()));
+            Assert.Equal(new[] { 4.0, 2.0 }, parser.Parse("2*(-x+3)", new Dictionary<string, object> { { "x", new List<double> { 1, 2 } } }));
         }
 
         [Fact]
