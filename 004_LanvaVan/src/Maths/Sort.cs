@@ -128,7 +128,8 @@ namespace LanvaVan.Maths
 		{
 			int l_hold = left;
 			int r_hold = right;
-			double pivot = Convert.ToDouble(array[left]);
+			object pivotItem = array[left];
+			double pivot = Convert.ToDouble(pivotItem);
 
 			while (left < right)		// walking pointers towards each other
 			{
@@ -141,7 +142,7 @@ namespace LanvaVan.Maths
 				if (left != right)		// move the number (large one) to the right and increment right.
 				{ array[right] = array[left]; right--; }
 			}
-			array[left] = pivot;		// fill the value of the pivot into the middle's position
+			array[left] = pivotItem;		// fill the value of the pivot into the middle's position
 			int nouveau = left;			// store new middle
 			left = l_hold;				// reset left and right variables
 			right = r_hold;
