@@ -59,6 +59,56 @@ namespace Tests.Maths
         }
 
         [Fact]
+        public void SavitzkyGolayFirstDerivativeOfAParabolaIsItsSlope()
+        {
+            var x = Range(-1.0, 0.05, 41);
+            var y = x.Select(v => 3 * v * v + 1).ToList();
+            var derivative = new MathSmoothSavitzkyGolay { InputX = x, InputY = y, SpikeRejection = false, DerivativeOrder = 1 };
+
+            derivative.Start();
+
+            Assert.Empty(derivative.ResultInfo);
+            // dy/dx = 6x, the per-sample slope divided by the 0.05 spacing.
+            for (int i = 4; i < 37; i++)
+                Assert.Equal(6 * x[i], derivative.SmoothResultY[i], 6);
+        }
+
+        [Fact]
+        public void ALinearRegressionReportsTheSlopeAndInterceptDeviations()
+        {
+            var x = Range(0.0, 1.0, 11);
+            var y = x.Select((v, i) => 2 * v + 1 + (i % 2 == 0 ? 0.1 : -0.1)).ToList();
+            var regression = new MathRegression { InputX = x, InputY = y };
+
+            regression.Start();
+
+            // Numerical Recipes: sigma_b = sigma / sqrt(Sxx), sigma_a = sigma * sqrt(1/n + mean^2/Sxx),
+            // here with n = 11, mean 5 and Sxx = 110.
+            var line = regression.Result;
+            double sigma = Math.Sqrt(line.ChiSquare / (11 - 2));
+            Assert.True(sigma > 0);
+            Assert.Equal(sigma / Math.Sqrt(110), line.SigmaSlope, 12);
+            Assert.Equal(sigma * Math.Sqrt(1.0 / 11 + 25.0 / 110), line.SigmaIntercept, 12);
+        }
+
+        [Fact]
+        public void ShrinkDifferentialOfACurveBendingOneWayKeepsToTheNewSize()
+        {
+            // The curvature of -x^2 is negative everywhere; the selection compares its magnitude.
+            var x = Range(0.0, 0.01, 1000).ToArray();
+            var y = x.Select(v => -v * v).ToArray();
+            var values = new Dictionary<string, object> { { "x", x }, { "y", y } };
+
+            var shrunkX = new ExpressionParserArray().Parse("shrinkdifferential(x;y;100)", values);
+            var shrunkY = new ExpressionParserArray().Parse("shrinkdifferential_ordinate(x;y;100)", values);
+
+            Assert.InRange(shrunkX.Length, 2, 100);
+            Assert.Equal(shrunkX.Length, shrunkY.Length);
+            Assert.Equal(0.0, shrunkX[0]);
+            Assert.Equal(x[999], shrunkX[shrunkX.Length - 1]);
+        }
+
+        [Fact]
         public void PeakSearchFindsTwoGaussianPeaksWithTheirHeights()
         {
             var x = Range(0.0, 0.01, 201);
