@@ -296,6 +296,19 @@ namespace Tests.Renteria
         }
 
         [Fact]
+        public void TheEfmOfAPassiveCorrosionProcessFindsTheDummyCellsResistorAsThePolarizationResistance()
+        {
+            // A passive process has no anodic Tafel slope (infinite); the polarization resistance
+            // follows from the cathodic one alone.
+            var efm = CommandModel.CollectCommands<EfmMeasurement>(Run(DefaultSequences.SupportedSequences.EfmMeasurement,
+                description => CommandModel.CollectCommands<EfmMeasurement>(description.ExecCommand, null, null).Single().CorrosionProcess = EfmMeasurement.CorrosionProcessType.Passive,
+                1).ExecCommand, null, null).Single();
+
+            Assert.Equal(double.PositiveInfinity, efm.SlopeAnodic);
+            Assert.Equal(1000, efm.PolarizationResistance, 0);
+        }
+
+        [Fact]
         public void TheSpectroelectrochemistryTakesItsDarkSpectrumBehindTheClosedShutterAndSweepsTheDummyCell()
         {
             var description = Run(DefaultSequences.SupportedSequences.SpectroElectrochemistry);
