@@ -39,12 +39,10 @@ namespace LanvaVan.Graphics
 
         public void AddFromTable(System.Data.DataTable table, string columnName)
         {
-            // Clear runs before the lock is taken, so another thread can slip in points between
-            // the clear and the refill.
-            Clear();
-
             lock (LockObject)
             {
+                Clear();
+
                 foreach (System.Data.DataRow row in table.Rows)
                 {
                     // A DBNull cell becomes NaN, which the plot draws as a gap instead of
