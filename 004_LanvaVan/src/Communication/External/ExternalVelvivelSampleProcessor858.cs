@@ -11,7 +11,9 @@ namespace LanvaVan.Communication.External
         private int _perPumpSpeed;
         private int _injectValve;
 
+        [NonSerialized]
         private LanvaVan.Utils.ValueChangeEventHandler<int> _perPumpValueChangedEvent;
+        [NonSerialized]
         private LanvaVan.Utils.ValueChangeEventHandler<int> _injectValveValueChangedEvent;
 
         #endregion
