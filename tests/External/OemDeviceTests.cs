@@ -137,6 +137,23 @@ namespace Tests.External
             Assert.Equal("101000", ((ExternalVelvivelSampleProcessor)ExternalDeviceRepository.Find(SampleProcessor)).TheRackCode);
         }
 
+        /// <summary>Homing takes the tower back to rack position 1, so a later move to the earlier position is made again.</summary>
+        [Fact]
+        public void TheSampleProcessorReturnsToARackPositionAfterHoming()
+        {
+            var move = Special(SampleProcessor, "MOVE", "{0};{1}", "{0}", 2, 7);
+            var home = Special(SampleProcessor, "HOME", "{0}", "{0}", 2);
+            var homeRack = Special(SampleProcessor, "RACK_GET", "{0}", "{0}", 2);
+            var moveAgain = Special(SampleProcessor, "MOVE", "{0};{1}", "{0}", 2, 7);
+            var rack = Special(SampleProcessor, "RACK_GET", "{0}", "{0}", 2);
+
+            Run(move, home, homeRack, moveAgain, rack);
+
+            Assert.Equal("RET_STAT_OK", Reply(home));
+            Assert.Equal("1", Reply(homeRack));
+            Assert.Equal("7", Reply(rack));
+        }
+
         /// <summary>The procedure check (validation) asks the device for its specials and their input checks.</summary>
         [Fact]
         public void ValidationReportsAnUnknownSpecialAndASpeedOutOfRange()
