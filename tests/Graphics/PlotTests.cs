@@ -192,6 +192,64 @@ namespace Tests.Graphics
             }
         }
 
+        /// <summary>
+        /// An isometric plot panned with the down arrow (DragGraphic): the X axis follows the Y axis,
+        /// so both end up equally wide around their old centres.
+        /// </summary>
+        [Fact]
+        public void AnIsometricPlotPannedVerticallyGivesTheXAxisTheWidthOfTheYAxis()
+        {
+            using (var plot = new NPlot2DPlot { Size = new Size(640, 480), BackColor = Color.White })
+            {
+                plot.Axes[0].Enabled = true;
+                plot.Axes[1].Enabled = true;
+                AddLine(plot, "flat", Color.Red, Xs.Select(x => 0.4 * x));
+                plot.Refresh(true);
+                plot.AxesCoupled = LanvaVan.NPlot.AxesCoupling.IsoMetric;
+                PlotSurface2D ps = plot.InnerPlotSurface2D;
+                double xCentre = (ps.XAxis.WorldMin + ps.XAxis.WorldMax) / 2;
+                Assert.True(ps.XAxis.WorldLength > ps.YAxis.WorldLength + 1, "wider X axis to start with");
+
+                new LanvaVan.Graphics.ThirdParty.Interactions.DragGraphic().DoKeyDown(new KeyEventArgs(Keys.Down), plot);
+
+                Assert.Equal(ps.YAxis.WorldLength, ps.XAxis.WorldLength, 9);
+                Assert.Equal(xCentre, (ps.XAxis.WorldMin + ps.XAxis.WorldMax) / 2, 9);
+            }
+        }
+
+        /// <summary>
+        /// Page Up of the step-through interaction before any point is marked marks a point of the
+        /// next data set instead of failing on the unset point index.
+        /// </summary>
+        [Fact]
+        public void PageUpOfTheStepThroughKeysMarksAPointWhenNoneIsMarkedYet()
+        {
+            using (NPlot2DPlot plot = NewPlot())
+            {
+                new LanvaVan.Graphics.ThirdParty.Interactions.StepThroughData2D().DoKeyDown(new KeyEventArgs(Keys.PageUp), plot);
+
+                var markers = plot.Datasets.Cast<IDataset>().SelectMany(ds => ((Dataset)ds).DrawableItemsAdditional.Cast<IPlotDrawable>())
+                    .Where(d => d.Name == LanvaVan.Graphics.ThirdParty.Interactions.StepThroughData2D.TagName);
+                Assert.Single(markers);
+            }
+        }
+
+        /// <summary>Hiding the title (the chart menu's Show title) and showing it again brings back the title the user gave.</summary>
+        [Fact]
+        public void AHiddenTitleComesBackAsItWas()
+        {
+            using (NPlot2DPlot plot = NewPlot())
+            {
+                plot.ShowTitle = true;
+                plot.Title = "Run 1";
+
+                plot.ShowTitle = false;
+                plot.ShowTitle = true;
+
+                Assert.Equal("Run 1", plot.Title);
+            }
+        }
+
         [Fact]
         public void SaveChartWritesAPngOfThePlot()
         {
