@@ -71,16 +71,15 @@ namespace LanvaVan.Renteria.FIA.DSGS
         }
 
         /// <summary>
-        /// Applies each Reverse in the same forward order, not reversed order, so it inverts
-        /// Amplitude_CellToDSG exactly only when the chain has a single function or the functions
-        /// commute. With an empty list both directions return the input unchanged.
+        /// Applies each Reverse in reversed list order, so it inverts Amplitude_CellToDSG. With an
+        /// empty list both directions return the input unchanged.
         /// </summary>
         private double Amplitude_DSGToCell(double cellAmplitude)
         {
             double amplitude = cellAmplitude;
-            foreach(IFunction<double,double> function in DsgAmplitudeFunctions)
+            for(int i = DsgAmplitudeFunctions.Count - 1; i >= 0; i--)
             {
-                amplitude = function.Reverse(amplitude);
+                amplitude = DsgAmplitudeFunctions[i].Reverse(amplitude);
             }
             return amplitude;
         }
