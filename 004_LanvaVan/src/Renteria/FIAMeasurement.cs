@@ -1827,7 +1827,7 @@ namespace LanvaVan.Renteria
                             // in the same units as the requested amplitude before it caps the
                             // gain.
                             double maximum = frequencyMaximum > 10e6 ? 1.4f : 5f;
-                            ImpedanceAnalyzer.DsgAmplitudeFunctions.ForEach(delegate(IFunction<double, double> function) { maximum = function.Reverse(maximum); });
+                            for (int i = ImpedanceAnalyzer.DsgAmplitudeFunctions.Count - 1; i >= 0; i--) maximum = ImpedanceAnalyzer.DsgAmplitudeFunctions[i].Reverse(maximum);
                             PredictedAmplitudeGain = Math.Min(previousAmplitude, maximum) / dsgamplitudetop;
                         }
 
@@ -1864,7 +1864,7 @@ namespace LanvaVan.Renteria
                         if (dsgamplitudetop > 0)
                         {
                             double maximum = frequencyMaximum > 10e6 ? 1.4f : 5f;
-                            ImpedanceAnalyzer.DsgAmplitudeFunctions.ForEach(delegate(IFunction<double, double> function) { maximum = function.Reverse(maximum); });
+                            for (int i = ImpedanceAnalyzer.DsgAmplitudeFunctions.Count - 1; i >= 0; i--) maximum = ImpedanceAnalyzer.DsgAmplitudeFunctions[i].Reverse(maximum);
                             PredictedAmplitudeGain = Math.Min(PeakToPeakVoltageAmplitude_New, maximum) / dsgamplitudetop;
                         }
 
@@ -2274,7 +2274,7 @@ namespace LanvaVan.Renteria
 
                         // max amplitude change calculation
                         double maximum = frequencyMaximum > 10e6 ? 1.4f : 5f;
-                        ImpedanceAnalyzer.DsgAmplitudeFunctions.ForEach(delegate(IFunction<double, double> function) { maximum = function.Reverse(maximum); });
+                        for (int i = ImpedanceAnalyzer.DsgAmplitudeFunctions.Count - 1; i >= 0; i--) maximum = ImpedanceAnalyzer.DsgAmplitudeFunctions[i].Reverse(maximum);
 
                         // When the generator is already at its maximum and the measured value is
                         // still too low, raising the amplitude further is impossible. A remeasure
