@@ -38,5 +38,28 @@ namespace Tests.Commands
             Assert.Equal("electrochemistry", creator.Instance.ToString());
             Assert.Equal("electro", invoker.CommandParameters13["ReturnValue"].Value);
         }
+
+        [Fact]
+        public void ACreatorBuildsAnObjectWhoseClassHasNoParameterlessConstructor()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var creator = Catalogue.Create<DotnetCreator>("DotnetCreator");
+            creator.AssemblyFile = typeof(System.IO.StringReader).Assembly.Location;
+            creator.ClassName = typeof(System.IO.StringReader).FullName;
+            var invoker = Catalogue.Create<DotnetInvoker>("DotnetInvoker");
+            sequence.Commands.Add(creator);
+            sequence.Commands.Add(invoker);
+            invoker.CommandParameters13["Instance"].LinkTo(creator.CommandParameters13["Instance"]);
+            creator.MethodName = typeof(System.IO.StringReader).GetConstructor(new[] { typeof(string) }).ToString();
+            invoker.MethodName = typeof(System.IO.StringReader).GetMethod("ReadToEnd").ToString();
+            creator.CommandParameters13["s"].Value = "electrochemistry";
+            Exception error = null;
+            sequence.ExceptionOccured += (s, e) => error = error ?? e.Exception;
+
+            sequence.Start();
+
+            Assert.Null(error);
+            Assert.Equal("electrochemistry", invoker.CommandParameters13["ReturnValue"].Value);
+        }
     }
 }
