@@ -522,11 +522,11 @@ namespace LanvaVan.Maths
 			{
 				if (root * 2 == bottom)
 					maxChild = root * 2;
-				else if ((array[root * 2] as IComparable).CompareTo(array[(root * 2) + 1] as IComparable) == 1) // root*2 is GREATER than root*2 + 1
+				else if ((array[root * 2] as IComparable).CompareTo(array[(root * 2) + 1] as IComparable) > 0) // root*2 is GREATER than root*2 + 1
 					maxChild = root * 2;
 				else 
 					maxChild = (root * 2) + 1;
-				if ((array[root] as IComparable).CompareTo(array[maxChild] as IComparable) == -1)	// root is smaller than maxChild
+				if ((array[root] as IComparable).CompareTo(array[maxChild] as IComparable) < 0)	// root is smaller than maxChild
 				{
 					object tmp = array[root];
 					array[root] = array[maxChild];
@@ -559,11 +559,11 @@ namespace LanvaVan.Maths
 			{
 				if (root*2 == bottom)
 					maxChild = root*2;
-				else if ((array[root*2] as IComparable).CompareTo(array[(root*2)+1] as IComparable) == 1) // root*2 is GREATER than root*2 + 1
+				else if ((array[root*2] as IComparable).CompareTo(array[(root*2)+1] as IComparable) > 0) // root*2 is GREATER than root*2 + 1
 					maxChild = root*2;
 				else
 					maxChild = (root*2) + 1;
-				if ((array[root] as IComparable).CompareTo(array[maxChild] as IComparable) == -1) // root is smaller than maxChild
+				if ((array[root] as IComparable).CompareTo(array[maxChild] as IComparable) < 0) // root is smaller than maxChild
 				{
 					object tmp = array[root];
 					array[root] = array[maxChild];
