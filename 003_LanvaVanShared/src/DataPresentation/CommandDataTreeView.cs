@@ -574,11 +574,13 @@ namespace LanvaVan.Shared.DataPresentation
 				return ;
 
 			// insert the node
+			CommandDataCollection collection = (CommandDataCollection) sender ;
+			int insertedIndex = collection.IndexOf( inserted ) ;
 			int treeIndex = 0 ;
 			foreach ( TreeNode sibling in parentNode.Nodes )
 			{
 				DataTreeNode siblingNode = sibling as DataTreeNode ;
-				if ( siblingNode != null && ( (CommandDataCollection) sender ).IndexOf( siblingNode.CommandData ) < ( (CommandDataCollection) sender ).IndexOf( inserted ) )
+				if ( siblingNode != null && collection.IndexOf( siblingNode.CommandData ) < insertedIndex )
 					treeIndex++ ;
 			}
 			parentNode.Nodes.Insert( treeIndex, node ) ;
