@@ -463,8 +463,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
             }
 
             // A reset option is added again only when the sampler has an Integrator item backed by
-            // an HI20 provider. This throws if Sampler is null.
-            ISampleSegmentItem si = Sampler.SampleSegments.FindSampleSegmentItem("Integrator");
+            // an HI20 provider. Without a sampler no reset option is added.
+            ISampleSegmentItem si = Sampler != null ? Sampler.SampleSegments.FindSampleSegmentItem("Integrator") : null;
             if (si != null)
             {
                 HI20 hi20 = si.Property.PropertyProvider as HI20;
@@ -704,9 +704,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
             if (deltaPeakStart == 0.0)
                 return ExtraNrOfPoints;
 
-            // A stop value outside the open interval between the vertices is never crossed
-            // strictly, so the loop would not end. Only the margin is returned instead.
-            if (stopValue >= upperVertex || stopValue <= lowerVertex)
+            // A stop value outside the closed interval between the vertices is never reached, so
+            // the loop would not end. Only the margin is returned instead.
+            if (stopValue > upperVertex || stopValue < lowerVertex)
                 return ExtraNrOfPoints;
 
             // The crossing count comes from the host-side inner parameter rather than the
@@ -724,9 +724,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
                 // A crossing counts only when the stop value lies strictly past the previous point
                 // and at or before the current one. A start value equal to the stop value
-                // therefore does not count as a crossing on the first step.
-                if ((deltaPeakStart > 0 && current >= stopValue && stopValue > previous) ||
-                    (deltaPeakStart < 0 && current <= stopValue && stopValue < previous))
+                // therefore does not count as a crossing on the first step. Both points are held
+                // within the vertices, where the scan turns, so a stop value on a vertex counts
+                // once even when a step overshoots that vertex.
+                double reached = Math.Min(Math.Max(current, lowerVertex), upperVertex);
+                double left = Math.Min(Math.Max(previous, lowerVertex), upperVertex);
+                if ((deltaPeakStart > 0 && reached >= stopValue && stopValue > left) ||
+                    (deltaPeakStart < 0 && reached <= stopValue && stopValue < left))
                     stopsCrossed--;
 
                 // The direction flips on the point that reaches or overshoots a vertex. That point
