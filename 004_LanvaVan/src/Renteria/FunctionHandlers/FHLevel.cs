@@ -41,6 +41,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
         [NonSerialized]
         private LinkedListEmb _thresholds;
 
+        /// <summary>
+        /// The derivative/threshold pairs that were sent to the embedded side by CreateSubComponents
+        /// </summary>
+        [NonSerialized]
+        private List<KeyValuePair<HCalcDerivativeProperty, ICommandParameter>> _createdDerivatives;
+
         #region Constructor
 
         public FHLevel(Instrument instrument, double intervalTime, int totalNrOfPointsToMeasure,
@@ -210,6 +216,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             /* Derivative/threshold should be set by buffer handler before start as this handler needs this to create the buffers */
             _calcDerivatives = new LinkedListEmb(fcl);
             _thresholds = new LinkedListEmb(fcl);
+            _createdDerivatives = list.ToList();
 
             foreach (KeyValuePair<HCalcDerivativeProperty, ICommandParameter> kvp in list)
             {
@@ -231,10 +238,9 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         protected override void ReleaseSubComponents()
         {
-            // This recomputes the same positive-threshold filter used in CreateSubComponents, so
-            // the connections added there are the ones released.
-            var list = _derivatives == null ? Enumerable.Empty<KeyValuePair<HCalcDerivativeProperty, ICommandParameter>>()
-                : _derivatives.Where(kvp => kvp.Value.ValueAsDouble > 0.0);
+            // This uses the pairs stored by CreateSubComponents, so the connections added there
+            // are the ones released.
+            var list = _createdDerivatives ?? Enumerable.Empty<KeyValuePair<HCalcDerivativeProperty, ICommandParameter>>();
 
             if (_calcDerivatives != null)
             {
@@ -259,6 +265,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 _thresholds.Release();
                 _thresholds = null;
             }
+
+            _createdDerivatives = null;
 
             base.ReleaseSubComponents();
         }
@@ -347,7 +355,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             // Both derived signals are emptied here, since they are only refilled in OnPostStart.
             CommandParameters13["Index"].Value = new List<int>();
-            CommandParameters13["Correctedtime"].Value = new List<double>();
+            if (CommandParameters13.Contains("Correctedtime"))
+            {
+                CommandParameters13["Correctedtime"].Value = new List<double>();
+            }
             base.Reset();
         }
 
