@@ -86,10 +86,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
         }
         private void OndEdtChanged()
         {
-            // Assumes the cutoff option built by CreateCutoffOptions is present with its nested
-            // stop option; First throws if either was removed, for example after AcceptOndEdtLimit
-            // was set to false.
-            HOptionCutoffOnCalculatedProperty cutoff = Options.OnAction.OfType<HOptionCutoffOnCalculatedProperty>().First();
+            // Updates the cutoff option built by CreateCutoffOptions and its nested stop option;
+            // when no cutoff option is present, for example after AcceptOndEdtLimit was set to
+            // false, nothing is updated and the stored limit is used when the options are created.
+            HOptionCutoffOnCalculatedProperty cutoff = Options.OnAction.OfType<HOptionCutoffOnCalculatedProperty>().FirstOrDefault();
+            if (cutoff == null)
+                return;
 
             HOptionCutoffOnCalculatedProperty stop = cutoff.OnAction.OfType<HOptionCutoffOnCalculatedProperty>().First();
             cutoff.LimitValue = dEdtLimit;
