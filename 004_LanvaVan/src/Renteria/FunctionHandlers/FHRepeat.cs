@@ -86,6 +86,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
         #endregion
 
         private UInt32 _repeatCount;
+        [NonSerialized]
+        private double _repeatTimestamp;
         /// <summary>
         /// Gets the repeat count. 
         /// </summary>
@@ -237,8 +239,13 @@ namespace LanvaVan.Renteria.FunctionHandlers
             UInt32 repeatCountDbl = Convert.ToUInt32(RepeatCount);
             UInt32 repeat = Convert.ToUInt32(RepeatCount) & 0xFFFFFFFF;
             // The display is one-based: a RepeatCount of 0 shows as 1 of NrOfRepeats. The
-            // "seconds" field shows the same count, not a time.
-            return string.Format("Repeat ({0} of {1}, at {2} seconds)", repeat + 1, NrOfRepeats, repeatCountDbl);
+            // "seconds" field shows the timestamp of the current loop; like the count, it is read
+            // while connected and the last read value is shown once disconnected.
+            if (IsConnected)
+            {
+                _repeatTimestamp = GetRepeatTimestamp(repeatCountDbl);
+            }
+            return string.Format("Repeat ({0} of {1}, at {2} seconds)", repeat + 1, NrOfRepeats, _repeatTimestamp);
         }
 
 
