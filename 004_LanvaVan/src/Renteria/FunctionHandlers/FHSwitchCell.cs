@@ -184,8 +184,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
             SubscribeToCommandParameter(onOffParam);
 
             // This assumes _getSetValueCellOnOff was restored by deserialization. If it is null,
-            // this line throws.
-            _getSetValueCellOnOff.EmbValueChanged += _getSetValueCellOnOff_EmbValueChanged;
+            // no handler is attached.
+            if (_getSetValueCellOnOff != null) _getSetValueCellOnOff.EmbValueChanged += _getSetValueCellOnOff_EmbValueChanged;
 
             // Handlers are attached before the base class completes deserialization.
             base.OnDeserialization(sender);
