@@ -260,16 +260,17 @@ namespace LanvaVan.Renteria.FunctionHandlers
             // Elapsed fires on a thread-pool thread; the caller below blocks until that thread
             // pulses this object.
             _timer.Elapsed += new ElapsedEventHandler(TimerElapsed);
-            _timer.Start();
-
-            // Start time for the timeout, taken after Start; the timeout compares against each
-            // tick's SignalTime.
-            _timerStart = DateTime.Now;
-
-            // wait for...
-
+            // The lock is taken before Start, so a tick cannot pulse before this thread waits.
             lock (this)
             {
+                _timer.Start();
+
+                // Start time for the timeout, taken after Start; the timeout compares against each
+                // tick's SignalTime.
+                _timerStart = DateTime.Now;
+
+                // wait for...
+
                 // Blocks the sequencer thread until StopTimer or a state change sends a pulse.
                 System.Threading.Monitor.Wait(this);
             }
@@ -394,8 +395,10 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		{
             byte input;
             // A mask that parses as a decimal byte is compared to the whole value, for example "5"
-            // matches only 00000101.
-            if (byte.TryParse(this.Mask, out input))
+            // matches only 00000101, unless it is a bit pattern of '0' and '1' with a leading zero.
+            string mask = this.Mask;
+            bool bitPattern = mask != null && mask.Length > 1 && mask[0] == '0' && mask.Trim('0', '1').Length == 0;
+            if (!bitPattern && byte.TryParse(mask, out input))
             {
                 return (input == value);
             }
