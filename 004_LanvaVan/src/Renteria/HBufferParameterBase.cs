@@ -537,9 +537,9 @@ namespace LanvaVan.Renteria
         {
             index = GetIndexToUse(index);
 
-            int elementSize = SizeOfElement;
+            int nrElements = 1;
             // The element count is passed by reference and becomes the number of elements read.
-            return ReadBytes(index * elementSize, ref elementSize);
+            return ReadBytes(index, ref nrElements);
         }
 
         public virtual void SetEmbeddedValueAsByteArray(int index, byte[] srcBuf)
