@@ -1120,6 +1120,8 @@ namespace LanvaVan.Renteria
                     {
                         HObject.ReleaseConnection();
                     }
+
+                    EParameter.AsLong = value != null ? value.Handle : 0;
                 }
                 // Both the field and HostValue are updated because ReleaseSubComponents and the
                 // getter read HostValue, while SetHObject releases through m_HObject.
