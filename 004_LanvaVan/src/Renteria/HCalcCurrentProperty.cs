@@ -76,7 +76,7 @@ namespace LanvaVan.Renteria {
          }
          int hashcode = this.GetHashCode();
          return EObjectFactory.CreateECalcCurrentProperty(
-                this.HRawProperty.ERawProperty,
+                this.HRawProperty != null ? this.HRawProperty.ERawProperty : null,
                 Multiplier,
                 false,
                 (Apk.FunctionCallLayer)fcl);
