@@ -60,8 +60,8 @@ namespace LanvaVan.Renteria
 
 		protected override void CreateSubComponents(LanvaVan.Renteria.Apk.FunctionCallLayer fcl)
 		{
-			// The Dac164 is optional here, but SyncHostToEmbedded reads HDac164.Dac164.Handle
-			// without a null check, so a sync without a Dac164 throws.
+			// The Dac164 is optional here, and SyncHostToEmbedded only passes its handle when one
+			// is set.
 			if (HDac164 != null)
 				HDac164.CreateOrAddRefEmbObject(fcl);
 			// Sub-components get their embedded objects before the base class runs its own step,
@@ -170,7 +170,8 @@ namespace LanvaVan.Renteria
 		{
 			// Order matters: the DAC handle and register offset are given to the ECD before the
 			// base sync pushes the other settings.
-			ECD.Dac164Handle = HDac164.Dac164.Handle;
+			if (HDac164 != null)
+				ECD.Dac164Handle = HDac164.Dac164.Handle;
 			ECD.SetControlRegisterOffset(OffsetAddressReg2);
 			base.SyncHostToEmbedded();
 		}
