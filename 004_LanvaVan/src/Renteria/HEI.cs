@@ -667,7 +667,7 @@ namespace LanvaVan.Renteria
 		}
 
 		/// <summary>
-		/// The reference is kept after disposal, so a later EIUpdater call returns the disposed
+		/// The reference is cleared after disposal, so a later EIUpdater call creates a new
 		/// instance.
 		/// </summary>
 		internal void DisposeUpdater()
@@ -675,6 +675,7 @@ namespace LanvaVan.Renteria
 			if (m_EIUpdater != null)
 			{
 				m_EIUpdater.Dispose();
+				m_EIUpdater = null;
 			}
 		}
 		#endregion
