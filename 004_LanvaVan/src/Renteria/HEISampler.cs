@@ -396,7 +396,13 @@ namespace LanvaVan.Renteria
 			SampleSegmentAdc164 segment = e.Value as SampleSegmentAdc164;
 			if(IsConnected == false)
 				return;
-			segment.ConnectWithEmbObject(EEISampler);
+			if(segment != null)
+				segment.ConnectWithEmbObject(EEISampler);
+			else if( !(e.Value is SampleSegmentCalcOnly) )
+			{
+				((SampleSegmentBase)e.Value).CreateOrAddRefEmbObject(true, EEISampler.FunctionCallLayer);
+				EEISampler.AddSampleSegment(((SampleSegmentBase)e.Value).EObjectBase as EmbObjectBase);
+			}
 		}
 
 		private void SampleSegments_RemoveComplete(object sender, CollectionEventArgs e)
@@ -404,7 +410,10 @@ namespace LanvaVan.Renteria
 			SampleSegmentAdc164 segment = e.Value as SampleSegmentAdc164;
 			if(IsConnected == false)
 				return;
-			segment.ReleaseConnection();
+			if(segment != null)
+				segment.ReleaseConnection();
+			else if( !(e.Value is SampleSegmentCalcOnly) )
+				((HObjectBase)e.Value).ReleaseConnection();
 		}
 		
 		/// <summary>
@@ -533,8 +542,20 @@ namespace LanvaVan.Renteria
 		/// of the SampleSegmentADC164 objects in the SampleSegmentCollection list.</returns>
 		public bool Contains(HProperty rp)
 		{
-			// The cast throws InvalidCastException if rp is not an HRawProperty.
-			return Contains( (HRawProperty)rp );
+			// Raw properties use the raw overload; other properties are matched directly or
+			// through the CalcProperty of a raw item property.
+			if (rp is HRawProperty)
+				return Contains( (HRawProperty)rp );
+
+			foreach(ISampleSegment segment in SampleSegments)
+			{
+				foreach(ISampleSegmentItem item in segment.Items)
+				{
+					if(rp.Equals(item.Property) || (item.Property is HRawProperty && rp.Equals(((HRawProperty)item.Property).CalcProperty)))
+						return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
