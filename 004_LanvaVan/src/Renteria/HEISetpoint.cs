@@ -351,10 +351,10 @@ namespace LanvaVan.Renteria
         {
             HEISetpointControl spc = HEISetpointControl;
             HEI hei = spc.Parent;
-            // The reference potential is added before the needed contribution is computed. The
+            // The reference potential is added after the needed contribution is computed. The
             // result is scaled by the divide factor to compare against the output limits.
-            resultingValue += hei.Simulated_ReferencePotential;
             double resulting = HEISetpointControl.Simulated_SetResultingSetpoint(this, resultingValue);
+            resulting += hei.Simulated_ReferencePotential;
 
             resulting *= _dividefactorForResulting;
             return resulting >= Min_ActualSetpointValue && resulting <= Max_ActualSetpointValue;
@@ -387,8 +387,8 @@ namespace LanvaVan.Renteria
             double real_resulting = HEISetpointControl.Simulated_SetResultingSetpoint(this, resultingValue);
 
             HEI hei = HEISetpointControl.Parent;
-            // Here the reference potential is added after the needed contribution is computed, not
-            // before as in CanApplyResultingValue.
+            // Here the reference potential is added after the needed contribution is computed, as
+            // in CanApplyResultingValue.
             real_resulting += hei.Simulated_ReferencePotential;
             real_resulting *= _dividefactorForResulting;
             double difference = 0;
