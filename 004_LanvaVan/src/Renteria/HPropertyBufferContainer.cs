@@ -588,15 +588,6 @@ namespace LanvaVan.Renteria
 			{
 				OnRemovePropertyBuffer(hpb);
 			}
-			if (IsConnected == false)
-			{
-				return;
-			}
-
-			foreach (HPropertyBuffer hpb in HPropertyBufferCollection)
-			{
-				RemoveHPropertyBuffer(hpb);
-			}
 		}
 
 		public override String ToString()
@@ -634,6 +625,10 @@ namespace LanvaVan.Renteria
 			}
 
 			List<ICommandParameter> removedList = new List<ICommandParameter>();
+			if (Command == null)
+			{
+				return removedList;
+			}
 			foreach (ICommandParameter cp in Command.CommandParameters13)
 			{
 				if (oldList.Contains(cp) == false)
