@@ -80,13 +80,15 @@ namespace LanvaVan.Renteria
             set
             {
                 // The field is set before the radio buttons change because their CheckedChanged
-                // handlers read GainChannel2Selector.
+                // handlers read GainChannel2Selector. The gain is read first because those
+                // handlers overwrite it while the source changes.
+                GainChannelSelector.GainSelectUser gain2 = value.UserGain;
                 _gainChannel2Selector = value;
                 // Source goes before gain. The source setter enables only the gains allowed for
                 // it, and the gain setter ignores a disabled button, so the other order could drop
                 // a valid gain.
                 UserChannelSelect2 = _gainChannel2Selector.UserChannel;
-                UserGainChannel2 = _gainChannel2Selector.UserGain;
+                UserGainChannel2 = gain2;
             }
         }
 
@@ -187,9 +189,10 @@ namespace LanvaVan.Renteria
             {
                 // The field is assigned first and the source before the gain, for the same reasons
                 // as GainChannel2Selector.
+                GainChannelSelector.GainSelectUser gain1 = value.UserGain;
                 _gainChannel1Selector = value;
                 UserChannelSelect1 = _gainChannel1Selector.UserChannel;
-                UserGainChannel1 = _gainChannel1Selector.UserGain;
+                UserGainChannel1 = gain1;
             }
         }
 
