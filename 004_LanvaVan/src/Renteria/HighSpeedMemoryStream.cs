@@ -66,8 +66,7 @@ namespace LanvaVan.Renteria
         }
 
         /// <summary>
-        /// Releases the references taken by the property setters; HighSpeedAdc is released without
-        /// a null check, so it must be set before final release.
+        /// Releases the references taken by the property setters.
         /// </summary>
         protected override void OnFinalRelease(Boolean disposing)
         {
@@ -80,7 +79,10 @@ namespace LanvaVan.Renteria
                 Channel2_Buffer.ReleaseConnection();
             }
 
-            HighSpeedAdc.ReleaseConnection();  
+            if (HighSpeedAdc != null)
+            {
+                HighSpeedAdc.ReleaseConnection();
+            }
 
             base.OnFinalRelease(disposing);
         }
@@ -295,9 +297,8 @@ namespace LanvaVan.Renteria
                 int blockReadLength = ReadBlock(blockCount);
                 totalCount += blockReadLength;
 
-                // totalCount - 1 indexes _x, which is only correct while _x held no samples before
-                // this call.
-                if (StopRead(totalCount - 1, stopSoftreg) || (blockReadLength == 0))
+                // _x.Count - 1 indexes the newest sample in _x.
+                if ((blockReadLength == 0) || StopRead(_x.Count - 1, stopSoftreg))
                 {
                     break;
                 }
