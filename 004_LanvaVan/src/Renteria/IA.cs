@@ -1640,7 +1640,7 @@ namespace LanvaVan.Renteria {
 				if(IsMeasuringBusy) {
 					return LanvaVan.Renteria.RunningState.Running;
 				}else { 
-					// The flag is set only by Abort; Start does not clear it.
+					// The flag is set by Abort and cleared by Start.
 					if(IsAborted) {
 						return LanvaVan.Renteria.RunningState.Aborted;
 					}else {
@@ -1707,6 +1707,7 @@ namespace LanvaVan.Renteria {
 		/// Starts the ADC
 		/// </summary>
 		public void Start() {
+			IsAborted = false;
 			ADC.Mode = AdcGetModeIA.Run;
 		}
 		#endregion // Start()
