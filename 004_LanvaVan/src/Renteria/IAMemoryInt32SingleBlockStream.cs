@@ -68,15 +68,18 @@ namespace LanvaVan.Renteria
                 int readBlocksize = remaining > BlockSize ? BlockSize : remaining;
 
                 // Read a part from the DSP
-                remaining -= ReadBlock(readBlocksize);
+                int readCount = ReadBlock(readBlocksize);
+                remaining -= readCount;
 
                 // Get the data from the DSP
                 SyncEmbeddedToHost();
-                // The whole channel buffer is appended, so each block adds as many entries as the
-                // buffer holds.
+                // Only the points read in this block are appended from the channel buffer.
                 int[] readBuffer = base.Channel1 as int[];
 
-                MyProperty.AddRange(readBuffer);
+                for (int i = 0; i < readCount; i++)
+                {
+                    MyProperty.Add(readBuffer[i]);
+                }
             }
 
             Close();
