@@ -98,9 +98,9 @@ namespace LanvaVan.Renteria
                 return fftFrequency;
             }
 
-            // Convert.ToInt32 rounds to nearest, with halves going to even. For example, 2500 Hz
+            // Math.Floor rounds down to whole sampling periods. For example, 2500 Hz
             // applied at 1000 Hz sampling gives 2, so bin frequency f maps to 2000 + f.
-            int minimum_FrequencyMultiplyFactor = Convert.ToInt32(appliedFrequency / samplingFrequency);
+            int minimum_FrequencyMultiplyFactor = Convert.ToInt32(Math.Floor(appliedFrequency / samplingFrequency));
             return samplingFrequency * Convert.ToDouble(minimum_FrequencyMultiplyFactor) + fftFrequency;
         }
 
