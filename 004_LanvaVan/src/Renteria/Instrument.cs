@@ -521,7 +521,7 @@ namespace LanvaVan.Renteria
                 {
                     // DeInitialize works through managed objects, so it runs only from Dispose and
                     // not from the finalizer; the embedded objects are released on both paths.
-                    if (disposing)
+                    if (disposing && ElectrochemicalInterface != null)
                     {
                         DeInitialize();
                     }
@@ -530,7 +530,7 @@ namespace LanvaVan.Renteria
                 // Reset so IsConnected reports false after disposal, whatever the count was.
                 _refCount = 0;
                 // Put the still existing embedded code on the remove list
-                if (disposing)
+                if (disposing && ElectrochemicalInterface != null)
                 {
                     ElectrochemicalInterface.DisposeUpdater();
                 }
