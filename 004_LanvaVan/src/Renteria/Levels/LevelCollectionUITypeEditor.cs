@@ -189,6 +189,7 @@ namespace LanvaVan.Renteria.Levels {
             foreach (LevelCommandNode node in this.multiSelectTreeview1.SelectedNodes) {
                 // Deleting works on the model only.
                 if (node.LevelCommand.Equals(this.DataSource)) continue; //levelContainer selber kann nicht gelöscht werden.
+                if (node is LevelCommandEndNode) continue;
 
                 RemoveLevel(node.LevelCommand);
             }
@@ -390,12 +391,12 @@ namespace LanvaVan.Renteria.Levels {
                     // When moving, taking the level out from in front of the insert point shifts
                     // that point down by one. For example, moving command 1 to index 4 leaves the
                     // target at index 3 once command 1 is removed.
-                    if (parentLevel.Commands.IndexOf(levelCmd) < containerCmdIndex) {
+                    if (parentLevel.Commands.IndexOf(levelCmd) >= 0 && parentLevel.Commands.IndexOf(levelCmd) < containerCmdIndex) {
                         containerCmdIndex--;
                     }
                     // The same shift applies to the tree, counted separately because the tree also
                     // holds the "<..>" end node.
-                    if (srcNode.Index < targetNodeIndex) {
+                    if (srcNode.Parent == parentNode && srcNode.Index < targetNodeIndex) {
                         targetNodeIndex--;
                     }
 
