@@ -280,7 +280,7 @@ namespace LanvaVan.Renteria.Levels
 			// recursive iteration
 			int total =
 				factor * Repeats * nrOfNestedLevels +
-				Levels.OfType<LevelsContainer>().Sum(child => child.GetTotalNrOfLevels(Repeats));
+				Levels.OfType<LevelsContainer>().Sum(child => child.GetTotalNrOfLevels(factor * Repeats));
 			// Only non-container children count at this level; containers add their own totals.
 			// For example, factor 1, Repeats 2 and 3 items gives 6, plus each child container's
 			// total computed with factor 2.
