@@ -192,11 +192,11 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
                 var buffer = new byte[bufferSize];
                 // The image is sent in 4096-byte chunks, the last one shorter, with the chunk
                 // offset as the address.
-                for (ushort i = 0; i < image.Length; i += bufferSize)
+                for (int i = 0; i < image.Length; i += bufferSize)
                 {
                     int length = i + bufferSize < image.Length ? bufferSize : image.Length - i;
                     Array.Copy(image.ToArray(), i, buffer, 0, length);
-                    device.ControlOut(0x40, 0xA9, i, 0x0000, buffer, length);
+                    device.ControlOut(0x40, 0xA9, (ushort)i, 0x0000, buffer, length);
                 }
             }
             finally
