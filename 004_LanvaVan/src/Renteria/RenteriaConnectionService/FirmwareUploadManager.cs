@@ -26,6 +26,7 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
     private const long _if030ConnectionTimeout_ms = 20000; //timeout in ms
 
     private readonly object _lock = new object();
+    private readonly object _devicesLock = new object();
 
     private readonly List<string> _conflictingProcesses = new List<string>();
 
@@ -375,7 +376,10 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
         // EcoUSB disconnect events carry no usable match, so each tracked EcoUSB connection is
         // probed. The first one whose CheckConnection throws is removed. ToList takes a snapshot
         // so Remove is allowed during the loop.
-        foreach (RenteriaConnectionInfo info in ConnectedDevices.Where(info => info.Driver == driverType).ToList())// search for  connected/opened EcoUsbs and close them because device was forcibly unloaded
+        List<RenteriaConnectionInfo> ecoUsbDevices;
+        lock (_devicesLock)
+          ecoUsbDevices = ConnectedDevices.Where(info => info.Driver == driverType).ToList();
+        foreach (RenteriaConnectionInfo info in ecoUsbDevices)// search for  connected/opened EcoUsbs and close them because device was forcibly unloaded
         { //instruments are very often powered off while connected and those operations can take a while and during this time windows informs RenteriaConnectionInfo about this
           using (RenteriaConnection connection = new RenteriaConnection(info))
           {
@@ -385,7 +389,8 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
             }
             catch
             {
-              ConnectedDevices.Remove(info);
+              lock (_devicesLock)
+                ConnectedDevices.Remove(info);
               OnDeviceDisconnected(info);
               // At most one instrument is removed per disconnect event; connections that still
               // answer are left in the list.
@@ -396,13 +401,18 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
       }
       else if (driverType == UsbDriverType.CYUSB ||
                driverType == UsbDriverType.WINUSB)
-        ConnectedDevices.Where(info => info.DeviceId.Equals(deviceId))
-                 .ToList()
-                 .ForEach(info =>
-                            {
-                              ConnectedDevices.Remove(info);
-                              OnDeviceDisconnected(info);
-                            });
+      {
+        lock (_devicesLock)
+        {
+          ConnectedDevices.Where(info => info.DeviceId.Equals(deviceId))
+                   .ToList()
+                   .ForEach(info =>
+                              {
+                                ConnectedDevices.Remove(info);
+                                OnDeviceDisconnected(info);
+                              });
+        }
+      }
     }
 
     private RenteriaConnectionInfo InitializeConnection(String deviceId, UsbDriverType driver)
@@ -421,13 +431,16 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
       {
         // Picks the lowest address 0..7 not already used by an EcoUSB entry. For example, with 0,
         // 1 and 3 in use the new device gets 2.
-        for (short address = 0; address < _maxAddress; address++)
+        lock (_devicesLock)
         {
-          if (ConnectedDevices.Where(info => info.Driver == driver).Select(info => info.Address).Contains(address) ==
-              false)
+          for (short address = 0; address < _maxAddress; address++)
           {
-            connectionInfo.Address = address;
-            break;
+            if (ConnectedDevices.Where(info => info.Driver == driver).Select(info => info.Address).Contains(address) ==
+                false)
+            {
+              connectionInfo.Address = address;
+              break;
+            }
           }
         }
 
@@ -452,7 +465,8 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
           connectionInfo.DummyInstrument = connection.EmbeddedProcessor.DummyInstrument;
           // The device is tracked only after CheckConnection succeeds; on failure it is reported
           // and null is returned.
-          ConnectedDevices.Add(connectionInfo);
+          lock (_devicesLock)
+            ConnectedDevices.Add(connectionInfo);
           return connectionInfo;
         }
       }
@@ -607,12 +621,14 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
         throw ae;
       }
 
-      // The query is deferred: each enumeration of the result builds new RenteriaConnection
-      // objects.
+      // Without readEmbeddedApplicationInfo the query is deferred: each enumeration of the result
+      // builds new RenteriaConnection objects.
       var ret = ConnectedDevices.Select(c => new RenteriaConnection(c));
       if (readEmbeddedApplicationInfo)
       {
-        ret.ToList().ForEach(conn => conn.ReadAndCacheEmbeddedApplicationInfo());
+        var connections = ret.ToList();
+        connections.ForEach(conn => conn.ReadAndCacheEmbeddedApplicationInfo());
+        return connections;
       }
       return ret;
     }
