@@ -51,11 +51,24 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
         }
 
         [DisplayName("Required version of the application")]
+        [XmlIgnore]
         public Version RequiredVersion
             {
                 get { return _requiredVersion; }
                 set { _requiredVersion = value; }
             }
+
+        /// <summary>
+        /// Text form of the required version, written to XML under the same element name.
+        /// </summary>
+        [Browsable(false)]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [XmlElement("RequiredVersion")]
+        public string RequiredVersionText
+        {
+            get { return _requiredVersion == null ? null : _requiredVersion.ToString(); }
+            set { _requiredVersion = string.IsNullOrEmpty(value) ? null : new Version(value); }
+        }
 
         [DisplayName("Reset the interface before uploading firmware")]
         public bool ResetAtStartup
