@@ -1431,14 +1431,14 @@ namespace LanvaVan.Renteria
             foreach (OutputProperties output in module.OutputsAvailable)
             {
                 RenteriaModuleProperties connectedModule = null;
-                // Each connector is followed. connectedModule keeps its last value when a
-                // connector is not specified.
+                // Each specified connector is followed. Unspecified connectors are skipped.
                 foreach (Connector c in output.Connectors)
                 {
-                    if (c.IsSpecified)
+                    if (!c.IsSpecified)
                     {
-                        connectedModule = FindConnectedModule(renteriaModules, c);
+                        continue;
                     }
+                    connectedModule = FindConnectedModule(renteriaModules, c);
                     if (connectedModule == null)
                     {
                         EcoTrace.TraceWarning(
