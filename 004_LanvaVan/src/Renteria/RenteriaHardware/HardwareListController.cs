@@ -138,10 +138,11 @@ namespace LanvaVan.Renteria.RenteriaHardware
                 InUpdating = true;
                 ClearItems();
 
-                // On a null DataSource the method returns early and InUpdating remains true, so
-                // later refreshes do nothing.
+                // On a null DataSource the method returns early after clearing InUpdating, so
+                // later refreshes still run.
                 if (DataSource == null)
                 {
+                    InUpdating = false;
                     return;
                 }
 
