@@ -1224,10 +1224,13 @@ namespace LanvaVan.Renteria.RenteriaHardware
 
         void InitializeAllAllowedLists()
         {
-            // The chained assignment gives all four restriction properties one and the same new
-            // list; this reset is used when no main module is checked and, in advanced mode, it is
-            // the only restriction set applied.
-            DisabledModules = ForbiddenModules = ObligatoryModules = HiddenModules = new List<RenteriaModule>();
+            // Each of the four restriction properties gets its own new empty list; this reset is
+            // used when no main module is checked and, in advanced mode, it is the only
+            // restriction set applied.
+            DisabledModules = new List<RenteriaModule>();
+            ForbiddenModules = new List<RenteriaModule>();
+            ObligatoryModules = new List<RenteriaModule>();
+            HiddenModules = new List<RenteriaModule>();
 
             // Now hide PowerPStat and IA Simulator modules: 
             if (!LanvaVan.Utils.EcoEnvironment.ShowHiddenModules)
@@ -1755,7 +1758,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
             if (destination.FraCalibration != null)
             {
                 return MessageBox.Show(
-                                 String.Format(Properties.Resource.FileFraCalibExists),
+                                 String.Format(Properties.Resource.FileFraCalibExists, RenteriaModule.FRA2, Environment.NewLine),
                                  Properties.Resource.ImportFraCalibration,
                                  MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
             }
