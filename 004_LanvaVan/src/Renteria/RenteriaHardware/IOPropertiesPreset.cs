@@ -40,6 +40,22 @@ namespace LanvaVan.Renteria.RenteriaHardware
             }
 		}
 
+        private static List<IOProperties> LoadPresetsUserForChange()
+        {
+            String fileName = Path.Combine(EcoEnvironment.GetAllUsersApplicationDataHardwareSetupFolder(), "ExternalUserPresets.xml");
+            if (!File.Exists(fileName))
+                return new List<IOProperties>();
+            try
+            {
+                return XmlSerialize.Load<List<IOProperties>>(fileName);
+            }
+            catch (Exception e)
+            {
+                EcoTrace.TraceError("Loading external presets {0} -> {1}", fileName, e);
+                return null;
+            }
+        }
+
         /// <summary>
         /// Any read or parse failure is logged and gives an empty list, so a corrupt file looks the
         /// same as no presets.
@@ -89,7 +105,9 @@ namespace LanvaVan.Renteria.RenteriaHardware
 		{
 			// The list is reloaded from disk on every change, so presets changed elsewhere in the
 			// meantime are kept.
-			List<IOProperties> presets = LoadPresetsUser();
+			List<IOProperties> presets = LoadPresetsUserForChange();
+			if (presets == null)
+				return;
 
 			presets.RemoveAll(delegate(IOProperties p)
 			{
@@ -105,7 +123,9 @@ namespace LanvaVan.Renteria.RenteriaHardware
 
 		public static void DeleteUserPreset(IOProperties preset)
 		{
-			List<IOProperties> presets = LoadPresetsUser();
+			List<IOProperties> presets = LoadPresetsUserForChange();
+			if (presets == null)
+				return;
 
 			presets.RemoveAll(delegate(IOProperties p)
 			{
