@@ -402,9 +402,12 @@ namespace LanvaVan.Renteria
 			}
 			set
 			{
-				// The item limit is checked against the technique already stored, before the new
+				// The item limit is checked against the new technique, before the new
 				// value is written.
-				CheckNumberOfItems();
+				if (Items.Count > 6  &&  value == Renteria.SampleTechnique.GainSwitching)
+				{
+					throw new ApkException("Too many segment items (max = 6) for GainSwitching");
+				}
 				_sampleTechnique = (int) value;
 				if (IsConnected)
 				{
