@@ -360,6 +360,9 @@ namespace LanvaVan.Renteria
 						ESampleSegmentItem.ERawProperty = ((HRawProperty) value).ERawProperty;
 					}
 					else {
+						if (value != null) {
+							value.CreateOrAddRefEmbObject(true, ESampleSegmentItem.FunctionCallLayer);
+						}
 						ESampleSegmentItem.ERawProperty = null;
 					}
 					if (_hProperty != null) {
