@@ -94,6 +94,8 @@ namespace LanvaVan.Renteria.SamplerEditor
         public void Remove(SamplerEditItem item)
         {
             List.Remove(item);
+            item.DataChanged -= new EventHandler(item_DataChanged);
+            if (_panelItems != null) _panelItems.Controls.Remove(item);
         }
 
         protected override void OnClearComplete()
@@ -128,7 +130,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             {
                 SamplerEditItemCollection items = new SamplerEditItemCollection();
                 foreach (SamplerEditItem item in this)
-                    if (item.Sample && item.HProperty is HRawPropertyAdc164) items.Add(item);
+                    if (item.Sample && item.HProperty is HRawPropertyAdc164) items.List.Add(item);
                 return items;
             }
         }
@@ -143,7 +145,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             {
                 SamplerEditItemCollection items = new SamplerEditItemCollection();
                 foreach (SamplerEditItem item in this.ItemsAdc164)
-                    if (item.Optimized) items.Add(item);
+                    if (item.Optimized) items.List.Add(item);
                 return items;
             }
         }
@@ -154,7 +156,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             {
                 SamplerEditItemCollection items = new SamplerEditItemCollection();
                 foreach (SamplerEditItem item in this.ItemsAdc164)
-                    if (!item.Optimized) items.Add(item);
+                    if (!item.Optimized) items.List.Add(item);
                 return items;
             }
         }
@@ -165,7 +167,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             {
                 SamplerEditItemCollection items = new SamplerEditItemCollection();
                 foreach (SamplerEditItem item in this)
-                    if (item.Sample && item.HProperty is HCalcProperty) items.Add(item);
+                    if (item.Sample && item.HProperty is HCalcProperty) items.List.Add(item);
                 return items;
             }
         }
@@ -176,7 +178,7 @@ namespace LanvaVan.Renteria.SamplerEditor
             {
                 SamplerEditItemCollection items = new SamplerEditItemCollection();
                 foreach (SamplerEditItem item in this)
-                    if (item.Sample && item.Ddt) items.Add(item);
+                    if (item.Sample && item.Ddt) items.List.Add(item);
                 return items;
             }
         }
