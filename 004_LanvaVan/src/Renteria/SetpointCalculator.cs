@@ -224,7 +224,7 @@ namespace LanvaVan.Renteria
         {
             // A value that is already applicable is returned unchanged, without any trial
             // assignment.
-            if (CanApply(sp, reqdSetpoint))
+            if (CanApply(sp, GetRelativeSetpoint(reqdSetpoint, SetpointReference.ReferencePotential), SetpointReference.ReferencePotential))
                 return reqdSetpoint;
             else
             {
