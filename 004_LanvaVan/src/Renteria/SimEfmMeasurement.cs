@@ -42,9 +42,9 @@ namespace LanvaVan.Renteria
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.ValidationStringEfm_Multiplier2, Efm));
 
             // If Multiplier2 is a multiple of Multiplier1, intermodulation lines coincide with
-            // pure harmonics. For example, with 2 and 6, f2 = 3·f1. A zero Multiplier1 throws
-            // here.
-            if (Efm.Multiplier2 % Efm.Multiplier1 == 0)
+            // pure harmonics. For example, with 2 and 6, f2 = 3·f1. A zero Multiplier1 is
+            // reported with the same error.
+            if (Efm.Multiplier1 == 0 || Efm.Multiplier2 % Efm.Multiplier1 == 0)
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.ValidationStringEfm_MultipliersMultiple, Efm));
 
             base.Validate(simulatorData, fix);
