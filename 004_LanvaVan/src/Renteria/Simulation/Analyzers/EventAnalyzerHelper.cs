@@ -326,7 +326,12 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             }
 
             IList times = (IList)calcTime.Value;
-            // There is no empty-times guard here, unlike the cutoff and event builders.
+            // An empty time list would make FindClosestTimestamp index -1.
+            if (times.Count == 0)
+            {
+                return null;
+            }
+
             var dataParameter = new CommandParameter("Counters", "Counters", new LanvaVan.Utils.Sequencer.ParameterObject(new List<string>(times.Count)), IParameterDirection.Out, "", ParameterType.Result);
 
             var dataParameterValue = (List<string>)dataParameter.Value;
