@@ -263,7 +263,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                 // The AC modulus is divided by the sine effective value factor to get its peak,
                 // which is added in the same direction as the base current. Example: with a base
                 // of -2 and a peak of 1, the sum is -3.
-                double sum = currentValue + (Math.Sign(currentValue) * Math.Abs(acCurrent / SignalGenerator.EffectiveValueFactor_Sine));
+                double sum = currentValue + ((currentValue < 0 ? -1 : 1) * Math.Abs(acCurrent / SignalGenerator.EffectiveValueFactor_Sine));
 
                 double limit = _crProperties[baseCurrent.CurrentRange].Linearity.DblValue;
                 if (limit == 3)
