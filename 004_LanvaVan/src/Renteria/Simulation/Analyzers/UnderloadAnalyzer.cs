@@ -101,6 +101,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                         // hardware supports wins.
                         if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < CurrentRangeConverter.ConvertToMultiplier(cr2)))
                         {
+                            CurrentRangeProperties props = null;
                             if (ecd)
                             {
                                 // With ECD on, the range properties come from the HECD module
@@ -108,17 +109,18 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                                 var signalModuleProps = _hei.AdditionalRenteriaModules.FindModule<HECD>().GetRenteriaModuleProperties() as SignalModuleProperties;
                                 if (signalModuleProps != null)
                                 {
-                                    cr = signalModuleProps.FindCurrentRangeProperties(cr2);
+                                    props = signalModuleProps.FindCurrentRangeProperties(cr2);
                                 }
                             }
                             else
                             {
-                                cr = _hei.FindSignalModuleCurrentRangeProperties(cr2);
+                                props = _hei.FindSignalModuleCurrentRangeProperties(cr2);
                             }
                             // A range counts only if the active module reports properties for it.
-                            if (cr != null)
+                            if (props != null)
                             {
                                 newCR = cr2;
+                                cr = props;
                             }
                         }
                     }
@@ -127,8 +129,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                 {
                     return UnderloadStatus.UnderloadNotImprovable;
                 }
-                // cr holds the properties of the last range looked up, not always those of newCR,
-                // so a later unsupported range leaves it null.
+                // cr holds the properties of newCR, the range that was chosen.
                 if (cr == null)
                 {
                     return UnderloadStatus.UnderloadNotImprovable;
