@@ -422,6 +422,10 @@ namespace LanvaVan.Renteria.Simulation
 
         public void EnterRepeat(ExecCommandRepeat2 repeat)
         {
+            if (this._mainElectrochemicalInterface == null)
+            {
+                return;
+            }
             ActiveEI ae = DetermineActiveEI();
             var setpointSimulator = this._setpointSimulators[ae] as SetpointSimulator;
 
