@@ -189,9 +189,9 @@ namespace LanvaVan.Renteria.Simulation
 			param = GetSetpointParameter("Lower vertex");
             if (param.RelativeTo == SetpointReference.OpenCircuitPotential) OCPCounter++;
 			relativeValueApplicable = true;
-			// The lower vertex is tested as a value relative to the reference potential, while the
-			// fix and the error text use the parameter with its own reference.
-			if (!setpointSimulator.CanApply(heiSetpoint, FHCyclicVoltammetry2.LowerVertex, SetpointReference.ReferencePotential))
+			// The lower vertex is tested, fixed and reported using the parameter with its own
+			// reference.
+			if (!setpointSimulator.CanApply(heiSetpoint, param))
 			{
 				if (setpointSimulator.CanFix(heiSetpoint, param, 2.29E-3, 3))
 				{
