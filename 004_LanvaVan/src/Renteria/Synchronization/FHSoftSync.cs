@@ -64,6 +64,8 @@ namespace LanvaVan.Renteria.Synchronization
     private bool _cancelled;
     [NonSerialized]
     private bool _started;
+    [NonSerialized]
+    private object _syncLock;
 
     #endregion
 
@@ -116,6 +118,7 @@ namespace LanvaVan.Renteria.Synchronization
     {
       _barrier = Barrier.GetBarrier(GroupName, NrOfParticipants);
       _cancelEvent = new System.Threading.ManualResetEvent(false);
+      _syncLock = new object();
       _cancelled = false;
       _started = false;
 
@@ -130,15 +133,19 @@ namespace LanvaVan.Renteria.Synchronization
     {
       if (CommandStateHelper.IsStoppedOrAborted(e.CommandState))
       {
-        if (_started)
+        lock (_syncLock)
         {
-          _cancelled = true;
-          if (_cancelEvent != null)
-            _cancelEvent.Set();
-        }
-        else
-        {
-          _barrier.RemoveParticipant();
+          if (_started)
+          {
+            _cancelled = true;
+            if (_cancelEvent != null)
+              _cancelEvent.Set();
+          }
+          else
+          {
+            _cancelled = true;
+            _barrier.RemoveParticipant();
+          }
         }
       }
 
@@ -174,7 +181,12 @@ namespace LanvaVan.Renteria.Synchronization
     {
       // Set before waiting so a stop arriving from now on signals the cancel event instead of
       // removing the participant.
-      _started = true;
+      lock (_syncLock)
+      {
+        if (_cancelled)
+          return;
+        _started = true;
+      }
 
       if (UseTimeLimit)
       {
