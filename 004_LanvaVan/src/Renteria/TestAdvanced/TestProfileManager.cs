@@ -144,13 +144,17 @@ namespace LanvaVan.Renteria.TestAdvanced
             public static List<GetSetValue> LoadGetSetValuesToTest(string fileName)
             {
                 List<GetSetValue> gsvTest = new List<GetSetValue>();
-                // Any read or deserialize failure yields an empty list, so Create then builds no
-                // get/set value profiles.
+                // A missing file yields an empty list; a file that exists but cannot be read or
+                // deserialized makes the exception propagate.
                 try
                 {
                     gsvTest = LanvaVan.Utils.SerializeHelper.Deserialize<List<GetSetValue>>(fileName);                    
                 }
-                catch { }
+                catch
+                {
+                    if (System.IO.File.Exists(fileName))
+                        throw;
+                }
                 return gsvTest;
             }
 
