@@ -20,7 +20,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public override IList<ComplexFreq> Value(IList<IList<ComplexFreq>> x)
         {
-            return Value(x[0], x[1]);
+            return Value(x[0], x[1], 0);
         }
         #endregion
 
