@@ -112,9 +112,11 @@ namespace LanvaVan.Renteria
         {
             // The properties are removed too. Otherwise stale FirstFrequency, RangeType and
             // similar entries would override the row values the next time the table is loaded.
-            // This also drops the AmplitudeRms entry written by cbRms.
+            // The AmplitudeRms and AmplitudeUnit entries are restored from the dialog afterwards.
             DataTable.Clear();
             DataTable.ExtendedProperties.Clear();
+            DataTable.ExtendedProperties["AmplitudeRms"] = cbRms.Checked;
+            DataTable.ExtendedProperties["AmplitudeUnit"] = AmplitudeUnit;
         }
 
         private void btnReplace_Click(object sender, EventArgs e)
