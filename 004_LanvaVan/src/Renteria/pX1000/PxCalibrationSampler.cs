@@ -126,6 +126,8 @@ namespace LanvaVan.Renteria.pX1000
 
                 Sample();
             }
+
+            OnPxSampled();
         }
 
         /// <summary>
@@ -150,13 +152,21 @@ namespace LanvaVan.Renteria.pX1000
         #region Methods
         private void TimerElapsed(object sender, ElapsedEventArgs e)
         {
+            bool sampled = false;
             lock (_lock)
             {
                 // A tick that was already queued can arrive after StopSampling nulled the timer;
                 // this check skips that stale tick.
                 if (_timer != null)
+                {
                     Sample();
+                    sampled = true;
+                }
             }
+
+            // Raised on the timer thread outside the lock; handlers must marshal to the UI thread themselves.
+            if (sampled)
+                OnPxSampled();
         }
 
         /// <summary>
@@ -202,9 +212,6 @@ namespace LanvaVan.Renteria.pX1000
             if (_dpHdtQueue.Count >= QUEUE_SIZE)
                 _dpHdtQueue.Dequeue();
             _dpHdtQueue.Enqueue(dpHdt);
-
-            // Raised on the timer thread; handlers must marshal to the UI thread themselves.
-            OnPxSampled();
         }
         #endregion
 
@@ -241,9 +248,12 @@ namespace LanvaVan.Renteria.pX1000
         {
             get
             {
-                if (_dpHdtQueue.Count == 0)
-                    return 0;
-                return _dpHdtQueue.Average();
+                lock (_lock)
+                {
+                    if (_dpHdtQueue.Count == 0)
+                        return 0;
+                    return _dpHdtQueue.Average();
+                }
             }
         }
 
@@ -251,9 +261,12 @@ namespace LanvaVan.Renteria.pX1000
         {
             get
             {
-                if (_dEdtQueue.Count == 0)
-                    return 0;
-                return _dEdtQueue.Average();
+                lock (_lock)
+                {
+                    if (_dEdtQueue.Count == 0)
+                        return 0;
+                    return _dEdtQueue.Average();
+                }
             }
         }
 
@@ -261,9 +274,12 @@ namespace LanvaVan.Renteria.pX1000
         {
             get
             {
-                if (_dTdtQueue.Count == 0)
-                    return 0;
-                return _dTdtQueue.Average();
+                lock (_lock)
+                {
+                    if (_dTdtQueue.Count == 0)
+                        return 0;
+                    return _dTdtQueue.Average();
+                }
             }
         }
         #endregion
