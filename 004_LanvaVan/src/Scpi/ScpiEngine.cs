@@ -53,9 +53,9 @@ namespace LanvaVan.Scpi
             ScpiCommand scpiCommand = new ScpiCommand();
             scpiCommand.Mnemonic = "*IDN?";
             scpiCommand.Execute(scpiCommunication);
-            // A reply containing "Time out" counts as not connected; any other reply counts as
-            // connected.
-            if(scpiCommand.ResponseParameters[0].Value.IndexOf("Time out")>-1)
+            // An empty reply or one containing "Time out" counts as not connected; any other
+            // reply counts as connected.
+            if(scpiCommand.ResponseParameters.Count == 0 || scpiCommand.ResponseParameters[0].Value.IndexOf("Time out")>-1)
             {
             	return false;
             }
