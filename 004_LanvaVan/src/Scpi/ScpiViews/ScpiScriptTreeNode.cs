@@ -64,8 +64,11 @@ namespace LanvaVan.Scpi.ScpiViews
 		private void ScpiCommands_ManageChildNoded( object sender, CollectionEventArgs e )
 		{
 			ManageChildNodes();
-			// Throws if the node has not been added to a TreeView yet.
-			TreeView.Refresh();
+			// Refreshes only once the node has been added to a TreeView.
+			if( TreeView != null )
+			{
+				TreeView.Refresh();
+			}
 		}
     }
 }
