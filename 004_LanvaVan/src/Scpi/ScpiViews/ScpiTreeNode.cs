@@ -86,8 +86,11 @@ namespace LanvaVan.Scpi.ScpiViews
 		{			
 			Console.WriteLine("ScpiCommands_RemoveComplete");
 			ManageChildNodes();
-			// Only removal refreshes the view; this fails when the node is not in a TreeView.
-			TreeView.Refresh();
+			// Only removal refreshes the view; a node that is not in a TreeView skips the refresh.
+			if( TreeView != null )
+			{
+				TreeView.Refresh();
+			}
 		}
 
 		private void ScpiCommands_Cleared(object sender, CollectionEventArgs e)
