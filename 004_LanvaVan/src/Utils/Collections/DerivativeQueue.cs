@@ -33,8 +33,8 @@ namespace LanvaVan.Utils.Collections
         public DerivativeQueue(System.Collections.Queue queue)
         {
             Derivative = new Queue<double>();
-            while (queue.Count > 0)
-                Enqueue(queue.Dequeue());
+            foreach (object item in queue.ToArray())
+                Enqueue(item);
         }
 
         /// <summary>
