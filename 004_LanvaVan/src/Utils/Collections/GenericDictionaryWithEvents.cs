@@ -229,7 +229,7 @@ namespace LanvaVan.Utils.Collections
 
 		protected override void OnSet(Object key, Object oldValue, Object newValue)
 		{
-			this.OnBeforeSet(new GenericDictionaryEventArgs<TKey, TValue>((TKey)key, (TValue)oldValue, (TValue)newValue));
+			this.OnBeforeSet(new GenericDictionaryEventArgs<TKey, TValue>((TKey)key, oldValue == null ? default(TValue) : (TValue)oldValue, (TValue)newValue));
 			base.OnSet(key, oldValue, newValue);
 
 
@@ -258,7 +258,7 @@ namespace LanvaVan.Utils.Collections
 		protected override void OnSetComplete(Object key, Object oldValue, Object newValue)
 		{
 			base.OnSetComplete(key, oldValue, newValue);
-			this.OnSetComplete(new GenericDictionaryEventArgs<TKey, TValue>((TKey)key, (TValue)oldValue, (TValue)newValue));
+			this.OnSetComplete(new GenericDictionaryEventArgs<TKey, TValue>((TKey)key, oldValue == null ? default(TValue) : (TValue)oldValue, (TValue)newValue));
 
 
 		}
