@@ -19,8 +19,8 @@ namespace LanvaVan.Utils.Collections
 		{}
 
 		/// <summary>
-		/// The parameterless constructor leaves MaximumCapacity at 0, so Add then overwrites slot 0
-		/// of an empty list and throws.
+		/// The parameterless constructor leaves MaximumCapacity at 0, so Add then never overwrites
+		/// and the list grows without limit.
 		/// </summary>
 		public GenericQueueList(int maximumCapacity)
 		{
@@ -44,7 +44,7 @@ namespace LanvaVan.Utils.Collections
 
 		public void Add(T value)
 		{
-			if(Count < MaximumCapacity)
+			if(MaximumCapacity == 0 || Count < MaximumCapacity)
 			{
 				_innerList.Add(value);
 				_endPosition++;
@@ -76,10 +76,9 @@ namespace LanvaVan.Utils.Collections
 				return default(T);
 			}
 
-			T returnValue = this[_startPosition];
-			// Removes by value, so the first equal element is removed, which may not be the one at
-			// the start position.
-			_innerList.Remove(returnValue);
+			T returnValue = _innerList[_startPosition];
+			// Removes the slot at the start position.
+			_innerList.RemoveAt(_startPosition);
 			
 			//move back indexes
 			_endPosition--;
@@ -88,12 +87,7 @@ namespace LanvaVan.Utils.Collections
 				_endPosition = _innerList.Count - 1;
 			}
 			
-			_startPosition--;
-			if (_startPosition < 0 && _innerList.Count > 0)
-			{
-				_startPosition = _innerList.Count - 1;
-			}
-			else
+			if (_startPosition >= _innerList.Count)
 			{
 				_startPosition = 0;
 			}
@@ -110,8 +104,8 @@ namespace LanvaVan.Utils.Collections
 
 			int currentEndIndex = _endPosition;
 			
-			T returnValue = this[_endPosition];
-			_innerList.Remove(returnValue);
+			T returnValue = _innerList[_endPosition];
+			_innerList.RemoveAt(_endPosition);
 
 			_endPosition--;
 			if (_endPosition < 0)
@@ -186,9 +180,13 @@ namespace LanvaVan.Utils.Collections
 
 		public int IndexOf(T value)
 		{
-			// Converts a slot number back to a logical index; a missing value gives -1 minus
-			// start, corrected by adding Count.
-			int returnValue = _innerList.IndexOf(value) - _startPosition;
+			// Converts a slot number back to a logical index; a missing value gives -1.
+			int returnValue = _innerList.IndexOf(value);
+			if(returnValue < 0)
+			{
+				return -1;
+			}
+			returnValue -= _startPosition;
 			if(returnValue<0)
 			{
 				returnValue += _innerList.Count;
@@ -356,8 +354,8 @@ namespace LanvaVan.Utils.Collections
 				return null;
 			}
 
-			object returnValue = this[startPosition];
-			base.Remove(returnValue);
+			object returnValue = base[startPosition];
+			base.RemoveAt(startPosition);
 			
 			//move back indexes
 			endPosition--;
@@ -366,12 +364,7 @@ namespace LanvaVan.Utils.Collections
 				endPosition = Count - 1;
 			}
 			
-			startPosition--;
-			if (startPosition < 0 && Count > 0)
-			{
-				startPosition = Count - 1;
-			}
-			else
+			if (startPosition >= Count)
 			{
 				startPosition = 0;
 			}
@@ -415,7 +408,10 @@ namespace LanvaVan.Utils.Collections
 		{
 			int indexValueRemoved = base.IndexOf(value);
 		
-			base.Remove(value);
+			if (indexValueRemoved >= 0)
+			{
+				base.RemoveAt(indexValueRemoved);
+			}
 		
 		
 			
@@ -459,7 +455,12 @@ namespace LanvaVan.Utils.Collections
 
 		public override int IndexOf(object value)
 		{
-			int returnValue = base.IndexOf(value) - startPosition;
+			int returnValue = base.IndexOf(value);
+			if(returnValue < 0)
+			{
+				return -1;
+			}
+			returnValue -= startPosition;
 			if(returnValue<0)
 			{
 				returnValue += Count;
@@ -727,7 +728,12 @@ namespace LanvaVan.Utils.Collections
 		}
 
 		public int IndexOf(object value){
-			int returnValue = Array.IndexOf(this.array, value) - startPosition;
+			int returnValue = Array.IndexOf(this.array, value);
+			if(returnValue < 0)
+			{
+				return -1;
+			}
+			returnValue -= startPosition;
 			if(returnValue<0)
 			{
 				returnValue += MaximumCapacity;
@@ -752,9 +758,8 @@ namespace LanvaVan.Utils.Collections
 			startPosition = 0;
 			endPosition = -1;
 			count=0;
-			// Clear swaps in a double array, so after it only values convertible to double can be
-			// stored.
-			array = new Double[MaximumCapacity];
+			// Clear swaps in a new array of the same capacity.
+			array = new object[MaximumCapacity];
 		}
 
 		public int Count
@@ -786,7 +791,7 @@ namespace LanvaVan.Utils.Collections
 
 		public void CopyTo(Array array, int start)
 		{
-			this.array.CopyTo(array, 0);
+			Array.Copy(this.array, 0, array, start, count);
 		}
 
 		public object SyncRoot
@@ -800,7 +805,7 @@ namespace LanvaVan.Utils.Collections
 		public Array GetArrayAsDoubles()
 		{
 			double[] returnArray = new double[Count];
-			array.CopyTo(returnArray, 0);
+			Array.Copy(array, returnArray, Count);
 			return returnArray;
 		}
 
