@@ -82,7 +82,7 @@ namespace LanvaVan.Utils.Collections.Tree {
         /// argument throws when ToString is called on it.
         /// </summary>
         public virtual Boolean Equals(ITreeNode node) {
-            return base.Equals(node) || node.ToString().Equals(ToString());
+            return base.Equals(node) || String.Equals(node.ToString(), ToString());
         }
 
         /// <summary>
