@@ -49,13 +49,12 @@ namespace LanvaVan.Utils.ComponentModel
                 int result= LanvaVan.Utils.EcoConvert.ConvertFromBinarystring(value as string);
                 // Convert.ToByte throws OverflowException when the parsed value lies outside 0 to
                 // 255, and Convert.ToInt16 when it lies outside -32768 to 32767.
-                if (context.PropertyDescriptor.PropertyType == typeof(byte))
+                if (context.PropertyDescriptor.PropertyType == typeof(byte) || context.PropertyDescriptor.PropertyType == typeof(byte?))
                     return Convert.ToByte(result);
-                if (context.PropertyDescriptor.PropertyType == typeof(short))
+                if (context.PropertyDescriptor.PropertyType == typeof(short) || context.PropertyDescriptor.PropertyType == typeof(short?))
                     return Convert.ToInt16(result);
 
-                // Any other property type gets the int as is, including byte? and short?, because
-                // they do not equal typeof(byte) or typeof(short).
+                // Any other property type gets the int as is.
                 return result;
 
             }
