@@ -367,10 +367,35 @@ namespace LanvaVan.Utils.ComponentModel
             if (dialog.ShowDialog() != DialogResult.OK)
                 return;
 
-            // The search covers all subfolders. EnumerateFiles throws if a folder cannot be read.
-            List<string> files = new List<string>(
-                  Directory.EnumerateFiles(dialog.SelectedPath, input.InputText,SearchOption.AllDirectories)
-                 );
+            // The search covers all subfolders. If a folder cannot be read, the error is shown and
+            // nothing is added.
+            List<string> files;
+            try
+            {
+                files = new List<string>(
+                      Directory.EnumerateFiles(dialog.SelectedPath, input.InputText,SearchOption.AllDirectories)
+                     );
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                MessageBox.Show(this, ex.Message, Text);
+                return;
+            }
+            catch (IOException ex)
+            {
+                MessageBox.Show(this, ex.Message, Text);
+                return;
+            }
+            catch (ArgumentException ex)
+            {
+                MessageBox.Show(this, ex.Message, Text);
+                return;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                MessageBox.Show(this, ex.Message, Text);
+                return;
+            }
 
             // The matches are shown for review first. Nothing is added unless the dialog returns
             // OK.
