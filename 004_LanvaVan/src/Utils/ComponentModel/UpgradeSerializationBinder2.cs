@@ -28,15 +28,19 @@ namespace LanvaVan.Utils.ComponentModel
 
       foreach (var source in _specialbinds.Keys)
       {
-        // Each occurrence of a key is replaced together with the text after it up to the next ']'.
-        // This covers a whole bracketed generic argument.
-        while (typeName.Contains(source))
+        // Each occurrence of a key is replaced together with the text after it up to the next ']'
+        // (or the end of the name). This covers a whole bracketed generic argument.
+        int indes = typeName.IndexOf(source, StringComparison.Ordinal);
+        while (indes >= 0)
         {
 
-          int indes = typeName.IndexOf(source);
           int end = typeName.IndexOfAny("]".ToCharArray(), indes);
-          string typereplace = typeName.Substring(indes, end - indes);
-          typeName = typeName.Replace(typereplace, _specialbinds[source]);
+          if (end < 0)
+          {
+            end = typeName.Length;
+          }
+          typeName = typeName.Substring(0, indes) + _specialbinds[source] + typeName.Substring(end);
+          indes = typeName.IndexOf(source, indes + _specialbinds[source].Length, StringComparison.Ordinal);
         }
 
         // An assembly name containing a key is replaced entirely by the mapped value.
