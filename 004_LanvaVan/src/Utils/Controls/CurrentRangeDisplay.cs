@@ -130,7 +130,7 @@ namespace LanvaVan.Utils.Controls
 			LedCheckBox led = new LedCheckBox()
 			                  	{
 			                  		Text = EcoConvert.ConvertToString<CurrentRange>(cr),
-			                  		AutoCheck = false,
+			                  		AutoCheck = AutoActivate,
 			                  		ActivatedColor = ActivatedColor,
 			                  		Tag = cr,
 			                  		TextAlign = TextAlign
