@@ -545,6 +545,7 @@ namespace LanvaVan.Utils.Controls
 			panelMinus.Height = height;
 
 			panel1.Height = this.Height;
+			panel1.Width = this.Width;
 			this.ResumeLayout();
 		}
 
