@@ -12,7 +12,7 @@ namespace LanvaVan.Utils.Controls
 	[ToolboxBitmap(typeof(DVMLed), "Icons.DVMLed.ico")]
 	public class DVMLed : Control
 	{
-		private Color _activatedColor;
+		private Color _activatedColor = Color.Red;
 		private bool _activated;
 
 		// Required designer variable.
@@ -152,6 +152,7 @@ namespace LanvaVan.Utils.Controls
 			// A new handle makes the see-through area pick up the parent content at the new
 			// position.
 			RecreateHandle();
+			base.OnMove(e);
 		}
 
 		protected override void Dispose(bool disposing)
