@@ -63,9 +63,11 @@ namespace LanvaVan.Utils.Controls.FileTreeView
     public void SetPath(string path)
     {
       _path = path;
-      // Each call adds another root node and keeps earlier ones. The whole directory tree is read
-      // at once, so a large folder is slow, and an unreadable or missing folder throws from here.
-      Nodes.Add(new FolderNode(new DirectoryInfo(_path)));
+      // Each call replaces the previous root node. The whole directory tree is read
+      // at once, so a large folder is slow, and an unreadable or missing chosen folder throws from here.
+      FolderNode root = new FolderNode(new DirectoryInfo(_path));
+      Nodes.Clear();
+      Nodes.Add(root);
     }
   }
 
@@ -88,7 +90,16 @@ namespace LanvaVan.Utils.Controls.FileTreeView
       }
       foreach (DirectoryInfo di in dir.GetDirectories())
       {
-        Nodes.Add(new FolderNode(di));
+        try
+        {
+          Nodes.Add(new FolderNode(di));
+        }
+        catch (System.UnauthorizedAccessException)
+        {
+        }
+        catch (DirectoryNotFoundException)
+        {
+        }
       }
     }
 
