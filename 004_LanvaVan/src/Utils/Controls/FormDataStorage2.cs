@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml.Serialization;
 using System.Linq.Expressions;
+using System.Collections.Generic;
 
 namespace LanvaVan.Utils.Controls
 {
@@ -283,8 +284,8 @@ namespace LanvaVan.Utils.Controls
         /// </summary>
         public static Control.ControlCollection GetControlsToPersist(Control control)
         {
-            // Owner is null, so adding to this collection does not give the controls a parent.
-            Control.ControlCollection controlCollection = new Control.ControlCollection(null);
+            // The collection only holds references, so adding to it does not give the controls a parent.
+            Control.ControlCollection controlCollection = new PersistControlCollection();
 
             if (control is IFormDataStorage2)
             {
@@ -308,6 +309,21 @@ namespace LanvaVan.Utils.Controls
 
             }
             return controlCollection;
+        }
+
+        private class PersistControlCollection : Control.ControlCollection
+        {
+            private readonly List<Control> _items = new List<Control>();
+
+            public PersistControlCollection() : base(new Control()) { }
+
+            public override void Add(Control value) { _items.Add(value); }
+
+            public override int Count { get { return _items.Count; } }
+
+            public override Control this[int index] { get { return _items[index]; } }
+
+            public override System.Collections.IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
         }
     }
 }
