@@ -197,8 +197,8 @@ namespace LanvaVan.Utils.Controls
 			// Each inner circle shrinks by 1 pixel per side, so a size of 15 gives circles of 15,
 			// 13 and 11 pixels.
 			Rectangle LedRect_1 = new Rectangle(LedX, LedY, _ledSize, _ledSize);
-			Rectangle LedRect_2 = new Rectangle(LedX+1, LedY+1, _ledSize-2, _ledSize-2);
-			Rectangle LedRect_3 = new Rectangle(LedX+2, LedY+2, _ledSize-4, _ledSize-4);
+			Rectangle LedRect_2 = new Rectangle(LedX+1, LedY+1, System.Math.Max(1, _ledSize-2), System.Math.Max(1, _ledSize-2));
+			Rectangle LedRect_3 = new Rectangle(LedX+2, LedY+2, System.Math.Max(1, _ledSize-4), System.Math.Max(1, _ledSize-4));
 
 			// The text starts 4 pixels to the right of the LED's width and uses the rest of the
 			// display rectangle.
