@@ -521,6 +521,9 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
       if (sequence != null)
       {
         sequence.TextChanged += ExecSequence_TextChanged;
+        sequence.Commands.Cleared += Commands_Cleared;
+        sequence.Commands.InsertComplete += Commands_InsertComplete;
+        sequence.Commands.RemoveComplete += Commands_RemoveComplete;
       }
       base.OnSubscribeToDataSourceEvents(dataSource);
     }
@@ -534,6 +537,9 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
       if (sequence != null)
       {
         sequence.TextChanged -= ExecSequence_TextChanged;
+        sequence.Commands.Cleared -= Commands_Cleared;
+        sequence.Commands.InsertComplete -= Commands_InsertComplete;
+        sequence.Commands.RemoveComplete -= Commands_RemoveComplete;
       }
       base.OnUnsubscribeToDataSourceEvents(dataSource);
     }
@@ -569,8 +575,18 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
     /// </summary>
     private void Commands_Cleared(object sender, CollectionEventArgs e)
     {
+      // A repeat changes its commands on the run's thread; the nodes change on the thread of
+      // the tree view.
+      TreeView treeView = TreeView;
+      if (treeView != null && treeView.InvokeRequired)
+      {
+        treeView.Invoke(new CollectionChangeEventhandler(Commands_Cleared), sender, e);
+        return;
+      }
       EcoTrace.TraceVerbose("SequenceTreeNode.Commands_Cleared", null, "Commands_Cleared");
+      // Rebuilt rather than emptied, so the parameter nodes stay.
       this.EcoTreeNodes.Clear();
+      OnDataSourceChanged(DataSource);
     }
 
     /// <summary>
@@ -578,15 +594,17 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
     /// </summary>
     private void Commands_InsertComplete(object sender, CollectionEventArgs e)
     {
-      EcoTrace.TraceVerbose("SequenceTreeNode.Commands_InsertComplete {0}", Text, "Commands_InsertComplete");
-      // The position in the command list is used as the node index. This assumes no parameter
-      // nodes precede the commands and no command was left without a node.
-      int index = ExecSequence.Commands.IndexOf((ICommand)e.Value);
-      EcoTreeNode node = CreateChildEcoTreeNode(e.Value, ShowParameters, AutoUpdate);
-      if (node != null)
+      TreeView treeView = TreeView;
+      if (treeView != null && treeView.InvokeRequired)
       {
-        EcoTreeNodes.Insert(index, node);
+        treeView.Invoke(new CollectionChangeEventhandler(Commands_InsertComplete), sender, e);
+        return;
       }
+      EcoTrace.TraceVerbose("SequenceTreeNode.Commands_InsertComplete {0}", Text, "Commands_InsertComplete");
+      // Rebuilt as a whole, because parameter nodes and commands without a node make the
+      // position in the command list differ from the node index.
+      EcoTreeNodes.Clear();
+      OnDataSourceChanged(DataSource);
     }
 
     /// <summary>
@@ -594,6 +612,12 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
     /// </summary>
     private void Commands_RemoveComplete(object sender, CollectionEventArgs e)
     {
+      TreeView treeView = TreeView;
+      if (treeView != null && treeView.InvokeRequired)
+      {
+        treeView.Invoke(new CollectionChangeEventhandler(Commands_RemoveComplete), sender, e);
+        return;
+      }
       EcoTrace.TraceVerbose("SequenceTreeNode.Commands_RemoveComplete", null, "Commands_RemoveComplete");
       EcoTreeNode node = FindTreeNodeWithDatasource(e.Value);
       if (node != null)
