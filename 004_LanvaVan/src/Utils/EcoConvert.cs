@@ -102,7 +102,7 @@ namespace LanvaVan.Utils
 
         /// <summary>
         /// Types not matched here go through Convert.ToInt32, so values outside the Int32 range
-        /// throw. Int64 values are also routed this way instead of to their own overload.
+        /// throw. Int64 values go to their own overload.
         /// </summary>
         public static string ConvertToBinarystring( object value )
         {
@@ -121,6 +121,10 @@ namespace LanvaVan.Utils
             if( value is byte )
             {
                 return ConvertToBinarystring( (byte) value );
+            }
+            if( value is Int64 )
+            {
+                return ConvertToBinarystring( (Int64) value );
             }
 
             return ConvertToBinarystring( Convert.ToInt32( value ) );
@@ -307,10 +311,10 @@ namespace LanvaVan.Utils
 
                 // Text inside an exclusion is skipped as a whole. A match of from wins only when
                 // it is at least as long as every exclusion starting at that point.
-                if( exclusions.Any( ex => text.ToLowerInvariant().StartsWith( ex ) && ( !text.StartsWith( from ) || ex.Length>from.Length ) ) )
+                if( exclusions.Any( ex => text.ToLowerInvariant().StartsWith( ex.ToLowerInvariant() ) && ( !text.StartsWith( from ) || ex.Length>from.Length ) ) )
                 {
                     var increment=
-                        exclusions.Where( ex => text.ToLowerInvariant().StartsWith( ex ) )
+                        exclusions.Where( ex => text.ToLowerInvariant().StartsWith( ex.ToLowerInvariant() ) )
                             .Select( ex => ex.Length ).Max( );
                     index += increment;
                 }
