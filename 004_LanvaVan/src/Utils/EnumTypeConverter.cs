@@ -252,12 +252,12 @@ namespace LanvaVan.Utils
           {
             if (attr is IRangeAttribute)
             {
-              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MinValue) > 0)
+              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MinValue) < 0)
               {
                 return false;
               }
               
-              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MaxValue) < 0)
+              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MaxValue) > 0)
               {
                 return false;
               }
@@ -270,12 +270,12 @@ namespace LanvaVan.Utils
           {
             if (attr is IRangeAttribute)
             {
-              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MinValue) > 0)
+              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MinValue) < 0)
               {
                 return false;
               }
 
-              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MaxValue) < 0)
+              if (comparer.Compare(value, (T)(attr as IRangeAttribute).MaxValue) > 0)
               {
                 return false;
               }
