@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LanvaVan.Maths.Commands.Generators;
 
@@ -39,7 +40,7 @@ namespace LanvaVan.Utils.General
                 "\"\"" + Environment.NewLine +
                 "\"\"" + Environment.NewLine +
                 "\"\"" + Environment.NewLine +
-                $"0,2,0,1,{frequencies.Min()},{frequencies.Max()}" + Environment.NewLine +
+                $"0,2,0,1,{frequencies.Min().ToString(CultureInfo.InvariantCulture)},{frequencies.Max().ToString(CultureInfo.InvariantCulture)}" + Environment.NewLine +
                 length + " " + Environment.NewLine +
                 "\"  Freq (Hz)    Ampl     Bias   Time(Sec)   Z'(a)    Z''(b)    GD   Err   Range\"";
 
