@@ -79,6 +79,11 @@ namespace LanvaVan.Utils.General
                             columns[i].Add(parts[i]);
                         }
                     }
+
+                    for (int i = parts.Count; i < columns.Count; i++)
+                    {
+                        columns[i].Add(string.Empty);
+                    }
                 }
             }
             catch (Exception ex)
