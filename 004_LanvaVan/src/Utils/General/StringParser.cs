@@ -137,8 +137,8 @@ namespace LanvaVan.Utils.General
                     int index = Convert.ToInt32(Convert.ToInt32(part.Substring(1, part.Length - 2)));
                     // A placeholder reads up to the next literal, or up to whitespace if it is
                     // last. Spaces in literals match any run of whitespace.
-                    string nextPart = parts.Count > 0 ? parts.Peek() : "\\s+";
-                    nextPart = Regex.Escape(nextPart).Replace(@"\ ", "\\s+");
+                    string nextPart = parts.Count > 0 ? parts.Peek() : "(?<=\\S)\\s+";
+                    nextPart = parts.Count > 0 ? Regex.Escape(nextPart).Replace(@"\ ", "\\s+") : nextPart;
                     values[index] = ReadUntilPart(ref input, nextPart);
                     numRead++;
                 }
