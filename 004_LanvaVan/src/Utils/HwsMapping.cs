@@ -29,7 +29,13 @@ namespace LanvaVan.Utils
     /// <param name="reader">The XmlReader stream from which the object is deserialized.</param>
     public void ReadXml(System.Xml.XmlReader reader)
     {
+      bool wasEmpty = reader.IsEmptyElement;
       reader.ReadStartElement();
+      if (wasEmpty)
+      {
+        return;
+      }
+
       // read all HWS mapping entries
       while (reader.IsStartElement("HwsMappingEntry"))
       {
