@@ -134,7 +134,7 @@ namespace LanvaVan.Utils
           {
             seg = Url.AbsolutePath + seg;
           }
-          retVal[segNr - 1] = Url.Scheme + "://" + Url.DnsSafeHost + seg;
+          retVal[segNr - 1] = Url.Scheme + "://" + Url.DnsSafeHost + (Url.IsDefaultPort ? "" : ":" + Url.Port) + seg;
           if (!retVal[segNr-1].EndsWith("/"))
             retVal[segNr - 1]+='/';
           try
