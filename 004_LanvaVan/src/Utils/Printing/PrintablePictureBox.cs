@@ -18,11 +18,11 @@ namespace LanvaVan.Utils.Printing
         {
             // Draws at the left margin and at the control's size, not the image's, with no scaling
             // to fit the page.
-            e.Graphics.DrawImageUnscaled(_pictureBox.Image,
-                                         e.MarginBounds.Left,
+            e.Graphics.DrawImageUnscaledAndClipped(_pictureBox.Image,
+                                         new System.Drawing.Rectangle(e.MarginBounds.Left,
                                          (int) yPosition,
                                          _pictureBox.Width,
-                                         _pictureBox.Height);
+                                         _pictureBox.Height));
         }
 
         protected override float OnGetHeight(object sender, System.Drawing.Graphics graphics, int width)
