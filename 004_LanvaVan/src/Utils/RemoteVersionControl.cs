@@ -266,6 +266,7 @@ namespace LanvaVan.Utils
             foreach (VersionData dat in subsequentVersions)
             {
               dat.SetNewMainRelease();
+              if (Count == this._newVersions.Length) Array.Resize(ref this._newVersions, Count + 1);
               this._newVersions[Count++] = dat;
               this._newRelCount++;
             }
@@ -298,6 +299,7 @@ namespace LanvaVan.Utils
               else
               {
                 currentVersionData.SetLevel(roleCounter);
+                if (Count == this._newVersions.Length) Array.Resize(ref this._newVersions, Count + 1);
                 this._newVersions[Count++] = currentVersionData;
               }
             }
