@@ -150,9 +150,12 @@ namespace LanvaVan.Utils.Sequencer
             var tableQueueIndex = NrOfRepeats - Repeat - 1;
             foreach (DataColumn dc in _table.Columns)
             {
-                // These values are copied as they are: enum columns are not converted and empty
-                // cells are not replaced.
-                CommandParameters13[dc.ColumnName].Value = _table.Rows[tableQueueIndex][dc];
+                // Enum columns are converted from their underlying type; empty cells are not
+                // replaced.
+                var value = _table.Rows[tableQueueIndex][dc];
+                if (dc.DataType.IsEnum) //For Enum columns, convert it from its underlying type
+                    value = Enum.ToObject(dc.DataType, value);
+                CommandParameters13[dc.ColumnName].Value = value;
             }
         }
 
