@@ -265,10 +265,11 @@ namespace LanvaVan.Utils.Sequencer
             // Setting Repeat raises Repeat_ValueChanged, which resets RepeatNumber to 0.
             this.Repeat = this.NrOfRepeats;
             
-            // The post-decrement means a count of 0 or less runs no passes. The loop also ends
+            // A count of 0 or less runs no passes. The loop also ends
             // once the step is finished, for example after an abort.
-            while (Repeat-- > 0 && !this.CommandState.IsFinished())
+            while (Repeat > 0 && !this.CommandState.IsFinished())
             {
+                Repeat--;
                 OnRepeatIterationStarting(new RepeatEventArgs(repeatCommand));
                 StartingIteration(repeatCommand);
                 OnStart(args, sequence, timed);

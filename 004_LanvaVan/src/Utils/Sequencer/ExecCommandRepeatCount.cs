@@ -112,8 +112,7 @@ namespace LanvaVan.Utils.Sequencer
 
         void Repeat_ValueChanged(object sender, ValueChangeEventArgs e)
         {
-            // Skips the -1 left after the loop's final decrement, so RepeatNumber stays at the
-            // last pass number.
+            // Skips a negative count, so RepeatNumber stays at the last pass number.
             if (this.Repeat >= 0)
             {
                 RepeatNumber = NrOfRepeats - Repeat;
