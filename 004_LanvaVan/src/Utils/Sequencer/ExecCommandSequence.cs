@@ -132,8 +132,6 @@ namespace LanvaVan.Utils.Sequencer
 
     protected override void OnStart(object[] args)
     {
-      base.OnStart(args);
-
       List<IExecCommand> sequenceToRun = new List<IExecCommand>();
       var processor = TheRenteria.FindInstance((this as ExtendedSequence)?.Instrument)?.Connection?.Ast.ProcessorType ?? ProcessorType.USB_IF030;
       BuildSequence(new List<ICommand>(Commands), sequenceToRun);
