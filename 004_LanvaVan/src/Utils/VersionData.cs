@@ -211,9 +211,17 @@ namespace LanvaVan.Utils
         return false;
       }
 
-      if (this.Notes != null && this.Notes.Equals(par.Notes) == false)
+      if (this.Notes != null && this.Notes.Length != par.Notes.Length)
       {
         return false;
+      }
+
+      for (int i = 0; this.Notes != null && i < this.Notes.Length; i++)
+      {
+        if (this.Notes[i] != par.Notes[i])
+        {
+          return false;
+        }
       }
 
       return true;
