@@ -197,7 +197,14 @@ namespace BRILATO
             {
                 Task<BrilatoThermoControllerHardwareSetup> task = BrilatoThermoControllerHardwareSetup.Load(filePath);
                 // Blocks the calling pool thread until the setup has loaded.
-                task.Wait();
+                try
+                {
+                    task.Wait();
+                }
+                catch (AggregateException)
+                {
+                    // The task status is checked below and a failure is logged there.
+                }
 
                 if (task.Status == TaskStatus.RanToCompletion)
                 {
