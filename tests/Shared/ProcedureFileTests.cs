@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
+using LanvaVan.Utils.Sequencer;
 using Xunit;
 
 namespace Tests.Shared
@@ -30,6 +31,27 @@ namespace Tests.Shared
                 var loadedCv = loaded.ExecCommand.Commands.OfType<FHCyclicVoltammetry2>().Single();
                 Assert.Equal(0.75, loadedCv.CommandParameters13["Upper vertex"].ValueAsDouble);
                 Assert.Equal(cv.CommandParameters13["Scanrate"].ValueAsDouble, loadedCv.CommandParameters13["Scanrate"].ValueAsDouble);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void ACellSwitchMadeWithoutAnInterfaceIsSavedAndLoadedBack()
+        {
+            ProcedureDescription procedure = DefaultSequences.GetStandardProcedureDescription(DefaultSequences.SupportedSequences.CyclicVoltammetry);
+            // As made while no instrument is set up: the step has no interface.
+            var switchCell = CommandModel.CollectCommands<FHSwitchCell>(procedure.ExecCommand, null, null).First();
+            switchCell.HEI = null;
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nox");
+            try
+            {
+                ProcedureDescription.UnsafeLoader.Save(procedure, fileName);
+                ProcedureDescription loaded = ProcedureDescription.Load(fileName, true, o => throw new ApplicationException("No converter available"));
+
+                Assert.Equal(switchCell.CellState, CommandModel.CollectCommands<FHSwitchCell>(loaded.ExecCommand, null, null).First().CellState);
             }
             finally
             {
