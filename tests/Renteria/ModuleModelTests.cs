@@ -151,5 +151,20 @@ namespace Tests.Renteria
             Assert.Equal(3, sent.Count);
             Assert.Equal(new byte[] { 2, 2 }, sent.OfType<GetSetValueDioByte>().Select(v => v.ValueT));
         }
+
+        [Fact]
+        public void TheHighSpeedAdcEditorKeepsTheGainOfTheSettingsItLoads()
+        {
+            // Gain 2.5 on the internal input first, then gain 10 on the external one: switching
+            // the input unchecks the 2.5 button, which the external input does not allow.
+            using (var editor = new HighSpeedAdcSettingsEditor())
+            {
+                editor.HighSpeedAdcSettings = new HAdc750Settings { Adc750ChannelAdc1 = Adc750.ADC750Channel1.E_GainQuarter, Adc750GainAdc1 = Adc750.ADC750Gain.Gain_10 };
+                editor.HighSpeedAdcSettings = new HAdc750Settings { Adc750ChannelAdc1 = Adc750.ADC750Channel1.V_Ext1, Adc750GainAdc1 = Adc750.ADC750Gain.Gain_10 };
+
+                Assert.Equal(GainChannelSelector.Channel1SelectUser.External, editor.GainChannel1Selector.UserChannel);
+                Assert.Equal(GainChannelSelector.GainSelectUser.Gain10, editor.GainChannel1Selector.UserGain);
+            }
+        }
     }
 }
