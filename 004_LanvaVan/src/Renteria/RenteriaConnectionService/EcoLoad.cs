@@ -213,12 +213,12 @@ namespace LanvaVan.Renteria.RenteriaConnectionService
             {
                 ushort bufferSize = 0x1000;
                 var buffer = new byte[bufferSize];
-                for (ushort i = 0; i < image.Length; i += bufferSize)
+                for (int i = 0; i < image.Length; i += bufferSize)
                 {
                     int length = i + bufferSize < image.Length ? bufferSize : image.Length - i;
                     // Each chunk is read back and compared byte by byte; the first mismatch throws
                     // with its position, so nothing later is loaded into RAM.
-                    device.ControlIn(0xC0, 0xA9, i, 0x0000, buffer, length);
+                    device.ControlIn(0xC0, 0xA9, (ushort)i, 0x0000, buffer, length);
                     for (int j = 0; j < length; j++)
                     {
                         if (buffer[j] != image[i + j])
