@@ -166,5 +166,30 @@ namespace Tests.Renteria
                 Assert.Equal(GainChannelSelector.GainSelectUser.Gain10, editor.GainChannel1Selector.UserGain);
             }
         }
+
+        [Fact]
+        public void AnInstrumentOfASetupWithoutMainModuleIsDisposedWithoutError()
+        {
+            var setup = new RenteriaModules();
+            setup.AddModule(Module("DAC164", ModuleRole.Dac, true));
+            LanvaVan.Renteria.Instrument instrument = RenteriaFactory.CreateInstrument(setup);
+
+            Assert.Null(instrument.ElectrochemicalInterface);
+            instrument.Dispose();
+        }
+
+        [Fact]
+        public void TheTotalNumberOfLevelsMultipliesTheRepeatsOfEveryOuterContainer()
+        {
+            var inner = new LanvaVan.Renteria.Levels.LevelsContainer { Repeats = 4 };
+            inner.Commands.Add(new LanvaVan.Renteria.Levels.LevelShort());
+            var middle = new LanvaVan.Renteria.Levels.LevelsContainer { Repeats = 3 };
+            middle.Commands.Add(inner);
+            var root = new LanvaVan.Renteria.Levels.LevelsContainer { Repeats = 2 };
+            root.Commands.Add(middle);
+
+            // The one level runs 2 x 3 x 4 times.
+            Assert.Equal(24, root.GetTotalNrOfLevels());
+        }
     }
 }
