@@ -52,6 +52,23 @@ namespace Tests.Renteria
         }
     
         [Fact]
+        public void TheFirmwareUploadSettingsKeepTheRequiredVersionThroughASaveAndLoad()
+        {
+            var settings = FirmwareUploadSettings.CreateFirmwareUploadSettings(true, "AST", new Version(1, 2, 3), true);
+            string fileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                settings.Save(fileName);
+
+                Assert.Equal(new Version(1, 2, 3), FirmwareUploadSettings.Load<FirmwareUploadSettings>(fileName).RequiredVersion);
+            }
+            finally
+            {
+                System.IO.File.Delete(fileName);
+            }
+        }
+
+        [Fact]
         public void TheMainWindowListsTheInstrumentsOfItsConnectionServiceAndConnectsTheOneChosen()
         {
             Environment.SetEnvironmentVariable("RENTERIA_STANDIN", "2");
