@@ -233,7 +233,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                 var dcCurr = sample.ToDouble();
                 // The AC value is divided by the sine effective-value factor and added to the DC
                 // value with the same sign, giving a rough peak magnitude.
-                var converted = Math.Abs(dcCurr + Math.Sign(dcCurr) * Math.Abs(acCurrent[i] / SignalGenerator.EffectiveValueFactor_Sine));
+                var converted = Math.Abs(dcCurr + (dcCurr < 0 ? -1 : 1) * Math.Abs(acCurrent[i] / SignalGenerator.EffectiveValueFactor_Sine));
                 // Here the trigger is scaled by each sample's own range multiplier, not applied to
                 // a normalized value.
                 if (converted >= UnderloadTrigger * CurrentRangeConverter.ConvertToMultiplier(baseCurrent[i].CurrentRange))
