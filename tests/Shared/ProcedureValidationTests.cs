@@ -84,5 +84,15 @@ namespace Tests.Shared
                 sdkInstrument.Disconnect();
             }
         }
+
+        [Fact]
+        public void APotentialPastTheReachRelativeToTheReferencePotentialIsFixedToTheReach()
+        {
+            HEI hei = TheRenteria.DefaultInstance.GetInstrument().ElectrochemicalInterface;
+            var calculator = new SetpointCalculator(hei, Mode.Potentiostatic, hei.CurrentRange, false) { ReferencePotential = -1 };
+            double reach = calculator.Fix(1000);
+
+            Assert.Equal(reach, calculator.Fix(reach + 0.5), 6);
+        }
     }
 }
