@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LanvaVan.Scpi;
+using LanvaVan.Scpi.ScpiViews;
 using LanvaVan.Utils;
 using LanvaVan.Utils.Collections;
 using Xunit;
@@ -98,6 +99,26 @@ namespace Tests.Utils
         {
             Assert.True(ScpiEngine.IsConnected(new ScriptedInstrument { Reply = "maker,model" }));
             Assert.False(ScpiEngine.IsConnected(new ScriptedInstrument { Reply = "Time out" }));
+        }
+
+        [Fact]
+        public void AnInstrumentThatGivesNoReplyIsNotConnected()
+        {
+            Assert.False(ScpiEngine.IsConnected(new ScriptedInstrument()));
+        }
+
+        [Fact]
+        public void ACommandRemovedUnderATreeNodeOutsideAViewDropsItsChildNode()
+        {
+            var measure = Command("MEAS");
+            var voltage = Command("VOLT?");
+            var node = new ScpiTreeNode(measure, true);
+            measure.ScpiCommands.Add(voltage);
+            Assert.Equal(1, node.Nodes.Count);
+
+            measure.ScpiCommands.Remove(voltage);
+
+            Assert.Equal(0, node.Nodes.Count);
         }
     }
 }
