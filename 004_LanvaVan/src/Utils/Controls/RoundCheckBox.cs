@@ -88,6 +88,7 @@ namespace LanvaVan.Utils.Controls
 		{
 			// Recreating the handle on every move makes the control repaint at its new position.
 			this.RecreateHandle();
+			base.OnMove(e);
 		}
 
 		protected override void OnResize(EventArgs e)
