@@ -323,7 +323,7 @@ namespace LanvaVan.Utils.Collections
 		
 		public override int Add(object value)
 		{
-			if(Count < MaximumCapacity)
+			if(MaximumCapacity == 0 || Count < MaximumCapacity)
 			{
 				base.Add(value);
 				endPosition++;
@@ -382,8 +382,8 @@ namespace LanvaVan.Utils.Collections
 
 			int currentEndIndex = endPosition;
 			
-			object returnValue = this[endPosition];
-			base.Remove(returnValue);
+			object returnValue = base[endPosition];
+			base.RemoveAt(endPosition);
 
 			endPosition--;
 			if (endPosition < 0)
