@@ -301,5 +301,21 @@ namespace Tests.Graphics
                 }
             }
         }
+
+        [Fact]
+        public void AFullRealTimeSeriesGivesUpItsNewestAndOldestPointsInOrder()
+        {
+            // The real-time data sets keep their last points in a DataArrayRT of fixed size.
+            var series = new DataArrayRT(3);
+            foreach (double v in new double[] { 1, 2, 3, 4, 5 })
+                series.AddPoint(v);
+            Assert.Equal(new double[] { 3, 4, 5 }, series.Values);
+
+            Assert.Equal(5, series.DequeueNewest());
+            Assert.Equal(new double[] { 3, 4 }, series.Values);
+            Assert.Equal(3, series.Dequeue());
+            Assert.Equal(new double[] { 4 }, series.Values);
+            Assert.Equal(-1, series.Values.IndexOf(9));
+        }
     }
 }
