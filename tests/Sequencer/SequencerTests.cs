@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Threading;
+using LanvaVan.Maths.Commands.Generators;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Utils.Sequencer.Simulation;
 using Xunit;
@@ -94,6 +95,24 @@ namespace Tests.Sequencer
 
             Assert.DoesNotContain(good.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error);
             Assert.Contains(bad.ResultInfoList, r => r.Level == ResultInfo.ResultLevel.Error && r.Source == foreachCommand);
+        }
+
+        [Fact]
+        public void AForeachCountsItsPassesAndHandsItsChildrenTheEnumValuesOfItsRows()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Delimiter", typeof(DelimiterType));
+            table.Rows.Add(DelimiterType.Tab);
+            table.Rows.Add(DelimiterType.Colon);
+            var foreachCommand = new ExecCommandMultiParamForeach { Table = table };
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].LinkTo(foreachCommand.CommandParameters13["Delimiter"]);
+            foreachCommand.Commands.Add(write);
+            var sequence = new ExecCommandSequence("procedure");
+            sequence.Commands.Add(foreachCommand);
+
+            Assert.Equal("TabColon", Run(sequence));
+            Assert.Equal(2, foreachCommand.RepeatNumber);
         }
 
         [Fact]
