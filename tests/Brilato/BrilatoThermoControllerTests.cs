@@ -77,6 +77,19 @@ namespace Tests.Brilato
         }
 
         [Fact]
+        public async Task FindDevices_FindsControllerWhoseSetupFileDoesNotLoad()
+        {
+            using (new ControllerOnSerialPort(1, 10))
+            {
+                File.WriteAllText(Path.Combine(BrilatoDeviceManager.GetAllUsersApplicationDataHardwareSetupFolder(), "BRILATO." + Serial + ".xml"), "no setup");
+
+                await BrilatoDeviceManager.Instance.Refresh();
+
+                Assert.NotNull(BrilatoDeviceManager.GetThermoControllerFromSerial(Serial));
+            }
+        }
+
+        [Fact]
         public async Task GetTemperature_ReadsTheControllersTemperature()
         {
             using (new ControllerOnSerialPort(1, 10))
