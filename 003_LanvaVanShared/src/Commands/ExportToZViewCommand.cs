@@ -162,7 +162,7 @@ namespace LanvaVan.Shared.Commands
                          @"""""" + Environment.NewLine +
                          @"""""" + Environment.NewLine +
                          @"""""" + Environment.NewLine +
-                         string.Format("0,2,0,1,{0},{1}", Frequency.OfType<double>().Min(), Frequency.OfType<double>().Max()) + Environment.NewLine +
+                         string.Format(System.Globalization.CultureInfo.InvariantCulture, "0,2,0,1,{0},{1}", Frequency.OfType<double>().Min(), Frequency.OfType<double>().Max()) + Environment.NewLine +
                          numFrequencies +
                          Environment.NewLine +
                          @"""  Freq (Hz)    Ampl     Bias   Time(Sec)   Z'(a)    Z''(b)    GD   Err   Range""";
