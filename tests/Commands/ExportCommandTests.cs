@@ -148,6 +148,31 @@ namespace Tests.Commands
         }
 
         [Fact]
+        public void ExportToZViewWritesTheFrequencyRangeWithADecimalPointUnderADecimalCommaCulture()
+        {
+            var real = Generator(0.5, 2.5, 100, 1);
+            var imaginary = Generator(0.5, 2.5, 0, -2);
+            var export = Catalogue.Create<ExportToZViewCommand>("ExportToZViewCommand");
+            export.Foldername = _folder;
+            export.Filename = "fra.z";
+            Link(export, "Frequency", real, "ResultX");
+            Link(export, "H_Real", real, "ResultY");
+            Link(export, "H_Imaginary", imaginary, "ResultY");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                Run(real, imaginary, export);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Equal("0,2,0,1,0.5,2.5", File.ReadAllLines(Path.Combine(_folder, "fra.z"))[8]);
+        }
+
+        [Fact]
         public void ValidationFlagsAnExportIntoAFolderThatDoesNotExist()
         {
             // Both exports name a file in a folder that is not there; the file name alone has no
