@@ -104,20 +104,9 @@ namespace LanvaVan.Renteria
 				SetEmbeddedTimePropertyHandle(HTimeProperty);
 			}
 
-			// ADC164 segments are linked to the already existing embedded sampler rather than
-			// getting their own embedded object. CalcOnly segments get no embedded object at all.
-			// Every other segment is created and then added to the embedded sampler.
 			foreach(ISampleSegment sampleSegment in SampleSegments)
 			{
-				if(sampleSegment is SampleSegmentAdc164)
-				{
-					((SampleSegmentAdc164)sampleSegment).ConnectWithEmbObject(EEISampler);
-				}
-				else if( !(sampleSegment is SampleSegmentCalcOnly) )
-				{
-					((SampleSegmentBase)sampleSegment).CreateOrAddRefEmbObject(true, fcl);
-					EEISampler.AddSampleSegment(((SampleSegmentBase)sampleSegment).EObjectBase as EmbObjectBase);
-				}
+				ConnectSampleSegment(sampleSegment, fcl);
 			}
 
 			// The derivative list is only built when at least one derivative property exists.
@@ -393,27 +382,36 @@ namespace LanvaVan.Renteria
 		/// </summary>
 		private void SampleSegments_InsertComplete(object sender, CollectionEventArgs e)
 		{
-			SampleSegmentAdc164 segment = e.Value as SampleSegmentAdc164;
 			if(IsConnected == false)
 				return;
-			if(segment != null)
-				segment.ConnectWithEmbObject(EEISampler);
-			else if( !(e.Value is SampleSegmentCalcOnly) )
-			{
-				((SampleSegmentBase)e.Value).CreateOrAddRefEmbObject(true, EEISampler.FunctionCallLayer);
-				EEISampler.AddSampleSegment(((SampleSegmentBase)e.Value).EObjectBase as EmbObjectBase);
-			}
+			ConnectSampleSegment((ISampleSegment)e.Value, EEISampler.FunctionCallLayer);
 		}
 
 		private void SampleSegments_RemoveComplete(object sender, CollectionEventArgs e)
 		{
-			SampleSegmentAdc164 segment = e.Value as SampleSegmentAdc164;
 			if(IsConnected == false)
 				return;
-			if(segment != null)
-				segment.ReleaseConnection();
-			else if( !(e.Value is SampleSegmentCalcOnly) )
+			// CalcOnly segments were never connected, as in ReleaseSubComponents.
+			if( !(e.Value is SampleSegmentCalcOnly) )
 				((HObjectBase)e.Value).ReleaseConnection();
+		}
+
+		/// <summary>
+		/// ADC164 segments are linked to the already existing embedded sampler rather than
+		/// getting their own embedded object. CalcOnly segments get no embedded object at all.
+		/// Every other segment is created and then added to the embedded sampler.
+		/// </summary>
+		private void ConnectSampleSegment(ISampleSegment sampleSegment, FunctionCallLayer fcl)
+		{
+			if(sampleSegment is SampleSegmentAdc164)
+			{
+				((SampleSegmentAdc164)sampleSegment).ConnectWithEmbObject(EEISampler);
+			}
+			else if( !(sampleSegment is SampleSegmentCalcOnly) )
+			{
+				((SampleSegmentBase)sampleSegment).CreateOrAddRefEmbObject(true, fcl);
+				EEISampler.AddSampleSegment(((SampleSegmentBase)sampleSegment).EObjectBase as EmbObjectBase);
+			}
 		}
 		
 		/// <summary>

@@ -293,11 +293,11 @@ namespace LanvaVan.Renteria
 			return builder.ToString();
 		}
 
-		private void CheckNumberOfItems()
+		private void CheckNumberOfItems(int sampleTechnique)
 		{
 			// Gain switching allows at most 6 items. The check runs after an insert, so the
 			// seventh item is already in the collection when this throws.
-			if (Items.Count > 6  &&  _sampleTechnique == (int) Renteria.SampleTechnique.GainSwitching)
+			if (Items.Count > 6  &&  sampleTechnique == (int) Renteria.SampleTechnique.GainSwitching)
 			{
 				throw new ApkException("Too many segment items (max = 6) for GainSwitching");
 			}
@@ -306,7 +306,7 @@ namespace LanvaVan.Renteria
 		// Event handler when an item is added (refresh time!)
 		private void SegmentItems_InsertComplete(object sender, CollectionEventArgs e)
 		{
-			CheckNumberOfItems();
+			CheckNumberOfItems(_sampleTechnique);
 			if (IsConnected)
 			{
 				AddSampleSegmentItem(e.Value as HSampleSegmentItem);
@@ -404,10 +404,7 @@ namespace LanvaVan.Renteria
 			{
 				// The item limit is checked against the new technique, before the new
 				// value is written.
-				if (Items.Count > 6  &&  value == Renteria.SampleTechnique.GainSwitching)
-				{
-					throw new ApkException("Too many segment items (max = 6) for GainSwitching");
-				}
+				CheckNumberOfItems((int) value);
 				_sampleTechnique = (int) value;
 				if (IsConnected)
 				{

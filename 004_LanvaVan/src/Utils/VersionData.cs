@@ -2,6 +2,7 @@ namespace LanvaVan.Utils
 {
   using System;
   using System.IO;
+  using System.Linq;
   using System.Xml.Serialization;
   using System.ComponentModel;
 
@@ -211,17 +212,9 @@ namespace LanvaVan.Utils
         return false;
       }
 
-      if (this.Notes != null && this.Notes.Length != par.Notes.Length)
+      if (this.Notes != null && this.Notes.SequenceEqual(par.Notes) == false)
       {
         return false;
-      }
-
-      for (int i = 0; this.Notes != null && i < this.Notes.Length; i++)
-      {
-        if (this.Notes[i] != par.Notes[i])
-        {
-          return false;
-        }
       }
 
       return true;

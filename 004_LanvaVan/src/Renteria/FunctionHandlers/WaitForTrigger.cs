@@ -387,6 +387,19 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
 		#region helpers
 		/// <summary>
+		/// True when the mask is a bit pattern of '0' and '1' with a leading zero, which is not
+		/// read as a decimal byte.
+		/// </summary>
+		internal bool MaskIsBitPattern
+		{
+			get
+			{
+				string mask = this.Mask;
+				return mask != null && mask.Length > 1 && mask[0] == '0' && mask.Trim('0', '1').Length == 0;
+			}
+		}
+
+		/// <summary>
 		/// Method that checks is the current value contains the mask or not
 		/// </summary>
 		/// <param name="value">The current value</param>
@@ -395,10 +408,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		{
             byte input;
             // A mask that parses as a decimal byte is compared to the whole value, for example "5"
-            // matches only 00000101, unless it is a bit pattern of '0' and '1' with a leading zero.
-            string mask = this.Mask;
-            bool bitPattern = mask != null && mask.Length > 1 && mask[0] == '0' && mask.Trim('0', '1').Length == 0;
-            if (!bitPattern && byte.TryParse(mask, out input))
+            // matches only 00000101, unless it is a bit pattern.
+            if (!MaskIsBitPattern && byte.TryParse(this.Mask, out input))
             {
                 return (input == value);
             }

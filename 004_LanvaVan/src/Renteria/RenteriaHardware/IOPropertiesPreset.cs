@@ -22,12 +22,20 @@ namespace LanvaVan.Renteria.RenteriaHardware
             }
             else
             {
-                return LoadPresets(fileName);
+                return LoadPresets(fileName, new List<IOProperties>());
             }
 			
 		}
 
 		public static List<IOProperties> LoadPresetsUser()
+		{
+			return LoadPresetsUser(new List<IOProperties>());
+		}
+
+        /// <summary>
+        /// A missing file gives an empty list; a file that cannot be read gives onFailure.
+        /// </summary>
+		private static List<IOProperties> LoadPresetsUser(List<IOProperties> onFailure)
 		{
             String fileName = Path.Combine(EcoEnvironment.GetAllUsersApplicationDataHardwareSetupFolder(), "ExternalUserPresets.xml");
             if (!File.Exists(fileName))
@@ -36,31 +44,15 @@ namespace LanvaVan.Renteria.RenteriaHardware
             }
             else
             {
-                return LoadPresets(fileName);
+                return LoadPresets(fileName, onFailure);
             }
 		}
 
-        private static List<IOProperties> LoadPresetsUserForChange()
-        {
-            String fileName = Path.Combine(EcoEnvironment.GetAllUsersApplicationDataHardwareSetupFolder(), "ExternalUserPresets.xml");
-            if (!File.Exists(fileName))
-                return new List<IOProperties>();
-            try
-            {
-                return XmlSerialize.Load<List<IOProperties>>(fileName);
-            }
-            catch (Exception e)
-            {
-                EcoTrace.TraceError("Loading external presets {0} -> {1}", fileName, e);
-                return null;
-            }
-        }
-
         /// <summary>
-        /// Any read or parse failure is logged and gives an empty list, so a corrupt file looks the
-        /// same as no presets.
+        /// Any read or parse failure is logged and gives onFailure; with an empty list a corrupt
+        /// file looks the same as no presets.
         /// </summary>
-        private static List<IOProperties> LoadPresets(String fileName)
+        private static List<IOProperties> LoadPresets(String fileName, List<IOProperties> onFailure)
         {
             try
             {
@@ -69,7 +61,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
             catch (Exception e)
             {
                 EcoTrace.TraceError("Loading external presets {0} -> {1}", fileName, e);
-                return new List<IOProperties>();
+                return onFailure;
             }
         }
 
@@ -105,7 +97,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
 		{
 			// The list is reloaded from disk on every change, so presets changed elsewhere in the
 			// meantime are kept.
-			List<IOProperties> presets = LoadPresetsUserForChange();
+			List<IOProperties> presets = LoadPresetsUser(null);
 			if (presets == null)
 				return;
 
@@ -123,7 +115,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
 
 		public static void DeleteUserPreset(IOProperties preset)
 		{
-			List<IOProperties> presets = LoadPresetsUserForChange();
+			List<IOProperties> presets = LoadPresetsUser(null);
 			if (presets == null)
 				return;
 

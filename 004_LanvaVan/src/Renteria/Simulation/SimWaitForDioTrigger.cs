@@ -57,9 +57,7 @@ namespace LanvaVan.Renteria.Simulation
 				byte mask;
 				// A mask that parses as a byte is checked by value, unless it is a bit pattern of '0'
 				// and '1' with a leading zero; anything else is only checked for length.
-				string maskText = this.WaitForDioTrigger.Mask;
-				bool bitPattern = maskText != null && maskText.Length > 1 && maskText[0] == '0' && maskText.Trim('0', '1').Length == 0;
-				if (!bitPattern && Byte.TryParse(maskText, out mask))
+				if (!this.WaitForDioTrigger.MaskIsBitPattern && Byte.TryParse(this.WaitForDioTrigger.Mask, out mask))
 				{
 					// Port C halves and the HDioSystat module take half a byte, so values above
 					// 127 are rejected.

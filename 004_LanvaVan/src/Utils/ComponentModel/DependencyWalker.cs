@@ -376,22 +376,7 @@ namespace LanvaVan.Utils.ComponentModel
                       Directory.EnumerateFiles(dialog.SelectedPath, input.InputText,SearchOption.AllDirectories)
                      );
             }
-            catch (UnauthorizedAccessException ex)
-            {
-                MessageBox.Show(this, ex.Message, Text);
-                return;
-            }
-            catch (IOException ex)
-            {
-                MessageBox.Show(this, ex.Message, Text);
-                return;
-            }
-            catch (ArgumentException ex)
-            {
-                MessageBox.Show(this, ex.Message, Text);
-                return;
-            }
-            catch (System.Security.SecurityException ex)
+            catch (Exception ex) when (ex is UnauthorizedAccessException || ex is IOException || ex is ArgumentException || ex is System.Security.SecurityException)
             {
                 MessageBox.Show(this, ex.Message, Text);
                 return;

@@ -594,17 +594,10 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
     /// </summary>
     private void Commands_InsertComplete(object sender, CollectionEventArgs e)
     {
-      TreeView treeView = TreeView;
-      if (treeView != null && treeView.InvokeRequired)
-      {
-        treeView.Invoke(new CollectionChangeEventhandler(Commands_InsertComplete), sender, e);
-        return;
-      }
       EcoTrace.TraceVerbose("SequenceTreeNode.Commands_InsertComplete {0}", Text, "Commands_InsertComplete");
-      // Rebuilt as a whole, because parameter nodes and commands without a node make the
-      // position in the command list differ from the node index.
-      EcoTreeNodes.Clear();
-      OnDataSourceChanged(DataSource);
+      // Rebuilt as a whole, as on a clear, because parameter nodes and commands without a node
+      // make the position in the command list differ from the node index.
+      Commands_Cleared(sender, e);
     }
 
     /// <summary>
