@@ -122,19 +122,7 @@ namespace Tests.Commands
         public void ExportToZViewWritesTheImpedanceInZViewLayout()
         {
             // Frequencies 10..50 Hz, Z' = 100 + 1·f, Z'' = -2·f.
-            var real = Generator(10, 50, 100, 1);
-            var imaginary = Generator(10, 50, 0, -2);
-            var export = Catalogue.Create<ExportToZViewCommand>("ExportToZViewCommand");
-            export.Foldername = _folder;
-            export.Filename = "fra.z";
-            Link(export, "Frequency", real, "ResultX");
-            Link(export, "H_Real", real, "ResultY");
-            Link(export, "H_Imaginary", imaginary, "ResultY");
-
-            Run(real, imaginary, export);
-
-            Assert.Empty(export.ResultInfo);
-            var lines = File.ReadAllLines(Path.Combine(_folder, "fra.z"));
+            var lines = ExportToZView(10, 50);
             Assert.Equal("\"Z60W Data File: Version 1.1\"", lines[0]);
             Assert.Equal("0,2,0,1,10,50", lines[8]);
             Assert.Equal("5", lines[9]);
@@ -150,26 +138,34 @@ namespace Tests.Commands
         [Fact]
         public void ExportToZViewWritesTheFrequencyRangeWithADecimalPointUnderADecimalCommaCulture()
         {
-            var real = Generator(0.5, 2.5, 100, 1);
-            var imaginary = Generator(0.5, 2.5, 0, -2);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+            try
+            {
+                Assert.Equal("0,2,0,1,0.5,2.5", ExportToZView(0.5, 2.5)[8]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>Exports Z' = 100 + 1·f and Z'' = -2·f at five frequencies from..to into fra.z and gives its lines.</summary>
+        private string[] ExportToZView(double from, double to)
+        {
+            var real = Generator(from, to, 100, 1);
+            var imaginary = Generator(from, to, 0, -2);
             var export = Catalogue.Create<ExportToZViewCommand>("ExportToZViewCommand");
             export.Foldername = _folder;
             export.Filename = "fra.z";
             Link(export, "Frequency", real, "ResultX");
             Link(export, "H_Real", real, "ResultY");
             Link(export, "H_Imaginary", imaginary, "ResultY");
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
-            try
-            {
-                Run(real, imaginary, export);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
 
-            Assert.Equal("0,2,0,1,0.5,2.5", File.ReadAllLines(Path.Combine(_folder, "fra.z"))[8]);
+            Run(real, imaginary, export);
+
+            Assert.Empty(export.ResultInfo);
+            return File.ReadAllLines(Path.Combine(_folder, "fra.z"));
         }
 
         [Fact]
