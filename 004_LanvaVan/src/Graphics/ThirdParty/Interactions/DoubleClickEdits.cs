@@ -23,7 +23,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 		/// <summary>
 		/// Index into _nplot.Axes of the axis being edited; -1 means none.
 		/// </summary>
-		private int _axisCount = -1;
+		private int _axisIndex = -1;
 		private Dataset _dataset;
 
 		/// <summary>
@@ -37,9 +37,9 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 			if (!_nplot.RightMouseMenuEnable)
 				return;
 			List<object> innerObjects = _nplot.InnerPlotSurface.HitTest(new System.Drawing.Point(e.X, e.Y));
-			int option = 1;
-			string text1 = string.Empty;
-			string text2 = string.Empty;
+			int lineCount = 1;
+			string text = string.Empty;
+			string subTitle = string.Empty;
 			foreach (object item in innerObjects)
 			{
 				if(item is LegendBase)
@@ -55,39 +55,39 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 				if (item is Axis)
 				{
 					Axis axis = (Axis)item;
-					text1 = axis.Label;
+					text = axis.Label;
 					_item = item;
 					// InnerAxes[2] is the Z axis in 3D. In 2D it is the second X axis, which maps
 					// to Axes[2] only when more than two axes exist.
-					_axisCount = -1;
+					_axisIndex = -1;
 					if (axis == ((NPlotSurface)_nplot).InnerAxes[0])
 					{
-						_axisCount = 0;
+						_axisIndex = 0;
 					}
 					else if (axis == ((NPlotSurface)_nplot).InnerAxes[1])
 					{
-						_axisCount = 1;
+						_axisIndex = 1;
 					}
 					else if (axis == ((NPlotSurface)_nplot).InnerAxes[2])
 					{
 						// 3D-Plot: Z-Axis
 						if (_nplot is NPlot3DPlot)
 						{
-							_axisCount = 2;
+							_axisIndex = 2;
 						}
 						// 2D-Plot: 2nd X-Axis
 						else
 						{
-							_axisCount = 1;
+							_axisIndex = 1;
 							if (_nplot.Axes.Length > 2)
 							{
-								_axisCount = 2;
+								_axisIndex = 2;
 							}
 						}
 					}
 					// An enabled axis keeps scanning so that a title or text item found later can
 					// take over _item; a disabled axis aborts the edit.
-					if (_axisCount != -1 && _nplot.Axes[_axisCount].Enabled)
+					if (_axisIndex != -1 && _nplot.Axes[_axisIndex].Enabled)
 					{
 						continue;
 					}
@@ -96,9 +96,9 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 				if (item is TitleBase)
 				{
 					_item = item;
-					text1 = _nplot.Title;
-					text2 = _nplot.SubTitle;
-					option = 2;
+					text = _nplot.Title;
+					subTitle = _nplot.SubTitle;
+					lineCount = 2;
 				}
 				else if (item is TextItem || item is ArrowTextItem)
 				{
@@ -109,7 +109,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 						return;
 					}
 					_item = item;
-					text1 = ((Drawable)item).Text;
+					text = ((Drawable)item).Text;
 					break;
 				}
 			}
@@ -145,13 +145,13 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 						}		
 					}
 				}
-				if(option == 2)
+				if(lineCount == 2)
 				{
-					ShowControl2Lines(text1, text2);
+					ShowControl2Lines(text, subTitle);
 				}
 				else
 				{
-					ShowControl(text1);
+					ShowControl(text);
 				}
 			}
 		}
@@ -198,9 +198,9 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 					}
 					else if (_item is Axis)
 					{
-						if (_axisCount != -1)
+						if (_axisIndex != -1)
 						{
-							_nplot.Axes[_axisCount].Label = _control.Text;
+							_nplot.Axes[_axisIndex].Label = _control.Text;
 						}
 					}
 					else if (_item is ArrowTextItem || _item is TextItem)
@@ -259,7 +259,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 		/// <summary>
 		/// Two-line editor used for the title and subtitle.
 		/// </summary>
-		protected void ShowControl2Lines(string text1, string text2)
+		protected void ShowControl2Lines(string title, string subTitle)
 		{
 			if(_selectionInitiated)
 			{
@@ -270,8 +270,8 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 			control.Location = new Point(ps.PlotAreaBoundingBoxCache.Left + _controlPadding, ps.PlotAreaBoundingBoxCache.Top + _controlPadding);
 			control.KeyUp += new KeyEventHandler(control_EditText2KeyUp);
 			control.LabelText = Resource.StringEditTitle + ":";
-			control.Text1 = text1;
-			control.Text2 = text2;
+			control.Text1 = title;
+			control.Text2 = subTitle;
 			_nplot.Controls.Add( control );
 			_control = control;
 			_selectionInitiated = true;
@@ -310,7 +310,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
 			if (_nplot != null)
 			{
 				_item = null;
-				_axisCount = -1;
+				_axisIndex = -1;
 				_dataset = null;
 				_nplot.Controls.Remove(_control);
 				_control.KeyUp -= new KeyEventHandler(control_EditTextKeyUp);
