@@ -813,9 +813,9 @@ namespace LanvaVan.Maths
             // Reversed bounds are swapped, so (4, 2) averages the same three elements as (2, 4).
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             var res = 0.0;
             for (var k = startPosition; k <= endPosition; k++)
@@ -886,9 +886,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             var res = 0.0;
             for (var k = startPosition; k <= endPosition; k++)
@@ -904,15 +904,15 @@ namespace LanvaVan.Maths
         public static double Variance(IList inArray)
         {
             double sigma = 0;
-            double dum;
+            double deviation;
             double meanvalue = Mean(inArray);
             for (var i = 0; i < inArray.Count; i++)
             {
-                dum = Convert.ToDouble(inArray[i]) - meanvalue;
+                deviation = Convert.ToDouble(inArray[i]) - meanvalue;
                 // Running mean of the squared deviations: after element i, sigma holds the mean of
                 // the first i+1 squares, so the result divides by n, not n-1. For 1 and 3 the mean
                 // is 2, both squares are 1, and sigma stays 1.
-                sigma += (dum * dum - sigma) / ((double)i + 1);
+                sigma += (deviation * deviation - sigma) / ((double)i + 1);
             }
             return sigma;
         }
@@ -922,14 +922,14 @@ namespace LanvaVan.Maths
         public static double Variance(IList<double> inArray)
         {
             double sigma = 0;
-            double dum;
+            double deviation;
             double meanvalue = Mean(inArray);
             for (var i = 0; i < inArray.Count; i++)
             {
-                dum = inArray[i] - meanvalue;
+                deviation = inArray[i] - meanvalue;
                 // Same running update as the object overload; the result is the population
                 // variance, and an empty list gives 0.
-                sigma += (dum * dum - sigma) / ((double)i + 1);
+                sigma += (deviation * deviation - sigma) / ((double)i + 1);
             }
             return sigma;
         }
@@ -1331,9 +1331,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double min = Double.MaxValue;
             // If no element in the range is below Double.MaxValue, for example all NaN,
@@ -1379,9 +1379,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double min = Double.MaxValue;
             var minIndex = startPosition;
@@ -1423,9 +1423,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double max = Double.MinValue;
             var maxIndex = startPosition;
@@ -1469,9 +1469,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double max = Double.MinValue;
             var maxIndex = startPosition;
@@ -1513,9 +1513,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double min = Double.MaxValue;
             // Ranking uses absolute values, so -2 and 2 tie and firstOccur decides between them.
@@ -1525,10 +1525,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(Convert.ToDouble(inArray[k]));
-                    if (dum < min)
+                    var absValue = Math.Abs(Convert.ToDouble(inArray[k]));
+                    if (absValue < min)
                     {
-                        min = dum;
+                        min = absValue;
                         minIndex = k;
                     }
                 }
@@ -1537,10 +1537,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(Convert.ToDouble(inArray[k]));
-                    if (dum <= min)
+                    var absValue = Math.Abs(Convert.ToDouble(inArray[k]));
+                    if (absValue <= min)
                     {
-                        min = dum;
+                        min = absValue;
                         minIndex = k;
                     }
                 }
@@ -1560,9 +1560,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double max = Double.MinValue;
             // Any absolute value beats the start, so only NaN elements are passed over. An all-NaN
@@ -1573,10 +1573,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(Convert.ToDouble(inArray[k]));
-                    if (dum > max)
+                    var absValue = Math.Abs(Convert.ToDouble(inArray[k]));
+                    if (absValue > max)
                     {
-                        max = dum;
+                        max = absValue;
                         maxIndex = k;
                     }
                 }
@@ -1585,10 +1585,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(Convert.ToDouble(inArray[k]));
-                    if (dum >= max)
+                    var absValue = Math.Abs(Convert.ToDouble(inArray[k]));
+                    if (absValue >= max)
                     {
-                        max = dum;
+                        max = absValue;
                         maxIndex = k;
                     }
                 }
@@ -1608,9 +1608,9 @@ namespace LanvaVan.Maths
             }
             if (startPosition > endPosition)
             {
-                var dummy = startPosition;
+                var oldStart = startPosition;
                 startPosition = endPosition;
-                endPosition = dummy;
+                endPosition = oldStart;
             }
             double max = Double.MinValue;
             var maxIndex = startPosition;
@@ -1619,10 +1619,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(inArray[k]);
-                    if (dum > max)
+                    var absValue = Math.Abs(inArray[k]);
+                    if (absValue > max)
                     {
-                        max = dum;
+                        max = absValue;
                         maxIndex = k;
                     }
                 }
@@ -1631,10 +1631,10 @@ namespace LanvaVan.Maths
             {
                 for (var k = startPosition; k <= endPosition; k++)
                 {
-                    var dum = Math.Abs(inArray[k]);
-                    if (dum >= max)
+                    var absValue = Math.Abs(inArray[k]);
+                    if (absValue >= max)
                     {
-                        max = dum;
+                        max = absValue;
                         maxIndex = k;
                     }
                 }
