@@ -24,7 +24,7 @@ namespace LanvaVan.Maths.Parser
         protected Dictionary<string, double> Constants { get; set; }
         #region Values
         /// <summary>
-        /// Holds the replacement map of the current Parse2 call, so GetValueArrayFromHashTable can
+        /// Holds the replacement map of the current ParseWithValues call, so GetValueArrayFromHashTable can
         /// resolve variable leaves while the tree is being evaluated.
         /// </summary>
         protected Dictionary<string, object> Values { get; set; }
@@ -396,10 +396,10 @@ namespace LanvaVan.Maths.Parser
         /// </summary>
         private string getOperator(string exp, int index)
         {
-            var tmp = exp.Substring(index).ToLowerInvariant();
+            var lowerRest = exp.Substring(index).ToLowerInvariant();
 
             string op = Operators.Keys
-                     .Where(key => tmp.StartsWith(key)) // remove non matching keys
+                     .Where(key => lowerRest.StartsWith(key)) // remove non matching keys
                      .OrderBy(key => key.Length)        // sort matches by length
                      .LastOrDefault();                  // take the longest
 
@@ -409,11 +409,11 @@ namespace LanvaVan.Maths.Parser
 
                 // return only if unary
                 if (@operator.IsUnary) return op;
-                else if (op.Length < tmp.Length)
+                else if (op.Length < lowerRest.Length)
                 {
                     // check next char '('
 
-                    if (tmp[op.Length] == '(') return op;
+                    if (lowerRest[op.Length] == '(') return op;
                 }
             }
 
@@ -428,7 +428,7 @@ namespace LanvaVan.Maths.Parser
             Node node = null;
             left = right = _operator = string.Empty;
 
-            int tmp = 0;
+            int closingIndex = 0;
             int index = 0;
             int n = exp.Length;
 
@@ -436,10 +436,10 @@ namespace LanvaVan.Maths.Parser
 
             if (exp[0] == '(')
             {
-                tmp = Match(exp, 0);
+                closingIndex = Match(exp, 0);
                 // Outer parentheses are stripped only when the one at index 0 closes at the last
                 // character. "(a)+(b)" keeps its parentheses.
-                if (tmp == n - 1) return ParseRecursive(exp.Substring(1, tmp - 1));
+                if (closingIndex == n - 1) return ParseRecursive(exp.Substring(1, closingIndex - 1));
             }
 
             if (IsVariable(exp)) return new Node(exp);
@@ -550,9 +550,9 @@ namespace LanvaVan.Maths.Parser
             {
                 if (exp[index] == '(')
                 {
-                    int tmp = Match(exp, index);
-                    sb.Append(exp.Substring(index, tmp + 1 - index));
-                    index = tmp + 1;
+                    int closingIndex = Match(exp, index);
+                    sb.Append(exp.Substring(index, closingIndex + 1 - index));
+                    index = closingIndex + 1;
                     continue;
                 }
 
@@ -580,10 +580,10 @@ namespace LanvaVan.Maths.Parser
         /// </summary>
         private string backTrack(string str)
         {
-            var tmp = str.ToLowerInvariant();
+            var lowerText = str.ToLowerInvariant();
 
             var op = Operators.Keys
-            .Where(key => tmp.EndsWith(key))
+            .Where(key => lowerText.EndsWith(key))
             .OrderBy(key => key.Length)
             .LastOrDefault();
 
@@ -702,7 +702,7 @@ namespace LanvaVan.Maths.Parser
                     }
                 }
             }
-            return Parse2(expr, replacements);
+            return ParseWithValues(expr, replacements);
         }
 
         public Dictionary<string, double> ConstantValues(string expression)
@@ -961,7 +961,7 @@ namespace LanvaVan.Maths.Parser
             }
         }
 
-        private double[] Parse2(string expression, Dictionary<string, object> values)
+        private double[] ParseWithValues(string expression, Dictionary<string, object> values)
         {
             if (String.IsNullOrEmpty(expression)) throw new ParseException(LanvaVan.Properties.Resource.EmptyExpression);
             // A null map is replaced by an empty one and parsing runs again through Parse.
