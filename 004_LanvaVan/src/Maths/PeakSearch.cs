@@ -212,15 +212,15 @@ namespace LanvaVan.Maths
                                       double crosspointSearchEps)
         {
             int i = 0;
-            int iStart;
-            int iEndignPoint;
+            int iHigh;
+            int iLow;
 
-            iStart = Math.Max(iBegin, iEnd);
-            iEndignPoint = Math.Min(iBegin, iEnd);
-            i = iEndignPoint;
+            iHigh = Math.Max(iBegin, iEnd);
+            iLow = Math.Min(iBegin, iEnd);
+            i = iLow;
             // The upper index is exclusive. A candidate right of the anchor is not tested, and for
             // one left of it the anchor is not tested; both lie on the line anyway.
-            while (i < iStart)
+            while (i < iHigh)
             {
                 double yValue = lpYData[i];
                 double xValue = lpXData[i];

@@ -44,14 +44,14 @@ namespace LanvaVan.Maths
             // slopeA = e, slopeB = 1 gives p2 = 1.
             parameters[2] = Math.Log(slopeA / slopeB);
             parameters[2] /= pointA.X - pointB.X;
-            double temp = Math.Exp(parameters[2] * pointA.X);
-            double temp2 = Math.Exp(parameters[2] * pointB.X);
+            double expA = Math.Exp(parameters[2] * pointA.X);
+            double expB = Math.Exp(parameters[2] * pointB.X);
             // With p2 known, p1 is the only value that makes the curve rise by yA - yB between the
             // two x values. In the example above, p1 = (yA - yB) / (e - 1).
-            parameters[1] = (pointA.Y - pointB.Y) / (temp - temp2);
+            parameters[1] = (pointA.Y - pointB.Y) / (expA - expB);
             // The offset is the average of what each point still needs after the exponential term,
             // so the curve passes through both points exactly.
-            parameters[0] = (pointA.Y + pointB.Y - parameters[1] * (temp + temp2)) / 2.0;
+            parameters[0] = (pointA.Y + pointB.Y - parameters[1] * (expA + expB)) / 2.0;
 
             return parameters;
         }
@@ -64,11 +64,11 @@ namespace LanvaVan.Maths
         public static Polynomial<double> LinearRegression(XYPosition pointA, XYPosition pointB)
         {
             double[] parameters = new double[] { double.NaN, double.NaN };
-            double temp = pointB.X - pointA.X;
+            double deltaX = pointB.X - pointA.X;
 
-            if (temp != 0)
+            if (deltaX != 0)
             {
-                parameters[1] = (pointB.Y - pointA.Y) / temp;
+                parameters[1] = (pointB.Y - pointA.Y) / deltaX;
                 parameters[0] = pointA.Y - parameters[1] * pointA.X;
             }
 

@@ -32,9 +32,9 @@ namespace LanvaVan.Maths.CurveFitting
             {
                 // Half of the chord where the circle crosses y = 0. For example, r = 5 and cy = 3
                 // give 4, so with cx = 10, Rs = 6 and Rp = 8. If |cy| > r the square root is NaN.
-                var halb = Math.Sqrt(circle.Radius * circle.Radius - circle.CenterY * circle.CenterY);
-                _Rs = circle.CenterX - halb;
-                _Rp = circle.CenterX + halb - _Rs;
+                var halfChord = Math.Sqrt(circle.Radius * circle.Radius - circle.CenterY * circle.CenterY);
+                _Rs = circle.CenterX - halfChord;
+                _Rp = circle.CenterX + halfChord - _Rs;
                 // The depression angle of the centre, in degrees, is mapped to n. For example, 0
                 // degrees gives n = 1 and -45 degrees gives n = 0.5.
                 var atan = Math.Atan(circle.CenterY / (circle.CenterX - _Rs)) * 360 / 2 / Math.PI;

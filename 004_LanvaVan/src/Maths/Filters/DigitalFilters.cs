@@ -37,18 +37,18 @@ namespace LanvaVan.Maths.Filters
             // below is not evaluated there.
             coeff[halforder].Re = normalizedCutoff;
 
-			int urcount = 0;
-			int orcount = halforder;
-            // urcount walks from the left end and orcount is its distance from the centre; each
-            // value is mirrored to index halforder + orcount. With halforder 2, indices 0 and 4
+			int leftIndex = 0;
+			int distance = halforder;
+            // leftIndex walks from the left end and distance is how far it lies from the centre; each
+            // value is mirrored to index halforder + distance. With halforder 2, indices 0 and 4
             // share distance 2, and indices 1 and 3 share distance 1.
-            while (urcount < halforder)
+            while (leftIndex < halforder)
             {
-				double temp_j = orcount * Math.PI;
-                coeff[urcount].Re = Math.Sin(temp_j * normalizedCutoff) / temp_j;
-                coeff[orcount + halforder] = coeff[urcount];
-				urcount++;
-				orcount--;
+				double temp_j = distance * Math.PI;
+                coeff[leftIndex].Re = Math.Sin(temp_j * normalizedCutoff) / temp_j;
+                coeff[distance + halforder] = coeff[leftIndex];
+				leftIndex++;
+				distance--;
             }
 			
             return new FilterCoefficients(coeff);
@@ -69,15 +69,15 @@ namespace LanvaVan.Maths.Filters
             // side taps.
             coeff[halforder].Re = 1.0 - normalizedCutoff;
 
-			int urcount = 0;
-			int orcount = halforder;
-			while (urcount < halforder)
+			int leftIndex = 0;
+			int distance = halforder;
+			while (leftIndex < halforder)
 			{
-				double temp_j = orcount * Math.PI;
-				coeff[urcount].Re = -Math.Sin(temp_j * normalizedCutoff) / temp_j;
-				coeff[orcount + halforder] = coeff[urcount];
-				urcount++;
-				orcount--;
+				double temp_j = distance * Math.PI;
+				coeff[leftIndex].Re = -Math.Sin(temp_j * normalizedCutoff) / temp_j;
+				coeff[distance + halforder] = coeff[leftIndex];
+				leftIndex++;
+				distance--;
 			}
 
 			return new FilterCoefficients(coeff);
@@ -99,18 +99,18 @@ namespace LanvaVan.Maths.Filters
             // The band pass is the difference of two low passes at the upper and lower cutoffs.
             coeff[halforder].Re = normalizedCutoffHigh - normalizedCutoffLow;
 
-			int urcount = 0;
-			int orcount = halforder;
-			while (urcount < halforder)
+			int leftIndex = 0;
+			int distance = halforder;
+			while (leftIndex < halforder)
 			{
-				double temp_j = orcount * Math.PI;
+				double temp_j = distance * Math.PI;
 
-				coeff[urcount].Re =
+				coeff[leftIndex].Re =
 					(Math.Sin(temp_j * normalizedCutoffHigh) - Math.Sin(temp_j * normalizedCutoffLow)) / temp_j;
 
-				coeff[orcount + halforder] = coeff[urcount];
-				urcount++;
-				orcount--;
+				coeff[distance + halforder] = coeff[leftIndex];
+				leftIndex++;
+				distance--;
 			}
 
 			return new FilterCoefficients(coeff);
@@ -133,18 +133,18 @@ namespace LanvaVan.Maths.Filters
             // The band stop is a unit impulse minus the band pass.
             coeff[halforder].Re = 1.0 - (normalizedCutoffHigh - normalizedCutoffLow);
 
-			int urcount = 0;
-			int orcount = halforder;
-			while (urcount < halforder)
+			int leftIndex = 0;
+			int distance = halforder;
+			while (leftIndex < halforder)
 			{
-				double temp_j = orcount * Math.PI;
+				double temp_j = distance * Math.PI;
 
-				coeff[urcount].Re =
+				coeff[leftIndex].Re =
 					(Math.Sin(temp_j * normalizedCutoffLow) - Math.Sin(temp_j * normalizedCutoffHigh)) / temp_j;
 
-				coeff[orcount + halforder] = coeff[urcount];
-				urcount++;
-				orcount--;
+				coeff[distance + halforder] = coeff[leftIndex];
+				leftIndex++;
+				distance--;
 			}
 
 			return new FilterCoefficients(coeff);

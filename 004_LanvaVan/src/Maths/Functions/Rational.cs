@@ -324,14 +324,14 @@ namespace LanvaVan.Maths.Functions
                 return 1;
 
             int iPower = Math.Abs(power);
-            Rational<Tin> temp = new Rational<Tin>(rational);
+            Rational<Tin> product = new Rational<Tin>(rational);
             for (int i = 2; i <= iPower; i++)
-                temp *= rational;
+                product *= rational;
 
             if (power < 0)
-                return 1/temp;
+                return 1/product;
 
-            return temp;
+            return product;
         }
 
         /// <summary>

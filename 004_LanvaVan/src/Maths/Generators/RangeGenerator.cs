@@ -137,11 +137,11 @@ namespace LanvaVan.Maths.Generators
                     double floor = Math.Floor(Math.Abs(nrOfValues * c));
                     double stepsPerDecade = floor / c;
                     double s = Math.Pow(10, 1.0 / stepsPerDecade);
-                    int num = Convert.ToInt32(floor) + 1;
+                    int valueCount = Convert.ToInt32(floor) + 1;
                     List<double> elements = new List<double>();
                     // The count of values comes from floor + 1, not from nrOfValues, so the array
                     // is replaced.
-                    while (num-- > 0)
+                    while (valueCount-- > 0)
                     {
                         elements.Add(first);
                         first /= s;
