@@ -486,22 +486,22 @@ namespace LanvaVan.Graphics
 
         protected GenericCollection<Color> MakeDefaultColorCollection()
         {
-            GenericCollection<Color> temp = new GenericCollection<Color>();
-            temp.Add(Color.Blue);
-            temp.Add(Color.DarkCyan);
-            temp.Add(Color.Chocolate);
-            temp.Add(Color.DarkTurquoise);
-            temp.Add(Color.Brown);
-            temp.Add(Color.DeepPink);
-            temp.Add(Color.Green);
-            temp.Add(Color.DarkGoldenrod);
-            temp.Add(Color.BlueViolet);
-            temp.Add(Color.MidnightBlue);
-            temp.Add(Color.ForestGreen);
-            temp.Add(Color.DarkSalmon);
-            temp.Add(Color.DarkOrange);
-            temp.Add(Color.Black);
-            return temp;
+            GenericCollection<Color> colors = new GenericCollection<Color>();
+            colors.Add(Color.Blue);
+            colors.Add(Color.DarkCyan);
+            colors.Add(Color.Chocolate);
+            colors.Add(Color.DarkTurquoise);
+            colors.Add(Color.Brown);
+            colors.Add(Color.DeepPink);
+            colors.Add(Color.Green);
+            colors.Add(Color.DarkGoldenrod);
+            colors.Add(Color.BlueViolet);
+            colors.Add(Color.MidnightBlue);
+            colors.Add(Color.ForestGreen);
+            colors.Add(Color.DarkSalmon);
+            colors.Add(Color.DarkOrange);
+            colors.Add(Color.Black);
+            return colors;
         }
         private void InitializeComponentCode()
         {

@@ -320,7 +320,7 @@ namespace LanvaVan.Graphics.ContextMenus
     /// </summary>
     protected void menuSaveImage_Click(object sender, EventArgs e)
     {
-      var of = new SaveFileDialog();
+      var saveDialog = new SaveFileDialog();
       string filter = null;
       filter += "Bitmap (BMP) (*.bmp)|*.bmp";
       filter += "|Graphics Interchange Format (GIF) (*.gif)|*.gif";
@@ -330,13 +330,13 @@ namespace LanvaVan.Graphics.ContextMenus
       filter += "|Windows Meta File (WMF) (*.wmf)|*.wmf";
       filter += "|" + Resource.StringSaveImageFileAllFiles + " (*.*)|*.*";
 
-      of.Filter = filter;
-      of.FilterIndex = 4;
-      of.RestoreDirectory = true;
+      saveDialog.Filter = filter;
+      saveDialog.FilterIndex = 4;
+      saveDialog.RestoreDirectory = true;
 
-      if (of.ShowDialog() == DialogResult.OK)
+      if (saveDialog.ShowDialog() == DialogResult.OK)
       {
-        SaveChartAs(of.FileName);
+        SaveChartAs(saveDialog.FileName);
       }
     }
 
@@ -398,7 +398,7 @@ namespace LanvaVan.Graphics.ContextMenus
             return;
           }
 
-          var of = new SaveFileDialog();
+          var saveDialog = new SaveFileDialog();
           string filter = null;
           filter += "Bitmap (BMP) (*.bmp)|*.bmp";
           filter += "|Graphics Interchange Format (GIF) (*.gif)|*.gif";
@@ -408,13 +408,13 @@ namespace LanvaVan.Graphics.ContextMenus
           filter += "|Windows Meta File (WMF) (*.wmf)|*.wmf";
           filter += "|" + Resource.StringSaveImageFileAllFiles + " (*.*)|*.*";
 
-          of.Filter = filter;
-          of.FilterIndex = 4;
-          of.RestoreDirectory = true;
+          saveDialog.Filter = filter;
+          saveDialog.FilterIndex = 4;
+          saveDialog.RestoreDirectory = true;
 
-          if (of.ShowDialog() == DialogResult.OK)
+          if (saveDialog.ShowDialog() == DialogResult.OK)
           {
-            SaveChartAs(of.FileName, _customWidth, _customHeight);
+            SaveChartAs(saveDialog.FileName, _customWidth, _customHeight);
           }
           // The editor is removed whether the dialog was confirmed or cancelled. The parsed size
           // has already been stored and is kept for the next time the editor opens.

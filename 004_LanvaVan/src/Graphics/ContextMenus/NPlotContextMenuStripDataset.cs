@@ -416,20 +416,20 @@ namespace LanvaVan.Graphics.ContextMenus
                     int value = -1;
                     try
                     {
-                        int local = Convert.ToInt32(control.Text);
+                        int parsed = Convert.ToInt32(control.Text);
                         // An out-of-range value is replaced in the box and nothing is applied. The
                         // user must press Enter again to accept the corrected value.
-                        if (local < 1)
+                        if (parsed < 1)
                         {
                             control.Text = "1";
                             return;
                         }
-                        if (local > int.MaxValue)
+                        if (parsed > int.MaxValue)
                         {
                             control.Text = int.MaxValue.ToString();
                             return;
                         }
-                        value = local;
+                        value = parsed;
                     }
                     catch
                     {
@@ -607,18 +607,18 @@ namespace LanvaVan.Graphics.ContextMenus
                     int value = -1;
                     try
                     {
-                        int local = Convert.ToInt32(control.Text);
-                        if (local < 0)
+                        int parsed = Convert.ToInt32(control.Text);
+                        if (parsed < 0)
                         {
                             control.Text = "0";
                             return;
                         }
-                        if (local > 16)
+                        if (parsed > 16)
                         {
                             control.Text = "16";
                             return;
                         }
-                        value = local;
+                        value = parsed;
                     }
                     catch
                     {
@@ -658,18 +658,18 @@ namespace LanvaVan.Graphics.ContextMenus
                     int value = -1;
                     try
                     {
-                        int local = Convert.ToInt32(control.Text);
-                        if (local < 0)
+                        int parsed = Convert.ToInt32(control.Text);
+                        if (parsed < 0)
                         {
                             control.Text = "0";
                             return;
                         }
-                        if (local > 10)
+                        if (parsed > 10)
                         {
                             control.Text = "10";
                             return;
                         }
-                        value = local;
+                        value = parsed;
                     }
                     catch
                     {

@@ -27,13 +27,13 @@ namespace LanvaVan.Graphics.ContextMenus
 
             ImageList imageList = AddIconImageList();
 
-            var howto = new ToolStripMenuItem
+            var headerMenu = new ToolStripMenuItem
                             {
                                 Text = Properties.Resource.Legend,
                                 Enabled = false
                             };
 
-            Items.Add(howto);
+            Items.Add(headerMenu);
 
             Items.Add(new ToolStripSeparator());
 

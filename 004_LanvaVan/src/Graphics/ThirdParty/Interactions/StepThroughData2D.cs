@@ -500,7 +500,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
         /// </summary>
         public override void Reset()
         {
-            bool forceRefesh = false;
+            bool forceRefresh = false;
             _drawable = null;
             _index = -1;
             _datasetIndex = -1;
@@ -510,12 +510,12 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                 {
                     if (ds.DrawableItemsAdditional.Clear(TagName))
                     {
-                        forceRefesh = true;
+                        forceRefresh = true;
                     }
                 }
             }
             base.Reset();
-            if (forceRefesh)
+            if (forceRefresh)
             {
                 _plot.Refresh(false);
             }
