@@ -253,8 +253,7 @@ namespace LanvaVan.Graphics
         {
             get
             {
-                IEcoAxis[] coll = _axes;
-                return coll;
+                return _axes;
             }
         }
 

@@ -124,8 +124,7 @@ namespace LanvaVan.Maths
 
             IOfflineFilter filter = new OfflineConvolution(new FilterCoefficients(gx, negx, negateBackwardValue));
 
-            List<double> result = filter.ProcessSamples(valList);
-            return result;
+            return filter.ProcessSamples(valList);
         }
 
         public static List<double> Differentiate(IList<double> valList, int order, int nrOfPoints, double h)
@@ -136,8 +135,7 @@ namespace LanvaVan.Maths
 
             IOfflineFilter filter = new OfflineConvolution(new FilterCoefficients(gx, negx, negateBackwardValue));
 
-            List<double> result = filter.ProcessSamples(valList);
-            return result;
+            return filter.ProcessSamples(valList);
         }
 
         public static double[] Differentiate(double[] y, double[] x, int order)

@@ -17,8 +17,7 @@ namespace LanvaVan.Maths.CurveFitting
 
         public override List<double> ValidArguments(List<double> xValues, bool includeNaN)
         {
-            var validArguments = xValues;
-            return validArguments;
+            return xValues;
         }
 
         public override void DetermineFunction()

@@ -41,8 +41,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
         {
             // ControlPaint.DrawReversibleLine works in screen coordinates, so the plot area is
             // converted to them.
-            Rectangle r = ctr.RectangleToScreen(new Rectangle(ps.PlotAreaBoundingBoxCache.X, ps.PlotAreaBoundingBoxCache.Y, (int)ps.PlotAreaBoundingBoxCache.Width, (int)ps.PlotAreaBoundingBoxCache.Height));
-            return r;
+            return ctr.RectangleToScreen(new Rectangle(ps.PlotAreaBoundingBoxCache.X, ps.PlotAreaBoundingBoxCache.Y, ps.PlotAreaBoundingBoxCache.Width, ps.PlotAreaBoundingBoxCache.Height));
         }
     }
 }

@@ -103,7 +103,7 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
         private void DrawReversibleLine(Point start, Point end, Control ctr)
         {
             PlotSurface2D ps = ((NPlotSurface2D)ctr).InnerPlotSurface2D;
-            Rectangle r = ctr.RectangleToScreen(new Rectangle(ps.PlotAreaBoundingBoxCache.X, ps.PlotAreaBoundingBoxCache.Y, (int)ps.PlotAreaBoundingBoxCache.Width, (int)ps.PlotAreaBoundingBoxCache.Height));
+            Rectangle r = ctr.RectangleToScreen(new Rectangle(ps.PlotAreaBoundingBoxCache.X, ps.PlotAreaBoundingBoxCache.Y, ps.PlotAreaBoundingBoxCache.Width, ps.PlotAreaBoundingBoxCache.Height));
 
             start = ctr.PointToScreen(start);
             end = ctr.PointToScreen(end);
