@@ -1064,7 +1064,7 @@ namespace LanvaVan.Maths
             // Normalised so the area under the curve is 1. At x = mu with sigma = 1 the value is 1
             // / sqrt(2π), about 0.399. sigma must be positive: zero divides by zero and a negative
             // value flips the sign.
-            return Math.Exp(-(x - mu) * (x - mu) / (2 * sigma * sigma)) / (Math.Sqrt(2 * Math.PI) * sigma);
+            return Math.Exp(-(x - mu) * (x - mu) / (2 * sigma * sigma)) / (Math.Sqrt(Trigonometry.PiTimes2) * sigma);
         }
 
         /// <summary>
@@ -1074,7 +1074,7 @@ namespace LanvaVan.Maths
         {
             // Product of two independent 1D curves with no correlation term. Both sigmas must be
             // positive.
-            return Math.Exp(-((x - xMu) * (x - xMu) / (2 * xSigma * xSigma) + (y - yMu) * (y - yMu) / (2 * ySigma * ySigma))) / (2 * Math.PI * xSigma * ySigma);
+            return Math.Exp(-((x - xMu) * (x - xMu) / (2 * xSigma * xSigma) + (y - yMu) * (y - yMu) / (2 * ySigma * ySigma))) / (Trigonometry.PiTimes2 * xSigma * ySigma);
         }
 
         #endregion

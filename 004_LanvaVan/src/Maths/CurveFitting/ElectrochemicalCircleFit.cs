@@ -76,7 +76,7 @@ namespace LanvaVan.Maths.CurveFitting
                 {
                     freqHertz = frequencyVector[closestIndex];
                 }
-                _wMax = 2 * Math.PI * freqHertz;
+                _wMax = Trigonometry.PiTimes2 * freqHertz;
                 // CPE = 1 / (Rp * wMax). For example, Rp = 8 and wMax = 2π·100 give about 1.99e-4.
                 _CPE = 1 / (_Rp * _wMax);
 

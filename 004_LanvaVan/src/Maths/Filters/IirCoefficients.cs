@@ -25,7 +25,7 @@ namespace LanvaVan.Maths.Filters
 		/// <param name="width">Bandwidth of the section in octaves.</param>
 		public static FilterCoefficients LowPass(double samplingRate, double cutoff, double width)
 		{
-			double w0 = 2.0 * Math.PI * cutoff / samplingRate;
+			double w0 = Trigonometry.PiTimes2 * cutoff / samplingRate;
 			double cos = Math.Cos(w0);
 			double alpha = Alpha(w0, width);
 			return Section((1.0 - cos) / 2.0, 1.0 - cos, (1.0 - cos) / 2.0, 1.0 + alpha, -2.0 * cos, 1.0 - alpha);
@@ -39,7 +39,7 @@ namespace LanvaVan.Maths.Filters
 		/// <param name="width">Bandwidth of the section in octaves.</param>
 		public static FilterCoefficients HighPass(double samplingRate, double cutoff, double width)
 		{
-			double w0 = 2.0 * Math.PI * cutoff / samplingRate;
+			double w0 = Trigonometry.PiTimes2 * cutoff / samplingRate;
 			double cos = Math.Cos(w0);
 			double alpha = Alpha(w0, width);
 			return Section((1.0 + cos) / 2.0, -(1.0 + cos), (1.0 + cos) / 2.0, 1.0 + alpha, -2.0 * cos, 1.0 - alpha);
@@ -54,7 +54,7 @@ namespace LanvaVan.Maths.Filters
 		/// <param name="cutoffHigh">Upper cutoff frequency in Hz.</param>
 		public static FilterCoefficients BandPass(double samplingRate, double cutoffLow, double cutoffHigh)
 		{
-			double w0 = 2.0 * Math.PI * Math.Sqrt(cutoffLow * cutoffHigh) / samplingRate;
+			double w0 = Trigonometry.PiTimes2 * Math.Sqrt(cutoffLow * cutoffHigh) / samplingRate;
 			double cos = Math.Cos(w0);
 			double alpha = Alpha(w0, Math.Log(cutoffHigh / cutoffLow, 2.0));
 			return Section(alpha, 0.0, -alpha, 1.0 + alpha, -2.0 * cos, 1.0 - alpha);
@@ -69,7 +69,7 @@ namespace LanvaVan.Maths.Filters
 		/// <param name="cutoffHigh">Upper cutoff frequency in Hz.</param>
 		public static FilterCoefficients BandStop(double samplingRate, double cutoffLow, double cutoffHigh)
 		{
-			double w0 = 2.0 * Math.PI * Math.Sqrt(cutoffLow * cutoffHigh) / samplingRate;
+			double w0 = Trigonometry.PiTimes2 * Math.Sqrt(cutoffLow * cutoffHigh) / samplingRate;
 			double cos = Math.Cos(w0);
 			double alpha = Alpha(w0, Math.Log(cutoffHigh / cutoffLow, 2.0));
 			return Section(1.0, -2.0 * cos, 1.0, 1.0 + alpha, -2.0 * cos, 1.0 - alpha);
