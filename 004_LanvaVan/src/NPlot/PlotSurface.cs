@@ -80,9 +80,9 @@ namespace LanvaVan.NPlot
 		protected float DetermineScaleFactor(int w, int h)
 		{
 		    // sqrt(w^2 + h^2)
-			float sqrt10 = (float)Math.Sqrt(w * w + h * h);
+			float diagonal = (float)Math.Sqrt(w * w + h * h);
 			// arbitraty constant...  700 is width of inital picture size..probably should come up with better name/explanation for this.
-			float scaleFactor = (1.2f * sqrt10) / (float)700;
+			float scaleFactor = (1.2f * diagonal) / (float)700;
 			// Capped at 1.0 so large charts never enlarge text or padding. For example, 300 by 400
 			// gives a diagonal of 500 and 1.2 * 500 / 700 = 0.857, while 700 by 0 gives 1.2 and is
 			// capped to 1.0. A 0 by 0 chart gives 0.
