@@ -119,7 +119,7 @@ namespace LanvaVan.Shared.Commands
                                                        ParameterNames.CalculateAbsorbance,  //LocalizedText
                                                        new ParameterObject(false)));        //Parameter
             
-            CommandParameters13[ParameterNames.Reference_In].CopyUnitWhenLinking = true; // copy reference unit (#180)
+            CommandParameters13[ParameterNames.Reference_In].CopyUnitWhenLinking = true; // copy reference unit
             // Every parameter added above must have this command as its parent. Destinations
             // relies on the parent check.
             CommandParameters13.SetParent(this);

@@ -175,7 +175,7 @@ namespace LanvaVan.Shared.ContextualActions
             bool plotVisible = plotMenu.Items.Count > 0;
 
             // Calculate and windower need at least one linkable signal on the step.
-            bool calcVisible = ContextualActions.GetAllLinkableSignals(context).Count() > 0;   //Use 'Count()' instead of 'Any()' - fix for GFUOO-162EEL pt I. 
+            bool calcVisible = ContextualActions.GetAllLinkableSignals(context).Count() > 0;   //Use 'Count()' instead of 'Any()'.
             bool windowerVisible = ContextualActions.GetAllLinkableSignals(context).Count() > 0;
             bool buildVisible = true;
             bool saveVisible = true;
