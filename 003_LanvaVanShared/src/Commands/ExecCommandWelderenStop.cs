@@ -165,11 +165,9 @@ namespace LanvaVan.Shared.Commands
         {
             get
             {
-                var res = CommandParameters13.OfType<WindowedSignalCommandParameter>()
+                return CommandParameters13.OfType<WindowedSignalCommandParameter>()
                     .Where(cp => ReferenceEquals(cp.Parent, this))
                     .ToList();
-
-                return res;
             }
         }
 

@@ -1227,7 +1227,7 @@ namespace LanvaVan.Shared.Editors.FraEditor
 			// last)|). Worked: 31 rows from 100000 to 0.1 Hz give ceil(30 / 6) = 5, and 11 rows
 			// over the same span give ceil(1.67) = 2. Other range types use the row count as is,
 			// and an empty table gives 0.
-			return Convert.ToInt32(Math.Ceiling(Math.Abs((sign - 1) / Math.Log10((double)FirstFrequency / LastFrequency))));
+			return Convert.ToInt32(Math.Ceiling(Math.Abs((sign - 1) / Math.Log10(FirstFrequency / LastFrequency))));
 		}
 
 		void ApplyPlots()
