@@ -46,12 +46,12 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
                         ConnectionHelper.RemodelConnection(this.Connection);
                     }
 
-                    PathGeometry geometry1 = _geometry as PathGeometry;
-                    if (geometry1 != null)
+                    PathGeometry pathGeometry = _geometry as PathGeometry;
+                    if (pathGeometry != null)
                     {
                         // On output points the second arc is drawn only while connected, showing
                         // the point as closed.
-                        geometry1.Figures[1].Segments[0].IsStroked = (value != null);
+                        pathGeometry.Figures[1].Segments[0].IsStroked = (value != null);
                     }
                     if (_connected != null && this.Element != null)
                     {

@@ -39,12 +39,12 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             // The conversion entry is added only when the element reports it can convert.
             if (_element.CanConvertToCp())
             {
-                MenuItem convertToCpsudo = new MenuItem
+                MenuItem convertToCpseudo = new MenuItem
                 {
                     Header = "Convert to pseudo capacitance"
                 };
-                convertToCpsudo.Click += ConvertToCpseudo;
-                this.Items.Add(convertToCpsudo);
+                convertToCpseudo.Click += ConvertToCpseudo;
+                this.Items.Add(convertToCpseudo);
             }
         }
 

@@ -192,7 +192,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             {
                lst.AddRange(el.GetElements());
             }
-            MakeDisctinct(lst);
+            MakeDistinct(lst);
             return lst;
         }
 
@@ -200,17 +200,17 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
         /// Keeps the last occurrence of each element and removes earlier ones, comparing with
         /// List.Contains; elements reachable by more than one path are listed once.
         /// </summary>
-        internal static void MakeDisctinct(List<xElement> list)
+        internal static void MakeDistinct(List<xElement> list)
         {
-            var dummy = new List<xElement>();
+            var seen = new List<xElement>();
             // Walks from the end down to index 1 and never examines index 0, so a later copy
             // survives and the element at index 0 is kept even if it appears again.
             for(int i=list.Count-1;i>0;i--)
             {
-                if (dummy.Contains(list[i]))
+                if (seen.Contains(list[i]))
                     list.RemoveAt(i);
                 else
-                    dummy.Add(list[i]);
+                    seen.Add(list[i]);
             }
         }
         #endregion

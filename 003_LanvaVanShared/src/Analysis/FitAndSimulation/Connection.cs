@@ -383,7 +383,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 elements.AddRange(element.GetElements());
             }
 
-            xElement.MakeDisctinct(elements);
+            xElement.MakeDistinct(elements);
             return elements;
         }
 
