@@ -469,9 +469,9 @@ namespace LanvaVan.Shared.Commands
                 // command. They exist only while CalculateAbsorbance is true. The DarkSpectrum,
                 // ReferenceSpectrum, Absorbance and Transmittance properties should only be read
                 // while it is on.
-                var params13 = CommandParameters13.RemoveDynamic(this);
+                var dynamicParameters = CommandParameters13.RemoveDynamic(this);
 
-                params13.Add(new CommandParameter(
+                dynamicParameters.Add(new CommandParameter(
                     ParameterNames.DarkSpectrum,
                     ParameterNames.DarkSpectrum,
                     new ParameterObject(new List<double>()),
@@ -479,7 +479,7 @@ namespace LanvaVan.Shared.Commands
                     "a. u.",
                     ParameterType.Programming) { Text = Resources.DarkSpectrumParameter });
 
-                params13.Add(new CommandParameter(
+                dynamicParameters.Add(new CommandParameter(
                     ParameterNames.ReferenceSpectrum,
                     ParameterNames.ReferenceSpectrum,
                     new ParameterObject(new List<double>()),
@@ -487,14 +487,14 @@ namespace LanvaVan.Shared.Commands
                     "a. u.",
                     ParameterType.Programming) { Text = Resources.ReferenceSpectrumParameter });
 
-                params13.Add(new CommandParameter(
+                dynamicParameters.Add(new CommandParameter(
                     ParameterNames.Absorbance,
                     ParameterNames.Absorbance,
                     new ParameterObject(new List<double>()),
                     IParameterDirection.Out,
                     ParameterType.Programming));
 
-                params13.Add(new CommandParameter(
+                dynamicParameters.Add(new CommandParameter(
                     ParameterNames.Transmittance,
                     ParameterNames.Transmittance,
                     new ParameterObject(new List<double>()),
@@ -502,7 +502,7 @@ namespace LanvaVan.Shared.Commands
                     "%",
                     ParameterType.Programming));
 
-                CommandParameters13.AddDynamic(this, params13);
+                CommandParameters13.AddDynamic(this, dynamicParameters);
             }
             else
             {

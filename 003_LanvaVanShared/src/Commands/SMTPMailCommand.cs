@@ -119,10 +119,10 @@ namespace LanvaVan.Shared.Commands
 
         protected override void OnStart(object[] args)
         {
-            string blk = string.Empty;
+            string blockedDomain = string.Empty;
             // Because of short-circuit evaluation, To is not checked when From fails. Either
             // failure silently skips sending.
-            if (ValidateAddress(From, out blk) && ValidateAddress(To, out blk))
+            if (ValidateAddress(From, out blockedDomain) && ValidateAddress(To, out blockedDomain))
             {
                 var sc = new SmtpClient(Host);
                 // The send happens before base.OnStart, and an exception from SmtpClient stops the
