@@ -427,15 +427,15 @@ namespace LanvaVan.Shared.DataPresentation
                 return signals;
 
             // wave parameters are sorted first
-            List<ICommandParameter> signals2 = commandData.Command.CommandParameters13.SignalCommandParameterList().
+            List<ICommandParameter> listedSignals = commandData.Command.CommandParameters13.SignalCommandParameterList().
                 FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE; });
 
             // Signal parameters that are not in the signal list are appended after it, each only
             // once, so signals from the list keep the front positions.
             List<ICommandParameter> signalParams = new List<ICommandParameter>(commandData.Command.CommandParameters13.CommandParameters(ParameterType.Signal)).
-                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE && !signals2.Contains(cp); });
+                FindAll(delegate(ICommandParameter cp) { return cp.Direction != IParameterDirection.NONE && !listedSignals.Contains(cp); });
 
-            signals.AddRange(signals2);
+            signals.AddRange(listedSignals);
             signals.AddRange(signalParams);
             return signals;
         }

@@ -229,11 +229,11 @@ namespace LanvaVan.Shared.DataPresentation
 			foreach ( CommandData child in data.CommandDataCollection )
 			{
 				// get the command
-				IExecCommand execCommand02 = child.Command as IExecCommand ;
+				IExecCommand childExecCommand = child.Command as IExecCommand ;
 
 				// Children whose command reports WillBeExecuted() as false are left out here. An
 				// insert event later adds them without that check.
-				if ( execCommand02 == null || execCommand02.WillBeExecuted() )
+				if ( childExecCommand == null || childExecCommand.WillBeExecuted() )
 				{
 					// create node
 					DataTreeNode childDataTreeNode = BuildDataTreeNode( child ) ;
@@ -391,7 +391,7 @@ namespace LanvaVan.Shared.DataPresentation
 
 					// Walks the object left in the property grid after the dialog closes and
 					// prints its timestamps to the console.
-					foo("", (IExecCommand) quickWatch.ThePropertyGrid.SelectedObject);
+					PrintCommandTimeStamps("", (IExecCommand) quickWatch.ThePropertyGrid.SelectedObject);
 				}
 				catch ( Exception exception )
 				{
@@ -406,7 +406,7 @@ namespace LanvaVan.Shared.DataPresentation
 		// This function is here for the use to print out the timestamps of all the commands in the tree.
 		// It has hardcoded command name strings, so it is clearly meant only to be used temporarily for
 		// debugging purposes.
-		private void foo(string indent, IExecCommand c)
+		private void PrintCommandTimeStamps(string indent, IExecCommand c)
 		{
 			// A year of 1 means the timestamp is still the DateTime default, so commands that were
 			// never stamped are skipped. Children are visited whether or not their parent printed.
@@ -431,7 +431,7 @@ namespace LanvaVan.Shared.DataPresentation
 					}
 			foreach (IExecCommand cc in c.Commands)
 			{
-				foo(indent, cc);
+				PrintCommandTimeStamps(indent, cc);
 			}
 		} 
 

@@ -1028,10 +1028,10 @@ namespace LanvaVan.Shared.DataPresentation
 
                     if (sscParameter != null && menuParameter != null)
                     {
-                        foreach (CommandParameter dataKategory in CommandDataController.GetAllSignals(commandData.Parent))
+                        foreach (CommandParameter signal in CommandDataController.GetAllSignals(commandData.Parent))
                         {
-                            if (dataKategory.Text.Equals(menuParameter.Text))
-                                sscParameter.LinkTo(dataKategory);
+                            if (signal.Text.Equals(menuParameter.Text))
+                                sscParameter.LinkTo(signal);
                         }
                     }
                 }
@@ -1066,10 +1066,10 @@ namespace LanvaVan.Shared.DataPresentation
 
                     if (sscParameter != null && menuParameter != null)
                     {
-                        foreach (CommandParameter dataKategory in CommandDataController.GetAllSignals(dataTreeNode.CommandData.Parent))
+                        foreach (CommandParameter signal in CommandDataController.GetAllSignals(dataTreeNode.CommandData.Parent))
                         {
-                            if (dataKategory.Text.Equals(menuParameter.Text))
-                                sscParameter.LinkTo(dataKategory);
+                            if (signal.Text.Equals(menuParameter.Text))
+                                sscParameter.LinkTo(signal);
                         }
                     }
                 }
@@ -1352,9 +1352,9 @@ namespace LanvaVan.Shared.DataPresentation
                 return;
 
             // Check if the procedure already exists, if it exists, don't load it again
-            foreach (KeyValuePair<ProcedureDescription, bool> pdTmp in LoadedProcedures)
+            foreach (KeyValuePair<ProcedureDescription, bool> loadedProcedure in LoadedProcedures)
             {
-                if (pdTmp.Key != null && !string.IsNullOrEmpty(pd.FileName) && pd.FileName.Equals(pdTmp.Key.FileName))
+                if (loadedProcedure.Key != null && !string.IsNullOrEmpty(pd.FileName) && pd.FileName.Equals(loadedProcedure.Key.FileName))
                 {
                     return;
                 }

@@ -154,9 +154,9 @@ namespace LanvaVan.Shared.DataPresentation
 				TreeNode node = FindOrCreateCategoryNode(tree, viewdata.GroupID);
 				AddFilterTreeNode(command, node.Nodes, viewdata);
 			}
-			foreach (ICommand iCommnd in command.Commands)
+			foreach (ICommand childCommand in command.Commands)
 			{
-				AddCommand(tree, iCommnd, ViewDataElementHelper.FindViewDataElement(iCommnd.ViewDataID) as ClassViewDataElement);
+				AddCommand(tree, childCommand, ViewDataElementHelper.FindViewDataElement(childCommand.ViewDataID) as ClassViewDataElement);
 			}
 		}
 
