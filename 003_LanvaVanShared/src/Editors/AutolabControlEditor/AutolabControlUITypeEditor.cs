@@ -31,8 +31,8 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 var simData = new SimulatedData();
                 simData.Add("Instrument", simulator);
 
-                var simulator1 = new ProcedureSimulator(CommandModel.FindRootOfCommandModel(getSetCommand));
-                simulator1.SimulateUntil(getSetCommand, simData);
+                var procedureSimulator = new ProcedureSimulator(CommandModel.FindRootOfCommandModel(getSetCommand));
+                procedureSimulator.SimulateUntil(getSetCommand, simData);
 
                 // The view model gets the simulator after simulation, so the dialog shows
                 // instrument state as it would be at this step.
@@ -44,8 +44,8 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // that form; this cast assumes the context is a Control.
                 wih.Owner = ((Control)context).FindForm().Handle;
 
-                bool? temp = autolabControlEditor.ShowDialog();
-                if (temp == true)
+                bool? dialogResult = autolabControlEditor.ShowDialog();
+                if (dialogResult == true)
                 {
                     vm.Apply();
                 }
