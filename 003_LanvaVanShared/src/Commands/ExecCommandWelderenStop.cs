@@ -435,7 +435,7 @@ namespace LanvaVan.Shared.Commands
                             // SpectrumCounterValue.
                             if (cp.Name == ParameterNames.Index)
                             {
-                                // part of control workaround (LMC-5405) in i.e. the control IntegratedSpectrumView
+                                // part of control workaround in i.e. the control IntegratedSpectrumView
                                 scp.Name = ParameterNames.SpectrumCounterValue;
                                 scp.Text = Resources.SpectrumCounterValue;
                             }

@@ -280,7 +280,7 @@ namespace LanvaVan.Shared.ContextualActions
             {
                 if (_context is IOptionSupport iot)
                 {                    
-                    // HISS-4481: Refrehs required on the global options dialog as well as the row itself.
+                    // Refrehs required on the global options dialog as well as the row itself.
                     var currentOption = iot.Options;
                     
                     var optionsEditor = new OptionsTypeEditorHelper();
@@ -288,7 +288,7 @@ namespace LanvaVan.Shared.ContextualActions
                     if (optionsEditor.DialogResult == System.Windows.Forms.DialogResult.OK)
                     {
                         iot.SetOption(editedOption);
-                        // HISS-4481: avoid resetting parameters to their previous values:
+                        // Avoid resetting parameters to their previous values:
                         // "update" from "old" to "new" (where "update" actually copies parameters only if they specify a "linked parameter" that is present.
                         HOptionCutoffOnCalculatedProperty.CopyParameters(currentOption, iot.Options);
                         if (pscontrol != null)
