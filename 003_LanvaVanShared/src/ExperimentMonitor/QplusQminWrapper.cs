@@ -209,11 +209,10 @@ namespace LanvaVan.Shared.ExperimentMonitor
     private ICommandParameter CreateCommandParameter(string name, string text)
     {
       var type = ParameterType.DoubleArray;
-      var param = new CommandParameter(name, name,
+      return new CommandParameter(name, name,
         new ParameterObject(new List<double>()),
                                        IParameterDirection.Out,
                                        type) { Text = text };
-      return param;
     }
     #endregion //XAML
     #endregion

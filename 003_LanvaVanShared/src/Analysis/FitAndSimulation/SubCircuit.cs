@@ -145,8 +145,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             else
             {
                 //Remove former [] if neccessary
-                string s2 = CleanupParenthesis(s);
-                return "[" + s2 + "]";
+                return "[" + CleanupParenthesis(s) + "]";
             }
         }
 
@@ -168,8 +167,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 return "(" + s + ")";
             else
             {
-                string s2 = CleanupParenthesis(s);
-                return "[" + s2 + "]";
+                return "[" + CleanupParenthesis(s) + "]";
             }
         }
 
