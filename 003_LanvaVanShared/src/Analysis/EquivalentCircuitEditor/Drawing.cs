@@ -625,19 +625,19 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             //
             // Loops?
             //
-            Shape shape1 = _shapes.First().FindRoot();
-            FitAndSimulation.Connection model1 = null;
-            var connection1 = shape1 as Connection;
-            if (connection1 != null)
-                model1 = connection1.Model;
+            Shape root = _shapes.First().FindRoot();
+            FitAndSimulation.Connection model = null;
+            var connection = root as Connection;
+            if (connection != null)
+                model = connection.Model;
 
-            var element1 = shape1 as Element;
-            if (element1 != null)
+            var element = root as Element;
+            if (element != null)
             {
-                model1 = new FitAndSimulation.Connection();
-                model1.OutElements.Add(element1.Model);
+                model = new FitAndSimulation.Connection();
+                model.OutElements.Add(element.Model);
             }
-            if (DetectLoops(model1))
+            if (DetectLoops(model))
                 return false;
 
             //
@@ -645,11 +645,11 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             //
             int nrOfElements = _shapes.Where(shape => shape is Element).Count();
 
-            FitAndSimulation.Connection model2 = model1.Clone();
-            while (model2.Reduce()) ;
-            bool reducedCompletely1 = model2.IsReducedCompletely;
+            FitAndSimulation.Connection reducedModel = model.Clone();
+            while (reducedModel.Reduce()) ;
+            bool reducedCompletely = reducedModel.IsReducedCompletely;
 
-            if ((nrOfElements > 1) && (!reducedCompletely1))
+            if ((nrOfElements > 1) && (!reducedCompletely))
                 return false;
 
             return true;

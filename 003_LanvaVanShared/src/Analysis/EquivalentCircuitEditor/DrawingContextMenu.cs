@@ -46,29 +46,29 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
                 Tag = Connection.ConnectionType.Multi
             };
 
-            MenuItem item2 = new MenuItem
+            MenuItem connectionItem = new MenuItem
             {
                 Header = "Serial",
                 Tag = Connection.ConnectionType.Serial
             };
-            item2.Click += connectionItem_Click;
-            addConnectionMenuItem.Items.Add(item2);
+            connectionItem.Click += connectionItem_Click;
+            addConnectionMenuItem.Items.Add(connectionItem);
 
-            item2 = new MenuItem
+            connectionItem = new MenuItem
             {
                 Header = "Parallel split",
                 Tag = Connection.ConnectionType.ParallelSplit
             };
-            item2.Click += connectionItem_Click;
-            addConnectionMenuItem.Items.Add(item2);
+            connectionItem.Click += connectionItem_Click;
+            addConnectionMenuItem.Items.Add(connectionItem);
 
-            item2 = new MenuItem
+            connectionItem = new MenuItem
             {
                 Header = "Parallel join",
                 Tag = Connection.ConnectionType.ParallelJoin
             };
-            item2.Click += connectionItem_Click;
-            addConnectionMenuItem.Items.Add(item2);
+            connectionItem.Click += connectionItem_Click;
+            addConnectionMenuItem.Items.Add(connectionItem);
 
             this.Items.Add(addConnectionMenuItem);
 

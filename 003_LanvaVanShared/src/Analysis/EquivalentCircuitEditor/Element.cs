@@ -355,21 +355,21 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
     {
       if (Model.InConnection == null || Model.OutConnection == null)
         return null;
-      var l1 = Model.InConnection.OutElements;
-      var l2 = Model.OutConnection.InElements;
+      var inConnectionBranches = Model.InConnection.OutElements;
+      var outConnectionBranches = Model.OutConnection.InElements;
 
       // With exactly two outgoing branches, the one that is not this model must also end at the
       // same out connection to count as parallel.
-      if (l1.Count == 2)
+      if (inConnectionBranches.Count == 2)
       {
-        xElement element = l1.Where(element1 => element1 != Model).FirstOrDefault();
-        if (l2.Contains(element))
+        xElement element = inConnectionBranches.Where(other => other != Model).FirstOrDefault();
+        if (outConnectionBranches.Contains(element))
           return element;
       }
-      if (l2.Count == 2)
+      if (outConnectionBranches.Count == 2)
       {
-        xElement element = l2.Where(element1 => element1 != Model).FirstOrDefault();
-        if (l1.Contains(element))
+        xElement element = outConnectionBranches.Where(other => other != Model).FirstOrDefault();
+        if (inConnectionBranches.Contains(element))
           return element;
       }
       return null;
