@@ -164,7 +164,7 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
       exportDataToCSVFileToolStripMenuItem.Name = "exportDataToCSVFileToolStripMenuItem";
       exportDataToCSVFileToolStripMenuItem.Size = new System.Drawing.Size(200, 22);
       exportDataToCSVFileToolStripMenuItem.Text = "Export data to CSV file";
-      exportDataToCSVFileToolStripMenuItem.Click += new System.EventHandler(exportToCVSFileToolStripMenuItem_Click);
+      exportDataToCSVFileToolStripMenuItem.Click += new System.EventHandler(exportToCSVFileToolStripMenuItem_Click);
       // 
       // exportDataToExcelFileToolStripMenuItem
       // 
@@ -304,7 +304,7 @@ namespace LanvaVan.Shared.DataPresentation.Expressions {
       }
     }
 
-    private void exportToCVSFileToolStripMenuItem_Click(object sender, System.EventArgs e) {
+    private void exportToCSVFileToolStripMenuItem_Click(object sender, System.EventArgs e) {
       ExportAsciiData(gridSignals);
     }
     private void exportToExcelToolStripMenuItem_Click(object sender, System.EventArgs e) {
