@@ -592,13 +592,13 @@ namespace LanvaVan.Shared.Commands
             if (!CommandParameters13.Contains(ParameterNames.Index))
             {
                 // add unused parameters but needed for DataCommand fill
-                var cp1 = new CommandParameterDataArray(ParameterNames.Index,
+                var indexParameter = new CommandParameterDataArray(ParameterNames.Index,
                                                        new ParameterObject(new List<int>()),
                                                        IParameterDirection.Out,
                                                        "",
                                                        ParameterType.ExportAsHidden);
-                cp1.Parent = this;
-                CommandParameters13.Add(cp1);
+                indexParameter.Parent = this;
+                CommandParameters13.Add(indexParameter);
             }
 
             // New property CalculateAbsorbance, default false

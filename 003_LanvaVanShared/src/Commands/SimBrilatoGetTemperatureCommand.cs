@@ -24,13 +24,13 @@ namespace LanvaVan.Shared.Commands
         {
             // The "as" cast gives null for any other command type, and the next line would then
             // throw.
-            var tEc = this.ExecCommand as BrilatoGetTemperatureCommand;
+            var command = this.ExecCommand as BrilatoGetTemperatureCommand;
             // This is the same lookup OnStart uses, so a missing device is caught here before the
             // run.
-            if (BrilatoDeviceManager.GetThermoControllerFromDeviceName(tEc.DeviceName) == null)
+            if (BrilatoDeviceManager.GetThermoControllerFromDeviceName(command.DeviceName) == null)
             {
                 simulatorData.ResultInfoList.Add(
-                    new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.ThermoControllerNotFound, tEc.DeviceName), tEc));
+                    new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.ThermoControllerNotFound, command.DeviceName), command));
             }
             base.Validate(simulatorData, fix);
         }

@@ -20,30 +20,30 @@ namespace LanvaVan.Shared.Commands
         public override void Validate(SimulatedData simulatorData, bool fix)
         {
             // The "as" cast gives null for any other command type.
-            var tEc = this.ExecCommand as BrilatoSetTemperatureCommand;
-            var thermoController = BrilatoDeviceManager.GetThermoControllerFromDeviceName(tEc.DeviceName);
+            var command = this.ExecCommand as BrilatoSetTemperatureCommand;
+            var thermoController = BrilatoDeviceManager.GetThermoControllerFromDeviceName(command.DeviceName);
             // A missing controller is reported once, and the range checks are skipped because they
             // need the controller.
             if (thermoController == null)
             {
                 simulatorData.ResultInfoList.Add(
-                    new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.ThermoControllerNotFound, tEc.DeviceName), tEc));
+                    new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.ThermoControllerNotFound, command.DeviceName), command));
             }
             else
             { 
                 // Both bounds are inclusive: a setpoint equal to the minimum or the maximum raises
                 // no error.
-                if (tEc.Temperature < thermoController.MinimumTemperature)
+                if (command.Temperature < thermoController.MinimumTemperature)
                 {
                     simulatorData.ResultInfoList.Add(
-                        new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.TemperatureTooLow, thermoController.MinimumTemperature), tEc));
+                        new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.TemperatureTooLow, thermoController.MinimumTemperature), command));
                 }
                 // The two checks are separate, so a controller whose minimum is above its maximum
                 // can report both errors.
-                if (tEc.Temperature > thermoController.MaximumTemperature)
+                if (command.Temperature > thermoController.MaximumTemperature)
                 {
                     simulatorData.ResultInfoList.Add(
-                        new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.TemperatureTooHigh, thermoController.MaximumTemperature), tEc));
+                        new ResultInfo(ResultInfo.ResultLevel.Error, string.Format(Resources.TemperatureTooHigh, thermoController.MaximumTemperature), command));
                 }
             }
             

@@ -50,11 +50,11 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         void CheckLink(ICommandParameter cp, SimulatedData simulatorData)
         {
-            List<ICommandParameter> l = CommandModel.FindAllReferencingCommandParameters(ExecCommand, cp.Parameter);
+            List<ICommandParameter> referencing = CommandModel.FindAllReferencingCommandParameters(ExecCommand, cp.Parameter);
 
             // A reference list that is empty, or holds only cp itself, means nothing else feeds
             // the parameter.
-            if (l.Count == 0 || (l.Count == 1 && l[0].Equals(cp)))
+            if (referencing.Count == 0 || (referencing.Count == 1 && referencing[0].Equals(cp)))
             {
                 simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error,
                     string.Format(Resources.LinkParameter, cp.Name), ExecCommand));

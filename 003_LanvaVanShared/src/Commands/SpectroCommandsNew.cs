@@ -147,9 +147,9 @@ namespace LanvaVan.Shared.Commands
             var welderenDevice                 = WelderenDevices.Instance.GetWelderenDeviceFromName(SerialNumber);
             // IntegrationTime is in milliseconds and the device call takes a float, so precision
             // beyond float is dropped.
-            var integrationTimeIsMilliseconds = (float)IntegrationTime;
+            var integrationTimeInMilliseconds = (float)IntegrationTime;
 
-            welderenDevice.StartMeasurement(StartWaveLength, StopWaveLength, integrationTimeIsMilliseconds, (uint)NrAverages, (byte)0);
+            welderenDevice.StartMeasurement(StartWaveLength, StopWaveLength, integrationTimeInMilliseconds, (uint)NrAverages, (byte)0);
 
             // Allows 10% margin over integration time times averages, rounded up. Example: 500 ms
             // x 3 averages x 1.1 = 1650 ms.
