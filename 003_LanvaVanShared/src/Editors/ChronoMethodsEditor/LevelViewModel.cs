@@ -567,17 +567,17 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
 			// Only nodes at this depth or shallower are candidates, so removing a group selects
 			// the next item after it rather than one of its own children. Failing that, it selects
 			// the previous one.
-			List< LevelViewModel > level = FindRoot().GetFlatList().Where( level2 => level2.Depth <= Depth ).ToList();
+			List< LevelViewModel > candidates = FindRoot().GetFlatList().Where( candidate => candidate.Depth <= Depth ).ToList();
 
-			int index = level.IndexOf( this );
+			int index = candidates.IndexOf( this );
 
-			if( index + 1 < level.Count )
+			if( index + 1 < candidates.Count )
 			{
-				level[ index + 1 ].IsSelected = true;
+				candidates[ index + 1 ].IsSelected = true;
 			}
 			else if( index - 1 >= 0 )
 			{
-				level[ index - 1 ].IsSelected = true;
+				candidates[ index - 1 ].IsSelected = true;
 			}
 
 			if( Parent != null )
@@ -741,13 +741,13 @@ namespace LanvaVan.Shared.Editors.ChronoMethodsEditor
 			// Copy settings from ourselves to the model.
 			Model.Text = Text;
 
-			var ls = Model as HighspeedLevelsContainer;
+			var highspeed = Model as HighspeedLevelsContainer;
 
 			// Sample time and settings are written only when a highspeed ADC is present.
-			if( ( ls != null ) && ( ls.HighSpeedAdc != null ) )
+			if( ( highspeed != null ) && ( highspeed.HighSpeedAdc != null ) )
 			{
-				ls.SampleTime = IntervalTime;
-				ls.HighSpeedAdcSettings = _highspeedSettings;
+				highspeed.SampleTime = IntervalTime;
+				highspeed.HighSpeedAdcSettings = _highspeedSettings;
 			}
 
 			var level = Model as LevelShort;

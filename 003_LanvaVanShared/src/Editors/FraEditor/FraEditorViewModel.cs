@@ -1000,8 +1000,8 @@ namespace LanvaVan.Shared.Editors.FraEditor
 			// ToTable does not carry ExtendedProperties, so the stored scan settings are copied
 			// across. Assigning Table rehooks the events and renumbers Index in the new order.
 			DataTable sortedTable = dataView.ToTable();
-			foreach(var o in _summary.ExtendedProperties.Keys) {
-				sortedTable.ExtendedProperties.Add(o, _summary.ExtendedProperties[o]);
+			foreach(var key in _summary.ExtendedProperties.Keys) {
+				sortedTable.ExtendedProperties.Add(key, _summary.ExtendedProperties[key]);
 			}
 			
 			Table = sortedTable;
@@ -1216,18 +1216,18 @@ namespace LanvaVan.Shared.Editors.FraEditor
 
 		int CalculateNumberOfFrequencies()
 		{
-			int sign = _summary.Rows.Count;
-			if(sign == 0) {
+			int rowCount = _summary.Rows.Count;
+			if(rowCount == 0) {
 				return 0;
 			}
 			if(RangeType != RangeGenerator.RangeType.Decade) {
-				return sign;
+				return rowCount;
 			}
-			// Under Decade the count means points per decade: ceil(|(sign - 1) / log10(first /
+			// Under Decade the count means points per decade: ceil(|(rowCount - 1) / log10(first /
 			// last)|). Worked: 31 rows from 100000 to 0.1 Hz give ceil(30 / 6) = 5, and 11 rows
 			// over the same span give ceil(1.67) = 2. Other range types use the row count as is,
 			// and an empty table gives 0.
-			return Convert.ToInt32(Math.Ceiling(Math.Abs((sign - 1) / Math.Log10(FirstFrequency / LastFrequency))));
+			return Convert.ToInt32(Math.Ceiling(Math.Abs((rowCount - 1) / Math.Log10(FirstFrequency / LastFrequency))));
 		}
 
 		void ApplyPlots()
