@@ -252,14 +252,14 @@ namespace LanvaVan.Shared.Database
             try
             {
                 var collection = new List<ProcedureDescription>();
-                foreach (ProcedureDescription action in DataDatabase.Instance.GetCollectionValues())
+                foreach (ProcedureDescription procedure in DataDatabase.Instance.GetCollectionValues())
                 {
                     bool bFit = true;
                     // Filters are combined with AND: one failing filter drops the procedure. With
                     // no filters every procedure is shown.
                     foreach (Filter filter in this._filters)
                     {
-                        if (!filter.Fit(action))
+                        if (!filter.Fit(procedure))
                         {
                             bFit = false;
                             break;
@@ -267,7 +267,7 @@ namespace LanvaVan.Shared.Database
                     }
                     if (bFit)
                     {
-                        collection.Add(action);
+                        collection.Add(procedure);
                     }
                 }
                 // The sort is applied before binding, so the new list appears already in

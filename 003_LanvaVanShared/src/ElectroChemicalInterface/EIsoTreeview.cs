@@ -72,17 +72,17 @@ namespace LanvaVan.Shared.ElectroChemicalInterface
 
         #region properties
 
-        private Instrument _instruments;
+        private Instrument _instrument;
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Instrument Instrument
         {
-            get { return this._instruments; }
+            get { return this._instrument; }
             set
             {
                 this.Nodes.Clear();
                 this.Invalidate();
-                this._instruments = value;
+                this._instrument = value;
                 // The setter reads Instrument.Signals right after assigning, so a null value
                 // throws once the nodes are cleared. Raw properties are listed before calculated
                 // ones.
@@ -114,8 +114,8 @@ namespace LanvaVan.Shared.ElectroChemicalInterface
 
         public void RefreshTree()
         {
-            if (this._ei == null && this._instruments != null)
-                this.Instrument = this._instruments;
+            if (this._ei == null && this._instrument != null)
+                this.Instrument = this._instrument;
             else
                 this.Treeview_RebuildEi(this._ei);
         }
