@@ -106,8 +106,8 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
         private static IEnumerable<Element> GetElements(Connection connection)
         {
             return GetConnections(connection)
-                .Cast<Connection>().SelectMany(c =>
-                    c.ConnectionPoints.Cast<ConnectionPoint>(), (c, cp) => new { c, cp })
+                .SelectMany(c =>
+                    c.ConnectionPoints, (c, cp) => new { c, cp })
                         .Where(c2 => c2.cp.Connected != null && c2.cp.Connected.Element != null)
                         .Select(c3 => c3.cp.Connected.Element);
         }
@@ -117,16 +117,16 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
         private static IEnumerable<Element> GetInputElements(Connection connection)
         {
             return GetConnections(connection)
-                .Cast<Connection>().SelectMany(c =>
-                    c.ConnectionPoints.Cast<ConnectionPoint>(), (c, cp) => new { c, cp })
+                .SelectMany(c =>
+                    c.ConnectionPoints, (c, cp) => new { c, cp })
                         .Where(c2 => c2.cp.IsInput && c2.cp.Connected != null && c2.cp.Connected.Element != null)
                         .Select(c3 => c3.cp.Connected.Element);
         }
         private static IEnumerable<Element> GetOutputElements(Connection connection)
         {
             return GetConnections(connection)
-                .Cast<Connection>().SelectMany(c =>
-                    c.ConnectionPoints.Cast<ConnectionPoint>(), (c, cp) => new { c, cp })
+                .SelectMany(c =>
+                    c.ConnectionPoints, (c, cp) => new { c, cp })
                         .Where(c2 => !c2.cp.IsInput && c2.cp.Connected != null && c2.cp.Connected.Element != null)
                         .Select(c3 => c3.cp.Connected.Element);
         }
