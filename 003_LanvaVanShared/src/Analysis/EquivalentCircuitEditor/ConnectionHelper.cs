@@ -108,8 +108,8 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             return GetConnections(connection)
                 .SelectMany(c =>
                     c.ConnectionPoints, (c, cp) => new { c, cp })
-                        .Where(c2 => c2.cp.Connected != null && c2.cp.Connected.Element != null)
-                        .Select(c3 => c3.cp.Connected.Element);
+                        .Where(pair => pair.cp.Connected != null && pair.cp.Connected.Element != null)
+                        .Select(pair => pair.cp.Connected.Element);
         }
         /// <summary>
         /// Only points marked as input. Their attached elements feed into the group.
@@ -119,16 +119,16 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             return GetConnections(connection)
                 .SelectMany(c =>
                     c.ConnectionPoints, (c, cp) => new { c, cp })
-                        .Where(c2 => c2.cp.IsInput && c2.cp.Connected != null && c2.cp.Connected.Element != null)
-                        .Select(c3 => c3.cp.Connected.Element);
+                        .Where(pair => pair.cp.IsInput && pair.cp.Connected != null && pair.cp.Connected.Element != null)
+                        .Select(pair => pair.cp.Connected.Element);
         }
         private static IEnumerable<Element> GetOutputElements(Connection connection)
         {
             return GetConnections(connection)
                 .SelectMany(c =>
                     c.ConnectionPoints, (c, cp) => new { c, cp })
-                        .Where(c2 => !c2.cp.IsInput && c2.cp.Connected != null && c2.cp.Connected.Element != null)
-                        .Select(c3 => c3.cp.Connected.Element);
+                        .Where(pair => !pair.cp.IsInput && pair.cp.Connected != null && pair.cp.Connected.Element != null)
+                        .Select(pair => pair.cp.Connected.Element);
         }
         #endregion Static
     }

@@ -376,16 +376,16 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
             {
                 IEnumerable<ConnectionPoint> connectionPoints = _shapes.OfType<ConnectionPoint>();
 
-                IEnumerable<Tuple<ConnectionPoint, ConnectionPoint>> c =
+                IEnumerable<Tuple<ConnectionPoint, ConnectionPoint>> snapPairs =
                     connectionPoints
                         .Where(cp => cp.IsSelected)
                         .SelectMany(cp1 => connectionPoints, (cp1, cp2) => new {cp1, cp2})
-                        .Where(c1 => c1.cp1.CanConnect(c1.cp2) != null)
-                        .Select(c1 => Tuple.Create(c1.cp1, c1.cp2));
-                if (c.Count() > 0)
+                        .Where(pair => pair.cp1.CanConnect(pair.cp2) != null)
+                        .Select(pair => Tuple.Create(pair.cp1, pair.cp2));
+                if (snapPairs.Count() > 0)
                 {
-                    ConnectionPoint from = c.First().Item1;
-                    ConnectionPoint to = c.First().Item2;
+                    ConnectionPoint from = snapPairs.First().Item1;
+                    ConnectionPoint to = snapPairs.First().Item2;
                     Vector delta = to.Location - from.Location;
                     offset += MoveSelection(delta, false);
 
