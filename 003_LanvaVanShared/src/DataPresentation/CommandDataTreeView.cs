@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using LanvaVan.Utils.Collections;
+using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Utils.ComponentModel;
 using LanvaVan.Utils.Datastore;
 using LanvaVan.Utils.Sequencer;
@@ -189,9 +190,9 @@ namespace LanvaVan.Shared.DataPresentation
 			// build the node itself
 			DataTreeNode treeNode = null ;
 
-			// Image indexes 3, 86 and 88 point into an ImageList assigned elsewhere; the list must
-			// hold at least 89 images.
-			int nodeImageIndex = 3;
+			// The image indexes point into the EcoImagelist 16x16 list that DataPresentation
+			// assigns to this tree.
+			int nodeImageIndex = (int)EcoImagelist.Image16x16Name.Measurement;
 
 			// A command with both an X and a Y input signal, except MathShrink, gets the
 			// data-array node and always starts collapsed, whatever the settings say.
@@ -202,7 +203,7 @@ namespace LanvaVan.Shared.DataPresentation
 				&& data.Command.CommandParameters13.FindSignal("Y","InputY")!=null
 				)
 			{
-				nodeImageIndex = 86;
+				nodeImageIndex = (int)EcoImagelist.Image16x16Name.Blank;
 				treeNode = new DataArraySupportDataTreenode(data);
 				treeNode.Collapse();
 			}
@@ -258,11 +259,11 @@ namespace LanvaVan.Shared.DataPresentation
 				// default image index.
 				if ( ( commandParameter.Parameter.ParameterType & ParameterType.Input ) == ParameterType.Input )
 				{
-					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = 88;
+					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = (int)EcoImagelist.Image16x16Name.Signal;
 				}
 				else if ( (commandParameter.Parameter.ParameterType & ParameterType.Result) == ParameterType.Result )
 				{
-					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = 86;
+					parameterDataTreeNode.ImageIndex = parameterDataTreeNode.SelectedImageIndex = (int)EcoImagelist.Image16x16Name.Blank;
 				}
 
 				// add to node
@@ -637,11 +638,11 @@ namespace LanvaVan.Shared.DataPresentation
 					ParameterDataTreeNode node = new ParameterDataTreeNode( inserted ) ;
 					if ( ( inserted.Parameter.ParameterType & ParameterType.Input ) == ParameterType.Input )
 					{
-						node.ImageIndex = node.SelectedImageIndex = 88;
+						node.ImageIndex = node.SelectedImageIndex = (int)EcoImagelist.Image16x16Name.Signal;
 					}
 					else if ( ( inserted.Parameter.ParameterType & ParameterType.Result ) == ParameterType.Result )
 					{
-						node.ImageIndex = node.SelectedImageIndex = 86;
+						node.ImageIndex = node.SelectedImageIndex = (int)EcoImagelist.Image16x16Name.Blank;
 					}
 
 					// add node as child

@@ -571,16 +571,16 @@ namespace LanvaVan.Shared.DataPresentation
 
                 if (CommandDataTreeView.CommandDataCollection.Contains(((DataTreeNode)CommandDataTreeView.SelectedNode).CommandData))
                 {
-                    contextMenu.Items.Add(Properties.Resources.SaveDataInDatabase, l_ImageList.Images16x16[120], CommandData_ContextMenuSave)
+                    contextMenu.Items.Add(Properties.Resources.SaveDataInDatabase, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.SaveDatabase], CommandData_ContextMenuSave)
                         .Tag = command;
-                    contextMenu.Items.Add(Properties.Resources.DeleteFromView, l_ImageList.Images16x16[45], CommandData_DeleteClick)
+                    contextMenu.Items.Add(Properties.Resources.DeleteFromView, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], CommandData_DeleteClick)
                         .Tag = command;
                 }
                 else
                 {
                     contextMenu.Items.Add("Save in 'My commands'", null, CommandData_ContextMenuSaveCommand)
                         .Tag = command;
-                    contextMenu.Items.Add(Properties.Resources.Delete, l_ImageList.Images16x16[45], CommandData_DeleteClick)
+                    contextMenu.Items.Add(Properties.Resources.Delete, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], CommandData_DeleteClick)
                         .Tag = command;
                 }
             }
@@ -588,7 +588,7 @@ namespace LanvaVan.Shared.DataPresentation
             if (contextMenu.Items.Count > 0)
                 contextMenu.Items.Add(new ToolStripSeparator());
 
-            contextMenu.Items.Add(Properties.Resources.DeleteAllFromView, l_ImageList.Images16x16[45], CommandData_DeleteAllClick);
+            contextMenu.Items.Add(Properties.Resources.DeleteAllFromView, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], CommandData_DeleteAllClick);
 
             if (_undoStack.Count > 0 || _redoStack.Count > 0)
             {
@@ -596,14 +596,14 @@ namespace LanvaVan.Shared.DataPresentation
 
                 if (_undoStack.Count > 0)
                 {
-                    ToolStripMenuItem itemUndo = new ToolStripMenuItem("Undo " + _undoStack.Peek().Text, l_ImageList.Images16x16[26], (sender, e) => Undo());
+                    ToolStripMenuItem itemUndo = new ToolStripMenuItem("Undo " + _undoStack.Peek().Text, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Undo], (sender, e) => Undo());
                     itemUndo.ShortcutKeys = Keys.Z | Keys.Control;
                     contextMenu.Items.Add(itemUndo);
                 }
 
                 if (_redoStack.Count > 0)
                 {
-                    ToolStripMenuItem itemRedo = new ToolStripMenuItem("Redo " + _redoStack.Peek().Text, l_ImageList.Images16x16[41], (sender, e) => Redo());
+                    ToolStripMenuItem itemRedo = new ToolStripMenuItem("Redo " + _redoStack.Peek().Text, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Redo], (sender, e) => Redo());
                     itemRedo.ShortcutKeys = Keys.Y | Keys.Control;
                     contextMenu.Items.Add(itemRedo);
                 }
@@ -1521,13 +1521,13 @@ namespace LanvaVan.Shared.DataPresentation
             contextMenu.Items.Add(new ToolStripSeparator());
 
             _repositoryStoreMenuIndex = contextMenu.Items.Add(Properties.Resources.StringRepositoryStore, null, _databaseViewContextMenuItemRepositoryStore_Click);
-            _repositoryDeleteMenuIndex = contextMenu.Items.Add(Properties.Resources.StringRepositoryDelete, l_ImageList.Images16x16[45], _databaseViewContextMenuItemRepositoryDelete_Click);
+            _repositoryDeleteMenuIndex = contextMenu.Items.Add(Properties.Resources.StringRepositoryDelete, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], _databaseViewContextMenuItemRepositoryDelete_Click);
             _repositoryRevertMenuIndex = contextMenu.Items.Add(Properties.Resources.StringRepositoryRevert, null, _databaseViewContextMenuItemRepositoryRevert_Click);
             contextMenu.Items.Add(new ToolStripSeparator());
 
             contextMenu.Items.Add(Properties.Resources.StringDataImport + "...", null, _databaseViewContextMenuItemImportData_Click);
             contextMenu.Items.Add(Properties.Resources.StringDataExport + "...", null, _databaseViewContextMenuItemExportData_Click);
-            contextMenu.Items.Add(Properties.Resources.StringDataDelete, l_ImageList.Images16x16[45], _databaseViewContextMenuItemDelete_Click);
+            contextMenu.Items.Add(Properties.Resources.StringDataDelete, l_ImageList.Images16x16[(int)EcoImagelist.Image16x16Name.Delete], _databaseViewContextMenuItemDelete_Click);
             _dataMergeMenuIndex = contextMenu.Items.Add(Properties.Resources.StringDataMerge, null, _databaseViewContextMenuItemMerge_Click);
             contextMenu.Items.Add(new ToolStripSeparator());
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
+using LanvaVan.Utils.Collections.Images;
 using LanvaVan.Utils.Sequencer;
 using LanvaVan.Shared.Properties;
 
@@ -111,7 +112,7 @@ namespace LanvaVan.Shared.DataPresentation
                 foreach (var valueItem in (ICollection)ParameterData.Parameter.Value)
                 {
                     var node = new TreeNode();
-                    node.ImageIndex = 86;
+                    node.ImageIndex = (int)EcoImagelist.Image16x16Name.Blank;
                     node.SelectedImageIndex = node.ImageIndex;
 
                     if (!string.IsNullOrEmpty(ParameterData.Parameter.Unit))
