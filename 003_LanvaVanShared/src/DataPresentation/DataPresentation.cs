@@ -792,9 +792,9 @@ namespace LanvaVan.Shared.DataPresentation
 
         private void CommandData_ContextMenuCreateWindowerFromXAxisClick(object sender, EventArgs e)
         {
-            CommandData clickedItem = (CommandData)((ToolStripMenuItem)sender).Tag;
+            CommandData commandData = (CommandData)((ToolStripMenuItem)sender).Tag;
 
-            SignalSetCommand signalSet = (SignalSetCommand)clickedItem.Command;
+            SignalSetCommand signalSet = (SignalSetCommand)commandData.Command;
 
             // The windower windows the signal of the plot's parent that the plot's X shows.
             ICommandParameter clParameter = CommandModel.FindAllReferencingCommandParameters(signalSet, signalSet.CommandParameters13["X"])

@@ -537,16 +537,16 @@ namespace LanvaVan.Shared.ExperimentMonitor
                 }
                 else if (CommandStateHelper.IsFinished(e.CommandState))
                 {
-                    bool removeit = false;
+                    bool runFinalUpdate = false;
                     lock (this)
                     {
                         // The finished handler runs one last update when the dataset is no longer
                         // realtime or is still empty. Operator precedence reads this as
                         // !IsRealTime || (X empty && Y empty).
-                        removeit = (!_plotDataSet.IsRealTime || _plotDataSet.X.Values.Count == 0 &&
+                        runFinalUpdate = (!_plotDataSet.IsRealTime || _plotDataSet.X.Values.Count == 0 &&
                                     _plotDataSet.Y.Values.Count == 0);
                     }
-                    if (removeit)
+                    if (runFinalUpdate)
                         UpdateEvent(sender, new ResetEventArgs(false));
                 }
             }
