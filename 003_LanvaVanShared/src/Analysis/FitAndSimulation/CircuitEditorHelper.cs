@@ -57,8 +57,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 {
                     // The dialog edits a serialized copy, so cancelling leaves the circuit in the
                     // grid untouched.
-                    Connection c = LanvaVan.Utils.SerializeHelper.Clone<Connection>(circuit, default(System.Runtime.Serialization.StreamingContextStates), null);
-                    cd.DataSource = c;
+                    cd.DataSource = LanvaVan.Utils.SerializeHelper.Clone<Connection>(circuit, default(System.Runtime.Serialization.StreamingContextStates), null);
                 }
 
                 if (edSvc.ShowDialog(cd) == DialogResult.OK)
