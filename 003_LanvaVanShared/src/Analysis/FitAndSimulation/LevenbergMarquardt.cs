@@ -152,7 +152,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
         {
             var result = 0.0;
             {
-                Complex frec;
+                Complex residual;
                 for (var k = 0; k < _frequencies.Count; k++)
                 {
                     var frequency = _frequencies[k];
@@ -163,11 +163,11 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                     else
                         z = connection.GetZImpedance(frequency);
 
-                    frec = new Complex(_zI[k], _zII[k]) - z;
+                    residual = new Complex(_zI[k], _zII[k]) - z;
                     if (_useWeight)
-                        result += (Math.Pow(frec.Real, 2) + Math.Pow(frec.Imaginary, 2)) / variance;
+                        result += (Math.Pow(residual.Real, 2) + Math.Pow(residual.Imaginary, 2)) / variance;
                     else
-                        result += (Math.Pow(frec.Real, 2) + Math.Pow(frec.Imaginary, 2)) / GetMean();
+                        result += (Math.Pow(residual.Real, 2) + Math.Pow(residual.Imaginary, 2)) / GetMean();
                 }
             }
             return result;
