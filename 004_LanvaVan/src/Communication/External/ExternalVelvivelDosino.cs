@@ -80,9 +80,9 @@ namespace LanvaVan.Communication.External
             ValidateSpecialsFunctions.Add("TOEND", new LanvaVan.Communication.External.ExternalDeviceBase.DoValidateSpecial(ValidateToEnd));
             // Reading each property once queries the device, so the cached cock, piston and volume
             // fields start from hardware values instead of their defaults.
-            var v1 = CockPosition;
-            var v2 = PistonPosition;
-            var v3 = DosedVolume;
+            var cockPosition = CockPosition;
+            var pistonPosition = PistonPosition;
+            var dosedVolume = DosedVolume;
         }
 
         public override bool IsReady
@@ -224,13 +224,13 @@ namespace LanvaVan.Communication.External
         private float TubeVolume(int port)
         {
             if (port == 4) return 0f;
-            bool v1 = Convert.ToBoolean(Settings.GetValue(string.Format("Port{0}Used", port), true));
+            bool used = Convert.ToBoolean(Settings.GetValue(string.Format("Port{0}Used", port), true));
             // The fallback diameter and length of 20.0 only apply when the setting key is missing.
             // With both fallbacks the result is about 6283.2.
-            float v2 = Convert.ToSingle(Settings.GetValue(string.Format("Port{0}TubeDiameter", port), 20.0));
-            float v3 = Convert.ToSingle(Settings.GetValue(string.Format("Port{0}TubeLength", port), 20.0));
-            if (!v1) return 0f;
-            return (Convert.ToSingle(Math.PI) * (v2 / 2f) * (v2 / 2f)) * v3;
+            float diameter = Convert.ToSingle(Settings.GetValue(string.Format("Port{0}TubeDiameter", port), 20.0));
+            float length = Convert.ToSingle(Settings.GetValue(string.Format("Port{0}TubeLength", port), 20.0));
+            if (!used) return 0f;
+            return (Convert.ToSingle(Math.PI) * (diameter / 2f) * (diameter / 2f)) * length;
         }
 
         /// <summary>
@@ -261,8 +261,8 @@ namespace LanvaVan.Communication.External
             if ((values.Count != 1)) return "No valid input found";
             // Converts the whole input, not the scanned value, so input with extra characters may
             // throw here.
-            var v1 = Convert.ToInt32(input);
-            if ((v1 <= 0)) return "Cycles must be greater or equal to 1";
+            var cycles = Convert.ToInt32(input);
+            if ((cycles <= 0)) return "Cycles must be greater or equal to 1";
             return string.Empty;
         }
 
@@ -306,7 +306,7 @@ namespace LanvaVan.Communication.External
             {
                 // Reading the property refreshes the cached cock position and raises its change
                 // event after a successful move.
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();
@@ -318,7 +318,7 @@ namespace LanvaVan.Communication.External
             LastReturnState = DU_Empty(Device, p.InPort, p.InVolume, p.InRate, p.OutPort, p.OutVolume, p.OutRate, p.SpecPort, p.SpecVolume, p.SpecRate);
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();
@@ -330,7 +330,7 @@ namespace LanvaVan.Communication.External
             LastReturnState = DU_Fill(Device, p.InPort, p.InRate);
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();
@@ -356,7 +356,7 @@ namespace LanvaVan.Communication.External
 
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();
@@ -384,7 +384,7 @@ namespace LanvaVan.Communication.External
             LastReturnState = DU_Exchange(Device, p.InPort, p.InRate);
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();
@@ -416,7 +416,7 @@ namespace LanvaVan.Communication.External
 
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
-                var v1 = CockPosition;
+                var cockPosition = CockPosition;
             }
 
             return LastReturnState.ToString();

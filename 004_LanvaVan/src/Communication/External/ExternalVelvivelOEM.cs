@@ -520,15 +520,15 @@ namespace LanvaVan.Communication.External
             {
                 // 1024 characters of capacity, passed as the buffer size so the native side can
                 // stay within the buffer.
-                StringBuilder a = new StringBuilder(1024);
-                StringBuilder b = new StringBuilder(1024);
+                StringBuilder generalError = new StringBuilder(1024);
+                StringBuilder specificError = new StringBuilder(1024);
 
-                GetGeneralError(Device, 0, a, a.Capacity);
-                GetSpecificError(Device, 0, b, b.Capacity);
+                GetGeneralError(Device, 0, generalError, generalError.Capacity);
+                GetSpecificError(Device, 0, specificError, specificError.Capacity);
                 ClearErrorStack(Device);
 
                 throw new Exception(String.Format("Initialization of {0} returned {1} {2} {3}",
-                    Name, rs, a, b));
+                    Name, rs, generalError, specificError));
             }
         }
 
