@@ -43,16 +43,16 @@ namespace LanvaVan.Utils
             xorMask[xorMask.Length / 2 + 2] = 128;
             andMask[andMask.Length / 2 + 2] = 0x7f;
 
-            int x = 16;
-            int y = 32;
+            int hotSpot = 16;
+            int size = 32;
             // The arguments are hotspot (16,16) and size 32x32.
-            nint prtCursor = CreateCursor(ctr.Cursor.CopyHandle(), x, x, y, y, andMask, xorMask);
+            nint cursorHandle = CreateCursor(ctr.Cursor.CopyHandle(), hotSpot, hotSpot, size, size, andMask, xorMask);
 
             Cursor cursor = null;
             // If CreateCursor fails it returns a zero handle, and this method then returns null.
-            if(prtCursor != IntPtr.Zero)
+            if(cursorHandle != IntPtr.Zero)
             {
-                cursor = new Cursor(prtCursor);
+                cursor = new Cursor(cursorHandle);
                 cursor.Tag = DefaultTag;
             }
 
@@ -64,12 +64,12 @@ namespace LanvaVan.Utils
             // A 1x1 cursor whose masks are all zero, with its hotspot at (0,0).
             byte[] mask = new byte[4];
             byte[] xor = new byte[4];
-            int x = 0;
-            int y = 1;
+            int hotSpot = 0;
+            int size = 1;
 
-            nint prtCursor = CreateCursor(ctr.Cursor.CopyHandle(), x, x, y, y, mask, xor);
+            nint cursorHandle = CreateCursor(ctr.Cursor.CopyHandle(), hotSpot, hotSpot, size, size, mask, xor);
             
-            Cursor cursor = new Cursor(prtCursor) {Tag = DefaultTag};
+            Cursor cursor = new Cursor(cursorHandle) {Tag = DefaultTag};
             return cursor;
         }
     }
