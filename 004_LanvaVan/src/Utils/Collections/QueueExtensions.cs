@@ -253,34 +253,34 @@ namespace LanvaVan.Utils.Collections
 		/// </summary>
 		internal class QueueListEnumerator<T1>: IEnumerator<T1>
 		{
-			private readonly GenericQueueList<T1> _gql;
+			private readonly GenericQueueList<T1> _queueList;
 
-			public QueueListEnumerator(GenericQueueList<T1> gql)
+			public QueueListEnumerator(GenericQueueList<T1> queueList)
 			{
-				_c = -1;
-				_gql = gql;
+				_index = -1;
+				_queueList = queueList;
 			}
 
 			public object Current
 			{
 				get{
-					return _gql[_c];
+					return _queueList[_index];
 				}
 			}
 
 			T1 IEnumerator<T1>.Current {
 
 				get{
-					return _gql[_c];
+					return _queueList[_index];
 				}
 			}
 
 			public bool MoveNext()
 			{
 
-				if (_c < (_gql.Count - 1))
+				if (_index < (_queueList.Count - 1))
 				{
-					_c++;
+					_index++;
 					return true;
 				}
 
@@ -289,10 +289,10 @@ namespace LanvaVan.Utils.Collections
 
 			public void Reset()
 			{
-				_c = -1;
+				_index = -1;
 			}
 
-			private int _c;
+			private int _index;
 
 			public void Dispose(){}
 		}
