@@ -28,8 +28,7 @@ namespace LanvaVan.Overall.Settings
             }
             try
             {
-                var retVal = XmlSerialize.Load<T>(fileName); 
-                return retVal;
+                return XmlSerialize.Load<T>(fileName);
             }
             catch( System.Exception ex )
             {
@@ -46,8 +45,7 @@ namespace LanvaVan.Overall.Settings
             }
             try
             {
-                var retVal = XmlSerialize.Load(fileName, type);
-                return retVal;
+                return XmlSerialize.Load(fileName, type);
             }
             catch (System.Exception ex)
             {
@@ -70,8 +68,7 @@ namespace LanvaVan.Overall.Settings
             }
             try
             {
-                var retVal = SerializeHelper.DeserializeBinaryformat(fileName);
-                return retVal;
+                return SerializeHelper.DeserializeBinaryformat(fileName);
             }
             catch( System.Exception ex )
             {
