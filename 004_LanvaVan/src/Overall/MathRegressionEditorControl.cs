@@ -218,20 +218,20 @@ namespace LanvaVan.Overall
             if (string.IsNullOrEmpty(textBoxSigDigits.Text))
                 return;
 
-            // Text that does not parse leaves temp at 0, so "abc", "0" and "-3" all become "1".
+            // Text that does not parse leaves sigDigits at 0, so "abc", "0" and "-3" all become "1".
             // Empty text is left alone so the box can be cleared while typing. There is no upper
             // limit.
-            int temp = 0;
+            int sigDigits = 0;
             try
             {
-                temp = Convert.ToInt32(textBoxSigDigits.Text);
+                sigDigits = Convert.ToInt32(textBoxSigDigits.Text);
             }
             catch
             { }
 
-            if (temp < 1)
+            if (sigDigits < 1)
             {
-                temp = 1;
+                sigDigits = 1;
                 textBoxSigDigits.Text = "1";
             }
         }

@@ -100,15 +100,15 @@ namespace LanvaVan.Overall {
 				return;
 			}
 
-			// Text that doesn't parse leaves num at 0, which then becomes "1".
-			int num = 0;
+			// Text that doesn't parse leaves value at 0, which then becomes "1".
+			int value = 0;
 			try {
-				num = System.Convert.ToInt32(theText.Text);
+				value = System.Convert.ToInt32(theText.Text);
 			} catch { };
 
 
-			if (num < 1) {
-				num = 1;
+			if (value < 1) {
+				value = 1;
 				theText.Text = "1";
 			}
 		}

@@ -71,10 +71,10 @@ namespace LanvaVan.Utils
       TypeConverter tc = TypeDescriptor.GetConverter(value);
       if (tc.CanConvertTo(typeof(int)))
       {
-        object temp = (int)tc.ConvertTo(value, typeof(int));
-        if (Enum.IsDefined(typeof(T), temp))
+        object intValue = (int)tc.ConvertTo(value, typeof(int));
+        if (Enum.IsDefined(typeof(T), intValue))
         {
-          return (T)temp;
+          return (T)intValue;
         }
       }
 
