@@ -55,31 +55,31 @@ namespace LanvaVan.Communication.External
         /// </summary>
         private void ExternalDeviceCommand_ValueChanged(object sender, ValueChangeEventArgs e)
         {
-            var v = StringParser.Formatters(e.Value as string);
+            var placeholders = StringParser.Formatters(e.Value as string);
 
             // All dynamic parameters are detached first and only the kept ones are attached again,
             // so names no longer used are dropped.
             CommandParameters13 param = CommandParameters13.RemoveDynamic(this);
 
-            CommandParameters13 l = new CommandParameters13();
+            CommandParameters13 dynamicParameters = new CommandParameters13();
 
             foreach (CommandParameter p in param)
             {
-                if (v.Contains(p.Name))
+                if (placeholders.Contains(p.Name))
                 {
-                    l.Add(p);
+                    dynamicParameters.Add(p);
                 }
             }
 
-            foreach (var a in v)
+            foreach (var placeholder in placeholders)
             {
-                if (!l.Contains(a))
+                if (!dynamicParameters.Contains(placeholder))
                 {
-                    l.Add(new CommandParameter(this, a, a, new ParameterObject(string.Empty), Direction, string.Empty, ParameterType.Dynamic));                    
+                    dynamicParameters.Add(new CommandParameter(this, placeholder, placeholder, new ParameterObject(string.Empty), Direction, string.Empty, ParameterType.Dynamic));                    
                 }
             }
 
-            CommandParameters13.AddDynamic(this, l);
+            CommandParameters13.AddDynamic(this, dynamicParameters);
         }
 
         #endregion

@@ -31,12 +31,12 @@ namespace LanvaVan.Communication.External
         /// </summary>
         protected override void Action(IExternalDevice device)
         {           
-            var s = device.Receive();
-            var v = StringParser.Formatters(Command);
-            var l = StringParser.Scanf(s, Command);
-            for (int n = 0; n < l.Count; n++)
+            var reply = device.Receive();
+            var placeholders = StringParser.Formatters(Command);
+            var values = StringParser.Scanf(reply, Command);
+            for (int n = 0; n < values.Count; n++)
             {
-                CommandParameters13[v[n]].Value = l[n];
+                CommandParameters13[placeholders[n]].Value = values[n];
             }
         }
     }

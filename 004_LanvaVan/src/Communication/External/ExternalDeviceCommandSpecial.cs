@@ -214,7 +214,7 @@ namespace LanvaVan.Communication.External
             IExternalDevice dev = ExternalDeviceRepository.Find(DeviceName);
             if (dev != null)
             {
-                var v = StringParser.Formatters(Input);
+                var placeholders = StringParser.Formatters(Input);
 
                 List<object> par = new List<object>();
                 // Values are read once before waiting, so changes made while paused are not seen
@@ -238,13 +238,13 @@ namespace LanvaVan.Communication.External
                     string msg = dev.ValidateSpecial(Special, string.Format(Input, par.ToArray()));
                     if (string.IsNullOrEmpty(msg))
                     {
-                        string r = dev.Special(Special, string.Format(Input, par.ToArray()));
+                        string reply = dev.Special(Special, string.Format(Input, par.ToArray()));
 
-                        v = StringParser.Formatters(Response);
-                        var l = StringParser.Scanf(r, Response);
-                        for (int n = 0; n < l.Count; n++)
+                        placeholders = StringParser.Formatters(Response);
+                        var values = StringParser.Scanf(reply, Response);
+                        for (int n = 0; n < values.Count; n++)
                         {
-                            CommandParameters13[v[n]].Value = l[n];
+                            CommandParameters13[placeholders[n]].Value = values[n];
                         }
                         // After the call, waits the same way for readiness, unless the device
                         // allows parallel operation, which lets the step finish at once.
