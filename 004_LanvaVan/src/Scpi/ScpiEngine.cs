@@ -23,7 +23,7 @@ namespace LanvaVan.Scpi
 			{				
                 // TrimEnd strips the trailing terminator and whitespace before the reply is split
                 // on commas into the response parameters.
-                return StaticParseRepsonseParameters(scpiCommand, scpiCommunication.WriteStringResponse(s + ScpiEngine.ScpiTerminator).TrimEnd());
+                return StaticParseResponseParameters(scpiCommand, scpiCommunication.WriteStringResponse(s + ScpiEngine.ScpiTerminator).TrimEnd());
 			}
 			else
 			{
@@ -31,7 +31,7 @@ namespace LanvaVan.Scpi
                 return "";
 			}	
 		}
-        private static String StaticParseRepsonseParameters(ScpiCommand scpicommand, String responseString)
+        private static String StaticParseResponseParameters(ScpiCommand scpicommand, String responseString)
         {
             // An empty reply leaves the existing response parameters unchanged.
             if (responseString == "")

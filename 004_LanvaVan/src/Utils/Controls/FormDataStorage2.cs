@@ -301,8 +301,8 @@ namespace LanvaVan.Utils.Controls
 
             foreach (var cc in control.Controls)
             {
-                Control.ControlCollection controlCollecion = GetControlsToPersist((Control)cc);
-                foreach (var cNew in controlCollecion)
+                Control.ControlCollection childControls = GetControlsToPersist((Control)cc);
+                foreach (var cNew in childControls)
                 {
                     controlCollection.Add((Control)cNew);
                 }

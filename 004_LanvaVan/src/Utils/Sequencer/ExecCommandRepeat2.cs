@@ -401,7 +401,7 @@ namespace LanvaVan.Utils.Sequencer
         /// Only called for a nested repeat, after its parent's pass. It restores the children that
         /// were replaced by clones.
         /// </summary>
-        private void RevertToOrginal()
+        private void RevertToOriginal()
         {
             Commands.Clear();
             Commands.AddRange(OriginalCommands);
@@ -481,7 +481,7 @@ namespace LanvaVan.Utils.Sequencer
 
             ExecCommandRepeat2 repeat = command as ExecCommandRepeat2;
             if (repeat != null && repeat.WillBeExecuted())
-                repeat.RevertToOrginal();
+                repeat.RevertToOriginal();
 
           
             command.Reset();
