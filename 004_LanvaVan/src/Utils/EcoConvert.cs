@@ -18,23 +18,23 @@ namespace LanvaVan.Utils
         public static string ConvertToBinarystring( byte val )
         {
             StringBuilder returnVal = new StringBuilder();
-            byte bi = 128;
+            byte bitValue = 128;
             for (int i = 0; i < 8; i++)
             {
                 if (i % 4 == 0)
                 {
                     returnVal.Append(" ");
                 }
-                if (val - bi >= 0)
+                if (val - bitValue >= 0)
                 {
                     returnVal.Append("1");
-                    val -= bi;
+                    val -= bitValue;
                 }
                 else
                 {
                     returnVal.Append("0");
                 }
-                bi >>= 1;
+                bitValue >>= 1;
             }
             return returnVal.ToString().TrimStart(" ".ToCharArray());
         }
@@ -42,19 +42,19 @@ namespace LanvaVan.Utils
         public static string ConvertNibbleToBinarystring( byte val )
         {
             StringBuilder returnVal = new StringBuilder();
-            byte bi = 8;
+            byte bitValue = 8;
             for (int i = 0; i < 4; i++)
             {
-                if (val - bi >= 0)
+                if (val - bitValue >= 0)
                 {
                     returnVal.Append("1");
-                    val -= bi;
+                    val -= bitValue;
                 }
                 else
                 {
                     returnVal.Append("0");
                 }
-                bi >>= 1;
+                bitValue >>= 1;
             }
             return returnVal.ToString().TrimStart(" ".ToCharArray());
         }

@@ -65,7 +65,7 @@ namespace LanvaVan.Utils
       Stream stream = null;      
       HttpWebRequest httpWebReq=null;
       HttpWebResponse httpWebResp=null;
-      string cont=string.Empty;
+      string content=string.Empty;
       httpWebReq=(HttpWebRequest)WebRequest.Create(Url);
       httpWebReq.Timeout = InternetDirectory.TimeOut;
       httpWebReq.Credentials = CredentialCache.DefaultCredentials;
@@ -79,18 +79,18 @@ namespace LanvaVan.Utils
         stream = httpWebResp.GetResponseStream();
         Encoding enc = Encoding.GetEncoding("utf-8");
         streamReader = new StreamReader(stream, enc);
-        cont = streamReader.ReadToEnd();
+        content = streamReader.ReadToEnd();
       }
       catch (WebException)
       {
         return new string[0];
       }
-      catch (Exception exx2)
+      catch (Exception ex)
       {
         if (streamReader != null) { streamReader.Close(); }
         if (stream != null) { stream.Close(); }
         httpWebResp.Close();
-        throw exx2;
+        throw ex;
       }
       finally
       {
@@ -110,26 +110,26 @@ namespace LanvaVan.Utils
         }
       }
 
-      if (string.IsNullOrEmpty(cont))
+      if (string.IsNullOrEmpty(content))
       {
         return new string[0];
       }
       else
       {
-        string[] segments = cont.Split(new string[] { "HREF", "href", "Href" }, StringSplitOptions.RemoveEmptyEntries);
+        string[] segments = content.Split(new string[] { "HREF", "href", "Href" }, StringSplitOptions.RemoveEmptyEntries);
         retVal = new string[segments.Length-1];
         for (int segNr=1;segNr<segments.Length;segNr++)
         {
           string seg=segments[segNr];
           char[] searchC = new char[] { '"', '\'' };
-          int c1 = seg.IndexOfAny(searchC);
-          int c2 = c1 + 1; 
-          int c3 = seg.IndexOf(seg[c1], c2);
-          if (c2 < 0 || c3< 0)
+          int openQuote = seg.IndexOfAny(searchC);
+          int linkStart = openQuote + 1; 
+          int closeQuote = seg.IndexOf(seg[openQuote], linkStart);
+          if (linkStart < 0 || closeQuote< 0)
           {
             throw new SystemException("Illegal directory format");
           }
-          seg = seg.Substring(c2, c3 - c2);
+          seg = seg.Substring(linkStart, closeQuote - linkStart);
           if (!seg.StartsWith("/"))
           {
             seg = Url.AbsolutePath + seg;

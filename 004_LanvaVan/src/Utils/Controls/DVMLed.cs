@@ -44,7 +44,7 @@ namespace LanvaVan.Utils.Controls
 
 			// Four points for every shape except Middle, which replaces this with six.
 			Point[] ledShape = new Point[4];
-			int m = 0;
+			int halfHeight = 0;
 
 			int left = 0;
 			int right = 0;
@@ -72,11 +72,11 @@ namespace LanvaVan.Utils.Controls
 					break;
 				case DVMLedType.Middle:
 					ledShape = new Point[6];
-					m = Height / 2;
-					ledShape[0] = new Point(left, top + m);
+					halfHeight = Height / 2;
+					ledShape[0] = new Point(left, top + halfHeight);
 					ledShape[1] = new Point(left + contentHeight, top);
 					ledShape[2] = new Point(left + contentWidth - contentHeight, top);
-					ledShape[3] = new Point(left + contentWidth, top + m);
+					ledShape[3] = new Point(left + contentWidth, top + halfHeight);
 					ledShape[4] = new Point(left + contentWidth - contentHeight, top + contentHeight);
 					ledShape[5] = new Point(left + contentHeight, top + contentHeight);
 					break;
@@ -256,9 +256,9 @@ namespace LanvaVan.Utils.Controls
 			// Swaps width and height about the centre, so the segment stays in place. For example,
 			// 30x10 at (0,0) has centre (15,5) and becomes 10x30 at (10,-10).
 			Point center = new Point(Location.X + Width / 2, Location.Y + Height / 2);
-			int a = Width;
+			int oldWidth = Width;
 			Width = Height;
-			Height = a;
+			Height = oldWidth;
 			Location = new Point(center.X - Width / 2, center.Y - Height / 2);
 		}
 
