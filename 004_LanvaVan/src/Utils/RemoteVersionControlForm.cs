@@ -23,21 +23,21 @@ namespace LanvaVan.Utils
     {
       if (rvc.Role != RemoteVersionControl.RoleNames.Production)
       {
-        var vs = _displayVersion;
-        if (string.IsNullOrEmpty(vs))
+        var runningVersion = _displayVersion;
+        if (string.IsNullOrEmpty(runningVersion))
         {
-          vs = rvc.VersionCurrentRunningApplication.ToString();
+          runningVersion = rvc.VersionCurrentRunningApplication.ToString();
         }
 
         if (rvc.GetReleaseLevel() ==
             RemoteVersionControl.RoleNames.Last)
         {
-          AddText("You are a " + rvc.Role + "-tester, running " + vs);
+          AddText("You are a " + rvc.Role + "-tester, running " + runningVersion);
         }
         else
         {
           AddText("You are a " + rvc.Role + "-tester, running " +
-                  rvc.GetReleaseLevel() + " " + vs);
+                  rvc.GetReleaseLevel() + " " + runningVersion);
         }
 
         AddText(string.Empty);
@@ -130,18 +130,18 @@ namespace LanvaVan.Utils
             l.Name = "LinkLine";
             l.LinkClicked +=
               new LinkLabelLinkClickedEventHandler(linkLabel1_LinkClicked);
-            var sl = SetVersionText(VersionData);
-            l.Text = sl;
+            var versionText = GetVersionText(VersionData);
+            l.Text = versionText;
             if (VersionData.IsShow())
             {
               l.Text += " (website)";
-              l.LinkArea = new LinkArea(sl.Length + 2, 7);
+              l.LinkArea = new LinkArea(versionText.Length + 2, 7);
               l.Links[0].LinkData = VersionData.Path;
             }
             else
             {
               l.Text += " (download)";
-              l.LinkArea = new LinkArea(sl.Length + 2, 8);
+              l.LinkArea = new LinkArea(versionText.Length + 2, 8);
               l.Links[0].LinkData = VersionData.Path;
             }
 
@@ -159,8 +159,7 @@ namespace LanvaVan.Utils
         }
       }
 
-      var s = SetVersionText(VersionData);
-      AddText(s);
+      AddText(GetVersionText(VersionData));
     }
 
     /// <summary>
@@ -173,11 +172,11 @@ namespace LanvaVan.Utils
     }
 
     /// <summary>
-    /// Sets the version text.
+    /// Gets the version text.
     /// </summary>
     /// <param name="VersionData">The version data.</param>
     /// <returns></returns>
-    private string SetVersionText(VersionData VersionData)
+    private string GetVersionText(VersionData VersionData)
     {
       string s;
       if (VersionData.IsNewMainRelease())
