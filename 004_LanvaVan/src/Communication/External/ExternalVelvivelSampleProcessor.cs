@@ -112,7 +112,7 @@ namespace LanvaVan.Communication.External
         /// </summary>
         protected virtual int MaxTower
         {
-            get { return 2; }
+            get { return MAX_TOWERS; }
         }
 
         public string TheRackCode { get; set; }
