@@ -404,14 +404,14 @@ namespace LanvaVan.Communication.External
             eDirection dir = (volume < 0d) ? eDirection.DIR_rev : eDirection.DIR_fwd;
             volume = Math.Abs(volume);
             var portrate = PortRate(port);
-            var exvrate = p.InRate;
+            var inRate = p.InRate;
             CockPosition = port;
             Wait(string.Empty);
             if ((LastReturnState == eReturnstate.RET_STAT_OK))
             {
                 // The two rates are swapped according to direction. Dosing uses the port rate
                 // first and the In rate second, and filling uses them the other way round.
-                LastReturnState = DU_MakeStep(Device, p.InPort, volume, dir, (dir == eDirection.DIR_fwd) ? portrate : exvrate, (dir == eDirection.DIR_fwd) ? exvrate : portrate);
+                LastReturnState = DU_MakeStep(Device, p.InPort, volume, dir, (dir == eDirection.DIR_fwd) ? portrate : inRate, (dir == eDirection.DIR_fwd) ? inRate : portrate);
             }
 
             if ((LastReturnState == eReturnstate.RET_STAT_OK))

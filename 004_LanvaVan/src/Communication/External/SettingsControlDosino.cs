@@ -117,22 +117,22 @@ namespace LanvaVan.Communication.External
 			{
 				result += String.Format("\n\r {0} is invalid", labelName.Text);
 			}
-			float v;
+			float rate;
 			// Unparseable text, or a rate outside the 0.01 to 166 range given in the label, is
 			// reported.
-			if (!float.TryParse(tbRate1.Text, out v) || v < 0.01 || v > 166)
+			if (!float.TryParse(tbRate1.Text, out rate) || rate < 0.01 || rate > 166)
 			{
 				result += String.Format("\n\r{0} is invalid (port 1)", labelRate1.Text);
 			}
-			if (!float.TryParse(tbRate2.Text, out v) || v < 0.01 || v > 166)
+			if (!float.TryParse(tbRate2.Text, out rate) || rate < 0.01 || rate > 166)
 			{
 				result += String.Format("\n\r{0} is invalid (port 2)", labelRate2.Text);
 			}
-			if (!float.TryParse(tbRate3.Text, out v) || v < 0.01 || v > 166)
+			if (!float.TryParse(tbRate3.Text, out rate) || rate < 0.01 || rate > 166)
 			{
 				result += String.Format("\n\r{0} is invalid (port 3)", labelRate3.Text);
 			}
-			if (!float.TryParse(tbRate4.Text, out v) || v < 0.01 || v > 166)
+			if (!float.TryParse(tbRate4.Text, out rate) || rate < 0.01 || rate > 166)
 			{
 				result += String.Format("\n\r{0} is invalid (port 4)", labelRate4.Text);
 			}

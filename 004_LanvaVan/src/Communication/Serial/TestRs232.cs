@@ -132,10 +132,10 @@ namespace LanvaVan.Communication.Serial
         {
             string indata = "";
             int bytes = SerialPort.BytesToRead;
-            char[] temp = new char[128];
-            int size = SerialPort.Read (temp, 0, bytes);
+            char[] buffer = new char[128];
+            int size = SerialPort.Read (buffer, 0, bytes);
             StringBuilder sb = new StringBuilder ();
-            sb.Append (temp);
+            sb.Append (buffer);
             // Trims the appended buffer to the number of chars actually read.
             sb.Length = size;
             indata = sb.ToString ();

@@ -71,9 +71,9 @@ namespace LanvaVan.Utils.Datastore.DataStorer
 
         protected virtual void SaveSettings(Stream stream)
         {
-            var obj = ControlledObject.DataStore;
-            XmlSerializer writer = new XmlSerializer(obj.GetType());
-            writer.Serialize(stream, obj);
+            var dataStore = ControlledObject.DataStore;
+            XmlSerializer writer = new XmlSerializer(dataStore.GetType());
+            writer.Serialize(stream, dataStore);
         }
 
         /// <summary>
