@@ -389,11 +389,11 @@ namespace LanvaVan.Overall
 			// NaN means no limit on that side. The left point may not pass the right point's X,
 			// and the right point may not pass the left point's X.
 			double leftBoundary = double.NaN;
-			double rightBoundery = double.NaN;
+			double rightBoundary = double.NaN;
 			if (left)
 			{
 				mouseEvalPoint = new XYPosition(_peakToChange.BaseLine.Left);
-				rightBoundery = _peakToChange.BaseLine.Right.X;
+				rightBoundary = _peakToChange.BaseLine.Right.X;
 			}
 			else
 			{
@@ -410,7 +410,7 @@ namespace LanvaVan.Overall
 			ValueProvider.NewPositionOnPlot += new ValueChangeEventHandler<XYPosition>(ValueProvider_NewPositionOnPlot);
 			// inform baselines if the baseline is in reversed scan mode
 			Direction direction = _peakToChange.ReversedScan ? Direction.Reverse : Direction.Forward;
-			ValueProvider.EditValue(mouseEvalPoint, _snapToDataPoints, 0, leftBoundary, rightBoundery, direction);
+			ValueProvider.EditValue(mouseEvalPoint, _snapToDataPoints, 0, leftBoundary, rightBoundary, direction);
 		}
 
 		private void ValueProvider_NewPositionOnPlot(object sender, ValueChangeEventArgs<XYPosition> e)

@@ -30,17 +30,17 @@ namespace LanvaVan.Utils.ComponentModel
       {
         // Each occurrence of a key is replaced together with the text after it up to the next ']'
         // (or the end of the name). This covers a whole bracketed generic argument.
-        int indes = typeName.IndexOf(source, StringComparison.Ordinal);
-        while (indes >= 0)
+        int index = typeName.IndexOf(source, StringComparison.Ordinal);
+        while (index >= 0)
         {
 
-          int end = typeName.IndexOfAny("]".ToCharArray(), indes);
+          int end = typeName.IndexOfAny("]".ToCharArray(), index);
           if (end < 0)
           {
             end = typeName.Length;
           }
-          typeName = typeName.Substring(0, indes) + _specialbinds[source] + typeName.Substring(end);
-          indes = typeName.IndexOf(source, indes + _specialbinds[source].Length, StringComparison.Ordinal);
+          typeName = typeName.Substring(0, index) + _specialbinds[source] + typeName.Substring(end);
+          index = typeName.IndexOf(source, index + _specialbinds[source].Length, StringComparison.Ordinal);
         }
 
         // An assembly name containing a key is replaced entirely by the mapped value.

@@ -47,20 +47,20 @@ namespace LanvaVan.Utils.General
             int current = 0;
             foreach (object item in items)
             {
-                var xE = new XElement(spreadsheetNs + "c",
+                var cell = new XElement(spreadsheetNs + "c",
                     new XAttribute("r", GetColumnName(current++).ToUpperInvariant() + rowNumber));
-                row.Add(xE);
+                row.Add(cell);
                 var text = item as string;
                 if (text != null)
                 {
-                    xE.Add(new XAttribute("t", "inlineStr"));
-                    var xE1 = new XElement(spreadsheetNs + "is", new XElement(spreadsheetNs + "t", text));
-                    xE.Add(xE1);
+                    cell.Add(new XAttribute("t", "inlineStr"));
+                    var inlineString = new XElement(spreadsheetNs + "is", new XElement(spreadsheetNs + "t", text));
+                    cell.Add(inlineString);
                 }
                 else
                 {
                     var element = new XElement(spreadsheetNs + "v", item);
-                    xE.Add(element);
+                    cell.Add(element);
                 }
             }
         }

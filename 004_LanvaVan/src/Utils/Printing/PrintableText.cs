@@ -47,14 +47,14 @@ namespace LanvaVan.Utils.Printing
             int linesPerPage = 0;
             // Only the measured size is used here; the character and line counts are filled in but
             // never read.
-            var opts = e.Graphics.MeasureString(_text, Font, e.MarginBounds.Size, new StringFormat(), out charactersOnPage,
+            var size = e.Graphics.MeasureString(_text, Font, e.MarginBounds.Size, new StringFormat(), out charactersOnPage,
                                                 out linesPerPage
                 );
             var xPos = e.MarginBounds.Left;
             // The text is drawn into a box of its own measured size, starting at the left margin
             // and the given height.
             e.Graphics.DrawString(_text, Font, new SolidBrush(Color),
-                                  new RectangleF(xPos, yPosition, opts.Width, opts.Height
+                                  new RectangleF(xPos, yPosition, size.Width, size.Height
                                       ), new StringFormat()
                 );
         }

@@ -297,8 +297,8 @@ namespace LanvaVan.Utils.Sequencer
             for (var hI = 0; hI < headerList.Count; hI++)
             {
                 // Each column's type comes from its first value, so an empty column throws here.
-                var tempType = columns[hI].First().GetType();
-                dt.Columns.Add(headerList[hI], tempType);
+                var columnType = columns[hI].First().GetType();
+                dt.Columns.Add(headerList[hI], columnType);
             }
             // The row count is taken from the first column; every other column must have at least
             // that many values.
