@@ -39,12 +39,12 @@ namespace LanvaVan.Utils.Sequencer
         }
         protected override void OnInsertComplete(int index, object value)
         {
-            ICommandParameter t = value as ICommandParameter;
+            ICommandParameter parameter = value as ICommandParameter;
             if (_parent != null)
             {
                 // If the owner is not an IExecCommand, the parameter's Parent is set to null
                 // rather than left unchanged.
-                t.Parent = _parent as IExecCommand;
+                parameter.Parent = _parent as IExecCommand;
             }
             base.OnInsertComplete(index, value);
         }
@@ -85,18 +85,18 @@ namespace LanvaVan.Utils.Sequencer
         }
         protected override void OnSetComplete(int index, object oldValue, object newValue)
         {
-            ICommandParameter t = oldValue as ICommandParameter;
+            ICommandParameter parameter = oldValue as ICommandParameter;
             if (_parent != null)
             {
 
-                if (t != null)
-                    t.Parent = null;
+                if (parameter != null)
+                    parameter.Parent = null;
 
                 // The old value is unlinked before the new one is linked, so putting the same
                 // instance back leaves it linked.
-                t = newValue as ICommandParameter;
-                if (t != null)
-                    t.Parent = _parent as IExecCommand;
+                parameter = newValue as ICommandParameter;
+                if (parameter != null)
+                    parameter.Parent = _parent as IExecCommand;
             }
             base.OnSetComplete(index, oldValue, newValue);
         }
