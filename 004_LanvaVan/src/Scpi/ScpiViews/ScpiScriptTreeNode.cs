@@ -35,9 +35,9 @@ namespace LanvaVan.Scpi.ScpiViews
 			{
 				_scpiScriptCommand = value;
 				Text = _scpiScriptCommand.Mnemonic;
-				_scpiScriptCommand.ScpiCommands.InsertComplete+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNoded);
-				_scpiScriptCommand.ScpiCommands.RemoveComplete+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNoded);
-				_scpiScriptCommand.ScpiCommands.Cleared+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNoded);
+				_scpiScriptCommand.ScpiCommands.InsertComplete+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNodes);
+				_scpiScriptCommand.ScpiCommands.RemoveComplete+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNodes);
+				_scpiScriptCommand.ScpiCommands.Cleared+=new CollectionChangeEventhandler(ScpiCommands_ManageChildNodes);
 				ManageChildNodes();			
 			}
 		}
@@ -61,7 +61,7 @@ namespace LanvaVan.Scpi.ScpiViews
 			ExpandAll();
 		}
 
-		private void ScpiCommands_ManageChildNoded( object sender, CollectionEventArgs e )
+		private void ScpiCommands_ManageChildNodes( object sender, CollectionEventArgs e )
 		{
 			ManageChildNodes();
 			// Refreshes only once the node has been added to a TreeView.

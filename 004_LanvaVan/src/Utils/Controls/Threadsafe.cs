@@ -176,7 +176,7 @@ namespace LanvaVan.Utils.Controls
             Control invoker;
             if (InvokeRequiredEx(control, out invoker))
             {
-                invoker.BeginInvoke(new PassControlDataDelegate2(SetControlPropertyThreadSafe), new object[] { control, propertyName, value });
+                invoker.BeginInvoke(new PassControlPropertyDelegate(SetControlPropertyThreadSafe), new object[] { control, propertyName, value });
                 return; 
             }
             SetControlPropertyThreadSafe(control, propertyName, value);
@@ -214,7 +214,7 @@ namespace LanvaVan.Utils.Controls
 
         //---------------------------------------------------------------
         private delegate void PassControlDataDelegate(Control control, object passValue);
-        private delegate void PassControlDataDelegate2(object control, string propertyName, object passValue);
+        private delegate void PassControlPropertyDelegate(object control, string propertyName, object passValue);
         public delegate void PassControlDataDelegate<T>(object sender, T passValue);
 
 
