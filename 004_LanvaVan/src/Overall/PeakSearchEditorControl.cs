@@ -306,11 +306,11 @@ namespace LanvaVan.Overall
 			// The menu is owned by the plot's strip, whose Drawable is the peak label that was
 			// right-clicked.
 			NPlotContextMenuStripObject contextStrip = (NPlotContextMenuStripObject)((ToolStripMenuItem)sender).Owner;
-			ArrowTextItem arr = (ArrowTextItem)contextStrip.Drawable;
+			ArrowTextItem arrow = (ArrowTextItem)contextStrip.Drawable;
 			int index;
 			try
 			{
-				index = Convert.ToInt32(arr.Text) - 1;
+				index = Convert.ToInt32(arrow.Text) - 1;
 			}
 			catch
 			{
@@ -340,13 +340,13 @@ namespace LanvaVan.Overall
 			if (_editPoint) ResetMove();
 			_editPoint = true;
 			NPlotContextMenuStripObject contextStrip = (NPlotContextMenuStripObject)((ToolStripMenuItem)sender).Owner;
-			ArrowTextItem arr = (ArrowTextItem)contextStrip.Drawable;
+			ArrowTextItem arrow = (ArrowTextItem)contextStrip.Drawable;
 			
 			try
 			{
 				// Peak labels on the plot are 1-based and the lists are 0-based. A label that is
 				// not a number ends the action.
-				_peakIndex = Convert.ToInt32(arr.Text) - 1;
+				_peakIndex = Convert.ToInt32(arrow.Text) - 1;
 			}
 			catch
 			{
