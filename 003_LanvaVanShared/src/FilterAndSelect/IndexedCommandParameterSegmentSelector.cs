@@ -29,18 +29,18 @@ namespace LanvaVan.Shared.FilterAndSelect
 
 		protected override object SelectFunction(object command)
 		{
-			object obj = base.SelectFunction (command);
-			if(obj == null) return null;
+			object selected = base.SelectFunction (command);
+			if(selected == null) return null;
 			System.Collections.IList list = null;
-			if(obj is System.Collections.IList)
+			if(selected is System.Collections.IList)
 			{
-				list = obj as System.Collections.IList;
+				list = selected as System.Collections.IList;
 			}
 			else
 			{
 				// A single value becomes a one-item list, so a range of 1 to 1 still returns it.
 				list = new List<object>();
-				list.Add(obj);
+				list.Add(selected);
 			}
 			if(list == null) return null;
 

@@ -83,22 +83,22 @@ namespace LanvaVan.Shared.FilterAndSelect
 	
 			// Filter must be set before calling. A SubFilter runs on each command the main filter
 			// returns; duplicates are dropped and first-seen order is kept.
-			foreach (ICommand obj in _filter.Result(command))
+			foreach (ICommand provider in _filter.Result(command))
 			{
 				if(_filter.SubFilter == null)
 				{
-					if(!retVal.Contains(obj))
+					if(!retVal.Contains(provider))
 					{
-						retVal.Add(obj);
+						retVal.Add(provider);
 					}
 				}
                 else
                 {
-                    foreach (ICommand obj2 in _filter.SubFilter.Result(obj))
+                    foreach (ICommand subProvider in _filter.SubFilter.Result(provider))
                     {
-                        if (!retVal.Contains(obj2))
+                        if (!retVal.Contains(subProvider))
                         {
-                            retVal.Add(obj2);
+                            retVal.Add(subProvider);
                         }
                     }
                 }
@@ -110,17 +110,17 @@ namespace LanvaVan.Shared.FilterAndSelect
 		{
 			var retVal = new List<object>();
 			// Unlike GetProviders, results are not deduplicated.
-			foreach (ICommand obj in _filter.Result(command))
+			foreach (ICommand provider in _filter.Result(command))
 			{
 				if(_filter.SubFilter == null)
 				{
-					AddResults(ref retVal,Select(obj));
+					AddResults(ref retVal,Select(provider));
 				}
 				else
 				{
-					foreach (ICommand obj2 in _filter.SubFilter.Result(obj))
+					foreach (ICommand subProvider in _filter.SubFilter.Result(provider))
 					{
-						AddResults(ref retVal,Select(obj2));
+						AddResults(ref retVal,Select(subProvider));
 					}
 				}
 			}
@@ -130,11 +130,11 @@ namespace LanvaVan.Shared.FilterAndSelect
 		public string GetUnit(ICommand command)
 		{
 			string retVal = string.Empty;
-			foreach (ICommand obj in _filter.Result(command))
+			foreach (ICommand provider in _filter.Result(command))
 			{
 				if (_filter.SubFilter == null)
 				{
-				    string result = Unit(obj);
+				    string result = Unit(provider);
 				    if (!string.IsNullOrEmpty(result))
 				    {
 				        retVal = result;
@@ -142,9 +142,9 @@ namespace LanvaVan.Shared.FilterAndSelect
 				}
 				else
 				{
-					foreach (ICommand obj2 in _filter.SubFilter.Result(obj))
+					foreach (ICommand subProvider in _filter.SubFilter.Result(provider))
 					{
-						string result = Unit(obj2);
+						string result = Unit(subProvider);
                         if (!string.IsNullOrEmpty(result))
                         {
                             retVal = result;
