@@ -41,13 +41,13 @@ namespace LanvaVan.Shared
 		/// Placeholder marker in the templates. Its length is hard-coded where AddTextToExpression
 		/// replaces it.
 		/// </summary>
-		const string _expr = "[parameter]";
+		const string _placeholder = "[parameter]";
 		/// <summary>
 		/// Maps each operator list entry to the text template it inserts. Every "[parameter]" in a
 		/// template becomes a numbered placeholder.
 		/// </summary>
-		readonly Dictionary<string, string> _hashtable = new Dictionary<string, string>();
-		readonly Dictionary<string, string> _hashtableTrigonometrical = new Dictionary<string, string>();
+		readonly Dictionary<string, string> _operatorTemplates = new Dictionary<string, string>();
+		readonly Dictionary<string, string> _trigonometryTemplates = new Dictionary<string, string>();
         private readonly ToolTip toolTipOperators = new ToolTip();
         private readonly string[] _operatorValuesDescriptions = {
             Properties.Resources.StringParserSubtract,
@@ -144,82 +144,82 @@ namespace LanvaVan.Shared
         #region private methods
         private void Init()
 		{
-			//initialize variable(hashtable)
-			_hashtable.Add("^", "^"+_expr);
-			_hashtable.Add("/", "/"+_expr);
-			_hashtable.Add("*", "*"+_expr);
-			_hashtable.Add("+", "+"+_expr);
-			_hashtable.Add("-", "-" + _expr);
-			_hashtable.Add("()", "("+_expr+")");
-			_hashtable.Add("EXP", "EXP("+_expr+")");
-			_hashtable.Add("LN", "LN("+_expr+")");
-			_hashtable.Add("10LOG", "10LOG(" + _expr + ")");
-			_hashtable.Add("SQRT", "SQRT(" + _expr + ")");
-			_hashtable.Add("ABS", "ABS(" + _expr + ")");
-			_hashtable.Add("MAX", "MAX(" + _expr + ")");
-			_hashtable.Add("MIN", "MIN(" + _expr + ")");
-			_hashtable.Add("LENGTH", "LENGTH(" + _expr + ")");
-			_hashtable.Add("MEAN", "MEAN(" + _expr + ")");
-            _hashtable.Add("STDDEV", "STDDEV(" + _expr + ")");
-            _hashtable.Add("INDEXER", "INDEXER(" + _expr + ")");
+			//initialize the operator templates
+			_operatorTemplates.Add("^", "^"+_placeholder);
+			_operatorTemplates.Add("/", "/"+_placeholder);
+			_operatorTemplates.Add("*", "*"+_placeholder);
+			_operatorTemplates.Add("+", "+"+_placeholder);
+			_operatorTemplates.Add("-", "-" + _placeholder);
+			_operatorTemplates.Add("()", "("+_placeholder+")");
+			_operatorTemplates.Add("EXP", "EXP("+_placeholder+")");
+			_operatorTemplates.Add("LN", "LN("+_placeholder+")");
+			_operatorTemplates.Add("10LOG", "10LOG(" + _placeholder + ")");
+			_operatorTemplates.Add("SQRT", "SQRT(" + _placeholder + ")");
+			_operatorTemplates.Add("ABS", "ABS(" + _placeholder + ")");
+			_operatorTemplates.Add("MAX", "MAX(" + _placeholder + ")");
+			_operatorTemplates.Add("MIN", "MIN(" + _placeholder + ")");
+			_operatorTemplates.Add("LENGTH", "LENGTH(" + _placeholder + ")");
+			_operatorTemplates.Add("MEAN", "MEAN(" + _placeholder + ")");
+            _operatorTemplates.Add("STDDEV", "STDDEV(" + _placeholder + ")");
+            _operatorTemplates.Add("INDEXER", "INDEXER(" + _placeholder + ")");
 			// The only template with a placeholder before the function name, so it gets two
 			// numbered arguments.
-			_hashtable.Add("NLOG", "("+_expr+")NLOG(" + _expr + ")");
-			_hashtable.Add("COMPLEXDIV_ARG", "COMPLEXDIV_ARG(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXDIV_IMAG", "COMPLEXDIV_IMAG(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXDIV_MOD", "COMPLEXDIV_MOD(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXDIV_REAL", "COMPLEXDIV_REAL(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXMULT_ARG", "COMPLEXMULT_ARG(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXMULT_IMAG", "COMPLEXMULT_IMAG(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXMULT_MOD", "COMPLEXMULT_MOD(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-			_hashtable.Add("COMPLEXMULT_REAL", "COMPLEXMULT_REAL(" + _expr + "," + _expr + "," + _expr + "," + _expr + ")");
-            _hashtable.Add("SIGNIFICANTS", "SIGNIFICANTS(" + _expr + "," + _expr + ")");
-			_hashtable.Add("ITEM", "ITEM(" + _expr + "," + _expr + ")");
-			_hashtable.Add("PI", "PI");
-			_hashtable.Add("EULER", "EULER");
-			List<string> list1 = new List<string>();
-			foreach (string key in _hashtable.Keys)
-				list1.Add(key);
+			_operatorTemplates.Add("NLOG", "("+_placeholder+")NLOG(" + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXDIV_ARG", "COMPLEXDIV_ARG(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXDIV_IMAG", "COMPLEXDIV_IMAG(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXDIV_MOD", "COMPLEXDIV_MOD(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXDIV_REAL", "COMPLEXDIV_REAL(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXMULT_ARG", "COMPLEXMULT_ARG(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXMULT_IMAG", "COMPLEXMULT_IMAG(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXMULT_MOD", "COMPLEXMULT_MOD(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("COMPLEXMULT_REAL", "COMPLEXMULT_REAL(" + _placeholder + "," + _placeholder + "," + _placeholder + "," + _placeholder + ")");
+            _operatorTemplates.Add("SIGNIFICANTS", "SIGNIFICANTS(" + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("ITEM", "ITEM(" + _placeholder + "," + _placeholder + ")");
+			_operatorTemplates.Add("PI", "PI");
+			_operatorTemplates.Add("EULER", "EULER");
+			List<string> operatorKeys = new List<string>();
+			foreach (string key in _operatorTemplates.Keys)
+				operatorKeys.Add(key);
 			// List<string>.Sort uses the current culture's comparer, so "-", "()", "*", "/", "^"
 			// and "+" sort ahead of the letter keys. The tooltip arrays follow this order.
-			list1.Sort();
-			listBoxOperators.DataSource = list1;
+			operatorKeys.Sort();
+			listBoxOperators.DataSource = operatorKeys;
 			listBoxOperators.MouseHover += new EventHandler(listBoxOperators_MouseHoverOrSelectedIndexChanged);
             listBoxOperators.SelectedIndexChanged += new EventHandler(listBoxOperators_MouseHoverOrSelectedIndexChanged);
 
             // "Trigonometric functions" box --------------------------
-            _hashtableTrigonometrical.Add("TAN", "TAN(" + _expr + ")");
-			_hashtableTrigonometrical.Add("COS", "COS(" + _expr + ")");
-			_hashtableTrigonometrical.Add("SIN", "SIN(" + _expr + ")");
-			_hashtableTrigonometrical.Add("COT", "COT(" + _expr + ")");
-			_hashtableTrigonometrical.Add("SEC", "SEC(" + _expr + ")");
-			_hashtableTrigonometrical.Add("COSEC", "COSEC(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ATAN", "ATAN(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ACOS", "ACOS(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ASIN", "ASIN(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ACOT", "ACOT(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ASEC", "ASEC(" + _expr + ")");
-			_hashtableTrigonometrical.Add("ACOSEC", "ACOSEC(" + _expr + ")");
-			_hashtableTrigonometrical.Add("TANH",  "TANH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("COSH", "COSH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("SINH", "SINH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("COTH", "COTH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("SECH", "SECH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("COSECH", "COSECH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ATANH", "ATANH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ACOSH", "ACOSH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ASINH", "ASINH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ACOTH", "ACOTH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ASECH", "ASECH(" + _expr + ")" );
-			_hashtableTrigonometrical.Add("ACOSECH", "ACOSECH(" + _expr + ")" );
-            _hashtableTrigonometrical.Add("DEGTORAD", "DEGTORAD(" + _expr + ")");
-            _hashtableTrigonometrical.Add("RADTODEG", "RADTODEG(" + _expr + ")");
+            _trigonometryTemplates.Add("TAN", "TAN(" + _placeholder + ")");
+			_trigonometryTemplates.Add("COS", "COS(" + _placeholder + ")");
+			_trigonometryTemplates.Add("SIN", "SIN(" + _placeholder + ")");
+			_trigonometryTemplates.Add("COT", "COT(" + _placeholder + ")");
+			_trigonometryTemplates.Add("SEC", "SEC(" + _placeholder + ")");
+			_trigonometryTemplates.Add("COSEC", "COSEC(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ATAN", "ATAN(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ACOS", "ACOS(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ASIN", "ASIN(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ACOT", "ACOT(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ASEC", "ASEC(" + _placeholder + ")");
+			_trigonometryTemplates.Add("ACOSEC", "ACOSEC(" + _placeholder + ")");
+			_trigonometryTemplates.Add("TANH",  "TANH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("COSH", "COSH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("SINH", "SINH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("COTH", "COTH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("SECH", "SECH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("COSECH", "COSECH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ATANH", "ATANH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ACOSH", "ACOSH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ASINH", "ASINH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ACOTH", "ACOTH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ASECH", "ASECH(" + _placeholder + ")" );
+			_trigonometryTemplates.Add("ACOSECH", "ACOSECH(" + _placeholder + ")" );
+            _trigonometryTemplates.Add("DEGTORAD", "DEGTORAD(" + _placeholder + ")");
+            _trigonometryTemplates.Add("RADTODEG", "RADTODEG(" + _placeholder + ")");
 
-            List<string> list2 = new List<string>();
-			foreach (String key in _hashtableTrigonometrical.Keys)
-				list2.Add(key);
-			list2.Sort();
-			listBoxTrigonometry.DataSource = list2;
+            List<string> trigonometryKeys = new List<string>();
+			foreach (String key in _trigonometryTemplates.Keys)
+				trigonometryKeys.Add(key);
+			trigonometryKeys.Sort();
+			listBoxTrigonometry.DataSource = trigonometryKeys;
 			listBoxTrigonometry.MouseHover += new System.EventHandler(listBoxTrigonometry_MouseHoverOrSelectedIndexChanged);
             listBoxTrigonometry.SelectedIndexChanged += new EventHandler(listBoxTrigonometry_MouseHoverOrSelectedIndexChanged);
 
@@ -271,7 +271,7 @@ namespace LanvaVan.Shared
 			//don't allow when nothing is selected
 			if(listBoxOperators.SelectedIndex == -1)
 				return;
-			AddTextToExpression(_hashtable[listBoxOperators.SelectedItem as string]);
+			AddTextToExpression(_operatorTemplates[listBoxOperators.SelectedItem as string]);
 		}
 
         void listBoxTrigonometry_MouseHoverOrSelectedIndexChanged(object sender, EventArgs e)
@@ -287,7 +287,7 @@ namespace LanvaVan.Shared
 			//don't allow when nothing is selected
 			if(listBoxTrigonometry.SelectedIndex == -1)
 				return;
-			AddTextToExpression(_hashtableTrigonometrical[listBoxTrigonometry.SelectedItem as string]);
+			AddTextToExpression(_trigonometryTemplates[listBoxTrigonometry.SelectedItem as string]);
 		}
 		
 #endregion
@@ -296,9 +296,9 @@ namespace LanvaVan.Shared
 		private void btnClear_Click(object sender, System.EventArgs e)
 		{
 			txtExpression.Text = string.Empty;
-			// The cleared text cannot contain _expr, so this puts the caret at position 0 and
+			// The cleared text cannot contain _placeholder, so this puts the caret at position 0 and
 			// focuses the box.
-			CheckHighlight(_expr);
+			CheckHighlight(_placeholder);
 		}
 		#endregion
 
@@ -354,31 +354,31 @@ namespace LanvaVan.Shared
 			// text become free again.
 			if(txtExpression.SelectionLength != 0)
 				outputText = outputText.Remove(txtExpression.SelectionStart, txtExpression.SelectionLength);
-			int n = -1;
-			int startIndex = -1;
-			while(text.Contains(_expr))
+			int number = -1;
+			int firstNumber = -1;
+			while(text.Contains(_placeholder))
 			{
-				n = 1;
+				number = 1;
 				// Picks the lowest number not used in the box or in the text built so far, so each
 				// placeholder gets its own name. The test is a substring match, so "parameter12"
 				// in the box also counts as using 1.
-				while(outputText.Contains("parameter" + n) || text.Contains("parameter" + n))
-					n++;
-				int index = text.IndexOf(_expr);
-				// 11 is the length of "[parameter]" in _expr, so this cuts out exactly one
-				// placeholder. If _expr changes, this number must change too. Example: with
+				while(outputText.Contains("parameter" + number) || text.Contains("parameter" + number))
+					number++;
+				int index = text.IndexOf(_placeholder);
+				// 11 is the length of "[parameter]" in _placeholder, so this cuts out exactly one
+				// placeholder. If _placeholder changes, this number must change too. Example: with
 				// "parameter1" already in the box, "^[parameter]" becomes "^parameter2".
-				text = text.Substring(0, index) + "parameter" + n + text.Substring(index + 11);
-				if(startIndex == -1)
-					startIndex = n;
+				text = text.Substring(0, index) + "parameter" + number + text.Substring(index + 11);
+				if(firstNumber == -1)
+					firstNumber = number;
 			}
 			// With a selection, the new text goes where the selection started, which replaces the
 			// selection.
 			if(txtExpression.SelectionLength != 0)
 				txtExpression.Text = outputText.Insert(txtExpression.SelectionStart, text);
-			else if(outputText.IndexOf(_expr) != -1)
+			else if(outputText.IndexOf(_placeholder) != -1)
 			{
-				int index = outputText.IndexOf(_expr);
+				int index = outputText.IndexOf(_placeholder);
 				txtExpression.Text.Insert(index, text);
 			}
 			else	if (txtExpression.SelectionStart >= 0)
@@ -386,9 +386,9 @@ namespace LanvaVan.Shared
 			else
 				txtExpression.Text += text;
 			// Selects the first placeholder just inserted so the user can type over it. PI and
-			// EULER have no placeholder, so startIndex stays -1. "parameter-1" is then searched,
+			// EULER have no placeholder, so firstNumber stays -1. "parameter-1" is then searched,
 			// and if it is not found the caret goes to the end.
-			CheckHighlight("parameter" + startIndex);
+			CheckHighlight("parameter" + firstNumber);
 		}
 
 		private void CheckHighlight(string selection)
