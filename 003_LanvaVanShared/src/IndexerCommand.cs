@@ -80,29 +80,29 @@ namespace LanvaVan.Shared
             List<ICommandParameter> list = CommandDataController.GetSignals(Parent);          
             // Starting at int.MinValue lets even an empty list be picked, so an index is still
             // written when every signal is empty. Ties keep the first signal found.
-            int num = int.MinValue;
-            System.Collections.IList iList = null;
-            foreach (var v in list)
+            int longestCount = int.MinValue;
+            System.Collections.IList longestList = null;
+            foreach (var signal in list)
             {
-                var val = v.Parameter.Value as System.Collections.IList;
-                if (val != null)
+                var values = signal.Parameter.Value as System.Collections.IList;
+                if (values != null)
                 {
-                    if (v.Name != _destinationName)
-                        if (val.Count > num)
+                    if (signal.Name != _destinationName)
+                        if (values.Count > longestCount)
                         {
-                            num = val.Count;
-                            iList = val;
+                            longestCount = values.Count;
+                            longestList = values;
                         }
                 }
             }
 
             // If the parent has no list-valued signal, the destination keeps its previous value
             // and nothing is parsed.
-            if (iList != null)
+            if (longestList != null)
             {
                 var dict = new Dictionary<string, object>();
                 foreach (var key in _keys)
-                    dict.Add(key, iList);
+                    dict.Add(key, longestList);
                 Parent.CommandParameters13[_destinationName].Parameter.Value = new List<double>(parser.Parse(_function, dict));
             }
             base.OnStart(args);
