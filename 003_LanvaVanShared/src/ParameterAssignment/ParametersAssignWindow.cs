@@ -361,7 +361,7 @@ namespace LanvaVan.Shared.ParameterAssignment
 			return null;
 		}
 
-		private void LinkItems2(EcoTreeNode source)
+		private void LinkItems(EcoTreeNode source)
 		{
 			ICommandParameter target = GetDestinationParameter();
 			if (target == null)
@@ -393,20 +393,20 @@ namespace LanvaVan.Shared.ParameterAssignment
 
 		private void destTreeView_AfterSelect(object sender, TreeViewEventArgs e)
 		{
-			UpdateLabelAssignment2();
+			UpdateLabelAssignment();
 		}
 
 		private void btnAssign_Click(object sender, EventArgs e)
 		{
-			LinkItems2(sourceTreeView.SelectedEcoTreeNode);
+			LinkItems(sourceTreeView.SelectedEcoTreeNode);
 		}
 
 		private void sourceTreeView_AfterSelect(object sender, TreeViewEventArgs e)
 		{
-			UpdateLabelAssignment2();
+			UpdateLabelAssignment();
 		}
 
-		private void UpdateLabelAssignment2()
+		private void UpdateLabelAssignment()
 		{
 			// "..." stands for a side with no usable selection.
 			string textDest = "...";

@@ -439,7 +439,7 @@ namespace LanvaVan.Shared.ProcedureSetup
             MainParameterAttribute mainParameterAttribute = GetMainParameterAttribute();
             if (mainParameterAttribute != null && !mainParameterAttribute.ReadOnly)
             {
-                GetCellDataForValueColumn2(mainParameterAttribute, cellData);
+                GetCellDataForMainParameter(mainParameterAttribute, cellData);
                 return;
             }
 
@@ -479,14 +479,14 @@ namespace LanvaVan.Shared.ProcedureSetup
             return base.GetUITypeEditor();
         }
 
-        private PropertyDescriptor GetPropertyDescriptor2(string name)
+        private PropertyDescriptor GetExecCommandPropertyDescriptor(string name)
         {
             return TypeDescriptor.GetProperties(ExecCommand, true)[name];
         }
 
-        private void GetCellDataForValueColumn2(MainParameterAttribute attr, CellData cellData)
+        private void GetCellDataForMainParameter(MainParameterAttribute attr, CellData cellData)
         {
-            PropertyDescriptor pd = GetPropertyDescriptor2(attr.Propertyname);
+            PropertyDescriptor pd = GetExecCommandPropertyDescriptor(attr.Propertyname);
             cellData.TypeConverter = pd.Converter;
             cellData.Format = null;
 
@@ -551,7 +551,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                 return true;
             }
 
-            PropertyDescriptor pd = GetPropertyDescriptor2(mainParameterAttribute.Propertyname);
+            PropertyDescriptor pd = GetExecCommandPropertyDescriptor(mainParameterAttribute.Propertyname);
             object oldPropertyValue = pd.GetValue(ExecCommand);
             try
             {
