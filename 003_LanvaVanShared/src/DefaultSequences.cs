@@ -153,8 +153,7 @@ namespace LanvaVan.Shared
         private static ExecCommandSequence CreateBaseSequence(string name, string text)
         {
             // The name argument is not used; only the text becomes the sequence text.
-            ExecCommandSequence newSequence = new ExecCommandSequence(text);
-            return newSequence;
+            return new ExecCommandSequence(text);
         }
 
 

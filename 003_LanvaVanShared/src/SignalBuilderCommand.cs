@@ -561,8 +561,7 @@ namespace LanvaVan.Shared
 
         protected override ulong GetMemoryFootPrint()
         {
-            ulong result = base.GetMemoryFootPrint();
-            return result;
+            return base.GetMemoryFootPrint();
         }
 
         public override void  Validate(SimulatedData simulatorData, bool fix)
