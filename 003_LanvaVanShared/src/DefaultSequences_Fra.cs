@@ -32,7 +32,7 @@ namespace LanvaVan.Shared
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
-            eiEndGetters = (FHGetSetValues)CreateDefaultEndGetSetValuesEI(hei);
+            eiEndGetters = CreateDefaultEndGetSetValuesEI(hei);
             // End commands restore the interface settings and report the status after the
             // procedure finishes.
             result.EndCommands.Add(eiEndGetters);
@@ -42,7 +42,7 @@ namespace LanvaVan.Shared
             result.Sampler = sampler;
             // Global option list built from the two current ranges given. ApplyGlobalOptions at
             // the end spreads it to the commands.
-            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
+            result.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
 
             FHGetSetValues setMode = (FHGetSetValues)(DefaultCommandFactory.DefaultFromFactory("FHGetSetValues"));
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -114,7 +114,7 @@ namespace LanvaVan.Shared
 			HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
-            eiEndGetters = (FHGetSetValues)CreateDefaultEndGetSetValuesEI(hei);
+            eiEndGetters = CreateDefaultEndGetSetValuesEI(hei);
             result.EndCommands.Add(eiEndGetters);
             result.EndCommands.Add(new EndStatusCommand());
 
@@ -190,13 +190,13 @@ namespace LanvaVan.Shared
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
-            eiEndGetters = (FHGetSetValues)CreateDefaultEndGetSetValuesEI(hei);
+            eiEndGetters = CreateDefaultEndGetSetValuesEI(hei);
             result.EndCommands.Add(eiEndGetters);
             result.EndCommands.Add(new EndStatusCommand());
 
             HEISampler sampler = HEISampler.CreateMultiSegmentSampler(instrument, false, false, false);
             result.Sampler = sampler;
-            result.SetOption((HOption)CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
+            result.SetOption(CreateDefaultGlobalOptionList(hei, CurrentRange.CR09_10mA, CurrentRange.CR14_100nA));
 
             FHGetSetValues setMode = (FHGetSetValues)(DefaultCommandFactory.DefaultFromFactory("FHGetSetValues"));
             GetSetValues getGetSetValues = hei.GetGetSetValueDescriptor().GetSetValues();
@@ -219,7 +219,7 @@ namespace LanvaVan.Shared
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential"));
             // Sets the potential to the first loop value, so the cell switches on at the potential
             // of the first step.
-            setPotential.CommandParameters13["Setpoint value"].Value = (double)(1.2);
+            setPotential.CommandParameters13["Setpoint value"].Value = 1.2;
             result.Commands.Add(setPotential);
 
             IExecCommand switchCellOn = (IExecCommand)
@@ -237,7 +237,7 @@ namespace LanvaVan.Shared
             // slightly in binary floating point, so the last value is only close to 0.1. The bound
             // of 0.05 sits half a step below it, so that drift can neither drop the last row nor
             // add an extra one.
-            for (double potential = (double)(1.2); potential > (double)(0.05); potential = potential - (double)(0.1))
+            for (double potential = 1.2; potential > 0.05; potential = potential - 0.1)
             {
                 repeatCommand.Table.Rows.Add(new object[] { potential });
             }
@@ -248,7 +248,7 @@ namespace LanvaVan.Shared
             IExecCommand setPotentialRepeat = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointPotential"));
             // Overridden each pass by the link made further down.
-            setPotentialRepeat.CommandParameters13["Setpoint value"].Value = (double)(1.2);
+            setPotentialRepeat.CommandParameters13["Setpoint value"].Value = 1.2;
             repeatCommand.Commands.Add(setPotentialRepeat);
 
             IExecCommand wait = (IExecCommand)
@@ -269,24 +269,24 @@ namespace LanvaVan.Shared
             // decadic, 0.01 V sinusoidal amplitude, 0.125 s maximum integration time and at least
             // 1 cycle. Change both together, or the stored settings will not describe the
             // generated rows.
-            pstatScan.Table.ExtendedProperties["FirstFrequency"] = (double)(100e3);
+            pstatScan.Table.ExtendedProperties["FirstFrequency"] = 100e3;
             pstatScan.Table.ExtendedProperties["LastFrequency"] = (double)(1);
-            pstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = (int)(1);
+            pstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = 1;
             pstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decade;
             pstatScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.01, 5);
             pstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sine;
-            pstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = (double)(0.125);
-            pstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = (int)(1);
+            pstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
+            pstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = 1;
             FIAScan.GenerateScan(pstatScan.Table,
-                (double)(100e3),
+                100e3,
                 (double)(1),
-                (int)(1),
+                1,
                 RangeGenerator.RangeType.Decade,
                 5,
-                (double)(0.01),
+                0.01,
                 WaveType.Sine,
-                (double)(0.125),
-                (int)(1),
+                0.125,
+                1,
                 true);
             pstatScan.UpdateCommandParameters(null);
             repeatCommand.Commands.Add(pstatMeasurement);
@@ -333,7 +333,7 @@ namespace LanvaVan.Shared
             HEI hei = instrument.ElectrochemicalInterface;
 
             FHGetSetValues eiEndGetters = new FHGetSetValues();
-            eiEndGetters = (FHGetSetValues)CreateDefaultEndGetSetValuesEI(hei);
+            eiEndGetters = CreateDefaultEndGetSetValuesEI(hei);
             result.EndCommands.Add(eiEndGetters);
             result.EndCommands.Add(new EndStatusCommand());
 
@@ -364,7 +364,7 @@ namespace LanvaVan.Shared
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent"));
             // Sets the current to the first loop value, so the cell switches on at the current of
             // the first step.
-            setCurrent.CommandParameters13["Setpoint value"].Value = (double)(-0.003);
+            setCurrent.CommandParameters13["Setpoint value"].Value = -0.003;
             result.Commands.Add(setCurrent);
 
             IExecCommand switchCellOn = (IExecCommand)
@@ -381,7 +381,7 @@ namespace LanvaVan.Shared
             // Counts up -0.003, -0.002, ... 0.003 A, giving 7 rows. The bound of 0.0035 is half a
             // step above the last value, so floating point drift in the running sum cannot drop
             // the 0.003 row or add a 0.004 row.
-            for (double current = (double)(-0.003); current < (double)(0.0035); current = current + (double)(0.001))
+            for (double current = -0.003; current < 0.0035; current = current + 0.001)
             {
                 repeatCommand.Table.Rows.Add(new object[] { current });
             }
@@ -392,7 +392,7 @@ namespace LanvaVan.Shared
             IExecCommand setCurrentRepeat = (IExecCommand)
                 (DefaultCommandFactory.DefaultFromFactory("FHSetSetpointCurrent"));
             // Overridden each pass by the link made further down.
-            setCurrentRepeat.CommandParameters13["Setpoint value"].Value = (double)(-0.003);
+            setCurrentRepeat.CommandParameters13["Setpoint value"].Value = -0.003;
             repeatCommand.Commands.Add(setCurrentRepeat);
 
             IExecCommand wait = (IExecCommand)
@@ -410,24 +410,24 @@ namespace LanvaVan.Shared
             gstatScan.Table.Rows.Clear();
             // These stored settings repeat the GenerateScan arguments below, with a 0.0001 A
             // amplitude. Change both together.
-            gstatScan.Table.ExtendedProperties["FirstFrequency"] = (double)(100e3);
-            gstatScan.Table.ExtendedProperties["LastFrequency"] = (int)(1);
-            gstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = (int)(1);
+            gstatScan.Table.ExtendedProperties["FirstFrequency"] = 100e3;
+            gstatScan.Table.ExtendedProperties["LastFrequency"] = 1;
+            gstatScan.Table.ExtendedProperties["NumberOfFrequencies"] = 1;
             gstatScan.Table.ExtendedProperties["RangeType"] = RangeGenerator.RangeType.Decade;
             gstatScan.Table.ExtendedProperties["Amplitude"] = Round.RoundSignificant(0.0001, 5);
             gstatScan.Table.ExtendedProperties["WaveType"] = WaveType.Sine;
-            gstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = (double)(0.125);
-            gstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = (int)(1);
+            gstatScan.Table.ExtendedProperties["MaxIntegrationTime"] = 0.125;
+            gstatScan.Table.ExtendedProperties["MinIntegrationCycles"] = 1;
             FIAScan.GenerateScan(gstatScan.Table,
-                (double)(100e3),
+                100e3,
                 (double)(1),
-                (int)(1),
+                1,
                 RangeGenerator.RangeType.Decade,
                 5,
-                (double)(0.0001),
+                0.0001,
                 WaveType.Sine,
-                (double)(0.125),
-                (int)(1),
+                0.125,
+                1,
                 true);
             gstatScan.UpdateCommandParameters(null);
             repeatCommand.Commands.Add(gstatMeasurement);

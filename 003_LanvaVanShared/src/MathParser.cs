@@ -294,7 +294,7 @@ namespace LanvaVan.Shared
 		{
 			get
 			{
-				return (int)CommandParameters13[ParameterNames.TargetDepth].Parameter.ValueAsInt;
+				return CommandParameters13[ParameterNames.TargetDepth].Parameter.ValueAsInt;
 			}
 
 			set
@@ -322,7 +322,7 @@ namespace LanvaVan.Shared
                 while (depth-- > 0 && cmd.Parent != null)
                     cmd = cmd.Parent; 
 
-                return (IExecCommand)cmd; 
+                return cmd; 
             }
 		}
 

@@ -46,7 +46,7 @@ namespace LanvaVan.Shared
             CommandParameters13.Add(new CommandParameter(ParameterNames.Filter, ParameterNames.Filter,
                                                          new ParameterObject(new ParameterProviderFilter(Resources.ParameterProviderFilter)),
                                                          IParameterDirection.In));
-            CommandParameters13.SetParent((IExecCommand)this);
+            CommandParameters13.SetParent(this);
         }
 
         public SignalBuilderCommand(FilterBase filter)

@@ -76,7 +76,7 @@ namespace LanvaVan.Shared.ProcedureEditor
             Nodes.Clear();
             foreach (var node in usedFavorites.Take(10))
             {
-                this.Nodes.Add((TreeNode)node.Clone());
+                this.Nodes.Add(node.Clone());
             }
         }
 

@@ -205,7 +205,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                     switch (item.CalcIx)
                     {
                         case HRawPropertyIntegrator.CalcTypes.Charge:
-                            caption = LanvaVan.Renteria.ResourceText.GetDisplayName(((HRawProperty)hri).CalcProperty);
+                            caption = LanvaVan.Renteria.ResourceText.GetDisplayName(hri.CalcProperty);
                             break;
                         case HRawPropertyIntegrator.CalcTypes.IntegratedCurrent:
                             caption = LanvaVan.Renteria.ResourceText.GetDisplayName(hri.CalcICProperty);

@@ -186,7 +186,7 @@ namespace LanvaVan.Shared.UserLog
 				if(Messages[i].UserRemovable)
 				{
 					// The row leaves the list view through the RemoveComplete handler, not here.
-					Messages.Remove(Messages[i] as UserLogMessage);
+					Messages.Remove(Messages[i]);
 				}
 			}
 		}
@@ -230,7 +230,7 @@ namespace LanvaVan.Shared.UserLog
 			{
 				if(Messages[i].Message == message)
 				{
-					Messages.Remove(Messages[i] as UserLogMessage);
+					Messages.Remove(Messages[i]);
 				}
 			}
 		}
@@ -326,7 +326,7 @@ namespace LanvaVan.Shared.UserLog
 
 		private void OnThreadSafe_InsertComplete(object sender, LanvaVan.Utils.Collections.GenericCollectionEventArgs<UserLogMessage> ev)
 		{
-			AddMessage((UserLogMessage)ev.Value);
+			AddMessage(ev.Value);
 		}
 		private void OnThreadSafe_InsertComplete(UserLogMessage msg)
 		{

@@ -218,7 +218,7 @@ namespace LanvaVan.Shared.ViewData {
             // A null GroupID is looked up as "GroupNone" for the label. The group object is still
             // found with the original null.
             string groupID = vde.GroupID != null ? vde.GroupID : "GroupNone";
-            string groupname = ViewDataElement.GetResourceString(groupID) as string;
+            string groupname = ViewDataElement.GetResourceString(groupID);
             if (groupname == null) {
                 // Missing resource text is shown as "!" plus the ID, e.g. "!GroupNone".
                 groupname = "!" + groupID;
