@@ -788,7 +788,7 @@ namespace LanvaVan.Shared
                             bf.SurrogateSelector = new ProcedureDescriptionSurrogate();
                         }
 
-                        var obj = SerializeHelper.Deserialize<object>(fs, bf,
+                        var deserialized = SerializeHelper.Deserialize<object>(fs, bf,
                     (sender, args) =>
                     {
                         if (activate)
@@ -802,7 +802,7 @@ namespace LanvaVan.Shared
                     }
                             );
 
-                        pd = Convert(obj, activate, convertMethod, fileName);
+                        pd = Convert(deserialized, activate, convertMethod, fileName);
 
                         //IF you have an ExtendedSequence in your procedure description
                         //we need to unsubscribe the surrogate and load the original object
@@ -810,9 +810,9 @@ namespace LanvaVan.Shared
                         {
                             bf.SurrogateSelector = null; //original ExecCommand
 
-                            var obj2 = SerializeHelper.Deserialize<object>(fs, bf, (sender, args) => OnLoadProgress(fileName, args));
+                            var original = SerializeHelper.Deserialize<object>(fs, bf, (sender, args) => OnLoadProgress(fileName, args));
 
-                            pd = Convert(obj2, activate, convertMethod, fileName);
+                            pd = Convert(original, activate, convertMethod, fileName);
                         }
 
                         pd.NeedsActivation = !activate;

@@ -20,19 +20,19 @@ namespace LanvaVan.Shared
       // children are handled.
       foreach (TreeNode node in nodes)
       {
-        var to = node as LanvaVan.Shared.ProcedureEditor.CommandGroupTreeNode;
-        if (to != null)
+        var groupNode = node as LanvaVan.Shared.ProcedureEditor.CommandGroupTreeNode;
+        if (groupNode != null)
         {
           // The specialised node types are tested first; all other nodes store only the path and
           // the expanded state.
-          treeNodeStoreObjects.Add(new CommandGroupTreeNodeStoreObject(to));
+          treeNodeStoreObjects.Add(new CommandGroupTreeNodeStoreObject(groupNode));
         }
         else
         {
-          var ft = node as LanvaVan.Shared.ProcedureEditor.FavoriteCommandsTreeNode;
-          if (ft != null)
+          var favoritesNode = node as LanvaVan.Shared.ProcedureEditor.FavoriteCommandsTreeNode;
+          if (favoritesNode != null)
           {
-            treeNodeStoreObjects.Add(new FavoriteCommandsTreeNodeStoreObject(ft));
+            treeNodeStoreObjects.Add(new FavoriteCommandsTreeNodeStoreObject(favoritesNode));
           }
           else
           {
@@ -178,9 +178,9 @@ namespace LanvaVan.Shared
 
       public override void ApplyToTreeNode(TreeNode node)
       {
-        var t = node as LanvaVan.Shared.ProcedureEditor.CommandGroupTreeNode;
-        if (t != null)
-          t.SortOrder = _sortOrder;
+        var groupNode = node as LanvaVan.Shared.ProcedureEditor.CommandGroupTreeNode;
+        if (groupNode != null)
+          groupNode.SortOrder = _sortOrder;
         // The sort order is set before expanding, so the node is expanded with its restored order.
         base.ApplyToTreeNode(node);
       }
@@ -202,9 +202,9 @@ namespace LanvaVan.Shared
 
       public override void ApplyToTreeNode(TreeNode node)
       {
-        var t = node as LanvaVan.Shared.ProcedureEditor.FavoriteCommandsTreeNode;
-        if (t != null)
-          t.Favorites = _favorites;
+        var favoritesNode = node as LanvaVan.Shared.ProcedureEditor.FavoriteCommandsTreeNode;
+        if (favoritesNode != null)
+          favoritesNode.Favorites = _favorites;
         base.ApplyToTreeNode(node);
       }
     }

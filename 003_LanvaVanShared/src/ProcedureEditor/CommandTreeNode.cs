@@ -30,13 +30,13 @@ namespace LanvaVan.Shared.ProcedureEditor
 
         private void RemoveFromFavorites(object sender, System.EventArgs e)
         {
-            var n = Parent as FavoriteCommandsTreeNode;
-            if (n != null)
+            var favoritesNode = Parent as FavoriteCommandsTreeNode;
+            if (favoritesNode != null)
             {
                 // The favourites collection is keyed by FavoritesKey, which each subclass defines,
                 // and UpdateFavorites redraws the node.
-                n.Favorites.Remove(FavoritesKey);
-                n.UpdateFavorites();
+                favoritesNode.Favorites.Remove(FavoritesKey);
+                favoritesNode.UpdateFavorites();
             }
         }
 

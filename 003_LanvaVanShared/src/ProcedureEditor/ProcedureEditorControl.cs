@@ -359,26 +359,26 @@ namespace LanvaVan.Shared.ProcedureEditor
       {
          get
          {
-            var r = new List<string>();
+            var profileItemIds = new List<string>();
             if(ProcedureBrowserTreeview.Focused)
             {
                var selected = ProcedureBrowserTreeview.SelectedNode as DefaultProcedureTreeNode;
                if(selected!=null)
-                  r.Add(selected.ProfileItemID);
+                  profileItemIds.Add(selected.ProfileItemID);
             }
             else if(TreeViewData.Focused)
             {
                var selected = TreeViewData.SelectedNode as DefaultCommandTreeNode;
                if (selected != null)
-                  r.Add(selected.ClassViewDataElement.Key);
+                  profileItemIds.Add(selected.ClassViewDataElement.Key);
             }
             else if(ProcedureSetupControl.Focused)
             {
                // Several rows can be selected here; rows that aren't ItemNodeBase are skipped.
-               r.AddRange(ProcedureSetupControl.SelectedItems.OfType<ItemNodeBase>().Select(node => node.ProfileItemID));
+               profileItemIds.AddRange(ProcedureSetupControl.SelectedItems.OfType<ItemNodeBase>().Select(node => node.ProfileItemID));
             }
 
-            return r;
+            return profileItemIds;
          }
       }
    }

@@ -1250,8 +1250,8 @@ namespace LanvaVan.Shared.ProcedureSetup
 
 		private void DragDrop_DropItem(Row row, RowDropLocation dropLocation, IDataObject data, DragDropEffects dropEffect)
 		{
-			Object obj = GetDraggedItem(data);
-			Row rowToExpand = DragDrop_DropItem(obj, row, dropLocation);
+			Object draggedItem = GetDraggedItem(data);
+			Row rowToExpand = DragDrop_DropItem(draggedItem, row, dropLocation);
 			if (rowToExpand == null) {
 				return ;
 			}
@@ -1264,10 +1264,10 @@ namespace LanvaVan.Shared.ProcedureSetup
 				UpdateRowData(rowToExpand);
 			}
 
-		    var e = obj as IExecSequence;
-            if (e != null)
+		    var sequence = draggedItem as IExecSequence;
+            if (sequence != null)
 			{
-                if ((row = FindItemRow(e)) != null)
+                if ((row = FindItemRow(sequence)) != null)
                 {
                     row.Expand();
                 }

@@ -251,10 +251,10 @@ namespace LanvaVan.Shared.ViewData {
 		/// place before their child nodes are built.
 		/// </summary>
 		TreeNode CreateTreeNode(ViewDataElement vde) {
-			string s = Resources.ResourceManager.GetString(vde.RecourceID);
-			TreeNode tn = new TreeNode(s == null ? vde.RecourceID : s);
+			string resourceText = Resources.ResourceManager.GetString(vde.RecourceID);
+			TreeNode tn = new TreeNode(resourceText == null ? vde.RecourceID : resourceText);
 			tn.Tag = vde;
-			tn.ForeColor = (s == null ? Color.Red : tn.ForeColor);
+			tn.ForeColor = (resourceText == null ? Color.Red : tn.ForeColor);
 			tn.BackColor = (vde is ParameterViewDataElement ? Color.Silver : tn.BackColor);
             vde.SubViewDataElements.Sort(ViewDataElement.CompareByOrder);
 			foreach (ViewDataElement vd in vde.SubViewDataElements) {

@@ -291,10 +291,10 @@ namespace LanvaVan.Shared.ViewData
 			// element.
 			command.Name = vde.Key;
 			command.ViewDataID = vde.Key;
-			var lc = GetResourceString(vde.RecourceID);
-			if (lc != null)
+			var localizedText = GetResourceString(vde.RecourceID);
+			if (localizedText != null)
 			{
-				command.LocalizedText = lc;
+				command.LocalizedText = localizedText;
 			}
 			foreach (ViewDataElement subVde in vde.SubViewDataElements)
 			{
