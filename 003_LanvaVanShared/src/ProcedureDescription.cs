@@ -821,8 +821,7 @@ namespace LanvaVan.Shared
                     }
                     catch (Exception)
                     {
-                        var a = Assembly.GetExecutingAssembly();
-                        Version version = a.GetName().Version;
+                        Version version = Assembly.GetExecutingAssembly().GetName().Version;
                         if (pd != null && pd.VersionModified != null && pd.VersionModified > version)
                         {
                             throw new ProcedureDescriptionVersionMismatchException() { ProcedureDescriptionVersion = pd.VersionModified };
