@@ -369,12 +369,12 @@ namespace LanvaVan.Shared
         /// <summary>
         /// Adds to the default sequence option list an automatic current range element.
         /// </summary>
-        /// <param name="l">Sequence Option list</param>
+        /// <param name="optionList">Sequence Option list</param>
         /// <param name="we">H module where the options are based on</param>
         /// <param name="highest">highest range to use</param>
         /// <param name="lowest">lowest range to use</param>
         /// <returns></returns>
-        private static HOptionList AddToOptionList(HOptionList l, HRenteriaModuleBase we, CurrentRange highest, CurrentRange lowest)
+        private static HOptionList AddToOptionList(HOptionList optionList, HRenteriaModuleBase we, CurrentRange highest, CurrentRange lowest)
         {
             HOptionAutomaticCurrentRanging mode = new HOptionAutomaticCurrentRanging(we);
             mode.ViewDataID = "HOptionAutomaticCurrentRanging";
@@ -387,13 +387,13 @@ namespace LanvaVan.Shared
             {
                 mode.LocalizedText = mode.Text = text;
             }
-            l.OnAction.Add(mode);
-            text = ViewDataElement.GetResourceString(l.ViewDataID);
+            optionList.OnAction.Add(mode);
+            text = ViewDataElement.GetResourceString(optionList.ViewDataID);
             if (text != null)
             {
-                l.LocalizedText = l.Text = text;
+                optionList.LocalizedText = optionList.Text = text;
             }
-            return l;
+            return optionList;
         }
 
         public static GetSetValue GetAndPrepare<T>(GetSetValues list, string name, T value)
