@@ -44,20 +44,20 @@ namespace LanvaVan.Shared
                     DataRow rw = table.NewRow();
                     // Cells are sorted by the same display index as the columns, so cell i lands
                     // in column i.
-                    IOrderedEnumerable<DataGridViewCell> q = r.Cells.Cast<DataGridViewCell>().OrderBy(cell => cell.OwningColumn.DisplayIndex);
-                    // q is re-sorted on every Count and ElementAt call, which makes each row cost
+                    IOrderedEnumerable<DataGridViewCell> cells = r.Cells.Cast<DataGridViewCell>().OrderBy(cell => cell.OwningColumn.DisplayIndex);
+                    // cells is re-sorted on every Count and ElementAt call, which makes each row cost
                     // roughly quadratic work in the number of columns.
-                    for (int i = 0; i < q.Count(); i++)
+                    for (int i = 0; i < cells.Count(); i++)
                     {
                         try
                         {
                             // Numeric text is stored as a double; anything that does not convert
                             // keeps its original value. A null value stays empty.
-                            rw[i] = q.ElementAt(i).Value == null ? (object)DBNull.Value : Convert.ToDouble(q.ElementAt(i).Value);
+                            rw[i] = cells.ElementAt(i).Value == null ? (object)DBNull.Value : Convert.ToDouble(cells.ElementAt(i).Value);
                         }
                         catch
                         {
-                            rw[i] = q.ElementAt(i).Value;
+                            rw[i] = cells.ElementAt(i).Value;
                         }
                     }
                     table.Rows.Add(rw);

@@ -344,11 +344,11 @@ namespace LanvaVan.Shared
                     Object swap = sortOn[i];
                     sortOn[i] = sortOn[j];
                     sortOn[j] = swap;
-                    foreach (IList collection2 in coupledList)
+                    foreach (IList coupled in coupledList)
                     {
-                        Object swap2 = collection2[i];
-                        collection2[i] = collection2[j];
-                        collection2[j] = swap2;
+                        Object coupledSwap = coupled[i];
+                        coupled[i] = coupled[j];
+                        coupled[j] = coupledSwap;
                     }
                 }
             }

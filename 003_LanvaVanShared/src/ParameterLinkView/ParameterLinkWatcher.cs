@@ -97,9 +97,9 @@ namespace LanvaVan.Shared.ParameterLinkView
 			IOptionSupport opt = execCommand as IOptionSupport;
 			if (opt != null && opt.Options != null)
 			{
-				foreach (HOptionCutoffOnCalculatedProperty hReplicateCalcParmProp in opt.Options.Find<HOptionCutoffOnCalculatedProperty>())
+				foreach (HOptionCutoffOnCalculatedProperty cutoffOption in opt.Options.Find<HOptionCutoffOnCalculatedProperty>())
 				{
-						AddCommandParameter(hReplicateCalcParmProp.CommandParameters13[2]);
+						AddCommandParameter(cutoffOption.CommandParameters13[2]);
 				}
 			}
 			execCommand.CommandParameters13.Clearing += new GenericCollectionChangeEventhandler<ICommandParameter>(CommandParameters_Clearing);

@@ -101,10 +101,10 @@ namespace LanvaVan.Shared.Profiles
 			// setting for the item.
 			foreach (var profile in _profiles)
 			{
-				var temp = profile.IsVisible(item);
-				if (temp != null)
+				var visible = profile.IsVisible(item);
+				if (visible != null)
 				{
-					return temp.Value;
+					return visible.Value;
 				}
 			}
 			return true;
