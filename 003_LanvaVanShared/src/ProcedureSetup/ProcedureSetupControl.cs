@@ -2437,11 +2437,11 @@ namespace LanvaVan.Shared.ProcedureSetup
 				CommandParameterCollection cppc = _parameterLinkWatcher.GetCommandParameters(cp.Parameter);
 				cppc.Remove(cp);
 
-				var clistem = new List<ICommandParameter>();
+				var remainingMembers = new List<ICommandParameter>();
 				foreach (ICommandParameter param in cppc) {
-					clistem.Add(param);
+					remainingMembers.Add(param);
 				}
-				clistem.ForEach(delegate(ICommandParameter cparam) { _parameterLinkWatcher.UnlinkParameter(cparam); });
+				remainingMembers.ForEach(delegate(ICommandParameter cparam) { _parameterLinkWatcher.UnlinkParameter(cparam); });
 			}
 			
 			UpdateRefresh();
