@@ -561,7 +561,7 @@ namespace LanvaVan.Shared
         private void UpdateDynamicCPs()
         {
             //Remove overtaken parameters
-            CommandParameters13 overtarken = CommandParameters13.RemoveDynamic(this);
+            CommandParameters13 previousParameters = CommandParameters13.RemoveDynamic(this);
 
             // Elements without a name get no dynamic parameters. The name is part of the key
             // "Input|Output element.parameter".
@@ -572,12 +572,12 @@ namespace LanvaVan.Shared
                     if (fitter.UseAsOutputParameter)
                     {
                         String nameOutput = String.Format("Output {0}.{1}", element.Name, fitter.Name);
-                        if (overtarken.Contains(nameOutput))
+                        if (previousParameters.Contains(nameOutput))
                         {
                             // A reused parameter takes the circuit's current value, so the circuit
                             // is the source of truth after an edit.
-                            overtarken[nameOutput].Value = fitter.Value;
-                            CommandParameters13.Add(overtarken[nameOutput]);
+                            previousParameters[nameOutput].Value = fitter.Value;
+                            CommandParameters13.Add(previousParameters[nameOutput]);
                         }
                         else
                             CommandParameters13.Add(new CommandParameter<Double>(this, nameOutput, String.Empty, fitter.Value,
@@ -588,10 +588,10 @@ namespace LanvaVan.Shared
                     if (fitter.UseAsInputParameter)
                     {
                         String nameInput = String.Format("Input {0}.{1}", element.Name, fitter.Name);
-                        if (overtarken.Contains(nameInput))
+                        if (previousParameters.Contains(nameInput))
                         {
-                            overtarken[nameInput].Value = fitter.Value;
-                            CommandParameters13.Add(overtarken[nameInput]);
+                            previousParameters[nameInput].Value = fitter.Value;
+                            CommandParameters13.Add(previousParameters[nameInput]);
                         }
                         else
                             CommandParameters13.Add(new CommandParameter<Double>(this, nameInput, String.Empty, fitter.Value,

@@ -70,11 +70,11 @@ namespace LanvaVan.Shared
 		/// <param name="simulatorData">The simulator data.</param>
 		private void CheckLink(ICommandParameter cp, SimulatedData simulatorData)
 		{
-			var respectingParameter = CommandModel.FindAllReferencingCommandParameters(ExecCommand, cp.Parameter);
+			var referencingParameters = CommandModel.FindAllReferencingCommandParameters(ExecCommand, cp.Parameter);
 
 			// A key whose only reference is itself is linked to nothing else, so it gets a
 			// warning.
-			if (respectingParameter.Count == 0 || (respectingParameter.Count == 1 && respectingParameter[0].Equals(cp)))
+			if (referencingParameters.Count == 0 || (referencingParameters.Count == 1 && referencingParameters[0].Equals(cp)))
 				simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Warning, String.Format(Resources.LinkParameter, cp.Name), MathParser));
 		}
 	}

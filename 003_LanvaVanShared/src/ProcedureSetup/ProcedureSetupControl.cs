@@ -879,19 +879,19 @@ namespace LanvaVan.Shared.ProcedureSetup
 
 			foreach (Row row in SelectedRows) {
 				Row parentRow = row.ParentRow;
-				bool allreadyDeletedByParent = false;
+				bool alreadyDeletedByParent = false;
 				
 				// A row whose selected ancestor is also being deleted is skipped, because removing
 				// the ancestor already removes it.
 				while (parentRow !=null) {
 					if (SelectedRows.Contains(parentRow)) {
-						allreadyDeletedByParent = true;						
+						alreadyDeletedByParent = true;						
 						break;
 					}
 					parentRow = parentRow.ParentRow;
 				}
 
-				if (!allreadyDeletedByParent) {
+				if (!alreadyDeletedByParent) {
 					if (nextSelectedRow == null) {
 						nextSelectedRow = row.ParentRow;
 						nextSelectedChildIndex = row.ChildIndex;
@@ -2033,38 +2033,38 @@ namespace LanvaVan.Shared.ProcedureSetup
 			ConnectedRows.Clear();
 			CollectConnectedRows(RootRow);
 
-            var cpcemove = new List<CommandParameterCollection>();
-            var rEmove = new List<Row>();
+            var collectionsToRemove = new List<CommandParameterCollection>();
+            var usedRows = new List<Row>();
 
             foreach (KeyValuePair<CommandParameterCollection, List<Row>> connectionPoints in ConnectedRows)
             {               
 				// Link groups with no rows are removed.
 				if (connectionPoints.Value.Count <= 0 ) {       
-                    cpcemove.Add(connectionPoints.Key);
+                    collectionsToRemove.Add(connectionPoints.Key);
                 }
 
                 //correct auto-softlinked and win-linked
-                if (connectionPoints.Value.Count == 1 && !cpcemove.Contains(connectionPoints.Key))
+                if (connectionPoints.Value.Count == 1 && !collectionsToRemove.Contains(connectionPoints.Key))
                 {
                     // A group that reaches only one visible row is removed in three cases: that
                     // row is already used by an earlier group, the row has no children, or the
                     // group links at most one parameter. Otherwise the group is kept and its row
                     // is remembered, so any later single-row group on the same row is removed.
-                    if (rEmove.Contains(connectionPoints.Value[0])//link already found
+                    if (usedRows.Contains(connectionPoints.Value[0])//link already found
                         || connectionPoints.Value[0].NumChildren == 0//no children
                         || connectionPoints.Key.Count <= 1 )//no links
                     {
-                        cpcemove.Add(connectionPoints.Key);
+                        collectionsToRemove.Add(connectionPoints.Key);
                     }
                     else
                     {
-                        rEmove.Add(connectionPoints.Value[0]);//hide from window-link
+                        usedRows.Add(connectionPoints.Value[0]);//hide from window-link
                     }
                 }
             }
             
             //remove auto-single links and windower links
-            foreach (var cpc in cpcemove)
+            foreach (var cpc in collectionsToRemove)
             {
 			        ConnectedRows.Remove(cpc);
 			    }    
@@ -2629,7 +2629,7 @@ namespace LanvaVan.Shared.ProcedureSetup
 				} finally { ResumeDataUpdate(); }
 			}
         }
-		private bool _completEditBusy;
+		private bool _completeEditBusy;
 		public override bool CompleteEdit()
 		{
 			// The base edit is always completed first. Only after it does the queued row update
@@ -2640,10 +2640,10 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// that, so a CompleteEdit that is triggered while the queued rows are being refreshed
 			// does not start a second refresh.
 			lock (this) {
-				if (!_completEditBusy) {
-					_completEditBusy = true;
+				if (!_completeEditBusy) {
+					_completeEditBusy = true;
 					UpdateAndRefreshThreadSafe();
-					_completEditBusy = false;
+					_completeEditBusy = false;
 				}
 			}
 			return result;

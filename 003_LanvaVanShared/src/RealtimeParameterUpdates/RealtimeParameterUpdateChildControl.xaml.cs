@@ -117,14 +117,14 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
 					var results = new List<ResultInfo>();
 					
 					// validate clone of the commands
-					var simulatble = clone as LanvaVan.Utils.Sequencer.Simulation.ISimulatable;
-		            if (simulatble != null)
+					var simulatable = clone as LanvaVan.Utils.Sequencer.Simulation.ISimulatable;
+		            if (simulatable != null)
 		            {
 			            var sim = new LanvaVan.Renteria.Simulation.InstrumentSimulator(LanvaVan.Renteria.TheRenteria.DefaultInstance.GetInstrument(), true);
 			            var data = new LanvaVan.Utils.Sequencer.Simulation.SimulatedData();
 			            data.Add("Instrument", sim);
 			            data.Add("FHRefDetermination", sim.Instrument.ElectrochemicalInterface.OpenCircuitPotential);
-			            simulatble.GetSimulator().Validate(data, true);
+			            simulatable.GetSimulator().Validate(data, true);
 			            results.AddRange(data.ResultInfoList);
 		            }
 

@@ -131,15 +131,15 @@ namespace LanvaVan.Shared.ViewControllers
 		#endregion
 		public IAutolabManualControl AutolabManualControl { get => _autolabManualControl; private set => _autolabManualControl = value; }
 
-		public BoxedDVMDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificanDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificantDigits)
 		{
 			string name = GetBoxName(cp);
 			string label = Symbols.ToLowerLatinOnly(name);
-			return GetOrCreateDisplay(name, label, unit, value, nrOfSignificanDigits);
+			return GetOrCreateDisplay(name, label, unit, value, nrOfSignificantDigits);
 		}
-		public BoxedDVMDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificanDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificantDigits)
 		{
-			return AutolabManualControl.ShowBoxedDisplay(name, label, unit, value, nrOfSignificanDigits);
+			return AutolabManualControl.ShowBoxedDisplay(name, label, unit, value, nrOfSignificantDigits);
 		}
 		public void RemoveDisplay(BoxedDVMDisplay display)
 		{

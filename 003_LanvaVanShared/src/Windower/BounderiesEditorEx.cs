@@ -53,16 +53,16 @@ namespace LanvaVan.Shared.Windower
                 edSvc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
                 if (edSvc != null)
                 {
-                    BoundariesEditor frmNIRParameter = new BoundariesEditor();
+                    BoundariesEditor boundariesEditor = new BoundariesEditor();
 
                     // A value that is not a List of SignalBoundary reaches the dialog as null.
-                    frmNIRParameter.Bounderies = value as System.Collections.Generic.List<SignalBoundary>;
+                    boundariesEditor.Bounderies = value as System.Collections.Generic.List<SignalBoundary>;
 
                     // Only OK replaces the value; any other result returns the list as it came in,
                     // so the grid sees no change.
-                    if (frmNIRParameter.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    if (boundariesEditor.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        value = frmNIRParameter.Bounderies;
+                        value = boundariesEditor.Bounderies;
                     }
                     // Returning here keeps the base editor from running once the dialog has been
                     // shown.
