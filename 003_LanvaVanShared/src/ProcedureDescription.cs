@@ -648,15 +648,15 @@ namespace LanvaVan.Shared
         /// </summary>
         public void RevertToOriginalCommand()
         {
-            var barf = OriginalExecCommand;
+            var originalCommand = OriginalExecCommand;
 
-            if (barf == null)
+            if (originalCommand == null)
             {
                 return;
             }
 
             OriginalExecCommand = null;
-            ExecCommand = barf;
+            ExecCommand = originalCommand;
         }
         #endregion
 
