@@ -23,16 +23,16 @@ namespace Welderen
             }
             else if (Math.Abs(referenceCorrected - 0d) < Double.Epsilon)
             {
-                return (double)(-1.4d);
+                return -1.4d;
             }
             else if (Math.Abs(sampleCorrected - 0d) < Double.Epsilon)
             {
-                return (double)(4d);
+                return 4d;
             }
             else if ((sampleCorrected < 0d) && (referenceCorrected > 0d) ||
                      (referenceCorrected < 0d) && (sampleCorrected > 0d))
             {
-                return (double)(4d);
+                return 4d;
             }
             else
             {
@@ -40,11 +40,11 @@ namespace Welderen
                 double val = Math.Log10(referenceCorrected / sampleCorrected);
                 if (val > 4d)
                 {
-                    return (double)(4d);
+                    return 4d;
                 }
                 else if (val < (-1.4d))
                 {
-                    return (double)(-1.4d);
+                    return -1.4d;
                 }
 
                 return val;

@@ -448,17 +448,15 @@ namespace RalraLio.Welderen
             int configLength = Marshal.SizeOf(typeof(AVS5216.DeviceConfigType));
             uint sizeOfStruct = 0;
             byte[] rawConfiguration = new byte[configLength];
-            if ((int)AVS5216.AVS_GetParameter(new IntPtr(Device), (uint)configLength, ref sizeOfStruct, ref rawConfiguration[0]) != 0)
+            if (AVS5216.AVS_GetParameter(new IntPtr(Device), (uint)configLength, ref sizeOfStruct, ref rawConfiguration[0]) != 0)
             {
                 throw new Exception("Error: Failed getting Welderen Device Configuration Type");
             }
             IntPtr ptrDevConfig = Marshal.AllocHGlobal(configLength);
             try
             {
-                AVS5216.DeviceConfigType devConfigType;
                 Marshal.Copy(rawConfiguration, 0, ptrDevConfig, configLength);
-                devConfigType = (AVS5216.DeviceConfigType)Marshal.PtrToStructure(ptrDevConfig, typeof(AVS5216.DeviceConfigType));
-                return devConfigType;
+                return (AVS5216.DeviceConfigType)Marshal.PtrToStructure(ptrDevConfig, typeof(AVS5216.DeviceConfigType));
             }
             finally
             {
@@ -478,7 +476,7 @@ namespace RalraLio.Welderen
                 AVS5216.DeviceConfigType deviceTyp = GetDeviceConfigType();
                 Array.Copy(userFriendlyNameCharArray, deviceTyp.m_aUserFriendlyId, userFriendlyNameCharArray.Length);
 
-                if ((int)AVS5216.AVS_SetParameter(new IntPtr(Device), ref deviceTyp) != 0)
+                if (AVS5216.AVS_SetParameter(new IntPtr(Device), ref deviceTyp) != 0)
                     throw new Exception("Error: Failed setting Welderen user friendly name.");
             }
         }
