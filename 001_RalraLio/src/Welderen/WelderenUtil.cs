@@ -37,17 +37,17 @@ namespace Welderen
             else
             {
                 // For example, reference 1000 and sample 10 give log10(100) = 2.
-                double val = Math.Log10(referenceCorrected / sampleCorrected);
-                if (val > 4d)
+                double absorbance = Math.Log10(referenceCorrected / sampleCorrected);
+                if (absorbance > 4d)
                 {
                     return 4d;
                 }
-                else if (val < (-1.4d))
+                else if (absorbance < (-1.4d))
                 {
                     return -1.4d;
                 }
 
-                return val;
+                return absorbance;
             }
         }
 

@@ -214,14 +214,14 @@ namespace RalraLio.Welderen
 
             Device = (long)AVS5216.AVS_Activate(ref identity);
 
-            ushort b = 0;
-            AVS5216.AVS_GetNumPixels(new IntPtr(Device), ref b);
-            LambdaSize = b;
-            double[] a = new double[LambdaSize];
+            ushort pixelCount = 0;
+            AVS5216.AVS_GetNumPixels(new IntPtr(Device), ref pixelCount);
+            LambdaSize = pixelCount;
+            double[] wavelengths = new double[LambdaSize];
             // The native call fills the whole array through a reference to its first element, so
             // the array must already hold LambdaSize entries.
-            AVS5216.AVS_GetLambda(new IntPtr(Device), ref a[0]);
-            Lambda = new List<double>(a);
+            AVS5216.AVS_GetLambda(new IntPtr(Device), ref wavelengths[0]);
+            Lambda = new List<double>(wavelengths);
 
             byte[] fpgaV = new byte[16];
             byte[] firmwareV = new byte[16];
@@ -273,11 +273,11 @@ namespace RalraLio.Welderen
             // The backing field starts false, so this assignment sends the setting to the device.
             UseHighResAdc = true;
 
-            AVS5216.DeviceConfigType deviceTyp = GetDeviceConfigType();
-            int userFriendlyNameStringEnd = Array.IndexOf<char>(deviceTyp.m_aUserFriendlyId, '\0');
+            AVS5216.DeviceConfigType deviceConfig = GetDeviceConfigType();
+            int userFriendlyNameStringEnd = Array.IndexOf<char>(deviceConfig.m_aUserFriendlyId, '\0');
             // The name is read only up to the first null character; with no terminator it is
             // treated as empty.
-            _autolabSerialNumber = userFriendlyNameStringEnd != -1 ? new string(deviceTyp.m_aUserFriendlyId, 0, userFriendlyNameStringEnd) : string.Empty;
+            _autolabSerialNumber = userFriendlyNameStringEnd != -1 ? new string(deviceConfig.m_aUserFriendlyId, 0, userFriendlyNameStringEnd) : string.Empty;
             // Devices whose stored name starts with "ASM8" are shown under that name, all others
             // under their serial number.
             Name = IsAutolabOemDevice ? AutolabSerialNumber : SerialNumber;
@@ -285,7 +285,7 @@ namespace RalraLio.Welderen
 
             // The shortest allowed integration time depends on the detector type; unknown sensors
             // get a 10 default.
-            switch ((AVS5216.SENS_TYPE)deviceTyp.m_Detector.m_SensorType)
+            switch ((AVS5216.SENS_TYPE)deviceConfig.m_Detector.m_SensorType)
             {
                 case AVS5216.SENS_TYPE.SENS_TCD1304:
                     MinimumIntegrationTime = 0.010f;
@@ -473,10 +473,10 @@ namespace RalraLio.Welderen
             char[] userFriendlyNameCharArray = (userFriendlyName + '\0').ToCharArray();
             if (userFriendlyNameCharArray.Length < 64)
             {
-                AVS5216.DeviceConfigType deviceTyp = GetDeviceConfigType();
-                Array.Copy(userFriendlyNameCharArray, deviceTyp.m_aUserFriendlyId, userFriendlyNameCharArray.Length);
+                AVS5216.DeviceConfigType deviceConfig = GetDeviceConfigType();
+                Array.Copy(userFriendlyNameCharArray, deviceConfig.m_aUserFriendlyId, userFriendlyNameCharArray.Length);
 
-                if (AVS5216.AVS_SetParameter(new IntPtr(Device), ref deviceTyp) != 0)
+                if (AVS5216.AVS_SetParameter(new IntPtr(Device), ref deviceConfig) != 0)
                     throw new Exception("Error: Failed setting Welderen user friendly name.");
             }
         }
