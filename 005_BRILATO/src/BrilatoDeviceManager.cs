@@ -208,8 +208,7 @@ namespace BRILATO
 
                 if (task.Status == TaskStatus.RanToCompletion)
                 {
-                    var hardwareSetup = task.Result;                    
-                    controller.ApplyHardwareSetup(hardwareSetup);
+                    controller.ApplyHardwareSetup(task.Result);
                 }
                 else
                 {
@@ -228,8 +227,7 @@ namespace BRILATO
                 // re-entered by RemoveDevice on the same thread.
                 foreach (var port in this.Devices.Keys.ToArray())
                 {
-                    var device = this.Devices[port];
-                    RemoveDevice(device);
+                    RemoveDevice(this.Devices[port]);
                 }
             }
         }
@@ -246,8 +244,7 @@ namespace BRILATO
 
             try
             {
-                BrilatoThermoController controller = CreateThermoController(device.Value);
-                this.AddDevice(controller);
+                this.AddDevice(CreateThermoController(device.Value));
             }
             catch (MicrocellHCException ex)
             {
@@ -257,8 +254,7 @@ namespace BRILATO
 
         private void Controller_DeviceDisconnected(object sender, EventArgs e)
         {
-            var controller = (BrilatoDevice)sender;
-            RemoveDevice(controller);
+            RemoveDevice((BrilatoDevice)sender);
         }
 
         private void OnDeviceConnected(BrilatoDevice device)
