@@ -53,12 +53,12 @@ namespace BRILATO
             catch (Exception ex)
             {
                 //Log using default values for logging.
-                bool tmpTraceLogging = BRILATOGlobalSettings.EnableTraceLogging;
+                bool savedTraceLogging = BRILATOGlobalSettings.EnableTraceLogging;
                 // Trace logging is forced on just for this message so the failure is visible, then
                 // the loaded or default value is restored.
                 BRILATOGlobalSettings.EnableTraceLogging = true;
                 GlobalLog.Write("Failed to load global settings", ex);
-                BRILATOGlobalSettings.EnableTraceLogging = tmpTraceLogging;
+                BRILATOGlobalSettings.EnableTraceLogging = savedTraceLogging;
             }
         }
 

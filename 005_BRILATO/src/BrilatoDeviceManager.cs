@@ -225,9 +225,9 @@ namespace BRILATO
             {
                 // Keys are copied first because RemoveDevice changes the dictionary; the lock is
                 // re-entered by RemoveDevice on the same thread.
-                foreach (var port in this.Devices.Keys.ToArray())
+                foreach (var serial in this.Devices.Keys.ToArray())
                 {
-                    RemoveDevice(this.Devices[port]);
+                    RemoveDevice(this.Devices[serial]);
                 }
             }
         }
