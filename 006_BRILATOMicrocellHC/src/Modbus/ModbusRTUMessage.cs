@@ -149,7 +149,7 @@ namespace BRILATO.MicrocellHC.Modbus
             var message = new byte[] 
             {
                 this.SID,
-                0x03, // Modbus: multiple read
+                FCReadMultiple, // Modbus: multiple read
                 HB(this.Address),
                 LB(this.Address),
                 HB(this.RegisterCount),
@@ -172,7 +172,7 @@ namespace BRILATO.MicrocellHC.Modbus
             // frame.
             var message = new byte[9 + this.RegisterCount * 2];
             message[0] = this.SID;
-            message[1] = 0x10; // Modbus: multiple write
+            message[1] = FCWriteMultiple; // Modbus: multiple write
             message[2] = HB(this.Address);
             message[3] = LB(this.Address);
             message[4] = HB(this.RegisterCount);
