@@ -136,13 +136,11 @@ namespace BRILATO.MicrocellHC.Modbus
             // registers were decoded before the failure.
             if (result == ModbusResult.OK)
             {
-                ModbusRTUResponse response = new ModbusRTUResponse(result, ModbusCommand.ReadRegisters, returnRegisters);
-                return response;
+                return new ModbusRTUResponse(result, ModbusCommand.ReadRegisters, returnRegisters);
             }
             else
             {
-                ModbusRTUResponse response = new ModbusRTUResponse(result, ModbusCommand.ReadRegisters, new List<ushort>());
-                return response;
+                return new ModbusRTUResponse(result, ModbusCommand.ReadRegisters, new List<ushort>());
             }
         }
 
@@ -182,8 +180,7 @@ namespace BRILATO.MicrocellHC.Modbus
             }
 
             // A write reply carries no register data, so ReceivedData is always empty here.
-            ModbusRTUResponse response = new ModbusRTUResponse(result, ModbusCommand.WriteRegisters, new List<ushort>());
-            return response;
+            return new ModbusRTUResponse(result, ModbusCommand.WriteRegisters, new List<ushort>());
         }
 
         /// <summary>

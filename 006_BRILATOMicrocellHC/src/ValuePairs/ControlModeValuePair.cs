@@ -26,8 +26,7 @@ namespace BRILATO.MicrocellHC.ValuePairs
         public override void Set(ControlMode value)
         {
             // The enum's numeric value goes to the register as is.
-            var wvalue = (ushort)value;
-            this.Protocol.WriteUshort(this.Register, wvalue);
+            this.Protocol.WriteUshort(this.Register, (ushort)value);
         }
     }
 }
