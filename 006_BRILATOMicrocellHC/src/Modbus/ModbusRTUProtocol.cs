@@ -197,7 +197,7 @@ namespace BRILATO.MicrocellHC.Modbus
             UInt16 expectedRegisterCount = message.RegisterCount;
             UInt16 hbData = 0;
             // The expected byte-count field is 2 bytes per register, e.g. 3 registers give 6.
-            int dataBytesReceived = expectedRegisterCount * 2;
+            int expectedDataBytes = expectedRegisterCount * 2;
 
             // Read state machine variables
             ReadState readState = ReadState.Initial;
@@ -206,7 +206,7 @@ namespace BRILATO.MicrocellHC.Modbus
             byte[] receivedData = new byte[512];
             // Every byte is kept so the CRC can be computed over everything except its own last
             // two bytes.
-            List<byte> responseBuffer = new List<byte>(dataBytesReceived + 5);     // address + cmd + nbytes + nbytes[] + crc[2]
+            List<byte> responseBuffer = new List<byte>(expectedDataBytes + 5);     // address + cmd + nbytes + nbytes[] + crc[2]
 
             while (true)
             {
@@ -222,8 +222,8 @@ namespace BRILATO.MicrocellHC.Modbus
                     return ModbusResult.Disconnect;
                 }
 
-                int iToRead = this.device.Read(receivedData, 0, receivedData.Length);
-                for (int c = 0; c < iToRead; c++)
+                int bytesRead = this.device.Read(receivedData, 0, receivedData.Length);
+                for (int c = 0; c < bytesRead; c++)
                 {
                     byte b = receivedData[c];
                     responseBuffer.Add(b);
@@ -258,7 +258,7 @@ namespace BRILATO.MicrocellHC.Modbus
                     {
                         // Comparing with the count implied by the request catches a short or long
                         // reply before any register is decoded.
-                        if (b != dataBytesReceived) // Number of Bytes in response. 2 bytes per register
+                        if (b != expectedDataBytes) // Number of Bytes in response. 2 bytes per register
                         {
                             return ModbusResult.InvalidDataLength;
                         }
@@ -352,14 +352,14 @@ namespace BRILATO.MicrocellHC.Modbus
 
             const byte SIDResponse = 0x10; // per Eurotherm spec
             UInt16 hbData = 0;
-            int dataBytesReceived = message.RegisterCount * 2;
+            int expectedDataBytes = message.RegisterCount * 2;
 
             // Read state machine variables
             WriteState writeState = WriteState.Initial;
 
             // Receive buffers
             byte[] receivedData = new byte[512];
-            List<byte> responseBuffer = new List<byte>(dataBytesReceived + 5);     // address + cmd + nbytes + nbytes[] + crc[2]
+            List<byte> responseBuffer = new List<byte>(expectedDataBytes + 5);     // address + cmd + nbytes + nbytes[] + crc[2]
 
             while (true)
             {
@@ -373,8 +373,8 @@ namespace BRILATO.MicrocellHC.Modbus
                     return ModbusResult.Disconnect;
                 }
 
-                int iToRead = this.device.Read(receivedData, 0, receivedData.Length);
-                for (int c = 0; c < iToRead; c++)
+                int bytesRead = this.device.Read(receivedData, 0, receivedData.Length);
+                for (int c = 0; c < bytesRead; c++)
                 {
                     byte b = receivedData[c];
                     responseBuffer.Add(b);

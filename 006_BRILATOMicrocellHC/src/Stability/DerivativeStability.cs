@@ -79,8 +79,8 @@ namespace BRILATO.MicrocellHC.Stability
 
             // Before the first setpoint this stopwatch is not running, so every X is 0 and the
             // slope comes out as PositiveInfinity, which never passes.
-            var seconds = this.setpointTime.Elapsed.TotalMinutes;
-            this.rollingDerivative.EnqueueValue(seconds, value);
+            var minutes = this.setpointTime.Elapsed.TotalMinutes;
+            this.rollingDerivative.EnqueueValue(minutes, value);
             // Absolute value: rising and falling slopes are limited alike.
             this.lastDerivative = Math.Abs(this.rollingDerivative.Derivative);
             this.lastPV = value;
@@ -109,9 +109,9 @@ namespace BRILATO.MicrocellHC.Stability
 
             // Both limits are strict. With setpoint 80 and MaximumDifference 0.3, a PV of 80.2
             // passes and 80.4 does not.
-            var properties = Math.Abs(this.lastPV - this.setpoint) < this.MaximumDifference && this.lastDerivative < this.MaximumDerivative;
+            var conditionsMet = Math.Abs(this.lastPV - this.setpoint) < this.MaximumDifference && this.lastDerivative < this.MaximumDerivative;
 
-            if (!properties)
+            if (!conditionsMet)
             {
                 // Any failed check starts the hold time over from zero.
                 this.derivativeTime.Reset();
@@ -132,7 +132,7 @@ namespace BRILATO.MicrocellHC.Stability
                     Logger.WriteLine($"DerivativeStability: Conditions met, timer is {this.derivativeTime.Elapsed.TotalSeconds:0.00} s.", TraceLogLevel.Debug);
                     return false;
                 }
-                else if (properties)
+                else if (conditionsMet)
                 {
                     // The first passing check only starts the timer and reports false. Stability
                     // needs a later passing check at least DerivativeTime afterwards. Limits are

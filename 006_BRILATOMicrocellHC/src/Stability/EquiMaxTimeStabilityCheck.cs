@@ -114,11 +114,11 @@ namespace BRILATO.MicrocellHC.Stability
             // setpoint resets it.
             if (this.equilibrationTimer.IsRunning)
             {
-                var restest = this.equilibrationTimer.Elapsed >= this.EquilibrationTime;
-                if (restest) this.forceStable = true;
+                var equilibrated = this.equilibrationTimer.Elapsed >= this.EquilibrationTime;
+                if (equilibrated) this.forceStable = true;
 
                 Logger.WriteLine($"Stability: Equilibration {this.equilibrationTimer.Elapsed.TotalSeconds:0.00} s of {this.EquilibrationTime.TotalSeconds:0.00} s elapsed.", TraceLogLevel.Debug);
-                return restest;
+                return equilibrated;
             }
             else
             {
