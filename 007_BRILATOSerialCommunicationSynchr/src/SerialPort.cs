@@ -268,8 +268,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             // than length.
             if (!NativeFunctions.ReadFile(h, arr, (uint)length, out nRead, IntPtr.Zero))
             {
-                int ret = Marshal.GetLastWin32Error();
-                throw new IOException(string.Format("Failed to read data from the port: {0}", ret));
+                throw new IOException(string.Format("Failed to read data from the port: {0}", Marshal.GetLastWin32Error()));
             }
 
             // Copy read data to target buffer
@@ -300,8 +299,7 @@ namespace BRILATO.SerialCommunication.Synchronous
                 uint res;
                 if (!NativeFunctions.WriteFile(h, buffer, 0, out res, IntPtr.Zero))
                 {
-                    int ret = Marshal.GetLastWin32Error();
-                    throw new IOException(string.Format("Failed to write data to the port: {0}", ret));
+                    throw new IOException(string.Format("Failed to write data to the port: {0}", Marshal.GetLastWin32Error()));
                 }
 
                 return;
@@ -339,8 +337,7 @@ namespace BRILATO.SerialCommunication.Synchronous
                 // with nWritten below toSend, so the loop resends the remainder.
                 if (!NativeFunctions.WriteFile(h, arr, toSend, out nWritten, IntPtr.Zero))
                 {
-                    int ret = Marshal.GetLastWin32Error();
-                    throw new IOException(string.Format("Failed to write data to the port: {0}", ret));
+                    throw new IOException(string.Format("Failed to write data to the port: {0}", Marshal.GetLastWin32Error()));
                 }
 
                 // Decrease remaining amount to send
@@ -374,8 +371,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             // in comErrors are dropped and not reported.
             if (!NativeFunctions.ClearCommError(h, out comErrors, out stat))
             {
-                int ret = Marshal.GetLastWin32Error();
-                throw new IOException(string.Format("Could not read port COMSTAT: {0}", ret));
+                throw new IOException(string.Format("Could not read port COMSTAT: {0}", Marshal.GetLastWin32Error()));
             }
 
             // Return total bytes
@@ -422,8 +418,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             if (!NativeFunctions.PurgeComm(h, clearFlags))
             {
                 // Failed to clear the buffers
-                int ret = Marshal.GetLastWin32Error();
-                throw new IOException(string.Format("Failed to clear the buffers: {0}", ret));
+                throw new IOException(string.Format("Failed to clear the buffers: {0}", Marshal.GetLastWin32Error()));
             }
         }
 
