@@ -56,7 +56,7 @@ namespace BRILATO.SerialCommunication.Synchronous
         {
             // Buffer and buffersize
             int bufSize = 32768;
-            string buf;
+            string deviceNames;
 
             // The buffer sizes tried are 32768, 65536, 131072 and 262144 bytes. Insufficient
             // buffer at the last size, or any other error, throws.
@@ -75,22 +75,22 @@ namespace BRILATO.SerialCommunication.Synchronous
                 {
                   // The buffer holds single-byte characters, so nLen serves directly as the byte
                   // count.
-                  buf = ASCIIEncoding.ASCII.GetString(readBuf, 0, (int) nLen);
+                  deviceNames = ASCIIEncoding.ASCII.GetString(readBuf, 0, (int) nLen);
                   break;
                 }
 
-                int ret = Marshal.GetLastWin32Error();
+                int error = Marshal.GetLastWin32Error();
 
                 // Re-allocate on insufficient buffer
-                if ((ret != NativeErrors.ERROR_INSUFFICIENT_BUFFER) || (bufSize > 131072))
+                if ((error != NativeErrors.ERROR_INSUFFICIENT_BUFFER) || (bufSize > 131072))
                 {
-                    if (ret == NativeErrors.ERROR_INSUFFICIENT_BUFFER)
+                    if (error == NativeErrors.ERROR_INSUFFICIENT_BUFFER)
                     {
-                        throw new IOException(string.Format("Failed to read port names, buffer size too large. {0}", ret));
+                        throw new IOException(string.Format("Failed to read port names, buffer size too large. {0}", error));
                     }
                     else
                     {
-                        throw new IOException(string.Format("Failed to read port names, unexpected error {0}", ret));
+                        throw new IOException(string.Format("Failed to read port names, unexpected error {0}", error));
                     }
                 }
                 bufSize *= 2;
@@ -101,7 +101,7 @@ namespace BRILATO.SerialCommunication.Synchronous
 
             // Retrieve all matches and check their groups
             List<string> portNames = new List<string>();
-            foreach (Match m in rgx.Matches(buf))
+            foreach (Match m in rgx.Matches(deviceNames))
             {
                 if (m.Success && m.Groups[1].Success)
                 {
@@ -146,10 +146,10 @@ namespace BRILATO.SerialCommunication.Synchronous
             if (newPortHandle.IsInvalid)
             {
                 // Could not open port
-                int ret = Marshal.GetLastWin32Error();
+                int error = Marshal.GetLastWin32Error();
                 // The invalid handle is disposed as well before the error is raised.
                 newPortHandle.Dispose();
-                throw new IOException(string.Format("Failed to open port: {0}", ret));
+                throw new IOException(string.Format("Failed to open port: {0}", error));
             }
 
             // Fetch the DCB structure
@@ -183,7 +183,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             }
 
             // Create timeout structure
-            COMMTIMEOUTS tOut = new COMMTIMEOUTS()
+            COMMTIMEOUTS timeouts = new COMMTIMEOUTS()
             {
                 ReadIntervalTimeout = uint.MaxValue,
                 ReadTotalTimeoutConstant = 0,
@@ -193,7 +193,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             };
 
             // Set the timeout struct
-            if (!NativeFunctions.SetCommTimeouts(newPortHandle, ref tOut))
+            if (!NativeFunctions.SetCommTimeouts(newPortHandle, ref timeouts))
             {
                 // Failed to set timeout struct
                 newPortHandle.Dispose();
@@ -260,19 +260,19 @@ namespace BRILATO.SerialCommunication.Synchronous
             if ((h == null) || (!IsOpen())) throw new IOException("Port is not connected");
 
             // Create array and copy data
-            byte[] arr = new byte[length];
+            byte[] received = new byte[length];
 
             uint nRead;
             // The timeouts set in Connect (interval MaxValue, both read totals zero) make ReadFile
             // return at once with only the bytes already received, so nRead may be zero or less
             // than length.
-            if (!NativeFunctions.ReadFile(h, arr, (uint)length, out nRead, IntPtr.Zero))
+            if (!NativeFunctions.ReadFile(h, received, (uint)length, out nRead, IntPtr.Zero))
             {
                 throw new IOException(string.Format("Failed to read data from the port: {0}", Marshal.GetLastWin32Error()));
             }
 
             // Copy read data to target buffer
-            Array.Copy(arr, 0, buffer, offset, nRead);
+            Array.Copy(received, 0, buffer, offset, nRead);
 
             // Return amount of bytes read
             return (int) nRead;
@@ -296,8 +296,8 @@ namespace BRILATO.SerialCommunication.Synchronous
             {
                 // A zero-length write still calls the driver, so a failing port reports an error
                 // even when there is nothing to send.
-                uint res;
-                if (!NativeFunctions.WriteFile(h, buffer, 0, out res, IntPtr.Zero))
+                uint nWritten;
+                if (!NativeFunctions.WriteFile(h, buffer, 0, out nWritten, IntPtr.Zero))
                 {
                     throw new IOException(string.Format("Failed to write data to the port: {0}", Marshal.GetLastWin32Error()));
                 }
@@ -306,7 +306,7 @@ namespace BRILATO.SerialCommunication.Synchronous
             }
 
             // Create correctly sized array
-            byte[] arr = new byte[length];
+            byte[] chunk = new byte[length];
             uint toSend = (uint)length;
 
             // Create relevant write timeout
@@ -328,14 +328,14 @@ namespace BRILATO.SerialCommunication.Synchronous
                 long startIdx = offset + (length - toSend);
 
                 // Copy data to array
-                Array.Copy(buffer, startIdx, arr, 0, toSend);
+                Array.Copy(buffer, startIdx, chunk, 0, toSend);
 
                 // Write bytes to port
                 uint nWritten;
                 // WriteFile is bounded by the driver write timeout set in Connect: 100 ms plus the
                 // per-byte multiplier times toSend. When that limit hits, the call returns success
                 // with nWritten below toSend, so the loop resends the remainder.
-                if (!NativeFunctions.WriteFile(h, arr, toSend, out nWritten, IntPtr.Zero))
+                if (!NativeFunctions.WriteFile(h, chunk, toSend, out nWritten, IntPtr.Zero))
                 {
                     throw new IOException(string.Format("Failed to write data to the port: {0}", Marshal.GetLastWin32Error()));
                 }
