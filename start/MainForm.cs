@@ -233,8 +233,8 @@ namespace Start
                 devices.Sort(new RenteriaConnectionInfoComparer());
                 foreach (var device in devices)
                 {
-                    int a = device.Address;
-                    connect.DropDownItems.Add(device.InstrumentId.SerialUsedInUI, null, (s2, e2) => Try(() => Connect(a)));
+                    int address = device.Address;
+                    connect.DropDownItems.Add(device.InstrumentId.SerialUsedInUI, null, (s2, e2) => Try(() => Connect(address)));
                 }
                 if (devices.Count == 0)
                     connect.DropDownItems.Add("(none)");
