@@ -252,8 +252,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 if (_dio_sdk == null)
                 {
-                    HDio d = RenteriaInstrument.FindDio();
-                    _dio_sdk = new DIO(d);
+                    _dio_sdk = new DIO(RenteriaInstrument.FindDio());
                 }
                 return _dio_sdk;
             }
@@ -267,8 +266,7 @@ namespace LanvaVan.Renteria.Sdk
                 {
                     // The as cast gives null when the module is absent or of another type, and MUX
                     // then wraps null.
-                    HMux mux = RenteriaInstrument.FindModuleWithRole(ModuleRole.Mux) as HMux;
-                    _mux_sdk = new MUX(mux);
+                    _mux_sdk = new MUX(RenteriaInstrument.FindModuleWithRole(ModuleRole.Mux) as HMux);
                 }
                 return _mux_sdk;
             }
@@ -280,8 +278,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 if (_adc_sdk == null)
                 {
-                    HAdc164 ad = RenteriaInstrument.FindAdc164();
-                    _adc_sdk = new ADC(ad);
+                    _adc_sdk = new ADC(RenteriaInstrument.FindAdc164());
                 }
                 return _adc_sdk;
             }
@@ -293,8 +290,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 if (_dac_sdk == null)
                 {
-                    HDac164 da = RenteriaInstrument.FindDac164();
-                    _dac_sdk = new DAC(da);
+                    _dac_sdk = new DAC(RenteriaInstrument.FindDac164());
                 }
                 return _dac_sdk;
             }
@@ -349,8 +345,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 if (_ei_sdk == null)
                 {
-                    HEI ei = RenteriaInstrument.ElectrochemicalInterface;
-                    Ei = new EI(ei);
+                    Ei = new EI(RenteriaInstrument.ElectrochemicalInterface);
                 }
                 return _ei_sdk;
             }
@@ -358,9 +353,8 @@ namespace LanvaVan.Renteria.Sdk
 
         public IProcedure LoadProcedure(string fileName)
         {
-            LanvaVan.Shared.ProcedureDescription p = ProcedureDescription.Load(fileName, true,
-                delegate(object o) { throw new ApplicationException("No converter available"); });
-            return new Procedure(p, RenteriaConnection);
+            return new Procedure(ProcedureDescription.Load(fileName, true,
+                delegate(object o) { throw new ApplicationException("No converter available"); }), RenteriaConnection);
         }
 
         #endregion
@@ -574,8 +568,7 @@ namespace LanvaVan.Renteria.Sdk
                 if (_ba_sdk == null)
                 {
                     // The as cast gives null when that module is not an HBAModule.
-                    HBAModule h = RenteriaInstrument.FindModuleWithRole(ModuleRole.BipotArray, 0) as HBAModule;
-                    _ba_sdk = new BAModule(h);
+                    _ba_sdk = new BAModule(RenteriaInstrument.FindModuleWithRole(ModuleRole.BipotArray, 0) as HBAModule);
                 }
                 return _ba_sdk;
             }

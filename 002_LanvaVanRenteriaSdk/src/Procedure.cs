@@ -104,8 +104,7 @@ namespace LanvaVan.Renteria.Sdk
             {
                 // A copy is passed so that the AggregateException does not share the list that the
                 // next run clears.
-                List<Exception> lst = new List<Exception>(this.exceptions);
-                throw new AggregateException(lst);
+                throw new AggregateException(new List<Exception>(this.exceptions));
             }
         }
 
