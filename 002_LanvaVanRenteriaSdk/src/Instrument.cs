@@ -447,20 +447,20 @@ namespace LanvaVan.Renteria.Sdk
             if (RenteriaInstrument == null)
                 throw new ApplicationException("Cannot retrieve signals when not connected to instrument.");
 
-            Sampler list;
+            Sampler sampler;
             if (optimized)
-                list = CreateOptimizedSampler(signals, optimizedTime);
+                sampler = CreateOptimizedSampler(signals, optimizedTime);
             else
-                list = CreateNonOptimizedSampler(signals, optimizedTime);
+                sampler = CreateNonOptimizedSampler(signals, optimizedTime);
 
             // Binding to the function call layer happens only while connected.
             if (this.RenteriaConnection.IsConnected)
             {
-                list.EcoObject.CreateOrAddRefEmbObject(
+                sampler.EcoObject.CreateOrAddRefEmbObject(
                     RenteriaConnection.RenteriaConnection_sdk.Ast.Communication.FunctionCallLayer);
             }
 
-            return list;
+            return sampler;
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace LanvaVan.Renteria.Sdk
         private Sampler CreateNonOptimizedSampler(List<Signal> signals, double optimizedTime)
         {
 
-            var barrier = new HEISampler();
+            var eiSampler = new HEISampler();
 
             // The time is scaled by 1,000,000 and rounded to int, so 0.02 gives 20000; above about
             // 2147.48 Convert.ToInt32 throws OverflowException.
@@ -485,9 +485,9 @@ namespace LanvaVan.Renteria.Sdk
 
             }
 
-            barrier.SampleSegments.Add(segment);
+            eiSampler.SampleSegments.Add(segment);
 
-            return new Sampler(barrier, this);
+            return new Sampler(eiSampler, this);
         }
 
         /// <summary>
@@ -496,17 +496,17 @@ namespace LanvaVan.Renteria.Sdk
         /// </summary>
         private List<HRawPropertyAdc164> CollectTheRawProperties(HProperty signal)
         {
-            var r = new List<HRawPropertyAdc164>();
+            var rawProperties = new List<HRawPropertyAdc164>();
 
             if (signal is HRawPropertyAdc164)
-                r.Add(signal as HRawPropertyAdc164);
+                rawProperties.Add(signal as HRawPropertyAdc164);
 
             foreach (var src in signal.SourceProperties)
             {
-                r.AddRange(CollectTheRawProperties(src));
+                rawProperties.AddRange(CollectTheRawProperties(src));
             }
 
-            return r;
+            return rawProperties;
 
         }
 
@@ -515,15 +515,15 @@ namespace LanvaVan.Renteria.Sdk
         /// </summary>
         private Sampler CreateOptimizedSampler(List<Signal> signals, double optimizedTime)
         {
-            var barrier = new HEISampler();
+            var eiSampler = new HEISampler();
 
             foreach (var signal in signals)
             {
-                barrier.SampleSegments.Add(
+                eiSampler.SampleSegments.Add(
                     CreateSampleSegmentAdc164(signal, optimizedTime));
             }
 
-            return new Sampler(barrier, this);
+            return new Sampler(eiSampler, this);
         }
 
         private SampleSegmentAdc164 CreateSampleSegmentAdc164(Signal signal, double optimizedTime)
@@ -539,18 +539,18 @@ namespace LanvaVan.Renteria.Sdk
         {
             if (signal is HRawPropertyAdc164)
             {
-                var r = new SampleSegmentAdc164(Convert.ToInt32(optimizedTime * 1000 * 1000), true);
+                var segment = new SampleSegmentAdc164(Convert.ToInt32(optimizedTime * 1000 * 1000), true);
 
-                r.Adc164SegmentItems.Add((HRawPropertyAdc164)signal);
+                segment.Adc164SegmentItems.Add((HRawPropertyAdc164)signal);
 
-                return r;
+                return segment;
             }
 
             foreach (var src in signal.SourceProperties)
             {
-                var r = CreateSampleSegmentAdc164(src, optimizedTime);
-                if (r != null)
-                    return r;
+                var segment = CreateSampleSegmentAdc164(src, optimizedTime);
+                if (segment != null)
+                    return segment;
             }
 
             return null;
