@@ -93,8 +93,7 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
 
             foreach (var instrumentWithProc in instruments)
             {
-                var measurementEngInstr = CreateMeasurementEngineInstrument(instrumentWithProc.Key, instrumentWithProc.Value);
-                measurementEngine.Instruments.Add(measurementEngInstr);
+                measurementEngine.Instruments.Add(CreateMeasurementEngineInstrument(instrumentWithProc.Key, instrumentWithProc.Value));
             }
 
             // Engine exceptions are only written to the console; this method does not rethrow

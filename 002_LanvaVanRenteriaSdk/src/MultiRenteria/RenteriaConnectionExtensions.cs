@@ -65,9 +65,7 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
 
             foreach (var con in renteriaProcessors)
             {
-                var aa = new Renteria.Sdk.RenteriaConnection(con);
-                var ins = new Instrument(aa);
-                result.Add(ins);
+                result.Add(new Instrument(new Renteria.Sdk.RenteriaConnection(con)));
             }
 
             return result;
