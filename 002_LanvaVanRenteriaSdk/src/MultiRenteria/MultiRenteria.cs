@@ -33,8 +33,8 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
             selectedRenteriaInstruments.AsParallel().ForAll((instrument) =>
             {
                 // Single throws if connectionData lists the same serial number twice.
-                var driveData = connectionData.Single(cd => cd.SerialNr == instrument.GetSerialNumber());
-                instrument.HardwareSetupFile = driveData.HardwareSetupFile;
+                var instrumentData = connectionData.Single(cd => cd.SerialNr == instrument.GetSerialNumber());
+                instrument.HardwareSetupFile = instrumentData.HardwareSetupFile;
                 instrument.RenteriaConnection.RenteriaConnection_sdk.Connect();
                 // Sets the poll time to 5 after connecting; the unit is not stated here.
                 instrument.RenteriaConnection.RenteriaConnection_sdk.Ast.PushPollTime((short) 5);
@@ -105,18 +105,18 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
             await measurementEngine.Start(true).ConfigureAwait(false);
             var result = new Dictionary<IInstrument, IProcedure>();
 
-            foreach (var meIn in measurementEngine.Instruments)
+            foreach (var engineInstrument in measurementEngine.Instruments)
             {
                 // The result is mapped back to the caller's instrument keys through the serial
                 // number, because the engine holds its own instrument objects.
-                var srNr = TheRenteria.FindInstance(meIn.Instrument).GetSerial().SerialUsedInUI;
+                var serial = TheRenteria.FindInstance(engineInstrument.Instrument).GetSerial().SerialUsedInUI;
 
-                var instr = instruments.Keys.Single(s => s.GetSerialNumber().Equals(srNr));
+                var instrument = instruments.Keys.Single(s => s.GetSerialNumber().Equals(serial));
                 // The returned procedures carry no connection, so they cannot be measured again as
                 // they are.
-                var proc = new Renteria.Sdk.Procedure(meIn.ProcedureDescriptions[0], null);
+                var proc = new Renteria.Sdk.Procedure(engineInstrument.ProcedureDescriptions[0], null);
 
-                result.Add(instr, proc);
+                result.Add(instrument, proc);
             }
 
 

@@ -129,17 +129,17 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
             
                 TheRenteria.DefaultInstance = TheRenteria.GetInstance(serial);            
                 // The previous default instance is restored even if the load throws.
-                IProcedure procDescC;
+                IProcedure procedure;
                 try
                 {
-                    procDescC = instrument.LoadProcedure(procedureFileName);
+                    procedure = instrument.LoadProcedure(procedureFileName);
                 }
                 finally
                 {
                     TheRenteria.DefaultInstance = currentDefInstance;
                 }
 
-                return procDescC;
+                return procedure;
             }
         }
 
@@ -154,9 +154,9 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
         /// <exception cref="AggregateException">From Measurement Engine.</exception>
         public static IProcedure Measure(this IInstrument instrument, string procedureFileName)
         {          
-            var procC = instrument.PrepareProcedure(procedureFileName);
-            instrument.Measure(procC);
-            return procC;
+            var procedure = instrument.PrepareProcedure(procedureFileName);
+            instrument.Measure(procedure);
+            return procedure;
         }
 
         /// <summary>
