@@ -22,9 +22,7 @@ namespace LanvaVan.Renteria.Sdk
         /// </summary>
         public bool Contains(string name)
         {
-            var list = new List<string>(this.Names);
-
-            return list.Contains(name);
+            return new List<string>(this.Names).Contains(name);
         }
 
 
@@ -33,9 +31,7 @@ namespace LanvaVan.Renteria.Sdk
         /// </summary>
         public bool ContainsId(string name)
         {
-            var list = new List<string>(this.IdNames);
-
-            return list.Contains(name);
+            return new List<string>(this.IdNames).Contains(name);
         }
     }   
 
