@@ -30,13 +30,13 @@ namespace LanvaVan.Renteria.Sdk
         {
             get
             {
-                var lst = new List<string>();
+                var names = new List<string>();
                 foreach (ICommandParameter cp in this._command.CommandParameters13)
                 {
                     if (this.Match(cp))
-                        lst.Add(cp.Text);
+                        names.Add(cp.Text);
                 }
-                return lst.ToArray();
+                return names.ToArray();
             }
         }
 
@@ -44,13 +44,13 @@ namespace LanvaVan.Renteria.Sdk
         {
             get
             {
-                var lst = new List<string>();
+                var names = new List<string>();
                 foreach (ICommandParameter cp in this._command.CommandParameters13)
                 {
                     if (this.Match(cp))
-                        lst.Add(cp.Name);
+                        names.Add(cp.Name);
                 }
-                return lst.ToArray();
+                return names.ToArray();
             }
         }
 

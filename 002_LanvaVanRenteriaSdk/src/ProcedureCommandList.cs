@@ -55,13 +55,13 @@ namespace LanvaVan.Renteria.Sdk
         {
             get
             {
-                var lst = new List<string>();
+                var names = new List<string>();
                 foreach (var c in CommandModel.BuildFlatExecuteList(this._pd.ExecCommand))
                 {
                     if (this.Match(c))
-                        lst.Add(c.Text);
+                        names.Add(c.Text);
                 }
-                return lst.ToArray();
+                return names.ToArray();
             }
         }
 
@@ -69,13 +69,13 @@ namespace LanvaVan.Renteria.Sdk
         {
             get
             {
-                var lst = new List<string>();
+                var names = new List<string>();
                 foreach (var c in CommandModel.BuildFlatExecuteList(this._pd.ExecCommand))
                 {
                     if (this.Match(c))
-                        lst.Add(c.Name);
+                        names.Add(c.Name);
                 }
-                return lst.ToArray();
+                return names.ToArray();
             }
         }
 
