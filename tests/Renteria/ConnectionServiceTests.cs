@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.Renteria
 {
     /// <summary>
-    /// The connection service (issue 27): the firmware upload manager finds the instruments through
+    /// The connection service: the firmware upload manager finds the instruments through
     /// WMI (stubs/System.Management), which lists the stand-in instruments of stubs/RenteriaStandIn.
     /// </summary>
     [Collection("Console")]

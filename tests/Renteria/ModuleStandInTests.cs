@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.Renteria
 {
     /// <summary>
-    /// The standard procedures of the stand-in instrument's modules (issue 25), run through the SDK
+    /// The standard procedures of the stand-in instrument's modules, run through the SDK
     /// and the measurement engine on its 1 kOhm dummy cell.
     /// </summary>
     [Collection("Console")]

@@ -18,7 +18,7 @@ using static Tests.Start.MainWindowTests;
 namespace Tests.Start
 {
     /// <summary>
-    /// Runs from the main window (issue 22): abort, the galvanostatic cyclic voltammetry, the
+    /// Runs from the main window: abort, the galvanostatic cyclic voltammetry, the
     /// potentiometric stripping, two instruments.
     /// </summary>
     [Collection("Console")]
