@@ -50,7 +50,7 @@ namespace LanvaVan.Renteria.TestAdvanced
 
             // The third argument is in/out; the embedded function writes its success flag back
             // into args[2].
-            _fcl.CallEmbeddedFunction(30, 32, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Adc750r5_TimedMeas, ref args);
 
             // Any positive flag counts as success.
             return Convert.ToInt32(args[2]) > 0 ? true : false;

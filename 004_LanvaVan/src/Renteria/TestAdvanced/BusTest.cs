@@ -28,7 +28,7 @@ namespace LanvaVan.Renteria.TestAdvanced
 
             // Function 0 of group 30 is bus test one; BusTestTwo uses function 1 with the same
             // argument layout.
-            _fcl.CallEmbeddedFunction(30, 0, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.BusTest_One, ref args);
 
             if (Convert.ToInt32(args[2]) > 0)
             {
@@ -48,7 +48,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             args[1] = errors;
             args[2] = Result;
 
-            _fcl.CallEmbeddedFunction(30, 1, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.BusTest_Two, ref args);
 
             if (Convert.ToInt32(args[2]) > 0)
             {

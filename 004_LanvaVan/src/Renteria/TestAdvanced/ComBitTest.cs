@@ -59,7 +59,7 @@ namespace LanvaVan.Renteria.TestAdvanced
 					testComBitNr			   // prms[1], 2 or 3
                 };
 
-                _fcl.CallEmbeddedFunction(30, 29, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.ComBit_Set, ref prms);
             }
 
             catch (USBTimeoutException) { }
@@ -92,7 +92,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 (byte)0		// prms[3], 0 or 1  
             };
 
-            _fcl.CallEmbeddedFunction(30, 2, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.ComBit_Start, ref prms);
             // The embedded call reports success in the last slot; the events are only read after a
             // successful start.
             bool result = Convert.ToBoolean(prms[3]);

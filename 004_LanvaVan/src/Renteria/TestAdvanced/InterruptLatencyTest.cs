@@ -38,7 +38,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[0] = this._handle;
             prms[1] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 3, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_New, ref prms);
             // The embedded call reports success as a value above zero in the last slot; on failure
             // the handle is left unchanged.
             if (System.Convert.ToInt32(prms[1]) <= 0)
@@ -59,7 +59,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[0] = this._handle;
             prms[1] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 4, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_Initialize, ref prms);
             if (System.Convert.ToInt32(prms[1]) <= 0)
             {
                 return false;
@@ -82,7 +82,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[1] = intvalTime;
             prms[2] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 7, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_StartAISR, ref prms);
             if (System.Convert.ToInt32(prms[2]) <= 0)
             {
                 return false;
@@ -109,7 +109,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[2] = interrups;
             prms[3] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 5, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_GetData, ref prms);
             if (System.Convert.ToInt32(prms[3]) <= 0)
             {
                 return false;
@@ -132,7 +132,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             var prms = new object[1];
             prms[0] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 8, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_StopAISR, ref prms);
             if (System.Convert.ToInt32(prms[0]) <= 0)
             {
                 return false;
@@ -149,7 +149,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[0] = _handle;
             prms[1] = errors;
 
-            _fcl.CallEmbeddedFunction(30, 6, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.IntLat_Delete, ref prms);
             // The handle is cleared whatever the embedded call reports.
             _handle = 0;
             return true;

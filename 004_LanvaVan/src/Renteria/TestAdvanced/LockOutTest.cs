@@ -40,7 +40,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                         var prms = new object[2];
                         prms[0] = _handle;
                         prms[1] = (byte)0;
-                        _fcl.CallEmbeddedFunction(30, 12, ref prms);
+                        _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.LockOut_Delete, ref prms);
                         // Unlike the other tests, a failed delete here throws out of the release
                         // path.
                         if (!Convert.ToBoolean(prms[1]))
@@ -67,7 +67,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 prms[1] = (byte)0;
                 // Creates the embedded object; its handle comes back in slot 0 and is only kept on
                 // success.
-                _fcl.CallEmbeddedFunction(30, 9, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.LockOut_New, ref prms);
                 success = Convert.ToBoolean(prms[1]);
                 if (success)
                 {
@@ -77,7 +77,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                     prms[0] = _handle;
                     prms[1] = this.TimeToLock;
                     prms[2] = (byte)0;
-                    _fcl.CallEmbeddedFunction(30, 10, ref prms);
+                    _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.LockOut_Start, ref prms);
                     success = Convert.ToBoolean(prms[2]);
                 }
             }
@@ -114,7 +114,7 @@ namespace LanvaVan.Renteria.TestAdvanced
 
                     // Uses the non-locked call so the status can be polled while a locked call is
                     // still running.
-                    _fcl.CallEmbeddedFunctionNonLocked(30, 11, ref prms);
+                    _fcl.CallEmbeddedFunctionNonLocked(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.LockOut_GetStatus, ref prms);
                     if (Convert.ToBoolean(prms[2]))
                     {
                         status = Convert.ToInt32(prms[1]);

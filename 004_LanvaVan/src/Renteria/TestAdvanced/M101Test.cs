@@ -25,7 +25,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[0] = addresses;
             prms[1] = false;
             // The array is sent and the one the embedded side returns replaces the caller's.
-            _fcl.CallEmbeddedFunction(30, 35, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.M101_BusTest, ref prms);
             addresses = (byte[])prms[0];
             // The embedded side returns the result in the last slot as a bool.
             return (bool)prms[1];
@@ -39,7 +39,7 @@ namespace LanvaVan.Renteria.TestAdvanced
         {
             var prms = new object[1];
             prms[0] = false;
-            _fcl.CallEmbeddedFunction(30, 36, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.M101_SyncbitTest, ref prms);
 
             return (bool)prms[0];
         }

@@ -51,7 +51,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             var prms = new object[2];
             prms[0] = 0;
             prms[1] = (byte)0;
-            _fcl.CallEmbeddedFunction(30, 13, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_New, ref prms);
             bool success = System.Convert.ToBoolean(prms[1]);
             if (success)
             {
@@ -73,7 +73,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 var prms = new object[2];
                 prms[0] = _handle;
                 prms[1] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 18, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_Delete, ref prms);
                 success = System.Convert.ToBoolean(prms[1]);
             }
             return success;
@@ -95,7 +95,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 prms[1] = intervalTime;
                 prms[2] = 0;
                 prms[3] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 15, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_StartAISR, ref prms);
 
                 success = System.Convert.ToBoolean(prms[3]);
                 if (success)
@@ -119,7 +119,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 var prms = new object[2];
                 prms[0] = _handle;
                 prms[1] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 16, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_StopAISR, ref prms);
                 success = System.Convert.ToBoolean(prms[1]);
             }
             return success;
@@ -141,7 +141,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[2] = (byte)(initValue & 0x000000FF);
             prms[3] = (byte)0;
             // Slot 0 goes in as 0 and comes back as the address of the new block.
-            _fcl.CallEmbeddedFunction(30, 30, ref prms);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_InitMem, ref prms);
             bool success = System.Convert.ToBoolean(prms[3]);
             if (success)
             {
@@ -171,7 +171,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 prms[2] = (byte)(verifyValue & 0x000000FF);
                 prms[3] = 0;
                 prms[4] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 14, ref prms);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.MemTest_VerifyMem, ref prms);
 
                 success = System.Convert.ToBoolean(prms[4]);
                 if (success)

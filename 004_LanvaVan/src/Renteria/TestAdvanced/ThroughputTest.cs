@@ -36,7 +36,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                     object[] args = new object[2];
                     args[0] = _handle;
                     args[1] = (byte)0;
-                    _fcl.CallEmbeddedFunction(30, 28, ref args);
+                    _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_Delete, ref args);
                     if (Convert.ToBoolean(args[1]))
                     {
                         _handle = 0;
@@ -64,7 +64,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             // Function 23 allocates a handle, and function 24 then reserves sizeOfBlock bytes and
             // returns the address. If either step fails, false is returned and _memoryAddress is
             // left at 0.
-            _fcl.CallEmbeddedFunction(30, 23, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_New, ref args);
             success = Convert.ToBoolean(args[1]);
             if (success)
             {
@@ -74,7 +74,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 args[1] = sizeOfBlock;
                 args[2] = 0;
                 args[3] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 24, ref args);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_Initialize, ref args);
                 success = Convert.ToBoolean(args[3]);
                 if (success)
                 {
@@ -99,7 +99,7 @@ namespace LanvaVan.Renteria.TestAdvanced
                 args[0] = _handle;
                 args[1] = _memoryAddress;
                 args[2] = (byte)0;
-                _fcl.CallEmbeddedFunction(30, 25, ref args);
+                _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_DeInitialize, ref args);
                 success = Convert.ToBoolean(args[2]);
             }
             return success;
@@ -111,7 +111,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             args[0] = interval;
             args[1] = timeToWait;
             args[2] = (byte)0;
-            _fcl.CallEmbeddedFunction(30, 26, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_StartAISR, ref args);
             return Convert.ToBoolean(args[2]);
         }
 
@@ -119,7 +119,7 @@ namespace LanvaVan.Renteria.TestAdvanced
         {
             object[] args = new object[1];
             args[0] = (byte)0;
-            _fcl.CallEmbeddedFunction(30, 27, ref args);
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Throughput_StopAISR, ref args);
             return Convert.ToBoolean(args[0]);
         }
 
