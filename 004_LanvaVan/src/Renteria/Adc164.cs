@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria
 			// Slot order must match the embedded function's signature. Output slots are filled in
 			// place and read back by index after the call.
 			object[] args = new object[]{	channel,nLoops,delay,adWord,gain,µsTotal,(int)retVal};
-            _fcl.CallEmbeddedFunction(GroupId, 0x0B, ref args);
+            _fcl.CallEmbeddedFunction(GroupId, FGH.Adc164.FunctionId.SampleMeanGainSwitching, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[6].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanGainSwitching returned error");
             return new Adc164Sample( Convert.ToByte(args[4]), // gain
@@ -49,7 +49,7 @@ namespace LanvaVan.Renteria
             int handle    = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x09, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.Create, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_New()");
 			handle	=		Convert.ToInt32(args[0]);
@@ -65,7 +65,7 @@ namespace LanvaVan.Renteria
             int handle= Handle;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x02, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.Delete, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_Delete()");
 		} // Delete
@@ -76,7 +76,7 @@ namespace LanvaVan.Renteria
             int handle = Handle;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x01, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.Initialize, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[1].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("Adc_Initialize()");
 		} // Initialize
@@ -91,7 +91,7 @@ namespace LanvaVan.Renteria
             byte retVal = 0;
             EmbRetVal appRetVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,retVal,(int)appRetVal};
-            _fcl.CallEmbeddedFunction(14, 0x03, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.IsConnected, ref args);
 			appRetVal				= (EmbRetVal)int.Parse(args[2].ToString());
 			if (appRetVal != EmbRetVal.S_OK) throw new ApkException("Adc_Initialize()");
 			retVal		=		Convert.ToByte(args[1]);
@@ -107,7 +107,7 @@ namespace LanvaVan.Renteria
             byte gotGain = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,channel,(byte) gain,adWord,gotGain,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x07, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleOneFixed, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[5].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleOneFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[4]), Convert.ToUInt16(args[3]));
@@ -122,7 +122,7 @@ namespace LanvaVan.Renteria
             int µsTotal = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,channel,(byte) gain,loops,delay,adWord,gotGain,µsTotal,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x04, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleMeanFixed, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[8].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[6]), Convert.ToUInt16(args[5]), Convert.ToInt32(args[7]));
@@ -135,7 +135,7 @@ namespace LanvaVan.Renteria
             byte gotGain = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,channel,adWord,gotGain,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x08, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleOneGain, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[4].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleOneGain returned error");
             return new Adc164Sample(Convert.ToByte(args[3]), Convert.ToUInt16(args[2]));
@@ -150,7 +150,7 @@ namespace LanvaVan.Renteria
             int µsTotal = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,channel,loops,delay,adWord,gotGain,µsTotal,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x05, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleMeanGain, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[7].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleMeanFixed returned error");
             return new Adc164Sample(Convert.ToByte(args[5]), Convert.ToUInt16(args[4]), Convert.ToInt32(args[6]));
@@ -172,7 +172,7 @@ namespace LanvaVan.Renteria
             byte sdGain = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
 			object[] args = new object[]{	handle,channel,loops,delay,meanADWord,gain,sdADWord,sdGain,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x0A, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleSD, ref args);
 			retVal				= (EmbRetVal)int.Parse(args[8].ToString());
 			if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleSD returned error");
             sampleMeanADWord = Convert.ToUInt16(args[4]);
@@ -195,7 +195,7 @@ namespace LanvaVan.Renteria
             byte sdGain = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
             object[] args = new object[]{	handle,channel,loops,delay,sampleMeanADWord,(byte)sampleMeanGain,sampleSDADWord,sdGain,(int)retVal};
-            _fcl.CallEmbeddedFunction(14, 0x0A, ref args);
+            _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.SampleSD, ref args);
             retVal = (EmbRetVal)int.Parse(args[8].ToString());
             if (retVal != EmbRetVal.S_OK) throw new ApkException("SampleSD returned error");
             sampleSDADWord = Convert.ToUInt16(args[6]);
@@ -213,7 +213,7 @@ namespace LanvaVan.Renteria
 			for (int i = 0; i < AdcChannels.Length; i++)
 				AdcChannels[i] = new Adc164Channel(this, i + 1);
 			#endregion
-			InitializeIndices(14, -1, -1);
+			InitializeIndices(FGH.Adc164.GroupId, -1, -1);
         }
 
 		public Adc164Channel[] AdcChannels { get; } = new Adc164Channel[16];
@@ -266,7 +266,7 @@ namespace LanvaVan.Renteria
                 EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
                 List<AllSamples> list = new List<AllSamples>();
     			object[] args = new object[]{	Address,Length,(int)retVal};
-                _fcl.CallEmbeddedFunction(14, 0x0C, ref args);
+                _fcl.CallEmbeddedFunction(FGH.Adc164.GroupId, FGH.Adc164.FunctionId.GetSampleBuffers, ref args);
     			Address				= (int)            int.Parse(args[0].ToString());
     			Length              = (int)            int.Parse(args[1].ToString());
     			retVal			    = (EmbRetVal)      int.Parse(args[2].ToString());

@@ -17,10 +17,10 @@ namespace LanvaVan.Renteria
             : base(fcl)
         {
             // Function table 25, with classname address 9 and initialization address 8.
-            InitializeIndices(25, 9, 8);
+            InitializeIndices(FGH.BipotArray.GroupId, FGH.BipotArray.FunctionId.SetValue, FGH.BipotArray.FunctionId.GetValue);
             // The handle must exist before ModuleIndex is set, because that setter writes two
             // values to the embedded object.
-            _handle = CreateEmbeddedObject((short)7);
+            _handle = CreateEmbeddedObject(FGH.BipotArray.FunctionId.Create);
             ModuleIndex = moduleIndex;
         }
 

@@ -33,10 +33,10 @@ namespace LanvaVan.Renteria
         public Booster10a(Dio dio, DioGroup dioGroup, Apk.FunctionCallLayer fcl)
             : base(fcl)
         {
-            InitializeIndices(20, 34, 35);
+            InitializeIndices(FGH.Booster.GroupId, FGH.Booster.FunctionId.SetValue, FGH.Booster.FunctionId.GetValue);
 
             //Interface erstellen
-            _handle = CreateEmbeddedObject((short)33);
+            _handle = CreateEmbeddedObject(FGH.Booster.FunctionId.Create);
             Dio = dio;
             DioGroup = dioGroup;
         }

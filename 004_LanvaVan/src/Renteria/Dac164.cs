@@ -29,7 +29,7 @@ namespace LanvaVan.Renteria
         {
             // Passed by ref: slot 0 receives the new handle and slot 1 the status.
             object[] objArr = { 0, 0 };
-            _fcl.CallEmbeddedFunction(10, 7, ref objArr);
+            _fcl.CallEmbeddedFunction(FGH.Dac164.GroupId, FGH.Dac164.FunctionId.New, ref objArr);
             EmbRetVal returnValue = (EmbRetVal)Convert.ToInt32(objArr[1]);
             if (returnValue != EmbRetVal.S_OK)
                 throw ApkException.CreateException("Error creating embedded Dac164 object.", returnValue);
@@ -39,7 +39,7 @@ namespace LanvaVan.Renteria
         private bool Initialize()
         {
             object[] objArr = { _handle, (byte)0 };
-            _fcl.CallEmbeddedFunction(10, 1, ref objArr);
+            _fcl.CallEmbeddedFunction(FGH.Dac164.GroupId, FGH.Dac164.FunctionId.Initialize, ref objArr);
             return Convert.ToBoolean(objArr[1]);
         }
 
@@ -55,7 +55,7 @@ namespace LanvaVan.Renteria
             if (_handle != 0)
             {
                 object[] objArr = { _handle, (byte)0 };
-                _fcl.CallEmbeddedFunction(10, 2, ref objArr);
+                _fcl.CallEmbeddedFunction(FGH.Dac164.GroupId, FGH.Dac164.FunctionId.Delete, ref objArr);
                 // The handle is cleared only when the release succeeds, so a failed release leaves
                 // it non-zero.
                 if (Convert.ToBoolean(objArr[1])) _handle = 0;
@@ -148,7 +148,7 @@ namespace LanvaVan.Renteria
             int hDac164GetSetValue = 0;
             EmbRetVal retVal = EmbRetVal.E_DEFAULT_INIT;
             object[] aoParams = { hDac164, hDac164GetSetValue, (int)retVal };
-            _fcl.CallEmbeddedFunction(10, 8, ref aoParams);
+            _fcl.CallEmbeddedFunction(FGH.Dac164.GroupId, FGH.Dac164.FunctionId.QueryInterfaceGetSetValue, ref aoParams);
             int i4Ret = Convert.ToInt32(aoParams[2]);
             retVal = (EmbRetVal)i4Ret;
             // A non-zero status throws, and a zero handle with a zero status throws too.

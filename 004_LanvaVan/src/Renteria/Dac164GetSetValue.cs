@@ -23,7 +23,7 @@ namespace LanvaVan.Renteria {
         /// <param name="handle">The handle.</param>
         /// <param name="fcl">The FCL.</param>
         public Dac164GetSetValue(int handle, LanvaVan.Renteria.Apk.FunctionCallLayer fcl) : base(handle, fcl) {
-            InitializeIndices(10, 10, 9);
+            InitializeIndices(FGH.Dac164.GroupId, FGH.Dac164.FunctionId.SetValue, FGH.Dac164.FunctionId.GetValue);
         }
 
         /// <summary>

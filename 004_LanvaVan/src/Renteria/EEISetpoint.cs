@@ -56,7 +56,7 @@ namespace LanvaVan.Renteria
 			: base(fcl)
 		{
 			// Fixed indices that identify this object type to the embedded layer.
-			InitializeIndices(18, 33, 32);
+			InitializeIndices(FGH.EI.GroupId, FGH.EI.FunctionId.EISetpoint_SetValue, FGH.EI.FunctionId.EISetpoint_GetValue);
 		}
 
 		internal EEISetpoint(string propertyName, Renteria.Apk.FunctionCallLayer fcl)
@@ -84,7 +84,7 @@ namespace LanvaVan.Renteria
 		{
 			// Release goes through the shared base routine with function 70, the same number
 			// ReleaseEmbeddedSetpoint calls directly.
-			ReleaseEmbeddedObject(70);
+			ReleaseEmbeddedObject(FGH.EI.FunctionId.EISetpoint_Release);
 		}
 
 		private void ReleaseEmbeddedSetpoint()
@@ -94,7 +94,7 @@ namespace LanvaVan.Renteria
 					Handle,
 					0
 				};
-			_fcl.CallEmbeddedFunction(18, 70, ref args);
+			_fcl.CallEmbeddedFunction(FGH.EI.GroupId, FGH.EI.FunctionId.EISetpoint_Release, ref args);
 		}
 
 		internal double SetpointResulting

@@ -177,8 +177,8 @@ public class EPowerPStat : ERenteriaModuleBase
 	/// </summary>
 	internal EPowerPStat(LanvaVan.Renteria.Apk.FunctionCallLayer fcl): base(fcl)
 	{
-		InitializeIndices(20,37,38);
-		_handle=CreateEmbeddedObject((short)36);
+		InitializeIndices(FGH.EPowerPStat.GroupId,FGH.EPowerPStat.FunctionId.SetValue,FGH.EPowerPStat.FunctionId.GetValue);
+		_handle=CreateEmbeddedObject(FGH.EPowerPStat.FunctionId.Create);
 	}
 
 	/// <summary>

@@ -48,7 +48,7 @@ namespace LanvaVan.Renteria
         {
             // Indices are set up before the embedded object is created, so that creation and every
             // later GetValue or SetValue call work on an initialised base.
-            InitializeIndices(25, 6, 5);
+            InitializeIndices(FGH.Eqcm.GroupId, FGH.Eqcm.FunctionId.SetValue, FGH.Eqcm.FunctionId.GetValue);
             //Create the embedded object in the APK device
             _handle = this.CreateEmbeddedObject((short)FGH.Eqcm.FunctionId.Create);
         }

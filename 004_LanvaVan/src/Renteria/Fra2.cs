@@ -268,7 +268,7 @@ namespace LanvaVan.Renteria
         public Fra2(FunctionCallLayer fcl) :
             base(fcl)
         {
-            InitializeIndices(15, 3, 2);
+            InitializeIndices(FGH.GroupId.FRA2, 3, 2);
 
             _fraIntf = new FraInterface(fcl);
             try

@@ -48,7 +48,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { embHandle, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
 
             retVal = (EmbRetVal)Convert.ToInt32(args[1]);
             if (retVal != EmbRetVal.S_OK)
@@ -64,7 +64,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { iHandle, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             // The layer writes results back into args. The status is always the last slot, so the
             // value slots come before it and the indexes must match the argument layout.
             iHandle = Convert.ToInt32(args[0]);
@@ -89,7 +89,7 @@ namespace LanvaVan.Renteria
             int value = -1; // invalid
 
             object[] args = { embHandle, value, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             value = Convert.ToInt32(args[1]);
             retVal = (EmbRetVal)Convert.ToInt32(args[2]);
 
@@ -105,7 +105,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { embHandle, -1, -1, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -123,7 +123,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { embHandle, inValue1, inValue2, -1, -1, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[5]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -139,7 +139,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { embHandle, value1, value2, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -162,7 +162,7 @@ namespace LanvaVan.Renteria
             }
 
             object[] args = { embHandle, arr, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[2]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -177,7 +177,7 @@ namespace LanvaVan.Renteria
             int paramHndl = -1; // invalid
 
             object[] args = { embHandle, paramIndex, paramHndl, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -193,7 +193,7 @@ namespace LanvaVan.Renteria
             EmbRetVal retVal = EmbRetVal.E_ERROR;
 
             object[] args = { embHandle, paramIndex, paramHndl, (int)retVal };
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
             retVal = (EmbRetVal)Convert.ToInt32(args[3]);
 
             if (retVal != EmbRetVal.S_OK)
@@ -208,7 +208,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         public void CallEmbeddedFunction(Int16 functionID, ref object[] args)
         {
-            _fcl.CallEmbeddedFunction(15, functionID, ref args);
+            _fcl.CallEmbeddedFunction(FGH.GroupId.FRA2, functionID, ref args);
         }
 
 

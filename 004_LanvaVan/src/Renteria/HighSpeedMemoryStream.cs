@@ -35,7 +35,7 @@ namespace LanvaVan.Renteria
         {
             // Index layout passed to the base; the numbers must match the embedded object type on
             // the instrument side.
-            InitializeIndices(13, 6, 5);
+            InitializeIndices(FGH.HighSpeedAdc.GroupId, FGH.HighSpeedAdc.FunctionId.HighSpeedMemoryStream_SetValue, FGH.HighSpeedAdc.FunctionId.HighSpeedMemoryStream_GetValue);
         }
 
         public HighSpeedMemoryStream(FunctionCallLayer fcl)

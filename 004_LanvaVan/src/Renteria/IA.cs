@@ -370,10 +370,10 @@ namespace LanvaVan.Renteria {
 		public IA(int moduleIndex, LanvaVan.Renteria.Apk.FunctionCallLayer fcl): base(fcl) {
 			// Index ranges must be set before the embedded object is created and any value is
 			// accessed.
-			InitializeIndices(25, 13, 12); // Initialize index-ranges (int values for GetValue(int id))
+			InitializeIndices(FGH.IA.GroupId, FGH.IA.FunctionId.SetValue, FGH.IA.FunctionId.GetValue); // Initialize index-ranges (int values for GetValue(int id))
 			// The handle must exist before ModuleIndex is set, because that assignment goes
 			// through SetValue.
-			_handle = CreateEmbeddedObject((Int16)10); // Constants::IA
+			_handle = CreateEmbeddedObject(FGH.IA.FunctionId.Create); // Constants::IA
 			ModuleIndex = moduleIndex;
 
 			// The sub-objects are created last; they take this instance and may rely on the handle

@@ -37,7 +37,7 @@ namespace LanvaVan.Renteria
         public IAMemoryStream(int handle, FunctionCallLayer fcl)
             : base(handle, fcl)
         {
-            InitializeIndices(25, 15, 14);
+            InitializeIndices(FGH.IAMemoryStreamer.GroupId, FGH.IAMemoryStreamer.FunctionId.SetValue, FGH.IAMemoryStreamer.FunctionId.GetValue);
         }
 
         /// <summary>

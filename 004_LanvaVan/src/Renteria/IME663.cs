@@ -37,10 +37,10 @@ namespace LanvaVan.Renteria
 			: base(fcl)
 		{
 			// initialize value IDs	
-			InitializeIndices(25, 17, 16); // 25 GetValue, SetValue, SetDumpData; 17 GetRelease, GetSet; 16 GetSet
+			InitializeIndices(FGH.IME663.GroupId, FGH.IME663.FunctionId.SetValue, FGH.IME663.FunctionId.GetValue); // 25 GetValue, SetValue, SetDumpData; 17 GetRelease, GetSet; 16 GetSet
 
 			// create embedded object
-			_handle = CreateEmbeddedObject(20);
+			_handle = CreateEmbeddedObject(FGH.IME663.FunctionId.Create);
             // This is written to the firmware straight away; OnInitialize on the host later
             // overwrites it with the host's own setting.
             TimeBetweenDrops = 10;

@@ -30,10 +30,10 @@ namespace LanvaVan.Renteria
 			: base(fcl)
 		{
 			// initialize value IDs	
-			InitializeIndices(25, 17, 16); // 25 GetValue, SetValue, SetDumpData; 17 GetRelease, GetSet; 16 GetSet
+			InitializeIndices(FGH.Mux.GroupId, FGH.Mux.FunctionId.SetValue, FGH.Mux.FunctionId.GetValue); // 25 GetValue, SetValue, SetDumpData; 17 GetRelease, GetSet; 16 GetSet
 
 			// create embedded object
-			_handle = CreateEmbeddedObject(19);
+			_handle = CreateEmbeddedObject(FGH.Mux.FunctionId.Create);
 		}
 
 		internal Mux(FunctionCallLayer fcl)

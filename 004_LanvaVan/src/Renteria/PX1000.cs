@@ -65,12 +65,12 @@ namespace LanvaVan.Renteria
 			if (_handle == 0)
 			{
 				// initialize value IDs
-				InitializeIndices(27,3,2); // 27 GetValue, SetValue, SetDumpData; 3 GetRelease, GetSet; 2 GetSet
+				InitializeIndices(FGH.PX1000.GroupId,FGH.PX1000.FunctionId.SetValue,FGH.PX1000.FunctionId.GetValue); // 27 GetValue, SetValue, SetDumpData; 3 GetRelease, GetSet; 2 GetSet
 				
 				// create embedded object
 				try
 				{
-					_handle = CreateEmbeddedObject(0);
+					_handle = CreateEmbeddedObject(FGH.PX1000.FunctionId.Create);
 				}
 				catch
 				{

@@ -89,10 +89,10 @@ namespace LanvaVan.Renteria
             {
                 // The sizes are passed straight to the base class. Value ids go up to 20 here and
                 // up to 60 in Scangen250.
-                InitializeIndices(26, 3, 2);
+                InitializeIndices(FGH.Scangen.GroupId, FGH.Scangen.FunctionId.SetValue, FGH.Scangen.FunctionId.GetValue);
                 try
                 {
-                    _handle = CreateEmbeddedObject((short)0);
+                    _handle = CreateEmbeddedObject(FGH.Scangen.FunctionId.Create);
                 }
                 catch (Exception e)
                 {

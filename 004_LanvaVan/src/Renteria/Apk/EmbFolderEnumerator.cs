@@ -71,7 +71,7 @@ namespace LanvaVan.Renteria.Apk
 			string retvalue = new string('-', 100);
 			object[] parameters = new object[]{_handle, retvalue};
 
-			this._fcl.CallEmbeddedFunction(5, 11, ref parameters);
+			this._fcl.CallEmbeddedFunction(FGH.FileIO.GroupId, 11, ref parameters);
 
 			return Convert.ToString(parameters[1]);
 		}
@@ -96,7 +96,7 @@ namespace LanvaVan.Renteria.Apk
 			int retvalue = 0;
 			object[] parameters = new object[]{_handle, retvalue};
 
-			this._fcl.CallEmbeddedFunction(5, 10, ref parameters);
+			this._fcl.CallEmbeddedFunction(FGH.FileIO.GroupId, 10, ref parameters);
 			// Any positive value means a further file is available. Zero or a negative value ends
 			// the enumeration.
 			return Convert.ToInt32(parameters[1]) > 0;
@@ -107,7 +107,7 @@ namespace LanvaVan.Renteria.Apk
 			int retvalue = 0;
 			object[] parameters = new object[]{folderName, retvalue};
 
-			this._fcl.CallEmbeddedFunction(5, 7, ref parameters);
+			this._fcl.CallEmbeddedFunction(FGH.FileIO.GroupId, FGH.FileIO.FunctionId.FolderEnumCreate, ref parameters);
 
 			retvalue = Convert.ToInt32(parameters[1]);
 			// Zero is the device's failure value for a handle, so it is never stored in _handle.
@@ -122,7 +122,7 @@ namespace LanvaVan.Renteria.Apk
 		{
 			object[] parameters = new object[]{_handle};
 
-			this._fcl.CallEmbeddedFunction(5, 8, ref parameters);
+			this._fcl.CallEmbeddedFunction(FGH.FileIO.GroupId, FGH.FileIO.FunctionId.FolderEnumRelease, ref parameters);
 			_handle = 0;
 		}
 	}

@@ -51,7 +51,7 @@ namespace LanvaVan.Renteria.Ats
             :
             base (fcl)
         {
-            InitializeIndices (0x0000, 0x0020, 0x001F);
+            InitializeIndices (FGH.LDD.GroupId, FGH.LDD.FunctionId.SetValue, FGH.LDD.FunctionId.GetValue);
 
             try
             {

@@ -41,8 +41,8 @@ namespace LanvaVan.Renteria.DSGS
             // The embedded object is created only after the indices are initialised, and the
             // buffers exist before their handles are passed to the device, so the device object
             // can refer to them.
-            InitializeIndices(25, 17, 16);
-            _handle = CreateEmbeddedObject((short)26);
+            InitializeIndices(FGH.DSGS.GroupId, FGH.DSGS.FunctionId.SetValue, FGH.DSGS.FunctionId.GetValue);
+            _handle = CreateEmbeddedObject(FGH.DSGS.FunctionId.Create);
             SetpointBuffer = new HWordBufferParameter(false);
             SetpointBuffer.CreateOrAddRefEmbObject(fcl);
             SetpointBuffer_Hndl = SetpointBuffer.Handle;

@@ -37,7 +37,7 @@ namespace LanvaVan.Renteria.External
 		{
 			// Sets the get/set value indices used for this object type before the embedded object
 			// is created.
-			InitializeIndices(25, 17, 16);  
+			InitializeIndices(FGH.External.GroupId, FGH.External.FunctionId.SetValue, FGH.External.FunctionId.GetValue);  
 			_handle = this.CreateEmbeddedObject(ExternalPropertyObjectType);
 		}
 	

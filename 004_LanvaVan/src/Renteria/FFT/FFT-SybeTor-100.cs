@@ -29,7 +29,7 @@ namespace LanvaVan.Renteria.FFT
 		internal EFFT(FunctionCallLayer fcl)
 			: base(fcl)
 		{
-			InitializeIndices(25, 17, 16);
+			InitializeIndices(FGH.EFFT.GroupId, FGH.EFFT.FunctionId.SetValue, FGH.EFFT.FunctionId.GetValue);
 			_handle = CreateEmbeddedObject(FFTObjectType);
 		}
 

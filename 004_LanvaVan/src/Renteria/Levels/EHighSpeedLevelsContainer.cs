@@ -24,7 +24,7 @@ namespace LanvaVan.Renteria.Levels
         {
             // The chained constructor starts with handle 0, so the native object is created here
             // and replaces it.
-            _handle = CreateEmbeddedObject(12, 6);
+            _handle = CreateEmbeddedObject(FGH.ADK.GroupId, FGH.ADK.FunctionId.CreateHighSpeedLevelCollectionShortSetpoint);
         }
         
         internal void SetHighSpeedAdc(HAdc750 highSpeedAdc)

@@ -20,7 +20,7 @@ namespace LanvaVan.Renteria.Levels
 		protected ELevelBase(int handle, FunctionCallLayer fcl)
 			: base(handle, fcl)
 		{
-			InitializeIndices(/*classID=*/0, /*value*/24, /*handler*/23);
+			InitializeIndices(FGH.AST.GroupId, FGH.AST.FunctionId.Level_SetValue, FGH.AST.FunctionId.Level_GetValue);
 		}
 
 		protected ELevelBase(FunctionCallLayer fcl)

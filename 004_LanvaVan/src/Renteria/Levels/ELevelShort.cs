@@ -16,7 +16,7 @@ namespace LanvaVan.Renteria.Levels
         public ELevelShort(double duration, uint polltime, FunctionCallLayer fcl)
             : this(0, fcl)
         {
-            _handle = CreateEmbeddedObject(26);
+            _handle = CreateEmbeddedObject(FGH.AST.FunctionId.LevelShort_Create);
             Duration = duration;
             Polltime_µs = polltime;
         }

@@ -30,7 +30,7 @@ namespace LanvaVan.Renteria.Levels
         {
             // Uses its own creation call, so the duration is converted here rather than by the
             // base constructors.
-            _handle = CreateEmbeddedObject(12, 1);
+            _handle = CreateEmbeddedObject(FGH.ADK.GroupId, FGH.ADK.FunctionId.CreateLevelShortSetpoint);
             Duration = Convert.ToDouble(duration) * 1e-6;
             Polltime_µs = polltime;
             SetEEI(ei);

@@ -17,7 +17,7 @@ namespace LanvaVan.Renteria.Monitors
 		protected EMonitorBase( int handle, Apk.FunctionCallLayer fcl )
 			: base( handle, fcl )
 		{
-			InitializeIndices( 0, 29, 28 );
+			InitializeIndices( FGH.AST.GroupId, FGH.AST.FunctionId.Monitor_SetValue, FGH.AST.FunctionId.Monitor_GetValue );
 		}
 
 		/// <summary>

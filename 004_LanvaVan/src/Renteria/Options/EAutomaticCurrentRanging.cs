@@ -21,7 +21,7 @@ namespace LanvaVan.Renteria.Options
 		internal EAutomaticCurrentRanging(LanvaVan.Renteria.Apk.FunctionCallLayer fcl):base(fcl)
 		{
 			// The handle must exist before any property is used.
-			_handle = CreateEmbeddedObject(11);
+			_handle = CreateEmbeddedObject(FGH.Options.FunctionId.CreateOptionAutomaticCurrentranging);
 		}
 
 		internal int GetSetCurrentRangeHandle

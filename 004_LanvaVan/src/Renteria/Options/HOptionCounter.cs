@@ -160,7 +160,7 @@ namespace LanvaVan.Renteria.Options
     internal EOptionCounter(FunctionCallLayer fcl)
       : base(fcl)
     {
-      this._handle = this.CreateEmbeddedObject((short) 12);
+      this._handle = this.CreateEmbeddedObject(FGH.Options.FunctionId.CreateOptionCounter);
     }
 
     public int TimestampBuffer

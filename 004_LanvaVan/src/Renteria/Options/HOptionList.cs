@@ -68,7 +68,7 @@ namespace LanvaVan.Renteria.Options
         public OptionList(Apk.FunctionCallLayer fcl)
             : base(fcl)
         {
-            _handle = CreateEmbeddedObject(1);
+            _handle = CreateEmbeddedObject(FGH.Options.FunctionId.CreateOptionList);
         }
     }
 

@@ -72,7 +72,7 @@ namespace LanvaVan.Renteria.EI.EIProperties
 
             // first derivative
             object[] args = { yhandle, xhandle, internalHandle };
-            fcl.CallEmbeddedFunction(18, 103, ref args);
+            fcl.CallEmbeddedFunction(FGH.EI.GroupId, FGH.EI.FunctionId.CreateCalcDerivative, ref args);
             // The embedded call writes the new handle back into the third argument. A handle of
             // zero means no object was created, so null is returned.
             internalHandle = (int)args[2];
