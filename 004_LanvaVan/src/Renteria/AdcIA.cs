@@ -26,10 +26,10 @@ namespace LanvaVan.Renteria
             get
             {
                 // Value id 7 holds the mode, read as a single byte.
-                return (AdcGetModeIA)((EmbObjectBase)this._ia).GetValue(7).byteVal;
+                return (AdcGetModeIA)((EmbObjectBase)this._ia).GetValue((int)IA.ValueId.AdcMode).byteVal;
             }
             // Written through the same value id 7 as the getter, narrowed to a byte.
-            set { this._ia.SetValue(7, (byte)value); }
+            set { this._ia.SetValue((int)IA.ValueId.AdcMode, (byte)value); }
         }
     }
 }

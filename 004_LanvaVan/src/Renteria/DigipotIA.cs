@@ -34,7 +34,7 @@ namespace LanvaVan.Renteria
            // with value 200 packs to 0x00000004_000000C8. The "|" binds looser than "<<", so no
            // extra parentheses are needed.
            ulong uiValue = Convert.ToUInt64(index) << 32 | Convert.ToUInt64(value);
-            _ia.SetValue(92, new EmbValue(uiValue));
+            _ia.SetValue((int)IA.ValueId.IA_GetSet_Digipot, new EmbValue(uiValue));
         }
 
         public byte GetIndexedDigipotValue(int index)
@@ -42,7 +42,7 @@ namespace LanvaVan.Renteria
             // A read sends only the index as the argument to value ID 92, and the byte of the
             // reply is taken as the setting.
             EmbValue value = new EmbValue(index);
-            return _ia.GetValue(92, value).ByteValue;
+            return _ia.GetValue((int)IA.ValueId.IA_GetSet_Digipot, value).ByteValue;
         }
 
         [Description("Get or set the DSG - Common mode voltage level for VGA")]

@@ -206,10 +206,10 @@ namespace LanvaVan.Renteria
 			public override GetSetValues GetSetValues()
 			{
 				GetSetValues values = new GetSetValues();
-				values.Add(new HECDGetSetValueFilterTime(HECD, 3, ValueNames.FilterTime, LanvaVan.Renteria.ECD.ECD_FILTER.FILTER_Off));
-				values.Add(new HECDGetSetValueOffsetCurrentResolution(HECD, 5, ValueNames.OffsetCurrentResolution, ECD.ECD_OffsetCurrentSensitivity.Off));
-				values.Add(new GetSetValueDouble(HECD, 10, ValueNames.OffsetCurrentDac, 0.0));
-				values.Add(new GetSetValueDouble(HECD, 8, ValueNames.OffsetCompensation, 0.0));
+				values.Add(new HECDGetSetValueFilterTime(HECD, ECD.Index_GetSet_FilterTime, ValueNames.FilterTime, LanvaVan.Renteria.ECD.ECD_FILTER.FILTER_Off));
+				values.Add(new HECDGetSetValueOffsetCurrentResolution(HECD, ECD.Index_GetSet_OffsetCurrentSensitivity, ValueNames.OffsetCurrentResolution, ECD.ECD_OffsetCurrentSensitivity.Off));
+				values.Add(new GetSetValueDouble(HECD, ECD.Index_GetSet_OffsetCurrent, ValueNames.OffsetCurrentDac, 0.0));
+				values.Add(new GetSetValueDouble(HECD, ECD.Index_GetSet_OffsetCompensation, ValueNames.OffsetCompensation, 0.0));
 				return values;
 			}
 
@@ -239,13 +239,13 @@ namespace LanvaVan.Renteria
 				switch (name)
 				{
 					case ValueNames.FilterTime:
-						return 3;
+						return ECD.Index_GetSet_FilterTime;
 					case ValueNames.OffsetCurrentResolution:
-						return 5;
+						return ECD.Index_GetSet_OffsetCurrentSensitivity;
 					case ValueNames.OffsetCurrentDac:
-						return 10;
+						return ECD.Index_GetSet_OffsetCurrent;
 					case ValueNames.OffsetCompensation:
-						return 8;
+						return ECD.Index_GetSet_OffsetCompensation;
 					default:
 						return -1;
 				}

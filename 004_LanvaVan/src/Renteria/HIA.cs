@@ -121,10 +121,10 @@ namespace LanvaVan.Renteria
 
                 // The value IDs given here must match the IDs returned by GetValueID below, or
                 // name lookups will address a different value.
-                getSetValues.Add(new GetSetValueOnOff(HIA, 8, "Dsg", OnOff.Off));
-                getSetValues.Add(new GetSetValueDouble(HIA, 11, "Amplitude", 0.0));
-                getSetValues.Add(new GetSetValueDouble(HIA, 10, "Frequency", 1000.0));
-                getSetValues.Add(new GetSetValueOnOff(HIA, 80, "Input50Ohm", OnOff.Off));
+                getSetValues.Add(new GetSetValueOnOff(HIA, (int)IA.ValueId.Dsg, "Dsg", OnOff.Off));
+                getSetValues.Add(new GetSetValueDouble(HIA, (int)IA.ValueId.DsgAmplitude, "Amplitude", 0.0));
+                getSetValues.Add(new GetSetValueDouble(HIA, (int)IA.ValueId.DsgFrequency, "Frequency", 1000.0));
+                getSetValues.Add(new GetSetValueOnOff(HIA, (int)IA.ValueId.IA_GetSet_InputImpedance50Ohm, "Input50Ohm", OnOff.Off));
                 return getSetValues;
             }
             override public int GetValueID(string name)
@@ -132,13 +132,13 @@ namespace LanvaVan.Renteria
                 switch (name)
                 {
                     case "Dsg":
-                        return 8;
+                        return (int)IA.ValueId.Dsg;
                     case "Amplitude":
-                        return 11;
+                        return (int)IA.ValueId.DsgAmplitude;
                     case "Frequency":
-                        return 10;
+                        return (int)IA.ValueId.DsgFrequency;
                     case "Input50Ohm":
-                        return 80;
+                        return (int)IA.ValueId.IA_GetSet_InputImpedance50Ohm;
                     default:
                         // -1 marks an unknown name. Names are matched exactly, including case.
                         return -1;

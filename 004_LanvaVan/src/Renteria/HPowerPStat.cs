@@ -134,7 +134,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         protected override void CreateSubComponents(FunctionCallLayer fcl)
         {
-            EPowerPStat.SetValue(2, HDio.Handle);
+            EPowerPStat.SetValue((int)EPowerPStat.ValueId.EPowerPStat_GetSetDioHandle, HDio.Handle);
 
             base.CreateSubComponents(fcl);
         }
@@ -179,7 +179,7 @@ namespace LanvaVan.Renteria
             {
                 if (EPowerPStat != null)
                 {
-                    EPowerPStat.SetValue(3, (byte)value);
+                    EPowerPStat.SetValue((int)EPowerPStat.ValueId.EPowerPStat_GetSetDioGroup, (byte)value);
                     SetDirectionDioRegisters(value);
                 }
             }

@@ -47,12 +47,12 @@ namespace LanvaVan.Renteria
 				global::LanvaVan.Renteria.GetSetValues getSetValues = base.GetSetValues();
 				// The numeric IDs must match GetValueID below, and the names must match
 				// ValueNames.
-				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueIntegratorTime(this.HI20, 3, "IntegrationTime"));
-				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueInt32(this.HI20, 7, "ResetDelayTime", 1));
-				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueOnOff(this.HI20, 6, "Discharge", global::LanvaVan.Renteria.GetSetValue.EnumReadWriteMode.ReadWrite));
-				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueDouble(this.HI20, 11, "Drift"));
+				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueIntegratorTime(this.HI20, (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorControl, "IntegrationTime"));
+				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueInt32(this.HI20, (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_ResetDelay, "ResetDelayTime", 1));
+				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueOnOff(this.HI20, (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_Discharge, "Discharge", global::LanvaVan.Renteria.GetSetValue.EnumReadWriteMode.ReadWrite));
+				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValueDouble(this.HI20, (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorDrift, "Drift"));
 				// Write-only, so IntegratorReset acts as a command rather than a readable value.
-				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValue(this.HI20, 4, "IntegratorReset", global::LanvaVan.Renteria.GetSetValue.EnumReadWriteMode.Write));
+				getSetValues.Add(new global::LanvaVan.Renteria.GetSetValue(this.HI20, (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_Set_IntegratorReset, "IntegratorReset", global::LanvaVan.Renteria.GetSetValue.EnumReadWriteMode.Write));
 				return getSetValues;
 			}
 
@@ -63,23 +63,23 @@ namespace LanvaVan.Renteria
 				{
 					if (text == "IntegrationTime")
 					{
-						return 3;
+						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorControl;
 					}
 					if (text == "ResetDelayTime")
 					{
-						return 7;
+						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_ResetDelay;
 					}
 					if (text == "Discharge")
 					{
-						return 6;
+						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_Discharge;
 					}
 					if (text == "Drift")
 					{
-						return 11;
+						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorDrift;
 					}
 					if (text == "IntegratorReset")
 					{
-						return 4;
+						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_Set_IntegratorReset;
 					}
 				}
 				// Unknown or null names return -1.

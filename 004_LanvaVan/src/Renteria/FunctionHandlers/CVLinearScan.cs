@@ -274,8 +274,8 @@ namespace LanvaVan.Renteria.FunctionHandlers
             base.SyncEmbeddedToHost();
 
             // Slots 27 and 28 are read only after the base sync has completed.
-            ReferencePotentialUsed = EFunctionHandler.GetValue(27).dblVal;
-            OpenCircuitPotentialUsed = EFunctionHandler.GetValue(28).dblVal;
+            ReferencePotentialUsed = EFunctionHandler.GetValue(EFunctionHandler.Value_index_Get_ReferencePotentialUsed).dblVal;
+            OpenCircuitPotentialUsed = EFunctionHandler.GetValue(EFunctionHandler.Value_index_Get_OpenCircuitPotentialUsed).dblVal;
         }
 
         protected abstract void GetEmbeddedData();

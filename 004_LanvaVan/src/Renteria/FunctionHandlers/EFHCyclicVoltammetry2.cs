@@ -21,7 +21,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		{
 			get
 			{
-				return GetValue(200).IntValue;
+				return GetValue(Value_index_Get_FunctionpointerGetValue).IntValue;
 			}
 		}
 
@@ -29,7 +29,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 		{
 			get
 			{
-                return GetValue(201).IntValue;
+                return GetValue(Value_index_Get_FunctionpointerSetValue).IntValue;
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace LanvaVan.Renteria.FunctionHandlers {
 			// The id 50 here must match the one GetValueID returns for the same name, or lookups
 			// by name find the wrong value.
 			gsvs.Add(
-				new GetSetValue(FHCV, 50, ValueNames.ReverseScanDirection, GetSetValue.EnumReadWriteMode.Read)
+				new GetSetValue(FHCV, FHCyclicVoltammetry2.Value_index_Get_ToggleScanDirection, ValueNames.ReverseScanDirection, GetSetValue.EnumReadWriteMode.Read)
 				);	
 			return gsvs;
 		}
@@ -64,7 +64,7 @@ namespace LanvaVan.Renteria.FunctionHandlers {
 		/// </summary>
 		public override int GetValueID(string name) {
 			switch (name) {
-				case ValueNames.ReverseScanDirection: return 50;
+				case ValueNames.ReverseScanDirection: return FHCyclicVoltammetry2.Value_index_Get_ToggleScanDirection;
 				default: return -1;
 			}
 		} 

@@ -644,7 +644,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             if (IsConnected)
             {
-                return EFunctionHandler.GetValue(27).dblVal;
+                return EFunctionHandler.GetValue(EFunctionHandler.Value_index_Get_ReferencePotentialUsed).dblVal;
             }
             else
                 throw new ApkExceptionNotConnected();
@@ -666,7 +666,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             if (IsConnected)
             {
-                return EFunctionHandler.GetValue(28).dblVal;
+                return EFunctionHandler.GetValue(EFunctionHandler.Value_index_Get_OpenCircuitPotentialUsed).dblVal;
             }
             else
                 throw new ApkExceptionNotConnected();

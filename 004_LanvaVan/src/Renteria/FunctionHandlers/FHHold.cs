@@ -154,7 +154,7 @@ namespace LanvaVan.Renteria.FunctionHandlers {
         /// To be used to release embedded objects.
         /// </summary> 
         protected override void ReleaseEmbeddedObjects() {
-            GetValue(202);
+            GetValue(Value_index_Get_Release);
         }
     }
 }
