@@ -58,26 +58,25 @@ namespace LanvaVan.Renteria
 
 			public override int GetValueID(string name)
 			{
-				string text = name;
-				if (text != null)
+				if (name != null)
 				{
-					if (text == "IntegrationTime")
+					if (name == "IntegrationTime")
 					{
 						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorControl;
 					}
-					if (text == "ResetDelayTime")
+					if (name == "ResetDelayTime")
 					{
 						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_ResetDelay;
 					}
-					if (text == "Discharge")
+					if (name == "Discharge")
 					{
 						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_Discharge;
 					}
-					if (text == "Drift")
+					if (name == "Drift")
 					{
 						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_GetSet_IntegratorDrift;
 					}
-					if (text == "IntegratorReset")
+					if (name == "IntegratorReset")
 					{
 						return (int)global::LanvaVan.Renteria.FI20.ValueId.FI20_Set_IntegratorReset;
 					}
@@ -558,16 +557,16 @@ namespace LanvaVan.Renteria
 			this.SmallestStep = global::System.Math.Abs(sp.SetpointConvertor.RawDataToRealValue(1) - sp.SetpointConvertor.RawDataToRealValue(0));
 			// When not synchronising or not connected, the simulated setpoint is the starting
 			// value and the future contribution stays 0.
-			double num = sp.Simulated_ActualSetPoint;
+			double startValue = sp.Simulated_ActualSetPoint;
 			double futureSetpointContribution = 0.0;
 			if (syncWithEmbedded && sp.IsConnected)
 			{
-				num = sp.SetPoint_Actual;
+				startValue = sp.SetPoint_Actual;
 				futureSetpointContribution = sp.FutureValue;
 			}
 			// The value chosen here is written back to the simulated setpoint, so both hold the
 			// same starting value. Value is then quantised by its setter.
-			this.Value = (sp.Simulated_ActualSetPoint = num);
+			this.Value = (sp.Simulated_ActualSetPoint = startValue);
 			this.FutureSetpointContribution = futureSetpointContribution;
 		}
 
@@ -608,9 +607,9 @@ namespace LanvaVan.Renteria
 		/// </summary>
 		internal double CalculatedClosestSetpointContribution(double value)
 		{
-			double value2 = this.ContributionToRealValue(value);
-			double num = this.CalculatedClosestValue(value2);
-			return this.RealValueToContribution(num);
+			double realValue = this.ContributionToRealValue(value);
+			double closestValue = this.CalculatedClosestValue(realValue);
+			return this.RealValueToContribution(closestValue);
 		}
 
 		private double CalculatedClosestValue(double value)
@@ -633,8 +632,8 @@ namespace LanvaVan.Renteria
 
 		internal double CalculateClosestSetpointContributionDifference(double reqdSetpointContribution)
 		{
-			double num = this.CalculatedClosestSetpointContribution(reqdSetpointContribution);
-			return global::System.Math.Abs(reqdSetpointContribution - num);
+			double closestContribution = this.CalculatedClosestSetpointContribution(reqdSetpointContribution);
+			return global::System.Math.Abs(reqdSetpointContribution - closestContribution);
 		}
 
 		internal double CalculateClosestSetpointContributionDifferenceInPercentage(double reqdSetpointContribution)
@@ -648,10 +647,10 @@ namespace LanvaVan.Renteria
 			}
 			else
 			{
-				double num = this.CalculateClosestSetpointContributionDifference(reqdSetpointContribution);
+				double difference = this.CalculateClosestSetpointContributionDifference(reqdSetpointContribution);
 				// Relative error against the requested size. For example, a request of 5 clamped
 				// to 4 gives 100 * 1 / 5 = 20%.
-				result = 100.0 * num / global::System.Math.Abs(reqdSetpointContribution);
+				result = 100.0 * difference / global::System.Math.Abs(reqdSetpointContribution);
 			}
 			return result;
 		}
