@@ -87,12 +87,12 @@ namespace LanvaVan.Renteria
         /// is sent as handle 0.
         /// </summary>
         private static ECalcProperty CreateECalcProperty(ERawProperty eRawproperty,
-                                                            float multiplier, float p, bool bArray, int p_5,
-                                                            ECalcProperty calcCurrent, EObjectBase integrator, EObjectBase GetCurrentRange,
+                                                            float multiplier, float offset, bool bArray, int typeProperty,
+                                                            ECalcProperty calcCurrent, EObjectBase integrator, EObjectBase getCurrentRange,
                                                             float calibrationFactor,
                                                             FunctionCallLayer fcl)
         {
-            int hdndlNew = 0;
+            int handle = 0;
             int nbArray = 0;
             EmbRetVal error = EmbRetVal.E_DEFAULT_INIT;
 
@@ -107,11 +107,11 @@ namespace LanvaVan.Renteria
                 hndlRaw = eRawproperty.Handle;
 
             int hndlRange = 0;
-            if (GetCurrentRange != null)
-                hndlRange = GetCurrentRange.Handle;
+            if (getCurrentRange != null)
+                hndlRange = getCurrentRange.Handle;
 
             object[] parameters = new object[] {
-                hndlRaw, multiplier, p, nbArray, p_5, calcCurrent.Handle, integrator.Handle, hndlRange,calibrationFactor, (int)error};
+                hndlRaw, multiplier, offset, nbArray, typeProperty, calcCurrent.Handle, integrator.Handle, hndlRange,calibrationFactor, (int)error};
 
             fcl.CallEmbeddedFunction(
                 (int)ID_EI_TYPE.ET_EOBJ_FACTORY,
@@ -122,23 +122,23 @@ namespace LanvaVan.Renteria
             // throwing.
             if (Convert.ToInt32(parameters[9]) == (int)EmbRetVal.S_OK)
             {
-                hdndlNew = Convert.ToInt32(parameters[0]);
+                handle = Convert.ToInt32(parameters[0]);
             }
 
-            if (hdndlNew == 0)
+            if (handle == 0)
                 return null;
 
-            return new ECalcProperty(hdndlNew, fcl);
+            return new ECalcProperty(handle, fcl);
         }
 
         private static ECalcProperty CreateECalcProperty(ERawProperty eRawproperty, float multiplier, float offset,
                                                          bool bArray, int typeProperty, FunctionCallLayer fcl)
         {
-            int obj = CreateEProperty(eRawproperty, multiplier, offset, bArray, typeProperty, fcl);
-            if (obj == 0)
+            int handle = CreateEProperty(eRawproperty, multiplier, offset, bArray, typeProperty, fcl);
+            if (handle == 0)
                 return null;
             else
-                return new ECalcProperty(obj, fcl);
+                return new ECalcProperty(handle, fcl);
         }
 
         public static ETimeProperty CreateETimeProperty(FunctionCallLayer fcl)
