@@ -454,8 +454,7 @@ namespace LanvaVan.Renteria
             HEIObjectBase heiObject = gsValue.Target as HEIObjectBase;
             if (heiObject == null)
             {
-                string obj = gsValue.Target.ToString();
-                return string.Format("{0}.{1}", obj, gsValue.Name);
+                return string.Format("{0}.{1}", gsValue.Target.ToString(), gsValue.Name);
 
             }
             else

@@ -617,8 +617,8 @@ namespace LanvaVan.Renteria {
 		public void SaveEEPromImageToFile(System.Collections.Generic.IList<byte> image, string filename) {
 			System.IO.StreamWriter  sw = new System.IO.StreamWriter(filename);
 			// One decimal byte value per line. GetImageFromFile reads exactly this format back.
-			foreach (byte num in image)
-				sw.WriteLine(num.ToString());
+			foreach (byte value in image)
+				sw.WriteLine(value.ToString());
 			sw.Close();
 		}
 
@@ -635,8 +635,8 @@ namespace LanvaVan.Renteria {
 				throw new ArgumentOutOfRangeException("IA GetEEPROMImage()" );
 			
 			// Convert.ToByte throws OverflowException for any value outside 0..255 in the stream.
-			foreach (int num in streamer.Channel1)
-				image.Add(Convert.ToByte(num));
+			foreach (int value in streamer.Channel1)
+				image.Add(Convert.ToByte(value));
 
 			// The stream is released only on the success path; the exception above leaves it
 			// unreleased.

@@ -362,17 +362,17 @@ namespace LanvaVan.Renteria.Apk
 
 			lock (_criticalSection)
 			{
-				FunctionBlock fbock = new FunctionBlock();
-				fbock.AddFunctionHeader(functionID, groupID);
+				FunctionBlock functionBlock = new FunctionBlock();
+				functionBlock.AddFunctionHeader(functionID, groupID);
 				// Arguments go out in array order and are matched by position. Callers must supply
 				// exactly the firmware's slots, including those that only receive results.
-				foreach (object obj2 in args)
+				foreach (object arg in args)
 				{
-					fbock.AddArgument(obj2, false);
+					functionBlock.AddArgument(arg, false);
 				}
 
 				// Flush the function block
-				int flushFunctionBlockError = this.FlushFunctionBlock(fbock);
+				int flushFunctionBlockError = this.FlushFunctionBlock(functionBlock);
 				// Process potential flushFunctionBlock error.
 				if (flushFunctionBlockError != 0)
 				{
@@ -390,7 +390,7 @@ namespace LanvaVan.Renteria.Apk
 					throw ApkException.CreateException("FlushFunctionBlock failed.", (EmbRetVal)(uint)flushFunctionBlockError);
 				}
 				// Place results in args.
-				args = fbock.GetArgumentsOfFunction(0);
+				args = functionBlock.GetArgumentsOfFunction(0);
 			}
 		}
 

@@ -472,15 +472,15 @@ namespace LanvaVan.Renteria.FunctionHandlers
             {
                 if (CommandParameters13.Contains(SystemSignal.ScanNumber.ToString()))
                 {
-                    LanvaVan.Utils.Sequencer.CommandParameterDataArray array13 =
+                    LanvaVan.Utils.Sequencer.CommandParameterDataArray scanNumberArray =
                         CommandParameters13[SystemSignal.ScanNumber.ToString()] as
                         LanvaVan.Utils.Sequencer.CommandParameterDataArray;
-                    if (array13 != null)
+                    if (scanNumberArray != null)
                     {
                         int[] scans = ScanExtractor.ExtractScans(this);
                         if (scans != null)
                         {
-                            array13.Value = new List<int>(scans);
+                            scanNumberArray.Value = new List<int>(scans);
                         }
                     }
                 }

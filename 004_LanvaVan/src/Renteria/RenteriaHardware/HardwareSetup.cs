@@ -1577,10 +1577,10 @@ namespace LanvaVan.Renteria.RenteriaHardware
             // Both serials must have at least five characters here, or Substring throws. If only
             // the last five characters match, the import is still accepted: "AB12345" and
             // "XY12345" both end in "12345".
-            string tmp1 = serialNumConnected.Substring(serialNumConnected.Length - 5);
-            string tmp2 = serialNumFromFile.Substring(serialNumFromFile.Length - 5);
+            string connectedSuffix = serialNumConnected.Substring(serialNumConnected.Length - 5);
+            string fileSuffix = serialNumFromFile.Substring(serialNumFromFile.Length - 5);
 
-            if (tmp1.Equals(tmp2))
+            if (connectedSuffix.Equals(fileSuffix))
             {
                 return true;
             }
