@@ -22,7 +22,6 @@ namespace LanvaVan.Renteria
     private EObjectBase _eObjectBase;
 
     //////////////////////////////////////////////////////////////////
-    // Added summary (dd 09-03-2005)
     //    Some static methods common to most host objects
     //
 

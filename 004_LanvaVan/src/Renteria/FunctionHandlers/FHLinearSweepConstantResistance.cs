@@ -376,7 +376,6 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
         //7.7    Behaviour of FHLinearSweepGalvanostatic, FHLinearSweepConstantResistance,
         //       FHCyclicVoltammetryConstantResistance
-        //Rev. July-28-2014
         //     During the starting of this FH, CurrentRangeToUse is determined based on the absolute maximum value of
         //     StartValue, and StopValue, so the banks the instrument requires to be present can be presented to the
         //     sequencer during runtime.
@@ -477,7 +476,6 @@ namespace LanvaVan.Renteria.FunctionHandlers
         {
             //7.7    Behaviour of FHLinearSweepGalvanostatic, FHLinearSweepConstantResistance,
             //       FHCyclicVoltammetryConstantResistance
-            //Rev. July-28-2014
             //     During the starting of this FH, CurrentRangeToUse is determined based on the absolute maximum value of
             //     StartValue, and StopValue, so the banks the instrument requires to be present can be presented to the
             //     sequencer during runtime.

@@ -132,7 +132,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
             HVAPulseBase downstairsPulse = AddPulse("sqwpulse1.{0}");
             DiffPulse diffPulse = AddDiffPulse("sqwdiffpulse0.{0}", upstairsPulse, downstairsPulse);
             AddDiffCalculatedSetpointBuffer();
-            //16/01/2012 - changed for analyses in chroma suite - show diff as main signal and hide contributing pulses
+            // For analyses in chroma suite, show diff as main signal and hide contributing pulses
             CommandParameters13["Calcsqwpulse0.SetpointApplied"].ParameterType = ParameterType.None;
             CommandParameters13["Calcsqwpulse1.SetpointApplied"].ParameterType = ParameterType.None;
             CommandParameters13["CalcSetpointApplied"].ParameterType = ParameterType.Signal;
@@ -352,7 +352,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
             SubscribeToParameterChangeEvents();
 
             // WITH USB2, pre 6.3, the end value property was changed to 6 decimals to reflect the new resolution
-            // data saved with 6.2 (e.g. correlated rhe, would not load properly, cfr issue DC #44)
+            // data saved with 6.2 (e.g. correlated rhe) would not load properly
             if (StopValue != EndValue + PulseValue)
             {
                 // Note that this sets the end value to the stop value itself, not to the stop
@@ -404,7 +404,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
 
         private HCalcProperty CreateAveragedProp()
         {
-            //5/11/2013 - this requires deserialize from lookup table = false, because if you change unit in, e.g. instrument vs notebook, this file can be deserialized
+            // This requires deserialize from lookup table = false, because if you change unit in, e.g. instrument vs notebook, this file can be deserialized
             //   before the routes of the communication bulder are loaded -> communicationbuilder.getproperty returns a null roleobject
             return new HCalcSafeProperty(SystemSignal.SetpointApplied.ToString(), "V") { DeserializeFromLookupTable = false, Functions = { new AverageCalculator() } };
         }
@@ -412,7 +412,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
         protected override int CalculateRequiredNrOfPoints()
         {
             // calcs required number of points
-            // AUT80243
+            // A zero step gives int.MaxValue points.
             if (StepValue == 0)
                 return int.MaxValue;
 

@@ -724,7 +724,7 @@ namespace LanvaVan.Renteria.Simulation
             {
                 if (this.Mode == Mode.Galvanostatic)
                 {
-                    // See CDT-259.
+                    // In galvanostatic mode a current outside the galvanostatic limits cannot be reached.
                     if (setpoint < this.MinimumCurrentGalvanostatic || setpoint > this.MaximumCurrentGalvanostatic)
                     {
                         return false;
