@@ -544,8 +544,8 @@ namespace LanvaVan.Renteria
           CommonmodeFrequencyComponent = 1000000.0; // Hz
         }
 
-        RenteriaModule fraam = (TheRenteria.GetInstrument(hei).FindModuleWithRole(ModuleRole.Fra) as HImpedanceAnalyzer).RenteriaModule;
-        if (fraam == RenteriaModule.IA)
+        RenteriaModule fraModule = (TheRenteria.GetInstrument(hei).FindModuleWithRole(ModuleRole.Fra) as HImpedanceAnalyzer).RenteriaModule;
+        if (fraModule == RenteriaModule.IA)
         {
           CrosstalkAnalyserDCcomponent = -90.0; // dB
           CrosstalkAnalyserFrequencyComponent = 100000.0; // Hz

@@ -445,7 +445,7 @@ namespace LanvaVan.Renteria
             {
                 return new HEcn(index);
             }
-            // The modules the setup code below expects by their types (SetuptIme, SetupMux) and
+            // The modules the setup code below expects by their types (SetupIme, SetupMux) and
             // the integrator and filter modules.
             else if (module == RenteriaModule.IME663 || module == RenteriaModule.IME303)
             {
@@ -585,7 +585,7 @@ namespace LanvaVan.Renteria
         #region Private part for creating complete setup
 
         #region special setups for special modules like Mux, Booster and IME etc.
-        private static void SetuptIme(
+        private static void SetupIme(
             RenteriaModuleProperties ime663Data, RenteriaModules renteriaModules)
         {
             // Requires an available DIO module. If none exists, dioData is null and the assignment
@@ -735,7 +735,7 @@ namespace LanvaVan.Renteria
                      module.RenteriaModule == RenteriaModule.IME303) &&
                     module.Available.BoolValue)
                 {
-                    SetuptIme(module, renteriaModules);
+                    SetupIme(module, renteriaModules);
                 }
             }
             #endregion

@@ -168,15 +168,15 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 // returned unchanged.
                 if (MonitorBufferStore.IsConnected)
                 {
-                    uint temp = MonitorBufferStore.NumberOfStoredPoints;
-                    if (temp != _nrOfDataPoints)
+                    uint storedPoints = MonitorBufferStore.NumberOfStoredPoints;
+                    if (storedPoints != _nrOfDataPoints)
                     {
                         // The event carries the old and the new count, so it is raised before the
                         // field is overwritten. It fires only when the count has actually changed.
                         OnNrOfDataPointsChanged(
-                            new ValueChangeEventArgs<uint>(_nrOfDataPoints, temp));
+                            new ValueChangeEventArgs<uint>(_nrOfDataPoints, storedPoints));
 
-                        _nrOfDataPoints = temp;
+                        _nrOfDataPoints = storedPoints;
                     }
                 }
                 return _nrOfDataPoints;

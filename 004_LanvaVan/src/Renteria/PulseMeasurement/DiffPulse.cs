@@ -163,10 +163,10 @@ namespace LanvaVan.Renteria.PulseMeasurement
                 }
             }
 
-            foreach(HProperty tmp in toRegisterByXml)
+            foreach(HProperty property in toRegisterByXml)
             {
-                tmp.DeserializeFromLookupTable = true;
-                TheRenteria.DefaultInstance.RegisterObject(tmp);
+                property.DeserializeFromLookupTable = true;
+                TheRenteria.DefaultInstance.RegisterObject(property);
             }
 
             // Registering every property in toRegisterByXml, and setting

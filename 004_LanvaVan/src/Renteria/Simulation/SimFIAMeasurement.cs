@@ -240,8 +240,8 @@ namespace LanvaVan.Renteria.Simulation
 
                 // Bandwidth limits come from the interface's own setting; the casts assume that
                 // type and throw if it differs.
-                var hstat = (instr.GetSetValue_Get(hei, "Bandwidth") as HEIGetSetValueBandwidth);
-                var bandwidthLimits = hstat.GetValueLimits() as ValueLimits<Bandwidth>;
+                var bandwidthValue = (instr.GetSetValue_Get(hei, "Bandwidth") as HEIGetSetValueBandwidth);
+                var bandwidthLimits = bandwidthValue.GetValueLimits() as ValueLimits<Bandwidth>;
 
                 // Predetermine lower and higher bandwith settings
                 if (!bandwidthLimits.SupportsValue(FIAMeasurement.FIABandwidthSelector.LowestBandwidth) & fix)
