@@ -36,15 +36,15 @@ namespace LanvaVan.Renteria
         {
             // The getter reads through the EmbObjectBase view, while the setter passes the bool
             // straight to SetValue without wrapping it in an EmbValue.
-            get { return ((EmbObjectBase)IA).GetValue(109).boolVal; }
-            set { IA.SetValue(109, value); }
+            get { return ((EmbObjectBase)IA).GetValue((int)IA.ValueId.DSG_GetSet_50OhmTermination).boolVal; }
+            set { IA.SetValue((int)IA.ValueId.DSG_GetSet_50OhmTermination, value); }
         }
 
         [Description("Get or set the DSG bias level in V ")]
         public float BiasLevel
         {
-            get { return ((EmbObjectBase)IA).GetValue(12).fltVal; }
-            set { IA.SetValue(12, new EmbValue(value)); }
+            get { return ((EmbObjectBase)IA).GetValue((int)IA.ValueId.DsgBiasLevel).fltVal; }
+            set { IA.SetValue((int)IA.ValueId.DsgBiasLevel, new EmbValue(value)); }
         }
 
 
@@ -52,8 +52,8 @@ namespace LanvaVan.Renteria
         public float BiasOffset
         {
             // The bias offset uses value ID 121, separate from the bias level at ID 12.
-            get { return ((EmbObjectBase)IA).GetValue(121).fltVal; }
-            set { IA.SetValue(121, new EmbValue(value)); }
+            get { return ((EmbObjectBase)IA).GetValue((int)IA.ValueId.IA_GetSet_DSGBiasOffset).fltVal; }
+            set { IA.SetValue((int)IA.ValueId.IA_GetSet_DSGBiasOffset, new EmbValue(value)); }
         }
 
         public DSGVGAOffsetCorrectionPolynomial VGAOffsetPolynomial { get; set; }

@@ -61,8 +61,7 @@ namespace LanvaVan.Renteria
         ///     its GeneratorCalls</remarks>
         protected override void ReleaseEmbeddedObjects()
         {
-			// Value id 5 is ValueId_Release.
-			GetValue(5); /* Release */
+			GetValue(ValueId_Release); /* Release */
         }
 
         /// <summary>

@@ -60,8 +60,7 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                // 4 is the value of ValueId.Get_ModuleIndex.
-                return GetValue(4).intVal;
+                return GetValue((int)ValueId.Get_ModuleIndex).intVal;
             }
         }
 

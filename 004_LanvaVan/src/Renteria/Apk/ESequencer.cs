@@ -121,7 +121,7 @@ namespace LanvaVan.Renteria.Apk
             // The reference point is sampled before the start command is sent, so it is already
             // set when the run produces timestamps. HSequencer converts TimeStampEmbedded against
             // it.
-            _timeStampRefpoint = new EmbeddedTimeStamp(this._fcl.GetValue(0, 15, 0, 2).Int64Value);
+            _timeStampRefpoint = new EmbeddedTimeStamp(this._fcl.GetValue(FGH.AST.GroupId, FGH.AST.FunctionId.Ast_GetValue, 0, 2).Int64Value);
             this.SetValue(ESequencer.index_Set_Start, 1);
         }
 

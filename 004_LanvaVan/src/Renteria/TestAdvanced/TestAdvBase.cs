@@ -61,12 +61,12 @@ namespace LanvaVan.Renteria.TestAdvanced
         /// <returns></returns>
         protected EmbRetVal SetValue(int handle, int valueIndex, EmbValue e)
         {
-            return _fcl.SetValue(30, 34, handle, valueIndex, e);
+            return _fcl.SetValue(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.SetValue, handle, valueIndex, e);
         }
 
        internal EmbValue GetValue(int valueIndex, int handle)
         {
-            return _fcl.GetValue(30, 33, handle, valueIndex);
+            return _fcl.GetValue(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.GetValue, handle, valueIndex);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             // argument does not.
             lock (_fcl)
             {
-                retVal = _fcl.GetValue(30, 33, handle, valueIndex, argument);
+                retVal = _fcl.GetValue(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.GetValue, handle, valueIndex, argument);
             }
             return retVal;
         }
