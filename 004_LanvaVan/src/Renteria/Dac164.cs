@@ -152,7 +152,7 @@ namespace LanvaVan.Renteria
             int i4Ret = Convert.ToInt32(aoParams[2]);
             retVal = (EmbRetVal)i4Ret;
             // A non-zero status throws, and a zero handle with a zero status throws too.
-            if (i4Ret != 0)
+            if (i4Ret != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException("QueryInterfaceGetSetValue", retVal);
             }

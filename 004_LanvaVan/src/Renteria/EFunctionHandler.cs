@@ -51,7 +51,7 @@ namespace LanvaVan.Renteria
             _fcl.CallEmbeddedFunction(hObject_EFunctionHandler, index_CreateEFunctionHandler, ref param);
             int returnValue = Convert.ToInt32(param[2]);
             embRetVal = (EmbRetVal)returnValue;
-            if (returnValue != 0)
+            if (returnValue != (int)EmbRetVal.S_OK)
                 throw ApkException.CreateException(string.Format("CreateEmbeddedFunctionHandler({0:x})", functionID), embRetVal);
 
             eFunctionHandlerHandle = Convert.ToInt32(param[1]);
@@ -123,7 +123,7 @@ namespace LanvaVan.Renteria
             object[] param = { handle, parameterIndex, result, (int)embRetVal };
             _fcl.CallEmbeddedFunction(hObject_EFunctionHandler, index_GetParameter, ref param);
             embRetVal = (EmbRetVal)Convert.ToInt32(param[3]);
-            if (embRetVal != 0)
+            if (embRetVal != EmbRetVal.S_OK)
                 throw new ApkException(string.Format("{0}.SetENetParameter returns {1:x}\n{2}.", this, (int)embRetVal, embRetVal), embRetVal);
             result = Convert.ToInt32(param[2]);
             return result;
@@ -141,7 +141,7 @@ namespace LanvaVan.Renteria
             object[] param = { handle, parameterIndex, paramHandle, (int)embRetVal};
             _fcl.CallEmbeddedFunction(hObject_EFunctionHandler, index_SetParameter, ref param);
             embRetVal = (EmbRetVal)Convert.ToInt32(param[3]);
-            if (embRetVal != 0)
+            if (embRetVal != EmbRetVal.S_OK)
                 throw new ApkException(string.Format("{0}.SetENetParameter returns {1:x}\n{2}.", this, (int)embRetVal, embRetVal), embRetVal);
         }
 
@@ -157,7 +157,7 @@ namespace LanvaVan.Renteria
             object[] param = { handle, state2, (int)embRetVal };
             _fcl.CallEmbeddedFunction(hObject_EFunctionHandler, index_Interrupt, ref param);
             embRetVal = (EmbRetVal)Convert.ToInt32(param[2]);
-            if (embRetVal != 0)
+            if (embRetVal != EmbRetVal.S_OK)
                 throw new ApkException(string.Format("{0}.Interrupt returns {1:x}\n{2}.", this, (int)embRetVal, embRetVal), embRetVal);
         }
 

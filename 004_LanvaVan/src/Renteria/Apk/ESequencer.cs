@@ -215,7 +215,7 @@ namespace LanvaVan.Renteria.Apk
             // and a zero handle then throws separately.
             int ret = Convert.ToInt32(args[2]);
             returnValue = (EmbRetVal)(UInt32)ret;
-            if (ret != 0)
+            if (ret != (int)EmbRetVal.S_OK)
             {
                 throw ApkException.CreateException("CreateEmbeddedFunctionHandler", returnValue);
             }
