@@ -152,9 +152,8 @@ namespace LanvaVan.Renteria
         public void Interrupt(LanvaVan.Utils.Sequencer.CommandState state)
         {
             int handle = Handle;
-            int state2 = (int)state;
             EmbRetVal embRetVal = EmbRetVal.E_DEFAULT_INIT;
-            object[] param = { handle, state2, (int)embRetVal };
+            object[] param = { handle, (int)state, (int)embRetVal };
             _fcl.CallEmbeddedFunction(hObject_EFunctionHandler, index_Interrupt, ref param);
             embRetVal = (EmbRetVal)Convert.ToInt32(param[2]);
             if (embRetVal != EmbRetVal.S_OK)
