@@ -186,7 +186,7 @@ namespace LanvaVan.Renteria
             {
                 if (value == true)
                 {
-                    SetValue(ValueId_CellOnOff, new EmbValue((int)1));
+                    SetValue(ValueId_CellOnOff, new EmbValue(1));
                 }
                 else
                 {

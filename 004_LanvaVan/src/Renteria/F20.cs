@@ -34,7 +34,7 @@ namespace LanvaVan.Renteria
 		    {
 		        // Only the low byte of the reply is used. A byte outside 0 to 3 still casts, to an
 		        // undefined member.
-		        return (RCTime) GetValue( (short)(short)ValueId.FI20_GetSet_FilterControl ).byteVal;
+		        return (RCTime) GetValue( (short)ValueId.FI20_GetSet_FilterControl ).byteVal;
 		    }
 		    set
 		    {

@@ -51,10 +51,10 @@ namespace LanvaVan.Renteria
             // read.
             Add(new HPropertyElement(highFreq, new EmbValue((UInt16)0)));
 			Add(new HPropertyElement(scangenControl, new EmbValue((byte)0)));
-			Add(new HPropertyElement(11, new EmbValue((bool)true)));
-			Add(new HPropertyElement(15, new EmbValue((bool)true)));
+			Add(new HPropertyElement(11, new EmbValue(true)));
+			Add(new HPropertyElement(15, new EmbValue(true)));
             Add(new HPropertyElement(addsPerPoint, new EmbValue((byte)0)));
-			Add(new HPropertyElement(21, new EmbValue((bool)false)));
+			Add(new HPropertyElement(21, new EmbValue(false)));
             Add(new HPropertyElement(dataMemoryRead, new EmbValue((byte)0)));
             Add(new HPropertyElement(gainAdc1, new EmbValue((byte)0)));          
 			Add(new HPropertyElement(33, new EmbValue((byte)0))); 

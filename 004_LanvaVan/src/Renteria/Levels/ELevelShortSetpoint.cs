@@ -21,7 +21,7 @@ namespace LanvaVan.Renteria.Levels
         /// The casts select the microsecond overload: 100 µs duration, 10 µs poll time.
         /// </summary>
         public ELevelShortSetpoint(HEI ei, HEISetpoint eiSetpoint, FunctionCallLayer fcl)
-            : this((int)100, (uint)10, ei, eiSetpoint, fcl)
+            : this(100, (uint)10, ei, eiSetpoint, fcl)
         {
         }
 
