@@ -316,8 +316,7 @@ namespace LanvaVan.Renteria
 			{
 				var ac = AbsMaximumAC(offset);
 				var r = AbsMaximumACRange(offset);
-				var val = Math.Min(Math.Max(ac/r, -1), 1) * 100;
-				return val;
+				return Math.Min(Math.Max(ac/r, -1), 1) * 100;
 			}
 
 			/// <summary>
@@ -639,8 +638,7 @@ namespace LanvaVan.Renteria
 
 		private IList<double> GetBncCoupled(IList<double> bncBiased)
 		{
-			var r = BiasCorrection.Values(bncBiased);
-			return r;
+			return BiasCorrection.Values(bncBiased);
 		}
 
 		protected abstract MinMaxRange GetBncBiasedMinMaxRange(MinMaxRange adcVoltageMinMaxRange);
@@ -682,8 +680,7 @@ namespace LanvaVan.Renteria
 
 		private IList<double> GetBncVoltage(IList<double> bncCoupled)
 		{
-			var r = AcCouplingCorrection.Values(bncCoupled);
-			return r;
+			return AcCouplingCorrection.Values(bncCoupled);
 		}
 
 		private AcCouplingCorrection AcCouplingCorrection { get; }

@@ -426,8 +426,7 @@ namespace LanvaVan.Renteria.AutolabConnectionService
                 return null;
             }
 
-            var result = new ManagementObject(target["Antecedent"] as string);
-            return result;
+            return new ManagementObject(target["Antecedent"] as string);
         }
 
         /// <summary>

@@ -79,13 +79,11 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				double value_local = GetValue((int)ValueId.ExternalProperty_GetSet_Multiplier).dblVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_Multiplier).dblVal;
 			}
 			set
 			{
-				EmbValue value_embValue = new EmbValue(value);
-				SetValue((int)ValueId.ExternalProperty_GetSet_Multiplier, value_embValue);
+				SetValue((int)ValueId.ExternalProperty_GetSet_Multiplier, new EmbValue(value));
 			}
 		}
 		[CategoryAttribute("Properties")]
@@ -93,13 +91,11 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				double value_local = GetValue((int)ValueId.ExternalProperty_GetSet_Offset).dblVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_Offset).dblVal;
 			}
 			set
 			{
-				EmbValue value_embValue = new EmbValue(value);
-				SetValue((int)ValueId.ExternalProperty_GetSet_Offset, value_embValue);
+				SetValue((int)ValueId.ExternalProperty_GetSet_Offset, new EmbValue(value));
 			}
 		}
 		[CategoryAttribute("Properties")]
@@ -107,8 +103,7 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				bool value_local = GetValue((int)ValueId.ExternalProperty_GetSet_UseLimits).boolVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_UseLimits).boolVal;
 			}
 			set
 			{
@@ -120,13 +115,11 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				double value_local = GetValue((int)ValueId.ExternalProperty_GetSet_UpperLimit).dblVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_UpperLimit).dblVal;
 			}
 			set
 			{
-				EmbValue value_embValue = new EmbValue(value);
-				SetValue((int)ValueId.ExternalProperty_GetSet_UpperLimit, value_embValue);
+				SetValue((int)ValueId.ExternalProperty_GetSet_UpperLimit, new EmbValue(value));
 			}
 		}
 		[CategoryAttribute("Properties")]
@@ -134,13 +127,11 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				double value_local = GetValue((int)ValueId.ExternalProperty_GetSet_LowerLimit).dblVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_LowerLimit).dblVal;
 			}
 			set
 			{
-				EmbValue value_embValue = new EmbValue(value);
-				SetValue((int)ValueId.ExternalProperty_GetSet_LowerLimit, value_embValue);
+				SetValue((int)ValueId.ExternalProperty_GetSet_LowerLimit, new EmbValue(value));
 			}
 		}
 		[CategoryAttribute("Properties")]
@@ -148,8 +139,7 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				int value_local = GetValue((int)ValueId.ExternalProperty_GetSet_TargetGetSetValue).intVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_TargetGetSetValue).intVal;
 			}
 			set
 			{
@@ -162,8 +152,7 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				int value_local = GetValue((int)ValueId.ExternalProperty_GetSet_TargetChannel).intVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_TargetChannel).intVal;
 			}
 			set
 			{
@@ -176,8 +165,7 @@ namespace LanvaVan.Renteria.External
 		{
 			get
 			{
-				int value_local = GetValue((int)ValueId.ExternalProperty_GetSet_Type).intVal;
-				return value_local;
+				return GetValue((int)ValueId.ExternalProperty_GetSet_Type).intVal;
 			}
 			set
 			{

@@ -227,8 +227,7 @@ namespace LanvaVan.Renteria.Levels {
             nodeList.Add(new LevelCommandEndNode(level));
 
 
-            var result = nodeList.ToArray();
-            return result;
+            return nodeList.ToArray();
         }
 
         LevelCommandNode CreateLevelCommandNodes(LevelBase level) {
