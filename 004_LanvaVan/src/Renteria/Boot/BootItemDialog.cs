@@ -422,39 +422,39 @@ namespace LanvaVan.Renteria.Boot
 			AddToolTip(btnOpenFile, "Browse for the executable/application to be downloaded");
 		}
 
-		private void AddToList030( string b ) { AddToList030( b, 0 );}
+		private void AddToList030( string fileName ) { AddToList030( fileName, 0 );}
 		/// <summary>
 		/// Inserts at the given position, newest at index 0, and caps the list at m_NrOfRecentFiles
 		/// by removing the last entry. Example: with a cap of 5 and 5 entries, inserting at 0 gives
 		/// 6, and index 5 (the oldest) is dropped. Duplicates are not checked here; the
 		/// SelectedFileName setters do that.
 		/// </summary>
-		private void AddToList030( string b, int index )
+		private void AddToList030( string fileName, int index )
 		{
-			cmbType030.Items.Insert( index, b );
+			cmbType030.Items.Insert( index, fileName );
 			if (cmbType030.Items.Count > m_NrOfRecentFiles)
 				cmbType030.Items.RemoveAt( cmbType030.Items.Count-1 );
 		}
-		private void AddToList040( string b ) { AddToList040( b, 0 );}
-		private void AddToList050( string b ) { AddToList050( b, 0 );}
-		private void AddToList041( string b ) { AddToList041( b, 0 );}
+		private void AddToList040( string fileName ) { AddToList040( fileName, 0 );}
+		private void AddToList050( string fileName ) { AddToList050( fileName, 0 );}
+		private void AddToList041( string fileName ) { AddToList041( fileName, 0 );}
 
-		private void AddToList040( string b, int index )
+		private void AddToList040( string fileName, int index )
 		{
-			cmbType040.Items.Insert( index, b );
+			cmbType040.Items.Insert( index, fileName );
 			if (cmbType040.Items.Count > m_NrOfRecentFiles)
 				cmbType040.Items.RemoveAt( cmbType040.Items.Count-1 );
 		}
 
-		private void AddToList050( string b, int index )
+		private void AddToList050( string fileName, int index )
 		{
-			cmbType050.Items.Insert( index, b );
+			cmbType050.Items.Insert( index, fileName );
 			if (cmbType050.Items.Count > m_NrOfRecentFiles)
 				cmbType050.Items.RemoveAt( cmbType050.Items.Count-1 );
 		}
-		private void AddToList041( string b, int index )
+		private void AddToList041( string fileName, int index )
 		{
-			cmbType041.Items.Insert( index, b );
+			cmbType041.Items.Insert( index, fileName );
 			if (cmbType041.Items.Count > m_NrOfRecentFiles)
 				cmbType041.Items.RemoveAt( cmbType041.Items.Count-1 );
 		}
