@@ -147,7 +147,7 @@ namespace LanvaVan.Renteria.FunctionHandlers {
         public EFHHold(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) : base(0, fcl)
         {
             // The 30 passed here also matches the value index that Done writes.
-            _handle = CreateEmbeddedObject(0, 30);
+            _handle = CreateEmbeddedObject(FGH.AST.GroupId, FGH.AST.FunctionId.Hold_Create);
         }
 
         /// <summary>

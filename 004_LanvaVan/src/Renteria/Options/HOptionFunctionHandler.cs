@@ -153,7 +153,7 @@ namespace LanvaVan.Renteria.Options
             : base(fcl)
         {
             // The value 10 is passed to CreateEmbeddedObject here, while OptionList passes 1.
-            this._handle = CreateEmbeddedObject(10);
+            this._handle = CreateEmbeddedObject(FGH.Options.FunctionId.CreateOptionFunctionHandler);
         }
 
         public int FunctionHandlerHndl
