@@ -48,26 +48,24 @@ namespace LanvaVan.Renteria
         [Description("Get or set the DSG - Common mode voltage level for VGA")]
         public byte DSGCommonModeVoltage
         {
-            // Each property passes the literal index that matches its DigipotIndex member. If the
-            // enum is renumbered, these must follow.
-            get { return GetIndexedDigipotValue(0); }
-            set { SetIndexedDigipotValue(0, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.DsgCommonModeVoltage); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.DsgCommonModeVoltage, value); }
 
         }
 
         [Description("Get or set the DSG - DDS output level adjustment")]
         public byte DDSHighOutputLevel
         {
-            get { return GetIndexedDigipotValue(1); }
-            set { SetIndexedDigipotValue(1, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.DDSHighOutputLevel); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.DDSHighOutputLevel, value); }
 
         }
 
         [Description("Get or set the DSG - DDS output level adjustment")]
         public byte DDSLowOutputLevel
         {
-            get { return GetIndexedDigipotValue(6); }
-            set { SetIndexedDigipotValue(6, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.DDSLowOutputLevel); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.DDSLowOutputLevel, value); }
 
         }
 
@@ -75,29 +73,29 @@ namespace LanvaVan.Renteria
         [Description("Get or set the IA - VGA common model voltage for Channel 1")]
         public byte CommonModeVoltageChannel1
         {
-            get { return GetIndexedDigipotValue(2); }
-            set { SetIndexedDigipotValue(2, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.CommonModeVoltageChannel1); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.CommonModeVoltageChannel1, value); }
         }
 
         [Description("Get or set the IA - VGA common model voltage for Channel 2")]
         public byte CommonModeVoltageChannel2
         {
-            get { return GetIndexedDigipotValue(3); }
-            set { SetIndexedDigipotValue(3, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.CommonModeVoltageChannel2); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.CommonModeVoltageChannel2, value); }
         }
 
         [Description("Get or set the IA - VGA Linear Gain for Channel 1 (VMAG)")]
         public byte LinearGainChannel1
         {
-            get { return GetIndexedDigipotValue(4); }
-            set { SetIndexedDigipotValue(4, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.LinearGainChannel1); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.LinearGainChannel1, value); }
         }
 
         [Description("Get or set the IA - VGA Linear Gain for Channel 2 (VMAG)")]
         public byte LinearGainChannel2
         {
-            get { return GetIndexedDigipotValue(5); }
-            set { SetIndexedDigipotValue(5, value); }
+            get { return GetIndexedDigipotValue((int)DigipotIndex.LinearGainChannel2); }
+            set { SetIndexedDigipotValue((int)DigipotIndex.LinearGainChannel2, value); }
         }
     }
 }
