@@ -165,7 +165,7 @@ namespace LanvaVan.Renteria
 
 				// The id 0 must match what GetValueID returns for Status, or name lookups and
 				// value access disagree.
-				values.Add( new GetSetValueOnOffEqcm( HEqcm, ( 0 ), ValueNames.Status ) );
+				values.Add( new GetSetValueOnOffEqcm( HEqcm, (int)Eqcm.ValueId.Status, ValueNames.Status ) );
 
 				return values;
 			}
@@ -174,7 +174,7 @@ namespace LanvaVan.Renteria
 			{
 				// Any name other than Status yields -1, meaning the value is not supported.
 				if ( name == ValueNames.Status )
-					return 0;
+					return (int)Eqcm.ValueId.Status;
 				else
 					return -1;
 			}
