@@ -232,7 +232,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 // on. The dependency names use the same prefix and are raised on this view model
                 // with the dot. Modules of one role need distinct display names, or the second Add
                 // throws.
-                var moduleName = ((HEIObjectBase)module).GetDisplayName() + ".";   // suffix (like "B") for unique property name
+                var moduleName = module.GetDisplayName() + ".";   // suffix (like "B") for unique property name
 
                 _propertyTable.Add(moduleName + "Cell", new PropertyID(module, "Cell"));
                 _propertyTable.Add(moduleName + "CurrentRange", new PropertyID(module, "CurrentRange"));
@@ -307,7 +307,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             foreach (var module in modules)
             {
                 _changes.Add(module, new Dictionary<string, object>());
-                var moduleName = ((HEIObjectBase)module).GetDisplayName() + "."; // to disambiguate
+                var moduleName = module.GetDisplayName() + "."; // to disambiguate
                 _propertyTable.Add(moduleName + "Status", new PropertyID(module, "Active"));
             }
         }
@@ -337,7 +337,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             foreach (var module in modules)
             {
                 _changes.Add(module, new Dictionary<string, object>());
-                var moduleName = ((HEIObjectBase)module).GetDisplayName() + ".";   // suffix (like "B") for unique property name
+                var moduleName = module.GetDisplayName() + ".";   // suffix (like "B") for unique property name
                 _propertyTable.Add(moduleName + "FraDsg", new PropertyID(module, "Dsg"));
                 _propertyTable.Add(moduleName + "FraAmplitude", new PropertyID(module, "Amplitude"));
                 _propertyTable.Add(moduleName + "FraFrequency", new PropertyID(module, "Frequency"));
@@ -353,7 +353,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             foreach (var module in modules)
             {
                 _changes.Add(module, new Dictionary<string, object>());
-                var moduleName = ((HEIObjectBase)module).GetDisplayName() + "."; // to disambiguate
+                var moduleName = module.GetDisplayName() + "."; // to disambiguate
                 _propertyTable.Add(moduleName + "Purge", new PropertyID(module, "Purge"));
                 _propertyTable.Add(moduleName + "Stirrer", new PropertyID(module, "Stirrer"));
                 _propertyTable.Add(moduleName + "NewDrop", new PropertyID(module, "NewDrop"));
@@ -390,7 +390,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             foreach (var px in pxs)
             {
                 _changes.Add(px, new Dictionary<string, object>());
-                var moduleName = ((HEIObjectBase)px).GetDisplayName() + "."; // to disambiguate
+                var moduleName = px.GetDisplayName() + "."; // to disambiguate
 
                 _propertyTable.Add(moduleName + "Mode", new PropertyID(px, "Mode", moduleName + "ModePh", moduleName + "ModePx"));
                 _propertyTable.Add(moduleName + "CellSetup", new PropertyID(px, "Referenced", moduleName + "SeparateCellSetup", moduleName + "SameCellSetup"));
@@ -732,7 +732,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
                 var externalProperty = ExternalProperty;
                 // Strings starting with "!" are returned only when the instrument has no external
                 // property.
-                return externalProperty != null ? $"Defines the output for {((HEIObjectBase)externalProperty).GetDisplayName()}" : "!ExternalTooltip";
+                return externalProperty != null ? $"Defines the output for {externalProperty.GetDisplayName()}" : "!ExternalTooltip";
             }
         }
 
@@ -744,7 +744,7 @@ namespace LanvaVan.Shared.Editors.AutolabControlEditor
             get
             {
                 var externalProperty = ExternalProperty;
-                return externalProperty != null ? ((HEIObjectBase)externalProperty).GetDisplayName() : "!External";
+                return externalProperty != null ? externalProperty.GetDisplayName() : "!External";
             }
         }
 
