@@ -65,7 +65,7 @@ namespace LanvaVan.Shared.Commands
             // Clones the whole command tree from its root, not just this command, so the saved
             // file holds the complete running procedure.
             ProcedureDescription procdesc = new ProcedureDescription(
-                (IExecCommand)SerializeHelper.Clone(CommandModel.FindRootOfCommandModel(this)));
+                SerializeHelper.Clone(CommandModel.FindRootOfCommandModel(this)));
             // In automatic mode the name comes from the procedure title, and the FileName
             // parameter is ignored.
             if (Automatic)

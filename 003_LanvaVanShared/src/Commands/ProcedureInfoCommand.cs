@@ -127,7 +127,7 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         public string ProcedureName
         {
-            get { return (string)CommandParameters13[ProcedureNameParameter].ValueAsString; }
+            get { return CommandParameters13[ProcedureNameParameter].ValueAsString; }
             set { CommandParameters13[ProcedureNameParameter].Value = value; }
         }
         #endregion ProcedureNameParameter
@@ -145,7 +145,7 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         public string Remarks
         {
-            get { return (string)CommandParameters13[RemarksParameter].ValueAsString; }
+            get { return CommandParameters13[RemarksParameter].ValueAsString; }
             set { CommandParameters13[RemarksParameter].Value = value; }
         }
         #endregion RemarksParameter
@@ -164,7 +164,7 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         public string SerialNumber
         {
-            get { return (string)CommandParameters13[SerialNumberParameter].ValueAsString; }
+            get { return CommandParameters13[SerialNumberParameter].ValueAsString; }
             set { CommandParameters13[SerialNumberParameter].Value = value; }
         }
         #endregion SerialNumberParameter
@@ -182,7 +182,7 @@ namespace LanvaVan.Shared.Commands
         /// </summary>
         public string Date
         {
-            get { return (string)CommandParameters13[DateParameter].ValueAsString; }
+            get { return CommandParameters13[DateParameter].ValueAsString; }
             set { CommandParameters13[DateParameter].Value = value; }
         }
         #endregion DateParameter

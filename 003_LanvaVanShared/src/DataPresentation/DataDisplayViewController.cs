@@ -333,11 +333,11 @@ namespace LanvaVan.Shared.DataPresentation
                         // no context menu for dynamic points
                         if (np.PointAppearance == PointAppearance.ArrowTextVisibleText)
                         {
-                            ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = null;
+                            np.InternalDrawable.ContextMenuStrip = null;
                         }
                         else
                         {
-                            ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = _contextMenu;
+                            np.InternalDrawable.ContextMenuStrip = _contextMenu;
                         }
                         dataset.DrawableItems.Add(np);
                     }
@@ -350,11 +350,11 @@ namespace LanvaVan.Shared.DataPresentation
                             // no context menu for dynamic points
                             if (np.PointAppearance == PointAppearance.ArrowTextVisibleText)
                             {
-                                ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = null;
+                                np.InternalDrawable.ContextMenuStrip = null;
                             }
                             else
                             {
-                                ((ControlOnNPlot)np.InternalDrawable).ContextMenuStrip = _contextMenu;
+                                np.InternalDrawable.ContextMenuStrip = _contextMenu;
                             }
                             dataset.DrawableItems.Add(np);
                         }

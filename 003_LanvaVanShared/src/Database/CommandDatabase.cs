@@ -99,7 +99,7 @@ namespace LanvaVan.Shared.Database
 
             if (saveCommand.ShowDialog() == DialogResult.OK)
             {
-                IExecCommand strip = (IExecCommand)ExecCommandBase.Clone(command);
+                IExecCommand strip = ExecCommandBase.Clone(command);
                 StripCommand(strip, CommandModel.CollectCommands<ICommand>(strip, null, null));
                 strip.Text = saveCommand.CommandName;
                 strip.Parent = null;

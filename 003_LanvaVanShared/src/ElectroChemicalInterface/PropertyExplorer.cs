@@ -324,7 +324,7 @@ namespace LanvaVan.Shared.ElectroChemicalInterface
 			this.HProperty = hProperty;
 		}
 
-		public PropertyTreenode(HRawProperty rawProperty, HCalcProperty calcProperty) : this(rawProperty as HProperty)
+		public PropertyTreenode(HRawProperty rawProperty, HCalcProperty calcProperty) : this(rawProperty)
 		{
 			this.HCalcProperty = calcProperty;
 		}

@@ -351,7 +351,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
             }
 
             if (command is IRealtimeParameterUpdates &&
-                ((ICommand)command).ViewDataID != "HiddenMathParser")
+                command.ViewDataID != "HiddenMathParser")
             {
                 try
                 {

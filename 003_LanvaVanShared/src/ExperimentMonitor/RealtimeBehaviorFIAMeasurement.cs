@@ -54,7 +54,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
 
       // The command's original text is captured here so it can be restored after the starting
       // state.
-      Text = ((ICommand)Command).Text;
+      Text = Command.Text;
       Command.CommandStateChanged += Event_UpdateHandler;
     }
 

@@ -162,7 +162,7 @@ namespace LanvaVan.Shared.Analysis.EquivalentCircuitEditor
 
             // Re-prompts until the library accepts the name or the user cancels. Only
             // ArgumentException is caught; other exceptions propagate.
-            while (((FormThread)inputBox).ShowDialog() == DialogResult.OK)
+            while (inputBox.ShowDialog() == DialogResult.OK)
             {
                 try
                 {

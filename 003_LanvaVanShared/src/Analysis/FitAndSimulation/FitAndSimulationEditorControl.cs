@@ -291,7 +291,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
 					{
 						if (result.Level == ResultInfo.ResultLevel.Error)
 						{
-							ErrorBox.Show(((ICommand)this.Command).Text, result.Message);
+							ErrorBox.Show(this.Command.Text, result.Message);
 						}
 					}
 				}
