@@ -393,16 +393,16 @@ namespace LanvaVan.Shared.ExperimentMonitor
                     realtimeBehaviorControl.CanCreate)
                 {
                     // Test comparability between realtime control type and user control
-                    Type ctt = realtimeBehaviorControl.Type;
+                    Type controlType = realtimeBehaviorControl.Type;
                     // Walks the base type chain so that only roles whose control type derives from
                     // the WinForms Control get a panel created; other types reach null and are
                     // skipped.
-                    while(ctt != null && ctt.Equals(typeof(System.Windows.Forms.Control))==false)
+                    while(controlType != null && controlType.Equals(typeof(System.Windows.Forms.Control))==false)
                     {
-                        ctt = ctt.BaseType;
+                        controlType = controlType.BaseType;
                     }
 
-                    if (ctt != null && ctt.Equals(typeof(System.Windows.Forms.Control)))
+                    if (controlType != null && controlType.Equals(typeof(System.Windows.Forms.Control)))
                     {
                         // This indexer lookup expects a RealtimeDisplay entry to be in the view
                         // table whenever a control is to be created.

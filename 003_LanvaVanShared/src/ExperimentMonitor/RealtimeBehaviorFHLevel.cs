@@ -65,11 +65,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
     {
       // The remaining time is interval time multiplied by the points still to go. Example: 0.1 s
       // with 500 total points and 200 measured gives "30.0 (20) s".
-      double it = FHLevel.IntervalTime;
+      double intervalTime = FHLevel.IntervalTime;
       int currentIndex = (int)e.Value;
       int totalpoints = ((CommandHParameter)FHLevel.CommandParameters13["Total Number of points to measure"]).HParameter.InnerParameterObject.ValueAsInt;
-      double totaltime = it * totalpoints;
-      double currentTime = it * currentIndex;
+      double totaltime = intervalTime * totalpoints;
+      double currentTime = intervalTime * currentIndex;
       double leftTime = totaltime - currentTime;
       // Clamped at zero for when more points are measured than planned. At zero the label is
       // cleared rather than showing 0.0.

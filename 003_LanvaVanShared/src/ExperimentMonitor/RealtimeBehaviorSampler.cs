@@ -47,11 +47,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             get
             {
-                foreach (object cnt in this.Controls)
+                foreach (object control in this.Controls)
                 {
-                    if (cnt is PGDisplayLcdHei)
+                    if (control is PGDisplayLcdHei)
                     {
-                        return cnt as PGDisplayLcdHei;
+                        return control as PGDisplayLcdHei;
                     }
                 }
 
@@ -63,11 +63,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             get
             {
-                foreach (object cnt in this.Controls)
+                foreach (object control in this.Controls)
                 {
-                    if (cnt is IAutolabManualControl)
+                    if (control is IAutolabManualControl)
                     {
-                        return cnt as IAutolabManualControl;
+                        return control as IAutolabManualControl;
                     }
                 }
 

@@ -58,11 +58,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             get
             {
-                foreach (object cnt in this.Controls)
+                foreach (object control in this.Controls)
                 {
-                    if (cnt is IViewtext)
+                    if (control is IViewtext)
                     {
-                        return cnt as IViewtext;
+                        return control as IViewtext;
                     }
                 }
 
@@ -74,11 +74,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             get
             {
-                foreach (object cnt in this.Controls)
+                foreach (object control in this.Controls)
                 {
-                    if (cnt is PGDisplayLcdHei)
+                    if (control is PGDisplayLcdHei)
                     {
-                        return cnt as PGDisplayLcdHei;
+                        return control as PGDisplayLcdHei;
                     }
                 }
 
@@ -90,11 +90,11 @@ namespace LanvaVan.Shared.ExperimentMonitor
         {
             get
             {
-                foreach (object cnt in this.Controls)
+                foreach (object control in this.Controls)
                 {
-                    if (cnt is IAutolabManualControl)
+                    if (control is IAutolabManualControl)
                     {
-                        return cnt as IAutolabManualControl;
+                        return control as IAutolabManualControl;
                     }
                 }
 
