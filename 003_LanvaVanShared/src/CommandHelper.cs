@@ -162,14 +162,14 @@ namespace LanvaVan.Shared
         if (hcp.HParameter is HBufferParameterBase)
         {
           HBufferParameterBase hbpb = hcp.HParameter as HBufferParameterBase;
-          IParameter ip1 = hbpb.InnerParameterObject;
-          IParameter ip2 = hcp.Parameter;
-          if (!ip1.Equals(ip2))
+          IParameter innerParameter = hbpb.InnerParameterObject;
+          IParameter wrapperParameter = hcp.Parameter;
+          if (!innerParameter.Equals(wrapperParameter))
           {
             Console.WriteLine("Error 1 in checking {0}", hcp.Text);
             isOk = false;
           }
-          else if (!ip1.Value.Equals(ip2.Value))
+          else if (!innerParameter.Value.Equals(wrapperParameter.Value))
           {
             Console.WriteLine("Error 2 in checking {0}", hcp.Text);
             isOk = false;

@@ -72,20 +72,20 @@ namespace LanvaVan.Shared.ContextualActions
                     {
 
                         IExecCommand src = _context;
-                        ICommandParameter param2 = _context.CommandParameters13.FindSignal(param.AutoLink);
+                        ICommandParameter linkedSignal = _context.CommandParameters13.FindSignal(param.AutoLink);
                         // Follows windowed signals back to their source so the filter is applied
                         // against the command that produces the data.
-                        while (param2 is Windower.WindowedSignalCommandParameter)
+                        while (linkedSignal is Windower.WindowedSignalCommandParameter)
                         {
-                            param2 = ((Windower.WindowedSignalCommandParameter)param2).SourceParameter;
-                            if (param2 is not null)
-                                src = param2.Parent;
+                            linkedSignal = ((Windower.WindowedSignalCommandParameter)linkedSignal).SourceParameter;
+                            if (linkedSignal is not null)
+                                src = linkedSignal.Parent;
                         }
 
                         // some special treatment for FHCyclic voltammetry
-                        if (param2 != null && param2.Parent is SignalBuilderCommand)
+                        if (linkedSignal != null && linkedSignal.Parent is SignalBuilderCommand)
                         {
-                            foreach (ICommand c in ((SignalBuilderCommand)param2.Parent).Providers)
+                            foreach (ICommand c in ((SignalBuilderCommand)linkedSignal.Parent).Providers)
                             {
                                 if (c is FHCyclicVoltammetry2)
                                     src = (FHCyclicVoltammetry2)c;

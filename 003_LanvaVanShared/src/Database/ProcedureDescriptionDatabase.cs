@@ -263,11 +263,11 @@ namespace LanvaVan.Shared.Database
 	            // folder from loading.
 	            ExtendedSequence seq = new ExtendedSequence(String.Format("Error loading for '{0}'", Path.GetFileName(fullPath)));
                 seq.Remarks = new [] {e.Message};
-	            ProcedureDescription pd2 = new ProcedureDescription(seq);
+	            ProcedureDescription placeholder = new ProcedureDescription(seq);
 	            // Keeps the real path on the placeholder so rename and delete still act on the
 	            // broken file.
-	            pd2.FileName = fullPath;
-	            return pd2;
+	            placeholder.FileName = fullPath;
+	            return placeholder;
 	        }
 
 	    }

@@ -78,8 +78,8 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
             // checked.
             for (TreeNode node = ptn.Parent; node != null; node = node.Parent)
             {
-                var node1 = node as ProcedureLocationGroupTreeNode;
-                if ((node1) != null && (ReferenceEquals(node1.Manager, StandardDatabase.Instance)))
+                var groupNode = node as ProcedureLocationGroupTreeNode;
+                if ((groupNode) != null && (ReferenceEquals(groupNode.Manager, StandardDatabase.Instance)))
                 {
                     readOnly = true;
                 }

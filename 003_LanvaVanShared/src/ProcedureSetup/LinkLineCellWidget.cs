@@ -41,13 +41,13 @@ namespace LanvaVan.Shared.ProcedureSetup
             graphics.SetClip(this.Bounds, System.Drawing.Drawing2D.CombineMode.Replace);
 
             int i = 0;
-            foreach (List<Row> row in this.ProcedureSetupControl.ConnectedRows.Values)
+            foreach (List<Row> linkedRows in this.ProcedureSetupControl.ConnectedRows.Values)
             {
                 // check if one of the rows is selected => darker color
                 bool oneRowIsSelected = false;
-                foreach (Row tmpRow in row)
+                foreach (Row linkedRow in linkedRows)
                 {
-                    if (tmpRow.Selected)
+                    if (linkedRow.Selected)
                     {
                         oneRowIsSelected = true;
                     }
@@ -57,7 +57,7 @@ namespace LanvaVan.Shared.ProcedureSetup
                 bool doubleLineWidth = !printing && oneRowIsSelected;
                 Pen pen = (printing || oneRowIsSelected) ? new Pen(System.Drawing.SystemColors.ControlText) : new Pen(System.Drawing.SystemColors.GrayText);
 
-                if (row.Contains(this.Row))
+                if (linkedRows.Contains(this.Row))
                 {
                     // The short horizontal stub reaches from the lane start to its middle, where
                     // the vertical line runs, e.g. lane 2 spans X+20 to X+25.
@@ -74,17 +74,17 @@ namespace LanvaVan.Shared.ProcedureSetup
                 }
                 // The vertical line is drawn only for rows whose index lies between the first and
                 // last row of the group, so the group list is taken to be in row order.
-                if (row.Count > 1 && this.Row.AncestorsExpanded && this.Row.RowIndex >= row[0].RowIndex && this.Row.RowIndex <= row[row.Count-1].RowIndex)
+                if (linkedRows.Count > 1 && this.Row.AncestorsExpanded && this.Row.RowIndex >= linkedRows[0].RowIndex && this.Row.RowIndex <= linkedRows[linkedRows.Count-1].RowIndex)
                 {
                     int y1 = this.Bounds.Location.Y;
                     int y2 = y1 + this.Bounds.Size.Height;
                     // The first row's segment begins at mid-height and the last row's ends at
                     // mid-height, so the vertical line runs only from stub to stub.
-                    if (row[0].Equals(this.Row))
+                    if (linkedRows[0].Equals(this.Row))
                     {
                         y1 += this.Bounds.Size.Height / 2;
                     }
-                    else if(row[row.Count - 1].Equals(this.Row) && row.Count > 1)
+                    else if(linkedRows[linkedRows.Count - 1].Equals(this.Row) && linkedRows.Count > 1)
                     {
                         y2 -= this.Bounds.Size.Height / 2;
                     }

@@ -385,8 +385,8 @@ namespace LanvaVan.Shared.Windower
         {
             get
             {
-                var ret = (this.CommandParameters13["Source"] as SignalCommandParameter);
-                return ret != null ? ret.GetDataParent(this) : null;
+                var source = (this.CommandParameters13["Source"] as SignalCommandParameter);
+                return source != null ? source.GetDataParent(this) : null;
             }
         }
 
