@@ -20,8 +20,8 @@ namespace LanvaVan.Shared.ProcedureBrowserTreeview
 			ContextMenuStrip.Opening += ContextMenuStrip_Opening;
 			// Menu item positions 0, 1, 3 and 4 are read in ContextMenuStrip_Opening; adding or
 			// reordering items must keep those indexes.
-			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortAscending, images.Images16x16[67], OnContextMenuSortAscending);
-			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortDescending, images.Images16x16[68], OnContextMenuSortDescending);
+			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortAscending, images.Images16x16[(int)EcoImagelist.Image16x16Name.OrderAZ], OnContextMenuSortAscending);
+			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortDescending, images.Images16x16[(int)EcoImagelist.Image16x16Name.OrderZA], OnContextMenuSortDescending);
 			ContextMenuStrip.Items.Add(new ToolStripSeparator());
 			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortFieldTitle, null, OnContextMenuSortTitle);
 			ContextMenuStrip.Items.Add(Properties.Resources.ProcedureSortFieldDate, null, OnContextMenuSortModifiedTimestamp);
