@@ -183,9 +183,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             double k18 = 4 * (s17 * Math.Sinh(p11) * Math.Cos(j12) - p17 * Math.Cosh(p11) * Math.Sin(j12));
             double b14 = L * e17 + (h18 + d18) / a18;
             double f14 = L * f17 + (k18 + e10) / a18;
-            Maths.Complex ys17 = new Maths.Complex(b14, f14);
-
-            return ys17;
+            return new Maths.Complex(b14, f14);
         }
 
         /// <summary>
@@ -236,9 +234,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex coth = Maths.Complex.Coth(this.L / zWs);
             Maths.Complex z1z2zscoth = z1z2zs * coth;
 
-            Maths.Complex z = result + zWs * z1z2zscoth;
-
-            return z;
+            return result + zWs * z1z2zscoth;
         }
 
         private Maths.Complex GetDYProcedural(Maths.Fit.FitParameter p, double frequency)
@@ -256,9 +252,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 // The value is restored before returning so that the fit state is left as it was.
                 p.Value -= h;
 
-                Maths.Complex dvdx = (vh - v0) / h;
-
-                return dvdx;
+                return (vh - v0) / h;
             }
 
             return Maths.Complex.Zero;
@@ -276,9 +270,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 Maths.Complex vh = GetZImpedance(frequency);
                 p.Value -= h;
 
-                Maths.Complex dvdx = (vh - v0) / h;
-
-                return dvdx;
+                return (vh - v0) / h;
             }
 
             return Maths.Complex.Zero;
@@ -289,8 +281,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex zRQ = Z_RQ(r, q, n, frequency);
             // For Z = 1/Y, dZ/dY = -Z^2. The chain rule then multiplies by dY/dparameter for each
             // of R, Q and N.
-            Maths.Complex dZdY_RQ = -1 * (zRQ ^ 2);
-            return dZdY_RQ;
+            return -1 * (zRQ ^ 2);
         }
 
         private static Maths.Complex dZdR_RQ(double r, double q, double n, double frequency)
@@ -314,8 +305,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex zStep1 = new Maths.Complex(0, 2 * Math.PI * frequency);
             Maths.Complex zStep2 = zStep1 ^ n;
             // dY/dq = (j*w)^n, so dZ/dq = -Z^2 * (j*w)^n.
-            Maths.Complex dZdQ_RQ = dZdY_RQ(r, q, n, frequency) * zStep2;
-            return dZdQ_RQ;
+            return dZdY_RQ(r, q, n, frequency) * zStep2;
         }
 
         private static Maths.Complex dZdN_RQ(double r, double q, double n, double frequency)
@@ -325,8 +315,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex zStep3 = dZdY_RQ(r, q, n, frequency) * q;
             // d/dn of (j*w)^n is ln(j*w)*(j*w)^n. That factor is scaled by q and by dZ/dY.
             Maths.Complex zStep4 = zStep3 * Maths.Complex.Log(zStep1);
-            Maths.Complex zStep5 = zStep4 * zStep2;
-            return zStep5;
+            return zStep4 * zStep2;
         }
 
         /// <summary>
@@ -355,9 +344,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex f46 = ((z1 ^ 2) + (z2 ^ 2)) / (2 * sinh2);
             Maths.Complex g46 = (((z1 ^ 2) + (4 * z1 * z2) - (3 * (z2 ^ 2))) * coth) / (2 * c46);
 
-            Maths.Complex dZdX1 = b46 * (d46 + e46 - f46 + g46);
-
-            return dZdX1;
+            return b46 * (d46 + e46 - f46 + g46);
         }
 
         /// <summary>
@@ -385,9 +372,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex g49 = (((-3 * (z1 ^ 2)) + (4 * z1 * z2) + (z2 ^ 2)) * coth) / (2 * c49);
 
 
-            Maths.Complex dZdX2 = b49 * (d49 + e49 - f49 + g49);
-
-            return dZdX2;
+            return b49 * (d49 + e49 - f49 + g49);
         }
 
         /// <summary>
@@ -412,9 +397,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
             Maths.Complex e52 = 2 * z1 * z2 * (1 + (c52 * coth)) / (c52 * sinh);
             Maths.Complex f52 = ((z1 ^ 2) + (z2 ^ 2)) * ((1 / sinh2) + (coth / c52));
 
-            Maths.Complex dZdX3 = b52 * (e52 + f52);
-
-            return dZdX3;
+            return b52 * (e52 + f52);
         }
 
         private Maths.Complex GetDZMathematical(Maths.Fit.FitParameter p, double frequency)
@@ -452,10 +435,7 @@ namespace LanvaVan.Shared.Analysis.FitAndSimulation
                 Maths.Complex dZ = GetDZMathematical(p, frequency);
                 // Because Y = 1/Z, dY = -dZ / Z^2. The impedance is recomputed at the same
                 // frequency so that both factors refer to the same parameter values.
-                Maths.Complex dY = (-1/(z^2)) * dZ;
-
-               
-                return dY;
+                return (-1/(z^2)) * dZ;
             }
 
             return Maths.Complex.Zero;
