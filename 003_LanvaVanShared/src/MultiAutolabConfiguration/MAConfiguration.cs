@@ -78,12 +78,12 @@ namespace LanvaVan.Shared.MultiAutolabConfiguration
         // instrument groups would merge into the output check.
         instrumentsList.Clear();
         foreach (MAInstrument instrument in instruments) {
-          string instrumentname = instrument.Output;
-          if (!String.IsNullOrEmpty(instrumentname)) {
-            if (!instrumentsList.ContainsKey(instrumentname)) {
-              instrumentsList.Add(instrumentname, new List<string>());
+          string output = instrument.Output;
+          if (!String.IsNullOrEmpty(output)) {
+            if (!instrumentsList.ContainsKey(output)) {
+              instrumentsList.Add(output, new List<string>());
             }
-            instrumentsList[instrumentname].Add(instrument.Name);
+            instrumentsList[output].Add(instrument.Name);
           }
         }
         foreach (string key in instrumentsList.Keys) {
