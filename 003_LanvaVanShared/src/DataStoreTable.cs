@@ -64,7 +64,7 @@ namespace LanvaVan.Shared
 
         public static DataStoreTable Load(string fileName)
         {
-            DataStoreTable list = null;
+            DataStoreTable table = null;
             System.IO.FileStream fs = null;
 
             try
@@ -72,13 +72,13 @@ namespace LanvaVan.Shared
                 fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
 
                 SoapFormatter f = new SoapFormatter();
-                list = (DataStoreTable)f.Deserialize(fs);
+                table = (DataStoreTable)f.Deserialize(fs);
             }
             finally
             {
                 if (fs != null) fs.Close();
             }
-            return list;
+            return table;
             
         }
     }
