@@ -146,7 +146,7 @@ namespace LanvaVan.Renteria.FunctionHandlers {
     {
         public EFHHold(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) : base(0, fcl)
         {
-            // The 30 passed here also matches the value index that Done writes.
+            // Hold_Create (30) also matches the value index that Done writes.
             _handle = CreateEmbeddedObject(FGH.AST.GroupId, FGH.AST.FunctionId.Hold_Create);
         }
 

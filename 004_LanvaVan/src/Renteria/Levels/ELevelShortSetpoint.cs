@@ -18,10 +18,10 @@ namespace LanvaVan.Renteria.Levels
         }
 
         /// <summary>
-        /// The casts select the microsecond overload: 100 µs duration, 10 µs poll time.
+        /// Both times in microseconds: 100 µs duration, 10 µs poll time.
         /// </summary>
         public ELevelShortSetpoint(HEI ei, HEISetpoint eiSetpoint, FunctionCallLayer fcl)
-            : this(100, (uint)10, ei, eiSetpoint, fcl)
+            : this(100, 10, ei, eiSetpoint, fcl)
         {
         }
 

@@ -152,7 +152,7 @@ namespace LanvaVan.Renteria.Options
         internal EFunctionHandlerOption(FunctionCallLayer fcl)
             : base(fcl)
         {
-            // The value 10 is passed to CreateEmbeddedObject here, while OptionList passes 1.
+            // CreateOptionFunctionHandler (10) is passed to CreateEmbeddedObject here, while OptionList passes 1.
             this._handle = CreateEmbeddedObject(FGH.Options.FunctionId.CreateOptionFunctionHandler);
         }
 
