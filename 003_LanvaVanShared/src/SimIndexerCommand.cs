@@ -12,8 +12,8 @@ namespace LanvaVan.Shared
         /// <summary>
         /// Initializes a new instance of the <see cref="SimIndexerCommand"/> class.
         /// </summary>
-        /// <param name="indexerCommand">The indexer command.</param>
-        public SimIndexerCommand(IndexerCommand indexerCommand) : base(indexerCommand) { }
+        /// <param name="sb">The sb.</param>
+        public SimIndexerCommand(IndexerCommand sb) : base(sb) { }
 
         /// <summary>
         /// Gets the indexer command.
