@@ -131,15 +131,15 @@ namespace LanvaVan.Shared.ViewControllers
 		#endregion
 		public IAutolabManualControl AutolabManualControl { get => _autolabManualControl; private set => _autolabManualControl = value; }
 
-		public BoxedDVMDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificantDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(HCalcProperty cp, string unit, double value, int nrOfSignificanDigits)
 		{
 			string name = GetBoxName(cp);
 			string label = Symbols.ToLowerLatinOnly(name);
-			return GetOrCreateDisplay(name, label, unit, value, nrOfSignificantDigits);
+			return GetOrCreateDisplay(name, label, unit, value, nrOfSignificanDigits);
 		}
-		public BoxedDVMDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificantDigits)
+		public BoxedDVMDisplay GetOrCreateDisplay(string name, string label, string unit, double value, int nrOfSignificanDigits)
 		{
-			return AutolabManualControl.ShowBoxedDisplay(name, label, unit, value, nrOfSignificantDigits);
+			return AutolabManualControl.ShowBoxedDisplay(name, label, unit, value, nrOfSignificanDigits);
 		}
 		public void RemoveDisplay(BoxedDVMDisplay display)
 		{
