@@ -47,11 +47,11 @@ namespace LanvaVan.Utils.ComponentModel
               }
             }
           }
-          catch (IOException eput)
+          catch (IOException ex)
           {
             // A reference that fails to load with an IO error is logged and skipped, so the search
             // goes on.
-            EcoTrace.TraceError(eput.ToString(), null, "FindType");
+            EcoTrace.TraceError(ex.ToString(), null, "FindType");
           }
 
         }

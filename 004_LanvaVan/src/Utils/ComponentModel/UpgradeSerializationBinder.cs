@@ -32,11 +32,11 @@ namespace LanvaVan.Utils.ComponentModel
         typeName = _specialbinds[typeName];
       }
       // A new TypeBinder per lookup, so each search starts with no assemblies marked as visited.
-      Type variajasonTypeInfo = new TypeBinder().FindType(_target, typeName);
+      Type resolvedType = new TypeBinder().FindType(_target, typeName);
 
       #region Umwanndlung generischer Typen
 
-      if (variajasonTypeInfo == null)
+      if (resolvedType == null)
       {
         // An unknown type aborts deserialization instead of binding to null.
         throw new Exception(string.Format("Unable to convert type {0} [{1}]", typeName, assemblyName));
@@ -44,10 +44,10 @@ namespace LanvaVan.Utils.ComponentModel
 
       // Each generic argument is renamed and looked up again. The generic definition is then
       // re-resolved and closed over those arguments.
-      if (variajasonTypeInfo.IsGenericType)
+      if (resolvedType.IsGenericType)
       {
         List<Type> genericparameter = new List<Type>();
-        foreach (Type variableParameterType in variajasonTypeInfo.GetGenericArguments())
+        foreach (Type variableParameterType in resolvedType.GetGenericArguments())
         {
           string genericTypename = variableParameterType.FullName;
 
@@ -59,13 +59,13 @@ namespace LanvaVan.Utils.ComponentModel
 
           genericparameter.Add(genericTypeInfo);
         }
-        Type VariationGenericTypeDef = variajasonTypeInfo.GetGenericTypeDefinition();
-        variajasonTypeInfo = new TypeBinder().FindType(_target, VariationGenericTypeDef.FullName).MakeGenericType(genericparameter.ToArray()); //generischen Typ zusammenbauen
+        Type genericTypeDefinition = resolvedType.GetGenericTypeDefinition();
+        resolvedType = new TypeBinder().FindType(_target, genericTypeDefinition.FullName).MakeGenericType(genericparameter.ToArray()); //generischen Typ zusammenbauen
       }
 
       #endregion
 
-      return variajasonTypeInfo;
+      return resolvedType;
     }
 
     #endregion  
