@@ -72,18 +72,18 @@ namespace LanvaVan.Overall.Settings
                 nPlotSettings3D = new NPlotSettingsTable3D();
             }
 
-            NPlotDatasetSettingsTable datasetSettingds2D = generalTable.NPlotDatasetSettingsTable2D as NPlotDatasetSettingsTable;
+            NPlotDatasetSettingsTable datasetSettings2D = generalTable.NPlotDatasetSettingsTable2D as NPlotDatasetSettingsTable;
 
-            if (datasetSettingds2D == null)
+            if (datasetSettings2D == null)
             {
-                datasetSettingds2D = new NPlotDatasetSettingsTable2D();
+                datasetSettings2D = new NPlotDatasetSettingsTable2D();
             }
 
-            NPlotDatasetSettingsTable datasetSettingds3D = generalTable.NPlotDatasetSettingsTable3D as NPlotDatasetSettingsTable;
+            NPlotDatasetSettingsTable datasetSettings3D = generalTable.NPlotDatasetSettingsTable3D as NPlotDatasetSettingsTable;
 
-            if (datasetSettingds3D == null)
+            if (datasetSettings3D == null)
             {
-                datasetSettingds3D = new NPlotDatasetSettingsTable3D();
+                datasetSettings3D = new NPlotDatasetSettingsTable3D();
             }
 
             NPlotDrawableSettingsTable drawableSettings2D = generalTable.NPlotDrawableSettingsTable2D as NPlotDrawableSettingsTable;
@@ -110,8 +110,8 @@ namespace LanvaVan.Overall.Settings
 
             // Merging fills the stored or freshly created tables with program defaults before
             // cloning, so the dialog shows complete values even when the stored table held none.
-            datasetSettingds2D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotDatasetSettingsTable2D);
-            datasetSettingds3D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotDatasetSettingsTable3D);
+            datasetSettings2D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotDatasetSettingsTable2D);
+            datasetSettings3D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotDatasetSettingsTable3D);
 
             nPlotSettings2D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotSettingsTable2D);
             nPlotSettings3D.MergeWithTable(Settings.GraphicalSettingsOverall.NPlotSettingsTable3D);
@@ -121,8 +121,8 @@ namespace LanvaVan.Overall.Settings
 
             // The dialog gets clones, so edits made before Cancel never reach the merged tables or
             // the stored table; only ApplyGraphicalSettings copies results back.
-            NPlotDatasetSettingsTable npDatasetSettings2D = datasetSettingds2D.Clone() as NPlotDatasetSettingsTable;
-            NPlotDatasetSettingsTable npDatasetSettings3D = datasetSettingds3D.Clone() as NPlotDatasetSettingsTable;
+            NPlotDatasetSettingsTable npDatasetSettings2D = datasetSettings2D.Clone() as NPlotDatasetSettingsTable;
+            NPlotDatasetSettingsTable npDatasetSettings3D = datasetSettings3D.Clone() as NPlotDatasetSettingsTable;
 
             NPlotSettingsTable2D np2D = nPlotSettings2D.Clone() as NPlotSettingsTable2D;
             NPlotSettingsTable3D np3D = nPlotSettings3D.Clone() as NPlotSettingsTable3D;
