@@ -54,14 +54,14 @@ namespace LanvaVan.Utils
 
     PersistentRole _userRole;
     VersionData _bestMatch = null;
-    readonly Version _myOwnVerion;
+    readonly Version _myOwnVersion;
 
     /// <summary>
     /// Initializes a new instance of the RemoteVersionControl part.
     /// </summary>
     public RemoteVersionControl(List<string> pBaseUrl, string pAppName, Version pVersionTotest)
     {
-      this._myOwnVerion = pVersionTotest;
+      this._myOwnVersion = pVersionTotest;
       this._baseUrl = pBaseUrl;
       this._applicationName = pAppName;
       _newVersions = new VersionData[5];
@@ -420,7 +420,7 @@ namespace LanvaVan.Utils
     {
       get
       {
-        return this._myOwnVerion;
+        return this._myOwnVersion;
       }
     }
 

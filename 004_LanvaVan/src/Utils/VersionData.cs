@@ -102,7 +102,7 @@ namespace LanvaVan.Utils
     DateTime _date = DateTime.Now;
     VersionDataHistory[] _history = new VersionDataHistory[0];
 
-    bool _ReportNewMainVerion = false;
+    bool _reportNewMainVersion = false;
 
     /// <summary>
     /// Initializes a new instance of the VersionData part.
@@ -379,11 +379,11 @@ namespace LanvaVan.Utils
     {
       get
       {
-        return this._ReportNewMainVerion;
+        return this._reportNewMainVersion;
       }
       set
       {
-        this._ReportNewMainVerion = value;
+        this._reportNewMainVersion = value;
       }
     }
 

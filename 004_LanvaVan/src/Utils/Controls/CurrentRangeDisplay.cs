@@ -17,7 +17,7 @@ namespace LanvaVan.Utils.Controls
 		{
 			InitializeComponent();
 
-			// Starts with no labels, since _visableCurrentRanges is an empty list until
+			// Starts with no labels, since _visibleCurrentRanges is an empty list until
 			// CurrentRangeCollection is set.
 			ReCreateLedCollection();
 			DrawCurrentRanges();
@@ -89,7 +89,7 @@ namespace LanvaVan.Utils.Controls
 		/// <summary>
 		/// Removes all LedCheckBoxes from the control's collection.
 		/// </summary>
-		private void RemoveAllVisableCurrentRange()
+		private void RemoveAllVisibleCurrentRange()
 		{
 			// Walks backwards because RemoveAt shifts the later indices. Only LedCheckBoxes are
 			// removed; other child controls stay.
@@ -108,7 +108,7 @@ namespace LanvaVan.Utils.Controls
 			// Labels for ranges still listed are reused and keep their Checked state and Click
 			// handler. Only new ranges get fresh labels, and the order follows the range list.
 			LedCheckBoxCollection col = new LedCheckBoxCollection();
-			foreach (CurrentRange cr in _visableCurrentRanges)
+			foreach (CurrentRange cr in _visibleCurrentRanges)
 			{
 				if (_ledCheckBoxCollection.ContainsCurrentRange(cr))
 					col.Add(_ledCheckBoxCollection[cr]);
@@ -146,7 +146,7 @@ namespace LanvaVan.Utils.Controls
 		{
 			// Sizes are set before the labels are added back, so each one appears already in
 			// place.
-			RemoveAllVisableCurrentRange();		
+			RemoveAllVisibleCurrentRange();		
 			ResizeLedLabels();
 			foreach (LedCheckBox dc in _ledCheckBoxCollection)
 			{
@@ -264,19 +264,19 @@ namespace LanvaVan.Utils.Controls
 			}
 		}
 
-		private IEnumerable<CurrentRange> _visableCurrentRanges = new List<CurrentRange>();
+		private IEnumerable<CurrentRange> _visibleCurrentRanges = new List<CurrentRange>();
 		/// <summary>
 		/// Gets or sets the visible currentranges, and recreates the LedCheckBoxCollection to contain only the visible one.
 		/// </summary>
 		[Category("Data"), Description("The current ranges visible in the control.")]
 		public IEnumerable<CurrentRange> CurrentRangeCollection
 		{
-			get { return _visableCurrentRanges; }
+			get { return _visibleCurrentRanges; }
 			set 
 			{
 				// The enumerable is kept by reference and enumerated again on every rebuild. A
 				// null value throws during the rebuild.
-				_visableCurrentRanges = value;
+				_visibleCurrentRanges = value;
 				OnVisableCurrentRangesChange();
 			}
 		}
