@@ -35,8 +35,7 @@ namespace LanvaVan.Communication.External
 		{
 			get
 			{
-				object value = CommandParameters13[DeviceNameParameter].Value;
-				return (string)(value);
+				return (string)CommandParameters13[DeviceNameParameter].Value;
 			}
 			set
 			{
@@ -76,8 +75,7 @@ namespace LanvaVan.Communication.External
 						// Parses the reply as a base-2 string, so "00000101" gives 5. More than
 						// eight digits, or any character other than 0 or 1, throws and is
 						// swallowed here.
-						byte bits = Convert.ToByte(response, 2);
-						return bits;
+						return Convert.ToByte(response, 2);
 					}
 					catch
 					{
