@@ -13,7 +13,7 @@ namespace LanvaVan.Scpi
     public class ScpiRs232Communication : IScpiCommunication, IDisposable
     {
 
-        string _strSCPITemp;
+        string _strSCPIPartial;
         string _strSCPIResponse;
         ManualResetEvent _manualEvent;
         SerialPort _serialport;
@@ -184,25 +184,25 @@ namespace LanvaVan.Scpi
             // read.
             var cBuffer = new char[Math.Max(iByteCount, 128)];
             var iCount = _serialport.Read(cBuffer, 0, iByteCount);
-            var strTemp = new StringBuilder();
+            var chunk = new StringBuilder();
 
-            strTemp.Append(cBuffer);
+            chunk.Append(cBuffer);
             // Append copies the whole buffer, so the length is cut back to the chars actually
             // read. With 5 bytes waiting, 128 chars are appended and then cut to 5.
-            strTemp.Length = iCount;
+            chunk.Length = iCount;
             // Partial chunks build up across events until a terminator is seen.
-            _strSCPITemp += strTemp.ToString(); ;
-            EcoTrace.TraceInfo("Data received:" + _strSCPITemp);
+            _strSCPIPartial += chunk.ToString(); ;
+            EcoTrace.TraceInfo("Data received:" + _strSCPIPartial);
 
 
             // A newline at position 0 is not accepted; at least one character must come before it.
             // The whole collected text, including the terminator and anything after it, becomes
             // the response.
-            if (_strSCPITemp.IndexOf(_scpiTerminator, 0, _strSCPITemp.Length) > 0)
+            if (_strSCPIPartial.IndexOf(_scpiTerminator, 0, _strSCPIPartial.Length) > 0)
             {
 
-                _strSCPIResponse = _strSCPITemp;
-                _strSCPITemp = "";
+                _strSCPIResponse = _strSCPIPartial;
+                _strSCPIPartial = "";
                 EcoTrace.TraceInfo(_strSCPIResponse);
                 // Releases the wait in WriteStringResponse. This handler runs on the serial port's
                 // event thread, not on the caller's.
