@@ -38,14 +38,14 @@ namespace LanvaVan.Utils.Sequencer
 
                 if (fi != null)
                 {
-                    var pp = fi.GetValue(p) as ICommandParameter;
+                    var sourceParameter = fi.GetValue(p) as ICommandParameter;
                     for (int i = 0; i < indent; i++)
                     {
                         Console.Write("\t");
                     }
                     // Hash codes are printed so the same parameter instance can be matched across
                     // lines; a null source prints "<null>" and 0.
-                    Console.WriteLine(" SCP - {0} [{1}] S-{2} [{3}]", p.Text, p.GetHashCode(), pp == null ? "<null>" : pp.Text, pp == null ? 0 : pp.GetHashCode());
+                    Console.WriteLine(" SCP - {0} [{1}] S-{2} [{3}]", p.Text, p.GetHashCode(), sourceParameter == null ? "<null>" : sourceParameter.Text, sourceParameter == null ? 0 : sourceParameter.GetHashCode());
                 }
                 else if (p.Direction == IParameterDirection.Out)
                 {
@@ -61,8 +61,7 @@ namespace LanvaVan.Utils.Sequencer
             foreach (var c in e.Commands)
             {
                 // The cast throws if a child command is not an IExecCommand.
-                var cc = (IExecCommand)c;
-                DumpCommand(cc, indent+1);
+                DumpCommand((IExecCommand)c, indent+1);
             }
         }
     }
