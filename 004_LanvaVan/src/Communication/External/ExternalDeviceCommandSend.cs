@@ -31,13 +31,13 @@ namespace LanvaVan.Communication.External
         /// </summary>
         protected override void Action(IExternalDevice device)
         {
-            List<object> par = new List<object>();
-            foreach (string cm in StringParser.Formatters(Command))
+            List<object> values = new List<object>();
+            foreach (string parameterName in StringParser.Formatters(Command))
             {
-                par.Add(CommandParameters13[cm].Value);
+                values.Add(CommandParameters13[parameterName].Value);
             }
 
-            device.Send(string.Format(Command, par.ToArray()));
+            device.Send(string.Format(Command, values.ToArray()));
         }
     }
 }

@@ -51,9 +51,9 @@ namespace LanvaVan.Communication.External
         public override string Receive()
         {
             // Starts empty because Read appends to the string it is given.
-            string res = string.Empty;
-            USB770.Read(Device, ref res);
-            return res;
+            string received = string.Empty;
+            USB770.Read(Device, ref received);
+            return received;
         }
 
     }

@@ -101,14 +101,14 @@ namespace LanvaVan.Communication.External
             {
                 int old = _speed;
                 // Example: 20 gives 15, -40 gives -15.
-                int val = Math.Max(Math.Min(value, 15), -15);
-                if (old != val)
+                int clamped = Math.Max(Math.Min(value, 15), -15);
+                if (old != clamped)
                 {
-                    _speed = val;
+                    _speed = clamped;
                     // The return code is kept in LastReturnState, but _speed and the change event
                     // move on even if the device refused the speed.
-                    LastReturnState = Stirrer(Device, val);
-                    OnSpeedValueChanged(old, val);
+                    LastReturnState = Stirrer(Device, clamped);
+                    OnSpeedValueChanged(old, clamped);
                 }
             }
         }
