@@ -148,9 +148,9 @@ namespace LanvaVan.Utils.Controls
 			// place.
 			RemoveAllVisibleCurrentRange();		
 			ResizeLedLabels();
-			foreach (LedCheckBox dc in _ledCheckBoxCollection)
+			foreach (LedCheckBox ledCheckBox in _ledCheckBoxCollection)
 			{
-				this.Controls.Add(dc);
+				this.Controls.Add(ledCheckBox);
 			}
 		}
 

@@ -36,8 +36,8 @@ namespace LanvaVan.Utils.Controls
 
 			// Synthesize items based on NeutralCultures
 			// (The kind of culture contains only language setting without country setting
-			foreach( CultureInfo cIfo in CultureInfo.GetCultures( CultureTypes.NeutralCultures ) )
-				Items.Add( new LanguageItem( cIfo.DisplayName, cIfo ) );
+			foreach( CultureInfo culture in CultureInfo.GetCultures( CultureTypes.NeutralCultures ) )
+				Items.Add( new LanguageItem( culture.DisplayName, culture ) );
 
 			// Sorting orders the items by their ToString text. Index 0 selects the "(Default)"
 			// item only if that text sorts ahead of every language name.

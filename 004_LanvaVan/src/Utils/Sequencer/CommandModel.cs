@@ -460,10 +460,10 @@ namespace LanvaVan.Utils.Sequencer
                     result.AddRange(CollectCommands<T>(c, match, searchChildren));
                 }
 
-                ExtendedSequence ec = command as ExtendedSequence;
-                if (ec != null)
+                ExtendedSequence extendedSequence = command as ExtendedSequence;
+                if (extendedSequence != null)
                 {
-                    result.AddRange(CollectCommands<T>(ec.EndCommands, match, searchChildren));
+                    result.AddRange(CollectCommands<T>(extendedSequence.EndCommands, match, searchChildren));
                 }
             }
             return result;
