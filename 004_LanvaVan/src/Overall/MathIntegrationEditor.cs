@@ -80,9 +80,8 @@ namespace LanvaVan.Overall
                 // Only the first supplied position is used, snapped to the nearest input
                 // coordinate.
                 XYPosition position = Trigonometry.FindClosestCoordinates(MathIntegrationCommand.InputX, MathIntegrationCommand.InputY, newPoints[0]);
-                // Points above zero get appearance 1 and the rest get 0. The cast relies on those
-                // PointAppearance values.
-                PointAppearance appearance = (PointAppearance)(position.Y > 0 ? 1 : 0);
+                // Points above zero get ArrowDownText and the rest get ArrowUpText.
+                PointAppearance appearance = position.Y > 0 ? PointAppearance.ArrowDownText : PointAppearance.ArrowUpText;
 
                 // Point 1 is filled first, then point 2. Once both are set, further clicks change
                 // no point but still raise the change event.
@@ -169,7 +168,7 @@ namespace LanvaVan.Overall
             {
                 var currentPoint = (XYPosition)(_editingPoint1 ? MathIntegrationCommand.SelectedPoint1.Point :
                     MathIntegrationCommand.SelectedPoint2.Point);
-                var appearance = (PointAppearance)(currentPoint.Y > 0 ? 1 : 0);
+                var appearance = currentPoint.Y > 0 ? PointAppearance.ArrowDownText : PointAppearance.ArrowUpText;
 
                 if (_editingPoint1)
                 {
