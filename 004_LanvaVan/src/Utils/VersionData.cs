@@ -432,15 +432,15 @@ namespace LanvaVan.Utils
     public static Version GenerateVersion(int major, int minor)
     {
       DateTime scanningDate = new DateTime(2000, 1, 1);
-      TimeSpan tdresult = DateTime.Now.Subtract(scanningDate);
-      int daysFromScan = tdresult.Days;
+      TimeSpan elapsed = DateTime.Now.Subtract(scanningDate);
+      int daysFromScan = elapsed.Days;
 
       scanningDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day); // Midnight
-      tdresult = DateTime.Now.Subtract(scanningDate);
-      int hoursFromScan = Convert.ToInt32(tdresult.TotalSeconds);
-      hoursFromScan = hoursFromScan / 2;
+      elapsed = DateTime.Now.Subtract(scanningDate);
+      int revision = Convert.ToInt32(elapsed.TotalSeconds);
+      revision = revision / 2;
 
-      return new Version(major, minor, daysFromScan, hoursFromScan);
+      return new Version(major, minor, daysFromScan, revision);
     }
   }
 }
