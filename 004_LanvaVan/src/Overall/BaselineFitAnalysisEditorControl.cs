@@ -147,8 +147,8 @@ namespace LanvaVan.Overall
         private void PeldaDor_PointRemoveClick(object sender, EventArgs e)
         {
 
-            var choosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
-            var chosenPoint = choosenMenu.Drawable as ArrowTextItem;
+            var chosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
+            var chosenPoint = chosenMenu.Drawable as ArrowTextItem;
 
             // FindPoint returns NaN when no stored point matches the arrow, and the click is then
             // ignored.
@@ -175,8 +175,8 @@ namespace LanvaVan.Overall
 
             MovingInProgress = true;
 
-            var choosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
-            var chosenPoint = choosenMenu.Drawable as ArrowTextItem;
+            var chosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
+            var chosenPoint = chosenMenu.Drawable as ArrowTextItem;
 
             BaselineFitBaseCommand.MovingPoint = BaselineFitBaseCommand.FindPoint(chosenPoint.To.X, chosenPoint.To.Y);
             if (XYPosition.IsNaN(BaselineFitBaseCommand.MovingPoint))

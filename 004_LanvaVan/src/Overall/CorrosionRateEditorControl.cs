@@ -85,11 +85,11 @@ namespace LanvaVan.Overall
 			if (String.IsNullOrEmpty(textBoxSigDigits.Text))
 				return;
 
-			int nrofSignificants = 0;
-			try { nrofSignificants = Convert.ToInt32(textBoxSigDigits.Text); }
+			int nrOfSignificants = 0;
+			try { nrOfSignificants = Convert.ToInt32(textBoxSigDigits.Text); }
 			catch { }
-			if (nrofSignificants < 1) {
-				nrofSignificants = 1;
+			if (nrOfSignificants < 1) {
+				nrOfSignificants = 1;
 				textBoxSigDigits.Text = "1";
 			}
 		}

@@ -120,8 +120,8 @@ namespace LanvaVan.Overall
 
         private void MoveSelectionPoint_Click(object sender, EventArgs e)
         {
-            var choosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
-            var chosenPoint = choosenMenu.Drawable as NPlot.ArrowTextItem;
+            var chosenMenu = (sender as ToolStripMenuItem).Owner as NPlotContextMenuStripObject;
+            var chosenPoint = chosenMenu.Drawable as NPlot.ArrowTextItem;
 
             // Point 1 is matched by exact coordinate equality with the arrow tip. Any other arrow,
             // including one that matches neither point, is treated as point 2.

@@ -43,7 +43,7 @@ namespace LanvaVan.Utils.ComponentModel
             InitializeComponent();
 
             // The tree is built in code rather than in InitializeComponent. It must exist before
-            // RefresList runs below.
+            // RefreshList runs below.
             _tree = new DependencyTreeview();
             _tree.Dock = DockStyle.Fill;
             panelTree.Controls.Add(_tree);
@@ -54,7 +54,7 @@ namespace LanvaVan.Utils.ComponentModel
             else
                 Files = new List<string>();
 
-            RefresList();
+            RefreshList();
          }
 
         protected override void OnClosed(EventArgs e)
@@ -195,7 +195,7 @@ namespace LanvaVan.Utils.ComponentModel
             // Paths are not checked for duplicates, so adding the same file twice gives two root
             // nodes.
             Files.Add(dialog.FileName);
-            RefresList();
+            RefreshList();
         }
 
         public List<string> Files
@@ -207,7 +207,7 @@ namespace LanvaVan.Utils.ComponentModel
         /// <summary>
         /// Rebuilds the whole tree from Files, so any expansion the user made is lost.
         /// </summary>
-        void RefresList()
+        void RefreshList()
         {
             _tree.Clear();
             Files.ForEach(p =>  _tree.AddRootAssembly(p));
@@ -341,19 +341,19 @@ namespace LanvaVan.Utils.ComponentModel
             // The tree is rebuilt only when the dialog returns OK.
             if (QuickWatch.ShowDialogStatic(new ObjectWrapper<List<string>>(Files)) != DialogResult.OK)
                 return;
-            RefresList();
+            RefreshList();
         }
 
         private void menuItemRefresh_Click(object sender, EventArgs e)
         {
-            RefresList();
+            RefreshList();
         }
 
         private void menuItemClearList_Click(object sender, EventArgs e)
         {
             // A new empty list replaces the old one. It is written to the file on close.
             Files = new List<string>();
-            RefresList();
+            RefreshList();
         }
 
         private void menuItemAddSearch_Click(object sender, EventArgs e)
@@ -387,7 +387,7 @@ namespace LanvaVan.Utils.ComponentModel
             if ( QuickWatch.ShowDialogStatic(new ObjectWrapper<List<string>>(files)) != DialogResult.OK)
                 return;
             Files.AddRange(files);
-            RefresList();
+            RefreshList();
         }
      }
 }

@@ -89,8 +89,8 @@ namespace LanvaVan.Utils.Controls
                 {
                     foreach (string enumString in EnumTypeConverter.GetItems().Keys)
                     {
-                        string formatedString = string.Format(ItemFormatString, enumString);
-                        _listItemValues.Remove(FindKeyValuePair(formatedString));
+                        string formattedString = string.Format(ItemFormatString, enumString);
+                        _listItemValues.Remove(FindKeyValuePair(formattedString));
                     }
                 }
                 _enumTypeConverter = value;
