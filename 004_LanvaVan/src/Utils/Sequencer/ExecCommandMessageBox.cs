@@ -224,18 +224,18 @@ namespace LanvaVan.Utils.Sequencer
         [OnDeserialized]
         private void Fixup(StreamingContext context)
         {
-            const string paramName = ParameterNames.param_TimeLimit;
-            if (!CommandParameters13.Contains(paramName))
+            const string timeLimitName = ParameterNames.param_TimeLimit;
+            if (!CommandParameters13.Contains(timeLimitName))
             {
-                CommandParameters13.Add(new CommandParameter(paramName, "TimeLimit", new ParameterObject(30)));
-                CommandParameters13[paramName].Parent = this;
+                CommandParameters13.Add(new CommandParameter(timeLimitName, "TimeLimit", new ParameterObject(30)));
+                CommandParameters13[timeLimitName].Parent = this;
             }
 
-            const string paramName2 = ParameterNames.param_UseTimeLimit;
-            if (!CommandParameters13.Contains(paramName2))
+            const string useTimeLimitName = ParameterNames.param_UseTimeLimit;
+            if (!CommandParameters13.Contains(useTimeLimitName))
             {
-                CommandParameters13.Add(new CommandParameter(paramName2, "UseTimeLimit", new ParameterObject(false)));
-                CommandParameters13[paramName2].Parent = this;
+                CommandParameters13.Add(new CommandParameter(useTimeLimitName, "UseTimeLimit", new ParameterObject(false)));
+                CommandParameters13[useTimeLimitName].Parent = this;
             }
         }
 
