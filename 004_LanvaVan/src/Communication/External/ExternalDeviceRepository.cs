@@ -206,8 +206,7 @@ namespace LanvaVan.Communication.External
         {
             // A throwaway instance is built only to read its defaults; Unknown gives null from
             // Create and makes this throw.
-            var device = Create(type);
-            return device.Settings;
+            return Create(type).Settings;
         }
 
         /// <summary> Returns the default specials for specified <see cref="DeviceType"/> Type </summary>
@@ -215,8 +214,7 @@ namespace LanvaVan.Communication.External
         /// <returns></returns>
         public static List<string> DefaultSpecials(DeviceType type)
         {
-            var device = Create(type);
-            return device.Specials;
+            return Create(type).Specials;
         }
 
         /// <summary>
