@@ -221,16 +221,16 @@ namespace LanvaVan.Utils
         #region Check for errors
         if (currentVersionData == null)
         {
-          int valid = 0;
+          int validUrlCount = 0;
           foreach (string s in this._baseUrl)
           {
             if (s != null)
             {
-              valid++;
+              validUrlCount++;
             }
           }
 
-          if (valid == 0 && this._errorPaths.Count > 0)
+          if (validUrlCount == 0 && this._errorPaths.Count > 0)
           {
             string errors = string.Empty;
             for (int i = 0; i < this._errorPaths.Count; i++)
@@ -243,7 +243,7 @@ namespace LanvaVan.Utils
             }
             throw new UrlNotFound(errors);
           }
-          if (valid > 0 && this._searchPaths.Count == 0)
+          if (validUrlCount > 0 && this._searchPaths.Count == 0)
           {
             // No Show as new release, there is none reachable.
             throw new NoConnection("Cannot connect to the server");
@@ -263,11 +263,11 @@ namespace LanvaVan.Utils
           if (roleCounter == RoleNames.Production && currentVersionData.ReportNewMainVersion &&
               this._newRelCount == 0)
           {
-            foreach (VersionData dat in subsequentVersions)
+            foreach (VersionData subsequentVersion in subsequentVersions)
             {
-              dat.SetNewMainRelease();
+              subsequentVersion.SetNewMainRelease();
               if (Count == this._newVersions.Length) Array.Resize(ref this._newVersions, Count + 1);
-              this._newVersions[Count++] = dat;
+              this._newVersions[Count++] = subsequentVersion;
               this._newRelCount++;
             }
           }
@@ -324,7 +324,7 @@ namespace LanvaVan.Utils
     {
       get
       {
-        List<string> baseUrlTemp = new List<string>();
+        List<string> httpUrls = new List<string>();
         foreach (string url in this._baseUrl)
         {
           if (url != null)
@@ -341,11 +341,11 @@ namespace LanvaVan.Utils
             {
               throw new UriFormatException(exx.Message + " (" + url + ")");
             }
-            baseUrlTemp.Add(url);
+            httpUrls.Add(url);
           }
         }
 
-        foreach (string dir in baseUrlTemp)
+        foreach (string dir in httpUrls)
         {
           if (InternetDirectory.ValidPath(new Uri(dir)))
           {
