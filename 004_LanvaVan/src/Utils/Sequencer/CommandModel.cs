@@ -298,9 +298,9 @@ namespace LanvaVan.Utils.Sequencer
         {
             List<ICommandParameter> result = FindAllReferencingCommandParameters(command, cp);
 
-            result = result.FindAll(delegate(ICommandParameter cp1)
+            result = result.FindAll(delegate(ICommandParameter parameter)
             {
-                return cp1.Direction != IParameterDirection.In;
+                return parameter.Direction != IParameterDirection.In;
             });
 
             return result;
@@ -585,10 +585,10 @@ namespace LanvaVan.Utils.Sequencer
 			if (linkedParameters.Count > 1)
 			{
 				indent += "     ";
-				foreach (ICommandParameter cp1 in linkedParameters)
+				foreach (ICommandParameter linkedParameter in linkedParameters)
 				{
 					result += Environment.NewLine;
-					result += DumpCPOnly(cp1, indent);
+					result += DumpCPOnly(linkedParameter, indent);
 				}
 			}
 
@@ -666,9 +666,9 @@ namespace LanvaVan.Utils.Sequencer
 
 				foreach (ICommandParameter cp in strip.CommandParameters13)
 				{
-					foreach (ICommandParameter cp1 in CommandModel.FindAllDataProviderCommandParameters(FindRootOfCommandModel(strip), cp))
+					foreach (ICommandParameter provider in CommandModel.FindAllDataProviderCommandParameters(FindRootOfCommandModel(strip), cp))
 					{
-						if ((cp1.Parent == null) || (!commands.Contains((ICommand)cp1.Parent)))
+						if ((provider.Parent == null) || (!commands.Contains((ICommand)provider.Parent)))
 						{
 							if (!unlinkMe.Contains(cp))
 							{
@@ -677,13 +677,13 @@ namespace LanvaVan.Utils.Sequencer
 						}
 					}
 
-					foreach (ICommandParameter cp1 in CommandModel.FindAllReferencingCommandParameters(FindRootOfCommandModel(strip), cp))
+					foreach (ICommandParameter referencing in CommandModel.FindAllReferencingCommandParameters(FindRootOfCommandModel(strip), cp))
 					{
-						if ((cp1.Parent == null) || (!commands.Contains((ICommand)cp1.Parent)))
+						if ((referencing.Parent == null) || (!commands.Contains((ICommand)referencing.Parent)))
 						{
-							if (!unlinkMe.Contains(cp1))
+							if (!unlinkMe.Contains(referencing))
 							{
-								unlinkMe.Add(cp1);
+								unlinkMe.Add(referencing);
 							}
 						}
 					}
