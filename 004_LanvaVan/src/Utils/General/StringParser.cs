@@ -134,7 +134,7 @@ namespace LanvaVan.Utils.General
                 {
                     // A placeholder with anything but an integer, such as "{a}", throws
                     // FormatException.
-                    int index = Convert.ToInt32(Convert.ToInt32(part.Substring(1, part.Length - 2)));
+                    int index = Convert.ToInt32(part.Substring(1, part.Length - 2));
                     // A placeholder reads up to the next literal, or up to whitespace if it is
                     // last. Spaces in literals match any run of whitespace.
                     string nextPart = parts.Count > 0 ? parts.Peek() : "(?<=\\S)\\s+";
