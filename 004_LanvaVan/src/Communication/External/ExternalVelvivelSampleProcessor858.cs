@@ -52,9 +52,9 @@ namespace LanvaVan.Communication.External
         private string PerPump(string input)
         {
             // Range is not checked here; callers are expected to run ValidatePerPump first.
-            int ivalue = Convert.ToInt32(input);
+            int speed = Convert.ToInt32(input);
 
-            PerPumpSpeed = ivalue;
+            PerPumpSpeed = speed;
             // Reports the state of the last device call; if the speed was unchanged no call is
             // made and the previous state is returned.
             return LastReturnState.ToString();
@@ -62,12 +62,12 @@ namespace LanvaVan.Communication.External
 
         private string ValidatePerPump(string input)
         {
-            int ivalue = Convert.ToInt32(input);
+            int speed = Convert.ToInt32(input);
             // Sign is taken as direction, giving 31 settings from -15 to 15; for example 16
             // returns "Speed 16 out of range [-15..15]".
-            if (ivalue < -15 || ivalue > 15)
+            if (speed < -15 || speed > 15)
             {
-                return string.Format("Speed {0} out of range [-15..15]", ivalue);
+                return string.Format("Speed {0} out of range [-15..15]", speed);
             }
             // An empty string means valid; any other text is the error message.
             return string.Empty;
@@ -80,19 +80,19 @@ namespace LanvaVan.Communication.External
         
         private string Inject(string input)
         {
-            int ivalue = Convert.ToInt32(input);
+            int position = Convert.ToInt32(input);
             
-            InjectValve = ivalue;
+            InjectValve = position;
             return LastReturnState.ToString();
         }
 
         private string ValidateInject(string input)
         {
-            int ivalue = Convert.ToInt32(input);
+            int position = Convert.ToInt32(input);
             // Only 0 (fill) and 1 (inject) are accepted.
-            if (ivalue < 0 || ivalue > 1)
+            if (position < 0 || position > 1)
             {
-                return string.Format("Valve position {0} out of range [0 is fill position, 1 is inject]", ivalue);
+                return string.Format("Valve position {0} out of range [0 is fill position, 1 is inject]", position);
             }
             return string.Empty;
         }
