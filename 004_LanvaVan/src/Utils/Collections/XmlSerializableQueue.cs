@@ -18,8 +18,7 @@ namespace LanvaVan.Utils.Collections {
         public object this[int index] {
             get {
                 // Every indexed read copies the whole queue; index 0 is the oldest item.
-                var results = ToArray();
-                return results[index];
+                return ToArray()[index];
             }
         }
 

@@ -485,8 +485,7 @@ namespace LanvaVan.Utils.Sequencer
 
 		public static ICommandParameter FindAnySignalExcluding(IExecCommand execCommand, params string[] excludeSignalNames)
 		{
-			List<string> cpnames = new List<string>(excludeSignalNames);
-			return FindAnySignalExcluding(execCommand, cpnames);
+			return FindAnySignalExcluding(execCommand, new List<string>(excludeSignalNames));
 		}
 
 		/// <summary>
