@@ -38,7 +38,7 @@ namespace LanvaVan.Utils.Collections
             OnPush(latestValue);
         }
 
-        protected virtual void OnPush(T text)
+        protected virtual void OnPush(T item)
         { }
 
         public new T Peek()
@@ -48,7 +48,7 @@ namespace LanvaVan.Utils.Collections
             return (val);
         }
 
-        protected virtual void OnPeek(T text)
+        protected virtual void OnPeek(T item)
         { }
 
         public new T Pop()
