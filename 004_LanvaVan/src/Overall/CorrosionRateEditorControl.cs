@@ -386,7 +386,7 @@ namespace LanvaVan.Overall
 			// Matches by exact X and Y. If several entries match, the last one wins; -1 means no
 			// selected point lies under the marker.
 			for (int i = 0; i < this.CorrosionRateBaseCommand.SelectedPoints.Count; i++) {
-				XYPosition pos = (XYPosition)this.CorrosionRateBaseCommand.SelectedPoints[i];
+				XYPosition pos = this.CorrosionRateBaseCommand.SelectedPoints[i];
 				if (pos.X == position.X && pos.Y == position.Y) {
 					_pointIndex = i;
 				}
