@@ -121,8 +121,8 @@ namespace LanvaVan.Utils.Controls.ProcedureTreeview
       // This flag is passed as showDisabledCommands, so the root is built with disabled commands
       // hidden; if the procedure itself will not be executed, the factory returns null and the
       // tree stays empty.
-      bool OldAutoUpdateStatus = false;
-      EcoTreeNode node = CreateChildEcoTreeNode(_procedure, ShowParameters, OldAutoUpdateStatus, AutoUpdate);
+      bool showDisabledCommands = false;
+      EcoTreeNode node = CreateChildEcoTreeNode(_procedure, ShowParameters, showDisabledCommands, AutoUpdate);
       if (node != null)
       {
         EcoTreeNodes.Add(node);
