@@ -168,16 +168,16 @@ namespace LanvaVan.Overall {
 				changed = true;
 			}
 
-			int ableitOrd = ParseOrKeep(textBoxDerivativeOrder, MathSmoothSavitzkyGolay.DerivativeOrder);
+			int derivativeOrder = ParseOrKeep(textBoxDerivativeOrder, MathSmoothSavitzkyGolay.DerivativeOrder);
 
 			// The derivative order is capped at 1 in both the box and the command.
-			if (ableitOrd > 1 ) {
-				ableitOrd = 1;
+			if (derivativeOrder > 1 ) {
+				derivativeOrder = 1;
 				textBoxDerivativeOrder.Text = "1";
 			}
 
-			if (MathSmoothSavitzkyGolay.DerivativeOrder != ableitOrd) {
-				MathSmoothSavitzkyGolay.DerivativeOrder = ableitOrd;
+			if (MathSmoothSavitzkyGolay.DerivativeOrder != derivativeOrder) {
+				MathSmoothSavitzkyGolay.DerivativeOrder = derivativeOrder;
 				changed = true;
 			}
 
