@@ -177,9 +177,9 @@ namespace LanvaVan.Renteria.AutolabHardware
                 // Removing required modules keeps Additional to optional ones. List.Remove drops
                 // only the first occurrence, so a required module added twice to a source list
                 // (AUTOLAB_IMP adds ADC164 to OnBoard twice) still leaves one copy in Additional.
-                foreach (RenteriaModule additonal in _table[module][Required])
+                foreach (RenteriaModule requiredModule in _table[module][Required])
                 {
-                    _table[module][Additional].Remove(additonal);
+                    _table[module][Additional].Remove(requiredModule);
                 }
             }
 

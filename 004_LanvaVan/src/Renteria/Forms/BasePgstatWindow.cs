@@ -1004,7 +1004,7 @@ namespace LanvaVan.Renteria.Forms {
             try {
                 BasePGStat basePGStat = _pgstat as BasePGStat;
                 if (basePGStat != null) {
-                    OnOff votageOverload = basePGStat.VoltageOverload;
+                    OnOff voltageOverload = basePGStat.VoltageOverload;
                 }
             }
             catch {

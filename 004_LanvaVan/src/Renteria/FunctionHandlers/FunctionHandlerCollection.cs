@@ -28,7 +28,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
       public FunctionHandlerCollectionEditor(Type type)
          : base(type)
       {
-         var eligableCommands = new List<Type>();
+         var eligibleCommands = new List<Type>();
 
          // fill list
          foreach (ICommand c in Novassembly.GetTheInstance().AvailableCommands)
@@ -38,7 +38,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                IExecCommand command = ExecCommandBase.CreateCommand(c);
                if (command.Type == EnumCommandType.Embedded)
                {
-                  eligableCommands.Add(command.GetType());
+                  eligibleCommands.Add(command.GetType());
                }
             }
             catch (Exception)
@@ -46,7 +46,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             }
          }
 
-         _types = eligableCommands.ToArray();
+         _types = eligibleCommands.ToArray();
       }
 
       /// <summary>

@@ -362,12 +362,12 @@ namespace LanvaVan.Renteria.Levels
             int numHardware = list.Count - numAdc;
             // Each non-ADC property costs 30 µs, and the remainder is shared between the ADC
             // channels. Example: 500 µs with 2 hardware and 4 ADC gives 110 µs, so autogain is on.
-            int timeAvailabe = Convert.ToInt32(Polltime_µs) - (numHardware * 30);
+            int timeAvailable = Convert.ToInt32(Polltime_µs) - (numHardware * 30);
             if (numAdc != 0)
-                timeAvailabe /= numAdc;
+                timeAvailable /= numAdc;
 
             // Below 100 µs per sample there is no time to autogain, so a fixed gain of 1 is used.
-            bool autoGaining = (timeAvailabe < 100 ? false : true);
+            bool autoGaining = (timeAvailable < 100 ? false : true);
             foreach (SampleSegmentAdc164 segment in Sampler.SampleSegments.SampleSegmentsAdc164)
             {
                 ConfigureSegment(segment, autoGaining);

@@ -680,7 +680,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
         #region Deserialisation callbacks
 
         [OnDeserializing]
-        private void OnDeserializing(StreamingContext contexct)
+        private void OnDeserializing(StreamingContext context)
         {
             //prevent this serialized for new versions to become true. Old versions don't deserialize
             //this property, so the defaultparameter for 'UseDynamicHostBuffers' (as defined in the constructor)

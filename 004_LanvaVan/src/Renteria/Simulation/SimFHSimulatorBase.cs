@@ -980,20 +980,20 @@ namespace LanvaVan.Renteria.Simulation {
 			InstrumentSimulator instr, HEISampler sampler, HOption options,
 			double intervalTime, double idleTime) {
 			var r = new List<ResultInfo>();
-			var disctionaryOfInvolvedModulesAndCRs = new Dictionary<HRenteriaModuleBase, List<CurrentRange>>();
+			var dictionaryOfInvolvedModulesAndCRs = new Dictionary<HRenteriaModuleBase, List<CurrentRange>>();
 			//Test the acr options - these are the starting points and define the current ranges to check
 			HOption.Find<HOptionAutomaticCurrentRanging>(options).ForEach(acr => {
 				// The automatic ranging limits are expanded into every range between highest and
 				// lowest. These ranges seed the set to check for each module.
 				var range = CurrentRangeConverter.CreateRange(acr.HighestCurrentRange, acr.LowestCurrentRange);
-				Dictionary_Add(disctionaryOfInvolvedModulesAndCRs, acr.RenteriaModule, range);
+				Dictionary_Add(dictionaryOfInvolvedModulesAndCRs, acr.RenteriaModule, range);
 			});
 			
 			//The acr must run in potentiostatic mode
 			HEI hei = instr.Instrument.ElectrochemicalInterface;
 			if (hei != null) {
 				// The checks below apply only when automatic ranging targets the interface itself.
-				if (disctionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
+				if (dictionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
 					if (instr.GetSetValues_Contains(hei, "IrCompensation") && !instr.GetSetValue_Check(hei, "IrCompensation", OnOff.Off)) {
 						r.Add(new ResultInfo(ResultInfo.ResultLevel.Error, Resource.Check_AcrNotAllowedWithIRCompensation, ExecCommand));
 					}
@@ -1014,7 +1014,7 @@ namespace LanvaVan.Renteria.Simulation {
 				//Adding one more CurrentRange if the CR is set manually
 				if(instr.GetSetValue_Supported<CurrentRange>(module, "CurrentRange")) {
 					CurrentRange usedCR = instr.GetSetValue_Get<CurrentRange>(module, "CurrentRange").ValueT;
-					Dictionary_Add(disctionaryOfInvolvedModulesAndCRs, module, usedCR);
+					Dictionary_Add(dictionaryOfInvolvedModulesAndCRs, module, usedCR);
 				}
 				
 				//Check for interoperability of modules
@@ -1024,7 +1024,7 @@ namespace LanvaVan.Renteria.Simulation {
 			//Test Ecd settings
 			bool testECDFilter = false;
 			if (hei != null) {
-				if (disctionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
+				if (dictionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
 				 	if (instr.GetSetValue_Supported<OperationMode>(hei, "OperationMode")) {
 						// An ECD operation mode other than Normal switches range lookup to the ECD
 						// properties for every module below.
@@ -1044,8 +1044,8 @@ namespace LanvaVan.Renteria.Simulation {
 			}
 			
 			// Test CurrentRange and Bandwidth
-			foreach(var module in disctionaryOfInvolvedModulesAndCRs.Keys) {
-				r.AddRange(CheckCurrentRangeAndBandwidth(module, disctionaryOfInvolvedModulesAndCRs[module],
+			foreach(var module in dictionaryOfInvolvedModulesAndCRs.Keys) {
+				r.AddRange(CheckCurrentRangeAndBandwidth(module, dictionaryOfInvolvedModulesAndCRs[module],
 				                               testECDFilter, sampler, intervalTime, idleTime));
 			}
 			
@@ -1054,8 +1054,8 @@ namespace LanvaVan.Renteria.Simulation {
 				List<CurrentRange> heiCRs;
 				// Without automatic ranging on the interface, only its current manual range is
 				// checked for ECN.
-				if (disctionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
-					heiCRs = disctionaryOfInvolvedModulesAndCRs[hei];
+				if (dictionaryOfInvolvedModulesAndCRs.ContainsKey(hei)) {
+					heiCRs = dictionaryOfInvolvedModulesAndCRs[hei];
 				} else {
 					GetSetValue<CurrentRange> cr = instr.GetSetValue_Get<CurrentRange>(hei, "CurrentRange");					
 					heiCRs = new List<CurrentRange>() {cr.ValueT};

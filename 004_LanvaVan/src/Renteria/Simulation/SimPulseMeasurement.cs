@@ -249,8 +249,8 @@ namespace LanvaVan.Renteria.Simulation
         public override void PostValidate(SimulatedData simulatorData)
         {
             IEnumerable<int> indexBufferValues = PulseMeasurement.CommandParameters13["Index"].Value as IEnumerable<int> ?? Enumerable.Empty<int>();
-            int maxBufferUseage = indexBufferValues.Any() ? indexBufferValues.Max() : 0;
-            if (PulseMeasurement.NrOfDataPoints > maxBufferUseage)
+            int maxBufferUsage = indexBufferValues.Any() ? indexBufferValues.Max() : 0;
+            if (PulseMeasurement.NrOfDataPoints > maxBufferUsage)
             {
                 simulatorData.ResultInfoList.Add(new ResultInfo(
                                                      ResultInfo.ResultLevel.Warning,

@@ -72,11 +72,11 @@ namespace LanvaVan.Renteria.pX1000
             _px.PreCalibrate();
 
             // Get px, and temperature properties from module signal group
-            HRawPropertyCollection rpCollcetion = instrument.Signals.CollectModuleSignals(_module).GetRawPropertyCollection();
+            HRawPropertyCollection rawProperties = instrument.Signals.CollectModuleSignals(_module).GetRawPropertyCollection();
             // Temperature may be absent; in that case T stays at its initial value and DTdt
             // reports 0.
-            HRawProperty pX = rpCollcetion[SystemSignal.pX];
-            HRawProperty temperature = rpCollcetion[SystemSignal.Temperature];
+            HRawProperty pX = rawProperties[SystemSignal.pX];
+            HRawProperty temperature = rawProperties[SystemSignal.Temperature];
 
             var segment = new SampleSegmentAdc164(100000, false);
             segment.Adc164SegmentItems.Add((HRawPropertyAdc164) pX);

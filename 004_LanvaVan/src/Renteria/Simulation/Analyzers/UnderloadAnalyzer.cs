@@ -180,13 +180,13 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                 CurrentRange? newCR = null;
                 foreach (CurrentRange cr2 in Enum.GetValues(typeof(CurrentRange)))
                 {
-                    var newMultipiller = CurrentRangeConverter.ConvertToMultiplier(cr2);
-                    var currMultipiller = CurrentRangeConverter.ConvertToMultiplier(currentRange);
+                    var newMultiplier = CurrentRangeConverter.ConvertToMultiplier(cr2);
+                    var currentMultiplier = CurrentRangeConverter.ConvertToMultiplier(currentRange);
                     // In this overload a more sensitive range has a smaller multiplier; the
                     // largest one below the current multiplier is chosen.
-                    if (newMultipiller < currMultipiller)
+                    if (newMultiplier < currentMultiplier)
                     {
-                        if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < newMultipiller))
+                        if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < newMultiplier))
                         {
                             newCR = cr2;
                         }
