@@ -17,12 +17,12 @@ namespace LanvaVan.Renteria.Ats
 		
 		private void WriteSerialData (byte value)
 		{
-			int ourvalue = Index << 8;
+			int serialValue = Index << 8;
 
-			ourvalue += value;
+			serialValue += value;
 			
 			//always 9 bits
-			Ats.WriteSerialBits1 (ourvalue, 0, 9);
+			Ats.WriteSerialBits1 (serialValue, 0, 9);
 		}
 	}
 }

@@ -614,11 +614,11 @@ namespace LanvaVan.Renteria.Ats
       /// </summary>
       public static void SwapChecksum(byte[] bytes)
       {
-         byte tmp = bytes[0];
-         byte tmp2 = bytes[1];
+         byte first = bytes[0];
+         byte second = bytes[1];
 
-         bytes[0] = tmp2;
-         bytes[1] = tmp;
+         bytes[0] = second;
+         bytes[1] = first;
       }
 
       /// <summary>
@@ -627,18 +627,18 @@ namespace LanvaVan.Renteria.Ats
       /// </summary>
       public bool IsChecksumSwapped()
       {
-         ushort chck2 = CalculateChecksum();
-         if (IsChecksumOk(chck2))
+         ushort checksum = CalculateChecksum();
+         if (IsChecksumOk(checksum))
          {
             return false;
          }
 
          // BitConverter uses the machine byte order, so exchanging the two bytes gives the
          // opposite byte order of the calculated value.
-         byte[] bytes = BitConverter.GetBytes(chck2);
+         byte[] bytes = BitConverter.GetBytes(checksum);
          SwapChecksum(bytes);
-         chck2 = BitConverter.ToUInt16(bytes, 0);
-         if (IsChecksumOk(chck2))
+         checksum = BitConverter.ToUInt16(bytes, 0);
+         if (IsChecksumOk(checksum))
          {
             return true;
          }

@@ -192,7 +192,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
          // The H parameters are switched off embedded values during the calculation, then
          // restored. When a parameter was using embedded values and is still connected, the host
          // value is synced to the embedded one before the flag is restored.
-         var hadH = new Dictionary<CommandHParameter, bool>();
+         var usedEmbeddedValue = new Dictionary<CommandHParameter, bool>();
 
          try
          {
@@ -203,7 +203,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                var ctp = lp as CommandHParameter;
                if (ctp != null)
                {
-                  hadH.Add(ctp, ctp.HParameter.UseEmbeddedValue);
+                  usedEmbeddedValue.Add(ctp, ctp.HParameter.UseEmbeddedValue);
                   ctp.HParameter.UseEmbeddedValue = false;
                }
 
@@ -228,14 +228,14 @@ namespace LanvaVan.Renteria.FunctionHandlers
          }
          finally
          {
-            foreach (CommandHParameter ctp in hadH.Keys)
+            foreach (CommandHParameter ctp in usedEmbeddedValue.Keys)
             {
-               if (hadH[ctp])
+               if (usedEmbeddedValue[ctp])
                {
                   if (ctp.HParameter.IsConnected)
                      ctp.HParameter.SyncHostToEmbedded();
                }
-               ctp.HParameter.UseEmbeddedValue = hadH[ctp];
+               ctp.HParameter.UseEmbeddedValue = usedEmbeddedValue[ctp];
             }
             _updating = false;
             // ValuesChanged is raised after every handled change, including one that was rolled

@@ -341,12 +341,12 @@ namespace LanvaVan.Renteria.FunctionHandlers
                  }
              }
 
-             IOptionSupport eifhos = this as IOptionSupport;
-             if (eifhos != null)
+             IOptionSupport optionSupport = this as IOptionSupport;
+             if (optionSupport != null)
              {
-                 if (eifhos.Options != null)
+                 if (optionSupport.Options != null)
                  {
-                     eifhos.Options.SyncHostToEmbedded();
+                     optionSupport.Options.SyncHostToEmbedded();
                  }
              }
              

@@ -457,12 +457,12 @@ namespace LanvaVan.Renteria.Levels
 						{
 							var list = new List<double>(calcTimeList.Count);
 							var startValue = calcTimeList[0];
-							foreach (var calcd in calcTimeList)
+							foreach (var calcTime in calcTimeList)
 							{
 								// Time is shifted so the first sample is 0. Values below the start
 								// are clamped to 0. For example, {5.2, 5.7, 6.1} becomes {0, 0.5,
 								// 0.9}.
-								list.Add(Math.Max(0.0, calcd - startValue));
+								list.Add(Math.Max(0.0, calcTime - startValue));
 							}
 							if (!CommandParameters13.Contains("Corrected time"))
 							{

@@ -273,30 +273,30 @@ namespace LanvaVan.Renteria.PulseMeasurement
     {
       if (!property.DeserializeFromLookupTable)
       {
-        string kekInstrument = "";
-        if (property.Name.Contains("Potential")) { kekInstrument = "Potential"; }
-        if (property.Name.Contains("Current")) { kekInstrument = "Current"; }
-        if (!string.IsNullOrEmpty(kekInstrument))
+        string calcRoleUri = "";
+        if (property.Name.Contains("Potential")) { calcRoleUri = "Potential"; }
+        if (property.Name.Contains("Current")) { calcRoleUri = "Current"; }
+        if (!string.IsNullOrEmpty(calcRoleUri))
         {
 
 
           if (property.PropertyProvider != null)
           {
-            kekInstrument = string.Format("{0}.Calc{1}", property.PropertyProvider.RoleUri, kekInstrument);
+            calcRoleUri = string.Format("{0}.Calc{1}", property.PropertyProvider.RoleUri, calcRoleUri);
           }
           else
           {
-            kekInstrument = string.Format("Calc{0}", kekInstrument);
+            calcRoleUri = string.Format("Calc{0}", calcRoleUri);
           }
-          if (TheRenteria.DefaultInstance.ContainsObjectWithRoleUri(kekInstrument))
+          if (TheRenteria.DefaultInstance.ContainsObjectWithRoleUri(calcRoleUri))
           {
             // The "as" cast gives null when the registered object is not an HCalcProperty.
-            HCalcProperty kekProp = TheRenteria.DefaultInstance.FindObjectWithRoleUri(kekInstrument) as HCalcProperty;
-            property.Multiplier = kekProp.Multiplier;
-            property.Offset = kekProp.Offset;
-            if (property.HRawProperty != null && kekProp.HRawProperty != null)
+            HCalcProperty calcProperty = TheRenteria.DefaultInstance.FindObjectWithRoleUri(calcRoleUri) as HCalcProperty;
+            property.Multiplier = calcProperty.Multiplier;
+            property.Offset = calcProperty.Offset;
+            if (property.HRawProperty != null && calcProperty.HRawProperty != null)
             {
-              property.HRawProperty.Channel = kekProp.HRawProperty.Channel;
+              property.HRawProperty.Channel = calcProperty.HRawProperty.Channel;
             }
           }
         }
@@ -309,10 +309,10 @@ namespace LanvaVan.Renteria.PulseMeasurement
       if (sampler != null)
       {
 
-        List<HProperty> keks = new List<HProperty>(sampler.CollectAllPropertiesInObjectGraph<HProperty>());
-        keks.ForEach(delegate(HProperty hp)
+        List<HProperty> properties = new List<HProperty>(sampler.CollectAllPropertiesInObjectGraph<HProperty>());
+        properties.ForEach(delegate(HProperty hp)
         {
-          Signals.CollectAllPropertiesInGraph<HCalcProperty>(hp).ForEach(delegate(HCalcProperty shcp) { SyncPropertyWithLookupTable(shcp); });
+          Signals.CollectAllPropertiesInGraph<HCalcProperty>(hp).ForEach(delegate(HCalcProperty calcProperty) { SyncPropertyWithLookupTable(calcProperty); });
         });
       }
       if (hpbc != null && hpbc.CalculatedHostBuffers != null)

@@ -985,9 +985,9 @@ namespace LanvaVan.Renteria.PulseMeasurement
 			    CommandParameters13.Remove(cp);
 			    cp.Parameter = null;
 			    var applied = pulse.Rename(SystemSignal.SetpointApplied.ToString());
-			    var cp2 = CommandParameters13[applied];
-			    CommandParameters13.Remove(cp2);
-			    cp2.Value = null;
+			    var appliedParameter = CommandParameters13[applied];
+			    CommandParameters13.Remove(appliedParameter);
+			    appliedParameter.Value = null;
 			    hvaPulseBase.SetSampler(null, 0);
             }
 

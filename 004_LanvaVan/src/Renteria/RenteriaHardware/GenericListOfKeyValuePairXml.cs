@@ -29,9 +29,9 @@ namespace LanvaVan.Renteria.RenteriaHardware
             KeyValuePairXml[] list = value as KeyValuePairXml[];
             if (list != null)
             {
-                List<KeyValuePairXml> belist = new List<KeyValuePairXml>();
-                belist.AddRange(list);
-                IList returnVal = base.EditValue(context, provider, belist) as IList;
+                List<KeyValuePairXml> editList = new List<KeyValuePairXml>();
+                editList.AddRange(list);
+                IList returnVal = base.EditValue(context, provider, editList) as IList;
                 KeyValuePairXml[] arr = new KeyValuePairXml[returnVal.Count];
                 int index = 0;
                 foreach (KeyValuePairXml kvp in returnVal)

@@ -44,15 +44,15 @@ namespace LanvaVan.Renteria.Simulation
             // average.
             if (FhLevel.UseAverageOcp && FhLevel.TimeToAverage < FhLevel.IntervalTime)
             {
-                string errorMessage1 = string.Format(Resource.ValidationStringFHLevelOcp_AverageTimeSmallerIntervalTime, FhLevel.TimeToAverage, FhLevel.IntervalTime);
-                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, errorMessage1, ExecCommand));
+                string errorMessage = string.Format(Resource.ValidationStringFHLevelOcp_AverageTimeSmallerIntervalTime, FhLevel.TimeToAverage, FhLevel.IntervalTime);
+                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, errorMessage, ExecCommand));
             }
 
             // Values below 1e-16 are treated as zero, which a drift criterion could never meet.
             if (FhLevel.AcceptOndEdtLimit && FhLevel.dEdtLimit < 1e-16)
             {
-                string errorMessage1 = string.Format(Resource.ValidationStringFHLevelOcp_dEdtLimitTooSmall, FhLevel.dEdtLimit);
-                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, errorMessage1, ExecCommand));
+                string errorMessage = string.Format(Resource.ValidationStringFHLevelOcp_dEdtLimitTooSmall, FhLevel.dEdtLimit);
+                simulatorData.ResultInfoList.Add(new ResultInfo(ResultInfo.ResultLevel.Error, errorMessage, ExecCommand));
             }
         }
 

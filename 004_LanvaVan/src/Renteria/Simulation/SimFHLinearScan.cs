@@ -534,8 +534,8 @@ namespace LanvaVan.Renteria.Simulation
 					var converter = fh.HighSpeedAdc.GetSettingsConverter().HighSpeedVoltageConverter_Channel2(fh.HighSpeedAdcSettings.Channel2Gain, fh.HighSpeedAdcSettings.Channel2Selection);
 					var current = fh.MeasuredAtCurrentRange;
 
-					var analyzer1 = new OverloadAnalyzer(fh.HEI, 1, fh);
-					simulatorData.ResultInfoList.AddRange(analyzer1.Analyze(data.Value as List<double>, converter, current, gain, fh.HighSpeedAdc.MaxAdWord));
+					var overloadAnalyzer = new OverloadAnalyzer(fh.HEI, 1, fh);
+					simulatorData.ResultInfoList.AddRange(overloadAnalyzer.Analyze(data.Value as List<double>, converter, current, gain, fh.HighSpeedAdc.MaxAdWord));
 
 					var underLoadAnalyzer = new UnderloadAnalyzer();
 					var underLoadAnalyzerResult = underLoadAnalyzer.Analyze(data.Value as List<double>, current);
@@ -551,8 +551,8 @@ namespace LanvaVan.Renteria.Simulation
 
 		public override int GetInstrumentMemoryUsage(ProcessorType processor = ProcessorType.USB_IF030)
 		{
-			var ledsv = CVLinearScan as CVLinearScanAdc164;
-			if (ledsv == null)
+			var linearScan = CVLinearScan as CVLinearScanAdc164;
+			if (linearScan == null)
 			{
 				return 0;
 			}
@@ -560,9 +560,9 @@ namespace LanvaVan.Renteria.Simulation
 			// Memory is the buffer count times the smaller of the computed points and the element
 			// limit for two elements on USB_IF030. Example: 3 buffers, 50000 points, limit 20000
 			// give 60000. The processor argument is not used for this limit.
-			return ledsv.PropertyBufferContainer.HPropertyBufferCollection.Count *
-			       Math.Min(ledsv.CalculatedNrOfPointsInDatabuffer,
-			                ledsv.PropertyBufferContainer.CalculateMaxNrOfElements(2, ProcessorType.USB_IF030));
+			return linearScan.PropertyBufferContainer.HPropertyBufferCollection.Count *
+			       Math.Min(linearScan.CalculatedNrOfPointsInDatabuffer,
+			                linearScan.PropertyBufferContainer.CalculateMaxNrOfElements(2, ProcessorType.USB_IF030));
 		}
 
 		protected override ulong GetMemoryFootPrint()

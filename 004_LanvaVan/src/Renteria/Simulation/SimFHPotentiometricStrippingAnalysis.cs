@@ -78,9 +78,9 @@ namespace LanvaVan.Renteria.Simulation
             // variant switches it off.
             if (!(this is SimFHCCPotentiometricStrippingAnalysis))
             {
-                var simulatorPotentialisch = SimFHSimulatorBase.GetInstrumentSimulator(simulatorData);
-                var heiPotentialisch = simulatorPotentialisch.Instrument.ElectrochemicalInterface;
-                simulatorPotentialisch.GetSetValue_Set(heiPotentialisch, "Cell", OnOff.Off);
+                var instrumentSimulator = SimFHSimulatorBase.GetInstrumentSimulator(simulatorData);
+                var hei = instrumentSimulator.Instrument.ElectrochemicalInterface;
+                instrumentSimulator.GetSetValue_Set(hei, "Cell", OnOff.Off);
             }
 
 

@@ -134,8 +134,8 @@ namespace LanvaVan.Renteria.Simulation
             // Sampler.Duration is divided by 1e6, so it is in microseconds. The remaining time is
             // what is left of the interval after sampling. For example, an interval of 0.5 s with
             // a 20000 µs sampler leaves 0.48 s.
-            double inttime0 = intervaltime - PulseMeasurement.Sampler.Duration / 1000000d;
-            simulatorData.ResultInfoList.AddRange(CheckModuleSettings(simulator, PulseMeasurement.Sampler, PulseMeasurement.Options, intervaltime, inttime0));
+            double idleTime = intervaltime - PulseMeasurement.Sampler.Duration / 1000000d;
+            simulatorData.ResultInfoList.AddRange(CheckModuleSettings(simulator, PulseMeasurement.Sampler, PulseMeasurement.Options, intervaltime, idleTime));
             
             // The ECD operation-mode check is only applied on instruments that support
             // OperationMode. Any value other than Mode_Normal is an error.

@@ -32,11 +32,11 @@ namespace LanvaVan.Renteria.EI.EISampler
 
             // backup
 
-            foreach (ISampleSegment swas in sampler.SampleSegments)
+            foreach (ISampleSegment segment in sampler.SampleSegments)
             {
                 // The old segments are copied before the sampler is cleared, so they survive and
                 // can be reused in the non-optimized branch.
-                segments.Add(swas);
+                segments.Add(segment);
             }
 
             // clear sampler
