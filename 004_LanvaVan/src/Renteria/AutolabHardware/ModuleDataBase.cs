@@ -107,7 +107,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
                     case RenteriaModule.PGSTAT10:
                         AddRequiredStandard(module);
-                        AddAdditionalStandardWithoutBoostersBuildinI20(module);
+                        AddAdditionalStandardWithoutBoostersBuiltInI20(module);
                         // Despite its name, RemoveFRA32M removes IA from the bus list.
                         RemoveFRA32M(module);
                         break;
@@ -120,7 +120,7 @@ namespace LanvaVan.Renteria.AutolabHardware
 
                     case RenteriaModule.PSTAT10:
                         AddRequiredStandard(module);
-                        AddAdditionalStandardWithoutBoostersBuildinI20(module);
+                        AddAdditionalStandardWithoutBoostersBuiltInI20(module);
                         RemoveFRA32M(module);
                         break;
 
@@ -284,7 +284,7 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// I20 is moved from the bus list to on board; calling this after the base helper is what
         /// makes the Remove find it.
         /// </summary>
-        private static void AddAdditionalStandardWithoutBoostersBuildinI20(RenteriaModule main)
+        private static void AddAdditionalStandardWithoutBoostersBuiltInI20(RenteriaModule main)
         {
             AddAdditionalStandardWithoutBoosters(main);
             _table[main][BusConnected].Remove(RenteriaModule.I20);

@@ -44,7 +44,7 @@ namespace LanvaVan.Renteria.DacCalibrator
 
     public double DGain { get; set; }
 
-    private void CalculateConstances()
+    private void CalculateConstants()
     {
       double Ts = 1 / (double)SamplingFrequency;
       // Incremental (velocity form) PID with trapezoid integral and backward difference; the three
@@ -58,7 +58,7 @@ namespace LanvaVan.Renteria.DacCalibrator
 
     public void DoCalculation()
     {
-      CalculateConstances();
+      CalculateConstants();
       // The previous output is added, so this already accumulates; added again on top of the
       // process input it would integrate twice.
       Output = _outputOnXMinus1 + _K1 * Input + _K2 * _errorOnXMinus1 + _K3 * _errorOnXMinus2;

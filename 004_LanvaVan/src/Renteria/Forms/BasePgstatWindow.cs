@@ -135,7 +135,7 @@ namespace LanvaVan.Renteria.Forms {
                     LanvaVan.Utils.Controls.CurrentRangeClickEventHandler(pgDisplay1_UserChangedCurrentRange);
                 _pgstat.CurrentRangeChanged -= new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
                 _pgstat.CurrentRangeChanged -= new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
-                pgDisplay1.BandwidthClicked -= new EventHandler(pgDisplay1_HighStabillityClicked);
+                pgDisplay1.BandwidthClicked -= new EventHandler(pgDisplay1_HighStabilityClicked);
                 _pgstat.BandwidthChanged -= new ValueChangeEventHandler(_pgstat_BandwidthChanged);
                 _pgstat.CellStatusChanged -= new OnOffChangeEventHandler(basePGStat_CellStatusChanged);
                 _pgstat.CurrentOverloadChanged -= new OnOffChangeEventHandler(basePGStat_CurrentOverloadChanged);
@@ -255,7 +255,7 @@ namespace LanvaVan.Renteria.Forms {
             _pgstat.CurrentRangeChanged += new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
             _pgstat.CurrentRangeChanged += new CurrentRangeChangeEventHandler(_pgstat_CurrentRangeChanged);
             pgDisplay1.Bandwidth = _pgstat.Bandwidth;
-            pgDisplay1.BandwidthClicked += new EventHandler(pgDisplay1_HighStabillityClicked);
+            pgDisplay1.BandwidthClicked += new EventHandler(pgDisplay1_HighStabilityClicked);
             _pgstat.BandwidthChanged += new ValueChangeEventHandler(_pgstat_BandwidthChanged);
             Cellstatus();
             ManualCellSwitch();
@@ -757,7 +757,7 @@ namespace LanvaVan.Renteria.Forms {
         /// Flips between High_Speed and High_Stability; any other value shown becomes
         /// High_Stability.
         /// </summary>
-        private void pgDisplay1_HighStabillityClicked(object sender, EventArgs e) {
+        private void pgDisplay1_HighStabilityClicked(object sender, EventArgs e) {
             if (pgDisplay1.Bandwidth == LanvaVan.Renteria.Bandwidth.High_Stability)
                 Bandwidth = LanvaVan.Renteria.Bandwidth.High_Speed;
             else

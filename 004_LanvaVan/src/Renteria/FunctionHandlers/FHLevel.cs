@@ -410,15 +410,15 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         private void UseFastOptions_ValueChanged(object sender, ValueChangeEventArgs e)
         {
-            UpdateDynamicCommandParamters();
+            UpdateDynamicCommandParameters();
         }
 
         private void Sampler_ValueChanged(object sender, ValueChangeEventArgs e)
         {
-            UpdateDynamicCommandParamters();
+            UpdateDynamicCommandParameters();
         }
 
-        private void UpdateDynamicCommandParamters()
+        private void UpdateDynamicCommandParameters()
         {
             // Dynamic parameters are rebuilt from scratch. _derivatives stays empty when fast
             // options are off, so CreateSubComponents then skips the derivative lists.
@@ -543,7 +543,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             AttachEventHandlers();
             // This rebuilds _derivatives and the interval dependency, neither of which is
             // serialized.
-            UpdateDynamicCommandParamters();
+            UpdateDynamicCommandParameters();
         }
     }
 }

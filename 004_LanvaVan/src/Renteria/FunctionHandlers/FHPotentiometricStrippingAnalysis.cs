@@ -534,7 +534,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 {
                     calcProp = this._calcPotentialDivX;
                 }
-                List<Adc164RawSample> rawPotential = BuidRawPotentialSignal();
+                List<Adc164RawSample> rawPotential = BuildRawPotentialSignal();
                 List<double> potential = calcProp.GetValues2(new List<IList<double>> { calcProp.HRawProperty.CalculateValues(rawPotential) });
 
 				// Count value must be found before CalculateDataSignal, which multiplies every
@@ -661,7 +661,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             return countValue;
         }
 
-        private List<Adc164RawSample> BuidRawPotentialSignal()
+        private List<Adc164RawSample> BuildRawPotentialSignal()
         {
             List<Adc164RawSample> rawPotential = new List<Adc164RawSample>();
             Adc164RawSample sample = new Adc164RawSample();

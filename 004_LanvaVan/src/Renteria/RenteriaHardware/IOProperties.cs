@@ -13,7 +13,7 @@ namespace LanvaVan.Renteria.RenteriaHardware
         private StringSpecValue _name = new StringSpecValue("");
         public Connector[] Connectors {get;set;} = new Connector[0];
         private string _unit = "x";
-        private DoubleSpecValue _multplier = new DoubleSpecValue(1.0);
+        private DoubleSpecValue _multiplier = new DoubleSpecValue(1.0);
         private DoubleSpecValue _offset = new DoubleSpecValue(0.0);
         private IntSpecValue _channel=new IntSpecValue(-1);
         /// <summary>
@@ -49,8 +49,8 @@ namespace LanvaVan.Renteria.RenteriaHardware
 
         public DoubleSpecValue Multiplier
         {
-            get { return _multplier; }
-            set { _multplier = value; }
+            get { return _multiplier; }
+            set { _multiplier = value; }
         }
 
         public DoubleSpecValue Offset

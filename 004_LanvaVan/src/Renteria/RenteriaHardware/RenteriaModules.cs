@@ -218,17 +218,17 @@ namespace LanvaVan.Renteria.RenteriaHardware
             List<RenteriaModule> obligatory = allowedModules.GetObligatoryModules(module);
             List<RenteriaModule> forbidden = allowedModules.GetForbiddenModules(module);
 
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.DacSystat);
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.DacECI10M);
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.DioSystat);
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.DIO48);
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.DAC164);
-            this.SetAvailabillity(obligatory, forbidden, RenteriaModule.ADC164);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.DacSystat);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.DacECI10M);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.DioSystat);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.DIO48);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.DAC164);
+            this.SetAvailability(obligatory, forbidden, RenteriaModule.ADC164);
         }
         /// <summary>
         /// Forbidden is applied after obligatory, so a module in both lists ends up unavailable.
         /// </summary>
-        private void SetAvailabillity(List<RenteriaModule> availableMods, List<RenteriaModule> forbiddenMods, RenteriaModule mod)
+        private void SetAvailability(List<RenteriaModule> availableMods, List<RenteriaModule> forbiddenMods, RenteriaModule mod)
         {
             if (availableMods.Contains(mod))
                 this.SetModuleAvailable(mod, 0, true);
