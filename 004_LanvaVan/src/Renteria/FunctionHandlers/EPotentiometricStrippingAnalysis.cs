@@ -32,7 +32,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
             : base(0, fcl)
         {
             // Create the embedded objects required by COOL
-            _handle = CreateEmbeddedObject(12, Index_Set_GetSetValueCellSwitch);
+            _handle = CreateEmbeddedObject(FGH.ADK.GroupId, FGH.ADK.FunctionId.CreatePotentiometricStrippingAnalysis);
         }
 
 		public override int Release()

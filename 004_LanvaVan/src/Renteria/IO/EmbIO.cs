@@ -39,9 +39,8 @@ namespace LanvaVan.Renteria.IO
         public AutolabIO(FunctionCallLayer fcl)
 			:base( fcl )
 		{ 
-            // The module indices are given as literals here. EmbWait's Wait names the same group,
-            // 2, but uses set and get indices 7 and 6.
-            InitializeIndices(2, 5, 4);
+            // EmbWait's Wait names the same group, 2, but uses set and get indices 7 and 6.
+            InitializeIndices(FGH.RenteriaIO.GroupId, FGH.RenteriaIO.FunctionId.SetValue, FGH.RenteriaIO.FunctionId.GetValue);
 		}
 
         protected override void ReleaseEmbeddedObjects()

@@ -679,8 +679,8 @@ namespace LanvaVan.Renteria.PulseMeasurement {
                 base(fcl) {
             // The index setup must run before CreateEmbeddedObject, which takes the class 25 and
             // the type number that sets this object apart from EACPulse.
-            this.InitializeIndices(((int)(((short)(25)))), ((int)(((short)(17)))), ((int)(((short)(16)))));
-            _handle = this.CreateEmbeddedObject(((short)(25)), ((short)(28)));
+            this.InitializeIndices(FGH.EVAPulse.GroupId, FGH.EVAPulse.FunctionId.SetValue, FGH.EVAPulse.FunctionId.GetValue);
+            _handle = this.CreateEmbeddedObject(FGH.EVAPulse.GroupId, FGH.EVAPulse.FunctionId.Create);
         }
         
         public double Step {
@@ -743,10 +743,10 @@ namespace LanvaVan.Renteria.PulseMeasurement {
         
         internal EACPulse(LanvaVan.Renteria.Apk.FunctionCallLayer fcl) : 
                 base(fcl) {
-            this.InitializeIndices(((int)(((short)(25)))), ((int)(((short)(17)))), ((int)(((short)(16)))));
+            this.InitializeIndices(FGH.EACPulse.GroupId, FGH.EACPulse.FunctionId.SetValue, FGH.EACPulse.FunctionId.GetValue);
             // The second argument, 29, selects the AC pulse type; EVAPulse uses 28 with the same
             // class.
-            _handle = this.CreateEmbeddedObject(((short)(25)), ((short)(29)));
+            _handle = this.CreateEmbeddedObject(FGH.EACPulse.GroupId, FGH.EACPulse.FunctionId.Create);
         }
         
         public int DSGS_IHandle {

@@ -92,7 +92,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             prms[9] = nops;
             prms[10] = 0;
 
-            _fcl.CallEmbeddedFunction(30, 31, ref prms);               // do not change number, it corrsponds to the embedded test function
+            _fcl.CallEmbeddedFunction(FGH.AdvTest.GroupId, FGH.AdvTest.FunctionId.Performence_DoTest, ref prms);               // do not change number, it corrsponds to the embedded test function
             bool success = System.Convert.ToBoolean(prms[10]);
             // On failure the caller's values are left untouched.
             if (success)
