@@ -84,8 +84,7 @@ namespace LanvaVan.Renteria.DSGS
 		public int FrequencyToTstep(double f, int loops)
 		{
 			int TPeriod = SignalCalculator.FrequencyToTperiod(f, loops);
-			int TStep = this.TperiodToTstep(TPeriod);
-			return TStep;
+			return this.TperiodToTstep(TPeriod);
 		}
 		public List<short> GetDacValues()
 		{

@@ -81,8 +81,7 @@ namespace LanvaVan.Renteria.Monitors
 
 		protected override EObjectBase CreateEmbeddedObject(Apk.FunctionCallLayer fcl)
 		{
-			EMonitorBufferStore embeddedObject = new EMonitorBufferStore( fcl ); 
-			return embeddedObject;
+			return new EMonitorBufferStore( fcl );
 		}
 
 		/// <summary>

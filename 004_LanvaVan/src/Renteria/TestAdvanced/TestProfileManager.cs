@@ -307,8 +307,7 @@ namespace LanvaVan.Renteria.TestAdvanced
             {
                 throw new System.IO.FileNotFoundException(string.Format("Folder:{0} file: {1}", fldr, gsvFilename));
             }
-            fldr = System.IO.Path.GetDirectoryName(GetSetValueTestFiles[0]);
-            return fldr;
+            return System.IO.Path.GetDirectoryName(GetSetValueTestFiles[0]);
         }
         #endregion
 
