@@ -264,14 +264,14 @@ namespace LanvaVan.Renteria.Ats
 		{
 			get
 			{
-				return (EEPromMainNonAtsRevision)List[index];
+				return List[index];
 			}
 			set
 			{
 				// Reference comparison; replacing an entry does not write to the image.
 				if (List[index] != value)
 				{
-					List[index] = (EEPromMainNonAtsRevision)value;
+					List[index] = value;
 					OnNonAtsChanged(new ValueEventArgs<int>(index));
 				}
 			}

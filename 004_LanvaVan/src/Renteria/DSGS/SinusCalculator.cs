@@ -93,7 +93,7 @@ namespace LanvaVan.Renteria.DSGS
       List<double> valuesList = new List<double>();
       int numberOfPoints = Npts; //or Two2Power(N)
       // Tstep is in microseconds; 18 us becomes 0.000018 s.
-      double      deltaTinSec = (double) Tstep/(int)(1000 * 1000);   //tsamp seconds, convert microseconds to seconds
+      double      deltaTinSec = (double) Tstep/(1000 * 1000);   //tsamp seconds, convert microseconds to seconds
       double radiansPerSecond = 2 * Math.PI * Frequency;
       double t = 0;
       for(int i = 0; i < numberOfPoints; i++)

@@ -1249,7 +1249,7 @@ namespace LanvaVan.Renteria.Forms
                 // The connection is released and created again before the new device number is set
                 // and the module initialized.
                 _hAdc750.CreateOrAddRefEmbObject(true, _fcl);
-                _hAdc750.HighSpeedAdc.DeviceNr = (byte)deviceNumber;
+                _hAdc750.HighSpeedAdc.DeviceNr = deviceNumber;
                 _hAdc750.HighSpeedAdc.Initialize(false);
                 pgAdc750.SelectedObject = _hAdc750.HighSpeedAdc;
             }

@@ -116,7 +116,7 @@ namespace LanvaVan.Renteria.Levels
 			// This reads the Repeats getter and writes the value back through the setter. When
 			// connected, that pushes _repeats to the embedded container before the children are
 			// synced.
-			Repeats = (int)_repeats;
+			Repeats = _repeats;
 			// set recording of the level times in the EmbeddedLevelContainer
             ELevelsContainer.RecordLevelTimes = false;
 			ELevelsContainer.IsRootlevel = IsRootLevel;

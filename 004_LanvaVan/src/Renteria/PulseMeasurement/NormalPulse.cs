@@ -98,7 +98,7 @@ namespace LanvaVan.Renteria.PulseMeasurement
     public double PulseTime
     {
         get { return CommandParameters13["Pulse time"].ValueAsDouble; }
-        set { CommandParameters13["Pulse time"].Value = (double)value; }
+        set { CommandParameters13["Pulse time"].Value = value; }
     }
 
     void NormalPulse_BaseValueChanged(object sender, ValueChangeEventArgs e)

@@ -164,7 +164,7 @@ namespace LanvaVan.Renteria.SamplerEditor
 			}
 			set
 			{
-				this.chkSample.Checked = (bool)value;
+				this.chkSample.Checked = value;
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace LanvaVan.Renteria.SamplerEditor
 			}
 			set
 			{
-				this.chkOptimized.Checked = (bool) value;
+				this.chkOptimized.Checked = value;
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace LanvaVan.Renteria.SamplerEditor
 			}
 			set
 			{
-				this.ddtCheckBox.Checked = (bool)value;
+				this.ddtCheckBox.Checked = value;
 			}
 		}
 

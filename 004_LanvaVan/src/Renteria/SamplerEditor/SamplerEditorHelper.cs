@@ -52,7 +52,7 @@ namespace LanvaVan.Renteria.SamplerEditor
                 sampler = new HEISampler();
             }
             // The dialog works on a clone, so Cancel leaves the caller's sampler untouched.
-            SamplerEditorWindow samplerEditorWindow = new SamplerEditorWindow(TheRenteria.DefaultInstance.GetInstrument(), (HEISampler)sampler.Clone());
+            SamplerEditorWindow samplerEditorWindow = new SamplerEditorWindow(TheRenteria.DefaultInstance.GetInstrument(), sampler.Clone());
 
             this.DialogResult = samplerEditorWindow.ShowDialog();
             if (this.DialogResult == System.Windows.Forms.DialogResult.OK)

@@ -46,8 +46,8 @@ namespace LanvaVan.Renteria.Simulation
 
             // Measurable span comes from converting the lowest and highest 16-bit ADC codes at
             // gain 10; min and max are sorted because the conversion may invert the sign.
-            double minPotentialValue = potentialDivProperty.CalculateValueFromRawProperty(new Adc164RawSample(ADCGain.Gain_10, (UInt16)(UInt16.MinValue)));
-            double maxPotentialValue = potentialDivProperty.CalculateValueFromRawProperty(new Adc164RawSample(ADCGain.Gain_10, (UInt16)(UInt16.MaxValue)));
+            double minPotentialValue = potentialDivProperty.CalculateValueFromRawProperty(new Adc164RawSample(ADCGain.Gain_10, UInt16.MinValue));
+            double maxPotentialValue = potentialDivProperty.CalculateValueFromRawProperty(new Adc164RawSample(ADCGain.Gain_10, UInt16.MaxValue));
 
             double maxVoltageRange = Math.Max(minPotentialValue, maxPotentialValue);
             double minVoltageRange = Math.Min(minPotentialValue, maxPotentialValue);
