@@ -285,8 +285,8 @@ namespace LanvaVan.Renteria.pX1000
 
         private void temperatureTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            double temp;
-            if (double.TryParse(temperatureTextBox.Text, out temp))
+            double temperature;
+            if (double.TryParse(temperatureTextBox.Text, out temperature))
             {
                 temperatureTextBox.Style = null;
                 // Accept is re-enabled only when the other input is also valid, using the absence
@@ -350,8 +350,8 @@ namespace LanvaVan.Renteria.pX1000
 
         private void knownpHComboBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            double temp;
-            if (double.TryParse(knownpHComboBox.Text, out temp))
+            double knownpH;
+            if (double.TryParse(knownpHComboBox.Text, out knownpH))
             {
                 knownpHComboBox.Style = null;
                 if (temperatureTextBox.Style == null)

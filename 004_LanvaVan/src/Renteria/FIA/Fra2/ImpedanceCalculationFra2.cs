@@ -89,14 +89,14 @@ namespace LanvaVan.Renteria.FIA.Fra2
             List<int> rawDataX = new List<int>();
             List<int> rawDataY = new List<int>();
 
-            int[] buf1 = BufferChannelX.ValueAsIntArray;
-            int[] buf2 = BufferChannelY.ValueAsIntArray;
+            int[] bufferX = BufferChannelX.ValueAsIntArray;
+            int[] bufferY = BufferChannelY.ValueAsIntArray;
 
             // Copies exactly "cycles" values per channel; with zero cycles both lists stay empty.
             for (int i = 0; i < cycles; i++)
             {
-                rawDataX.Add(buf1[i]);
-                rawDataY.Add(buf2[i]);
+                rawDataX.Add(bufferX[i]);
+                rawDataY.Add(bufferY[i]);
             }
 
             ImpedanceChannelFra2 channelX = fra2.ChannelX as ImpedanceChannelFra2;

@@ -97,14 +97,14 @@ namespace LanvaVan.Renteria.FunctionHandlers.CommandUpdaters
 
             // Converts an absolute index into an offset within NewValues, which starts at
             // OnlineReadData.StartIndex. Example: StartIndex 100, start 105 gives offset 5.
-            int dummyStart = start - OnlineReadData.StartIndex;
+            int startOffset = start - OnlineReadData.StartIndex;
             // The end index is exclusive, so start 105 and end 108 return three values; when end
             // <= start the list is empty.
             int count = end - start;
 
             // The requested range must lie inside the last read block, otherwise NewValues
             // indexing throws.
-            for(int i = dummyStart; i < dummyStart + count; i++)
+            for(int i = startOffset; i < startOffset + count; i++)
             {
                 list.Add( OnlineReadData.NewValues[i]);
             }

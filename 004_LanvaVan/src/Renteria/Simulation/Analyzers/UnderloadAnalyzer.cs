@@ -91,15 +91,15 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             {
                 CurrentRange? newCR = null;
                 CurrentRangeProperties cr = null;
-                foreach (CurrentRange cr2 in Enum.GetValues(typeof(CurrentRange)))
+                foreach (CurrentRange candidateRange in Enum.GetValues(typeof(CurrentRange)))
                 {
                     // Candidates are chosen by comparing enum names as strings, not by their
                     // multipliers, so this relies on how the range names sort.
-                    if (string.Compare(cr2.ToString(), selectedRange.ToString(), StringComparison.InvariantCulture) > 0)
+                    if (string.Compare(candidateRange.ToString(), selectedRange.ToString(), StringComparison.InvariantCulture) > 0)
                     {
                         // Among the candidates, the one with the largest multiplier that the
                         // hardware supports wins.
-                        if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < CurrentRangeConverter.ConvertToMultiplier(cr2)))
+                        if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < CurrentRangeConverter.ConvertToMultiplier(candidateRange)))
                         {
                             CurrentRangeProperties props = null;
                             if (ecd)
@@ -109,17 +109,17 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                                 var signalModuleProps = _hei.AdditionalRenteriaModules.FindModule<HECD>().GetRenteriaModuleProperties() as SignalModuleProperties;
                                 if (signalModuleProps != null)
                                 {
-                                    props = signalModuleProps.FindCurrentRangeProperties(cr2);
+                                    props = signalModuleProps.FindCurrentRangeProperties(candidateRange);
                                 }
                             }
                             else
                             {
-                                props = _hei.FindSignalModuleCurrentRangeProperties(cr2);
+                                props = _hei.FindSignalModuleCurrentRangeProperties(candidateRange);
                             }
                             // A range counts only if the active module reports properties for it.
                             if (props != null)
                             {
-                                newCR = cr2;
+                                newCR = candidateRange;
                                 cr = props;
                             }
                         }
@@ -178,9 +178,9 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
             if (noUnderload)
             {
                 CurrentRange? newCR = null;
-                foreach (CurrentRange cr2 in Enum.GetValues(typeof(CurrentRange)))
+                foreach (CurrentRange candidateRange in Enum.GetValues(typeof(CurrentRange)))
                 {
-                    var newMultiplier = CurrentRangeConverter.ConvertToMultiplier(cr2);
+                    var newMultiplier = CurrentRangeConverter.ConvertToMultiplier(candidateRange);
                     var currentMultiplier = CurrentRangeConverter.ConvertToMultiplier(currentRange);
                     // In this overload a more sensitive range has a smaller multiplier; the
                     // largest one below the current multiplier is chosen.
@@ -188,7 +188,7 @@ namespace LanvaVan.Renteria.Simulation.Analyzers
                     {
                         if (!newCR.HasValue || (CurrentRangeConverter.ConvertToMultiplier(newCR.Value) < newMultiplier))
                         {
-                            newCR = cr2;
+                            newCR = candidateRange;
                         }
                     }
                 }
