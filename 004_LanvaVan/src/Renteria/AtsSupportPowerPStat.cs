@@ -107,8 +107,8 @@ namespace LanvaVan.Renteria
             {
                 throw new System.ArgumentException("Illegal digipot number");
             }
-            var selectDigipootNumber = 59 + digipotNumber;
-            AtsSelectionData atsSelectionData = CreateAtsSelectionData(selectDigipootNumber);
+            var selectDigipotNumber = 59 + digipotNumber;
+            AtsSelectionData atsSelectionData = CreateAtsSelectionData(selectDigipotNumber);
             var digipot = new DigipotAD5290
             {
                 AtsSelectionData = atsSelectionData,

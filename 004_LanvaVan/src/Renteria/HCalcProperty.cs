@@ -266,7 +266,7 @@ namespace LanvaVan.Renteria {
       /// values into the host fields.
       /// </summary>
       public override void SyncEmbeddedToHost() {
-         float muliplier = Multiplier;
+         float multiplier = Multiplier;
          float offset = Offset;
          _value = Value;
          _functionType = FunctionType;

@@ -220,8 +220,8 @@ namespace LanvaVan.Renteria
         /// </summary>
         public override void Initialize()
         {
-            var selctionData = CreateAtsSelectionData(LocalDeviceSelections[LocalDeviceSelect.DigiPot1]);
-            var ats = selctionData.CreateAts();
+            var selectionData = CreateAtsSelectionData(LocalDeviceSelections[LocalDeviceSelect.DigiPot1]);
+            var ats = selectionData.CreateAts();
 
             var digiPot = new DigipotAD5262 {Index = 0, Ats = ats, Value = EEPromCbaE.Digipot1};
             digiPot.Release();
@@ -232,8 +232,8 @@ namespace LanvaVan.Renteria
             ats.Release();
 
 
-            selctionData = CreateAtsSelectionData(LocalDeviceSelections[LocalDeviceSelect.DigiPot2]);
-            ats = selctionData.CreateAts();
+            selectionData = CreateAtsSelectionData(LocalDeviceSelections[LocalDeviceSelect.DigiPot2]);
+            ats = selectionData.CreateAts();
 
             digiPot = new DigipotAD5262 {Index = 0, Ats = ats, Value = EEPromCbaE.Digipot3};
             digiPot.Release();

@@ -200,39 +200,39 @@ namespace LanvaVan.Renteria
         {
         	// Each search gets a new PropertySearch with SearchForRawProperty set, so no search
         	// state carries over between calls.
-        	var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-            return seach.SearchProperty(itemRoleUri);
+        	var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+            return search.SearchProperty(itemRoleUri);
         }
         public HRawProperty SearchProperty(string moduleRole, string signalRole)
         {
-			var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-        	return seach.SearchProperty(moduleRole, signalRole);
+			var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+        	return search.SearchProperty(moduleRole, signalRole);
         }
         public HRawProperty SearchProperty(HRenteriaModuleBase module, string signalRole)
         {
-			var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-        	return seach.SearchProperty(module, signalRole); 
+			var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+        	return search.SearchProperty(module, signalRole); 
         }
         public HRawProperty SearchProperty(HRenteriaModuleBase module, SystemSignal systemSignal)
         {
-			var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-        	return seach.SearchProperty(module, systemSignal);
+			var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+        	return search.SearchProperty(module, systemSignal);
         }
         public HRawProperty SearchProperty(ModuleRole moduleRole, int index, string signalRole)
         {
-			var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-        	return seach.SearchProperty(moduleRole, index, signalRole);
+			var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+        	return search.SearchProperty(moduleRole, index, signalRole);
         }
         public HRawProperty SearchProperty(ModuleRole moduleRole, int index, SystemSignal systemSignal)
         {
-			var seach = new PropertySearch<HRawProperty>(this);
-			seach.SearchForRawProperty = true;
-        	return seach.SearchProperty(moduleRole, index, systemSignal);
+			var search = new PropertySearch<HRawProperty>(this);
+			search.SearchForRawProperty = true;
+        	return search.SearchProperty(moduleRole, index, systemSignal);
         }
 
 		public IEnumerator<HRawProperty> GetEnumerator()
