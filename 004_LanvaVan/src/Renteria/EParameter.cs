@@ -204,10 +204,10 @@ namespace LanvaVan.Renteria
 
 		private int ReadPrivate(int sourceOffset, ref byte[] buffer, int count)
 		{
-			object pp = buffer;
+			object bufferObject = buffer;
 			EmbRetVal ret = EmbRetVal.E_DEFAULT_INIT;
 			int iReadCount = 0;
-			object[] args = new object[] { _handle, sourceOffset, pp, count, iReadCount, (int)ret };
+			object[] args = new object[] { _handle, sourceOffset, bufferObject, count, iReadCount, (int)ret };
 			lock (_fcl)
 			{
 				_fcl.CallEmbeddedFunction(group_id, index_Read, ref args);
@@ -216,9 +216,9 @@ namespace LanvaVan.Renteria
 			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.Read returns {1:x}\n{2}.", this, (int)ret, ret), ret);
 
-			pp = args[2];
+			bufferObject = args[2];
 			// The call returns the array through slot 2, and that array replaces the ref buffer.
-			buffer = (byte[])pp;
+			buffer = (byte[])bufferObject;
 			return Convert.ToInt32(args[4]);
 
 		}
@@ -281,17 +281,17 @@ namespace LanvaVan.Renteria
 
 		private int WritePrivate(int destOffset, byte[] buffer, int count)
 		{
-			object pp = buffer;
+			object bufferObject = buffer;
 			EmbRetVal ret = EmbRetVal.E_DEFAULT_INIT;
-			int iReadCount = 0;
-			object[] args = new object[] { _handle, destOffset, pp, count, iReadCount, (int)ret };
+			int writtenCount = 0;
+			object[] args = new object[] { _handle, destOffset, bufferObject, count, writtenCount, (int)ret };
 
 			_fcl.CallEmbeddedFunction(group_id, index_Write, ref args);
 			ret = (EmbRetVal)Convert.ToInt32(args[5]);
 			if (ret != EmbRetVal.S_OK)
 				throw new ApkException(String.Format("{0}.Read returns {1:x}\n{2}.", this, (int)ret, ret), ret);
-			iReadCount = Convert.ToInt32(args[4]);
-			return iReadCount;
+			writtenCount = Convert.ToInt32(args[4]);
+			return writtenCount;
 		}
 		#endregion
 

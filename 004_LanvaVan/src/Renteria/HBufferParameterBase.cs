@@ -440,17 +440,17 @@ namespace LanvaVan.Renteria
                 src.CopyTo(dst, startIndexDestination);
                 return;
             }
-            int n1 = 0;
+            int sourceIndex = 0;
             // The second block starts at the source position where the first block ended and goes
             // to the start of the destination.
-            int n2 = SizeHost - startIndexDestination;
-            Array.Copy(src, n1, dst, startIndexDestination, n2);
+            int blockLength = SizeHost - startIndexDestination;
+            Array.Copy(src, sourceIndex, dst, startIndexDestination, blockLength);
 
-            n1 = n2;
-            n2 = elementsRead - n2;
+            sourceIndex = blockLength;
+            blockLength = elementsRead - blockLength;
             startIndexDestination = 0;
-            Console.WriteLine("SC12\tCopy Src[{0} ({1})] -> Dst[{2} ({3})]", n1,n2, startIndexDestination,n2);
-            Array.Copy(src, n1, dst, startIndexDestination, n2);
+            Console.WriteLine("SC12\tCopy Src[{0} ({1})] -> Dst[{2} ({3})]", sourceIndex,blockLength, startIndexDestination,blockLength);
+            Array.Copy(src, sourceIndex, dst, startIndexDestination, blockLength);
         }
 
         // use this to control when the host buffer should be written to embedded buffer

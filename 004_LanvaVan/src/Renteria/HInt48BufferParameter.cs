@@ -128,15 +128,15 @@ namespace LanvaVan.Renteria
 		protected override byte[] ConvertToByteArray(Array elements)
 		{
 			// create new structur to return
-			byte[] tmpArr = new byte[ToByteSize(elements.Length)];
+			byte[] bytes = new byte[ToByteSize(elements.Length)];
 
 			int offset = 0;
 			foreach (long value in elements)
 			{
-				CopyToByteArray(value, tmpArr, offset);
+				CopyToByteArray(value, bytes, offset);
 				offset = offset + SizeOfElement;
 			}
-			return tmpArr;
+			return bytes;
 		}
 
 		/// <summary>

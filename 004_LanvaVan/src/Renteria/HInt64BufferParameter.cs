@@ -117,14 +117,14 @@ namespace LanvaVan.Renteria
 		{
 			// Each element uses SizeOfElement (8) bytes in BitConverter's machine order. For
 			// example, 2000 bytes give 250 values, capped by the room left after destStartIndex.
-			long[] longstobecome = this.ValueAsIntArray;
+			long[] hostValues = this.ValueAsIntArray;
 			int valuesToSync = nrofBytes / SizeOfElement;
 
-			valuesToSync = Math.Min(longstobecome.Length - destStartIndex, valuesToSync);
+			valuesToSync = Math.Min(hostValues.Length - destStartIndex, valuesToSync);
 			for (int k = 0; k < valuesToSync; k++)
 			{
 				// we could just convert and store the result but we do this stepwise since its what we do with other types too
-				longstobecome[destStartIndex + k] = BitConverter.ToInt64(bytes, k * SizeOfElement);
+				hostValues[destStartIndex + k] = BitConverter.ToInt64(bytes, k * SizeOfElement);
 			}	
 			return valuesToSync;
 		}
@@ -139,13 +139,13 @@ namespace LanvaVan.Renteria
 			int nrofBytes = nrofElements * SizeOfElement;
 			byte[] destByteArray = new byte[nrofBytes];
 
-			long[] longstobecome = this.ValueAsIntArray;
+			long[] hostValues = this.ValueAsIntArray;
 			// The bytes are packed with BitConverter, so the byte order is the host's.
 			// destByteArray is indexed from 0 while the source starts at startIndex.
 			for (int k = 0; k < nrofElements; k++)
 			{
 				// we could just convert and store the result but we do this stepwise since its what we do with other types too
-				BitConverter.GetBytes(longstobecome[(int) (startIndex + k)]).CopyTo(destByteArray, k * SizeOfElement);
+				BitConverter.GetBytes(hostValues[(int) (startIndex + k)]).CopyTo(destByteArray, k * SizeOfElement);
 			}
 
 			// The embedded side is addressed in bytes (startIndex*8), and its byte result is
