@@ -115,8 +115,7 @@ namespace LanvaVan.Renteria
 			System.Buffer.BlockCopy(this.ValueAsByteArray, startIndex, destByteArray, 0, nrofElements);
 			// The count returned is what the embedded side accepted, and it may be less than
 			// requested.
-			int validElements = EParameter.Write(startIndex, destByteArray, nrofElements) / SizeOfElement;
-			return validElements;
+			return EParameter.Write(startIndex, destByteArray, nrofElements) / SizeOfElement;
 		}
 
 		public virtual byte[] ValueAsByteArray
@@ -154,8 +153,7 @@ namespace LanvaVan.Renteria
 
 		private byte[] ConvertToByteArray(byte element)
 		{
-			byte[] data = new byte[] { element };
-			return data;
+			return new byte[] { element };
 		}
 
 		protected override byte[] ConvertToByteArray(object element)

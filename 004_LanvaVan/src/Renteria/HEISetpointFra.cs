@@ -153,8 +153,7 @@ namespace LanvaVan.Renteria
 
             public override System.Collections.Generic.List<string> GetSupportValueNames()
             {
-                var valueNames = ValueNames.GetSupportValueNames();
-                return valueNames;
+                return ValueNames.GetSupportValueNames();
             }
 
             public class ValueNames
@@ -163,9 +162,7 @@ namespace LanvaVan.Renteria
                 {
                     // A new empty list on each call, so a caller that adds names to it changes no
                     // other caller's list.
-                    var valueNames = new System.Collections.Generic.List<string>();
-
-                    return valueNames;
+                    return new System.Collections.Generic.List<string>();
                 }
             }
 

@@ -74,8 +74,7 @@ namespace LanvaVan.Renteria
 			}
 
 			// The embedded offset is in wire bytes, i.e. startIndex*6, not in host long bytes.
-			int validElements = EParameter.Write(startIndex * SizeOfElement, destByteArray, nrofBytes) / SizeOfElement;
-			return validElements;
+			return EParameter.Write(startIndex * SizeOfElement, destByteArray, nrofBytes) / SizeOfElement;
 		}
 
 		/// <summary>

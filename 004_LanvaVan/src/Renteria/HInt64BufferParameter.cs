@@ -150,8 +150,7 @@ namespace LanvaVan.Renteria
 
 			// The embedded side is addressed in bytes (startIndex*8), and its byte result is
 			// turned back into elements.
-			int validElements = EParameter.Write(startIndex * SizeOfElement, destByteArray, nrofBytes) / SizeOfElement;
-			return validElements;
+			return EParameter.Write(startIndex * SizeOfElement, destByteArray, nrofBytes) / SizeOfElement;
 		}
 
 		public virtual Int64[] ValueAsIntArray
@@ -173,9 +172,7 @@ namespace LanvaVan.Renteria
 
 		private byte[] ConvertToByteArray(Int64 element)
 		{
-			byte[] bytes = BitConverter.GetBytes(element);
-
-			return bytes;
+			return BitConverter.GetBytes(element);
 		}
 
 		protected override byte[] ConvertToByteArray(object element)

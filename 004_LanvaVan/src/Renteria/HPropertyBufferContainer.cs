@@ -321,8 +321,7 @@ namespace LanvaVan.Renteria
 			}
 			// Example: with 20 bytes per point in total, a USB_IF030 gets 1400000 / 20 = 70000
 			// points, while a USB_IF040 or USB_IF050 gets 61400000 / 20 = 3070000 points.
-			Int32 result = (processor == ProcessorType.USB_IF040 || processor == ProcessorType.USB_IF050 ? BufferSizeLimitConst + BufferExtraIf040 : BufferSizeLimitConst) / totalSize ;
-			return result;
+			return (processor == ProcessorType.USB_IF040 || processor == ProcessorType.USB_IF050 ? BufferSizeLimitConst + BufferExtraIf040 : BufferSizeLimitConst) / totalSize ;
 		}
 
 		public void TrimBufferSizes(Int32 requiredSize)

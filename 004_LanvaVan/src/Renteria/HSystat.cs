@@ -138,8 +138,7 @@ namespace LanvaVan.Renteria
 			 if (embObject == null)
 				  throw new ApkExceptionEObjectNotConnected();
 
-			 AtsSupport ats = new AtsSupportSystat(0, 0, 2, embObject.FunctionCallLayer);
-			 return ats;
+			 return new AtsSupportSystat(0, 0, 2, embObject.FunctionCallLayer);
 		}
 
 		#endregion

@@ -183,8 +183,7 @@ namespace LanvaVan.Renteria
 
         public static string GetValidationStringGeneral_NoRenteriaConnection()
         {
-            string message = Resource.ValidationStringGeneral_NoRenteriaConnection;
-            return message;
+            return Resource.ValidationStringGeneral_NoRenteriaConnection;
         }
 
 

@@ -189,8 +189,7 @@ namespace LanvaVan.Renteria
                 allPropertiesList.Add(p);
             }
 
-            ModuleSignals allSignals = new ModuleSignals(allPropertiesList);
-            return allSignals;
+            return new ModuleSignals(allPropertiesList);
         }
 
         /// <summary>
@@ -212,8 +211,7 @@ namespace LanvaVan.Renteria
                 }
             }
 
-            ModuleSignals allSignals = new ModuleSignals(existingPropertiesList);
-            return allSignals;
+            return new ModuleSignals(existingPropertiesList);
         }
 
         public IEnumerable<T> GetProperties<T>() where T : HProperty
