@@ -74,7 +74,7 @@ namespace LanvaVan.Renteria
             int handle = 0;
             // The last slot receives the handle as an output; it is read back from the parameters
             // array after the call.
-            object[] parameters = new object[4] { (int)_hDio, (int)_dioGroup, _nrOfSlaveModules, handle };
+            object[] parameters = new object[4] { _hDio, (int)_dioGroup, _nrOfSlaveModules, handle };
 
             try
             {

@@ -646,7 +646,7 @@ namespace LanvaVan.Renteria
             if (nrOfBytesToRead > bufferSize)
             {
                 // Reads never exceed one full host array, so a wrapped read cannot overlap itself.
-                nrOfBytesToRead = (int)bufferSize;
+                nrOfBytesToRead = bufferSize;
             }
             Array masterArray = CreateStronglyTypedArray(ToElementSize(nrOfBytesToRead));
 
@@ -660,7 +660,7 @@ namespace LanvaVan.Renteria
 
                 if ((long)nrOfBytesToRead > residualBytes)
                 {
-                    blockBytes = (int)residualBytes;
+                    blockBytes = residualBytes;
                 }
 
                 if (this.IsConnected)
@@ -739,7 +739,7 @@ namespace LanvaVan.Renteria
                                      embeddedBufferOffsetInBytes;
 
                 if (nrOfBytesToWrite > availableBytes)
-                    blockBytes = (int)availableBytes;
+                    blockBytes = availableBytes;
 
                 if (IsConnected)
                 {

@@ -325,7 +325,7 @@ namespace LanvaVan.Renteria
             // ApkException with the original as the inner exception.
             if (_handle.Equals(0))
             {
-                InitializeIndices((short)ADK_GRPID_PROPERTY_ELEMENT, IoIdPropertyElement_SetValue, IoIdPropertyElement_GetValue);
+                InitializeIndices(ADK_GRPID_PROPERTY_ELEMENT, IoIdPropertyElement_SetValue, IoIdPropertyElement_GetValue);
                 try
                 {
                     _handle = CreateEmbeddedObject(IoIdPropertyElement_Create);
