@@ -152,7 +152,7 @@ namespace LanvaVan.Renteria
           PolyNomialIds.PolynomialKind kind = (int) id > (int) PolynomialID.Attenuator5Channel2Phase
             ? PolyNomialIds.PolynomialKind._3d
             : PolyNomialIds.PolynomialKind._2d;
-          info.handling = GetRangeHanding(id);
+          info.handling = GetRangeHandling(id);
           info.id = (byte) id;
           info.address = (int) address;
           info.kind = kind;
@@ -170,7 +170,7 @@ namespace LanvaVan.Renteria
     /// The cases returned here must be ones the matching evaluator accepts: NoLowerHigher is valid
     /// only for 3D records, and NoLower and NoHigher only for 2D records.
     /// </summary>
-    private PolyNomialIds.RangeHandling GetRangeHanding(PolynomialID id)
+    private PolyNomialIds.RangeHandling GetRangeHandling(PolynomialID id)
     {
       switch (id)
       {

@@ -296,7 +296,7 @@ namespace LanvaVan.Renteria
                 Intermediates.StoreIntermediate( "H_Calibrated", h_Calibrated );
 
 
-            IList<ComplexFreq> h_Physical = AppyToPhysicalCalculation( h_Calibrated );
+            IList<ComplexFreq> h_Physical = ApplyToPhysicalCalculation( h_Calibrated );
             if ( bDC )
                 Intermediates.StoreIntermediate( "H_Physical", RemoveDCElement( h_Physical ) );
             else
@@ -341,7 +341,7 @@ namespace LanvaVan.Renteria
         /// Same chaining as calibration, using the complex transfer calculators on the calibrated
         /// result.
         /// </summary>
-        private IList<ComplexFreq> AppyToPhysicalCalculation(IList<ComplexFreq> h )
+        private IList<ComplexFreq> ApplyToPhysicalCalculation(IList<ComplexFreq> h )
         {
             IList<ComplexFreq> current = h;
             foreach ( IFunction< IList<ComplexFreq>, IList<ComplexFreq> > function in ComplexTransferCalculators.GetFunctions< IList <ComplexFreq>, IList<ComplexFreq> >() )
