@@ -158,8 +158,7 @@ namespace LanvaVan.Renteria
                 _time -= Convert.ToDouble(_days * 24L * 60L * 60L);
 
                 // 10,000,000 ticks per second, so the remaining seconds become TimeSpan ticks.
-                var ls = 10000000;
-                _time *= ls;
+                _time *= TimeSpan.TicksPerSecond;
                 var timespan = new TimeSpan(Convert.ToInt64(_time));
                 string s;
                 double _minutes = (double)timespan.Minutes;
