@@ -36,7 +36,7 @@ namespace LanvaVan.Renteria
             {
                 // The mask keeps only bits 1 to 7 of the gain word. If reading fails, the gain
                 // falls back to Gain_1.
-                Gain = (ADCGain)(BitConverter.ToInt16(byteArray, startIndex + 2) & (int)(0xFE));
+                Gain = (ADCGain)(BitConverter.ToInt16(byteArray, startIndex + 2) & 0xFE);
             }
             catch
             {

@@ -79,7 +79,7 @@ namespace LanvaVan.Renteria {
                 this.HRawProperty != null ? this.HRawProperty.ERawProperty : null,
                 Multiplier,
                 false,
-                (Apk.FunctionCallLayer)fcl);
+                fcl);
       }
 
       public HRawPropertyAdc164GetValue HRawPropertyAdc164GetValue {

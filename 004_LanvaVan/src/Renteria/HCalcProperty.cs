@@ -111,7 +111,7 @@ namespace LanvaVan.Renteria {
                 Multiplier,
                 Offset,
                 false,
-                (Apk.FunctionCallLayer)fcl);
+                fcl);
       }
 
       /// <summary>

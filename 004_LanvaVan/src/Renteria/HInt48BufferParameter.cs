@@ -70,7 +70,7 @@ namespace LanvaVan.Renteria
 			for (int k = 0; k < nrofElements; k++)
 			{
 				// we could just convert and store the result but we do this stepwise since its what we do with other types too
-				CopyToByteArray(longarr[(int)(startIndex + k)], destByteArray, k * SizeOfElement);
+				CopyToByteArray(longarr[startIndex + k], destByteArray, k * SizeOfElement);
 			}
 
 			// The embedded offset is in wire bytes, i.e. startIndex*6, not in host long bytes.
@@ -112,7 +112,7 @@ namespace LanvaVan.Renteria
 		private byte[] ConvertToByteArray(long element)
 		{
 			byte[] bytes = new byte[6];
-			System.Buffer.BlockCopy(BitConverter.GetBytes(((Int64)element)), 0, bytes, 0, 6);
+			System.Buffer.BlockCopy(BitConverter.GetBytes(element), 0, bytes, 0, 6);
 			return bytes;
 		}
 

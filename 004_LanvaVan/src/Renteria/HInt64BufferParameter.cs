@@ -145,7 +145,7 @@ namespace LanvaVan.Renteria
 			for (int k = 0; k < nrofElements; k++)
 			{
 				// we could just convert and store the result but we do this stepwise since its what we do with other types too
-				BitConverter.GetBytes(hostValues[(int) (startIndex + k)]).CopyTo(destByteArray, k * SizeOfElement);
+				BitConverter.GetBytes(hostValues[startIndex + k]).CopyTo(destByteArray, k * SizeOfElement);
 			}
 
 			// The embedded side is addressed in bytes (startIndex*8), and its byte result is

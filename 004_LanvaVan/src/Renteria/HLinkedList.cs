@@ -373,7 +373,7 @@ namespace LanvaVan.Renteria
         {
             get
             {
-                return (int)GetValue(ValueId_Index).IntValue;
+                return GetValue(ValueId_Index).IntValue;
             }
             set
             {

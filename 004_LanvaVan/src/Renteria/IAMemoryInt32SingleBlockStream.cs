@@ -95,7 +95,7 @@ namespace LanvaVan.Renteria
         // A single block can be read, eventhough it might be smaller than the internal blocksize
         private int ReadBlock(int nrOfPoints)
         {
-            return (int)GetValue((int)ValueId.Get_BlockReadData, new EmbValue(nrOfPoints)) .intVal;
+            return GetValue((int)ValueId.Get_BlockReadData, new EmbValue(nrOfPoints)) .intVal;
         }
 
         /// <summary>

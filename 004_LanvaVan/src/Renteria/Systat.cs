@@ -29,7 +29,7 @@ namespace LanvaVan.Renteria
 				{
 					// Each bit property reads the register from the device. Each setter is a read
 					// followed by a write, so two round trips, and the pair is not atomic.
-					return (byte)GetValue(Value_Id_GetSetSystatRegister).byteVal;
+					return GetValue(Value_Id_GetSetSystatRegister).byteVal;
 				}
 				catch (COMException ex)
 				{

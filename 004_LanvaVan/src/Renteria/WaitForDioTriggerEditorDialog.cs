@@ -141,7 +141,7 @@ namespace LanvaVan.Renteria
                 GetSetValueDioByte getSetValueDioByte = getSetValue as GetSetValueDioByte;
                 // Only byte values whose ValueId has its low four bits equal to 3 feed the lists.
                 // A connector or port shared by several values is added once.
-                if (getSetValueDioByte != null && ((int)getSetValueDioByte.ValueId & 15) == 3)
+                if (getSetValueDioByte != null && (getSetValueDioByte.ValueId & 15) == 3)
                 {
                     if (!this.connectorListBox.Items.Contains((object)getSetValueDioByte.ConnectorName))
                         this.connectorListBox.Items.Add((object)getSetValueDioByte.ConnectorName);
