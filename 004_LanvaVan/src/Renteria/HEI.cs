@@ -829,13 +829,13 @@ namespace LanvaVan.Renteria
 				MainModule) as SignalModuleProperties).CurrentRangeProperties;
 			if (HBooster != null)
 			{
-				var ndProperties =
+				var combinedProperties =
 					new List<CurrentRangeProperties>(GetBoosterModuleProperties().CurrentRangeProperties);
 				foreach (CurrentRangeProperties crp in embeddedProperties)
 				{
-					ndProperties.Add(crp);
+					combinedProperties.Add(crp);
 				}
-				return ndProperties.ToArray();
+				return combinedProperties.ToArray();
 
 			}
 			else

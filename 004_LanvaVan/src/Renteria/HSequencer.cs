@@ -328,10 +328,10 @@ namespace LanvaVan.Renteria
             TheRenteria srt = TheRenteria.FindInstance(fcl);
             // Falls back to USB_IF030 when no instance matches, for example while disconnected with a
             // null layer.
-            ProcessorType procTpye = srt == null ? ProcessorType.USB_IF030 : srt.Connection.Ast.ProcessorType;
+            ProcessorType procType = srt == null ? ProcessorType.USB_IF030 : srt.Connection.Ast.ProcessorType;
             foreach (FunctionHandler functionHandler in this.GetAllFunctionhandlers)
             {
-                functionHandler.Processor = procTpye;
+                functionHandler.Processor = procType;
                 if (functionHandler.WillBeExecuted() == true && functionHandler is IPrePostExecute)
                 {
                     ((functionHandler as IPrePostExecute)).PreStart();

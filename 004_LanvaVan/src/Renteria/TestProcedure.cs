@@ -34,14 +34,14 @@ public class TestProcedure
     /// Expects comma-separated enum names without spaces; an unknown name makes Enum.Parse throw,
     /// and null or empty gives an empty list.
     /// </summary>
-    public static List<RenteriaModule> GetExcludedMainModules(string sm) 
+    public static List<RenteriaModule> GetExcludedMainModules(string excludedModuleNames) 
     {
         var l = new List<RenteriaModule>();
         
-        if (String.IsNullOrEmpty(sm))
+        if (String.IsNullOrEmpty(excludedModuleNames))
             return l;
 
-        foreach (var s in sm.Split(','))
+        foreach (var s in excludedModuleNames.Split(','))
         {
             l.Add((RenteriaModule) Enum.Parse(typeof (RenteriaModule), s));    
         }
