@@ -164,7 +164,7 @@ namespace LanvaVan.Renteria
         }
 
         /// <summary>
-        /// The embedded object is created only when no handle exists yet. The start-conversion
+        /// The embedded object is created only when no handle exists yet. The group and function
         /// index setup must happen before creation. Any creation failure is replaced by an
         /// ApkException without an inner exception.
         /// </summary>
@@ -175,10 +175,10 @@ namespace LanvaVan.Renteria
             if (_handle == 0)
             {
                 int handle = 0;
-                InitializeIndices(ValueId_StartConversions, 3, 2);
+                InitializeIndices(FGH.HighSpeedAdc.GroupId, FGH.HighSpeedAdc.FunctionId.HighSpeedAdc_SetValue, FGH.HighSpeedAdc.FunctionId.HighSpeedAdc_GetValue);
                 try
                 {
-                    handle = CreateEmbeddedObject((short)(0));
+                    handle = CreateEmbeddedObject(FGH.HighSpeedAdc.FunctionId.HighSpeedAdc_Create);
                 }
                 catch
                 {
@@ -200,7 +200,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         protected override void ReleaseEmbeddedObjects()
         {
-            ReleaseEmbeddedObject(1);// memory device handle
+            ReleaseEmbeddedObject(FGH.HighSpeedAdc.FunctionId.HighSpeedAdc_Release);// memory device handle
             if (_adc750ConvSpeed != null)
             {
                 _adc750ConvSpeed.DataChanged -= new EventHandler(_adc750ConvSpeed_DataChanged);
