@@ -97,7 +97,7 @@ namespace LanvaVan.Renteria
                 object[] param = { _handle, 0, 0 };
                 // Function 25 returns the overload flag in param[1] and the error code in
                 // param[2].
-                _fcl.CallEmbeddedFunction(GroupId, 25, ref param);
+                _fcl.CallEmbeddedFunction(GroupId, FGH.BaseStat.FunctionId.BaseStat_ReadCurrentOverload, ref param);
 
                 EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
                 if (retVal != EmbRetVal.S_OK)
@@ -130,7 +130,7 @@ namespace LanvaVan.Renteria
         {
             // param[0] goes in as 0 and receives the new handle, which is kept only on eNoError.
             object[] param = { 0, (int)module, 0 };
-            _fcl.CallEmbeddedFunction(GroupId, 0, ref param);
+            _fcl.CallEmbeddedFunction(GroupId, FGH.BaseStat.FunctionId.BaseStat_New, ref param);
 
             EmbRetVal retVal = (EmbRetVal)Convert.ToInt32(param[2]);
             if (retVal == EmbRetVal.S_OK)
