@@ -88,7 +88,7 @@ namespace LanvaVan.Renteria
         /// </summary>
         private void InitTrimdacArray(IEnumerable<byte> trimdacValues)
         {
-            AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+            AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
             var trimdac = new TrimDacAD8842();
             trimdac.AtsSelectionData = atsSelectionData;
             trimdac.WriteValues(trimdacValues);
@@ -107,7 +107,7 @@ namespace LanvaVan.Renteria
             {
                 throw new System.ArgumentException("Illegal digipot number");
             }
-            var selectDigipotNumber = 59 + digipotNumber;
+            var selectDigipotNumber = (int)ATSLocalDeviceSelect.DigipotSelect_PowerPStat + digipotNumber;
             AtsSelectionData atsSelectionData = CreateAtsSelectionData(selectDigipotNumber);
             var digipot = new DigipotAD5290
             {
@@ -260,7 +260,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_0; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 0;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -275,7 +275,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_1; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 1;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -290,7 +290,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_2; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 2;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -305,7 +305,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_3; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 3;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -320,7 +320,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_4; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 4;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -335,7 +335,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_5; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 5;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -350,7 +350,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_6; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 6;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -365,7 +365,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs1_8.TrimDac_7; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 7;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -384,7 +384,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_0; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 8;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -399,7 +399,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_1; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 9;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -414,7 +414,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_2; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 10;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -429,7 +429,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_3; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 11;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -444,7 +444,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_4; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 12;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -459,7 +459,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_5; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 13;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -474,7 +474,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_6; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 14;
                 trimdac.AtsSelectionData = atsSelectionData;
@@ -489,7 +489,7 @@ namespace LanvaVan.Renteria
             get { return EEPromPowerPStat.Trimdacs9_16.TrimDac_7; }
             set
             {
-                AtsSelectionData atsSelectionData = CreateAtsSelectionData(58);
+                AtsSelectionData atsSelectionData = CreateAtsSelectionData((int)ATSLocalDeviceSelect.TrimdacSelect_PowerPStat);
                 var trimdac = new TrimDacAD8842();
                 trimdac.Index = 15;
                 trimdac.AtsSelectionData = atsSelectionData;
