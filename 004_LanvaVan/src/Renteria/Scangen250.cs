@@ -187,7 +187,7 @@ namespace LanvaVan.Renteria
 
 			// Both digipots share one ATS. Each digipot is released on its own, and the shared ATS
 			// is released last.
-			IRWAts ats = atsModule.AtsSelectionData.CreateAtsSelectionData(36).CreateAts();
+			IRWAts ats = atsModule.AtsSelectionData.CreateAtsSelectionData((int)ATSLocalDeviceSelect.Digipot_AD5262_Scan250).CreateAts();
             try
             {
                 DigipotAD5262 digipot = new LanvaVan.Renteria.Ats.DigipotAD5262();
