@@ -251,7 +251,7 @@ namespace LanvaVan.Renteria {
         AtsSupport IAtsSupport.GetAtsSupport() {
             // Each call returns a new AtsSupportBA bound to this module's index and function call
             // layer.
-            return new AtsSupportBA(6, ModuleIndex, 2, _fcl);
+            return new AtsSupportBA((int)ATSModuleType.BA, ModuleIndex, 2, _fcl);
         }
     }
 }

@@ -118,7 +118,7 @@ namespace LanvaVan.Renteria
             {
                 throw new ApkExceptionNotConnected();
             }
-            return new AtsSupportBA(6, this.Index, 2, BAModule.FunctionCallLayer);
+            return new AtsSupportBA((int)Ats.ATSModuleType.BA, this.Index, 2, BAModule.FunctionCallLayer);
         }
 
         #endregion

@@ -178,7 +178,7 @@ namespace LanvaVan.Renteria
 
         public AtsSupport GetAtsSupport()
         {
-            return new AtsSupportCba(15, 0, 2, BasePgstatbase.FunctionCallLayer);
+            return new AtsSupportCba((int)ATSModuleType.ECI10M_E, 0, 2, BasePgstatbase.FunctionCallLayer);
         }
 
         #endregion

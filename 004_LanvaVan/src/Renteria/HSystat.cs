@@ -138,7 +138,7 @@ namespace LanvaVan.Renteria
 			 if (embObject == null)
 				  throw new ApkExceptionEObjectNotConnected();
 
-			 return new AtsSupportSystat(0, 0, 2, embObject.FunctionCallLayer);
+			 return new AtsSupportSystat((int)ATSModuleType.MainInstrument, 0, 2, embObject.FunctionCallLayer);
 		}
 
 		#endregion
