@@ -193,8 +193,8 @@ namespace LanvaVan.Renteria
             // Fixed local device selects: trim DAC at 0x10 and the two potentiometer devices at 5
             // and 6.
             LocalDeviceSelections.Add(LocalDeviceSelect.Trimdac, 0x10);
-            LocalDeviceSelections.Add(LocalDeviceSelect.DigiPot1, 5);
-            LocalDeviceSelections.Add(LocalDeviceSelect.DigiPot2, 6);
+            LocalDeviceSelections.Add(LocalDeviceSelect.DigiPot1, (int)ATSLocalDeviceSelect.Digipot12_AD5262_ECI10M_E);
+            LocalDeviceSelections.Add(LocalDeviceSelect.DigiPot2, (int)ATSLocalDeviceSelect.Digipot34_AD5262_ECI10M_E);
         }
 
         public EEPromHeader GetEEPromHeader()
