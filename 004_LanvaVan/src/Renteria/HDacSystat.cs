@@ -51,14 +51,14 @@ namespace LanvaVan.Renteria
 
             for (int ch = 0; ch < 4; ch++)
             {
-                DigipotDacSystat2 cur_1 = new DigipotDacSystat2(ats, selectionData, ch, 0x04);
-                DigipotDacSystat2 cur_2 = new DigipotDacSystat2(ats, selectionData, ch, 0x05);
+                DigipotDacSystat2 gainDigipot = new DigipotDacSystat2(ats, selectionData, ch, 0x04);
+                DigipotDacSystat2 offsetDigipot = new DigipotDacSystat2(ats, selectionData, ch, 0x05);
 
-                cur_1.Value = eepromDacSystat.GetDacGain(ch);
-                cur_2.Value = eepromDacSystat.GetDacOffset(ch);
+                gainDigipot.Value = eepromDacSystat.GetDacGain(ch);
+                offsetDigipot.Value = eepromDacSystat.GetDacOffset(ch);
 
-                cur_1.Dispose();
-                cur_2.Dispose();
+                gainDigipot.Dispose();
+                offsetDigipot.Dispose();
             }
             ats.Release();
         }
@@ -89,14 +89,14 @@ namespace LanvaVan.Renteria
 
             for (int ch = 0; ch < 4; ch++)
             {
-                DigipotDacSystat2 cur_1 = new DigipotDacSystat2(ats, selectionData, ch, 0x04);
-                DigipotDacSystat2 cur_2 = new DigipotDacSystat2(ats, selectionData, ch, 0x05);
+                DigipotDacSystat2 gainDigipot = new DigipotDacSystat2(ats, selectionData, ch, 0x04);
+                DigipotDacSystat2 offsetDigipot = new DigipotDacSystat2(ats, selectionData, ch, 0x05);
 
-                cur_1.Value = eepromDacSystat.GetDacGain(ch);
-                cur_2.Value = eepromDacSystat.GetDacOffset(ch);
+                gainDigipot.Value = eepromDacSystat.GetDacGain(ch);
+                offsetDigipot.Value = eepromDacSystat.GetDacOffset(ch);
 
-                cur_1.Dispose();
-                cur_2.Dispose();
+                gainDigipot.Dispose();
+                offsetDigipot.Dispose();
             }
             ats.Release();
         }

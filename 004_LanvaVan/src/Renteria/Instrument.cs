@@ -343,9 +343,9 @@ namespace LanvaVan.Renteria
             {
                 hei.ReleaseConnection();
             }
-            foreach (var mod2 in RenteriaModules.GetRenteriaModulesHelper().AvailableRenteriaModules<HRenteriaModuleBase>())
+            foreach (var renteriaModule in RenteriaModules.GetRenteriaModulesHelper().AvailableRenteriaModules<HRenteriaModuleBase>())
             {
-                mod2.ReleaseConnection();
+                renteriaModule.ReleaseConnection();
             }
             HWait.ReleaseConnection();
         }
