@@ -54,7 +54,7 @@ namespace LanvaVan.Renteria
     {
       int perLine = TheRenteria.LinePeriodTimeInMicroseconds(lineFrequency);
 
-      int rest = 1;
+      int loops = 1;
 
       // A request at or below one line period keeps a single loop with the requested time
       // unchanged.
@@ -62,7 +62,7 @@ namespace LanvaVan.Renteria
       {
         // Integer division runs before the cast to double, so the loop count is already truncated
         // and Floor changes nothing. Example: 45000 µs at a 20000 µs period gives 2 loops.
-        rest = Convert.ToInt32(Math.Floor((double)(admeanTimeInµs / perLine)));
+        loops = Convert.ToInt32(Math.Floor((double)(admeanTimeInµs / perLine)));
         // Each loop is capped at one line period, so a long request becomes whole periods per loop
         // times the loop count.
         admeanTimeInµs = perLine;
@@ -74,10 +74,10 @@ namespace LanvaVan.Renteria
 
       // The cap applies after the division, so a long request may be cut short rather than split
       // into longer loops.
-      if (rest > maxLoops) rest = maxLoops;
+      if (loops > maxLoops) loops = maxLoops;
 
       // Convert.ToUInt16 throws an OverflowException when the time per loop exceeds 65535 µs.
-      return new Adc164SamplerMean(rest, Convert.ToUInt16(admeanTimeInµs));
+      return new Adc164SamplerMean(loops, Convert.ToUInt16(admeanTimeInµs));
     }
   }
 

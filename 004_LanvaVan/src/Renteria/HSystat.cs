@@ -81,9 +81,9 @@ namespace LanvaVan.Renteria
 			AtsSupportSystat ats = ((IAtsSupport) this).GetAtsSupport() as AtsSupportSystat;
 
 			// The ATS object is released straight after the check, before the hardware ID is read.
-			bool ret = ats.IsAvailable();
+			bool atsAvailable = ats.IsAvailable();
 			ats.Release();
-			if (!ret)
+			if (!atsAvailable)
 				return false;
 
 			// The configured module must match the detected hardware type. Any module not listed

@@ -159,20 +159,20 @@ namespace LanvaVan.Renteria
         /// </summary>
         private bool ResultsCheck()
         {
-            bool check = true;
+            bool allValid = true;
             try { Convert.ToDouble(tbFirstFrequency.Text); tbFirstFrequency.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbFirstFrequency.ForeColor = Color.Red; check = false; }
+            catch (Exception) { tbFirstFrequency.ForeColor = Color.Red; allValid = false; }
             try { Convert.ToDouble(tbLastFrequency.Text); tbLastFrequency.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbLastFrequency.ForeColor = Color.Red; check = false; }
+            catch (Exception) { tbLastFrequency.ForeColor = Color.Red; allValid = false; }
             try { Convert.ToInt32(tbNumberOfFrequencies.Text); tbNumberOfFrequencies.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbNumberOfFrequencies.ForeColor = Color.Red; check = false; }
+            catch (Exception) { tbNumberOfFrequencies.ForeColor = Color.Red; allValid = false; }
             try { Convert.ToDouble(tbAmplitude.Text); tbAmplitude.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbAmplitude.ForeColor = Color.Red; check = false; }
+            catch (Exception) { tbAmplitude.ForeColor = Color.Red; allValid = false; }
             try { Convert.ToDouble(tbTmaximum.Text); tbTmaximum.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbTmaximum.ForeColor = Color.Red; check = false; }
+            catch (Exception) { tbTmaximum.ForeColor = Color.Red; allValid = false; }
             try { Convert.ToInt32(tbCminimum.Text); tbCminimum.ForeColor = SystemColors.ControlText; }
-            catch (Exception) { tbCminimum.ForeColor = Color.Red; check = false; }
-            return check;
+            catch (Exception) { tbCminimum.ForeColor = Color.Red; allValid = false; }
+            return allValid;
         }
 
         private void InitializeDataGridView()
