@@ -31,7 +31,7 @@ namespace LanvaVan.Renteria
 
     class Impedance
     {
-        internal const string CatagoryAttribute_FIA = " F.I.A. - output ";
+        internal const string CategoryAttribute_FIA = " F.I.A. - output ";
 
         internal const string Description_Amplitude = "Get or Set the amplitude (=Vpp/2) in V.";
         internal const string Description_CustomFrequency = "Multiply factor for wave type custom-frequency";
