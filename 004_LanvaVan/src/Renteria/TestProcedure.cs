@@ -34,14 +34,14 @@ public class TestProcedure
     /// Expects comma-separated enum names without spaces; an unknown name makes Enum.Parse throw,
     /// and null or empty gives an empty list.
     /// </summary>
-    public static List<RenteriaModule> GetExcludedMainModules(string excludedModuleNames) 
+    public static List<RenteriaModule> GetExcludedMainModules(string sm) 
     {
         var l = new List<RenteriaModule>();
         
-        if (String.IsNullOrEmpty(excludedModuleNames))
+        if (String.IsNullOrEmpty(sm))
             return l;
 
-        foreach (var s in excludedModuleNames.Split(','))
+        foreach (var s in sm.Split(','))
         {
             l.Add((RenteriaModule) Enum.Parse(typeof (RenteriaModule), s));    
         }

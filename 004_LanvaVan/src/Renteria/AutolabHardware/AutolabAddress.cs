@@ -52,11 +52,11 @@ namespace LanvaVan.Renteria.AutolabHardware
         /// Only Address is merged. Direction, BitsCode and Description keep their current values,
         /// and a null source or a non-AutolabAddress source does nothing.
         /// </summary>
-        public void Merge(AutolabAddress mergeAutolabAddress)
+        public void Merge(AutolabAddress mergeAutolabAdress)
         {
-            if (mergeAutolabAddress != null)
+            if (mergeAutolabAdress != null)
             {
-                Address.Merge(mergeAutolabAddress.Address);
+                Address.Merge(mergeAutolabAdress.Address);
             }
         }
 
