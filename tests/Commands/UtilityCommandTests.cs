@@ -166,5 +166,18 @@ namespace Tests.Commands
             Assert.Equal(DateTime.Now.ToShortDateString(), info.CommandParameters13[ProcedureInfoCommand.DateParameter].Value);
             Assert.Equal(new[] { "Sample A", "pH 7" }, procedure.Remarks);
         }
+
+        [Fact]
+        public void ProcedureInfoInAPlainSequenceStillGivesTheDate()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var info = Catalogue.Create<ProcedureInfoCommand>("ProcedureInfoCommand");
+            sequence.Commands.Add(info);
+
+            sequence.Start();
+
+            Assert.Equal(CommandState.Done, sequence.CommandState);
+            Assert.Equal(DateTime.Now.ToShortDateString(), info.CommandParameters13[ProcedureInfoCommand.DateParameter].Value);
+        }
     }
 }

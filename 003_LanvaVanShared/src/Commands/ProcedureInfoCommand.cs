@@ -66,14 +66,17 @@ namespace LanvaVan.Shared.Commands
         {
             // The base start runs first, and the values below are written after it.
             base.OnStart(args);
-            // This can return null when no ExtendedSequence encloses the command, and the next
-            // line would then throw.
+            // This returns null when no ExtendedSequence encloses the command; the name, serial
+            // number and remarks then stay as they are.
             ExtendedSequence es = FindExtendedSequenceParent(this.Parent);
-            SerialNumber = es.Instrument;
-            ProcedureName = es.Text;
-            // Remarks are split into one entry per line. Empty lines are kept, so line positions
-            // match the text the user entered.
-            es.Remarks = Remarks.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            if (es != null)
+            {
+                SerialNumber = es.Instrument;
+                ProcedureName = es.Text;
+                // Remarks are split into one entry per line. Empty lines are kept, so line positions
+                // match the text the user entered.
+                es.Remarks = Remarks.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            }
             // Date is a short date string in the current culture, taken when the command starts.
             Date = DateTime.Now.ToShortDateString();
         }
