@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
+using LanvaVan.Shared.Database;
 using LanvaVan.Utils.Sequencer;
 using Xunit;
 
@@ -57,6 +60,16 @@ namespace Tests.Shared
             {
                 File.Delete(fileName);
             }
+        }
+
+        [Fact]
+        public void TheStoreDoesNotWaitForAFileThatIsGoneBeforeItIsRead()
+        {
+            // As a file the store's watcher saw created and that was deleted before it was read.
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nox");
+            var wait = typeof(LocationManager<ProcedureDescription>).GetMethod("WaitForFile", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.True(Task.Run(() => wait.Invoke(ProcedureDatabase.Instance, new object[] { fileName })).Wait(5000));
         }
     }
 }

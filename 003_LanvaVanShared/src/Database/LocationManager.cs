@@ -411,14 +411,14 @@ namespace LanvaVan.Shared.Database
         }
 
         /// <summary>
-        /// Waits for a file to become accessible.
+        /// Waits for a file to become accessible, or to be gone.
         /// </summary>
         /// <param name="fileName">The name of the file to wait for.</param>
         protected void WaitForFile(string fileName)
         {
             FileInfo fileInfo = new FileInfo(fileName);
             bool fileNotReady = true;
-            while (fileNotReady)
+            while (fileNotReady && File.Exists(fileName))
             {
                 try
                 {
