@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -182,6 +183,16 @@ namespace Tests.Shared
                 var windowed = windower.CommandParameters13.OfType<WindowedSignalCommandParameter>().Select(p => ((IList)p.Value).Cast<double>().ToArray());
                 Assert.Contains(new[] { 0.3, 0.4, 0.5 }, windowed.Select(v => v.Select(d => Math.Round(d, 6)).ToArray()));
             });
+        }
+    
+        [Fact]
+        public void AWindowerBoundaryLeftEmptyMatchesNothingAndStaysAsEntered()
+        {
+            var windower = new SignalWindowerCommand { Source = new List<double> { 0.5, 2.5 } };
+            windower.Boundaries = new List<SignalBoundary> { new SignalBoundary("", "1"), new SignalBoundary("2", "3") };
+
+            Assert.Equal(new[] { false, true }, windower.DistinctList.Select(d => d.Checked));
+            Assert.Equal("", windower.Boundaries[0].Begin);
         }
     
         [Fact]

@@ -82,9 +82,9 @@ namespace LanvaVan.Shared.Windower
                 }
                 catch (Exception)
                 {
-                    // An unconvertible Begin falls back to the string "-1", which is also the
-                    // field's default.
-                    bound.Begin = "-1";
+                    // A boundary whose Begin cannot be converted matches no item and keeps what
+                    // the user entered.
+                    continue;
                 }
 
                 try
@@ -93,9 +93,8 @@ namespace LanvaVan.Shared.Windower
                 }
                 catch (Exception)
                 {
-                    // An unconvertible End falls back to the string "1", which is also the field's
-                    // default.
-                    bound.End = "1";
+                    // The same holds for an End that cannot be converted.
+                    continue;
                 }
 
                 // The range is inclusive and works in either direction: with Begin 5 and End 2,
