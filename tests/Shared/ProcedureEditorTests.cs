@@ -63,6 +63,31 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void AnInputLinksToAnOutputSelectedWithAnInputAlreadyLinkedToIt()
+        {
+            InEditor(editor =>
+            {
+                var cv = CommandModel.CollectCommands<FHCyclicVoltammetry2>(editor.ExecCommand, null, null).Single();
+                var plot = CommandModel.CollectCommands<SignalSetCommand>(editor.ExecCommand, null, null).Single();
+                ICommandParameter potential = cv.CommandParameters13["EI_0.CalcPotential"], x = plot.CommandParameters13["X"], z = plot.CommandParameters13["Z"];
+                editor.Expand(4);
+                RowOf(editor, r => editor.GetItemNodeCommandParameter(r) == z).Selected = true;
+                editor.UnlinkSelectedRows();
+                editor.SelectedRows.Clear();
+
+                // The unlinked input first, then the output and the input already linked to it.
+                foreach (var parameter in new[] { z, potential, x })
+                    RowOf(editor, r => editor.GetItemNodeCommandParameter(r) == parameter).Selected = true;
+                Assert.True((bool)typeof(ProcedureSetupControl).GetMethod("CanLinkRowSelectionList", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RowSelectionList), typeof(bool) }, null)
+                    .Invoke(editor, new object[] { editor.SelectedRows, false }));
+                editor.LinkSelectedRows();
+
+                Assert.Same(potential.Parameter, z.Parameter);
+                Assert.Same(potential.Parameter, x.Parameter);
+            });
+        }
+
+        [Fact]
         public void RowsTypedIntoTheNewRowOfTheTableEditorAreKeptInTheTable()
         {
             var scan = CommandModel.CollectCommands<ExecCommandMultiParamForeach>(

@@ -2264,6 +2264,8 @@ namespace LanvaVan.Shared.ProcedureSetup
 			// Output, it wins. If there are no Outputs and exactly one InOut, that InOut wins.
 			// Otherwise the first selected row's parameter is used. An Output row counts directly.
 			// For any other row, the Outputs and InOuts of its existing link group are counted.
+			// Meeting the last counted Output or InOut again (a selected Output and an input linked
+			// to it) does not count it twice.
 			int totalOutputs = 0;
 			int totalInOuts = 0;
 			ICommandParameter signalOutput = null;
@@ -2273,17 +2275,17 @@ namespace LanvaVan.Shared.ProcedureSetup
 			foreach (Row row in rows) {
 				var nodeCP = GetItemNodeCommandParameter(row);
 				if (nodeCP.Direction == IParameterDirection.Out) {
+					totalOutputs += nodeCP.Equals(signalOutput) ? 0 : 1;
 					signalOutput = nodeCP;
-					totalOutputs += 1;
 				} else {
 					var linkedCPs = _parameterLinkWatcher.GetCommandParameters(nodeCP);
 					foreach (ICommandParameter cp in linkedCPs) {
 						if (cp.Direction == IParameterDirection.Out) {
+							totalOutputs += cp.Equals(signalOutput) ? 0 : 1;
 							signalOutput = cp;
-							totalOutputs += 1;
 						} else if (cp.Direction == IParameterDirection.InOut) {
+							totalInOuts += cp.Equals(signalInOut) ? 0 : 1;
 							signalInOut = cp;
-							totalInOuts += 1;
 						}
 					}
 				}
