@@ -105,9 +105,9 @@ namespace LanvaVan.Shared
          {
             GetSetValues gsvBa = baGetSetValueDescriptor.GetGetSetValueDescriptor().GetSetValues();
 
-            // The BA starts disabled in Bipot mode with a 0.6 V setpoint, matching the starting
-            // potential of the sweep.
-            GetSetValue gsvBAEnabled = GetAndPrepare(gsvBa, "BAEnabled", BAEnable.Disable);
+            // The BA is linked to WE1 (its cell switched with WE1's) in Bipot mode with a 0.6 V
+            // setpoint, matching the starting potential of the sweep.
+            GetSetValue gsvBAEnabled = GetAndPrepare(gsvBa, "BAEnabled", BAEnable.Enable);
             if (gsvBAEnabled != null) fhGetSetValues.GetSetValues.Add(gsvBAEnabled);
             GetSetValue gsvBaMode = GetAndPrepare(gsvBa, "BaMode", BAMode.Bipot);
             if (gsvBaMode != null) fhGetSetValues.GetSetValues.Add(gsvBaMode);

@@ -147,6 +147,26 @@ namespace Tests.Renteria
         }
 
         [Fact]
+        public void TheRrdeLinearSweepHoldsTheRingOnItsOwnResistorAtItsSetpoint()
+        {
+            var sweeps = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHLinearSweep>(Run(DefaultSequences.SupportedSequences.HydrodynamicLsvRrde, d =>
+            {
+                foreach (var wait in CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHWait>(d.ExecCommand, null, null))
+                    wait.CommandParameters13["Time"].Value = 0.1;
+            }).ExecCommand, null, null);
+
+            // The ring (WE(2)) in bipotentiostat mode at its setpoint of 0.6 V while the disk sweeps:
+            // 0.6 mA through 1 kOhm at each of the 6 rotation rates.
+            Assert.Equal(6, sweeps.Count);
+            foreach (var sweep in sweeps)
+            {
+                var ring = (System.Collections.Generic.List<double>)sweep.CommandParameters13["BipotArray_0.CalcCurrent"].Value;
+                Assert.Equal(411, ring.Count);
+                Assert.All(ring, i => Assert.Equal(0.6e-3, i, 5));
+            }
+        }
+
+        [Fact]
         public void TheEcdCyclicVoltammetryMeasuresTheDummyCellsCurrentThroughTheEcd()
         {
             var cv = CommandModel.CollectCommands<LanvaVan.Renteria.FunctionHandlers.FHCyclicVoltammetry2>(Run(DefaultSequences.SupportedSequences.CyclicVoltECD).ExecCommand, null, null).Single();
