@@ -303,6 +303,24 @@ namespace Tests.Graphics
         }
 
         [Fact]
+        public void A3DPlotShowingItsOriginDrawsTheOriginLines()
+        {
+            using (var plot = new NPlot3DPlot { Size = new Size(640, 480), BackColor = Color.White })
+            {
+                IDataset ds = plot.Datasets.AddNew(PlotStyle.LinePlot);
+                ds.LineColor = Color.Red;
+                ds.X = new DataArray((IList<double>)Xs.Select(x => x - 5).ToList());
+                ds.Y = new DataArray((IList<double>)Xs.Select(x => x - 5).ToList());
+                ds.Z = new DataArray((IList<double>)Xs.Select(x => 5 - x).ToList());
+                plot.ShowOrigin = true;
+                plot.Refresh(true);
+
+                using (Bitmap bmp = Render(plot))
+                    Assert.True(Count(bmp, new Rectangle(0, 0, 640, 480), Color.Orange) > 100, "the origin lines");
+            }
+        }
+
+        [Fact]
         public void AFullRealTimeSeriesGivesUpItsNewestAndOldestPointsInOrder()
         {
             // The real-time data sets keep their last points in a DataArrayRT of fixed size.

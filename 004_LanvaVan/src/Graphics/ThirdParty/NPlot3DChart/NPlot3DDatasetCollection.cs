@@ -142,10 +142,10 @@ namespace LanvaVan.Graphics.ThirdParty.NPlot3DChart
                 if (_plot.ShowOrigin)
                 {
                     // The three origin lines all pass through zero and are drawn in
-                    // Color.Transparent.
-                    Plot.InnerPlotSurface3D.Add(new HorizontalLine3D(0, 0, System.Drawing.Color.Transparent));
-                    Plot.InnerPlotSurface3D.Add(new VerticalLine3D(0, 0, System.Drawing.Color.Transparent));
-                    Plot.InnerPlotSurface3D.Add(new DepthLine3D(0, 0, System.Drawing.Color.Transparent));
+                    // Color.Orange, as the 2D plot draws its origin lines.
+                    Plot.InnerPlotSurface3D.Add(new HorizontalLine3D(0, 0, System.Drawing.Color.Orange));
+                    Plot.InnerPlotSurface3D.Add(new VerticalLine3D(0, 0, System.Drawing.Color.Orange));
+                    Plot.InnerPlotSurface3D.Add(new DepthLine3D(0, 0, System.Drawing.Color.Orange));
                 }
 
                 // add legend
