@@ -120,6 +120,25 @@ namespace Tests.Shared
         }
 
         [Fact]
+        public void AClearedSignificantDigitsBoxOfTheRegressionEditorKeepsItsValueOnLeaving()
+        {
+            double[] e = Range(0, 0.02, 41);
+            WithPlot(e, e.Select(v => v / 1000).ToArray(), (screen, plot) =>
+            {
+                var regression = AddAnalysis<MathRegression>(screen, plot);
+                var box = (TextBox)screen.DataDisplayControl.Controls.Find("textBoxSigDigits", true).Single();
+                int digits = regression.NrOfSignificants;
+
+                // Cleared (as its key handler lets it be), then the focus moves on.
+                box.Text = string.Empty;
+                typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+
+                Assert.Equal(digits, regression.NrOfSignificants);
+                Assert.Equal(digits.ToString(), box.Text);
+            });
+        }
+
+        [Fact]
         public void SmoothingGivesACurveOfTheData()
         {
             double[] x = Range(0, 0.01, 81);

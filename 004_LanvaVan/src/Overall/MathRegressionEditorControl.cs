@@ -280,6 +280,9 @@ namespace LanvaVan.Overall
                 changed = true;
             }
 
+            // A cleared box gets the command's value back.
+            if (string.IsNullOrEmpty(textBoxPolynomialOrder.Text))
+                textBoxPolynomialOrder.Text = MathRegression.PolynomialOrder.ToString();
             if (MathRegression.PolynomialOrder != Convert.ToInt32(textBoxPolynomialOrder.Text))
             {
                 MathRegression.PolynomialOrder = Convert.ToInt32(textBoxPolynomialOrder.Text);
@@ -292,6 +295,8 @@ namespace LanvaVan.Overall
                 changed = true;
             }
 
+            if (string.IsNullOrEmpty(textBoxSigDigits.Text))
+                textBoxSigDigits.Text = MathRegression.NrOfSignificants.ToString();
             if (MathRegression.NrOfSignificants != Convert.ToInt32(textBoxSigDigits.Text))
             {
                 MathRegression.NrOfSignificants = Convert.ToInt32(textBoxSigDigits.Text);
