@@ -65,6 +65,20 @@ namespace Tests.Sequencer
         }
 
         [Fact]
+        public void ARepeatFromAnOlderFileWithoutItsTotalRunsItsCount()
+        {
+            // An older saved step has its counter but no NrOfRepeats parameter.
+            var repeat = new ExecCommandRepeatCount(3);
+            repeat.CommandParameters13.Remove(repeat.CommandParameters13["NrOfRepeats"]);
+            repeat.Commands.Add(new ExecCommandConsoleWrite("x"));
+            var sequence = new ExecCommandSequence("procedure");
+            sequence.Commands.Add(repeat);
+
+            Assert.Equal("xxx", Run(sequence));
+            Assert.Equal(CommandState.Done, sequence.CommandState);
+        }
+
+        [Fact]
         public void ALinkedParameterFollowsItsSourceUntilUnlinked()
         {
             var source = new ExecCommandConsoleWrite("A");

@@ -88,6 +88,8 @@ namespace LanvaVan.Utils.Sequencer
 
         protected override void OnStart(object[] args)
         {
+            // Reading the total first gives a step from an older saved file its parameter.
+            _ = this.NrOfRepeats;
             this.CommandParameters13[ParameterNames.ParamNrOfRepeats].ValueChanged += NrOfRepeats_ValueChanged;
             this.CommandParameters13[ParameterNames.ParamRepeatCount].ValueChanged += Repeat_ValueChanged;
             base.OnStart(args);
