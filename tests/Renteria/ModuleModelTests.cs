@@ -191,5 +191,53 @@ namespace Tests.Renteria
             // The one level runs 2 x 3 x 4 times.
             Assert.Equal(24, root.GetTotalNrOfLevels());
         }
+
+        /// <summary>An ATS path that keeps the serial words written to it and its reference count.</summary>
+        private sealed class RecordingAts : IRWAts
+        {
+            public readonly List<int> Words = new List<int>();
+            public int References = 1;
+            public void WriteSerialBits1(int lowData, int highData, int BitCount) { Words.Add(lowData); }
+            public int Release() { return --References; }
+            public int AddRef() { return ++References; }
+            public bool SelectModule() { throw new NotSupportedException(); }
+            public bool SelectLocalDevice() { throw new NotSupportedException(); }
+            public void Seek(ushort offset) { throw new NotSupportedException(); }
+            public byte ReadSerial() { throw new NotSupportedException(); }
+            public byte[] ReadSerialBlock(int count, ATS_MEMORY_ID memtype) { throw new NotSupportedException(); }
+            public void WriteSerial(uint Data) { throw new NotSupportedException(); }
+            public void WriteSerialBlock(byte[] data, ATS_MEMORY_ID memtype, bool unlockEEprom) { throw new NotSupportedException(); }
+            public byte ReadParallel() { throw new NotSupportedException(); }
+            public void WriteParallel(byte Data) { throw new NotSupportedException(); }
+            public void DeSelectModule() { throw new NotSupportedException(); }
+            public void DeSelectLocalDevice() { throw new NotSupportedException(); }
+            public bool IsAvailable { get { return true; } }
+            public bool IsSelected { get { return false; } }
+            public short ModuleIndex { get; set; }
+            public ATSModuleType ModuleType { get; set; }
+            public int ModuleTypeAsInt { get; set; }
+            public short LocalDeviceIndex { get; set; }
+            public int Handle { get { return 1; } }
+            public void EepromWriteEnable() { throw new NotSupportedException(); }
+            public void EepromWriteDisable() { throw new NotSupportedException(); }
+            public void WriteSerialBits(int Data, int BitCount) { throw new NotSupportedException(); }
+            public void WriteSerialBits2(int lowData, int highData, int BitCount) { throw new NotSupportedException(); }
+            public byte ReadSerialBits() { throw new NotSupportedException(); }
+            public void Select() { throw new NotSupportedException(); }
+            public void Deselect() { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void ADacSystatDigipotWithoutSelectionWritesThroughTheAtsItIsGiven()
+        {
+            var ats = new RecordingAts();
+            var digipot = new DigipotDacSystat2(ats, null, 1, DigipotDacSystat2.GainRegister);
+
+            digipot.Value = 0x80;
+
+            Assert.Equal(new[] { 0x210080 }, ats.Words);
+            digipot.Dispose();
+            Assert.Equal(1, ats.References);
+        }
     }
 }

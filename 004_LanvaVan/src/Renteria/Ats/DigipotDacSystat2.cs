@@ -106,9 +106,9 @@ namespace LanvaVan.Renteria.Ats
             private set 
             {
                 _atsSelectionData = value;
-                this.Ats = null;
                 if (value != null)
                 {
+                    this.Ats = null;
                     // The Ats setter adds a reference and the Release below drops the one from
                     // CreateAts, leaving this object with exactly one reference.
                     IRWAts ats = value.CreateAts();
