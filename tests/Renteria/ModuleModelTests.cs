@@ -239,5 +239,15 @@ namespace Tests.Renteria
             digipot.Dispose();
             Assert.Equal(1, ats.References);
         }
+
+        [Fact]
+        public void ABootItemWithoutAnAddressTakesTheDefaultOfTheProcessorTypeItIsGiven()
+        {
+            var item = new LanvaVan.Renteria.Boot.BootItem();
+
+            item.ProcessorType = ProcessorType.ISA_IF020;
+
+            Assert.Equal(0x280, item.BaseAddres);
+        }
     }
 }

@@ -25,15 +25,8 @@ namespace LanvaVan.Renteria.Boot
         {
             WindowsType = LanvaVan.Renteria.WindowsType.Unknown;
             ProcessorType = processorType;
-            // Processor177 starts at base address 0x280; every other processor type starts at 0.
-            if (processorType == ProcessorType.ISA_IF020)
-            {
-                BaseAddres = 0x280;
-            }
-            else
-            {
-                BaseAddres = 0;
-            }
+            // No base address is set here: until one is, BaseAddres follows the processor type
+            // (0x280 for ISA_IF020, 0 for every other type).
             Driver = UsbDriverType.ECOUSB;
         }
 
