@@ -249,5 +249,39 @@ namespace Tests.Renteria
 
             Assert.Equal(0x280, item.BaseAddres);
         }
+
+        /// <summary>A call layer whose every call times out until the given time.</summary>
+        private class TimingOutLayer : LanvaVan.Renteria.Apk.FunctionCallLayer
+        {
+            public int Calls;
+            public DateTime Until;
+
+            public override void CallEmbeddedFunction(short groupID, short functionID, ref object[] poArgs)
+            {
+                Calls++;
+                if (DateTime.Now < Until)
+                    throw new USBTimeoutException("Timeout retrieving data from device.");
+                poArgs[poArgs.Length - 1] = 0;
+            }
+        }
+
+        [Fact]
+        public void AnAbortRetriesAnInstrumentThatTimesOutWithoutSpinning()
+        {
+            // The interrupt was sent again at once after each timeout, tens of thousands of times
+            // in the 0.3 s the instrument was busy.
+            var layer = new TimingOutLayer();
+            var embedded = (EFunctionHandler)Activator.CreateInstance(typeof(EFunctionHandler),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { 0, layer }, null);
+            var wait = new LanvaVan.Renteria.FunctionHandlers.FHWait();
+            wait.ConnectWithEmbObject(embedded);
+            layer.Until = DateTime.Now.AddMilliseconds(300);
+
+            wait.Abort();
+
+            Assert.Equal(2, layer.Calls);
+            wait.ReleaseConnection();
+            embedded.Release();
+        }
     }
 }

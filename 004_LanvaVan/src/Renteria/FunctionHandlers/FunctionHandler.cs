@@ -505,7 +505,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
 
         public void Interrupt(CommandState state)
         {
-            // Retries the interrupt for as long as USB timeouts occur, with no delay and no limit.
+            // Retries the interrupt, a second apart, for as long as USB timeouts occur, with no limit.
             // Any other exception leaves the loop and propagates to the caller. When no embedded
             // object exists, nothing is sent.
             bool retry = true;
@@ -520,6 +520,7 @@ namespace LanvaVan.Renteria.FunctionHandlers
                 }
                 catch (USBTimeoutException)
                 {   
+                    System.Threading.Thread.Sleep(1000);
                     continue;  
                 }                                    
                 retry = false;
