@@ -283,5 +283,15 @@ namespace Tests.Renteria
             wait.ReleaseConnection();
             embedded.Release();
         }
+
+        [Fact]
+        public void DefaultScangenSettingsHoldTheirVerticesAsLimitWords()
+        {
+            // The vertices of 1 V and -1 V were stored as doubles, whose word view reads 0 (-5 V).
+            var settings = new HScangenSettings();
+
+            Assert.Equal(1.0, ScangenSettingsConv.CalcVoltageFromLimit(settings.UpperLimit), 3);
+            Assert.Equal(-1.0, ScangenSettingsConv.CalcVoltageFromLimit(settings.LowerLimit), 3);
+        }
     }
 }

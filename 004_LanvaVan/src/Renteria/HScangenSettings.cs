@@ -49,11 +49,11 @@ namespace LanvaVan.Renteria {
         /// </summary>
         public HScangenSettings() {
             // Calls Add();
-            Add(new HPropertyElement(2, new EmbValue(1.0)));
+            Add(new HPropertyElement(2, new EmbValue(ScangenSettingsConv.CalcLimitFromVoltage(1.0))));
             // Add order fixes each element's position in HostList: upperVertex 0, lowerVertex 1,
             // initialDirection 2, slopeUp 3, slopeDown 4, scanRange 5, nrVerticesLoad 6.
             // Reordering breaks every property here and in derived settings.
-            Add(new HPropertyElement(3, new EmbValue(-1.0)));
+            Add(new HPropertyElement(3, new EmbValue(ScangenSettingsConv.CalcLimitFromVoltage(-1.0))));
             Add(new HPropertyElement(19, new EmbValue(true)));
             Add(new HPropertyElement(4, new EmbValue((ushort)16384)));
             Add(new HPropertyElement(5, new EmbValue((ushort)16384)));
