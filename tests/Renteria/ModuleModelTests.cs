@@ -293,5 +293,27 @@ namespace Tests.Renteria
             Assert.Equal(1.0, ScangenSettingsConv.CalcVoltageFromLimit(settings.UpperLimit), 3);
             Assert.Equal(-1.0, ScangenSettingsConv.CalcVoltageFromLimit(settings.LowerLimit), 3);
         }
+
+        [Fact]
+        public void APulseMeasurementOfOlderDataTurnsItsStepWhenItsLinkedStartValuePassesTheStopValue()
+        {
+            // Older data held the start value as a plain parameter, which loading replaces; the
+            // direction dependancy was bound to the parameter taken out, so once the new one was
+            // linked to another value its changes no longer set the sign of the step.
+            var instrument = RenteriaFactory.CreateInstrument(RenteriaModules.LoadFromEmbeddedResource());
+            var dpv = new LanvaVan.Renteria.PulseMeasurement.DifferentialPulse(instrument.ElectrochemicalInterface);
+            var source = new LanvaVan.Renteria.PulseMeasurement.DifferentialPulse(instrument.ElectrochemicalInterface);
+            var parameters = dpv.CommandParameters13;
+            int index = parameters.IndexOf(parameters["Start value"]);
+            parameters.Remove(parameters["Start value"]);
+            parameters.Insert(index, new LanvaVan.Utils.Sequencer.CommandParameter("Start value", "StartValue", new LanvaVan.Utils.Sequencer.ParameterObject(0.0), "V") { Parent = dpv });
+            dpv.OnDeserialization(null);
+
+            parameters["Start value"].LinkTo(source.CommandParameters13["Stop value"]);
+            source.CommandParameters13["Stop value"].Value = 2.0;
+
+            // From 2 V down to the stop value, 0.05 V.
+            Assert.Equal(-0.005, parameters["Step"].ValueAsDouble, 9);
+        }
     }
 }

@@ -712,6 +712,20 @@ namespace LanvaVan.Renteria.PulseMeasurement
             }
             SubscribeToPulsesCollection(pulses);
 
+            // Older data stored Start value as a plain parameter. It is replaced at the same index
+            // by an H-parameter linked to the old one, so its position and value are kept;
+            // this comes before the dependancies below, so they bind the new parameter.
+            if (!(CommandParameters13["Start value"] is CommandHParameter))
+            {
+                var oldParameter = CommandParameters13["Start value"];
+                var index = CommandParameters13.IndexOf(oldParameter);
+                CommandParameters13.Remove(oldParameter);
+                // This will insert a complete new commandparameter based on the meta data in the constructor
+                CommandParameters13.Insert(index, new CommandHParameter("Start value", "StartValue", new HDoubleParameter(0.0), "V"));
+                CommandParameters13["Start value"].Parent = this;
+                CommandParameters13["Start value"].LinkTo(oldParameter);
+            }
+
             //
             // Setup for backwardscompatibility
             //
@@ -755,18 +769,6 @@ namespace LanvaVan.Renteria.PulseMeasurement
             //
             RemoveHiddenMathParserIndexers("Index");
 
-            // Older data stored Start value as a plain parameter. It is replaced at the same index
-            // by an H-parameter linked to the old one, so its position and value are kept.
-            if (!(CommandParameters13["Start value"] is CommandHParameter))
-            {
-                var oldParameter = CommandParameters13["Start value"];
-                var index = CommandParameters13.IndexOf(oldParameter);
-                CommandParameters13.Remove(oldParameter);
-                // This will insert a complete new commandparameter based on the meta data in the constructor
-                CommandParameters13.Insert(index, new CommandHParameter("Start value", "StartValue", new HDoubleParameter(0.0), "V"));
-                CommandParameters13["Start value"].Parent = this;
-                CommandParameters13["Start value"].LinkTo(oldParameter);
-            }
             // Both setpoint parameters are converted to setpoint form, which the
             // StartValueReference and StopValueReference casts need.
             HSetpointParameter.ReplaceDoubleParameter(CommandParameters13["Start value"]);
