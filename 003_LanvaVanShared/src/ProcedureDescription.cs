@@ -758,7 +758,7 @@ namespace LanvaVan.Shared
         /// <param name="fileName">Name of the file.</param>
         /// <param name="activate">if set to <c>true</c> [activate].</param>
         /// <param name="convertMethod"></param>
-        /// <param name="binder"></param>
+        /// <param name="binder">Binds the file's types; without it only the types procedure and data files hold are read.</param>
         /// <returns>Returns a ProcedureDescription</returns>
 		public static ProcedureDescription Load(string fileName, bool activate, ConvertMethodDelegate convertMethod, 
                                                 SerializationBinder binder=null)
@@ -780,7 +780,7 @@ namespace LanvaVan.Shared
                         {
                             AssemblyFormat = FormatterAssemblyStyle.Simple,
                             Context = new StreamingContext(StreamingContextStates.File),
-                            Binder = binder
+                            Binder = binder ?? FileTypesBinder
                         };
 
                         if (!activate)
@@ -916,6 +916,25 @@ namespace LanvaVan.Shared
         }
 
         public static object lockObject = new object();
+
+        /// <summary>
+        /// The types procedure and data files hold: the program's own and these of the framework.
+        /// </summary>
+        private static readonly SerializationBinder FileTypesBinder = new AllowedTypesSerializationBinder(
+            new[] { "LanvaVan", "LanvaVan.Shared" },
+            new[]
+            {
+                "mscorlib:System.Object", "mscorlib:System.String", "mscorlib:System.Boolean", "mscorlib:System.Int32",
+                "mscorlib:System.Double", "mscorlib:System.DateTime", "mscorlib:System.Version",
+                "mscorlib:System.UnitySerializationHolder", "mscorlib:System.Reflection.BindingFlags",
+                "mscorlib:System.Collections.ArrayList", "mscorlib:System.Collections.Hashtable",
+                "mscorlib:System.Collections.Generic.List`1", "mscorlib:System.Collections.Generic.Dictionary`2",
+                "mscorlib:System.Collections.Generic.KeyValuePair`2", "mscorlib:System.Collections.Generic.GenericEqualityComparer`1",
+                "mscorlib:System.Collections.Generic.ObjectEqualityComparer`1", "mscorlib:System.Collections.Generic.EnumEqualityComparer`1",
+                "System:System.IO.Ports.Handshake", "System:System.IO.Ports.Parity", "System:System.IO.Ports.StopBits",
+                "System.Drawing:System.Drawing.Color", "System.Drawing:System.Drawing.FontStyle",
+                "System.Drawing:System.Drawing.Drawing2D.DashStyle"
+            });
 
         private string _name;
         private string _text;

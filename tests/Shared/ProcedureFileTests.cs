@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Runtime.Serialization;
+using System.Text;
 using LanvaVan.Renteria.FunctionHandlers;
 using LanvaVan.Shared;
 using LanvaVan.Shared.Database;
@@ -34,6 +36,26 @@ namespace Tests.Shared
                 var loadedCv = loaded.ExecCommand.Commands.OfType<FHCyclicVoltammetry2>().Single();
                 Assert.Equal(0.75, loadedCv.CommandParameters13["Upper vertex"].ValueAsDouble);
                 Assert.Equal(cv.CommandParameters13["Scanrate"].ValueAsDouble, loadedCv.CommandParameters13["Scanrate"].ValueAsDouble);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
+        public void AProcedureFileHoldingATypeNoProcedureHoldsIsNotRead()
+        {
+            var sequence = new ExecCommandSequence("procedure");
+            var write = new ExecCommandConsoleWrite();
+            write.CommandParameters13["Message"].Value = new StringBuilder("0.75");
+            sequence.Commands.Add(write);
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nox");
+            try
+            {
+                ProcedureDescription.UnsafeLoader.Save(new ProcedureDescription(sequence), fileName);
+
+                Assert.Throws<SerializationException>(() => ProcedureDescription.Load(fileName, true, o => throw new ApplicationException("No converter available")));
             }
             finally
             {
