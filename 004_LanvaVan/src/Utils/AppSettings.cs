@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Runtime.Serialization.Formatters.Binary;
+using LanvaVan.Utils.ComponentModel;
 
 namespace LanvaVan.Utils
 {
@@ -42,6 +43,9 @@ namespace LanvaVan.Utils
             {
                 try
                 {
+                    // A settings file holds only the sorted list (and its comparer) of string and number values.
+                    Formatter.Binder = new AllowedTypesSerializationBinder(new string[0],
+                        new[] { "mscorlib:System.Collections.SortedList", "mscorlib:System.Collections.Comparer", "mscorlib:System.Globalization.CompareInfo" });
                     m_ObjectList = (SortedList)Formatter.Deserialize(fs);
                 }
                 catch (SerializationException e)
