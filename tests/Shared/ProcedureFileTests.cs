@@ -85,13 +85,16 @@ namespace Tests.Shared
         }
 
         [Fact]
-        public void TheStoreDoesNotWaitForAFileThatIsGoneBeforeItIsRead()
+        public void TheStoreDoesNotWaitForAFileOrFolderThatIsGoneBeforeItIsRead()
         {
             // As a file the store's watcher saw created and that was deleted before it was read.
             string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nox");
             var wait = typeof(LocationManager<ProcedureDescription>).GetMethod("WaitForFile", BindingFlags.NonPublic | BindingFlags.Instance);
 
             Assert.True(Task.Run(() => wait.Invoke(ProcedureDatabase.Instance, new object[] { fileName })).Wait(5000));
+            // The same for a folder.
+            var waitForDirectory = typeof(LocationManager<ProcedureDescription>).GetMethod("WaitForDirectory", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(Task.Run(() => waitForDirectory.Invoke(ProcedureDatabase.Instance, new object[] { fileName })).Wait(5000));
         }
     }
 }

@@ -201,7 +201,8 @@ namespace LanvaVan.Shared.Database
                 {
                     WaitForDirectory(e.FullPath);
                     DirectoryInfo directory = new DirectoryInfo(e.FullPath);
-                    foreach (var file in directory.GetFiles(_filter, SearchOption.AllDirectories))
+                    // A directory gone again before it could be read holds nothing to add.
+                    foreach (var file in directory.Exists ? directory.GetFiles(_filter, SearchOption.AllDirectories) : new FileInfo[0])
                     {
                         if (!Collection.ContainsKey(file.FullName))
                         {
@@ -433,14 +434,14 @@ namespace LanvaVan.Shared.Database
         }
 
         /// <summary>
-        /// Waits for a directory to become accessible.
+        /// Waits for a directory to become accessible, or to be gone.
         /// </summary>
         /// <param name="directory">The name of the directory to wait for.</param>
         protected void WaitForDirectory(string directory)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(directory);
             bool directoryNotReady = true;
-            while (directoryNotReady)
+            while (directoryNotReady && Directory.Exists(directory))
             {
                 try
                 {
