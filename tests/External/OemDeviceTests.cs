@@ -190,5 +190,30 @@ namespace Tests.External
             Assert.Equal("RET_STAT_nvAction", Reply(takeIn));
             Assert.Equal("10000", Reply(piston));
         }
+
+        /// <summary>A device that has gone from the interface (unplugged): no device answers at its index.</summary>
+        private static T Unplugged<T>(string name) where T : ExternalVelvivelOEM, new()
+        {
+            var device = new T { Name = name, Device = 99 };
+            ExternalDeviceRepository.Devices.Add(name, device);
+            return device;
+        }
+
+        [Fact]
+        public void AStirrerSpeedTheDeviceDoesNotTakeIsNotReadBackAsItsSpeed()
+        {
+            Unplugged<ExternalVelvivelStirrer>("ST-unplugged");
+            try
+            {
+                var on = Special("ST-unplugged", "STIRRER", "{0}", "{0}", 8);
+                var speed = Special("ST-unplugged", "STIRRER_GET", "", "{0}");
+
+                Run(on, speed);
+
+                Assert.Equal("RET_STAT_nvDevice", Reply(on));
+                Assert.Equal("0", Reply(speed));
+            }
+            finally { ExternalDeviceRepository.Devices.Remove("ST-unplugged"); }
+        }
     }
 }

@@ -91,7 +91,7 @@ namespace LanvaVan.Communication.External
 
         /// <summary>
         /// Cached value only; it is never read back from the device, so Stirrer_get returns the
-        /// last speed set here.
+        /// last speed set here that the device took.
         /// </summary>
         private int _speed = 0;
         public int Speed
@@ -104,11 +104,14 @@ namespace LanvaVan.Communication.External
                 int clamped = Math.Max(Math.Min(value, 15), -15);
                 if (old != clamped)
                 {
-                    _speed = clamped;
-                    // The return code is kept in LastReturnState, but _speed and the change event
-                    // move on even if the device refused the speed.
+                    // The return code is kept in LastReturnState; _speed and the change event
+                    // move on only when the device took the speed.
                     LastReturnState = Stirrer(Device, clamped);
-                    OnSpeedValueChanged(old, clamped);
+                    if (LastReturnState == eReturnstate.RET_STAT_OK)
+                    {
+                        _speed = clamped;
+                        OnSpeedValueChanged(old, clamped);
+                    }
                 }
             }
         }
