@@ -215,5 +215,25 @@ namespace Tests.External
             }
             finally { ExternalDeviceRepository.Devices.Remove("ST-unplugged"); }
         }
+
+        /// <summary>The box's inputs cannot be read, so a wait for all inputs low runs to its time limit.</summary>
+        [Fact]
+        public void AWaitForRemoteInputsDoesNotTakeAFailedReadForInputsLow()
+        {
+            Unplugged<ExternalVelvivelDigitalIO>("IO-unplugged");
+            try
+            {
+                var wait = new WaitForRemoteInputs { DeviceName = "IO-unplugged", Mask = "00000000", TimeOut = true, TimeLimit = 1 };
+                var patterns = new System.Collections.Generic.List<string>();
+                wait.BitPatternChanged += (s, e) => patterns.Add(e.Value);
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+
+                Run(wait);
+
+                Assert.Empty(patterns);
+                Assert.True(watch.Elapsed.TotalSeconds >= 0.9, watch.Elapsed.ToString());
+            }
+            finally { ExternalDeviceRepository.Devices.Remove("IO-unplugged"); }
+        }
     }
 }

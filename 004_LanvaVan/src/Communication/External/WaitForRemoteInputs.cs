@@ -70,21 +70,14 @@ namespace LanvaVan.Communication.External
 				if (string.IsNullOrEmpty(device.ValidateSpecial("GET", string.Empty)) == true)
 				{
 					string response = device.Special("GET", string.Empty);
-					try
-					{
-						// Parses the reply as a base-2 string, so "00000101" gives 5. More than
-						// eight digits, or any character other than 0 or 1, throws and is
-						// swallowed here.
-						return Convert.ToByte(response, 2);
-					}
-					catch
-					{
-					}
+					// Parses the reply as a base-2 string, so "00000101" gives 5. More than
+					// eight digits, or any character other than 0 or 1, throws, so a failed
+					// read gives no value and the wait goes on.
+					return Convert.ToByte(response, 2);
 				}
 			}
 
-			// A missing device, a refused GET or an unparsable reply all read as 0, so a trigger
-			// of 0 is met by any of these.
+			// A missing device or a refused GET reads as 0, so a trigger of 0 is met by either.
 			return 0;
 		}
 
