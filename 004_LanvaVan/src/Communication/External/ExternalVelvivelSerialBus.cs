@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 using System.Management;
 using Microsoft.Win32;
@@ -42,9 +43,10 @@ namespace LanvaVan.Communication.External
 
         public override int Send(string command)
         {
-            // Write errors are dropped; the returned count is the full command length whether or
-            // not it was sent.
-            USB770.Write(Device, command);
+            // A write error throws; the returned count is the full command length once it was sent.
+            USB770.USB770_ERR rt = USB770.Write(Device, command);
+            if (rt != USB770.USB770_ERR.USB770_OK)
+                throw new Exception(String.Format("Sending to {0} returned {1}", Name, rt));
             return command.Length;
         }
 
@@ -52,7 +54,9 @@ namespace LanvaVan.Communication.External
         {
             // Starts empty because Read appends to the string it is given.
             string received = string.Empty;
-            USB770.Read(Device, ref received);
+            USB770.USB770_ERR rt = USB770.Read(Device, ref received);
+            if (rt != USB770.USB770_ERR.USB770_OK)
+                throw new Exception(String.Format("Receiving from {0} returned {1}", Name, rt));
             return received;
         }
 
