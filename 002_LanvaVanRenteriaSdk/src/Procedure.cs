@@ -57,12 +57,12 @@ namespace LanvaVan.Renteria.Sdk
         }
 
         /// <summary>
-        /// Starts the measurement without waiting for it; exceptions raised by the engine are not
-        /// seen by the caller here, so poll IsMeasuring to know when it ends.
+        /// Runs the measurement and returns when it has ended; exceptions raised by the engine
+        /// are thrown to the caller here, as MeasureAsync throws them.
         /// </summary>
         public void Measure()
         {
-            this.MeasureAsync();
+            this.MeasureAsync().GetAwaiter().GetResult();
         }
 
         public async Task MeasureAsync()
@@ -96,7 +96,9 @@ namespace LanvaVan.Renteria.Sdk
             this.MeasurementEngine.ExceptionOccured += this.MeasurementEngine_ExceptionOccured;
             // Errors from an earlier run are cleared so that only this run's errors are reported.
             this.exceptions.Clear();
-            await this.MeasurementEngine.Start(true);
+            // ConfigureAwait(false) keeps the continuation off the caller's context, so the
+            // blocking Measure does not deadlock on a UI thread.
+            await this.MeasurementEngine.Start(true).ConfigureAwait(false);
 
             // All errors collected during the run are thrown together, after the engine has
             // completed.

@@ -182,7 +182,7 @@ namespace LanvaVan.Renteria.Sdk.MultiRenteria
         public static IProcedure Measure(this IInstrument instrument, IProcedure procedure)
         {
             // Blocks the calling thread, polling every second until the engine leaves Start and
-            // Run; engine exceptions are not propagated.
+            // Run; engine exceptions are thrown by Measure.
             procedure.Measure();
 
             while (procedure.IsMeasuring)
