@@ -248,8 +248,8 @@ namespace LanvaVan.Renteria
             // _minLimitDifference of 65520, the setter throws and initialization stops.
             UpperLimit = 65520;
             LowerLimit = 0;
-            // Setting a rate also selects the scan range, so the down rate sets the final range.
-            // Here 9997.6 V/s selects the 10 kV/s range.
+            // Setting a rate also selects the scan range, for the faster of both rates. Here
+            // 9997.6 V/s selects the 10 kV/s range.
             UpScanRate = 9997.6;
             DownScanRate = 9997.6;
             // This is reached only if none of the setters above threw.
@@ -654,16 +654,18 @@ namespace LanvaVan.Renteria
             {
                 return CalcScanRateFromSlope(UpSlope, ScanRangeToValue());
             }
-            // The range is chosen from this rate, so the range the other slope was scaled against
-            // can change. The down rate read back then differs.
+            // Both slopes are scaled against the one range, so the range is chosen from the faster
+            // of both rates and the down slope is scaled again against it.
             set
             {
                 // Set the optimal range first
-                double scanRange = SetScanRange(value);
+                double downScanRate = DownScanRate;
+                double scanRange = SetScanRange(Math.Max(value, downScanRate));
 
                 // The slope is computed against the newly chosen range. For example, 50 V/s in the
                 // 100 V/s range gives slope 32768.
                 UpSlope = CalcSlopeFromScanRate(value, scanRange);
+                DownSlope = CalcSlopeFromScanRate(downScanRate, scanRange);
                 }
         }
 
@@ -683,9 +685,11 @@ namespace LanvaVan.Renteria
             set
             {
                 // Set the optimal range first
-                double scanRange = SetScanRange(value);
-                // The same range switch as in UpScanRate applies, and it affects the up rate.
+                double upScanRate = UpScanRate;
+                double scanRange = SetScanRange(Math.Max(value, upScanRate));
+                // The same range choice as in UpScanRate applies, so the up slope is scaled again.
                 DownSlope = CalcSlopeFromScanRate(value, scanRange);
+                UpSlope = CalcSlopeFromScanRate(upScanRate, scanRange);
             }
         }
 
