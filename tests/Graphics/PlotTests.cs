@@ -335,5 +335,20 @@ namespace Tests.Graphics
             Assert.Equal(new double[] { 4 }, series.Values);
             Assert.Equal(-1, series.Values.IndexOf(9));
         }
+
+        [Fact]
+        public void AnArrayQueueWithoutCapacityTakesEveryValueAndOneWithACapacityKeepsTheLast()
+        {
+            var unlimited = new LanvaVan.Utils.Collections.QueueList3();
+            foreach (double v in new double[] { 1, 2, 3, 4, 5 })
+                unlimited.Add(v);
+            Assert.Equal(new double[] { 1, 2, 3, 4, 5 }, unlimited.GetArrayAsDoubles());
+            Assert.Equal(5.0, unlimited[4]);
+
+            var fixedSize = new LanvaVan.Utils.Collections.QueueList3(3);
+            foreach (double v in new double[] { 1, 2, 3, 4 })
+                fixedSize.Add(v);
+            Assert.Equal(new object[] { 2.0, 3.0, 4.0 }, new[] { fixedSize[0], fixedSize[1], fixedSize[2] });
+        }
     }
 }

@@ -610,7 +610,8 @@ namespace LanvaVan.Utils.Collections
 	}
 	
 	/// <summary>
-	/// Array based queue list of fixed size. Remove and Dequeue are not supported.
+	/// Array based queue list of fixed size, or of unlimited size without a capacity. Remove and
+	/// Dequeue are not supported.
 	/// </summary>
 	public class QueueList3 : IList
 	{
@@ -635,7 +636,7 @@ namespace LanvaVan.Utils.Collections
 		
 		public int Add(object value)
 		{
-			if(count < MaximumCapacity)
+			if(MaximumCapacity == 0 || count < MaximumCapacity)
 			{
 				count++;
 				endPosition++;
@@ -644,6 +645,13 @@ namespace LanvaVan.Utils.Collections
 				if(endPosition > array.Length)
 				{
 					endPosition = 0;
+				}
+				// Without a capacity the array grows, so the queue takes unlimited values.
+				if(MaximumCapacity == 0 && endPosition == array.Length)
+				{
+					Array grown = new object[Math.Max(4, 2 * array.Length)];
+					array.CopyTo(grown, 0);
+					array = grown;
 				}
 				array.SetValue(value, endPosition);
 			}
@@ -817,7 +825,7 @@ namespace LanvaVan.Utils.Collections
 		#region Private fields
 		private int startPosition;
 		private int endPosition = -1;
-		private Array array;
+		private Array array = new object[0];
 		private int count;
 
 		#endregion
