@@ -250,6 +250,31 @@ namespace Tests.Renteria
             Assert.Equal(0x280, item.BaseAddres);
         }
 
+        /// <summary>Selects a second path, then the dialog's default again (no longer at the top), then a saved path not yet in the list; gives the selection.</summary>
+        private static string SelectSavedAfterTheDefault(Func<string> get, Action<string> set)
+        {
+            string defaultFile = get();
+            set("older");
+            set(defaultFile);
+            set("saved");
+            return get();
+        }
+
+        [Fact]
+        public void TheBootDialogSelectsASavedFirmwareFileNotYetInItsList()
+        {
+            using (var dialog = new LanvaVan.Renteria.Boot.BootItemDialog())
+            {
+                Assert.All(new[]
+                {
+                    SelectSavedAfterTheDefault(() => dialog.SelectedFileName030, v => dialog.SelectedFileName030 = v),
+                    SelectSavedAfterTheDefault(() => dialog.SelectedFileName040, v => dialog.SelectedFileName040 = v),
+                    SelectSavedAfterTheDefault(() => dialog.SelectedFileName041, v => dialog.SelectedFileName041 = v),
+                    SelectSavedAfterTheDefault(() => dialog.SelectedFileName050, v => dialog.SelectedFileName050 = v),
+                }, selected => Assert.Equal("saved", selected));
+            }
+        }
+
         /// <summary>A call layer whose every call times out until the given time.</summary>
         private class TimingOutLayer : LanvaVan.Renteria.Apk.FunctionCallLayer
         {

@@ -509,8 +509,8 @@ namespace LanvaVan.Renteria.Boot
 		
 		/// <summary>
 		/// The getter returns null when nothing is selected. In the setter, a known path is
-		/// selected; an unknown one is added to the top of the list, which may push out the oldest
-		/// entry. Null is ignored.
+		/// selected; an unknown one is added to the top of the list and selected, which may push
+		/// out the oldest entry. Null is ignored.
 		/// </summary>
 		public string SelectedFileName030
 		{
@@ -525,7 +525,10 @@ namespace LanvaVan.Renteria.Boot
 					if (cmbType030.Items.Contains( value ))
 						cmbType030.SelectedItem = value; 
 					else
+					{
 						AddToList030( value );       
+						cmbType030.SelectedIndex = 0;
+					}
 				}
 			}
 		}
@@ -543,7 +546,10 @@ namespace LanvaVan.Renteria.Boot
 					if (cmbType040.Items.Contains( value ))
 						cmbType040.SelectedItem = value; 
 					else
+					{
 						AddToList040( value );       
+						cmbType040.SelectedIndex = 0;
+					}
 				}
 			}
 		}
@@ -571,7 +577,10 @@ namespace LanvaVan.Renteria.Boot
 				if (cmbType041.Items.Contains(value))
 					cmbType041.SelectedItem = value;
 				else
+				{
 					AddToList041(value);
+					cmbType041.SelectedIndex = 0;
+				}
 			}
 		}
 
@@ -588,7 +597,10 @@ namespace LanvaVan.Renteria.Boot
 					if (cmbType050.Items.Contains( value ))
 						cmbType050.SelectedItem = value; 
 					else
+					{
 						AddToList050( value );       
+						cmbType050.SelectedIndex = 0;
+					}
 				}
 			}
 		}
