@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Runtime.Serialization;
 using System.Text;
@@ -95,6 +97,53 @@ namespace Tests.Shared
             // The same for a folder.
             var waitForDirectory = typeof(LocationManager<ProcedureDescription>).GetMethod("WaitForDirectory", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True(Task.Run(() => waitForDirectory.Invoke(ProcedureDatabase.Instance, new object[] { fileName })).Wait(5000));
+        }
+
+        /// <summary>A store that keeps the name of each file, as the procedure store keeps its procedures.</summary>
+        private sealed class NameStore : LocationManager<string[]>
+        {
+            public NameStore(string location) : base(location, "*.nox") => Start();
+            public FileSystemWatcher Watcher => FileSystemWatcher;
+            protected override string[] Load(string fullPath) => new[] { fullPath };
+            protected override string[] Reload(string[] value, string fullPath) => value;
+            protected override void Rename(string[] value, string newPath) => value[0] = newPath;
+        }
+
+        private static void InStore(string[] files, Action<NameStore, string> test)
+        {
+            string location = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(location);
+            foreach (var file in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(location, file)));
+                File.WriteAllText(Path.Combine(location, file), "");
+            }
+            var store = new NameStore(location);
+            try
+            {
+                test(store, location);
+            }
+            finally
+            {
+                store.Watcher.EnableRaisingEvents = false;
+                Directory.Delete(location, true);
+            }
+        }
+
+        private static void Raise(NameStore store, string on, EventArgs e) =>
+            typeof(FileSystemWatcher).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(store.Watcher, new object[] { e });
+
+        [Fact]
+        public void TheStoreWatchesOnAfterItsWatcherFailed()
+        {
+            InStore(new string[0], (store, location) =>
+            {
+                // As on a buffer overflow of the watcher.
+                Raise(store, "OnError", new ErrorEventArgs(new InternalBufferOverflowException()));
+                File.WriteAllText(Path.Combine(location, "a.nox"), "");
+
+                Assert.True(SpinWait.SpinUntil(() => store.CollectionContainsKey(Path.Combine(location, "a.nox")), 5000));
+            });
         }
     }
 }

@@ -103,6 +103,7 @@ namespace LanvaVan.Shared.Database
                     //--- don't fire EventInitializedLocationWatcher already locked by FileSystemWatcher_Error
                     SetLocation(location, false);
                     Initialize();
+                    Start();
                     InitializeCollection();
                 }
                 catch (IOException)
