@@ -128,8 +128,9 @@ namespace LanvaVan.Shared.Database
                     {
                         Rename(Collection[e.OldFullPath], e.FullPath);
                         Collection[e.FullPath] = Collection[e.OldFullPath];
+                        Collection.Remove(e.OldFullPath);
+                        return;
                     }
-                    Collection.Remove(e.OldFullPath);
                 }
                 else if (Directory.Exists(e.FullPath))
                 {
@@ -144,6 +145,9 @@ namespace LanvaVan.Shared.Database
                     OnDirectoryChanged(e.OldFullPath, e.FullPath);
                 }
             }
+            // A file renamed out of the filter leaves the store as a deleted one does, and one renamed into it comes in as a created one does.
+            FileSystemWatcher_Deleted(sender, new FileSystemEventArgs(WatcherChangeTypes.Deleted, Path.GetDirectoryName(e.OldFullPath), Path.GetFileName(e.OldFullPath)));
+            FileSystemWatcher_Changed(sender, e);
         }
 
         private void FileSystemWatcher_Deleted(object sender, FileSystemEventArgs e)
