@@ -134,6 +134,42 @@ namespace Tests.Shared
             typeof(FileSystemWatcher).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(store.Watcher, new object[] { e });
 
         [Fact]
+        public void TheStoreFollowsFilesAndFoldersRenamedUnderIt()
+        {
+            InStore(new[] { Path.Combine("Foo", "a.nox"), Path.Combine("Foo2", "b.nox"), Path.Combine("Foo22", "c.nox"), "d.nox" }, (store, location) =>
+            {
+                var added = new List<string>();
+                var deleted = new List<string>();
+                store.NewEventHandler += (s, e) => added.Add(e.Value[0]);
+                store.DeleteEventHandler += (s, e) => deleted.Add(e.Value[0]);
+
+                // A folder renamed takes its files along, not those of a folder whose name starts the same.
+                Directory.Move(Path.Combine(location, "Foo"), Path.Combine(location, "Bar"));
+                Assert.True(SpinWait.SpinUntil(() => store.CollectionContainsKey(Path.Combine(location, "Bar", "a.nox")), 5000));
+                Assert.True(store.CollectionContainsKey(Path.Combine(location, "Foo2", "b.nox")));
+
+                // Mono reports a file renamed as created and deleted; the watcher reports it renamed on Windows.
+                store.Watcher.EnableRaisingEvents = false;
+                File.Move(Path.Combine(location, "d.nox"), Path.Combine(location, "d.bak"));
+                Raise(store, "OnRenamed", new RenamedEventArgs(WatcherChangeTypes.Renamed, location, "d.bak", "d.nox"));
+                // Saved under a temporary name and renamed.
+                File.WriteAllText(Path.Combine(location, "e.tmp"), "");
+                File.Move(Path.Combine(location, "e.tmp"), Path.Combine(location, "e.nox"));
+                Raise(store, "OnRenamed", new RenamedEventArgs(WatcherChangeTypes.Renamed, location, "e.nox", "e.tmp"));
+                // A folder deleted after one whose name it starts was renamed, reported in turn.
+                Directory.Move(Path.Combine(location, "Foo22"), Path.Combine(location, "Baz"));
+                Directory.Delete(Path.Combine(location, "Foo2"), true);
+                Raise(store, "OnDeleted", new FileSystemEventArgs(WatcherChangeTypes.Deleted, location, "Foo2"));
+                Raise(store, "OnRenamed", new RenamedEventArgs(WatcherChangeTypes.Renamed, location, "Baz", "Foo22"));
+
+                Assert.Equal(new[] { Path.Combine(location, "d.nox"), Path.Combine(location, "Foo2", "b.nox") }, deleted);
+                Assert.Equal(new[] { Path.Combine(location, "e.nox") }, added);
+                Assert.Equal(new[] { Path.Combine(location, "Bar", "a.nox"), Path.Combine(location, "Baz", "c.nox"), Path.Combine(location, "e.nox") },
+                             store.GetCollection().Select(pair => pair.Key).OrderBy(key => key));
+            });
+        }
+
+        [Fact]
         public void TheStoreWatchesOnAfterItsWatcherFailed()
         {
             InStore(new string[0], (store, location) =>

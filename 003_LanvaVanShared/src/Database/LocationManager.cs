@@ -134,7 +134,7 @@ namespace LanvaVan.Shared.Database
                 }
                 else if (Directory.Exists(e.FullPath))
                 {
-                    Collection.Keys.Where(file => file.StartsWith(e.OldFullPath)).ToList().ForEach(file =>
+                    Collection.Keys.Where(file => file.StartsWith(e.OldFullPath + Path.DirectorySeparatorChar)).ToList().ForEach(file =>
                         {
                             T value = Collection[file];
                             Collection.Remove(file);
@@ -158,7 +158,7 @@ namespace LanvaVan.Shared.Database
                 // A file saved again is deleted and moved back in at once; Mono raises the watcher's
                 // events on thread-pool threads, so the move may come before the delete: a file that
                 // is there again stays.
-                Collection.Keys.Where(key => key.StartsWith(e.FullPath) && !File.Exists(key)).ToList().ForEach(key =>
+                Collection.Keys.Where(key => (key == e.FullPath || key.StartsWith(e.FullPath + Path.DirectorySeparatorChar)) && !File.Exists(key)).ToList().ForEach(key =>
                     {
                         var value = Collection[key];
                         Collection.Remove(key);
