@@ -154,11 +154,17 @@ namespace LanvaVan.Shared.RealtimeParameterUpdates
                     if (willHold && rootSequence != null)
                         rootSequence.Hold();
 
-                    foreach (var item in toUpdate)
-                        _command.CommandParameters13[item.Name].Value = item.Value;
-
-                    if (willHold && rootSequence != null)
-                        rootSequence.Continue();
+                    try
+                    {
+                        foreach (var item in toUpdate)
+                            _command.CommandParameters13[item.Name].Value = item.Value;
+                    }
+                    finally
+                    {
+                        // A value that fails to assign still releases the hold.
+                        if (willHold && rootSequence != null)
+                            rootSequence.Continue();
+                    }
 
                     return null;
                 }).ContinueWith(t =>
