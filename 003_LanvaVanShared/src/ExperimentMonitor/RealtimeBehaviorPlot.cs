@@ -577,7 +577,7 @@ namespace LanvaVan.Shared.ExperimentMonitor
                     // added back before new data arrives.
                     if (!PeldaDor.Datasets.Contains(_plotDataSet))
                     {
-                        lock (PeldaDor)
+                        lock (PeldaDor.Datasets)
                         {
                             _plotDataSet.Clear();
                             PeldaDor.Datasets.Add(_plotDataSet);
