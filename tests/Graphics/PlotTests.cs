@@ -234,6 +234,41 @@ namespace Tests.Graphics
             }
         }
 
+        /// <summary>
+        /// The data line starts at the point the press is on, also for a data set drawn against the
+        /// second Y axis.
+        /// </summary>
+        [Fact]
+        public void TheDataLineStartsAtAPointOfADatasetOnTheSecondYAxis()
+        {
+            using (var form = new Form { ClientSize = new Size(640, 480) })
+            using (var plot = new NPlot2DPlot { Size = new Size(640, 480), BackColor = Color.White })
+            {
+                form.Controls.Add(plot);
+                form.Show();
+                plot.Axes[0].Enabled = true;
+                plot.Axes[1].Enabled = true;
+                plot.Axes[2].Enabled = true;
+                AddLine(plot, "square", Color.Red, Xs.Select(x => x * x));
+                AddLine(plot, "small", Color.Blue, Xs.Select(x => 0.001 * x)).UseDefaultYAxis = false;
+                plot.Refresh(true);
+                Render(plot).Dispose();
+                PlotSurface2D ps = plot.InnerPlotSurface2D;
+                Func<double, double, Point> onY2 = (x, y) => new Point((int)ps.PhysicalXAxisCache.WorldToPhysical(x, true).X, (int)ps.PhysicalYAxis2Cache.WorldToPhysical(y, true).Y);
+                SelectPointsEventArgs line = null;
+                plot.LinePointsEvent += (s, e) => line = e;
+
+                var dataLine = new LanvaVan.Graphics.ThirdParty.Interactions.DataLineSelection();
+                Point from = onY2(3, 0.003), to = onY2(8, 0.008);
+                dataLine.DoMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0), plot);
+                dataLine.DoMouseUp(new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0), plot);
+
+                Assert.NotNull(line);
+                Assert.Equal(3, line.ListRightYAxis[0].X, 1);
+                Assert.Equal(0.003, line.ListRightYAxis[0].Y, 4);
+            }
+        }
+
         /// <summary>Hiding the title (the chart menu's Show title) and showing it again brings back the title the user gave.</summary>
         [Fact]
         public void AHiddenTitleComesBackAsItWas()

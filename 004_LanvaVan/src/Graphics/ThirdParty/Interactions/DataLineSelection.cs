@@ -102,10 +102,10 @@ namespace LanvaVan.Graphics.ThirdParty.Interactions
                                 var physicalYValues =
                                     ps.PhysicalXAxisCache
                                         .WorldToPhysical(yValues[pointIndex], true);
-                                // Distances always use the primary Y axis, even for datasets
-                                // plotted against the secondary axis.
+                                // The Y position comes from the axis the dataset is drawn
+                                // against.
                                 var physicalZValues =
-                                    ps.PhysicalYAxisCache
+                                    (_plot.Datasets[plot2DIndex].UseDefaultYAxis ? ps.PhysicalYAxisCache : ps.PhysicalYAxis2Cache)
                                         .WorldToPhysical(zValues[pointIndex], true);
 
                                 // Truncating to int can shift the point by up to one pixel.
