@@ -250,6 +250,15 @@ namespace Tests.Maths
         }
 
         [Fact]
+        public void OnlyCommasBetweenFunctionArgumentsBecomeSemicolons()
+        {
+            // As an older stored MathParser function is read back.
+            Assert.Equal("2,5*x", LanvaVan.Maths.Parser.ExpressionParser.ConvertFunctionArgumentSeparators("2,5*x"));
+            Assert.Equal("nlog(x;2)+1,5", LanvaVan.Maths.Parser.ExpressionParser.ConvertFunctionArgumentSeparators("nlog(x,2)+1,5"));
+            Assert.Equal("nlog(nlog(x;2);3)", LanvaVan.Maths.Parser.ExpressionParser.ConvertFunctionArgumentSeparators("nlog(nlog(x,2),3)"));
+        }
+
+        [Fact]
         public void AnAsciiSignalWrittenIsReadBackAsTheSameColumns()
         {
             var file = Path.Combine(Path.GetTempPath(), "AnalysisCommandTests_" + Guid.NewGuid().ToString("N") + ".txt");

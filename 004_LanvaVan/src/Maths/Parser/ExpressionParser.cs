@@ -795,20 +795,21 @@ namespace LanvaVan.Maths.Parser
                     prefix = prefix.Replace(",", "#");
                 }
                 string functionArgumentPart = ReplaceCommasExceptInArgumenList(expression.Substring(ind + foundSubString.Length + 1, rightParenthesisInd - (ind + foundSubString.Length + 1)),true);
-                string rest = ReplaceCommasExceptInArgumenList(expression.Substring(rightParenthesisInd + 1),false);
+                string rest = ReplaceCommasExceptInArgumenList(expression.Substring(rightParenthesisInd + 1),expressionIsFunctionArgumentList);
 
                 expression = prefix + "(" + functionArgumentPart + ")" + rest;
             }
             else
             {
-                expression = ReplaceCommaInNonFunctionExpression(expression);
+                expression = expressionIsFunctionArgumentList ? ReplaceCommaInNonFunctionExpression(expression) : expression.Replace(",", "#");
             }
             return expression;
         }
 
         /// <summary>
         /// Commas inside parentheses are masked as '#', so they survive the later ',' to ';' pass
-        /// and are then turned back into commas. Commas at the top level are left to become ';'.
+        /// and are then turned back into commas. Commas at the top level of the argument list are
+        /// left to become ';'.
         /// </summary>
         static string ReplaceCommaInNonFunctionExpression(string expression)
         {
