@@ -92,6 +92,21 @@ namespace Tests.Maths
         }
 
         [Fact]
+        public void APolynomialRegressionOverARangeWithTooFewPointsGivesNoFunction()
+        {
+            // Up to the given order with one point in the range, and of fixed order with none.
+            var x = Range(0.0, 1.0, 11);
+            var upTo = new MathRegression { InputX = x, InputY = x.Select(v => v * v).ToList(), RegressionMethod = MathRegression.RegressionType.PolynomialMaximumOrder, PolynomialOrder = 2, StartX = 4.5, EndX = 5.5 };
+            var fixedOrder = new MathRegression { InputX = x, InputY = x.Select(v => v * v).ToList(), RegressionMethod = MathRegression.RegressionType.PolynomialFixedOrder, PolynomialOrder = 2, StartX = 4.2, EndX = 4.8 };
+
+            upTo.Start();
+            fixedOrder.Start();
+
+            Assert.Null(upTo.Result);
+            Assert.Null(fixedOrder.Result);
+        }
+
+        [Fact]
         public void ShrinkDifferentialOfACurveBendingOneWayKeepsToTheNewSize()
         {
             // The curvature of -x^2 is negative everywhere; the selection compares its magnitude.

@@ -1039,7 +1039,7 @@ namespace LanvaVan.Maths
         /// <param name="x2">Last x-value.</param>
         /// <param name="direction">Forward or reverse for CV data</param>
         /// <param name="nrOfPointsUsed">Number of points used in the calculation.</param>
-        /// <returns>The regressed polynomial function.</returns>
+        /// <returns>The regressed polynomial function, or null when the range holds no points.</returns>
         /// <example>
         /// fitFunction = PolynomialRegression(xData, yData, 2, -2.0, 2.0, Direction.All, out numUsed);
         /// </example>
@@ -1084,6 +1084,12 @@ namespace LanvaVan.Maths
             }
 
             int n = xData.Count;
+
+            // A range without points leaves nothing to fit.
+            if (n == 0)
+            {
+                return null;
+            }
 
             // The order is capped at n - 1 so that the design matrix never has more columns than
             // rows. For example, 3 points limit a request for order 5 to a quadratic.
@@ -1184,7 +1190,7 @@ namespace LanvaVan.Maths
         /// <param name="x2">Last x-value.</param>
         /// <param name="direction">Forward or reverse for CV data</param>
         /// <param name="nrOfPointsUsed">Number of points used in the evaluation.</param>
-        /// <returns>The chosen polynomial function.</returns>
+        /// <returns>The chosen polynomial function, or null when the range holds too few points for smallestOrder.</returns>
         /// <example>
         /// fitFunction = PolynomialRegression(xData, yData, 1, 5, -2.0, 2.0, Direction.All, out numUsed);
         /// </example>
@@ -1273,6 +1279,12 @@ namespace LanvaVan.Maths
                 }
             }
 
+            // Too few points for the smallest order: no order was fitted.
+            if (parameters == null)
+            {
+                return null;
+            }
+
             nrOfPointsUsed = n;
             return new Polynomial<double>((double[])parameters);
         }
@@ -1294,7 +1306,7 @@ namespace LanvaVan.Maths
         /// the polynomial - think twice before using a large number
         /// because the calculations will take too long.</param>
         /// <param name="sqrtSumSquares">Output: Square root of the sum of squares.</param>
-        /// <returns>The chosen polynomial function.</returns>
+        /// <returns>The chosen polynomial function, or null when there are too few points for smallestOrder.</returns>
         public static Polynomial<double> PolynomialRegression(XYPosition[] points, int smallestOrder, int largestOrder, out double sqrtSumSquares)
         {
             int n = points.Length;
@@ -1305,7 +1317,7 @@ namespace LanvaVan.Maths
             }
 
             // largestOrder is capped at n - 1. If this drops it below smallestOrder, the loop does
-            // not run and no order is fitted.
+            // not run, no order is fitted and null is returned.
             if (largestOrder > (n - 1))
             {
                 largestOrder = n - 1;
@@ -1349,6 +1361,11 @@ namespace LanvaVan.Maths
                     sqrtSumSquares = tempError;
                     parameters = tempParameters;
                 }
+            }
+
+            if (parameters == null)
+            {
+                return null;
             }
 
             return new Polynomial<double>((double[])parameters);
