@@ -120,21 +120,28 @@ namespace Tests.Shared
         }
 
         [Fact]
-        public void AClearedSignificantDigitsBoxOfTheRegressionEditorKeepsItsValueOnLeaving()
+        public void AClearedOrNonNumericBoxOfTheRegressionEditorKeepsItsValueOnLeaving()
         {
             double[] e = Range(0, 0.02, 41);
             WithPlot(e, e.Select(v => v / 1000).ToArray(), (screen, plot) =>
             {
                 var regression = AddAnalysis<MathRegression>(screen, plot);
                 var box = (TextBox)screen.DataDisplayControl.Controls.Find("textBoxSigDigits", true).Single();
-                int digits = regression.NrOfSignificants;
+                var orderBox = (TextBox)screen.DataDisplayControl.Controls.Find("textBoxPolynomialOrder", true).Single();
+                int digits = regression.NrOfSignificants, order = regression.PolynomialOrder;
+                var leave = typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance);
 
                 // Cleared (as its key handler lets it be), then the focus moves on.
                 box.Text = string.Empty;
-                typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+                leave.Invoke(box, new object[] { EventArgs.Empty });
+                // A word typed as the order, then the focus moves on.
+                orderBox.Text = "two";
+                leave.Invoke(orderBox, new object[] { EventArgs.Empty });
 
                 Assert.Equal(digits, regression.NrOfSignificants);
                 Assert.Equal(digits.ToString(), box.Text);
+                Assert.Equal(order, regression.PolynomialOrder);
+                Assert.Equal(order.ToString(), orderBox.Text);
             });
         }
 

@@ -280,8 +280,8 @@ namespace LanvaVan.Overall
                 changed = true;
             }
 
-            // A cleared box gets the command's value back.
-            if (string.IsNullOrEmpty(textBoxPolynomialOrder.Text))
+            // A cleared box, or one that holds no whole number, gets the command's value back.
+            if (!int.TryParse(textBoxPolynomialOrder.Text, out _))
                 textBoxPolynomialOrder.Text = MathRegression.PolynomialOrder.ToString();
             if (MathRegression.PolynomialOrder != Convert.ToInt32(textBoxPolynomialOrder.Text))
             {
@@ -295,7 +295,7 @@ namespace LanvaVan.Overall
                 changed = true;
             }
 
-            if (string.IsNullOrEmpty(textBoxSigDigits.Text))
+            if (!int.TryParse(textBoxSigDigits.Text, out _))
                 textBoxSigDigits.Text = MathRegression.NrOfSignificants.ToString();
             if (MathRegression.NrOfSignificants != Convert.ToInt32(textBoxSigDigits.Text))
             {
